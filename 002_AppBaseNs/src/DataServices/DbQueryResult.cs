@@ -1,0 +1,73 @@
+using System;
+using Dapper;
+using Npgsql;
+
+namespace AppBaseNs.DataServices
+{
+    /// <summary>
+    /// Bit flags, one bit per SQL operation, so they can be combined with | and tested with
+    /// HasFlag.
+    /// </summary>
+    [Flags]
+    public enum DbValidationAction
+    {
+        Select   = 0b00000001,
+        Insert   = 0b00000010,
+        Update   = 0b00000100,
+        Delete   = 0b00001000,
+
+        /// <summary>
+        /// Insert | Update, which is 0b0110, the value 6.
+        /// </summary>
+        InsertOrUpdate = Insert | Update,
+        
+        Read = Select,
+        /// <summary>
+        /// Every bit except Select, which is 0b1110, the value 14. Read and Write share no bits.
+        /// </summary>
+        Write = Insert | Update | Delete
+    }
+
+    public enum DbValidationResult
+    {
+        Ok = 0,
+        ReadOnly = 1,
+        NoConnection = 2
+    }
+
+    /// <summary>
+    /// Numbers are not in caption order. CimSchemePreview is 88, while SwitchForm keeps 9.
+    /// </summary>
+    public enum DocumentType
+    {
+        [System.ComponentModel.Description("-")]                Undefined           = 0,
+        [System.ComponentModel.Description("Оперативная схема")] Scheme              = 1,
+        [System.ComponentModel.Description("SVG")]               Svg                 = 2,
+        [System.ComponentModel.Description("Отчет")]             Report              = 3,
+        [System.ComponentModel.Description("Сводная панель Excel")] ExcelDashboard   = 4,
+        [System.ComponentModel.Description("Сводная панель Web")]   WebDashboard     = 5,
+        [System.ComponentModel.Description("PDF")]               Pdf                 = 6,
+        [System.ComponentModel.Description("Документ Word")]     WordDashboard      = 7,
+        [System.ComponentModel.Description("CIM-схема-V1")]      CimSchemeDeprecated = 8,
+        [System.ComponentModel.Description("CIM-схема-V2")]      CimSchemePreview    = 88,
+        [System.ComponentModel.Description("Бланк переключений")]SwitchForm         = 9
+    }
+    
+    /// <summary>
+    /// Plain values, not flags, so a check handles one action at a time.
+    /// </summary>
+    public enum DocumentValidationAction
+    {
+        Read   = 1,
+        Update = 2,
+        Delete = 3
+    }
+
+    public enum DocumentValidationResult
+    {
+        Ok = 0,
+        NotFound = 1,
+        Forbidden = 2,
+        HasOwnUniqueEditor = 3,
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppBaseNs.DataServices
+{
+    /// <summary>
+    /// Message-bus payload carrying one Tob.
+    /// </summary>
+    public class EventAggregatorTob
+    {
+        public DataPresentation.Tob Tob { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Belbeno.Oik.Utils.Services;
+using Belbeno.Oik.Tm;
+using Belbeno.Oik.Tm.Triggers;
+
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>
+    /// Unknown is 0, so an unset event type reads as Unknown.
+    /// </summary>
+    public enum GeneralEventType { Unknown, DragDropBegin, DragDropEnd }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Input;
+using System.Xml;
+
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>
+    /// Implements ICommand, so a cell can be bound directly as a WPF command.
+    /// </summary>
+    public interface ICellDocument : IWidget, ICommand
+    {
+        bool Visible { get; set; }
+        Thickness Margin { get; }
+
+        /// <summary>
+        /// Writes into a writer supplied by the caller.
+        /// </summary>
+        void Serialize(XmlWriter writer);
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppBaseNs.Interfaces
+{
+    public interface IFocusSupport
+    {
+        /// <summary>
+        /// Returns false when focus could not be set.
+        /// </summary>
+        bool TryInitializeFocus();
+    }
+}

@@ -1,0 +1,10 @@
+namespace AppBaseNs.Interfaces
+{
+    public interface IHaveSidePanelManager
+    {
+        /// <summary>
+        /// The side panel manager for this screen.
+        /// </summary>
+        ISidePanelManager SidePanelManager { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AppBaseNs.Interfaces
+{
+    public interface IOpenPopupItemButton : IButton 
+    {
+        string TargetPopupItemId { get; set; }
+    }
+}

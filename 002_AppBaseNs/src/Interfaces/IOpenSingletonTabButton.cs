@@ -1,0 +1,7 @@
+namespace AppBaseNs.Interfaces
+{
+    public interface IOpenSingletonTabButton : IButton
+    {
+        string TargetSingletonId { get; set; }
+    }
+}

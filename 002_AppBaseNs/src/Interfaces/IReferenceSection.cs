@@ -1,0 +1,9 @@
+namespace AppBaseNs.Interfaces
+{
+    public interface IReferenceSection : IDocument
+    {
+        string Title { get; }
+
+        IReferenceSection SetOwner(IReferenceDataDocument owner);
+    }
+}

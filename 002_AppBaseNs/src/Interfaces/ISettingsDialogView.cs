@@ -1,0 +1,7 @@
+namespace AppBaseNs.Interfaces
+{
+    public interface ISettingsDialogView
+    {
+        void OnModelLoaded(ISettingsDialogBase viewModel);
+    }
+}

@@ -1,0 +1,21 @@
+namespace AppBaseNs.TmServices
+{
+	public enum OikConnectionState
+	{
+		Undefined,
+		FullConnection,
+		WithoutSqlConnection,
+		NoConnection
+	}
+
+	/// <summary>
+	/// The default value here is NoConnection, unlike OikConnectionState, whose default is
+	/// Undefined.
+	/// </summary>
+	public enum SqlConnectionState
+	{
+		NoConnection,
+		Normal,
+		ReadOnly
+	}
+}

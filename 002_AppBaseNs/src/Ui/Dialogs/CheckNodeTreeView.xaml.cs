@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+using AppBaseNs.Interfaces;
+
+namespace AppBaseNs.Ui.Dialogs;
+
+public partial class CheckNodeTreeView : UserControl
+{
+    public CheckNodeTreeView()
+    {
+    }
+}

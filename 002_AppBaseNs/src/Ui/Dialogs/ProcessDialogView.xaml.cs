@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+using AppBaseNs.Interfaces;
+
+namespace AppBaseNs.Ui.Dialogs
+{
+    public partial class ProcessDialogView : UserControl
+    {
+        public ProcessDialogView()
+        {
+        }
+    }
+}

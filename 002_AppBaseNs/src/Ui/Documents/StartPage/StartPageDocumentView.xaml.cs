@@ -1,0 +1,5 @@
+namespace AppBaseNs.Ui.Documents.StartPage;
+
+public partial class StartPageDocumentView
+{
+}

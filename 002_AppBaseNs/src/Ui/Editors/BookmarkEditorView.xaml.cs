@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace AppBaseNs.Ui.Editors;
+
+public partial class BookmarkEditorView : UserControl
+{
+}

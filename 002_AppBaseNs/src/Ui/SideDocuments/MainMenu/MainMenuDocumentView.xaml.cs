@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace AppBaseNs.Ui.SideDocuments.MainMenu
+{
+    public partial class MainMenuDocumentView : UserControl
+    {
+    }
+}

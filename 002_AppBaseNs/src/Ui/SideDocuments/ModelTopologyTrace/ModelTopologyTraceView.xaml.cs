@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace AppBaseNs.Ui.SideDocuments.ModelTopologyTrace
+{
+    public partial class ModelTopologyTraceView : UserControl
+    {
+        /// <summary>
+        /// Generated view initialisation only.
+        /// </summary>
+        public ModelTopologyTraceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace AppBaseNs.Ui.SideDocuments.WidgetSettings;
+
+public partial class V2
+{    
+    /// <summary>
+    /// The constructor does not call InitializeComponent, so XAML content is not loaded here.
+    /// </summary>
+    public V2()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.GraphicPlans
+{
+    public partial class GraphicPlanEditorView : UserControl
+    {
+        /// <summary>
+        /// Code-behind stays empty; the view is bound to the editor by its XAML.
+        /// </summary>
+        public GraphicPlanEditorView()
+        {
+        }
+    }
+}

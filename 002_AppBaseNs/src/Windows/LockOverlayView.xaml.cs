@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace AppBaseNs.Windows;
+
+public partial class LockOverlayView : UserControl
+{
+}

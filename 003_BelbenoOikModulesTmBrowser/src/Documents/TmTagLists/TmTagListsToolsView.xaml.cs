@@ -1,0 +1,25 @@
+using System.Windows.Controls;
+using AppBaseNs.ShellServices;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists;
+
+/// <summary>
+/// Логика взаимодействия для TmTagListsToolsView.xaml
+/// </summary>
+internal partial class TmTagListsToolsView
+{
+    public TmTagListsToolsView()
+    {
+        InitializeComponent();
+    }
+}
+
+/// <summary>
+/// Tool panel that this document exports to the workspace bar; its content is empty for now.
+/// </summary>
+internal sealed class TmTagListsTools : CustomTools<TmTagListsDocumentViewModel, TmTagListsToolsView>
+{
+    internal TmTagListsTools(TmTagListsDocumentViewModel owner) : base(owner)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using AppBaseNs.Utils;
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Editors.TagCollectionEditor;
+
+public partial class TagCollectionEditorView : UserControl
+{
+}

@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
+
+public partial class TmAnalogGaugeCircleWidgetView : UserControl
+{
+}

@@ -1,0 +1,17 @@
+using Belbeno.Oik.Web.ClientX.Models;
+using Belbeno.Oik.Web.ClientX.Resources.Localization;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+
+namespace Belbeno.Oik.Web.ClientX.Components
+{
+    [Authorize]
+    public partial class ButtonClose
+    {
+        /// <summary>
+        /// Invoked when the corner close button is clicked.
+        /// </summary>
+        [Parameter]
+        public EventCallback OnClick { get; set; }
+    }
+}

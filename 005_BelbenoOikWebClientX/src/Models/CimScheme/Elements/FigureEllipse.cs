@@ -1,0 +1,58 @@
+using Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
+using SkiaSharp;
+
+namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
+{
+    /// <summary>
+    /// Фигурный символ - эллипс.
+    /// </summary>
+    public class FigureEllipse : Element, IXyElement, IFigureElement
+    {
+        /// <summary>
+        /// The ellipse fills the FigureWidth by FigureHeight box centred on the origin.
+        /// </summary>
+        public override int Width => FigureWidth;
+
+        public override int Height => FigureHeight;
+
+        public override bool IsRotateEnabled => true;
+
+        public override bool IsMirrorEnabled => false;
+
+        public byte Weight { get; set; }
+
+        public Draw.LineStyle Style { get; set; }
+
+        public int FigureWidth { get; set; }
+
+        public int FigureHeight { get; set; }
+
+        public override void Paint(SkiaSharp.SKCanvas canvas)
+        {
+            float halfWidth = Width / 2f;
+            float halfHeight = Height / 2f;
+
+            using var paint = new SKPaint();
+
+            // Empty colour skips that pass. The fill is drawn before the outline so the outline is
+            // not covered.
+            if (BgColor != SKColors.Empty)
+            {
+                paint.Color = BgColor;
+                paint.IsStroke = false;
+                canvas.DrawOval(Util.Rect(-halfWidth, -halfHeight, halfWidth, halfHeight), paint);
+            }
+            if (Color != SKColors.Empty)
+            {
+                paint.Color = Color;
+                paint.IsStroke = true;
+
+                // Stroke width and dash pattern are scaled by the current zoom.
+                paint.SetStrokeWidth(this.Weight, this.Weight * this.Scene.SchemeCurrentScale);
+                paint.SetPathEffect(this.Style, this.Weight * this.Scene.SchemeCurrentScale);
+
+                canvas.DrawOval(Util.Rect(-halfWidth, -halfHeight, halfWidth, halfHeight), paint);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belbeno.Oik.Web.ClientX.Models;
+
+/// <summary>
+/// No state beyond the document identity.
+/// </summary>
+public class ExcelDashboardContext : DocumentContext
+{
+}

@@ -1,0 +1,39 @@
+using Blazored.LocalStorage;
+using Belbeno.Oik.Web.ClientX.Interfaces;
+
+namespace Belbeno.Oik.Web.ClientX.Services;
+
+public class TokenService : ITokenService
+{
+    /// <summary>
+    /// This writes browser local storage, so the token survives closed tabs until ClearToken
+    /// removes it.
+    /// </summary>
+    private readonly ILocalStorageService _sessionStorage;
+    /// <summary>
+    /// Changing this key makes tokens saved under the old key unreadable, so returning users would
+    /// appear signed out.
+    /// </summary>
+    private const string Key = "belbeno-oik-web-token";
+    
+    public TokenService(ILocalStorageService sessionStorage)
+    {
+        _sessionStorage = sessionStorage;
+    }
+    
+    public async Task<string?> GetToken()
+    {
+        // Yields null when nothing is stored under Key.
+        return await _sessionStorage.GetItemAsStringAsync(Key);
+    }
+
+    public async Task SetToken(string token)
+    {
+        await _sessionStorage.SetItemAsStringAsync(Key, token);
+    }
+
+    public async Task ClearToken()
+    {
+        await _sessionStorage.RemoveItemAsync(Key);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Belbeno.Oik.Web.ClientX.Shared;
+
+/// <summary>
+/// Marker base for pages hosted in the standalone layout; adds nothing to OikComponent.
+/// </summary>
+public abstract class OikStandalonePage : OikComponent;

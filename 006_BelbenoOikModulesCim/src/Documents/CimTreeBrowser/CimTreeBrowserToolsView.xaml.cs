@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Cim.Documents.CimTreeBrowser
+{
+    /// <summary>
+    /// Логика взаимодействия для CimTreeBrowserToolsView.xaml
+    /// </summary>
+    internal partial class CimTreeBrowserToolsView : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent is not called, so the markup content is not loaded.
+        /// </summary>
+        public CimTreeBrowserToolsView()
+        {
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.ComponentModel.Composition;
+using Belbeno.Oik.AppBase.Interfaces;
+using Belbeno.Oik.AppBase.ShellServices;
+using Belbeno.Oik.Modules.Chart.Interfaces;
+
+namespace Belbeno.Oik.Modules.Chart.Documents.GraphX
+{
+    [RegularDocument(FactoryId = 401, DocumentType = typeof(IGraphX), FactoryName = @"Графики (устаревшие)", IconKey = "|TabChart")]
+    [Export(typeof(IGraphX))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public sealed class GraphXViewModel : Document, IGraphX
+    {
+        private readonly IInfrastructure _infr;
+
+        [ImportingConstructor]
+        public GraphXViewModel(IInfrastructure infr)
+        {
+            _infr = infr;
+            DisplayName = @"Графики (устаревшие)";
+        }
+
+        public void GoToNew()
+        {
+            // Replaces this tab's content with the newer charts document rather than opening a new
+            // tab.
+            _infr.Shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), VarKeys.SimpleGraph);
+        }
+    }
+}

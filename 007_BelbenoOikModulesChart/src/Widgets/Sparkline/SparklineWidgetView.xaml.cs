@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Chart.Widgets.Sparkline
+{
+    public partial class SparklineWidgetView : UserControl
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Telerik.Blazor.Components.Editor;
+
+namespace Belbeno.Oik.Webadmin.Models
+{
+    /// <summary>
+    /// Chooses where a handler runs: in the current context or in the UI context.
+    /// </summary>
+    public enum HandlerContext
+    {
+        Current,
+        Ui,
+    }
+}

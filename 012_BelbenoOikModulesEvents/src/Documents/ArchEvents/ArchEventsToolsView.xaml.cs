@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Events.Documents.ArchEvents {
+    internal partial class ArchEventsToolsView: UserControl {
+        /// <summary>
+        /// InitializeComponent is not called here, so the XAML content is not loaded through this
+        /// constructor.
+        /// </summary>
+        public ArchEventsToolsView() {
+        }
+    }
+}

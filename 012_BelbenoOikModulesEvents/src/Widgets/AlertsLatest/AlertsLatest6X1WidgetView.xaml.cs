@@ -1,0 +1,6 @@
+using System.Windows.Controls;
+namespace Belbeno.Oik.Modules.Events.Widgets.AlertsLatest;
+
+public partial class AlertsLatest6X1WidgetView : UserControl
+{
+}

@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Events.Widgets.AlertsSingleBar;
+
+public partial class AlertsSingleBarWidgetView : UserControl
+{
+}

@@ -1,0 +1,6 @@
+using System.Windows.Controls;
+namespace Belbeno.Oik.Modules.Events.Widgets.ApsAlarms;
+
+public partial class ApsWidgetView : UserControl
+{
+}

@@ -1,0 +1,6 @@
+namespace Belbeno.Oik.Modules.Map.Editors
+{
+    internal partial class LocationScreenView
+    {
+    }
+}

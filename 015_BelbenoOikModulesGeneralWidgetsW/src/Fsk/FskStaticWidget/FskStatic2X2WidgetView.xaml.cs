@@ -1,0 +1,9 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskStaticWidget
+{
+    public partial class FskStatic2X2WidgetView : UserControl
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenBookmark
+{
+    public partial class OpenBookmarkWidgetView : UserControl
+    {
+    }
+}

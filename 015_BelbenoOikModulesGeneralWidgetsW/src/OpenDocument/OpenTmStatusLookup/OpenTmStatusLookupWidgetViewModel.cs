@@ -1,0 +1,33 @@
+namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmStatusLookup;
+
+/// <summary>
+/// Кнопка открытия контроля сигналов
+/// </summary>
+[Widget(
+    FactoryId = 1105,
+    DocumentType = typeof(IOpenTmStatusLookupWidget),
+    FactoryName = "Контроль сигналов",
+    OrderIx = 5,
+    GroupId = 15,
+    Glyph = '\U0000E13E'
+)]
+[ViewType(typeof(OpenTmStatusLookupWidgetView))]
+[Export(typeof(IOpenTmStatusLookupWidget))]
+[PartCreationPolicy(CreationPolicy.NonShared)]
+public sealed class OpenTmStatusLookupWidgetViewModel : OpenDocumentButton, IOpenTmStatusLookupWidget
+{
+    /// <inheritdoc />
+    public override TileType TileType => TileType.Single;
+
+    [ImportingConstructor]
+    public OpenTmStatusLookupWidgetViewModel()
+    {
+        // Points the inherited open commands at the signal monitoring document.
+        OverrideCommandTargets(VarKeys.TmStatusLookup);
+
+        Width = Height = 40;
+    }
+
+    /// <inheritdoc />
+    protected override void PrepareGroupsStepOfTheme(WidgetEditorModelBuildingContext context) { }
+}

@@ -1,0 +1,12 @@
+namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
+
+/// <summary>
+/// Interaction logic for OpenTmTagListWidgetView.xaml
+/// </summary>
+public partial class OpenTmTagListWidgetView : UserControl
+{
+    public OpenTmTagListWidgetView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,15 @@
+using AutoMapper;
+
+using Belbeno.Oik.AppBase.DataServices;
+using Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
+
+
+namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList {
+    public class TmTagListMapProfile : Profile {
+        public TmTagListMapProfile() {
+            // Members are matched by name only; TmTagList members with no same-named DTO member
+            // keep their defaults.
+            CreateMap<TmTagListDto, TmTagList>();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.UiProfiles;
+
+/// <summary>
+/// Профиль окружения
+/// </summary>
+public partial class UiProfilesWidgetView : UserControl
+{
+	#region Construction
+
+	/// <summary>
+	/// Тор.
+	/// </summary>
+	public UiProfilesWidgetView()
+	{
+	}
+
+	#endregion
+}

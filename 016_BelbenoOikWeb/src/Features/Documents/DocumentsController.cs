@@ -1,0 +1,43 @@
+using MediatR;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using System.Threading.Tasks;
+
+namespace Belbeno.Oik.Web.Features.Documents
+{
+    /// <summary>
+    /// Plain [Authorize] only requires a signed-in user. Per-document rights are left to the
+    /// handlers, which is why 403 is listed for single documents.
+    /// </summary>
+    [ApiController]
+    [Route("api/documents")]
+    [Authorize]
+    public class DocumentsController : ControllerBase
+    {
+        private readonly IMediator _mediator;
+
+        public DocumentsController(IMediator mediator) => _mediator = mediator;
+
+        [HttpGet]
+        [ProducesResponseType(200)]
+        public async Task<ActionResult<QueryCatalog.Response>> GetDocumentCatalog()
+        {
+            QueryCatalog.Response response = await _mediator.Send(new QueryCatalog.Request());
+            return response;
+        }
+
+        /// <summary>
+        /// The guid constraint makes a malformed id fail route matching, so it never reaches the
+        /// handler.
+        /// </summary>
+        [HttpGet("{id:guid}")]
+        [ProducesResponseType(200)]
+        [ProducesResponseType(403)]
+        [ProducesResponseType(404)]
+        public async Task<ActionResult<QueryDocument.Response>> GetDocument([FromRoute] QueryDocument.Request request)
+        {
+            QueryDocument.Response response = await _mediator.Send(request);
+            return response;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using MediatR;
+
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Belbeno.Oik.Web.Features.Model;
+
+[ApiController, Route("api/model"), Authorize]
+public class ModelController : ControllerBase
+{
+    private readonly IMediator _mediator;
+
+    public ModelController(IMediator mediator)
+    {
+        _mediator = mediator;
+    }
+
+    /// <summary>
+    /// Query parameters bind into the request; a binding or validation failure yields 400 through
+    /// ApiController before the handler runs.
+    /// </summary>
+    [HttpGet("topology")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    public async Task<ActionResult<QueryModelTopology.Response>> GetTopologyStatus([FromQuery]QueryModelTopology.Request request)
+        => await _mediator.Send(request);
+}

@@ -1,0 +1,15 @@
+using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Platform.Storage;
+using Avalonia;
+using Microsoft.Win32;
+
+namespace Xpf.Sdk.Sdk
+{
+    /// <summary>
+    /// Carries no members, so creating it has no side effects.
+    /// </summary>
+    public class XpfAvaloniaInitializer
+    {
+    }
+}

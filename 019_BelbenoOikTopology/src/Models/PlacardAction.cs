@@ -1,0 +1,12 @@
+namespace Belbeno.Oik.Topology.Models;
+
+public enum PlacardAction
+{
+    /// <summary>
+    /// None is zero, so default(PlacardAction) is None.
+    /// </summary>
+    None = 0,
+    Ground = 1,
+    Gap = 2,
+    Generator = 3
+}

@@ -1,0 +1,12 @@
+namespace Belbeno.Oik.Topology.Services;
+
+public enum TraceType
+{
+    None = 0,
+    /// <summary>
+    /// Simple and ToClosestSource take implicit values 1 and 2. Reordering them changes those
+    /// values.
+    /// </summary>
+    Simple,
+    ToClosestSource
+}

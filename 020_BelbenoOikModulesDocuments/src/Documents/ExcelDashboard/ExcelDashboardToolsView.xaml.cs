@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboard;
+
+internal partial class ExcelDashboardToolsView : UserControl
+{
+}

@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboardScriptEditor;
+
+public partial class ExcelDashboardScriptEditorKnownPropertiesView : UserControl
+{
+}

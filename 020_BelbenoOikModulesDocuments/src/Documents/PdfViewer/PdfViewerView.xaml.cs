@@ -1,0 +1,25 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using Belbeno.Oik.AppBase.DataServices;
+using Belbeno.Oik.AppBase.Interfaces;
+using Belbeno.Oik.AppBase.UiBlocks.ContextMenuNs;
+using Belbeno.Oik.Modules.Documents.Interfaces;
+using Telerik.Windows.Controls.Data.DataFilter;
+
+namespace Belbeno.Oik.Modules.Documents.Documents.PdfViewer
+{
+    internal partial class PdfViewerView : UserControl
+    {
+        /// <summary>
+        /// Exposes the Telerik PDF viewer control declared in XAML so that code outside this view
+        /// can reach it.
+        /// </summary>
+        public Telerik.Windows.Controls.RadPdfViewer PdfViewer => PdfViewerElement;
+
+        public PdfViewerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

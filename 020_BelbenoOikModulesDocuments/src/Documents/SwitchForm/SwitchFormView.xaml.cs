@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm;
+
+public partial class SwitchFormView : UserControl
+{
+    /// <inheritdoc />
+    public SwitchFormView()
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using Belbeno.CoreWpf;
+using AppBaseNs.Interfaces;
+using System.Runtime.CompilerServices;
+using Belbeno.Utils;
+using Tin.Core;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.Models.Events;
+using Belbeno.Oik.Models.Events;
+using Belbeno.Oik.Modules.Base.Models.Events;
+using Telerik.Windows.Controls;
+using Belbeno.Oik.Modules.Tm.Models.Events;
+using Belbeno.Oik.Modules.Documents.Documents.DocumentUpdateInfo;
+
+namespace Belbeno.Oik.Modules.Documents.Interfaces {
+    /* Начало DynVM-модели интерфейса "IDocumentUpdateInfo" */
+    public interface IDocumentUpdateInfo : IDocument {
+    	/* Свойства и методы  */
+       string DocumentName { get ; }
+       DocumentOwnership DocumentOwnership { get ; }
+       /// <summary>
+       /// Returns the same instance so a caller can chain calls after it, as SetNoNameQuery below
+       /// does.
+       /// </summary>
+       IDocumentUpdateInfo SetInput(string defaultName, DocumentOwnership defaultOwnership, string okButtonContent);
+       IDocumentUpdateInfo SetNoNameQuery();
+
+    }
+    /* Конец модели интерфейса "IDocumentUpdateInfo" */
+}

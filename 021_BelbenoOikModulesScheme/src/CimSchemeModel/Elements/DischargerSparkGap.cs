@@ -1,0 +1,31 @@
+using SkiaSharp;
+
+
+namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements
+{
+    /// <summary>
+    /// Bare spark gap centred on the origin.
+    /// </summary>
+    public class DischargerSparkGap : Element, IXyElement, IDependableOnTopologyElement
+    {
+        public override int Width => 6;
+
+        public override int Height => 16;
+
+        public override bool IsRotateEnabled => true;
+
+        public override bool IsMirrorEnabled => false;
+
+        public override void Paint(SKCanvas canvas)
+        {
+            using var paint = new SKPaint();
+            
+            paint.Color = Color;
+            paint.IsStroke = true;
+
+            UpdatePaintWeight(paint);
+            
+            Draw.DrawDischargerGap(canvas, 0, 0, paint);
+        }
+    }
+}

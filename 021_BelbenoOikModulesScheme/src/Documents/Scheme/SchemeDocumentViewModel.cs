@@ -1,0 +1,888 @@
+using System;
+using System.Collections.Generic;
+using Belbeno.Oik.Tm.Interfaces;
+using AppBaseNs.Constants;
+using AppBaseNs.DataServices;
+using AppBaseNs.DataServices.DataSources.Grpc;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.Services;
+using AppBaseNs.ShellServices;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using Caliburn.Micro;
+using Belbeno.Oik.Modules.Scheme.Interfaces;
+using Belbeno.Oik.Modules.Scheme.Model;
+using AppBaseNs.Data;
+using AppBaseNs.Data.Grpc;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using AppBaseNs.OikNs;
+using Tin.Core.Serialization;
+using Tin.Core.Commands;
+using AppBaseNs.Helpers;
+using AppBaseNs.LogNs;
+using SkiaSharp;
+using static Belbeno.Oik.Modules.Scheme.SchemeModel.Scene;
+using System.Windows.Controls;
+using AppBaseNs.UiBlocks.Windows;
+using Belbeno.Oik.Modules.Scheme.Views.Context;
+using AppBaseNs.File;
+using AppBaseNs.Interfaces.DiagnosticTagNs;
+using AppBaseNs.Placemark.Data;
+using AppBaseNs.UiBlocks;
+
+namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
+{
+    using Belbeno.Oik.Modules.Scheme.Operations;
+    using Belbeno.Oik.Modules.Scheme.Persistence;
+    using Belbeno.Oik.Modules.Scheme.Providers;
+    using Belbeno.Oik.Modules.Scheme.SchemeModel;
+    using Belbeno.Oik.Modules.Scheme.Utils;
+    using Belbeno.Oik.Modules.Scheme.Views;
+    using Belbeno.Oik.Modules.Scheme.Views.ObjectInfo;
+    using static Belbeno.Oik.Modules.Scheme.SchemeModel.Scene;
+    using static Tin.Core.Helpers.StringHelper;
+
+    public sealed partial class SchemeDocumentViewModel: Document, ISchemeDocument, ISchemeSvgCimDocument
+    {
+        #region Fields
+
+        #region Context menu commands
+        /// <summary>
+        /// Each command property raises PropertyChanged only when the reference actually changes,
+        /// so reassigning the same command instance does not notify bindings.
+        /// </summary>
+        private ICommand RemoveGapPlacardCommand
+        {
+            get => bnm;
+            set
+            {
+                if (object.Equals(bnm, value))
+                {
+                    return;
+                }
+                bnm = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(RemoveGapPlacardCommand)));
+            }
+        }
+
+        private ICommand AddGroundPlacardCommand
+        {
+            get => bnn;
+            set
+            {
+                if (object.Equals(bnn, value))
+                {
+                    return;
+                }
+                bnn = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddGroundPlacardCommand)));
+            }
+        }
+
+        private ICommand RemoveGroundPlacardCommand
+        {
+            get => bno;
+            set
+            {
+                if (object.Equals(bno, value))
+                {
+                    return;
+                }
+                bno = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(RemoveGroundPlacardCommand)));
+            }
+        }
+
+        private ICommand AddParentBindingFromClipboardCommand
+        {
+            get => bnp;
+            set
+            {
+                if (object.Equals(bnp, value))
+                {
+                    return;
+                }
+                bnp = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddParentBindingFromClipboardCommand)));
+            }
+        }
+
+        private ICommand AddMainTmBindingFromClipboardCommand
+        {
+            get => bnq;
+            set
+            {
+                if (object.Equals(bnq, value))
+                {
+                    return;
+                }
+                bnq = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddMainTmBindingFromClipboardCommand)));
+            }
+        }
+
+        private ICommand AddExtraTmBindingFromClipboardCommand
+        {
+            get => bnr;
+            set
+            {
+                if (object.Equals(bnr, value))
+                {
+                    return;
+                }
+                bnr = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddExtraTmBindingFromClipboardCommand)));
+            }
+        }
+
+        private ICommand RequestTopologyVoltageTraceCommand
+        {
+            get => bns;
+            set
+            {
+                if (object.Equals(bns, value))
+                {
+                    return;
+                }
+                bns = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(RequestTopologyVoltageTraceCommand)));
+            }
+        }
+
+        private ICommand RequestTopologyGroundTraceCommand
+        {
+            get => bnt;
+            set
+            {
+                if (object.Equals(bnt, value))
+                {
+                    return;
+                }
+                bnt = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(RequestTopologyGroundTraceCommand)));
+            }
+        }
+
+        private ICommand RequestTopologyAdjacentSectionCommand
+        {
+            get => bnu;
+            set
+            {
+                if (object.Equals(bnu, value))
+                {
+                    return;
+                }
+                bnu = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(RequestTopologyAdjacentSectionCommand)));
+            }
+        }
+
+        private ICommand OpenVideoCommand
+        {
+            get => bnv;
+            set
+            {
+                if (object.Equals(bnv, value))
+                {
+                    return;
+                }
+                bnv = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(OpenVideoCommand)));
+            }
+        }
+
+        private ICommand OpenMapPlacemarkCommand
+        {
+            get => bnw;
+            set
+            {
+                if (object.Equals(bnw, value))
+                {
+                    return;
+                }
+                bnw = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(OpenMapPlacemarkCommand)));
+            }
+        }
+
+        private ICommand UpdateTelemetryInfoCommand
+        {
+            get => bnx;
+            set
+            {
+                if (object.Equals(bnx, value))
+                {
+                    return;
+                }
+                bnx = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(UpdateTelemetryInfoCommand)));
+            }
+        }
+
+        private ICommand OpenPngCustomCommand
+        {
+            get => bny;
+            set
+            {
+                if (object.Equals(bny, value))
+                {
+                    return;
+                }
+                bny = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(OpenPngCustomCommand)));
+            }
+        }
+
+        private ICommand SaveSceneToFileCommand
+        {
+            get => bnz;
+            set
+            {
+                if (object.Equals(bnz, value))
+                {
+                    return;
+                }
+                bnz = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(SaveSceneToFileCommand)));
+            }
+        }
+
+        private ICommand SaveSceneVisibleFragmentToFileCommand
+        {
+            get => boa;
+            set
+            {
+                if (object.Equals(boa, value))
+                {
+                    return;
+                }
+                boa = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(SaveSceneVisibleFragmentToFileCommand)));
+            }
+        }
+
+        private ICommand UpdateContentCommand
+        {
+            get => bob;
+            set
+            {
+                if (object.Equals(bob, value))
+                {
+                    return;
+                }
+                bob = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(UpdateContentCommand)));
+            }
+        }
+
+        private ICommand ConvertDeprecatedModusBindingsCommand
+        {
+            get => boc;
+            set
+            {
+                if (object.Equals(boc, value))
+                {
+                    return;
+                }
+                boc = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(ConvertDeprecatedModusBindingsCommand)));
+            }
+        }
+
+        private ICommand SaveSchemeDefaultCoordsCommand
+        {
+            get => bod;
+            set
+            {
+                if (object.Equals(bod, value))
+                {
+                    return;
+                }
+                bod = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(SaveSchemeDefaultCoordsCommand)));
+            }
+        }
+
+        private ICommand DeleteSchemeDefaultCoordsCommand
+        {
+            get => boe;
+            set
+            {
+                if (object.Equals(boe, value))
+                {
+                    return;
+                }
+                boe = value;
+                OnPropertyChanged(new PropertyChangedEventArgs(nameof(DeleteSchemeDefaultCoordsCommand)));
+            }
+        }
+        #endregion Context menu commands
+
+        #endregion Fields
+
+        #region Init
+
+        /// <summary>
+        /// All context menu commands are created here. Properties read before this runs are still
+        /// null, and menu items built from them would have no command.
+        /// </summary>
+        private void RegisterContextMenuCommands()
+        {
+            // Commands
+            TelecontrolCommand = new RelayCommand((Action<object>)TelecontrolContextMenu);
+            TeleregulationCommand = new RelayCommand((Action<object>)TeleregulationContextMenu);
+            SwitchStatusManuallyCommand = new RelayCommand((Action<object>)SwitchStatusManuallyContextMenu);
+            SetStatusBackdateManuallyCommand = new RelayCommand((Action<object>)SetStatusBackdateManuallyContextMenu);
+            AckStatusCommand = new RelayCommand((Action<object>)AckStatusContextMenu);
+            InputBreakerSwitchCommand = new RelayCommand((Action<object>)InputBreakerSwitchContextMenu);
+            SetAnalogManuallyCommand = new RelayCommand((Action<object>)SetAnalogManuallyContextMenu);
+            SetAnalogBackdateManuallyCommand = new RelayCommand((Action<object>)SetAnalogBackdateManuallyContextMenu);
+            UpdateAnalogTechPropertiesCommand = new RelayCommand((Action<object>)UpdateAnalogTechPropertiesContextMenu);
+            OpenAlarmsCommand = new RelayCommand((Action<object>)OpenAlarmsContextMenu);
+            OpenChartCommand = new RelayCommand((Action<object>)OpenChartContextMenu);
+            OpenEventsArchiveCommand = new RelayCommand((Action<object>)OpenEventsArchiveContextMenu);
+            OpenReportCommand = new RelayCommand((Action<object>)OpenReportContextMenu);
+            CopyNameToClipboardCommand = new RelayCommand((Action<object>)CopyNameToClipboardContextMenu);
+            CopyTmAddrToClipboardCommand = new RelayCommand((Action<object>)CopyTmAddrToClipboardContextMenu);
+            AddToQuickListCommand = new RelayCommand((Action<object>)AddToQuickListContextMenu);
+            CopyTobToClipboardCommand = new RelayCommand((Action<object>)CopyTobToClipboardContextMenu);
+            CopyCimGuidToClipboardCommand = new RelayCommand((Action<object>)CopyCimGuidToClipboardContextMenu);
+            CopyScriptPropertyToClipboardCommand = new RelayCommand((Action<object>)CopyScriptPropertyToClipboardContextMenu);
+            OpenPlacardsCommand = new RelayCommand((Action<object>)OpenPlacardsContextMenu);
+            OpenBindingsCommand = new RelayCommand((Action<object>)OpenBindingsContextMenu);
+            OpenBindingsEditorCommand = new RelayCommand((Action<object>)OpenBindingsEditorContextMenu);
+            EditTechBindingsCommand = new RelayCommand((Action<object>)EditTechBindingsContextMenu);
+            OpenTmTagListCommand = new RelayCommand((Action<object>)OpenTmTagListContextMenu);
+            OpenDocumentInThisTabCommand = new RelayCommand((Action<object>)OpenDocumentInThisTabContextMenu);
+            OpenDocumentInNewTabCommand = new RelayCommand((Action<object>)OpenDocumentInNewTabContextMenu);
+            OpenDocumentInOverviewCommand = new RelayCommand((Action<object>)OpenDocumentInOverviewContextMenu);
+            OpenDocumentWithGlobalDocIdCommand = new RelayCommand((Action<object>)OpenDocumentWithGlobalDocIdContextMenu);
+            StartProcessCommand = new RelayCommand((Action<object>)StartProcessContextMenu);
+            InvokeScriptCommand = new RelayCommand((Action<object>)InvokeScriptContextMenu);
+            OpenVideoCommand = new RelayCommand((Action<object>)OpenVideoContextMenu);
+            OpenMapPlacemarkCommand = new RelayCommand((Action<object>)OpenMapPlacemarkContextMenu);
+            PermitGroundCommand = new RelayCommand((Action<object>)PermitGroundContextMenu);
+            ForbidGroundCommand = new RelayCommand((Action<object>)ForbidGroundContextMenu);
+            AddPlacardCommand = new RelayCommand((Action<object>)AddPlacardContextMenu);
+            AddGapPlacardCommand = new RelayCommand((Action<object>)AddGapPlacardContextMenu);
+            RemoveGapPlacardCommand = new RelayCommand((Action<object>)RemoveGapPlacardContextMenu);
+            AddGroundPlacardCommand = new RelayCommand((Action<object>)AddGroundPlacardContextMenu);
+            RemoveGroundPlacardCommand = new RelayCommand((Action<object>)RemoveGroundPlacardContextMenu);
+            AddParentBindingFromClipboardCommand = new RelayCommand((Action<object>)AddParentBindingFromClipboardContextMenu);
+            AddMainTmBindingFromClipboardCommand = new RelayCommand((Action<object>)AddMainTmBindingFromClipboardContextMenu);
+            AddExtraTmBindingFromClipboardCommand = new RelayCommand((Action<object>)AddExtraTmBindingFromClipboardContextMenu);
+            RequestTopologyVoltageTraceCommand = new RelayCommand((Action<object>)RequestTopologyVoltageTraceContextMenu);
+            RequestTopologyGroundTraceCommand = new RelayCommand((Action<object>)RequestTopologyGroundTraceContextMenu);
+            RequestTopologyAdjacentSectionCommand = new RelayCommand((Action<object>)RequestTopologyAdjacentSectionContextMenu);
+            UpdateTelemetryInfoCommand = new RelayCommand((Action<object>)UpdateTelemetryInfoContextMenu);
+            // These lambdas ignore the command parameter, because their actions do not depend on
+            // the clicked element.
+            OpenPngCustomCommand = new RelayCommand((Action<object>)(_ => OpenScenePngFileCustomCommand()));
+            SaveSceneToFileCommand = new RelayCommand((Action<object>)(_ => SaveSceneToFile()));
+            SaveSceneVisibleFragmentToFileCommand = new RelayCommand((Action<object>)(_ => SaveSceneVisibleFragmentToFile()));
+            UpdateContentCommand = new RelayCommand((Action<object>)(_ => UpdateContent()));
+            ConvertDeprecatedModusBindingsCommand = new RelayCommand((Action<object>)ConvertDeprecatedModusBindingsContextMenu);
+            SaveSchemeDefaultCoordsCommand = new RelayCommand((Action<object>)(_ => SaveSchemeDefaultCoords()));
+            DeleteSchemeDefaultCoordsCommand = new RelayCommand((Action<object>)(_ => DeleteSchemeDefaultCoords()));
+        }
+
+        #endregion init
+
+        #region Context menu common
+
+        public override IList<ItemBase> CollectToolMenu()
+        {
+            return ExtraContextMenu;
+        }
+
+        /// <summary>
+        /// Rebuilds the tool menu from scratch on each call. The overview shows an empty menu, and
+        /// edit mode gets its own set instead of the normal items.
+        /// </summary>
+        private void BuildExtraContextMenu()
+        {
+            ExtraContextMenu.Clear();
+            
+            if (IsOverview)
+            {
+                return;
+            }
+
+            if (IsEditMode)
+            {
+                BuildExtraContextMenuWhenEditMode();
+                return;
+            }
+
+            AddExtraContextMenuItem("Обновить номенклатуру ТС и ТИ", UpdateTelemetryInfoCommand, true, 'G');
+            AddExtraContextMenuToggleItem(
+                "Выделять К.А. с несоответствием норм. режиму",
+                enabled => ToggleHighlightAbnormalStatuses(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Выделять К.А. (кроме ЗН) с нормально откл. состоянием",
+                enabled => ToggleHighlightNormalOffForNonGroundingStatuses(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Выводить диагностику производительности",
+                enabled => ToggleOutputDebugInformation(enabled)
+            );
+            AddExtraContextMenuSeparator();
+            // The custom PNG item needs both a text and a title. If either one is empty, the item
+            // is hidden rather than shown with a blank caption or no target.
+            if (!string.IsNullOrEmpty(_openPngCustomCommandText) &&
+                !string.IsNullOrEmpty(_openPngCustomCommandTitle))
+            {
+                AddExtraContextMenuItem(_openPngCustomCommandTitle, OpenPngCustomCommand, true, '\0');
+            }
+            AddExtraContextMenuItem("Сохранить схему в файл", SaveSceneToFileCommand, true, 'I');
+            AddExtraContextMenuItem("Сохранить видимый фрагмент схемы в файл", SaveSceneVisibleFragmentToFileCommand,
+                true, 'I');
+            AddExtraContextMenuSeparator();
+            AddExtraContextMenuItem("Редактировать схему в редакторе Модус", UpdateContentCommand, true, 'L');
+        }
+
+        /// <summary>
+        /// The guard keeps edit-only toggles out of the menu if this method is called while not in
+        /// edit mode. The normal caller already checks this.
+        /// </summary>
+        private void BuildExtraContextMenuWhenEditMode()
+        {
+            if (!IsEditMode)
+            {
+                return;
+            }
+            AddExtraContextMenuToggleItem(
+                "Выделять места установки переносных заземлений",
+                enabled => ToggleHighlightPermittedGrounds(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Выделять привязанные сигналы",
+                enabled => ToggleHighlightMainStatusBinding(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Выделять привязанные измерения",
+                enabled => ToggleHighlightMainAnalogBinding(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Выделять дополнительные привязки",
+                enabled => ToggleHighlightExtraBinding(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Выделять привязанные объекты модели",
+                enabled => ToggleHighlightParentBinding(enabled)
+            );
+            AddExtraContextMenuToggleItem(
+                "Режим копирования адреса модели",
+                enabled => ToggleQuickParentBindingMode(enabled)
+            );
+            AddExtraContextMenuSeparator();
+            AddExtraContextMenuItem("Сохранить текущие координаты и масштаб схемы по умолчанию", SaveSchemeDefaultCoordsCommand, true);
+            // Resetting is enabled only when saved extra info exists. When SchemeExtraInfo is null
+            // there is nothing to delete.
+            AddExtraContextMenuItem("Сбросить текущие координаты и масштаб схемы по умолчанию", DeleteSchemeDefaultCoordsCommand, SchemeExtraInfo != null);
+            AddExtraContextMenuSeparator();
+            AddExtraContextMenuItem("Конвертировать \"ключ привязки\" Модус (для всех страниц схемы)", ConvertDeprecatedModusBindingsCommand, true);
+        }
+
+        /// <summary>
+        /// This is an async void handler driven by the command, so exceptions from the awaited call
+        /// are not returned to the caller.
+        /// </summary>
+        private async void UpdateTelemetryInfoContextMenu(object? a)
+        {
+            await UpdateTelemetryInfo();
+        }
+
+        private async void ConvertDeprecatedModusBindingsContextMenu(object? a)
+        {
+            await ConvertDeprecatedModusBindings();
+        }
+
+        /// <summary>
+        /// Close context menu on canvas
+        /// </summary>
+        private void CloseCanvasContextMenu()
+        {
+            ClearContextMenu();
+        }
+
+        /// <summary>
+        /// Open context menu on canvas
+        /// </summary>
+        private void OpenCanvasContextMenu()
+        {
+            // The tooltip is closed before the disabled-mouse check, so it disappears even when no
+            // menu opens.
+            CloseCanvasToolTip();
+
+            if (AreMouseActionsDisabled)
+            {
+                return;
+            }
+
+            BuildContextMenuForElement(LastSelectedElement);
+        }
+
+        /// <summary>
+        /// Decides which context menu the element gets. ContextMenu is cleared first, so a null
+        /// element leaves an empty menu and returns false. Edit mode takes precedence over every
+        /// telemetry kind. After that the checks run in a fixed order: status, then analog, then
+        /// accumulator. An element that has more than one main tag gets only the first matching
+        /// menu. Any element that reaches this point without a tag still gets the simple menu and
+        /// true.
+        /// </summary>
+        private bool BuildContextMenuForElement(Element? element)
+        {
+            ContextMenu.Clear();
+
+            if (element == null)
+            {
+                return false;
+            }
+
+            if (IsEditMode)
+            {
+                BuildContextMenuForElementWhenEditMode(element);
+                return true;
+            }
+
+            if (element.HasMainTmStatus)
+            {
+                BuildContextMenuForElementWithTmStatus(element);
+                return true;
+            }
+
+            if (element.HasMainTmAnalog)
+            {
+                BuildContextMenuForElementWithTmAnalog(element);
+                return true;
+            }
+
+            if (element.HasMainTmAccum)
+            {
+                BuildContextMenuForElementWithTmAccum(element);
+                return true;
+            }
+
+            BuildContextMenuForSimpleElement(element);
+            return true;
+        }
+
+        /// <summary>
+        /// Edit-mode menu. It is built from element flags and from the current clipboard text, so
+        /// the offered items can change between two right-clicks on the same element.
+        /// </summary>
+        private void BuildContextMenuForElementWhenEditMode(Element element)
+        {
+            if (element.HasTob)
+            {
+                // Ground permission can always be toggled on an element that has no status tag.
+                // Switch-like elements that carry a main status qualify only when the scheme
+                // allows grounds and gaps on switches.
+                if (!element.HasMainTmStatus || _scene.SchemeSettings.IsSchemeGroundAndGapAllowedForSwitches)
+                {
+                    if (element.IsGroundPermitted)
+                    {
+                        AddContextMenuItem("Запретить установку переносного заземления",
+                            ForbidGroundCommand, true, 'U');
+                    }
+                    else
+                    {
+                        AddContextMenuItem("Разрешить установку переносного заземления",
+                            PermitGroundCommand, true, 'T');
+                    }
+                }
+            }
+
+            // Получить содержимое буфера обмена
+            var clipboardText = Clipboard.GetText();
+
+            // Если в буфере обмена ТМ-адрес сигнала или измерения
+            if (TmAddr.TryParse(clipboardText, out var tmAddr))
+            {
+                // Only status and analog addresses can be pasted as bindings. Other parsed types,
+                // such as accumulators, offer no paste item.
+                if (tmAddr.Type == TmType.Status || tmAddr.Type == TmType.Analog)
+                {
+                    var tmAddrType = tmAddr.Type == TmType.Status ? "сигнала" : "измерения";
+
+                    AddContextMenuItem(
+                        $"Вставить адрес {tmAddrType} из буфера обмена (основная привязка)",
+                        AddMainTmBindingFromClipboardCommand, true);
+
+                    AddContextMenuItem(
+                        $"Вставить адрес {tmAddrType} из буфера обмена (дополнительная привязка)",
+                        AddExtraTmBindingFromClipboardCommand, true);
+                }
+            }
+
+            // Если в буфере обмена адрес модели
+            if (Tob.TryParse(clipboardText, out _))
+            {
+                AddContextMenuItem(
+                    $"Вставить адрес модели из буфера обмена",
+                    AddParentBindingFromClipboardCommand, true);
+            }
+
+            if (!string.IsNullOrEmpty(element.DisplayName))
+            {
+                AddContextMenuItem("Копировать наименование в буфер обмена", CopyNameToClipboardCommand, true, 'Q');
+            }
+
+            if (element.HasMainTmTag)
+            {
+                AddContextMenuItem("Копировать ТМ-адрес в буфер обмена", CopyTmAddrToClipboardCommand, true, 'Q');
+                AddContextMenuItem("Добавить ТМ-адрес в быстрый список", AddToQuickListCommand, true, 'р');
+            }
+
+            if (element.HasTob)
+            {
+                AddContextMenuItem("Копировать адрес модели в буфер обмена", CopyTobToClipboardCommand, true, 'Q');
+                AddContextMenuItem("Копировать идентификатор модели в буфер обмена", CopyCimGuidToClipboardCommand, true, 'Q');
+            }
+
+            // This item is always present in edit mode and shows the element Id, so any element
+            // can be scripted even when it has no name or tags.
+            AddContextMenuItemTelerikIcon($"ID {element.Id}. Копировать изменение свойства в буфер обмена",
+                CopyScriptPropertyToClipboardCommand, true, '\ue691');
+
+            AddContextMenuSeparator();
+            AddContextMenuItem("Окно привязок", OpenBindingsEditorCommand, true, 'c');
+        }
+
+        /// <summary>
+        /// Menu for elements with a main status. MainTmStatus is dereferenced with "!", which
+        /// relies on the HasMainTmStatus check done by the caller.
+        /// </summary>
+        private void BuildContextMenuForElementWithTmStatus(Element element)
+        {
+            // Telecontrol needs both a telecontrol-capable signal and the user's right for this
+            // document group. Otherwise the item is shown disabled.
+            AddContextMenuItem("Телеуправление", TelecontrolCommand,
+                element.MainTmStatus!.HasTelecontrol && _userService.CanTelecontrol(this.DocGroupId), 'q');
+            AddContextMenuItem("Переключить вручную", SwitchStatusManuallyCommand,
+                _userService.CanSwitchStatusManually(this.DocGroupId), 'r');
+            if (SchemeSettings.IsSetTmTagBackdateVisible)
+            {
+                AddContextMenuItem("Установить вручную с указанием даты", SetStatusBackdateManuallyCommand,
+                    _userService.CanSwitchStatusManually(this.DocGroupId), 'r');
+            }
+            // Acknowledge is enabled only while the signal is unacknowledged and the user may
+            // acknowledge.
+            AddContextMenuItem("Квитировать", AckStatusCommand,
+                element.MainTmStatus.IsUnacked && _userService.CanAck(), 'i');
+            AddContextMenuSeparator();
+            AddContextMenuPlacards(element);
+            // Ground placards here need the scheme-wide switch flag first, and then either
+            // per-element permission or the custom-elements flag. Gap placards need only the
+            // switch flag.
+            if (_scene.SchemeSettings.IsSchemeGroundAndGapAllowedForSwitches)
+            {
+                bool isGroundPlacardAllowed = element.IsGroundPermitted || _scene.SchemeSettings.IsSchemeGroundAllowedForCustomElements;
+
+                if (isGroundPlacardAllowed)
+                {
+                    AddContextMenuGroundPlacardItems(element);
+                }
+            }
+            if (_scene.SchemeSettings.IsSchemeGroundAndGapAllowedForSwitches)
+            {
+                AddContextMenuGapPlacardItems(element);
+            }
+            AddContextMenuItem(
+                "Архив событий",
+                OpenEventsArchiveCommand, 
+                true,
+                'R'
+            );
+            AddContextMenuItem(
+                "График",
+                OpenChartCommand,
+                true, 
+                'P'
+            );
+            AddContextMenuItem("Отчет", OpenReportCommand, true, 's');
+
+            AddContextMenuTopology(element);
+
+            AddContextMenuSeparator();
+            AddContextMenuItem("Копировать наименование в буфер обмена", CopyNameToClipboardCommand, true, 'Q');
+            AddContextMenuItem(
+                "Копировать ТМ-адрес в буфер обмена",
+                CopyTmAddrToClipboardCommand, 
+                true,
+                'Q'
+            );
+            AddContextMenuItem("Добавить ТМ-адрес в быстрый список", AddToQuickListCommand, true, 'р');
+
+            AddContextMenuSeparator();
+
+            if (SchemeSettings.IsInputBreakerSwitchVisible)
+            {
+                AddContextMenuItem("Ввести информацию о переключении",
+                    InputBreakerSwitchCommand, true);
+            }
+
+            AddContextMenuBindings(element);
+        }
+        /// <summary>
+        /// Menu for analog elements. MainTmAnalog is dereferenced with "!", which relies on the
+        /// caller's HasMainTmAnalog check.
+        /// </summary>
+        private void BuildContextMenuForElementWithTmAnalog(Element element)
+        {
+            AddContextMenuItem(
+                "Регулирование",
+                TeleregulationCommand,
+                element.MainTmAnalog!.HasTeleregulation && _userService.CanTeleregulate(this.DocGroupId),
+                'p'
+            );
+            AddContextMenuItem(
+                "Изменить вручную",
+                SetAnalogManuallyCommand,
+                _userService.CanSetAnalogManually(this.DocGroupId),
+                'L'
+            );
+            if (SchemeSettings.IsSetTmTagBackdateVisible)
+            {
+                AddContextMenuItem(
+                    "Изменить вручную с указанием даты",
+                    SetAnalogBackdateManuallyCommand,
+                    _userService.CanSetAnalogManually(this.DocGroupId),
+                    'L'
+                );
+            }
+            AddContextMenuSeparator();
+            AddContextMenuItem(
+                "Технические параметры", 
+                UpdateAnalogTechPropertiesCommand,
+                true,
+                'o'
+            );
+            AddContextMenuItem(
+                "Уставки",
+                OpenAlarmsCommand, 
+                true,
+                'd'
+            );
+            AddContextMenuItem(
+                "Архив событий",
+                OpenEventsArchiveCommand, 
+                true,
+                'R'
+            );
+            AddContextMenuItem(
+                "График",
+                OpenChartCommand, 
+                true,
+                'P'
+            );
+            AddContextMenuItem(
+                "Отчет",
+                OpenReportCommand, 
+                true,
+                's'
+            );
+
+            AddContextMenuSeparator();
+            AddContextMenuItem(
+                "Копировать наименование в буфер обмена",
+                CopyNameToClipboardCommand, 
+                true,
+                'Q'
+            );
+            AddContextMenuItem(
+                "Копировать ТМ-адрес в буфер обмена",
+                CopyTmAddrToClipboardCommand, 
+                true,
+                'Q'
+            );
+            AddContextMenuItem(
+                "Добавить ТМ-адрес в быстрый список",
+                AddToQuickListCommand, 
+                true,
+                'р'
+            );
+
+            AddContextMenuSeparator();
+
+            AddContextMenuBindings(element);
+        }
+
+        /// <summary>
+        /// Accumulators have no control, archive or chart items. They get only copy, quick-list,
+        /// report and bindings.
+        /// </summary>
+        private void BuildContextMenuForElementWithTmAccum(Element element)
+        {
+            AddContextMenuItem(
+                "Копировать наименование в буфер обмена",
+                CopyNameToClipboardCommand, 
+                true,
+                'Q'
+            );
+            AddContextMenuItem(
+                "Копировать ТМ-адрес в буфер обмена",
+                CopyTmAddrToClipboardCommand, 
+                true,
+                'Q'
+            );
+            AddContextMenuItem(
+                "Добавить ТМ-адрес в быстрый список",
+                AddToQuickListCommand, 
+                true,
+                'р'
+            );            
+            
+            AddContextMenuSeparator();
+
+            AddContextMenuItem(
+                "Отчет",
+                OpenReportCommand, 
+                true,
+                's'
+            );
+
+            AddContextMenuSeparator();
+
+            AddContextMenuBindings(element);
+        }
+
+        /// <summary>
+        /// Simple elements get gap placards unconditionally, unlike status elements, where the
+        /// switch flag gates them. Ground placards still need permission or the custom-elements
+        /// flag.
+        /// </summary>
+        private void BuildContextMenuForSimpleElement(Element element)
+        {
+            AddContextMenuPlacards(element);
+            bool isGroundPlacardAllowed = element.IsGroundPermitted || _scene.SchemeSettings.IsSchemeGroundAllowedForCustomElements;
+
+            if (isGroundPlacardAllowed)
+            {
+                AddContextMenuGroundPlacardItems(element);
+            }
+            AddContextMenuGapPlacardItems(element);
+            AddContextMenuTopology(element);
+
+            AddContextMenuSeparator();
+            // The name is copied only when it is non-empty. The status, analog and accumulator
+            // menus show this item without checking.
+            if (!string.IsNullOrEmpty(element.DisplayName))
+            {
+                AddContextMenuItem("Копировать наименование в буфер обмена", CopyNameToClipboardCommand, true, 'Q');
+            }
+            AddContextMenuBindings(element);
+        }
+
+        private void AddContextMenuPlacards(Element element)
+        {
+            AddContextMenuItem("Плакаты и значки", OpenPlacardsCommand, true, 'S');
+        }
+
+        #endregion Context menu common
+    }
+}

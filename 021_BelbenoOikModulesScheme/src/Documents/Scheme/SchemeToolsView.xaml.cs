@@ -1,0 +1,7 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme;
+
+internal partial class SchemeToolsView : UserControl
+{
+}

@@ -1,0 +1,10 @@
+namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeAlarms;
+
+using System.Windows.Controls;
+
+/// <summary>
+/// Empty code-behind; the markup and the view model supply all content.
+/// </summary>
+public class SchemeAlarmsDocumentView : UserControl
+{
+}

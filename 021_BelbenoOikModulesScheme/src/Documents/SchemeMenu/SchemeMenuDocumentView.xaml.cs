@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeMenu
+{
+    public partial class SchemeMenuDocumentView : UserControl
+    {
+        /// <summary>
+        /// Clearing the selection lets the same item be picked again and keeps the list from
+        /// showing a selected row.
+        /// </summary>
+        private void OnListBoxSelectionChangedRevert(object sender, SelectionChangedEventArgs e)
+        {
+            // Обнуляем SelectedIndex
+            this.SchemeMenuItems.SelectedIndex = -1;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindings
+{
+    public partial class SchemeObjectBindingsDocumentView : UserControl
+    {
+    }
+}

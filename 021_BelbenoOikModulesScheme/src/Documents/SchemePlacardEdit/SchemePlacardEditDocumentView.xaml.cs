@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Belbeno.Oik.Modules.Scheme.Documents.SchemePlacardEdit
+{
+    public partial class SchemePlacardEditDocumentView : UserControl
+    {
+        public SchemePlacardEditDocumentView()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
+
+/// <summary>
+/// Логика взаимодействия для SchemeScriptEditorKnownTmFlagsView.xaml
+/// </summary>
+public partial class SchemeScriptEditorKnownTmFlagsView : UserControl
+{
+}

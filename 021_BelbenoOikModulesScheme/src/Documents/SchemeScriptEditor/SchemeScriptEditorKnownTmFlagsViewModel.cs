@@ -1,0 +1,33 @@
+using System.Windows;
+
+
+namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
+
+/// <summary>
+/// Окно со словарем известных флагов
+/// </summary>
+[Export(typeof(ISchemeScriptEditorKnownTmFlags))]
+[PartCreationPolicy(CreationPolicy.NonShared)]
+public sealed class SchemeScriptEditorKnownTmFlagsViewModel : Document, ISchemeScriptEditorKnownTmFlags
+{
+	public override DialogOptions GetDialogOptions()
+	{
+		return SchemeDialogOptions.Default;
+	}
+
+	public List<SchemeScriptTmFlagInfo> KnownFlags { get; } = new();
+
+	public SchemeScriptEditorKnownTmFlagsViewModel()
+	{
+		KnownFlags.AddRange(SchemeScriptTmFlags.KnownFlags);
+	}
+
+
+	public void CopyToClipboard(SchemeScriptTmFlagInfo flag)
+	{
+		// Only the name is copied; the same names are highlighted by SchemeScriptTagger.
+		Clipboard.SetText(flag.Name);
+		ShowToast("Флаг скопирован в буфер обмена");
+		TryClose(true);
+	}
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Belbeno.Oik.AppBaseNs.Interfaces;
+using Belbeno.Oik.AppBaseNs.DataPresentation;
+using Belbeno.Oik.Modules.Scheme.SchemeModel;
+
+namespace Belbeno.Oik.Modules.Scheme.Interfaces
+{
+    /// <summary>
+    /// Binding view for classic diagrams; both setters return the instance for chaining.
+    /// </summary>
+    public interface ISchemeBindings :
+        IDocument
+    {
+        ISchemeBindings SetOwner(ISchemeDocument document);
+        /// <summary>
+        /// The mode chooses which category of bindings is shown.
+        /// </summary>
+        ISchemeBindings SetInput(IEnumerable<TobBinding> bindings, SchemeBindingsMode mode);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using Belbeno.Oik.AppBaseNs.Interfaces;
+using Belbeno.Oik.AppBaseNs.DataPresentation;
+
+namespace Belbeno.Oik.Modules.Scheme.Interfaces
+{
+    public interface ISchemeBindingsHistory : IDocument
+    {
+        /// <summary>
+        /// The optional id marks one binding to highlight in the history; null highlights none.
+        /// </summary>
+        ISchemeBindingsHistory SetInput(Tob tob, Guid? highlightBindingId = null);
+    }
+}

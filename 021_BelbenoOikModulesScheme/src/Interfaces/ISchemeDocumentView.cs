@@ -1,0 +1,7 @@
+namespace Belbeno.Oik.Modules.Scheme.Interfaces
+{
+    public interface ISchemeDocumentView : ISchemeSvgDocumentView
+    {
+        void FocusOnSearchText();
+    }
+}

@@ -1,0 +1,16 @@
+using Belbeno.Oik.AppBaseNs.DataPresentation;
+using Belbeno.Oik.AppBaseNs.Interfaces;
+using Belbeno.Oik.Modules.Scheme.SchemeModel;
+
+namespace Belbeno.Oik.Modules.Scheme.Interfaces
+{
+    /// <summary>
+    /// Placard list for one element and its Tob.
+    /// </summary>
+    public interface ISchemePlacards :
+        IDocument
+    {
+        ISchemePlacards SetOwner(ISchemeDocument owner);
+        ISchemePlacards SetInput(Element element, Tob tob);
+    }
+}

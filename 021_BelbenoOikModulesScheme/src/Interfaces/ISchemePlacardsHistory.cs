@@ -1,0 +1,14 @@
+using System;
+using Belbeno.Oik.AppBaseNs.Interfaces;
+using Belbeno.Oik.AppBaseNs.DataPresentation;
+
+namespace Belbeno.Oik.Modules.Scheme.Interfaces
+{
+    public interface ISchemePlacardsHistory : IDocument
+    {
+        /// <summary>
+        /// The optional id marks one placard to highlight in the history; null highlights none.
+        /// </summary>
+        ISchemePlacardsHistory SetInput(Tob tob, Guid? highlightPlacardId = null);
+    }
+}

@@ -1,0 +1,28 @@
+using Belbeno.Oik.AppBase.DataPresentation;
+using Belbeno.Oik.Modules.Scheme.SchemeModel;
+
+namespace Belbeno.Oik.Modules.Scheme.Model
+{
+    /// <summary>
+    /// Picks the first non-empty of the tob's own name, then the referenced element's display name,
+    /// then NameOrDefault.
+    /// </summary>
+    public static class TobExtensions
+    {
+        public static string GetDisplayName(this Tob tob)
+        {
+            if (string.IsNullOrEmpty(tob.Name) == false)
+            {
+                return tob.Name;
+            }
+
+            if (tob.Reference is Element element 
+                && string.IsNullOrEmpty(element.DisplayName) == false)
+            {
+                return element.DisplayName;
+            }
+
+            return tob.NameOrDefault;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using SkiaSharp;
+
+namespace Belbeno.Oik.Modules.Scheme.Models.Elements {
+	/// <summary>
+	/// Discharger gap drawing with a 4 by 8 rectangle centred over it.
+	/// </summary>
+	public class DischargerTube : Element, IXyElement, IDependableOnTopologyElement {
+		public override int Width => 8;
+		public override int Height => 16;
+		public override bool IsRotateEnabled => true;
+		public override bool IsMirrorEnabled => false;
+
+		public override void Paint(SKCanvas canvas) {
+			using (var paint = new SKPaint()) {
+				paint.Color = this.Color;
+				paint.IsStroke = true;
+
+				Draw.DrawDischargerGap(canvas, 0, 0, paint);
+				Draw.DrawRectInCenter(canvas, 4, 8, paint);
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Belbeno.Oik.Utils;
+
+/// <summary>
+/// Declares no members, so an instance carries no state or behaviour.
+/// </summary>
+public class EventUtil
+{
+}
