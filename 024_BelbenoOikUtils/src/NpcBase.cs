@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
+using Caliburn.Micro;
 
 namespace Belbeno.Oik.Utils;
 
