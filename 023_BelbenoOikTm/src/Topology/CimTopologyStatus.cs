@@ -1,0 +1,18 @@
+using System;
+
+namespace Belbeno.Oik.Tm.Interfaces
+{
+    /// <summary>
+    /// Топологическое состояние элемента модели, как его считает служба топологии. Биты
+    /// независимы: 3 - под напряжением и заземлён одновременно.
+    /// </summary>
+    [Flags]
+    public enum CimTopologyStatus : byte
+    {
+        None = 0,
+        VoltageOn = 0b01,
+        Energized = VoltageOn,
+        GroundOn = 0b10,
+        Grounded = GroundOn,
+    }
+}
