@@ -10,6 +10,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     public enum CimTopologyStatus : byte
     {
         None = 0,
+        Off = None,
         VoltageOn = 0b01,
         Energized = VoltageOn,
         GroundOn = 0b10,

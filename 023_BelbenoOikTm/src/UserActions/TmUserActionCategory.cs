@@ -4,21 +4,26 @@ namespace Belbeno.Oik.Tm.Interfaces
 {
     /// <summary>
     /// Категория действия пользователя (столбец category журнала oik_user_actions_log).
-    /// Значения 0..7 совпадают с веб-клиентом; имена разных частей - синонимы одного значения.
+    /// Значения 0..7 совпадают с веб-клиентом; имена разных частей - синонимы одного значения:
+    /// действия с документами (Change) - это Projects, разрешение ПЗ - Placards.
     /// </summary>
     public enum TmUserActionCategory
     {
         None = 0,
         [Description("Аудит")]
         Audit = 1,
-        [Description("Документы")]
+        [Description("Проекты")]
         Projects = 2,
-        [Description("Документы")]
+        [Description("Проекты")]
         Documents = Projects,
+        [Description("Проекты")]
+        Change = Projects,
         [Description("Плакаты")]
         Placards = 3,
         [Description("Плакаты")]
         Placard = Placards,
+        [Description("Плакаты")]
+        PermitPossession = Placards,
         [Description("Привязки")]
         Binding = 4,
         [Description("Привязки")]
@@ -29,17 +34,13 @@ namespace Belbeno.Oik.Tm.Interfaces
         Messages = 6,
         [Description("Сообщения")]
         Message = Messages,
-        [Description("Телепараметры")]
+        [Description("Телеметрия")]
         Tag = 7,
-        [Description("Телепараметры")]
+        [Description("Телеметрия")]
         Tm = Tag,
-        [Description("Заметки")]
-        EventsNotes = 8,
         [Description("Оперативный журнал")]
-        OperativeJournal = 9,
-        [Description("Разрешения")]
-        PermitPossession = 10,
-        [Description("Изменения")]
-        Change = 11,
+        OperativeJournal = 8,
+        [Description("Заметки к событиям")]
+        EventsNotes = 9,
     }
 }
