@@ -284,36 +284,6 @@ namespace Belbeno.Oik.Tm.Interfaces
     Get = Yes,
   }
 
-  public enum TmUserActionCategory
-  {
-    None = 0,
-    [Description("Аудит")]
-    Audit = 1,
-    [Description("Проекты")]
-    Projects = 2,
-    Documents = Projects,
-    [Description("Плакаты")]
-    Placards = 3,
-    Placard = Placards,
-    PermitPossession = Placards,
-    [Description("Привязки")]
-    Binding = 4,
-    Bindings = Binding,
-    [Description("Настройки")]
-    Settings = 5,
-    [Description("Сообщения")]
-    Messages = 6,
-    Message = Messages,
-    [Description("Телеметрия")]
-    Tm = 7,
-    Tag = Tm,
-    Change = Tm,
-    [Description("Оперативный журнал")]
-    OperativeJournal = 8,
-    [Description("Заметки к событиям")]
-    EventsNotes = 9,
-  }
-
   public enum TmTelecontrolResult
   {
     Ok = 0,
@@ -333,41 +303,6 @@ namespace Belbeno.Oik.Tm.Interfaces
     IsEarlierThan = 2,
     Earlier = IsEarlierThan,
     Before = IsEarlierThan,
-  }
-
-  public enum TmPlacardPosition
-  {
-    Center,
-    TopLeft,
-    Top,
-    TopRight,
-    Left,
-    Right,
-    BottomLeft,
-    Bottom,
-    BottomRight
-  }
-
-  public enum TmPlacardAction
-  {
-    None,
-    Ground,
-    Gap,
-  }
-
-  public enum TmTopologyState
-  {
-    Unknown,
-    IsNotVoltaged,
-    IsVoltaged,
-    IsGrounded = 4
-  }
-
-  public enum TmTopologyTraceType
-  {
-    VoltageSource = 1,
-    GroundSource = 2,
-    AdjacentSection = 3
   }
 
   public enum TmTeleregulation
