@@ -60,17 +60,21 @@ public class TmMqttDtoTests
         {
             Id = Guid.NewGuid(), Time = new DateTime(2024, 3, 5, 14, 7, 9, 123), Username = "oper",
             Action = MqttKnownTopic.PlacardAdd, Category = TmUserActionCategory.Placard, State = "Добавление",
-            Text = "Установлен \"Заземлено\"", Importance = 2, ExtraId = Guid.NewGuid(), ExtraInt = 3
+            Text = "Установлен \"Заземлено\"", Importance = 2, ExtraId = Guid.NewGuid(), ExtraInt = 3,
+            Tma = new TmAddr(TmType.Status, 12, 3, 45).ToFullTma()
         };
         var json = System.Text.Json.JsonSerializer.Serialize(item.MapToMqttDto());
 
-        var read = Newtonsoft.Json.JsonConvert.DeserializeObject<MqttUserActionLogDto>(json);
+        var read = TmUserAction.CreateFromMqttDto(Newtonsoft.Json.JsonConvert.DeserializeObject<MqttUserActionLogDto>(json));
         Assert.Equal(item.Id, read.Id);
         Assert.Equal(item.Time, read.Time);
-        Assert.Equal((int)MqttKnownTopic.PlacardAdded, read.Action);
-        Assert.Equal((int)TmUserActionCategory.Placards, read.Category);
+        Assert.Equal(MqttKnownTopic.PlacardAdded, read.Action);
+        Assert.Equal(TmUserActionCategory.Placards, read.Category);
         Assert.Equal(item.Text, read.Text);
         Assert.Equal(item.ExtraId, read.ExtraId);
-        Assert.Null(read.Tma);
+        Assert.True(read.HasTmStatus);
+        Assert.Equal("#TC12:3:45", read.TmAddrString);
+        Assert.Equal("Плакаты", read.TypeString);
+        Assert.False(read.IsAcked);
     }
 }

@@ -8,9 +8,12 @@ namespace Belbeno.Oik.Tm.Dto
     /// </summary>
     public class MqttBindingDto
     {
+        public Guid Id { get; set; }
         public Guid EquipmentId { get; set; }
         public int BindingType { get; set; }
         public string NameToDisplay { get; set; }
+        public string Name { get; set; }
+        public string Value { get; set; }
     }
 
     public class MqttBindingWithChangesDto : MqttBindingDto
