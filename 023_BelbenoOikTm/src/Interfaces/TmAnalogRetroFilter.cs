@@ -1,0 +1,36 @@
+using System;
+
+namespace Belbeno.Oik.Tm.Interfaces
+{
+  /// <summary>Period and step of an analog history request; step 0 takes the raw points.</summary>
+  public class TmAnalogRetroFilter
+  {
+    public DateTime StartTime { get; set; }
+    public DateTime EndTime { get; set; }
+    public int Step { get; set; }
+
+    public TmAnalogRetroFilter(DateTime startTime, DateTime endTime, int step = 0)
+    {
+      StartTime = startTime;
+      EndTime = endTime;
+      Step = step;
+    }
+
+    public bool IsConform(DateTime time) => time >= StartTime && time <= EndTime;
+  }
+
+  /// <summary>Period and step of a status history request.</summary>
+  public class TmStatusRetroFilter
+  {
+    public DateTime StartTime { get; set; }
+    public DateTime EndTime { get; set; }
+    public int Step { get; set; }
+
+    public TmStatusRetroFilter(DateTime startTime, DateTime endTime, int step = 0)
+    {
+      StartTime = startTime;
+      EndTime = endTime;
+      Step = step;
+    }
+  }
+}

@@ -1,0 +1,73 @@
+namespace Belbeno.Oik.Tm.Interfaces
+{
+  /// <summary>
+  /// Which journal a filter reads: TM events, user actions or both. Names of older versions are
+  /// aliases.
+  /// </summary>
+  public enum TmEventSource
+  {
+    Union = 0,
+    All = Union,
+    Both = Union,
+    Tm = Union,
+    TmEvents = 1,
+    EventsArchive = TmEvents,
+    Channel = TmEvents,
+    Log = TmEvents,
+    Tc = TmEvents,
+    UserActions = 2,
+    Rtu = UserActions,
+    Action = UserActions,
+    Placard = UserActions,
+  }
+
+  public enum TmPasswordNeedsChangeResult
+  {
+    No = 0,
+    Yes = 1,
+    NeedsChange = Yes,
+    NeedsChangeByAdmin = 2,
+    Failed = -1,
+    Error = Failed,
+  }
+
+  public enum TmNormalStatus
+  {
+    None = -1,
+    Off = 0,
+    On = 1,
+  }
+
+  public enum TmControlCommand
+  {
+    Off = 0,
+    On = 1,
+  }
+
+  public enum TmRegulateCommand
+  {
+    StepDown = 0,
+    StepUp = 1,
+    Code = 2,
+    Value = 3,
+  }
+
+  public enum DataApiPreference
+  {
+    Default = 0,
+    FirstAvailable = Default,
+    Realtime = 1,
+    OikDataApi = 2,
+    OikDataServer = 3,
+  }
+
+  public enum TmTraceTypes
+  {
+    Other = 0,
+    TelSend = 1,
+    TelReceive = 2,
+    TelRelaySend = 3,
+    TelRelayReceive = 4,
+    TelQueue = 5,
+  }
+}
