@@ -1,0 +1,198 @@
+// Stand-in for the TM server: the TM points (channels, RTUs, statuses, analogs, accums), users,
+// events and value history it keeps, loaded from a seed file.
+
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace TmServer;
+
+public sealed class TmPoint
+{
+    public string Type = "status";
+    public int Ch, Rtu, Point;
+    public string Name = "";
+    public double Value;
+    public uint Flags;
+    public string Unit = "";
+    public int ClassId;
+    public bool Telecontrol;
+    public DateTime Time = DateTime.UtcNow;
+    public readonly List<(DateTime Time, double Value, uint Flags)> History = [];
+
+    public JsonObject ToJson() => new()
+    {
+        ["type"] = Type, ["ch"] = Ch, ["rtu"] = Rtu, ["point"] = Point, ["name"] = Name, ["value"] = Value,
+        ["flags"] = Flags, ["unit"] = Unit, ["classId"] = ClassId, ["telecontrol"] = Telecontrol,
+        ["time"] = new DateTimeOffset(Time).ToUnixTimeMilliseconds(),
+    };
+}
+
+public sealed class TmUser
+{
+    public int Id;
+    public string Name = "";
+    public string Password = "";
+    public uint Rights;
+    public bool MustChangePassword;
+    public string Group = "";
+}
+
+public sealed class TmEventRecord
+{
+    public long Elix;
+    public DateTime Time;
+    public string Type = "";
+    public int Ch, Rtu, Point;
+    public string PointType = "";
+    public string Text = "";
+    public string State = "";
+    public string User = "";
+    public bool Acked;
+
+    public JsonObject ToJson() => new()
+    {
+        ["elix"] = Elix, ["time"] = new DateTimeOffset(Time).ToUnixTimeMilliseconds(), ["type"] = Type,
+        ["pointType"] = PointType, ["ch"] = Ch, ["rtu"] = Rtu, ["point"] = Point, ["text"] = Text,
+        ["state"] = State, ["user"] = User, ["acked"] = Acked,
+    };
+}
+
+/// <summary>
+/// The server's data; every member is used under the store's lock.
+/// </summary>
+public sealed class TmStore
+{
+    // Flag bits of TM values (as the Tm library's TmFlags numbers them).
+    public const uint FlagUnreliable = 0x01;
+    public const uint FlagManuallySet = 0x10;
+    public const uint FlagUnacked = 0x80;
+
+    // User rights (as the Tm library's TmAccessRights numbers them).
+    public const uint RightSetStatus = 0x02, RightSetAnalog = 0x04, RightAck = 0x08, RightTelecontrol = 0x10,
+        RightFlags = 0x40, RightAdmin = 0x8000;
+
+    public readonly object Lock = new();
+    public string ServerName = "TMS";
+    public string RbServerName = "RBS";
+    public string ComputerName = Environment.MachineName;
+    public uint TaskRights;
+    public string SqlUser = "", SqlPassword = "";
+    public int SqlPort = 5432;
+    public readonly Dictionary<int, string> Channels = [];
+    public readonly Dictionary<(int, int), string> Rtus = [];
+    public readonly Dictionary<(string, int, int, int), TmPoint> Points = [];
+    public readonly List<TmUser> Users = [];
+    public readonly List<TmEventRecord> Events = [];
+    public readonly Dictionary<string, string> TaskConfigs = [];
+
+    public static TmStore Load(string seedPath)
+    {
+        var store = new TmStore();
+        var seed = JsonNode.Parse(File.ReadAllText(seedPath))!.AsObject();
+        store.ServerName = (string)seed["serverName"] ?? store.ServerName;
+        store.RbServerName = (string)seed["rbServerName"] ?? store.RbServerName;
+        store.TaskRights = ParseRights(seed["taskRights"]);
+        if (seed["sql"] is JsonObject sql)
+        {
+            store.SqlUser = (string)sql["user"] ?? "";
+            store.SqlPassword = (string)sql["password"] ?? "";
+            store.SqlPort = (int?)sql["port"] ?? 5432;
+        }
+        if (int.TryParse(Environment.GetEnvironmentVariable("PGPORT"), out var pgPort)) store.SqlPort = pgPort;
+
+        foreach (var u in seed["users"]?.AsArray() ?? [])
+        {
+            store.Users.Add(new TmUser
+            {
+                Id = (int)u!["id"]!, Name = (string)u["name"]!, Password = (string)u["password"] ?? "",
+                Rights = ParseRights(u["rights"]), MustChangePassword = (bool?)u["mustChangePassword"] ?? false,
+                Group = (string)u["group"] ?? "",
+            });
+        }
+
+        foreach (var c in seed["channels"]?.AsArray() ?? [])
+        {
+            var ch = (int)c!["ch"]!;
+            store.Channels[ch] = (string)c["name"] ?? $"Канал {ch}";
+            foreach (var r in c["rtus"]?.AsArray() ?? [])
+            {
+                var rtu = (int)r!["rtu"]!;
+                store.Rtus[(ch, rtu)] = (string)r["name"] ?? $"КП {rtu}";
+                foreach (var type in new[] { "status", "analog", "accum" })
+                {
+                    foreach (var p in r[type + "es"]?.AsArray() ?? r[type + "s"]?.AsArray() ?? [])
+                    {
+                        var point = new TmPoint
+                        {
+                            Type = type, Ch = ch, Rtu = rtu, Point = (int)p!["point"]!, Name = (string)p["name"] ?? "",
+                            Value = (double?)p["value"] ?? 0, Flags = (uint?)p["flags"] ?? 0, Unit = (string)p["unit"] ?? "",
+                            ClassId = (int?)p["classId"] ?? 0, Telecontrol = (bool?)p["telecontrol"] ?? false,
+                        };
+                        point.History.Add((point.Time, point.Value, point.Flags));
+                        store.Points[(type, ch, rtu, point.Point)] = point;
+                    }
+                }
+            }
+        }
+
+        foreach (var (key, value) in seed["taskConfigs"]?.AsObject() ?? [])
+            store.TaskConfigs[key] = (string)value ?? "";
+        return store;
+    }
+
+    private static uint ParseRights(JsonNode node)
+    {
+        uint rights = 0;
+        foreach (var r in node?.AsArray() ?? [])
+        {
+            rights |= (string)r switch
+            {
+                "set" => RightSetStatus | RightSetAnalog,
+                "ack" => RightAck,
+                "telecontrol" => RightTelecontrol,
+                "flags" => RightFlags,
+                "admin" => RightAdmin,
+                _ => 0,
+            };
+        }
+        return rights | 0x01;
+    }
+
+    public TmPoint Find(string type, int ch, int rtu, int point) =>
+        Points.TryGetValue((type, ch, rtu, point), out var p) ? p : null;
+
+    /// <summary>
+    /// Records one event of a change, with the next log position.
+    /// </summary>
+    public TmEventRecord AddEvent(string type, TmPoint point, string text, string state, string user)
+    {
+        var record = new TmEventRecord
+        {
+            Elix = Events.Count + 1, Time = DateTime.UtcNow, Type = type, Text = text, State = state, User = user,
+            PointType = point?.Type ?? "", Ch = point?.Ch ?? 0, Rtu = point?.Rtu ?? 0, Point = point?.Point ?? 0,
+        };
+        Events.Add(record);
+        return record;
+    }
+
+    /// <summary>
+    /// Applies a new value: keeps its history and records the change event. Returns whether the value or flags changed.
+    /// </summary>
+    public bool Apply(TmPoint point, double value, uint flags, DateTime time, string eventType, string user)
+    {
+        var changed = point.Value != value || point.Flags != flags;
+        var statusChanged = point.Type == "status" && point.Value != value;
+        if (statusChanged) flags |= FlagUnacked;
+        point.Value = value;
+        point.Flags = flags;
+        point.Time = time;
+        point.History.Add((time, value, flags));
+        if (changed)
+        {
+            var state = point.Type == "status" ? (value != 0 ? "ВКЛ" : "ОТКЛ")
+                : value.ToString(System.Globalization.CultureInfo.InvariantCulture) + (point.Unit.Length > 0 ? " " + point.Unit : "");
+            AddEvent(eventType, point, point.Name, state, user);
+        }
+        return changed;
+    }
+}
