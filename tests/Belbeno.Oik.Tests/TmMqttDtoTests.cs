@@ -77,4 +77,21 @@ public class TmMqttDtoTests
         Assert.Equal("Плакаты", read.TypeString);
         Assert.False(read.IsAcked);
     }
+
+    [Fact]
+    public void EventNotesFromClientReadInLoggerKeepTheElix()
+    {
+        var sent = new MqttTmEventNotesDto
+        {
+            Elix = new TmEventElix(0x0102030405060708, 0x1112131415161718), EventTime = new DateTime(2024, 3, 5, 14, 7, 9, 123),
+            Comment = "проверка", TagId = Guid.NewGuid(), TagName = "Ремонт"
+        };
+        var json = Newtonsoft.Json.JsonConvert.SerializeObject(sent);
+
+        var read = System.Text.Json.JsonSerializer.Deserialize<MqttTmEventNotesDto>(json);
+        Assert.Equal(sent.Elix, read.Elix);
+        Assert.Equal(new Guid(sent.Elix.ToByteArray()), new Guid(read.Elix.ToByteArray()));
+        Assert.Equal(sent.TagId, read.TagId);
+        Assert.Null(read.Time);
+    }
 }
