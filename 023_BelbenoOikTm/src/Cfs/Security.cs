@@ -65,6 +65,8 @@ namespace Belbeno.Oik.Tm.Interfaces
     /// <summary>Права доступа программы (маски).</summary>
     public class AccessMasksDescriptor
     {
+        /// <summary>Приставка имени объекта безопасности программы (к ней добавляется имя канала).</summary>
+        public string NamePrefix { get; set; } = string.Empty;
         public List<AccessMaskDescription> AccessMasks { get; set; } = new();
     }
 
