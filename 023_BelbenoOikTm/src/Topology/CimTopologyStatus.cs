@@ -11,9 +11,14 @@ namespace Belbeno.Oik.Tm.Interfaces
     {
         None = 0,
         Off = None,
+        UnknownTopology = None,
         VoltageOn = 0b01,
         Energized = VoltageOn,
+        /// <summary>Под напряжением: можно искать маршрут до источника напряжения.</summary>
+        CanTraceVoltage = VoltageOn,
         GroundOn = 0b10,
         Grounded = GroundOn,
+        /// <summary>Заземлён: можно искать маршрут до источника заземления.</summary>
+        CanTraceGround = GroundOn,
     }
 }
