@@ -66,6 +66,7 @@ public sealed class TmStore
     public const uint FlagUnreliable = 0x01;
     public const uint FlagManuallySet = 0x10;
     public const uint FlagUnacked = 0x80;
+    public const uint FlagTelecontrolPresent = 0x2000;
 
     // User rights (as the Tm library's TmAccessRights numbers them).
     public const uint RightSetStatus = 0x02, RightSetAnalog = 0x04, RightAck = 0x08, RightTelecontrol = 0x10,
@@ -128,6 +129,7 @@ public sealed class TmStore
                             Value = (double?)p["value"] ?? 0, Flags = (uint?)p["flags"] ?? 0, Unit = (string)p["unit"] ?? "",
                             ClassId = (int?)p["classId"] ?? 0, Telecontrol = (bool?)p["telecontrol"] ?? false,
                         };
+                        if (point.Telecontrol) point.Flags |= FlagTelecontrolPresent;
                         point.History.Add((point.Time, point.Value, point.Flags));
                         store.Points[(type, ch, rtu, point.Point)] = point;
                     }
