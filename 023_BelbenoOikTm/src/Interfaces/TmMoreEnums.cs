@@ -60,14 +60,4 @@ namespace Belbeno.Oik.Tm.Interfaces
     OikDataApi = 2,
     OikDataServer = 3,
   }
-
-  public enum TmTraceTypes
-  {
-    Other = 0,
-    TelSend = 1,
-    TelReceive = 2,
-    TelRelaySend = 3,
-    TelRelayReceive = 4,
-    TelQueue = 5,
-  }
 }
