@@ -97,7 +97,7 @@ public partial class TmsApi
     {
         if (point == null) return;
         tag.Name = point["name"]!.GetValue<string>();
-        tag.ClassId = point["classId"]!.GetValue<int>();
+        tag.ClassId = (byte)point["classId"]!.GetValue<int>();
         switch (tag)
         {
             case TmAnalog analog:

@@ -9,11 +9,11 @@ namespace Belbeno.Oik.Tm.Interfaces
     public DateTime EndTime { get; set; }
     public int Step { get; set; }
 
-    public TmAnalogRetroFilter(DateTime startTime, DateTime endTime, int step = 0)
+    public TmAnalogRetroFilter(DateTime startTime, DateTime endTime, int? step = null)
     {
       StartTime = startTime;
       EndTime = endTime;
-      Step = step;
+      Step = step ?? 0;
     }
 
     public bool IsConform(DateTime time) => time >= StartTime && time <= EndTime;

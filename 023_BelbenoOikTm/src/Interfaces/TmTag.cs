@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     private TmFlags _flags;
     private DateTime? _changeTime;
     private bool _isInit;
-    private int _classId;
+    private byte? _classId;
     private bool _hasTmProvider;
 
     public event PropertyChangedEventHandler PropertyChanged;
@@ -65,7 +65,7 @@ namespace Belbeno.Oik.Tm.Interfaces
       set => Set(ref _isInit, value);
     }
 
-    public int ClassId
+    public byte? ClassId
     {
       get => _classId;
       set => Set(ref _classId, value);

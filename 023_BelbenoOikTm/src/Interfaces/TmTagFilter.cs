@@ -64,7 +64,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     {
       if (tag == null) return false;
       if (Flags != TmFlags.None && (tag.Flags & Flags) == 0) return false;
-      if (ClassIdList is { Count: > 0 } && !ClassIdList.Contains(tag.ClassId == 0 ? -1 : tag.ClassId)) return false;
+      if (ClassIdList is { Count: > 0 } && !ClassIdList.Contains(tag.ClassId is null or 0 ? -1 : tag.ClassId.Value)) return false;
       if (!IsConformTime(ChangeTimeOption, ChangeTimeMinutes, tag.ChangeTime, now)) return false;
       if (!IsConformTime(UpdateTimeOption, UpdateTimeMinutes, updateTime, now)) return false;
       return true;
