@@ -63,4 +63,33 @@ public class TmServerMqttTests(TmServerFixture server)
         Tms.Disconnect(subscriber);
         Tms.Disconnect(publisher);
     }
+
+    [Fact]
+    public void RpcRequest_IsAnsweredOnItsResponseTopic()
+    {
+        var answers = new BlockingCollection<MqttMessage>();
+        TmNativeCallback requesterCallback = (size, buf, _) =>
+        {
+            var span = TmNativeUtil.IntPtrToByteSpan(buf, size);
+            if (span is [112, 111, ..]) answers.Add(Tms.ParseMqttDatagram(span));
+        };
+        TmNativeCallback serviceCallback = OnCallback;
+        Tms.SetUserCredentials("", "");
+        var service = Tms.ConnectExplicit(".", "TMS", "Topology", serviceCallback, nint.Zero);
+        var requester = Tms.ConnectExplicit(".", "TMS", "Client", requesterCallback, nint.Zero);
+        const string responseTopic = "oik/rpc/response/42";
+        Tms.MqttSubscribe(service, MqttKnownTopic.ITopoTraceRequest);
+        Tms.MqttSubscribe(requester, responseTopic, 4242);
+
+        Tms.MqttPublish(requester, MqttKnownTopic.ITopoTraceRequest.GetTopicName(), "{}"u8.ToArray(), responseTopic);
+        Assert.True(_received.TryTake(out var request, 5000));
+        Assert.Equal(responseTopic, request.ResponseTopic);
+        Tms.MqttPublish(service, request.ResponseTopic, "{\"Traces\":[]}"u8.ToArray());
+
+        Assert.True(answers.TryTake(out var answer, 5000));
+        Assert.Equal(4242u, answer.SubscriptionId);
+        Assert.Equal("{\"Traces\":[]}", Encoding.UTF8.GetString(answer.Payload));
+        Tms.Disconnect(service);
+        Tms.Disconnect(requester);
+    }
 }

@@ -229,4 +229,20 @@ public partial class TmsApi
 
     public async Task<bool> MqttPublish(string topic, byte[] payload)
         => await Task.Run(() => Tms.MqttPublish(_cid, topic, payload));
+
+    /// <summary>
+    /// Value of a TM expression ("#TT1:2:3 * 2 + #TC1:2:1"), as text; an error text when it cannot be computed.
+    /// </summary>
+    public async Task<string> GetExpressionResult(string expression)
+        => await Task.Run(() =>
+        {
+            try
+            {
+                return Call("expression", new JsonObject { ["expression"] = expression })["value"]!.GetValue<string>();
+            }
+            catch (TmNativeException e)
+            {
+                return e.Message;
+            }
+        });
 }

@@ -81,6 +81,15 @@ public sealed class TmServerHost : IDisposable
             session.RelayIfFollowed(point);
     }
 
+    /// <summary>
+    /// A datagram to every connection (e.g. "ELA": events were acknowledged).
+    /// </summary>
+    private void Broadcast(byte[] datagram)
+    {
+        foreach (var session in Sessions())
+            session.Send(new JsonObject { ["push"] = Convert.ToBase64String(datagram) });
+    }
+
     private void Publish(string topic, byte[] payload, string responseTopic, int userId)
     {
         foreach (var session in Sessions())
@@ -325,6 +334,7 @@ public sealed class TmServerHost : IDisposable
                         p.Flags &= ~TmStore.FlagUnacked;
                         Store.AddEvent("ack", p, p.Name, "квитировано", UserName);
                         changed.Add(p);
+                        after.Add(() => _host.Broadcast("ELA"u8.ToArray()));
                     }
                     return new JsonObject();
                 }
@@ -372,6 +382,8 @@ public sealed class TmServerHost : IDisposable
                             : new JsonObject { ["time"] = new DateTimeOffset(before.Time).ToUnixTimeMilliseconds(), ["value"] = before.Value, ["flags"] = before.Flags },
                     };
                 }
+                case "expression":
+                    return new JsonObject { ["value"] = Store.Evaluate((string)r["expression"] ?? "") };
                 case "relay":
                     _relay.Clear();
                     foreach (var a in r["addrs"]!.AsArray()) _relay.Add(((int)a![0]!, (int)a[1]!, (int)a[2]!));

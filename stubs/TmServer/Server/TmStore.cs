@@ -1,8 +1,10 @@
 // Stand-in for the TM server: the TM points (channels, RTUs, statuses, analogs, accums), users,
 // events and value history it keeps, loaded from a seed file.
 
-using System.Text.Json;
+using System.Data;
+using System.Globalization;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace TmServer;
 
@@ -196,5 +198,29 @@ public sealed class TmStore
             AddEvent(eventType, point, point.Name, state, user);
         }
         return changed;
+    }
+
+    /// <summary>
+    /// Computes an expression over point values: "#TC", "#TT", "#TI" addresses (status, analog,
+    /// accum) with arithmetic. Throws InvalidOperationException when it cannot.
+    /// </summary>
+    public string Evaluate(string expression)
+    {
+        var text = Regex.Replace(expression, @"#T([CTI])(\d+):(\d+):(\d+)", m =>
+        {
+            var type = m.Groups[1].Value switch { "C" => "status", "T" => "analog", _ => "accum" };
+            var point = Find(type, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), int.Parse(m.Groups[4].Value))
+                        ?? throw new InvalidOperationException($"Нет объекта {m.Value}");
+            return point.Value.ToString(CultureInfo.InvariantCulture);
+        });
+        try
+        {
+            return Convert.ToDouble(new DataTable().Compute(text, null), CultureInfo.InvariantCulture)
+                .ToString(CultureInfo.InvariantCulture);
+        }
+        catch (Exception e) when (e is EvaluateException or SyntaxErrorException or InvalidCastException or FormatException)
+        {
+            throw new InvalidOperationException($"Ошибка выражения: {e.Message}");
+        }
     }
 }
