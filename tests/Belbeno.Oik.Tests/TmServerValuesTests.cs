@@ -46,4 +46,23 @@ public class TmServerValuesTests(TmServerFixture server)
         Assert.Equal(TmTelecontrolResult.ControlSuccess, await operatorApi.TelecontrolExplicitly(status, status.IsOn ? 0 : 1));
         Assert.NotEqual(status.Status, await operatorApi.GetStatus(1, 2, 3));
     }
+
+    [Fact]
+    public async Task ValueChange_IsRecordedAsAnEvent()
+    {
+        var api = Api("operator", "op");
+        var start = DateTime.Now.AddSeconds(-1);
+        Assert.True(await api.SetAnalog(1, 2, 4, 77f));
+
+        var filter = new TmEventFilter(start, DateTime.Now.AddSeconds(1));
+        filter.AddTmAddr(new TmAddr(TmType.Analog, 1, 2, 4));
+        var events = await api.GetEventsArchive(filter);
+
+        var ev = Assert.Single(events);
+        Assert.Equal(TmEventTypes.ManualAnalogSet, ev.Type);
+        Assert.Equal("Ia", ev.Text);
+        Assert.Equal("operator", ev.Username);
+        var history = await api.GetAnalogRetroEx(new TmAnalog(1, 2, 4), new TmAnalogRetroFilter(start, DateTime.Now.AddSeconds(1)));
+        Assert.Equal(77f, history.Last().Value);
+    }
 }

@@ -78,7 +78,10 @@ public sealed class TmServerHost : IDisposable
     private void OnPointChanged(TmPoint point)
     {
         foreach (var session in Sessions())
+        {
             session.RelayIfFollowed(point);
+            session.TraceIfFollowed(point);
+        }
     }
 
     /// <summary>
@@ -113,6 +116,7 @@ public sealed class TmServerHost : IDisposable
         private uint _rights;
         private readonly Dictionary<string, uint> _subscriptions = [];
         private readonly List<(int Ch, int Rtu, int Point)> _relay = [];
+        private readonly Dictionary<(string, int, int, int), int> _traces = [];
 
         public string Application { get; private set; } = "";
         public bool IsLoggedIn { get; private set; }
@@ -382,6 +386,16 @@ public sealed class TmServerHost : IDisposable
                             : new JsonObject { ["time"] = new DateTimeOffset(before.Time).ToUnixTimeMilliseconds(), ["value"] = before.Value, ["flags"] = before.Flags },
                     };
                 }
+                case "trace":
+                {
+                    var key = ((string)r["type"] ?? "status", (int)r["ch"]!, (int)r["rtu"]!, (int)r["point"]!);
+                    if ((bool)r["on"]!) _traces[key] = (int?)r["filter"] ?? 0;
+                    else _traces.Remove(key);
+                    return new JsonObject();
+                }
+                case "overridescript":
+                    // the stand-in's points have no telecontrol scripts: every telecontrol passes them
+                    return new JsonObject();
                 case "expression":
                     return new JsonObject { ["value"] = Store.Evaluate((string)r["expression"] ?? "") };
                 case "relay":
@@ -454,6 +468,27 @@ public sealed class TmServerHost : IDisposable
             BinaryPrimitives.WriteUInt16LittleEndian(d.AsSpan(12), (ushort)point.Point);
             BinaryPrimitives.WriteUInt16LittleEndian(d.AsSpan(14), (ushort)point.Value);
             BinaryPrimitives.WriteUInt32LittleEndian(d.AsSpan(18), point.Flags);
+            Push(d);
+        }
+
+        /// <summary>
+        /// Sends a "TR" datagram ("1;text", a received value) when this session traces the point.
+        /// </summary>
+        public void TraceIfFollowed(TmPoint point)
+        {
+            string text;
+            lock (Store.Lock)
+            {
+                if (!_traces.TryGetValue((point.Type, point.Ch, point.Rtu, point.Point), out var filter)) return;
+                if (filter != 0 && (filter & 1) == 0) return;
+                text = $"1;{point.Time.ToLocalTime():dd.MM.yyyy HH:mm:ss.fff} {point.Ch}:{point.Rtu}:{point.Point} {point.Name} = " +
+                       $"{point.Value.ToString(System.Globalization.CultureInfo.InvariantCulture)} [0x{point.Flags:X8}]";
+            }
+            var bytes = Encoding.UTF8.GetBytes(text);
+            var d = new byte[2 + bytes.Length + 1];
+            d[0] = (byte)'T';
+            d[1] = (byte)'R';
+            bytes.CopyTo(d, 2);
             Push(d);
         }
 
