@@ -113,11 +113,12 @@ public partial class TmsApi
         => await Task.Run(() => GetRetro(analog.TmAddr, filter.StartTime, filter.EndTime, filter.Step)
             .Select(r => (ITmAnalogRetro)new TmAnalogRetro(r.Value, r.Flags, r.Time)).ToList());
 
-    public async Task<IReadOnlyCollection<TmAnalogRetro>> GetAnalogRetroEx(TmAnalog analog, TmAnalogRetroFilter filter)
-        => await Task.Run(() => GetRetro(analog.TmAddr, filter.StartTime, filter.EndTime, filter.Step)
-            .Select(r => new TmAnalogRetro(r.Value, r.Flags, r.Time)).ToList());
+    public async Task<IReadOnlyCollection<ITmAnalogRetro>> GetAnalogRetroEx(TmAnalog analog, TmAnalogRetroFilter filter,
+        int retroNum = 0)
+        => await GetAnalogRetro(analog, filter, retroNum);
 
-    public async Task<IReadOnlyCollection<TmStatusRetro>> GetStatusRetroEx(TmStatus status, TmStatusRetroFilter filter)
+    public async Task<IReadOnlyCollection<TmStatusRetro>> GetStatusRetroEx(TmStatus status, TmStatusRetroFilter filter,
+        int retroNum = 0)
         => await Task.Run(() => GetRetro(status.TmAddr, filter.StartTime, filter.EndTime, filter.Step)
             .Select(r => new TmStatusRetro((int)r.Value, r.Flags, r.Time)).ToList());
 
@@ -151,6 +152,47 @@ public partial class TmsApi
     /// <summary>
     /// Lets the next telecontrol of this connection pass its script conditions.
     /// </summary>
-    public async Task OverrideTelecontrolScript()
-        => await Task.Run(() => Call("overridescript"));
+    public async Task<bool> OverrideTelecontrolScript()
+        => await Task.Run(() => TryCall("overridescript", null));
+
+    /// <summary>
+    /// Whether the telecontrol script conditions of the status are met for the new status, with the conditions.
+    /// </summary>
+    public async Task<(bool isConditionMet, IReadOnlyCollection<TmControlScriptCondition> conditions)>
+        CheckTelecontrolScriptExplicitly(TmStatus status, int explicitNewStatus)
+        => await Task.Run(() =>
+        {
+            var args = Addr(status.TmAddr);
+            args["value"] = explicitNewStatus;
+            var result = Call("checkscript", args);
+            var conditions = result["conditions"]!.AsArray()
+                .Select(c => new TmControlScriptCondition(c!["text"]!.GetValue<string>(), c["met"]!.GetValue<bool>()))
+                .ToList();
+            return (result["met"]!.GetValue<bool>(), (IReadOnlyCollection<TmControlScriptCondition>)conditions);
+        });
+
+    public async Task<IReadOnlyCollection<TmStatus>> GetTmTreeStatuses(int channelId, int rtuId)
+        => await Task.Run(() => GetTreePoints(TmType.Status, channelId, rtuId).Cast<TmStatus>().ToList());
+
+    public async Task<IReadOnlyCollection<TmAnalog>> GetTmTreeAnalogs(int channelId, int rtuId)
+        => await Task.Run(() => GetTreePoints(TmType.Analog, channelId, rtuId).Cast<TmAnalog>().ToList());
+
+    public async Task<IReadOnlyCollection<TmAccum>> GetTmTreeAccums(int channelId, int rtuId)
+        => await Task.Run(() => GetTreePoints(TmType.Accum, channelId, rtuId).Cast<TmAccum>().ToList());
+
+    /// <summary>
+    /// The points of one type of an RTU, with names, class data and values.
+    /// </summary>
+    private IEnumerable<TmTag> GetTreePoints(TmType type, int channelId, int rtuId)
+    {
+        var args = new JsonObject { ["type"] = TypeName(type), ["ch"] = channelId, ["rtu"] = rtuId };
+        foreach (var item in Call("tree", args)["items"]!.AsArray())
+        {
+            var point = item!.AsObject();
+            var tag = TmTag.Create(type, channelId, rtuId, point["point"]!.GetValue<int>());
+            SetProperties(tag, point);
+            SetValue(tag, point);
+            yield return tag;
+        }
+    }
 }

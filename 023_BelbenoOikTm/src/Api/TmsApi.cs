@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Tm.Api;
 /// The TM server's data calls over one connection (SetCid): values, class data, commands, flags,
 /// acknowledgement, MQTT.
 /// </summary>
-public partial class TmsApi
+public partial class TmsApi : ITmsApi
 {
     private int _cid;
 

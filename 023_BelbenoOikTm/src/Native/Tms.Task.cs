@@ -55,23 +55,21 @@ public static partial class Tms
         if (!IsConnected(cid)) return null;
         var result = NativeImpl.Call(cid, "userinfo", new JsonObject { ["server"] = tmServer });
         var rights = (TmAccessRights)result["rights"]!.GetValue<uint>();
-        var admin = rights.HasFlag(TmAccessRights.Admin);
-        var permissions = new char[Enum.GetValues<TmUserPermissions>().Max(p => (int)p) + 1];
-        for (var i = 0; i < permissions.Length; i++)
-        {
-            var granted = admin || (TmUserPermissions)i switch
-            {
-                TmUserPermissions.Telecontrol or TmUserPermissions.GroupTelecontrol => rights.HasFlag(TmAccessRights.Telecontrol),
-                TmUserPermissions.Ack => rights.HasFlag(TmAccessRights.Acknowledge),
-                TmUserPermissions.SimulateStatusChanges or TmUserPermissions.SimulateGroupStatusChanges => rights.HasFlag(TmAccessRights.SetStatus),
-                TmUserPermissions.SetAnalogManually or TmUserPermissions.SetGroupAnalogManually => rights.HasFlag(TmAccessRights.SetAnalog),
-                TmUserPermissions.BlockManually => rights.HasFlag(TmAccessRights.ChangeFlags),
-                _ => false,
-            };
-            permissions[i] = granted ? '1' : '0';
-        }
+        var permissions = TmUserPermissions.None;
+        if (rights.HasFlag(TmAccessRights.Telecontrol))
+            permissions |= TmUserPermissions.Telecontrol | TmUserPermissions.GroupTelecontrol;
+        if (rights.HasFlag(TmAccessRights.Acknowledge))
+            permissions |= TmUserPermissions.Ack;
+        if (rights.HasFlag(TmAccessRights.SetStatus))
+            permissions |= TmUserPermissions.SimulateStatusChanges | TmUserPermissions.SimulateGroupStatusChanges;
+        if (rights.HasFlag(TmAccessRights.SetAnalog))
+            permissions |= TmUserPermissions.SetAnalogManually | TmUserPermissions.SetGroupAnalogManually;
+        if (rights.HasFlag(TmAccessRights.ChangeFlags))
+            permissions |= TmUserPermissions.BlockManually;
+        if (rights.HasFlag(TmAccessRights.Admin))
+            permissions = (TmUserPermissions)Enum.GetValues<TmUserPermissions>().Aggregate(0u, (all, p) => all | (uint)p);
         return new TmUserInfo(result["id"]!.GetValue<int>(), result["name"]!.GetValue<string>(),
-            result["group"]!.GetValue<string>(), 0, new string(permissions));
+            result["group"]!.GetValue<string>(), 0, permissions);
     }
 
     /// <summary>

@@ -393,6 +393,10 @@ public sealed class TmServerHost : IDisposable
                     else _traces.Remove(key);
                     return new JsonObject();
                 }
+                case "checkscript":
+                    // the stand-in's points have no telecontrol scripts: nothing to check, the condition holds
+                    Point(r, "status");
+                    return new JsonObject { ["met"] = true, ["conditions"] = new JsonArray() };
                 case "overridescript":
                     // the stand-in's points have no telecontrol scripts: every telecontrol passes them
                     return new JsonObject();
