@@ -240,17 +240,20 @@ public static partial class Tms
         }
     }
 
-    public static bool ChangeUserPassword(int cid, string user, string password)
+    /// <summary>
+    /// Sets a user's new password; false with the server's error text when refused.
+    /// </summary>
+    public static (bool, string) ChangeUserPassword(int cid, string user, string password)
     {
         try
         {
             NativeImpl.Call(cid, "changepassword", new JsonObject { ["user"] = user, ["password"] = password });
-            return true;
+            return (true, string.Empty);
         }
         catch (TmNativeException e)
         {
             PrintError(e.Message);
-            return false;
+            return (false, e.Message);
         }
     }
 

@@ -1,0 +1,1 @@
+namespace Belbeno.Oik.Logger.Interfaces { class Dummy {} }
