@@ -113,7 +113,9 @@ internal sealed class TmServerConnection : IDisposable
                 throw new TmNativeException($"Сервер не ответил на запрос {op}");
             var answer = tcs.Task.Result;
             if (answer["ok"]?.GetValue<bool>() != true)
-                throw new TmNativeException(answer["error"]?.GetValue<string>() ?? $"Ошибка запроса {op}");
+                throw answer["lost"] is null
+                    ? new TmServerRefusedException(answer["error"]?.GetValue<string>() ?? $"Ошибка запроса {op}")
+                    : new TmNativeException(answer["error"]!.GetValue<string>());
             return answer["result"] as JsonObject ?? new JsonObject();
         }
         catch (IOException e)
@@ -173,7 +175,7 @@ internal sealed class TmServerConnection : IDisposable
             tcp?.Dispose();
             ErrorText = e is TmNativeException ? e.Message : $"Сервер недоступен: {e.Message}";
             // A refused login is final; an unreachable server is tried again.
-            _refused = e is TmNativeException && !e.Message.StartsWith("Сервер не ответил");
+            _refused = e is TmServerRefusedException;
         }
     }
 
@@ -230,7 +232,7 @@ internal sealed class TmServerConnection : IDisposable
         }
         ErrorText = reason;
         foreach (var tcs in _pending.Values)
-            tcs.TrySetResult(new JsonObject { ["ok"] = false, ["error"] = reason });
+            tcs.TrySetResult(new JsonObject { ["ok"] = false, ["error"] = reason, ["lost"] = true });
     }
 
     private void DispatchDatagrams()
@@ -279,3 +281,8 @@ internal sealed class TmServerConnection : IDisposable
         ReconnectCount = 0;
     }
 }
+
+/// <summary>
+/// The server answered a request with an error (as opposed to a lost link).
+/// </summary>
+internal sealed class TmServerRefusedException(string message) : TmNativeException(message);

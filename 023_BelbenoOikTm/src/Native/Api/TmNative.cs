@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Tm.Native.Api;
 /// <summary>
 /// The native client calls of the TM server. Each call goes to the server over the connection of its cid.
 /// </summary>
-public class TmNative : ITmNative
+public class TmNative
 {
     private static readonly object EventsLock = new();
     private static readonly Dictionary<IntPtr, ManualResetEvent> Events = new();
@@ -189,7 +189,7 @@ public class TmNative : ITmNative
     /// <summary>
     /// Any request of the native API by its name, with its arguments; the answer's result.
     /// </summary>
-    public JsonObject Call(int cid, string op, JsonObject args = null, int timeoutMs = 10000)
+    internal JsonObject Call(int cid, string op, JsonObject args = null, int timeoutMs = 10000)
         => TmServerConnection.Get(cid).Request(op, args, timeoutMs);
 
     internal static void OnStopRequested(Action action) => TmServerConnection.StopRequested += action;
