@@ -103,7 +103,7 @@ internal sealed class TmServerConnection : IDisposable
         {
             lock (_sync)
             {
-                if (!IsConnected || _writer == null)
+                if (_writer == null || (!IsConnected && op != "connect"))
                     throw new TmNativeException("Нет связи с сервером");
                 _writer.WriteLine(message.ToJsonString());
                 _writer.Flush();
@@ -148,7 +148,6 @@ internal sealed class TmServerConnection : IDisposable
             {
                 _tcp = tcp;
                 _writer = writer;
-                IsConnected = true;
             }
 
             new Thread(() => ReadLoop(tcp, reader)) { IsBackground = true, Name = $"tmc-read-{Cid}" }.Start();
@@ -163,6 +162,7 @@ internal sealed class TmServerConnection : IDisposable
             UserName = result["userName"]?.GetValue<string>() ?? string.Empty;
             ErrorText = string.Empty;
             ReconnectCount++;
+            IsConnected = true;
         }
         catch (Exception e)
         {
@@ -184,7 +184,7 @@ internal sealed class TmServerConnection : IDisposable
         while (!_cts.IsCancellationRequested)
         {
             if (_cts.Token.WaitHandle.WaitOne(1000)) break;
-            if (!IsConnected) TryConnect();
+            if (!IsConnected && !_refused) TryConnect();
         }
     }
 
