@@ -79,7 +79,7 @@ public partial class TmsApi
         switch (tag)
         {
             case TmStatus status:
-                status.Status = (int)value;
+                status.Status = (ushort)value;
                 break;
             case TmAnalog analog:
                 analog.Value = (float)value;

@@ -63,6 +63,10 @@ namespace Belbeno.Oik.Tm.Interfaces
 
     public string ValueWithUnitString => string.IsNullOrEmpty(Unit) ? ValueString : $"{ValueString} {Unit}";
 
+    public override string ValueToDisplay => ValueWithUnitString;
+
+    public string LoadToDisplay => string.IsNullOrEmpty(Unit) ? LoadString : $"{LoadString} {Unit}";
+
     public string LoadString => IsInit ? Format(Load, Precision) : TmAnalog.UnknownValueString;
 
     public string ValueStringWithPrecision(int precision) =>

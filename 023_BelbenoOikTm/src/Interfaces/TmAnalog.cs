@@ -100,6 +100,8 @@ namespace Belbeno.Oik.Tm.Interfaces
 
     public string ValueWithUnitString => WithUnit(ValueString);
 
+    public override string ValueToDisplay => ValueWithUnitString;
+
     public string ValueStringWithPrecision(int precision) =>
       IsInit ? FakeValueString(Value, precision) : UnknownValueString;
 

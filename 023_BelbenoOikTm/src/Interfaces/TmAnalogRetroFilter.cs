@@ -9,10 +9,10 @@ namespace Belbeno.Oik.Tm.Interfaces
     public DateTime EndTime { get; set; }
     public int Step { get; set; }
 
-    public TmAnalogRetroFilter(DateTime startTime, DateTime endTime, int? step = null)
+    public TmAnalogRetroFilter(DateTime timeStart, DateTime timeEnd, int? step = null)
     {
-      StartTime = startTime;
-      EndTime = endTime;
+      StartTime = timeStart;
+      EndTime = timeEnd;
       Step = step ?? 0;
     }
 

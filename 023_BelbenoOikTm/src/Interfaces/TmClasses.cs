@@ -69,7 +69,9 @@ namespace Belbeno.Oik.Tm.Interfaces
     public int Id { get; set; }
     public string Name { get; set; } = string.Empty;
     public TmType Type { get; set; }
-    public int Period { get; set; }
+    public string Description { get; set; } = string.Empty;
+    /// <summary>Step of the store in seconds.</summary>
+    public uint Period { get; set; }
     public int Capacity { get; set; }
   }
 }

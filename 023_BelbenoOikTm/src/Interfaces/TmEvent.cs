@@ -27,6 +27,11 @@ namespace Belbeno.Oik.Tm.Interfaces
     public DateTime? NoteTime { get; set; }
     public Guid? NoteTagId { get; set; }
 
+    /// <summary>The status as it became, for a status change event; null for other events.</summary>
+    public TmStatus ChangedStatus { get; set; }
+
+    public TmEventImportances ImportanceAsFlag => ImportanceToFlag(Importance);
+
     public TmAddr TmAddr =>
       TmAddr.TryParse(TmAddrString, out var tmAddr) ? tmAddr : null;
 

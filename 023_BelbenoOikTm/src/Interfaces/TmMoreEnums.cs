@@ -31,11 +31,12 @@ namespace Belbeno.Oik.Tm.Interfaces
     Error = Failed,
   }
 
-  public enum TmNormalStatus
+  /// <summary>State of a PIN or biometric check of a login certificate; above Disabled means in use.</summary>
+  public enum TmPasswordState
   {
-    None = -1,
-    Off = 0,
-    On = 1,
+    Disabled = 0,
+    Enabled = 1,
+    Required = 2,
   }
 
   public enum TmControlCommand

@@ -1,3 +1,5 @@
+using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
 
 namespace Belbeno.Oik.Tm.Interfaces
@@ -13,8 +15,8 @@ namespace Belbeno.Oik.Tm.Interfaces
     public const string DefaultCaptionMalfunction = "НЕИСПР";
     public const string DefaultCaptionIntermediate = "ПРОМ";
 
-    private int _status;
-    private int _normalStatus = -1;
+    private ushort _status;
+    private short _normalStatus = -1;
     private TmS2Flags _s2Flags;
     private int _importance;
 
@@ -26,7 +28,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     {
     }
 
-    public int Status
+    public ushort Status
     {
       get => _status;
       set
@@ -41,7 +43,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     }
 
     /// <summary>Normal position: 0 or 1, -1 when none is set.</summary>
-    public int NormalStatus
+    public short NormalStatus
     {
       get => _normalStatus;
       set
@@ -85,6 +87,19 @@ namespace Belbeno.Oik.Tm.Interfaces
     public string CaptionMalfunction { get; set; } = DefaultCaptionMalfunction;
     public string CaptionIntermediate { get; set; } = DefaultCaptionIntermediate;
 
+    public string Flag1Name { get; set; }
+    public string Flag2Name { get; set; }
+    public string Flag3Name { get; set; }
+    public string Flag4Name { get; set; }
+    public string CaptionFlag1On { get; set; }
+    public string CaptionFlag1Off { get; set; }
+    public string CaptionFlag2On { get; set; }
+    public string CaptionFlag2Off { get; set; }
+    public string CaptionFlag3On { get; set; }
+    public string CaptionFlag3Off { get; set; }
+    public string CaptionFlag4On { get; set; }
+    public string CaptionFlag4Off { get; set; }
+
     /// <summary>Names of the four custom flags from the status class; null where the class names none.</summary>
     public Dictionary<TmFlags, string> CustomFlagNames { get; } = new Dictionary<TmFlags, string>();
 
@@ -126,11 +141,22 @@ namespace Belbeno.Oik.Tm.Interfaces
       }
     }
 
+    /// <summary>The state for display: its caption, "???" until a value is read.</summary>
+    public override string ValueToDisplay => IsInit ? StatusCaption : TmAnalog.UnknownValueString;
+
     public string FakeStateString(int status) => status == 1 ? CaptionOn : CaptionOff;
 
     public string GetCustomFlagName(TmFlags flag)
     {
-      return CustomFlagNames.TryGetValue(flag, out var name) ? name : null;
+      if (CustomFlagNames.TryGetValue(flag, out var name)) return name;
+      return flag switch
+      {
+        TmFlags.Status_1 => Flag1Name,
+        TmFlags.Status_2 => Flag2Name,
+        TmFlags.Status_3 => Flag3Name,
+        TmFlags.Status_4 => Flag4Name,
+        _ => null,
+      };
     }
 
     public string GetCustomFlagName(int flagNumber)
@@ -145,9 +171,23 @@ namespace Belbeno.Oik.Tm.Interfaces
       };
     }
 
+    /// <summary>
+    /// Takes the value from a relay datagram ("CM", type 0x8100): uint16 status at offset 14,
+    /// uint16 S2 at 16, uint32 flags at 18.
+    /// </summary>
+    public void UpdateValueFromDatagram(ReadOnlySpan<byte> datagram)
+    {
+      if (datagram.Length < 22) return;
+      Status = BinaryPrimitives.ReadUInt16LittleEndian(datagram.Slice(14));
+      S2Flags = (TmS2Flags)BinaryPrimitives.ReadUInt16LittleEndian(datagram.Slice(16));
+      Flags = (TmFlags)BinaryPrimitives.ReadUInt32LittleEndian(datagram.Slice(18));
+      ChangeTime = DateTime.Now;
+      IsInit = true;
+    }
+
     public void UpdateValueFromRecord(TmStatusRecord record)
     {
-      Status = record.Status;
+      Status = (ushort)record.Status;
       S2Flags = record.S2Flags;
       Flags = record.Flags;
       ChangeTime = record.ChangeTime;

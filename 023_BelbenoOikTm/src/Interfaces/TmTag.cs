@@ -80,6 +80,30 @@ namespace Belbeno.Oik.Tm.Interfaces
       set => Set(ref _hasTmProvider, value);
     }
 
+    public bool IsStatus => Type == TmType.Status;
+    public bool IsAnalog => Type == TmType.Analog;
+    public bool IsAccum => Type == TmType.Accum;
+
+    /// <summary>The value as a view shows it.</summary>
+    public abstract string ValueToDisplay { get; }
+
+    /// <summary>The raised flags as short letters, e.g. "Н Р" (unreliable, manually set).</summary>
+    public string FlagsToDisplay
+    {
+      get
+      {
+        var letters = new List<string>();
+        if (IsUnreliable) letters.Add("Н");
+        if (IsInvalid) letters.Add("НД");
+        if (IsAbnormal) letters.Add("А");
+        if (IsManuallyBlocked) letters.Add("Б");
+        if (IsManuallySet) letters.Add("Р");
+        if (IsReserved) letters.Add("Рз");
+        if (IsUnacked) letters.Add("К");
+        return string.Join(" ", letters);
+      }
+    }
+
     public bool HasFlag(TmFlags flag) => (Flags & flag) != 0;
 
     public bool IsUnreliable => HasFlag(TmFlags.Unreliable);
@@ -116,6 +140,7 @@ namespace Belbeno.Oik.Tm.Interfaces
       yield return nameof(IsUnacked);
       yield return nameof(IsReserved);
       yield return nameof(IsRequested);
+      yield return nameof(FlagsToDisplay);
     }
 
     protected virtual void OnFlagsChanged()

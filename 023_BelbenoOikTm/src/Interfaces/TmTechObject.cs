@@ -89,9 +89,11 @@ namespace Belbeno.Oik.Tm.Interfaces
   {
     public TmTechObjectBindingMode Mode { get; set; }
     public TmTag TmTag { get; set; }
+    public TmTechObject TmTechObject { get; set; }
 
-    public TmTechObjectBinding(TmTechObjectBindingMode mode, TmTag tmTag)
+    public TmTechObjectBinding(TmTechObjectBindingMode mode, TmTag tmTag, TmTechObject tmTechObject = null)
     {
+      TmTechObject = tmTechObject;
       Mode = mode;
       TmTag = tmTag;
     }
