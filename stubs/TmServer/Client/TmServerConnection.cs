@@ -55,8 +55,6 @@ internal sealed class TmServerConnection : IDisposable
     public uint ReconnectCount { get; private set; }
     public bool IsConnected { get; private set; }
     public string ErrorText { get; private set; } = string.Empty;
-    public int UserId { get; private set; }
-    public string UserName { get; private set; } = string.Empty;
 
     private TmServerConnection(string host, string server, string application, string user, string password,
         TmNativeCallback callback, IntPtr callbackParameter)
@@ -151,15 +149,13 @@ internal sealed class TmServerConnection : IDisposable
             }
 
             new Thread(() => ReadLoop(tcp, reader)) { IsBackground = true, Name = $"tmc-read-{Cid}" }.Start();
-            var result = Request("connect", new JsonObject
+            Request("connect", new JsonObject
             {
                 ["server"] = Server,
                 ["app"] = Application,
                 ["user"] = User,
                 ["password"] = Password,
             });
-            UserId = result["userId"]?.GetValue<int>() ?? 0;
-            UserName = result["userName"]?.GetValue<string>() ?? string.Empty;
             ErrorText = string.Empty;
             ReconnectCount++;
             IsConnected = true;

@@ -193,7 +193,4 @@ public class TmNative
         => TmServerConnection.Get(cid).Request(op, args, timeoutMs);
 
     internal static void OnStopRequested(Action action) => TmServerConnection.StopRequested += action;
-
-    internal static (int UserId, string UserName) TmcGetConnectedUser(int cid) =>
-        TmServerConnection.Get(cid) is var c ? (c.UserId, c.UserName) : default;
 }
