@@ -1,1 +1,0 @@
-namespace Belbeno.Oik.Logger.Interfaces { class Dummy {} }
