@@ -75,9 +75,10 @@ public static partial class Tms
         => Connect(host, tmServer, applicationName, EmptyTmCallbackDelegate);
 
     /// <summary>
-    /// Opens a connection to a TM server; returns its id (never 0; the link may come later).
-    /// With isEncodedCredentials the host argument carries host, user and password (EncodeCredentials).
-    /// Returns 0 when the server refused the user.
+    /// Opens a connection to a TM server with the credentials of SetUserCredentials; returns its id
+    /// (the link may come later: GetReconnectCount, GetConnectionErrorText). With isEncodedCredentials
+    /// the host argument carries host, user and password (EncodeCredentials), and the result is 0 when
+    /// the connection was not made.
     /// </summary>
     public static int Connect(string host, string tmServer, string applicationName, TmNativeCallback callback,
         IntPtr callbackParameter = default, bool isEncodedCredentials = false)
