@@ -9,6 +9,9 @@ namespace Belbeno.Oik.Tm.Interfaces
   {
     IOikDataApi OikDataApi { get; }
 
+    /// <summary>The logged-in user; null before login.</summary>
+    TmUserInfo TmUserInfo { get; }
+
     ICommonOikSqlConnection CreateOikSqlConnection();
   }
 

@@ -107,6 +107,8 @@ namespace Belbeno.Oik.Tm.Interfaces
     Task<TmTelecontrolResult> TeleregulateByStepDown(TmAnalog analog, PreferApi prefer = PreferApi.Auto);
     Task<TmTelecontrolResult> TeleregulateByCode(TmAnalog analog, int code, PreferApi prefer = PreferApi.Auto);
     Task<TmTelecontrolResult> TeleregulateByValue(TmAnalog analog, float value, PreferApi prefer = PreferApi.Auto);
+    /// <summary>Gives the server the telecontrol password it asked for (TmTelecontrolResult.WrongPassword).</summary>
+    Task InputTelecontrolPassword(string password);
 
     // events
     Task<TmEventElix> GetCurrentEventsElix(PreferApi prefer = PreferApi.Auto);
@@ -154,5 +156,17 @@ namespace Belbeno.Oik.Tm.Interfaces
     Task MqttPublish(MqttKnownTopic topic, byte[] payload);
     Task MqttPublish(MqttKnownTopic topic, string payload);
     Task<byte[]> MqttInvokeRpc(MqttKnownTopic topic, byte[] payload, int timeoutSeconds);
+
+    // the same calls under the older preference type
+    Task<DateTime?> GetSystemTime(DataApiPreference preference) => GetSystemTime(preference.ToPreferApi());
+    Task<string> GetSystemTimeString(DataApiPreference preference) => GetSystemTimeString(preference.ToPreferApi());
+    Task<IReadOnlyCollection<TmChannel>> GetTmsChannels(DataApiPreference preference) => GetTmsChannels(preference.ToPreferApi());
+    Task<IReadOnlyCollection<TmRtu>> GetTmsRtus(int channelId, DataApiPreference preference) => GetTmsRtus(channelId, preference.ToPreferApi());
+    Task UpdateStatus(TmStatus status, DataApiPreference preference) => UpdateStatus(status, preference.ToPreferApi());
+    Task UpdateAnalog(TmAnalog analog, DataApiPreference preference) => UpdateAnalog(analog, preference.ToPreferApi());
+    Task UpdateStatuses(IReadOnlyList<TmStatus> statuses, DataApiPreference preference) => UpdateStatuses(statuses, preference.ToPreferApi());
+    Task UpdateAnalogs(IReadOnlyList<TmAnalog> analogs, DataApiPreference preference) => UpdateAnalogs(analogs, preference.ToPreferApi());
+    Task UpdateTagPropertiesAndClassData(TmTag tag, DataApiPreference preference) => UpdateTagPropertiesAndClassData(tag, preference.ToPreferApi());
+    Task UpdateTagsPropertiesAndClassData(IEnumerable<TmTag> tags, DataApiPreference preference) => UpdateTagsPropertiesAndClassData(tags, preference.ToPreferApi());
   }
 }

@@ -32,5 +32,28 @@ namespace Belbeno.Oik.Tm.Interfaces
     public bool HasTmAnalog => TmAddr?.Type == TmType.Analog;
 
     public string ImportanceName => TmEvent.ImportanceToName(Importance);
+
+    /// <summary>
+    /// An alert from its oik_alerts row; a row read without the active/unack columns comes from
+    /// a query of active unacknowledged alerts.
+    /// </summary>
+    public static TmAlert CreateFromDto(TmAlertDto dto)
+    {
+      return new TmAlert
+      {
+        Id = dto.alert_id ?? Array.Empty<byte>(),
+        Importance = dto.importance,
+        OnTime = dto.on_time,
+        OffTime = dto.off_time,
+        Type = dto.type_name ?? string.Empty,
+        Name = dto.name ?? string.Empty,
+        TmAddr = dto.tma != 0 ? TmAddr.CreateFromTma((TmType)dto.tm_type, dto.tma) : null,
+        TmClassId = dto.class_id ?? 0,
+        CurrentValueString = dto.value_text ?? string.Empty,
+        CurrentValueTime = dto.cur_time,
+        IsActive = dto.active ?? true,
+        IsUnacked = dto.unack ?? true,
+      };
+    }
   }
 }

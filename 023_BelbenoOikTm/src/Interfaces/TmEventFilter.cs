@@ -36,7 +36,7 @@ namespace Belbeno.Oik.Tm.Interfaces
       Importances = importances;
     }
 
-    public TmEventFilter(DateTime? startTime, DateTime? endTime, TmEventTypes types, TmEventImportances importances)
+    public TmEventFilter(DateTime? startTime, DateTime? endTime, TmEventTypes types, TmEventImportances importances = TmEventImportances.None)
       : this(startTime, endTime)
     {
       Types = types;
@@ -56,12 +56,42 @@ namespace Belbeno.Oik.Tm.Interfaces
     public bool HasNoteComment { get; set; }
     public bool HasNoteTime { get; set; }
     public bool ExcludeFromReserve { get; set; }
-    public int MaxRecords { get; set; }
+    /// <summary>Most events to read; 0 reads all.</summary>
+    public int OutputLimit { get; set; }
 
     /// <summary>Channel to its RTUs; a null RTU set takes the whole channel.</summary>
     public Dictionary<int, HashSet<int>> ChannelAndRtuCollection { get; set; }
 
     public IReadOnlyList<TmAddr> TmAddrList => _tmAddrList;
+
+    /// <summary>True when the filter restricts more than the period.</summary>
+    public bool IsAdvanced =>
+      Types != TmEventTypes.None || Importances != TmEventImportances.None ||
+      Categories is { Count: > 0 } || TmStatusClassIdList is { Count: > 0 } ||
+      ChannelAndRtuCollection is { Count: > 0 } || _tmAddrList.Count > 0 ||
+      PlacardTypeIds is { Count: > 0 } || NoteTagIds is { Count: > 0 } ||
+      HasNoteComment || HasNoteTime || ExcludeFromReserve;
+
+    /// <summary>The restrictions beyond the period as text, one per line; empty when there are none.</summary>
+    public string GetAdvancedFilterString()
+    {
+      var lines = new List<string>();
+      if (Types != TmEventTypes.None) lines.Add($"Типы: {Utils.EnumExtensions.GetDescription(Types)}");
+      if (Importances != TmEventImportances.None) lines.Add($"Важность: {Utils.EnumExtensions.GetDescription(Importances)}");
+      if (Categories is { Count: > 0 }) lines.Add($"Категории: {string.Join(", ", Categories.Select(c => Utils.EnumExtensions.GetDescription(c)))}");
+      if (TmStatusClassIdList is { Count: > 0 }) lines.Add($"Классы ТС: {string.Join(", ", TmStatusClassIdList)}");
+      if (ChannelAndRtuCollection is { Count: > 0 })
+      {
+        lines.Add("Каналы и КП: " + string.Join(", ", ChannelAndRtuCollection.Select(kv =>
+          kv.Value is { Count: > 0 } ? string.Join(", ", kv.Value.Select(rtu => $"{kv.Key}:{rtu}")) : $"{kv.Key}")));
+      }
+      if (_tmAddrList.Count > 0) lines.Add($"Адреса: {string.Join(", ", _tmAddrList)}");
+      if (PlacardTypeIds is { Count: > 0 }) lines.Add($"Типы плакатов: {string.Join(", ", PlacardTypeIds)}");
+      if (HasNoteComment) lines.Add("С комментарием");
+      if (HasNoteTime) lines.Add("С временем заметки");
+      if (ExcludeFromReserve) lines.Add("Без событий с резерва");
+      return string.Join(Environment.NewLine, lines);
+    }
 
     public Dictionary<int, HashSet<int>> EnsureChannelAndRtuCollection()
     {

@@ -53,6 +53,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     Value = 3,
   }
 
+  /// <summary>The older name of the data path preference; ToPreferApi gives the PreferApi it means.</summary>
   public enum DataApiPreference
   {
     Default = 0,
@@ -60,5 +61,16 @@ namespace Belbeno.Oik.Tm.Interfaces
     Realtime = 1,
     OikDataApi = 2,
     OikDataServer = 3,
+  }
+
+  public static class DataApiPreferenceExtensions
+  {
+    /// <summary>Default and FirstAvailable choose automatically; the realtime and data API paths are the API; the data server is not.</summary>
+    public static PreferApi ToPreferApi(this DataApiPreference preference) => preference switch
+    {
+      DataApiPreference.Realtime or DataApiPreference.OikDataApi => PreferApi.Yes,
+      DataApiPreference.OikDataServer => PreferApi.No,
+      _ => PreferApi.Auto,
+    };
   }
 }
