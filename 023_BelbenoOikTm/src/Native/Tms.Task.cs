@@ -86,7 +86,7 @@ public static partial class Tms
         catch (TmNativeException e)
         {
             PrintError(e.Message);
-            return TmPasswordNeedsChangeResult.Failed;
+            return TmPasswordNeedsChangeResult.Error;
         }
     }
 }
