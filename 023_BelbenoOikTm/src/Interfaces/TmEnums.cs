@@ -286,12 +286,16 @@ namespace Belbeno.Oik.Tm.Interfaces
 
   public enum TmTelecontrolResult
   {
+    [Description("Команда выдана")]
     Ok = 0,
     Success = Ok,
     ControlSuccess = Ok,
+    [Description("Команда не выдана")]
     Failure = 1,
+    [Description("Требуется пароль")]
     PasswordRequired = 2,
     IsPasswordRequired = PasswordRequired,
+    [Description("Неверный пароль")]
     WrongPassword = 3,
   }
 
