@@ -31,11 +31,12 @@ namespace Belbeno.Oik.Tm.Interfaces
     Error = Failed,
   }
 
-  public enum TmNormalStatus
+  /// <summary>State of a PIN or biometric check of a login certificate; above Disabled means in use.</summary>
+  public enum TmPasswordState
   {
-    None = -1,
-    Off = 0,
-    On = 1,
+    Disabled = 0,
+    Enabled = 1,
+    Required = 2,
   }
 
   public enum TmControlCommand
@@ -52,6 +53,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     Value = 3,
   }
 
+  /// <summary>The older name of the data path preference; ToPreferApi gives the PreferApi it means.</summary>
   public enum DataApiPreference
   {
     Default = 0,
@@ -59,5 +61,16 @@ namespace Belbeno.Oik.Tm.Interfaces
     Realtime = 1,
     OikDataApi = 2,
     OikDataServer = 3,
+  }
+
+  public static class DataApiPreferenceExtensions
+  {
+    /// <summary>Default and FirstAvailable choose automatically; the realtime and data API paths are the API; the data server is not.</summary>
+    public static PreferApi ToPreferApi(this DataApiPreference preference) => preference switch
+    {
+      DataApiPreference.Realtime or DataApiPreference.OikDataApi => PreferApi.Yes,
+      DataApiPreference.OikDataServer => PreferApi.No,
+      _ => PreferApi.Auto,
+    };
   }
 }

@@ -55,8 +55,6 @@ internal sealed class TmServerConnection : IDisposable
     public uint ReconnectCount { get; private set; }
     public bool IsConnected { get; private set; }
     public string ErrorText { get; private set; } = string.Empty;
-    public int UserId { get; private set; }
-    public string UserName { get; private set; } = string.Empty;
 
     private TmServerConnection(string host, string server, string application, string user, string password,
         TmNativeCallback callback, IntPtr callbackParameter)
@@ -103,7 +101,7 @@ internal sealed class TmServerConnection : IDisposable
         {
             lock (_sync)
             {
-                if (!IsConnected || _writer == null)
+                if (_writer == null || (!IsConnected && op != "connect"))
                     throw new TmNativeException("Нет связи с сервером");
                 _writer.WriteLine(message.ToJsonString());
                 _writer.Flush();
@@ -113,7 +111,9 @@ internal sealed class TmServerConnection : IDisposable
                 throw new TmNativeException($"Сервер не ответил на запрос {op}");
             var answer = tcs.Task.Result;
             if (answer["ok"]?.GetValue<bool>() != true)
-                throw new TmNativeException(answer["error"]?.GetValue<string>() ?? $"Ошибка запроса {op}");
+                throw answer["lost"] is null
+                    ? new TmServerRefusedException(answer["error"]?.GetValue<string>() ?? $"Ошибка запроса {op}")
+                    : new TmNativeException(answer["error"]!.GetValue<string>());
             return answer["result"] as JsonObject ?? new JsonObject();
         }
         catch (IOException e)
@@ -146,21 +146,19 @@ internal sealed class TmServerConnection : IDisposable
             {
                 _tcp = tcp;
                 _writer = writer;
-                IsConnected = true;
             }
 
             new Thread(() => ReadLoop(tcp, reader)) { IsBackground = true, Name = $"tmc-read-{Cid}" }.Start();
-            var result = Request("connect", new JsonObject
+            Request("connect", new JsonObject
             {
                 ["server"] = Server,
                 ["app"] = Application,
                 ["user"] = User,
                 ["password"] = Password,
             });
-            UserId = result["userId"]?.GetValue<int>() ?? 0;
-            UserName = result["userName"]?.GetValue<string>() ?? string.Empty;
             ErrorText = string.Empty;
             ReconnectCount++;
+            IsConnected = true;
         }
         catch (Exception e)
         {
@@ -173,7 +171,7 @@ internal sealed class TmServerConnection : IDisposable
             tcp?.Dispose();
             ErrorText = e is TmNativeException ? e.Message : $"Сервер недоступен: {e.Message}";
             // A refused login is final; an unreachable server is tried again.
-            _refused = e is TmNativeException && !e.Message.StartsWith("Сервер не ответил");
+            _refused = e is TmServerRefusedException;
         }
     }
 
@@ -182,7 +180,7 @@ internal sealed class TmServerConnection : IDisposable
         while (!_cts.IsCancellationRequested)
         {
             if (_cts.Token.WaitHandle.WaitOne(1000)) break;
-            if (!IsConnected) TryConnect();
+            if (!IsConnected && !_refused) TryConnect();
         }
     }
 
@@ -230,7 +228,7 @@ internal sealed class TmServerConnection : IDisposable
         }
         ErrorText = reason;
         foreach (var tcs in _pending.Values)
-            tcs.TrySetResult(new JsonObject { ["ok"] = false, ["error"] = reason });
+            tcs.TrySetResult(new JsonObject { ["ok"] = false, ["error"] = reason, ["lost"] = true });
     }
 
     private void DispatchDatagrams()
@@ -279,3 +277,8 @@ internal sealed class TmServerConnection : IDisposable
         ReconnectCount = 0;
     }
 }
+
+/// <summary>
+/// The server answered a request with an error (as opposed to a lost link).
+/// </summary>
+internal sealed class TmServerRefusedException(string message) : TmNativeException(message);
