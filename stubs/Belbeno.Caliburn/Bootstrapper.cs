@@ -1,0 +1,143 @@
+// Stand-in for Caliburn.Micro's WPF BootstrapperBase and WindowManager (in the maker's
+// Belbeno.Caliburn): starts the runtime (platform provider, assemblies, IoC hooks) and shows the
+// root view model in a window.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace Caliburn.Micro
+{
+    public interface IWindowManager
+    {
+        Task<bool?> ShowDialogAsync(object rootModel, object context = null, IDictionary<string, object> settings = null);
+        Task ShowWindowAsync(object rootModel, object context = null, IDictionary<string, object> settings = null);
+    }
+
+    public class WindowManager : IWindowManager
+    {
+        public virtual async Task<bool?> ShowDialogAsync(object rootModel, object context = null, IDictionary<string, object> settings = null)
+        {
+            var window = await CreateWindowAsync(rootModel, true, context, settings);
+            return window.ShowDialog();
+        }
+
+        public virtual async Task ShowWindowAsync(object rootModel, object context = null, IDictionary<string, object> settings = null)
+        {
+            var window = await CreateWindowAsync(rootModel, false, context, settings);
+            window.Show();
+        }
+
+        /// <summary>
+        /// The view of the model in a window (the view itself when it is one), bound to the model,
+        /// titled by IHaveDisplayName, activated with it and deactivated when it closes.
+        /// </summary>
+        protected virtual async Task<Window> CreateWindowAsync(object rootModel, bool isDialog, object context, IDictionary<string, object> settings)
+        {
+            var view = ViewLocator.LocateForModel(rootModel, null, context);
+            var window = view as Window ?? new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight };
+            ViewModelBinder.Bind(rootModel, window, context);
+
+            if (rootModel is IHaveDisplayName haveDisplayName && window.ReadLocalValue(Window.TitleProperty) == DependencyProperty.UnsetValue)
+            {
+                window.Title = haveDisplayName.DisplayName;
+            }
+
+            var owner = Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
+            if (owner != null && !ReferenceEquals(owner, window)) window.Owner = owner;
+
+            if (settings != null)
+            {
+                foreach (var pair in settings)
+                {
+                    window.GetType().GetProperty(pair.Key)?.SetValue(window, pair.Value, null);
+                }
+            }
+
+            if (rootModel is IActivate activate)
+            {
+                await activate.ActivateAsync();
+            }
+
+            if (rootModel is IDeactivate deactivate)
+            {
+                window.Closed += async (s, e) => await deactivate.DeactivateAsync(true);
+            }
+
+            return window;
+        }
+    }
+
+    public abstract class BootstrapperBase
+    {
+        private readonly bool _useApplication;
+        private bool _isInitialized;
+
+        protected BootstrapperBase(bool useApplication = true)
+        {
+            _useApplication = useApplication;
+        }
+
+        protected Application Application { get; set; }
+
+        public void Initialize()
+        {
+            if (_isInitialized) return;
+            _isInitialized = true;
+
+            PlatformProvider.Current = new XamlPlatformProvider();
+            StartRuntime();
+
+            if (_useApplication)
+            {
+                Application = Application.Current;
+                if (Application != null)
+                {
+                    Application.Startup += OnStartup;
+                    Application.Exit += OnExit;
+                    Application.DispatcherUnhandledException += OnUnhandledException;
+                }
+            }
+        }
+
+        protected virtual void StartRuntime()
+        {
+            AssemblySource.Instance.Clear();
+            foreach (var assembly in SelectAssemblies()) AssemblySource.Instance.Add(assembly);
+
+            Configure();
+            IoC.GetInstance = GetInstance;
+            IoC.GetAllInstances = GetAllInstances;
+            IoC.BuildUp = BuildUp;
+        }
+
+        protected virtual void Configure() { }
+
+        protected virtual IEnumerable<Assembly> SelectAssemblies() => new[] { GetType().Assembly };
+
+        protected virtual object GetInstance(Type service, string key) => Activator.CreateInstance(service);
+
+        protected virtual IEnumerable<object> GetAllInstances(Type service) => new[] { Activator.CreateInstance(service) };
+
+        protected virtual void BuildUp(object instance) { }
+
+        protected virtual void OnStartup(object sender, StartupEventArgs e) { }
+
+        protected virtual void OnExit(object sender, EventArgs e) { }
+
+        protected virtual void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e) { }
+
+        protected async Task DisplayRootViewForAsync(Type viewModelType, IDictionary<string, object> settings = null)
+        {
+            var windowManager = IoC.Get<IWindowManager>();
+            await windowManager.ShowWindowAsync(IoC.GetInstance(viewModelType, null), null, settings);
+        }
+
+        protected Task DisplayRootViewForAsync<TViewModel>(IDictionary<string, object> settings = null) =>
+            DisplayRootViewForAsync(typeof(TViewModel), settings);
+    }
+}
