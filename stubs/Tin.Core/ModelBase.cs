@@ -1,0 +1,38 @@
+// Stand-in for Tin.Core's ModelBase: the base of the app's bindable models, a Caliburn
+// PropertyChangedBase with the OnPropertyChanged and SetPropertyValue forms the models call.
+using System;
+using System.ComponentModel;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using Caliburn.Micro;
+
+namespace Tin.Core
+{
+    public class ModelBase : PropertyChangedBase
+    {
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            NotifyOfPropertyChange(propertyName);
+        }
+
+        protected void OnPropertyChanged<TProperty>(Expression<Func<TProperty>> property)
+        {
+            NotifyOfPropertyChange(property);
+        }
+
+        /// <summary>
+        /// Sets the field and raises PropertyChanged when the value differs; true when it changed.
+        /// </summary>
+        protected bool SetPropertyValue<TValue>(ref TValue field, TValue value, [CallerMemberName] string propertyName = null)
+        {
+            if (Equals(field, value))
+            {
+                return false;
+            }
+
+            field = value;
+            NotifyOfPropertyChange(propertyName);
+            return true;
+        }
+    }
+}
