@@ -285,6 +285,11 @@ namespace Caliburn.Micro
 
         public MessageExtension(string message) { Message = message; }
 
+        // The XAML reader splits a message's parameter list at its commas into positional arguments.
+        public MessageExtension(string part1, string part2) : this(part1 + "," + part2) { }
+
+        public MessageExtension(string part1, string part2, string part3) : this(part1 + "," + part2 + "," + part3) { }
+
         public string Message { get; set; }
 
         public override object ProvideValue(IServiceProvider serviceProvider)
