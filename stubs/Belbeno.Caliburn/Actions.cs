@@ -42,16 +42,26 @@ namespace Caliburn.Micro
             }
         }
 
-        /// <summary>The object whose method a message on this element calls.</summary>
-        internal static object FindTarget(DependencyObject source)
+        /// <summary>
+        /// The object whose method a message on this element calls: the nearest Action target, up
+        /// from the element, that has the method; else the element's data context when it has it.
+        /// </summary>
+        internal static object FindTarget(DependencyObject source, string methodName, int parameterCount, out MethodInfo method)
         {
             for (var current = source; current != null; current = GetParent(current))
             {
                 var target = GetTarget(current) ?? GetTargetWithoutContext(current);
-                if (target != null) return target;
+                if (target != null && (method = FindMethod(target, methodName, parameterCount)) != null) return target;
             }
-            return (source as FrameworkElement)?.DataContext ?? (source as FrameworkContentElement)?.DataContext;
+
+            var dataContext = (source as FrameworkElement)?.DataContext ?? (source as FrameworkContentElement)?.DataContext;
+            method = dataContext == null ? null : FindMethod(dataContext, methodName, parameterCount);
+            return method == null ? null : dataContext;
         }
+
+        private static MethodInfo FindMethod(object target, string methodName, int parameterCount) =>
+            target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == parameterCount);
 
         private static DependencyObject GetParent(DependencyObject d)
         {
@@ -124,8 +134,11 @@ namespace Caliburn.Micro
         protected override void Invoke(object eventArgs)
         {
             var source = AssociatedObject;
-            var target = Action.FindTarget(source);
-            if (target == null) return;
+            var target = Action.FindTarget(source, MethodName, Parameters.Count, out var method);
+            if (target == null)
+            {
+                throw new InvalidOperationException($"No target found for method {MethodName} with {Parameters.Count} parameter(s).");
+            }
 
             var context = new ActionExecutionContext
             {
@@ -134,13 +147,8 @@ namespace Caliburn.Micro
                 EventArgs = eventArgs,
                 Target = target,
                 View = source,
+                Method = method,
             };
-            context.Method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == MethodName && m.GetParameters().Length == Parameters.Count);
-            if (context.Method == null)
-            {
-                throw new InvalidOperationException($"No target method '{MethodName}' with {Parameters.Count} parameter(s) on {target.GetType().Name}.");
-            }
 
             var values = MessageBinder.DetermineParameters(context, context.Method.GetParameters());
             var result = context.Method.Invoke(target, values);
@@ -316,16 +324,10 @@ namespace Caliburn.Micro
             public void Execute(object parameter)
             {
                 var message = (ActionMessage)Parser.InterpretMessageText(_root, _text);
-                message.Attach(_root);
-                var source = (parameter as RoutedEventArgs)?.Source as FrameworkElement ?? _root;
-                var target = Action.FindTarget(_root);
+                var target = Action.FindTarget(_root, message.MethodName, message.Parameters.Count, out var method);
                 if (target == null) return;
-                var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                    .FirstOrDefault(m => m.Name == message.MethodName && m.GetParameters().Length == message.Parameters.Count);
-                if (method == null) return;
-                var context = new ActionExecutionContext { Message = message, Source = source, EventArgs = parameter, Target = target, View = _root, Method = method };
+                var context = new ActionExecutionContext { Message = message, Source = _root, EventArgs = parameter, Target = target, View = _root, Method = method };
                 var values = MessageBinder.DetermineParameters(context, method.GetParameters());
-                message.Detach();
                 method.Invoke(target, values);
             }
         }
