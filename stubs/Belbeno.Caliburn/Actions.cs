@@ -151,30 +151,19 @@ namespace Caliburn.Micro
             };
 
             var values = MessageBinder.DetermineParameters(context, context.Method.GetParameters());
-            var result = context.Method.Invoke(target, values);
-            if (result is IResult single)
-            {
-                Coroutine.BeginExecute(new[] { single }.AsEnumerable().GetEnumerator(), new CoroutineExecutionContext { Source = source, Target = target, View = source });
-            }
-            else if (result is IEnumerable<IResult> results)
-            {
-                Coroutine.BeginExecute(results.GetEnumerator(), new CoroutineExecutionContext { Source = source, Target = target, View = source });
-            }
+            context.Method.Invoke(target, values);
         }
     }
 
-    /// <summary>Gives the values of a message's parameters: $eventArgs, $source, $this, $dataContext, bound or literal values.</summary>
+    /// <summary>Gives the values of a message's parameters: $eventArgs (and its properties), $source, $this, or literal values.</summary>
     public static class MessageBinder
     {
         public static readonly Dictionary<string, Func<ActionExecutionContext, object>> SpecialValues =
             new Dictionary<string, Func<ActionExecutionContext, object>>(StringComparer.OrdinalIgnoreCase)
             {
                 { "$eventargs", c => c.EventArgs },
-                { "$datacontext", c => c.Source?.DataContext },
                 { "$source", c => c.Source },
                 { "$this", c => c.Source },
-                { "$view", c => c.View },
-                { "$executionContext", c => c },
             };
 
         public static object[] DetermineParameters(ActionExecutionContext context, ParameterInfo[] requiredParameters)

@@ -157,12 +157,10 @@ namespace Caliburn.Micro
 
         public static Func<object, DependencyObject, object, UIElement> LocateForModel = (model, displayLocation, context) =>
         {
-            if (model is IViewAware viewAware && viewAware.GetView(context ?? View.DefaultContext) is UIElement cached)
+            // A view the model already has is reused; a window is not, it may have been closed.
+            if (model is IViewAware viewAware && viewAware.GetView(context ?? View.DefaultContext) is UIElement cached && cached is not Window)
             {
-                if (cached is not Window window || !window.IsLoaded)
-                {
-                    return cached;
-                }
+                return cached;
             }
             return LocateForModelType(model.GetType(), displayLocation, context);
         };
