@@ -1,17 +1,11 @@
 // Stand-in for Microsoft.Xaml.Behaviors.Wpf's KeyTrigger (Microsoft.Xaml.Behaviors.Input in the
 // package; here in the namespace the code imports). Fires when the key with its modifiers is pressed
-// while the element (or its window) has focus.
+// while the element or something inside it has the keyboard focus.
 using System.Windows;
 using System.Windows.Input;
 
 namespace Microsoft.Xaml.Behaviors
 {
-    public enum KeyTriggerFiredOn
-    {
-        KeyDown,
-        KeyUp,
-    }
-
     public class KeyTrigger : EventTrigger
     {
         private UIElement _source;
@@ -20,21 +14,17 @@ namespace Microsoft.Xaml.Behaviors
 
         public ModifierKeys Modifiers { get; set; }
 
-        public KeyTriggerFiredOn FiredOn { get; set; }
-
         protected override void OnAttached()
         {
             _source = base.AssociatedObject as UIElement;
             if (_source == null) return;
-            if (FiredOn == KeyTriggerFiredOn.KeyDown) _source.KeyDown += OnKey;
-            else _source.KeyUp += OnKey;
+            _source.KeyDown += OnKey;
         }
 
         protected override void OnDetaching()
         {
             if (_source == null) return;
             _source.KeyDown -= OnKey;
-            _source.KeyUp -= OnKey;
             _source = null;
         }
 

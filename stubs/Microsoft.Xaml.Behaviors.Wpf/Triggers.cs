@@ -12,16 +12,8 @@ using System.Windows.Markup;
 
 namespace Microsoft.Xaml.Behaviors
 {
-    /// <summary>Something that can be attached to one element at a time.</summary>
-    public interface IAttachedObject
-    {
-        DependencyObject AssociatedObject { get; }
-        void Attach(DependencyObject dependencyObject);
-        void Detach();
-    }
-
     /// <summary>An action run by a trigger.</summary>
-    public abstract class TriggerAction : Freezable, IAttachedObject
+    public abstract class TriggerAction : Freezable
     {
         public DependencyObject AssociatedObject { get; private set; }
 
@@ -80,7 +72,7 @@ namespace Microsoft.Xaml.Behaviors
     }
 
     /// <summary>Runs its actions when something happens on the element it is attached to.</summary>
-    public abstract class TriggerBase : Freezable, IAttachedObject
+    public abstract class TriggerBase : Freezable
     {
         public DependencyObject AssociatedObject { get; private set; }
 
