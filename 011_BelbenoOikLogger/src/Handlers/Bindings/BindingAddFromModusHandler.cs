@@ -1,4 +1,3 @@
-using Belbeno.Oik.Logger.Interfaces;
 using Belbeno.Oik.Tm.Dto;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Utils;

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Logger.Interfaces;
 using Belbeno.Oik.Logger.Util;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Dto;
