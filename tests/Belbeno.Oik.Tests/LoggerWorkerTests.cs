@@ -1,0 +1,142 @@
+using Xunit;
+using System.Collections.Concurrent;
+using System.Text;
+using System.Text.Json;
+using Belbeno.Oik.Tm.Dto;
+using Belbeno.Oik.Tm.Helpers;
+using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Tm.Native.Interfaces;
+using Belbeno.Oik.Tm.Native.Utils;
+using Npgsql;
+
+namespace Belbeno.Oik.Tests;
+
+/// <summary>
+/// The logger as its Main starts it, against the TM server stand-in and the local database: a message
+/// published by a user leaves a row in oik_user_actions_log and comes back on LogItem.
+/// </summary>
+[Collection("TmServer")]
+public class LoggerWorkerTests(TmServerFixture server)
+{
+    private readonly BlockingCollection<MqttUserActionLogDto> _logItems = new();
+
+    private void OnCallback(int size, nint buf, nint param)
+    {
+        var span = TmNativeUtil.IntPtrToByteSpan(buf, size);
+        if (span is not [112, 111, ..]) return;
+        var message = Tms.ParseMqttDatagram(span);
+        if ((MqttKnownTopic)message.SubscriptionId == MqttKnownTopic.LogItem)
+            _logItems.Add(JsonSerializer.Deserialize<MqttUserActionLogDto>(message.Payload));
+    }
+
+    private static NpgsqlConnection OpenDb()
+    {
+        var db = new NpgsqlConnection(
+            $"Host=127.0.0.1;Port={Environment.GetEnvironmentVariable("PGPORT") ?? "5432"};Database=oikdb;" +
+            $"Username={Environment.GetEnvironmentVariable("OIK_DB_USER") ?? "oik"};" +
+            $"Password={Environment.GetEnvironmentVariable("OIK_DB_PASSWORD") ?? "oik"}");
+        db.Open();
+        return db;
+    }
+
+    private static Dictionary<string, object> ReadRow(Guid id)
+    {
+        using var db = OpenDb();
+        for (var i = 0; i < 50; i++)
+        {
+            using var cmd = new NpgsqlCommand(
+                "SELECT action, category, state, text, user_name, extra_id, extra_int FROM oik_user_actions_log WHERE id = @id", db);
+            cmd.Parameters.AddWithValue("id", id);
+            using var reader = cmd.ExecuteReader();
+            if (reader.Read())
+                return Enumerable.Range(0, reader.FieldCount).ToDictionary(reader.GetName, reader.GetValue);
+            reader.Close();
+            Thread.Sleep(100);
+        }
+        return null;
+    }
+
+    [Fact]
+    public void PlacardAndLogin_PublishedByAUser_LeaveRowsAndLogItems()
+    {
+        server.Server.Store.SqlUser = Environment.GetEnvironmentVariable("OIK_DB_USER") ?? "oik";
+        server.Server.Store.SqlPassword = Environment.GetEnvironmentVariable("OIK_DB_PASSWORD") ?? "oik";
+
+        // the user's connection first: the logger sets the process's credentials when it starts
+        TmNativeCallback callback = OnCallback;
+        Tms.SetUserCredentials("operator", "op");
+        var user = Tms.Connect(".", "TMS", "Tests", callback);
+        Tms.MqttSubscribe(user, MqttKnownTopic.LogItem);
+
+        Exception failure = null;
+        var logger = new Thread(() =>
+        {
+            try
+            {
+                Belbeno.Oik.Logger.Program.Main([]);
+            }
+            catch (Exception e)
+            {
+                failure = e;
+            }
+        }) { IsBackground = true };
+        logger.Start();
+        var equipmentIds = new List<Guid>();
+        try
+        {
+            // published until the logger has subscribed
+            MqttUserActionLogDto placardItem = null;
+            for (var i = 0; i < 40 && placardItem == null && failure == null; i++)
+            {
+                var equipmentId = Guid.NewGuid();
+                equipmentIds.Add(equipmentId);
+                Tms.MqttPublish(user, MqttKnownTopic.PlacardAdded, JsonSerializer.Serialize(new MqttPlacardAddedDto
+                {
+                    TypeId = 2, TypeName = "Заземлено", EquipmentId = equipmentId, EquipmentName = "В-110 Т1", Index = 4,
+                }));
+                _logItems.TryTake(out placardItem, 500);
+            }
+            Assert.Null(failure);
+            Assert.NotNull(placardItem);
+            Assert.Equal((int)MqttKnownTopic.PlacardAdd, placardItem.Action);
+            Assert.Equal("Установлен \"Заземлено\" на \"В-110 Т1\", номер - \"4\"", placardItem.Text);
+            Assert.Equal("operator", placardItem.Username);
+
+            var placardRow = ReadRow(placardItem.Id);
+            Assert.NotNull(placardRow);
+            Assert.Equal(300, placardRow["action"]);
+            Assert.Equal((int)TmUserActionCategory.Placard, placardRow["category"]);
+            Assert.Equal("Установка", placardRow["state"]);
+            Assert.Equal(placardItem.Text, placardRow["text"]);
+            Assert.Equal("operator", placardRow["user_name"]);
+            Assert.Equal(placardItem.ExtraId, placardRow["extra_id"]);
+            Assert.Contains((Guid)placardRow["extra_id"], equipmentIds);
+            Assert.Equal(2, placardRow["extra_int"]);
+
+            Tms.MqttPublish(user, MqttKnownTopic.AuthenticateSuccess, "dispatcher7");
+            Assert.True(_logItems.TryTake(out var loginItem, 5000));
+            Assert.Equal("Пользователь вошёл в систему", loginItem.Text);
+            var loginRow = ReadRow(loginItem.Id);
+            Assert.NotNull(loginRow);
+            Assert.Equal((int)MqttKnownTopic.AuthenticateSuccess, loginRow["action"]);
+            Assert.Equal((int)TmUserActionCategory.Audit, loginRow["category"]);
+            Assert.Equal("Вход", loginRow["state"]);
+            Assert.Equal("dispatcher7", loginRow["user_name"]);
+
+            // the server's stop request ends the host
+            server.Server.StopTask("Logger");
+            Assert.True(logger.Join(15000));
+            Assert.Null(failure);
+        }
+        finally
+        {
+            server.Server.StopTask("Logger");
+            Tms.Disconnect(user);
+            using var db = OpenDb();
+            using var cmd = new NpgsqlCommand(
+                "DELETE FROM oik_user_actions_log WHERE extra_id = ANY(@ids) OR user_name = 'dispatcher7'", db);
+            cmd.Parameters.AddWithValue("ids", equipmentIds.ToArray());
+            cmd.ExecuteNonQuery();
+        }
+    }
+}
