@@ -113,6 +113,8 @@ public class LoggerWorkerTests(TmServerFixture server)
             Assert.Contains((Guid)placardRow["extra_id"], equipmentIds);
             Assert.Equal(2, placardRow["extra_int"]);
 
+            // a topic the logger follows without a handler leaves nothing
+            Tms.MqttPublish(user, MqttKnownTopic.SharedBlock, "{}");
             Tms.MqttPublish(user, MqttKnownTopic.AuthenticateSuccess, "dispatcher7");
             Assert.True(_logItems.TryTake(out var loginItem, 5000));
             Assert.Equal("Пользователь вошёл в систему", loginItem.Text);
