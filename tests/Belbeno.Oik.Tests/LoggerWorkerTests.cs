@@ -1,5 +1,6 @@
 using Xunit;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Text;
 using System.Text.Json;
 using Belbeno.Oik.Tm.Dto;
@@ -12,7 +13,7 @@ using Npgsql;
 namespace Belbeno.Oik.Tests;
 
 /// <summary>
-/// The logger as its Main starts it, against the TM server stand-in and the local database: a message
+/// The logger as its start line runs it, against the TM server stand-in and the local database: a message
 /// published by a user leaves a row in oik_user_actions_log and comes back on LogItem.
 /// </summary>
 [Collection("TmServer")]
@@ -62,31 +63,34 @@ public class LoggerWorkerTests(TmServerFixture server)
         server.Server.Store.SqlUser = Environment.GetEnvironmentVariable("OIK_DB_USER") ?? "oik";
         server.Server.Store.SqlPassword = Environment.GetEnvironmentVariable("OIK_DB_PASSWORD") ?? "oik";
 
-        // the user's connection first: the logger sets the process's credentials when it starts
+        // a user of the client: publishes actions and follows the log
         TmNativeCallback callback = OnCallback;
         Tms.SetUserCredentials("operator", "op");
         var user = Tms.Connect(".", "TMS", "Tests", callback);
         Tms.MqttSubscribe(user, MqttKnownTopic.LogItem);
 
-        Exception failure = null;
-        var logger = new Thread(() =>
+        // the logger's own program, in a process of its own (its stop event is the process's), with
+        // the TM arguments of its start line; TMSERVER_PORT points it at the stand-in
+        var output = new StringBuilder();
+        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
         {
-            try
-            {
-                Belbeno.Oik.Logger.Program.Main([]);
-            }
-            catch (Exception e)
-            {
-                failure = e;
-            }
-        }) { IsBackground = true };
-        logger.Start();
+            WorkingDirectory = AppContext.BaseDirectory,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        foreach (var arg in new[] { "Belbeno.Oik.Logger.dll", "--host", ".", "--server", "TMS" })
+            start.ArgumentList.Add(arg);
+        using var logger = Process.Start(start)!;
+        logger.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        logger.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        logger.BeginOutputReadLine();
+        logger.BeginErrorReadLine();
         var equipmentIds = new List<Guid>();
         try
         {
             // published until the logger has subscribed
             MqttUserActionLogDto placardItem = null;
-            for (var i = 0; i < 40 && placardItem == null && failure == null; i++)
+            for (var i = 0; i < 60 && placardItem == null && !logger.HasExited; i++)
             {
                 var equipmentId = Guid.NewGuid();
                 equipmentIds.Add(equipmentId);
@@ -96,8 +100,7 @@ public class LoggerWorkerTests(TmServerFixture server)
                 }));
                 _logItems.TryTake(out placardItem, 500);
             }
-            Assert.Null(failure);
-            Assert.NotNull(placardItem);
+            Assert.True(placardItem != null, output.ToString());
             Assert.Equal((int)MqttKnownTopic.PlacardAdd, placardItem.Action);
             Assert.Equal("Установлен \"Заземлено\" на \"В-110 Т1\", номер - \"4\"", placardItem.Text);
             Assert.Equal("operator", placardItem.Username);
@@ -127,12 +130,13 @@ public class LoggerWorkerTests(TmServerFixture server)
 
             // the server's stop request ends the host
             server.Server.StopTask("Logger");
-            Assert.True(logger.Join(15000));
-            Assert.Null(failure);
+            Assert.True(logger.WaitForExit(15000), output.ToString());
+            Assert.Equal(0, logger.ExitCode);
         }
         finally
         {
-            server.Server.StopTask("Logger");
+            if (!logger.HasExited)
+                logger.Kill();
             Tms.Disconnect(user);
             using var db = OpenDb();
             using var cmd = new NpgsqlCommand(
