@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Belbeno.Oik.Tm.Native.Interfaces;
+using Belbeno.Oik.Tm.Utils;
 
 namespace Belbeno.Oik.Tm.Interfaces
 {
@@ -47,7 +49,7 @@ namespace Belbeno.Oik.Tm.Interfaces
         OffTime = dto.off_time,
         Type = dto.type_name ?? string.Empty,
         Name = dto.name ?? string.Empty,
-        TmAddr = dto.tma != 0 ? TmAddr.CreateFromTma((TmType)dto.tm_type, dto.tma) : null,
+        TmAddr = dto.tma != 0 ? TmAddr.CreateFromTma(((TmNativeDefs.TmDataTypes)dto.tm_type).ToTmType(), dto.tma) : null,
         TmClassId = dto.class_id ?? 0,
         CurrentValueString = dto.value_text ?? string.Empty,
         CurrentValueTime = dto.cur_time,

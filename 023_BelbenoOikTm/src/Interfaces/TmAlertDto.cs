@@ -14,12 +14,13 @@ namespace Belbeno.Oik.Tm.Interfaces
     public DateTime? off_time { get; set; }
     public string type_name { get; set; }
     public string name { get; set; }
+    /// <summary>The server data type code (TmNativeDefs.TmDataTypes).</summary>
     public int tm_type { get; set; }
     public int tma { get; set; }
     public int? class_id { get; set; }
     public string value_text { get; set; }
     public DateTime? cur_time { get; set; }
-    public float? cur_value { get; set; }
+    public double? cur_value { get; set; }
     public bool? active { get; set; }
     public bool? unack { get; set; }
   }
