@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Belbeno.Oik.Tm.Native.Interfaces;
-using Belbeno.Oik.Tm.Utils;
 
 namespace Belbeno.Oik.Tm.Interfaces
 {
