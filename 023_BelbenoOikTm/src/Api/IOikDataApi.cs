@@ -157,6 +157,12 @@ namespace Belbeno.Oik.Tm.Interfaces
     Task MqttPublish(MqttKnownTopic topic, string payload);
     Task<byte[]> MqttInvokeRpc(MqttKnownTopic topic, byte[] payload, int timeoutSeconds);
 
+    // the history calls by address and text times, as the benchmark calls them
+    Task<IReadOnlyCollection<ITmAnalogRetro>> GetAnalogRetro(TmAddr addr, string timeStart, string timeEnd, int step) =>
+      GetAnalogRetro(new TmAnalog(new TmAddr(TmType.Analog, addr.Ch, addr.Rtu, addr.Point)), new TmAnalogRetroFilter(timeStart, timeEnd, step));
+    Task<IReadOnlyCollection<ITmAnalogRetro>> GetImpulseArchiveInstant(TmAddr addr, string timeStart, string timeEnd) =>
+      GetImpulseArchiveInstant(new TmAnalog(new TmAddr(TmType.Analog, addr.Ch, addr.Rtu, addr.Point)), new TmAnalogRetroFilter(timeStart, timeEnd));
+
     // the same calls under the older preference type
     Task<DateTime?> GetSystemTime(DataApiPreference preference) => GetSystemTime(preference.ToPreferApi());
     Task<string> GetSystemTimeString(DataApiPreference preference) => GetSystemTimeString(preference.ToPreferApi());

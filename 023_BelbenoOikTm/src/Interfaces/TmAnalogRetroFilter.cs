@@ -16,6 +16,14 @@ namespace Belbeno.Oik.Tm.Interfaces
       Step = step ?? 0;
     }
 
+    /// <summary>Times as text in the Russian short form, e.g. "01.12.2017 10:00".</summary>
+    public TmAnalogRetroFilter(string timeStart, string timeEnd, int? step = null)
+      : this(DateTime.Parse(timeStart, RuCulture), DateTime.Parse(timeEnd, RuCulture), step)
+    {
+    }
+
+    private static readonly System.Globalization.CultureInfo RuCulture = System.Globalization.CultureInfo.GetCultureInfo("ru-RU");
+
     public bool IsConform(DateTime time) => time >= StartTime && time <= EndTime;
   }
 
