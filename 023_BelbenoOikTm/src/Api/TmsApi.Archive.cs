@@ -28,17 +28,14 @@ public partial class TmsApi
     /// The server's events of the filter's time span that match the filter.
     /// </summary>
     public async Task<IReadOnlyCollection<TmEvent>> GetEventsArchive(TmEventFilter filter)
-        => await Task.Run(() =>
-        {
-            var events = Call("events", new JsonObject
-                {
-                    ["start"] = filter.StartTime is { } start ? UnixMs(start) : 0,
-                    ["end"] = UnixMs(filter.EndTime ?? DateTime.Now.AddDays(1)),
-                })["events"]!.AsArray()
-                .Select(e => ToTmEvent(e!.AsObject()))
-                .Where(filter.IsConform);
-            return (IReadOnlyCollection<TmEvent>)(filter.MaxRecords > 0 ? events.Take(filter.MaxRecords) : events).ToList();
-        });
+        => await Task.Run(() => (IReadOnlyCollection<TmEvent>)Call("events", new JsonObject
+            {
+                ["start"] = filter.StartTime is { } start ? UnixMs(start) : 0,
+                ["end"] = UnixMs(filter.EndTime ?? DateTime.Now.AddDays(1)),
+            })["events"]!.AsArray()
+            .Select(e => ToTmEvent(e!.AsObject()))
+            .Where(filter.IsConform)
+            .ToList());
 
     private static TmEvent ToTmEvent(JsonObject e)
     {

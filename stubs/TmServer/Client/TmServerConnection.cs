@@ -55,8 +55,6 @@ internal sealed class TmServerConnection : IDisposable
     public uint ReconnectCount { get; private set; }
     public bool IsConnected { get; private set; }
     public string ErrorText { get; private set; } = string.Empty;
-    public int UserId { get; private set; }
-    public string UserName { get; private set; } = string.Empty;
 
     private TmServerConnection(string host, string server, string application, string user, string password,
         TmNativeCallback callback, IntPtr callbackParameter)
@@ -103,7 +101,7 @@ internal sealed class TmServerConnection : IDisposable
         {
             lock (_sync)
             {
-                if (!IsConnected || _writer == null)
+                if (_writer == null || (!IsConnected && op != "connect"))
                     throw new TmNativeException("Нет связи с сервером");
                 _writer.WriteLine(message.ToJsonString());
                 _writer.Flush();
@@ -148,21 +146,19 @@ internal sealed class TmServerConnection : IDisposable
             {
                 _tcp = tcp;
                 _writer = writer;
-                IsConnected = true;
             }
 
             new Thread(() => ReadLoop(tcp, reader)) { IsBackground = true, Name = $"tmc-read-{Cid}" }.Start();
-            var result = Request("connect", new JsonObject
+            Request("connect", new JsonObject
             {
                 ["server"] = Server,
                 ["app"] = Application,
                 ["user"] = User,
                 ["password"] = Password,
             });
-            UserId = result["userId"]?.GetValue<int>() ?? 0;
-            UserName = result["userName"]?.GetValue<string>() ?? string.Empty;
             ErrorText = string.Empty;
             ReconnectCount++;
+            IsConnected = true;
         }
         catch (Exception e)
         {
@@ -184,7 +180,7 @@ internal sealed class TmServerConnection : IDisposable
         while (!_cts.IsCancellationRequested)
         {
             if (_cts.Token.WaitHandle.WaitOne(1000)) break;
-            if (!IsConnected) TryConnect();
+            if (!IsConnected && !_refused) TryConnect();
         }
     }
 
