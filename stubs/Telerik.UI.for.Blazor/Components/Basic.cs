@@ -1,0 +1,221 @@
+// Stand-in for Telerik UI for Blazor: root component, buttons, icons, loaders and notifications as plain HTML.
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Telerik.FontIcons;
+using Telerik.SvgIcons;
+
+namespace Telerik.Blazor.Components;
+
+public class TelerikRootComponent : TelerikComponentBase
+{
+    [Parameter] public RenderFragment ChildContent { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "div");
+        b.AddAttribute(1, "class", Css("k-root"));
+        b.AddContent(2, ChildContent);
+        b.CloseElement();
+    }
+}
+
+internal static class IconRenderer
+{
+    /// <summary>Draws an icon given as ISvgIcon, FontIcon or CSS class string.</summary>
+    public static void Render(RenderTreeBuilder b, object icon, string size = null, string extraClass = null)
+    {
+        b.OpenRegion(0);
+        switch (icon)
+        {
+            case ISvgIcon svg:
+                b.OpenElement(0, "span");
+                b.AddAttribute(1, "class", ("k-icon k-svg-icon k-svg-i-" + svg.Name + " " + extraClass).Trim());
+                b.OpenElement(2, "svg");
+                b.AddAttribute(3, "viewBox", svg.ViewBox ?? "0 0 24 24");
+                b.AddAttribute(4, "width", size == "lg" ? "1.5em" : "1em");
+                b.AddAttribute(5, "height", size == "lg" ? "1.5em" : "1em");
+                b.AddAttribute(6, "fill", "currentColor");
+                b.AddMarkupContent(7, svg.Content);
+                b.CloseElement();
+                b.CloseElement();
+                break;
+            case FontIcon font:
+                b.OpenElement(10, "span");
+                b.AddAttribute(11, "class", ("k-icon k-font-icon k-i-" + font.ToCssName() + (size != null ? " k-icon-" + size : "") + " " + extraClass).Trim());
+                b.AddAttribute(12, "aria-hidden", "true");
+                b.AddContent(13, font.ToGlyph());
+                b.CloseElement();
+                break;
+            case string css when css.Length > 0:
+                b.OpenElement(20, "span");
+                b.AddAttribute(21, "class", ("k-icon " + css + " " + extraClass).Trim());
+                b.CloseElement();
+                break;
+        }
+        b.CloseRegion();
+    }
+}
+
+public class TelerikFontIcon : TelerikComponentBase
+{
+    [Parameter] public FontIcon? Icon { get; set; }
+    [Parameter] public string Size { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        if (Icon.HasValue) IconRenderer.Render(b, Icon.Value, Size, Css(null));
+    }
+}
+
+public class TelerikSvgIcon : TelerikComponentBase
+{
+    [Parameter] public ISvgIcon Icon { get; set; }
+    [Parameter] public string Size { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b) => IconRenderer.Render(b, Icon, Size, Css(null));
+}
+
+public class TelerikButton : TelerikComponentBase
+{
+    [Parameter] public RenderFragment ChildContent { get; set; }
+    [Parameter] public object Icon { get; set; }
+    [Parameter] public bool Enabled { get; set; } = true;
+    [Parameter] public string ThemeColor { get; set; }
+    [Parameter] public ButtonType ButtonType { get; set; } = ButtonType.Submit;
+    [Parameter] public string Title { get; set; }
+    [Parameter] public string FillMode { get; set; }
+    [Parameter] public string Size { get; set; }
+    [Parameter] public EventCallback<MouseEventArgs> OnClick { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "button");
+        b.AddMultipleAttributes(1, OtherAttributes);
+        b.AddAttribute(2, "type", ButtonType.ToString().ToLowerInvariant());
+        b.AddAttribute(3, "class", Css("k-button" + (ThemeColor != null ? " k-button-solid-" + ThemeColor : "")));
+        b.AddAttribute(4, "style", Style());
+        b.AddAttribute(5, "id", Id);
+        b.AddAttribute(6, "title", Title);
+        b.AddAttribute(7, "disabled", !Enabled);
+        b.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => Enabled ? OnClick.InvokeAsync(e) : Task.CompletedTask));
+        IconRenderer.Render(b, Icon);
+        b.AddContent(9, ChildContent);
+        b.CloseElement();
+    }
+}
+
+public class TelerikButtonGroup : TelerikComponentBase
+{
+    [Parameter] public RenderFragment ChildContent { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "div");
+        b.AddMultipleAttributes(1, OtherAttributes);
+        b.AddAttribute(2, "class", Css("k-button-group"));
+        b.AddAttribute(3, "role", "group");
+        b.AddContent(4, ChildContent);
+        b.CloseElement();
+    }
+}
+
+public class TelerikLoader : TelerikComponentBase
+{
+    [Parameter] public bool Visible { get; set; } = true;
+    [Parameter] public string Size { get; set; }
+    [Parameter] public string ThemeColor { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        if (!Visible) return;
+        b.OpenElement(0, "span");
+        b.AddMultipleAttributes(1, OtherAttributes);
+        b.AddAttribute(2, "class", Css("k-loader"));
+        b.AddAttribute(3, "role", "progressbar");
+        b.AddContent(4, "\u2026");
+        b.CloseElement();
+    }
+}
+
+public class TelerikLoaderContainer : TelerikComponentBase
+{
+    [Parameter] public bool Visible { get; set; } = true;
+    [Parameter] public string Text { get; set; }
+    [Parameter] public RenderFragment Template { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        if (!Visible) return;
+        b.OpenElement(0, "div");
+        b.AddMultipleAttributes(1, OtherAttributes);
+        b.AddAttribute(2, "class", Css("k-loader-container"));
+        b.AddAttribute(3, "style", Style("position:absolute;inset:0;display:flex;align-items:center;justify-content:center;z-index:100"));
+        if (Template != null) b.AddContent(4, Template);
+        else
+        {
+            b.OpenElement(5, "span");
+            b.AddAttribute(6, "class", "k-loader-container-label");
+            b.AddContent(7, Text ?? Msg("Loader_Loading", "Loading\u2026"));
+            b.CloseElement();
+        }
+        b.CloseElement();
+    }
+}
+
+public class NotificationModel
+{
+    public string Text { get; set; }
+    public string ThemeColor { get; set; }
+    public bool ShowIcon { get; set; } = true;
+    public bool Closable { get; set; } = true;
+    public int CloseAfter { get; set; } = 5000;
+}
+
+public class TelerikNotification : TelerikComponentBase
+{
+    private readonly List<NotificationModel> _shown = new();
+
+    [Parameter] public AnimationType AnimationType { get; set; }
+    [Parameter] public int AnimationDuration { get; set; }
+
+    /// <summary>Shows a message; it closes after its CloseAfter milliseconds (0 keeps it) or when clicked.</summary>
+    public void Show(NotificationModel model)
+    {
+        _shown.Add(model);
+        InvokeAsync(StateHasChanged);
+        if (model.CloseAfter > 0)
+            _ = Task.Delay(model.CloseAfter).ContinueWith(_ => Hide(model));
+    }
+
+    public void Show(string text, string themeColor = null) => Show(new NotificationModel { Text = text, ThemeColor = themeColor });
+
+    public void Hide(NotificationModel model)
+    {
+        if (_shown.Remove(model)) InvokeAsync(StateHasChanged);
+    }
+
+    public void HideAll()
+    {
+        _shown.Clear();
+        InvokeAsync(StateHasChanged);
+    }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "div");
+        b.AddAttribute(1, "class", Css("k-notification-group"));
+        b.AddAttribute(2, "style", "position:fixed;right:1rem;bottom:1rem;z-index:1000;display:flex;flex-direction:column;gap:.5rem");
+        foreach (var m in _shown.ToList())
+        {
+            b.OpenElement(3, "div");
+            b.SetKey(m);
+            b.AddAttribute(4, "class", "k-notification" + (m.ThemeColor != null ? " k-notification-" + m.ThemeColor : ""));
+            b.AddAttribute(5, "role", "alert");
+            b.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Hide(m)));
+            b.AddContent(7, m.Text);
+            b.CloseElement();
+        }
+        b.CloseElement();
+    }
+}

@@ -1,0 +1,360 @@
+// Stand-in for Telerik UI for Blazor: TelerikTreeList<TItem> and its columns, toolbar search box and command
+// buttons. The tree list draws its hierarchy (children through ItemsField, or flat data through IdField and
+// ParentIdField) as table rows, expands and collapses them, searches, selects, and fires OnRowClick,
+// OnRowDoubleClick and OnStateInit; its state (expanded items, search filter) is read and set through
+// GetState/SetStateAsync.
+using System.Collections;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
+using Telerik.DataSource;
+
+namespace Telerik.Blazor.Components;
+
+public class TreeListRowClickEventArgs : EventArgs
+{
+    public object Item { get; set; }
+    public EventArgs EventArgs { get; set; }
+    public string Field { get; set; }
+    public bool ShouldRender { get; set; }
+}
+
+public class TreeListCommandEventArgs : EventArgs
+{
+    public object Item { get; set; }
+}
+
+public class TreeListState<TItem>
+{
+    public ICollection<TItem> ExpandedItems { get; set; } = new List<TItem>();
+    public ICollection<TItem> SelectedItems { get; set; } = new List<TItem>();
+    public IFilterDescriptor SearchFilter { get; set; }
+    public ICollection<IFilterDescriptor> FilterDescriptors { get; set; } = new List<IFilterDescriptor>();
+    public ICollection<SortDescriptor> SortDescriptors { get; set; } = new List<SortDescriptor>();
+    public int? Page { get; set; }
+}
+
+public class TreeListStateEventArgs<TItem> : EventArgs
+{
+    public TreeListState<TItem> TreeListState { get; set; }
+}
+
+public interface ITreeListHost
+{
+    void Search(string text);
+    string SearchText { get; }
+}
+
+public class TreeListColumn : TelerikComponentBase, IDisposable
+{
+    [CascadingParameter] private IColumnHost Host { get; set; }
+
+    [Parameter] public string Field { get; set; }
+    [Parameter] public string Title { get; set; }
+    [Parameter] public bool Expandable { get; set; }
+    [Parameter] public bool Editable { get; set; } = true;
+    [Parameter] public bool? Visible { get; set; }
+    [Parameter] public RenderFragment<object> Template { get; set; }
+
+    internal bool IsVisible => Visible ?? true;
+
+    protected override void OnInitialized() => Host?.AddColumn(this);
+    public void Dispose() => Host?.RemoveColumn(this);
+    protected override void BuildRenderTree(RenderTreeBuilder builder) { }
+}
+
+public class TreeListSearchBox : TelerikComponentBase
+{
+    [CascadingParameter] private ITreeListHost Host { get; set; }
+    [Parameter] public string Placeholder { get; set; }
+    [Parameter] public int DebounceDelay { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "input");
+        b.AddAttribute(1, "type", "search");
+        b.AddAttribute(2, "class", Css("k-searchbox k-input"));
+        b.AddAttribute(3, "style", Style());
+        b.AddAttribute(4, "placeholder", Placeholder);
+        b.AddAttribute(5, "value", Host?.SearchText);
+        b.AddAttribute(6, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Host?.Search(e.Value as string)));
+        b.CloseElement();
+    }
+}
+
+public class TreeListCommandButton : TelerikComponentBase
+{
+    [Parameter] public object Icon { get; set; }
+    [Parameter] public RenderFragment ChildContent { get; set; }
+    [Parameter] public bool Enabled { get; set; } = true;
+    [Parameter] public EventCallback<TreeListCommandEventArgs> OnClick { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "button");
+        b.AddAttribute(1, "type", "button");
+        b.AddAttribute(2, "class", Css("k-button"));
+        b.AddAttribute(3, "disabled", !Enabled);
+        b.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClick.InvokeAsync(new TreeListCommandEventArgs())));
+        IconRenderer.Render(b, Icon);
+        b.AddContent(5, ChildContent);
+        b.CloseElement();
+    }
+}
+
+public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeListHost
+{
+    private readonly List<TreeListColumn> _columns = new();
+    private List<TItem> _expanded = new();
+    private List<TItem> _selected = new();
+    private IFilterDescriptor _searchFilter;
+    private string _searchText;
+    private int _page = 1;
+
+    [Parameter] public IEnumerable<TItem> Data { get; set; }
+    [Parameter] public RenderFragment TreeListColumns { get; set; }
+    [Parameter] public RenderFragment TreeListToolBarTemplate { get; set; }
+    [Parameter] public string ItemsField { get; set; } = "Items";
+    [Parameter] public string HasChildrenField { get; set; } = "HasChildren";
+    [Parameter] public string IdField { get; set; } = "Id";
+    [Parameter] public string ParentIdField { get; set; }
+    [Parameter] public bool Pageable { get; set; }
+    [Parameter] public int PageSize { get; set; } = 10;
+    [Parameter] public TreeListSelectionMode SelectionMode { get; set; }
+    [Parameter] public IEnumerable<TItem> SelectedItems { get; set; }
+    [Parameter] public EventCallback<IEnumerable<TItem>> SelectedItemsChanged { get; set; }
+    [Parameter] public EventCallback<TreeListRowClickEventArgs> OnRowClick { get; set; }
+    [Parameter] public EventCallback<TreeListRowClickEventArgs> OnRowDoubleClick { get; set; }
+    [Parameter] public EventCallback<TreeListStateEventArgs<TItem>> OnStateInit { get; set; }
+
+    public void AddColumn(object column) { if (column is TreeListColumn c && !_columns.Contains(c)) _columns.Add(c); }
+    public void RemoveColumn(object column) { if (column is TreeListColumn c) _columns.Remove(c); }
+
+    public string SearchText => _searchText;
+
+    /// <summary>Searches every column field (text contains, any case), as the toolbar search box does.</summary>
+    public void Search(string text)
+    {
+        _searchText = text;
+        if (string.IsNullOrEmpty(text)) _searchFilter = null;
+        else
+        {
+            var c = new CompositeFilterDescriptor { LogicalOperator = FilterCompositionLogicalOperator.Or };
+            foreach (var f in _columns.Where(x => x.Field != null).Select(x => x.Field).Distinct())
+                c.FilterDescriptors.Add(new FilterDescriptor(f, FilterOperator.Contains, text) { MemberType = typeof(string) });
+            _searchFilter = c;
+        }
+        _page = 1;
+        StateHasChanged();
+    }
+
+    protected override async Task OnInitializedAsync()
+    {
+        if (OnStateInit.HasDelegate)
+        {
+            var args = new TreeListStateEventArgs<TItem> { TreeListState = GetState() };
+            await OnStateInit.InvokeAsync(args);
+            Apply(args.TreeListState);
+        }
+    }
+
+    protected override void OnParametersSet()
+    {
+        if (SelectedItems != null) _selected = SelectedItems.ToList();
+    }
+
+    public TreeListState<TItem> GetState() => new()
+    {
+        ExpandedItems = _expanded.ToList(),
+        SelectedItems = _selected.ToList(),
+        SearchFilter = _searchFilter,
+        Page = _page
+    };
+
+    public Task SetStateAsync(TreeListState<TItem> state)
+    {
+        Apply(state ?? new TreeListState<TItem>());
+        StateHasChanged();
+        return Task.CompletedTask;
+    }
+
+    private void Apply(TreeListState<TItem> state)
+    {
+        _expanded = state.ExpandedItems?.ToList() ?? new List<TItem>();
+        if (state.SelectedItems != null && state.SelectedItems.Count > 0) _selected = state.SelectedItems.ToList();
+        _searchFilter = state.SearchFilter;
+        if (_searchFilter == null) _searchText = null;
+        _page = state.Page ?? 1;
+    }
+
+    public void Rebind() => InvokeAsync(StateHasChanged);
+
+    private bool Flat => ParentIdField != null;
+
+    private IEnumerable<TItem> Roots()
+    {
+        var data = Data ?? Enumerable.Empty<TItem>();
+        if (!Flat) return data;
+        var ids = new HashSet<object>(data.Select(i => MemberAccess.Get(i, IdField)).Where(i => i != null));
+        return data.Where(i => MemberAccess.Get(i, ParentIdField) is not { } p || !ids.Contains(p));
+    }
+
+    private IEnumerable<TItem> Children(TItem item)
+    {
+        if (Flat)
+        {
+            var id = MemberAccess.Get(item, IdField);
+            return id == null ? [] : (Data ?? []).Where(i => Equals(MemberAccess.Get(i, ParentIdField), id));
+        }
+        return MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.OfType<TItem>() : [];
+    }
+
+    private bool Matches(TItem item, int depth = 0) =>
+        _searchFilter == null || _searchFilter.Matches(item) || (depth < 64 && Children(item).Any(ch => Matches(ch, depth + 1)));
+
+    private void Collect(IEnumerable<TItem> items, int level, List<(TItem Item, int Level, bool HasChildren, bool Expanded)> rows)
+    {
+        foreach (var item in items)
+        {
+            if (!Matches(item)) continue;
+            var children = Children(item).ToList();
+            var expanded = _expanded.Contains(item) || (_searchFilter != null && children.Any(ch => Matches(ch)));
+            rows.Add((item, level, children.Count > 0, expanded));
+            if (expanded && level < 64) Collect(children, level + 1, rows);
+        }
+    }
+
+    private async Task Toggle(TItem item)
+    {
+        if (!_expanded.Remove(item)) _expanded.Add(item);
+        await Task.CompletedTask;
+    }
+
+    private async Task RowClicked(TItem item, MouseEventArgs e)
+    {
+        if (SelectionMode != TreeListSelectionMode.None)
+        {
+            if (SelectionMode == TreeListSelectionMode.Multiple && (e.CtrlKey || e.MetaKey))
+            {
+                if (!_selected.Remove(item)) _selected.Add(item);
+            }
+            else _selected = new List<TItem> { item };
+            await SelectedItemsChanged.InvokeAsync(_selected.ToList());
+        }
+        await OnRowClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item, EventArgs = e });
+    }
+
+    protected override void BuildRenderTree(RenderTreeBuilder b)
+    {
+        b.OpenElement(0, "div");
+        b.AddMultipleAttributes(1, OtherAttributes);
+        b.AddAttribute(2, "class", Css("k-treelist k-grid"));
+        b.AddAttribute(3, "style", Style("overflow:auto"));
+        b.AddAttribute(4, "id", Id);
+        b.OpenComponent<CascadingValue<IColumnHost>>(5);
+        b.AddComponentParameter(6, "Value", this);
+        b.AddComponentParameter(7, "IsFixed", true);
+        b.AddComponentParameter(8, "ChildContent", TreeListColumns);
+        b.CloseComponent();
+        if (TreeListToolBarTemplate != null)
+        {
+            b.OpenElement(9, "div");
+            b.AddAttribute(10, "class", "k-toolbar k-grid-toolbar");
+            b.OpenComponent<CascadingValue<ITreeListHost>>(11);
+            b.AddComponentParameter(12, "Value", this);
+            b.AddComponentParameter(13, "IsFixed", true);
+            b.AddComponentParameter(14, "ChildContent", TreeListToolBarTemplate);
+            b.CloseComponent();
+            b.CloseElement();
+        }
+        b.OpenComponent<DeferredContent>(15);
+        b.AddComponentParameter(16, "ChildContent", (RenderFragment)RenderTable);
+        b.CloseComponent();
+        b.CloseElement();
+    }
+
+    private void RenderTable(RenderTreeBuilder b)
+    {
+        var cols = _columns.Where(c => c.IsVisible).ToList();
+        var rows = new List<(TItem Item, int Level, bool HasChildren, bool Expanded)>();
+        Collect(Roots(), 0, rows);
+        var total = rows.Count;
+        if (Pageable && PageSize > 0) rows = rows.Skip((_page - 1) * PageSize).Take(PageSize).ToList();
+
+        b.OpenElement(0, "table");
+        b.AddAttribute(1, "class", "k-grid-table");
+        b.AddAttribute(2, "style", "width:100%;border-collapse:collapse");
+        b.OpenElement(3, "thead");
+        b.OpenElement(4, "tr");
+        foreach (var c in cols)
+        {
+            b.OpenElement(5, "th");
+            b.SetKey(c);
+            b.AddAttribute(6, "class", "k-header");
+            b.AddAttribute(7, "style", (c.Width != null ? "width:" + c.Width + ";" : "") + "text-align:left");
+            b.AddContent(8, c.Title ?? c.Field);
+            b.CloseElement();
+        }
+        b.CloseElement();
+        b.CloseElement();
+        b.OpenElement(10, "tbody");
+        foreach (var row in rows)
+        {
+            var item = row.Item;
+            b.OpenElement(11, "tr");
+            b.SetKey(item);
+            b.AddAttribute(12, "class", "k-master-row" + (_selected.Contains(item) ? " k-selected" : ""));
+            b.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RowClicked(item, e)));
+            b.AddAttribute(14, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this,
+                e => OnRowDoubleClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item, EventArgs = e })));
+            foreach (var c in cols)
+            {
+                b.OpenElement(15, "td");
+                if (c.Class != null) b.AddAttribute(16, "class", c.Class);
+                if (c.Expandable)
+                {
+                    b.OpenElement(17, "span");
+                    b.AddAttribute(18, "style", $"display:inline-block;width:{row.Level * 1.25}rem");
+                    b.CloseElement();
+                    b.OpenElement(19, "span");
+                    b.AddAttribute(20, "class", "k-treelist-toggle k-icon");
+                    b.AddAttribute(21, "style", "display:inline-block;width:1.25rem;cursor:pointer");
+                    if (row.HasChildren)
+                    {
+                        b.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Toggle(item)));
+                        b.AddEventStopPropagationAttribute(23, "onclick", true);
+                        b.AddContent(24, row.Expanded ? "\u25BE" : "\u25B8");
+                    }
+                    b.CloseElement();
+                }
+                if (c.Template != null) b.AddContent(25, c.Template(item));
+                else b.AddContent(26, FilterUtil.Format(MemberAccess.Get(item, c.Field)));
+                b.CloseElement();
+            }
+            b.CloseElement();
+        }
+        b.CloseElement();
+        b.CloseElement();
+
+        if (Pageable && PageSize > 0)
+        {
+            var pages = Math.Max(1, (total + PageSize - 1) / PageSize);
+            b.OpenElement(30, "div");
+            b.AddAttribute(31, "class", "k-pager");
+            b.OpenElement(32, "button");
+            b.AddAttribute(33, "class", "k-button k-pager-nav");
+            b.AddAttribute(34, "disabled", _page <= 1);
+            b.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _page = Math.Max(1, _page - 1)));
+            b.AddContent(36, "\u2039");
+            b.CloseElement();
+            b.AddContent(37, $" {_page} / {pages} ");
+            b.OpenElement(38, "button");
+            b.AddAttribute(39, "class", "k-button k-pager-nav");
+            b.AddAttribute(40, "disabled", _page >= pages);
+            b.AddAttribute(41, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _page = Math.Min(pages, _page + 1)));
+            b.AddContent(42, "\u203A");
+            b.CloseElement();
+            b.CloseElement();
+        }
+    }
+}
