@@ -190,6 +190,9 @@ public class TelerikDateTimePicker<TValue> : TelerikInputBase<TValue>
     [Parameter] public EventCallback<DateTimePickerOpenEventArgs> OnOpen { get; set; }
     [Parameter] public EventCallback<DateTimePickerCloseEventArgs> OnClose { get; set; }
 
+    /// <summary>Opens the picker: focuses its input (which fires OnOpen).</summary>
+    public void Open() => _ = Element.FocusAsync();
+
     private static string Iso(object v) => v switch
     {
         DateTime d => d.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture),
