@@ -64,7 +64,8 @@ public class ApexChart<TItem> : ComponentBase, IDisposable where TItem : class
         const double pad = 40;
         var fore = Options?.Chart?.ForeColor ?? "currentColor";
         var border = Options?.Grid?.BorderColor ?? Options?.Xaxis?.AxisBorder?.Color ?? "#ccc";
-        var all = Series.Select(s => (s, pts: s.GetPoints().Select(p => (x: ToX(p.X), y: p.Y.HasValue ? (double?)(double)p.Y.Value : null)).ToList())).ToList();
+        var all = Series.Select(s => (s, pts: s.GetPoints().Select(p => (x: ToX(p.X), y: p.Y.HasValue ? (double?)(double)p.Y.Value : null))
+            .OrderBy(p => p.x ?? double.MinValue).ToList())).ToList();
         var xs = all.SelectMany(a => a.pts).Where(p => p.x.HasValue).Select(p => p.x.Value).ToList();
         var ys = all.SelectMany(a => a.pts).Where(p => p.x.HasValue && p.y.HasValue).Select(p => p.y.Value).ToList();
 
