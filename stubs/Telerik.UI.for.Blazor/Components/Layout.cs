@@ -115,16 +115,16 @@ public class TelerikSplitter : TelerikComponentBase
         b.OpenElement(0, "div");
         b.AddMultipleAttributes(1, OtherAttributes);
         b.AddAttribute(2, "class", Css("k-splitter k-splitter-" + (vertical ? "vertical" : "horizontal")));
-        b.AddAttribute(3, "style", Style("display:flex;flex-direction:" + (vertical ? "column" : "row") + (Height == null ? ";height:100%" : "")));
+        b.AddAttribute(3, "style", Style("position:relative;display:flex;flex-direction:" + (vertical ? "column" : "row") + (Height == null ? ";height:100%" : "")));
         b.OpenComponent<CascadingValue<TelerikSplitter>>(4);
         b.AddComponentParameter(5, "Value", this);
         b.AddComponentParameter(6, "IsFixed", true);
         b.AddComponentParameter(7, "ChildContent", SplitterPanes);
         b.CloseComponent();
-        b.CloseElement();
         b.OpenComponent<DeferredContent>(8);
         b.AddComponentParameter(9, "ChildContent", (RenderFragment)RenderHandles);
         b.CloseComponent();
+        b.CloseElement();
     }
 
     private void RenderHandles(RenderTreeBuilder b)
@@ -134,19 +134,20 @@ public class TelerikSplitter : TelerikComponentBase
         if (resizable.Count == 0) return;
         b.OpenElement(0, "div");
         b.AddAttribute(1, "class", "k-splitbar-controls");
+        b.AddAttribute(2, "style", "position:absolute;top:0;left:50%;z-index:5;opacity:.6");
         foreach (var (p, i) in resizable)
         {
-            b.OpenElement(2, "button");
-            b.AddAttribute(3, "type", "button");
-            b.AddAttribute(4, "class", "k-button k-splitbar-button");
-            b.AddAttribute(5, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Resize(i, -5)));
-            b.AddContent(6, Orientation == SplitterOrientation.Vertical ? "\u25B4" : "\u25C2");
+            b.OpenElement(3, "button");
+            b.AddAttribute(4, "type", "button");
+            b.AddAttribute(5, "class", "k-button k-splitbar-button");
+            b.AddAttribute(6, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Resize(i, -5)));
+            b.AddContent(7, Orientation == SplitterOrientation.Vertical ? "\u25B4" : "\u25C2");
             b.CloseElement();
-            b.OpenElement(7, "button");
-            b.AddAttribute(8, "type", "button");
-            b.AddAttribute(9, "class", "k-button k-splitbar-button");
-            b.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Resize(i, 5)));
-            b.AddContent(11, Orientation == SplitterOrientation.Vertical ? "\u25BE" : "\u25B8");
+            b.OpenElement(8, "button");
+            b.AddAttribute(9, "type", "button");
+            b.AddAttribute(10, "class", "k-button k-splitbar-button");
+            b.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Resize(i, 5)));
+            b.AddContent(12, Orientation == SplitterOrientation.Vertical ? "\u25BE" : "\u25B8");
             b.CloseElement();
         }
         b.CloseElement();
