@@ -146,16 +146,6 @@ public class ApexChart<TItem> : ComponentBase, IDisposable where TItem : class
                 builder.CloseRegion();
             }
         }
-        else if (Options?.NoData != null)
-        {
-            builder.OpenElement(60, "text");
-            builder.AddAttribute(61, "x", (w / 2).ToString(CultureInfo.InvariantCulture));
-            builder.AddAttribute(62, "y", (h / 2).ToString(CultureInfo.InvariantCulture));
-            builder.AddAttribute(63, "text-anchor", "middle");
-            builder.AddAttribute(64, "fill", "currentColor");
-            builder.AddContent(65, Options.NoData.Text);
-            builder.CloseElement();
-        }
         builder.CloseElement();
     }
 }

@@ -38,7 +38,7 @@ public class Chart
 public class Toolbar { public bool? Show { get; set; } }
 public class Animations { public bool? Enabled { get; set; } }
 public class Legend { public bool? Show { get; set; } }
-public class Title { public Align? Align { get; set; } public TitleStyle Style { get; set; } public string Text { get; set; } }
+public class Title { public Align? Align { get; set; } public TitleStyle Style { get; set; } }
 public class TitleStyle { public int? FontWeight { get; set; } }
 
 public class XAxis
@@ -66,7 +66,7 @@ public class Grid { public string BorderColor { get; set; } public GridYAxis Yax
 public class GridYAxis { public Lines Lines { get; set; } }
 public class Lines { public bool? Show { get; set; } }
 public class Markers { }
-public class NoData { public string Text { get; set; } }
+public class NoData { }
 
 public class Tooltip
 {

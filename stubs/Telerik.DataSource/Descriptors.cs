@@ -41,7 +41,6 @@ public class FilterDescriptor : IFilterDescriptor
     public Type MemberType { get; set; }
     public FilterOperator Operator { get; set; }
     public object Value { get; set; }
-    public bool IsCaseSensitive { get; set; }
 
     /// <summary>Tells whether this descriptor filters anything: a comparison with no value does not.</summary>
     public bool IsActive => Value != null || Operator is FilterOperator.IsNull or FilterOperator.IsNotNull
@@ -59,7 +58,7 @@ public class FilterDescriptor : IFilterDescriptor
             case FilterOperator.IsNullOrEmpty: return string.IsNullOrEmpty(v?.ToString());
             case FilterOperator.IsNotNullOrEmpty: return !string.IsNullOrEmpty(v?.ToString());
         }
-        var cmp = IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+        const StringComparison cmp = StringComparison.OrdinalIgnoreCase;
         switch (Operator)
         {
             case FilterOperator.StartsWith: return Str(v).StartsWith(Str(Value), cmp);
@@ -87,7 +86,7 @@ public class FilterDescriptor : IFilterDescriptor
     {
         if (a == null || b == null) return a == null && b == null ? 0 : a == null ? -1 : 1;
         if (a is string || b is string)
-            return string.Compare(Str(a), Str(b), IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+            return string.Compare(Str(a), Str(b), StringComparison.OrdinalIgnoreCase);
         try
         {
             var target = b.GetType();
@@ -134,7 +133,6 @@ public class DataSourceRequest
 {
     public int Page { get; set; } = 1;
     public int PageSize { get; set; }
-    public int Skip { get; set; }
     public IList<IFilterDescriptor> Filters { get; set; } = new List<IFilterDescriptor>();
     public IList<SortDescriptor> Sorts { get; set; } = new List<SortDescriptor>();
     public IList<GroupDescriptor> Groups { get; set; } = new List<GroupDescriptor>();

@@ -2,7 +2,6 @@
 // report (register a client, create a report instance with the parameters, render an HTML5Interactive document,
 // read its info and pages) and shows its pages one at a time with page navigation and the given scale.
 using System.Globalization;
-using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.AspNetCore.Components;
@@ -33,16 +32,9 @@ public class ReportViewer : ComponentBase
     [Parameter] public ViewMode ViewMode { get; set; }
     [Parameter] public PageMode PageMode { get; set; }
     [Parameter] public double Scale { get; set; } = 1;
-    [Parameter] public string AuthenticationToken { get; set; }
     [Parameter] public ClientEventsOptions ClientEvents { get; set; }
 
-    private HttpClient Client()
-    {
-        var http = new HttpClient { BaseAddress = new Uri(Navigation.BaseUri) };
-        if (!string.IsNullOrEmpty(AuthenticationToken))
-            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", AuthenticationToken);
-        return http;
-    }
+    private HttpClient Client() => new() { BaseAddress = new Uri(Navigation.BaseUri) };
 
     private static async Task<string> Read(HttpResponseMessage r, string property)
     {

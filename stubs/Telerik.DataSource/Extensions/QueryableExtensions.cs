@@ -23,8 +23,7 @@ public static class QueryableExtensions
         q = ordered ?? q;
         if (request.PageSize > 0)
         {
-            var skip = request.Skip > 0 ? request.Skip : Math.Max(0, request.Page - 1) * request.PageSize;
-            q = q.Skip(skip).Take(request.PageSize);
+            q = q.Skip(Math.Max(0, request.Page - 1) * request.PageSize).Take(request.PageSize);
         }
         return new DataSourceResult { Data = q.ToList(), Total = items.Count };
     }

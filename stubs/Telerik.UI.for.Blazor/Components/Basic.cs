@@ -83,9 +83,6 @@ public class TelerikButton : TelerikComponentBase
     [Parameter] public bool Enabled { get; set; } = true;
     [Parameter] public string ThemeColor { get; set; }
     [Parameter] public ButtonType ButtonType { get; set; } = ButtonType.Submit;
-    [Parameter] public string Title { get; set; }
-    [Parameter] public string FillMode { get; set; }
-    [Parameter] public string Size { get; set; }
     [Parameter] public EventCallback<MouseEventArgs> OnClick { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
@@ -96,7 +93,6 @@ public class TelerikButton : TelerikComponentBase
         b.AddAttribute(3, "class", Css("k-button" + (ThemeColor != null ? " k-button-solid-" + ThemeColor : "")));
         b.AddAttribute(4, "style", Style());
         b.AddAttribute(5, "id", Id);
-        b.AddAttribute(6, "title", Title);
         b.AddAttribute(7, "disabled", !Enabled);
         b.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => Enabled ? OnClick.InvokeAsync(e) : Task.CompletedTask));
         IconRenderer.Render(b, Icon);
@@ -122,13 +118,8 @@ public class TelerikButtonGroup : TelerikComponentBase
 
 public class TelerikLoader : TelerikComponentBase
 {
-    [Parameter] public bool Visible { get; set; } = true;
-    [Parameter] public string Size { get; set; }
-    [Parameter] public string ThemeColor { get; set; }
-
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
-        if (!Visible) return;
         b.OpenElement(0, "span");
         b.AddMultipleAttributes(1, OtherAttributes);
         b.AddAttribute(2, "class", Css("k-loader"));
@@ -142,7 +133,6 @@ public class TelerikLoaderContainer : TelerikComponentBase
 {
     [Parameter] public bool Visible { get; set; } = true;
     [Parameter] public string Text { get; set; }
-    [Parameter] public RenderFragment Template { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
@@ -151,14 +141,10 @@ public class TelerikLoaderContainer : TelerikComponentBase
         b.AddMultipleAttributes(1, OtherAttributes);
         b.AddAttribute(2, "class", Css("k-loader-container"));
         b.AddAttribute(3, "style", Style("position:absolute;inset:0;display:flex;align-items:center;justify-content:center;z-index:100"));
-        if (Template != null) b.AddContent(4, Template);
-        else
-        {
-            b.OpenElement(5, "span");
-            b.AddAttribute(6, "class", "k-loader-container-label");
-            b.AddContent(7, Text ?? Msg("Loader_Loading", "Loading\u2026"));
-            b.CloseElement();
-        }
+        b.OpenElement(5, "span");
+        b.AddAttribute(6, "class", "k-loader-container-label");
+        b.AddContent(7, Text ?? Msg("Loader_Loading", "Loading\u2026"));
+        b.CloseElement();
         b.CloseElement();
     }
 }
@@ -168,37 +154,26 @@ public class NotificationModel
     public string Text { get; set; }
     public string ThemeColor { get; set; }
     public bool ShowIcon { get; set; } = true;
-    public bool Closable { get; set; } = true;
-    public int CloseAfter { get; set; } = 5000;
 }
 
 public class TelerikNotification : TelerikComponentBase
 {
+    private const int CloseAfterMs = 5000;
     private readonly List<NotificationModel> _shown = new();
 
     [Parameter] public AnimationType AnimationType { get; set; }
-    [Parameter] public int AnimationDuration { get; set; }
 
-    /// <summary>Shows a message; it closes after its CloseAfter milliseconds (0 keeps it) or when clicked.</summary>
+    /// <summary>Shows a message; it closes after 5 seconds or when clicked.</summary>
     public void Show(NotificationModel model)
     {
         _shown.Add(model);
         InvokeAsync(StateHasChanged);
-        if (model.CloseAfter > 0)
-            _ = Task.Delay(model.CloseAfter).ContinueWith(_ => Hide(model));
+        _ = Task.Delay(CloseAfterMs).ContinueWith(_ => Hide(model));
     }
 
-    public void Show(string text, string themeColor = null) => Show(new NotificationModel { Text = text, ThemeColor = themeColor });
-
-    public void Hide(NotificationModel model)
+    private void Hide(NotificationModel model)
     {
         if (_shown.Remove(model)) InvokeAsync(StateHasChanged);
-    }
-
-    public void HideAll()
-    {
-        _shown.Clear();
-        InvokeAsync(StateHasChanged);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)

@@ -11,26 +11,17 @@ public class TelerikForm : TelerikComponentBase
     private EditContext _context;
 
     [Parameter] public object Model { get; set; }
-    [Parameter] public EditContext EditContext { get; set; }
     [Parameter] public RenderFragment FormItems { get; set; }
     [Parameter] public RenderFragment FormButtons { get; set; }
-    [Parameter] public RenderFragment FormValidation { get; set; }
     [Parameter] public FormButtonsLayout ButtonsLayout { get; set; }
-    [Parameter] public int Columns { get; set; }
     [Parameter] public EventCallback<EditContext> OnSubmit { get; set; }
-    [Parameter] public EventCallback<EditContext> OnValidSubmit { get; set; }
 
     protected override void OnParametersSet()
     {
-        if (EditContext != null) _context = EditContext;
-        else if (_context == null || !ReferenceEquals(_context.Model, Model)) _context = Model != null ? new EditContext(Model) : null;
+        if (_context == null || !ReferenceEquals(_context.Model, Model)) _context = Model != null ? new EditContext(Model) : null;
     }
 
-    private async Task Submit(EditContext ctx)
-    {
-        if (OnSubmit.HasDelegate) await OnSubmit.InvokeAsync(ctx);
-        else if (ctx.Validate()) await OnValidSubmit.InvokeAsync(ctx);
-    }
+    private Task Submit(EditContext ctx) => OnSubmit.InvokeAsync(ctx);
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
@@ -41,7 +32,6 @@ public class TelerikForm : TelerikComponentBase
         b.AddComponentParameter(3, "class", Css("k-form"));
         b.AddComponentParameter(4, "ChildContent", (RenderFragment<EditContext>)(ctx => f =>
         {
-            f.AddContent(0, FormValidation);
             f.OpenElement(1, "div");
             f.AddAttribute(2, "class", "k-form-layout");
             f.OpenComponent<CascadingValue<TelerikForm>>(3);

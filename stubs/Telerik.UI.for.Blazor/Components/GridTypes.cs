@@ -21,8 +21,6 @@ public class GridRowClickEventArgs : EventArgs
 {
     public object Item { get; set; }
     public EventArgs EventArgs { get; set; }
-    public string Field { get; set; }
-    public bool ShouldRender { get; set; }
 }
 
 public class GridState<TItem>
@@ -30,9 +28,7 @@ public class GridState<TItem>
     public ICollection<IFilterDescriptor> FilterDescriptors { get; set; } = new List<IFilterDescriptor>();
     public ICollection<SortDescriptor> SortDescriptors { get; set; } = new List<SortDescriptor>();
     public ICollection<GroupDescriptor> GroupDescriptors { get; set; } = new List<GroupDescriptor>();
-    public IFilterDescriptor SearchFilter { get; set; }
     public int? Page { get; set; }
-    public int? Skip { get; set; }
     public ICollection<TItem> SelectedItems { get; set; } = new List<TItem>();
 }
 
@@ -45,18 +41,11 @@ public class GridStateEventArgs<TItem> : EventArgs
 public class FilterMenuTemplateContext
 {
     public CompositeFilterDescriptor FilterDescriptor { get; set; }
-    public string Field { get; set; }
-    internal Func<Task> Apply { get; set; }
-    internal Func<Task> Clear { get; set; }
-    public Task FilterAsync() => Apply?.Invoke() ?? Task.CompletedTask;
-    public Task ClearFilterAsync() => Clear?.Invoke() ?? Task.CompletedTask;
 }
 
 public class GridGroupTemplateContext
 {
     public object Value { get; set; }
-    public string Field { get; set; }
-    public IEnumerable<object> Items { get; set; }
 }
 
 /// <summary>Filter helpers shared by the grid and the tree list.</summary>

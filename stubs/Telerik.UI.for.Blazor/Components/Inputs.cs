@@ -19,7 +19,6 @@ public abstract class TelerikInputBase<TValue> : TelerikComponentBase
     [Parameter] public EventCallback<TValue> ValueChanged { get; set; }
     [Parameter] public Expression<Func<TValue>> ValueExpression { get; set; }
     [Parameter] public EventCallback<object> OnChange { get; set; }
-    [Parameter] public EventCallback<object> OnBlur { get; set; }
     [Parameter] public bool Enabled { get; set; } = true;
     [Parameter] public string Size { get; set; }
     [Parameter] public string Placeholder { get; set; }
@@ -62,14 +61,11 @@ public abstract class TelerikInputBase<TValue> : TelerikComponentBase
         b.AddAttribute(6, "title", Title);
         b.AddAttribute(7, "placeholder", Placeholder);
         b.AddAttribute(8, "disabled", !Enabled);
-        b.AddAttribute(9, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, () => OnBlur.InvokeAsync(Value)));
     }
 }
 
 public class TelerikCheckBox<TValue> : TelerikInputBase<TValue>
 {
-    [Parameter] public bool Indeterminate { get; set; }
-
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
         OpenInput(b, "input", "k-checkbox");
@@ -83,9 +79,6 @@ public class TelerikCheckBox<TValue> : TelerikInputBase<TValue>
 
 public class TelerikSwitch<TValue> : TelerikInputBase<TValue>
 {
-    [Parameter] public string OnLabel { get; set; }
-    [Parameter] public string OffLabel { get; set; }
-
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
         b.OpenElement(0, "label");
@@ -98,7 +91,6 @@ public class TelerikSwitch<TValue> : TelerikInputBase<TValue>
         b.AddAttribute(7, "disabled", !Enabled);
         b.AddAttribute(8, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(Convert(e.Value is true ? "true" : "false"))));
         b.CloseElement();
-        b.AddContent(9, Value is true ? OnLabel : OffLabel);
         b.CloseElement();
     }
 }
@@ -125,13 +117,11 @@ public class TelerikTextArea : TelerikInputBase<string>
 {
     [Parameter] public string AutoComplete { get; set; }
     [Parameter] public object AutoSize { get; set; }
-    [Parameter] public int? Rows { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
         OpenInput(b, "textarea", "k-textarea k-input");
         b.AddAttribute(10, "autocomplete", AutoComplete);
-        b.AddAttribute(11, "rows", Rows);
         b.AddAttribute(12, "value", Value);
         b.AddAttribute(13, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(e.Value as string)));
         b.AddElementReferenceCapture(14, e => Element = e);
@@ -143,7 +133,6 @@ public class TelerikNumericTextBox<TValue> : TelerikInputBase<TValue>
 {
     [Parameter] public TValue Min { get; set; }
     [Parameter] public TValue Max { get; set; }
-    [Parameter] public TValue Step { get; set; }
     [Parameter] public int? Decimals { get; set; }
     [Parameter] public string Format { get; set; }
 
@@ -171,22 +160,20 @@ public class TelerikNumericTextBox<TValue> : TelerikInputBase<TValue>
         b.AddAttribute(11, "value", Inv(Value));
         b.AddAttribute(12, "min", Equals(Min, default(TValue)) ? null : Inv(Min));
         b.AddAttribute(13, "max", Equals(Max, default(TValue)) ? null : Inv(Max));
-        b.AddAttribute(14, "step", Decimals is > 0 ? Math.Pow(10, -Decimals.Value).ToString(CultureInfo.InvariantCulture) : Equals(Step, default(TValue)) ? "any" : Inv(Step));
+        b.AddAttribute(14, "step", Decimals is > 0 ? Math.Pow(10, -Decimals.Value).ToString(CultureInfo.InvariantCulture) : "any");
         b.AddAttribute(15, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Changed(e.Value as string)));
         b.AddElementReferenceCapture(16, e => Element = e);
         b.CloseElement();
     }
 }
 
-public class DateTimePickerOpenEventArgs : EventArgs { public bool IsCancelled { get; set; } }
-public class DateTimePickerCloseEventArgs : EventArgs { public bool IsCancelled { get; set; } }
+public class DateTimePickerOpenEventArgs : EventArgs { }
+public class DateTimePickerCloseEventArgs : EventArgs { }
 
 public class TelerikDateTimePicker<TValue> : TelerikInputBase<TValue>
 {
     [Parameter] public string Format { get; set; }
     [Parameter] public AdaptiveMode AdaptiveMode { get; set; }
-    [Parameter] public DateTime Min { get; set; } = new(1900, 1, 1);
-    [Parameter] public DateTime Max { get; set; } = new(2099, 12, 31);
     [Parameter] public EventCallback<DateTimePickerOpenEventArgs> OnOpen { get; set; }
     [Parameter] public EventCallback<DateTimePickerCloseEventArgs> OnClose { get; set; }
 
@@ -206,8 +193,6 @@ public class TelerikDateTimePicker<TValue> : TelerikInputBase<TValue>
         b.AddAttribute(10, "type", "datetime-local");
         b.AddAttribute(11, "step", "1");
         b.AddAttribute(12, "value", Iso(Value));
-        b.AddAttribute(13, "min", Iso(Min));
-        b.AddAttribute(14, "max", Iso(Max));
         b.AddAttribute(15, "title", Title ?? (Value is IFormattable f && Format != null ? f.ToString(Format, CultureInfo.CurrentCulture) : null));
         b.AddAttribute(16, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e =>
         {
@@ -216,11 +201,7 @@ public class TelerikDateTimePicker<TValue> : TelerikInputBase<TValue>
             await SetValue(Convert(s));
         }));
         b.AddAttribute(17, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, () => OnOpen.InvokeAsync(new DateTimePickerOpenEventArgs())));
-        b.AddAttribute(18, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, async () =>
-        {
-            await OnClose.InvokeAsync(new DateTimePickerCloseEventArgs());
-            await OnBlur.InvokeAsync(Value);
-        }));
+        b.AddAttribute(18, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, () => OnClose.InvokeAsync(new DateTimePickerCloseEventArgs())));
         b.AddElementReferenceCapture(19, e => Element = e);
         b.CloseElement();
     }
@@ -229,8 +210,6 @@ public class TelerikDateTimePicker<TValue> : TelerikInputBase<TValue>
 public class DropDownListPopupSettings : ComponentBase
 {
     [Parameter] public string Height { get; set; }
-    [Parameter] public string Width { get; set; }
-    [Parameter] public string Class { get; set; }
     protected override void BuildRenderTree(RenderTreeBuilder builder) { }
 }
 
@@ -241,7 +220,6 @@ public abstract class TelerikListInputBase<TItem, TValue> : TelerikInputBase<TVa
     [Parameter] public string TextField { get; set; } = "Text";
     [Parameter] public string ValueField { get; set; } = "Value";
     [Parameter] public bool Filterable { get; set; }
-    [Parameter] public string DefaultText { get; set; }
 
     protected object ItemValue(TItem item)
     {
@@ -263,12 +241,11 @@ public abstract class TelerikListInputBase<TItem, TValue> : TelerikInputBase<TVa
     {
         b.OpenRegion(seq);
         var i = 0;
-        if (DefaultText != null || Value == null)
+        if (Value == null)
         {
             b.OpenElement(0, "option");
             b.AddAttribute(1, "value", "-1");
-            b.AddAttribute(2, "selected", Value == null);
-            b.AddContent(3, DefaultText);
+            b.AddAttribute(2, "selected", true);
             b.CloseElement();
         }
         foreach (var item in Data ?? [])
@@ -287,7 +264,6 @@ public abstract class TelerikListInputBase<TItem, TValue> : TelerikInputBase<TVa
 public class TelerikDropDownList<TItem, TValue> : TelerikListInputBase<TItem, TValue>
 {
     [Parameter] public RenderFragment DropDownListSettings { get; set; }
-    [Parameter] public RenderFragment<TItem> ItemTemplate { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {

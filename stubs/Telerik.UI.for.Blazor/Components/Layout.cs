@@ -32,11 +32,7 @@ public class SplitterPane : TelerikComponentBase, IDisposable
     [CascadingParameter] private TelerikSplitter Splitter { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
     [Parameter] public string Size { get; set; }
-    [Parameter] public EventCallback<string> SizeChanged { get; set; }
-    [Parameter] public string Min { get; set; }
-    [Parameter] public string Max { get; set; }
     [Parameter] public bool Collapsible { get; set; }
-    [Parameter] public bool Collapsed { get; set; }
     [Parameter] public bool Resizable { get; set; } = true;
 
     internal string CurrentSize { get; set; }
@@ -51,7 +47,6 @@ public class SplitterPane : TelerikComponentBase, IDisposable
     protected override void OnParametersSet()
     {
         if (!_init || Size != null) CurrentSize = Size ?? CurrentSize;
-        if (!_init) IsCollapsed = Collapsed;
         _init = true;
     }
 
@@ -158,7 +153,6 @@ public class TabStripTab : TelerikComponentBase, IDisposable
 {
     [CascadingParameter] private TelerikTabStrip TabStrip { get; set; }
     [Parameter] public string Title { get; set; }
-    [Parameter] public bool Disabled { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
 
     protected override void OnInitialized() => TabStrip?.AddTab(this);
@@ -183,20 +177,15 @@ public class TelerikTabStrip : TelerikComponentBase
     private int _active;
 
     [Parameter] public RenderFragment ChildContent { get; set; }
-    [Parameter] public int ActiveTabIndex { get; set; }
-    [Parameter] public EventCallback<int> ActiveTabIndexChanged { get; set; }
 
     internal void AddTab(TabStripTab t) { if (!_tabs.Contains(t)) _tabs.Add(t); }
     internal void RemoveTab(TabStripTab t) => _tabs.Remove(t);
     internal bool IsActive(TabStripTab t) => _tabs.IndexOf(t) == Math.Min(_active, Math.Max(0, _tabs.Count - 1));
 
-    protected override void OnParametersSet() => _active = ActiveTabIndex;
-
-    private async Task Select(int i)
+    private void Select(int i)
     {
         _active = i;
         foreach (var t in _tabs) t.Refresh();
-        await ActiveTabIndexChanged.InvokeAsync(i);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
@@ -224,9 +213,9 @@ public class TelerikTabStrip : TelerikComponentBase
                 h.OpenElement(4, "li");
                 h.SetKey(tab);
                 h.AddAttribute(5, "role", "tab");
-                h.AddAttribute(6, "class", "k-item" + (IsActive(tab) ? " k-active" : "") + (tab.Disabled ? " k-disabled" : ""));
+                h.AddAttribute(6, "class", "k-item" + (IsActive(tab) ? " k-active" : ""));
                 h.AddAttribute(7, "style", "cursor:pointer;padding:.25rem .75rem");
-                if (!tab.Disabled) h.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Select(index)));
+                h.AddAttribute(8, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Select(index)));
                 h.AddContent(9, tab.Title);
                 h.CloseElement();
             }
@@ -243,9 +232,7 @@ public class TelerikDialog : TelerikComponentBase
     [Parameter] public EventCallback<bool> VisibleChanged { get; set; }
     [Parameter] public string Title { get; set; }
     [Parameter] public bool ShowCloseButton { get; set; } = true;
-    [Parameter] public bool CloseOnOverlayClick { get; set; }
     [Parameter] public DialogButtonsLayout ButtonsLayout { get; set; }
-    [Parameter] public RenderFragment DialogTitle { get; set; }
     [Parameter] public RenderFragment DialogContent { get; set; }
     [Parameter] public RenderFragment DialogButtons { get; set; }
 
@@ -261,7 +248,6 @@ public class TelerikDialog : TelerikComponentBase
         b.OpenElement(0, "div");
         b.AddAttribute(1, "class", "k-overlay");
         b.AddAttribute(2, "style", "position:fixed;inset:0;background:rgba(0,0,0,.4);z-index:900");
-        if (CloseOnOverlayClick) b.AddAttribute(3, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Close));
         b.CloseElement();
         b.OpenElement(4, "div");
         b.AddMultipleAttributes(5, OtherAttributes);
@@ -272,7 +258,7 @@ public class TelerikDialog : TelerikComponentBase
         b.AddAttribute(10, "class", "k-window-titlebar k-dialog-titlebar");
         b.OpenElement(11, "span");
         b.AddAttribute(12, "class", "k-window-title k-dialog-title");
-        if (DialogTitle != null) b.AddContent(13, DialogTitle); else b.AddContent(14, Title);
+        b.AddContent(13, Title);
         b.CloseElement();
         if (ShowCloseButton)
         {
@@ -316,11 +302,8 @@ public class TelerikDrawer<TItem> : TelerikComponentBase
     [Parameter] public TItem SelectedItem { get; set; }
     [Parameter] public EventCallback<TItem> SelectedItemChanged { get; set; }
     [Parameter] public RenderFragment DrawerContent { get; set; }
-    [Parameter] public RenderFragment<TItem> ItemTemplate { get; set; }
-    [Parameter] public string TextField { get; set; } = "Text";
-    [Parameter] public string UrlField { get; set; } = "Url";
-    [Parameter] public string IconField { get; set; } = "Icon";
-    [Parameter] public string SeparatorField { get; set; } = "Separator";
+
+    private const string TextField = "Text", UrlField = "Url", IconField = "Icon", SeparatorField = "Separator";
 
     public async Task ToggleAsync()
     {
@@ -328,9 +311,6 @@ public class TelerikDrawer<TItem> : TelerikComponentBase
         await ExpandedChanged.InvokeAsync(Expanded);
         StateHasChanged();
     }
-
-    public Task ExpandAsync() => Expanded ? Task.CompletedTask : ToggleAsync();
-    public Task CollapseAsync() => Expanded ? ToggleAsync() : Task.CompletedTask;
 
     private async Task Select(TItem item)
     {
@@ -367,17 +347,13 @@ public class TelerikDrawer<TItem> : TelerikComponentBase
                 b.AddAttribute(12, "style", "cursor:pointer;display:flex;gap:.5rem;align-items:center;padding:.5rem");
                 b.AddAttribute(13, "title", FilterUtil.Format(MemberAccess.Get(item, TextField)));
                 b.AddAttribute(14, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Select(item)));
-                if (ItemTemplate != null) b.AddContent(15, ItemTemplate(item));
-                else
+                IconRenderer.Render(b, MemberAccess.Get(item, IconField));
+                if (Expanded)
                 {
-                    IconRenderer.Render(b, MemberAccess.Get(item, IconField));
-                    if (Expanded)
-                    {
-                        b.OpenElement(16, "span");
-                        b.AddAttribute(17, "class", "k-item-text");
-                        b.AddContent(18, FilterUtil.Format(MemberAccess.Get(item, TextField)));
-                        b.CloseElement();
-                    }
+                    b.OpenElement(16, "span");
+                    b.AddAttribute(17, "class", "k-item-text");
+                    b.AddContent(18, FilterUtil.Format(MemberAccess.Get(item, TextField)));
+                    b.CloseElement();
                 }
                 b.CloseElement();
             }
@@ -402,24 +378,15 @@ public class TelerikContextMenu<TItem> : TelerikComponentBase
     [Parameter] public IEnumerable<TItem> Data { get; set; }
     [Parameter] public string TextField { get; set; } = "Text";
     [Parameter] public string ItemsField { get; set; } = "Items";
-    [Parameter] public string IconField { get; set; } = "Icon";
-    [Parameter] public string DisabledField { get; set; } = "Disabled";
-    [Parameter] public string SeparatorField { get; set; } = "Separator";
-    [Parameter] public string Selector { get; set; }
-    [Parameter] public RenderFragment<TItem> ItemTemplate { get; set; }
     [Parameter] public EventCallback<TItem> OnClick { get; set; }
+
+    private const string IconField = "Icon", DisabledField = "Disabled", SeparatorField = "Separator";
 
     /// <summary>Opens the menu at the given page coordinates.</summary>
     public Task ShowAsync(double x, double y)
     {
         _x = x; _y = y; _open = true;
         _expanded.Clear();
-        return InvokeAsync(StateHasChanged);
-    }
-
-    public Task HideAsync()
-    {
-        _open = false;
         return InvokeAsync(StateHasChanged);
     }
 
@@ -477,12 +444,8 @@ public class TelerikContextMenu<TItem> : TelerikComponentBase
             b.AddAttribute(10, "class", "k-link k-menu-link");
             b.AddAttribute(11, "style", "display:flex;gap:.5rem;align-items:center;cursor:pointer;padding:.25rem .75rem" + (disabled ? ";opacity:.5;pointer-events:none" : ""));
             if (!disabled) b.AddAttribute(12, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Clicked(item)));
-            if (ItemTemplate != null) b.AddContent(13, ItemTemplate(item));
-            else
-            {
-                IconRenderer.Render(b, MemberAccess.Get(item, IconField));
-                b.AddContent(14, FilterUtil.Format(MemberAccess.Get(item, TextField)));
-            }
+            IconRenderer.Render(b, MemberAccess.Get(item, IconField));
+            b.AddContent(14, FilterUtil.Format(MemberAccess.Get(item, TextField)));
             var children = MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.OfType<TItem>().ToList() : new List<TItem>();
             if (children.Count > 0) b.AddContent(15, " \u25B8");
             b.CloseElement();
@@ -498,9 +461,6 @@ public class TelerikListView<TItem> : TelerikComponentBase
 {
     [Parameter] public IEnumerable<TItem> Data { get; set; }
     [Parameter] public RenderFragment<TItem> Template { get; set; }
-    [Parameter] public RenderFragment HeaderTemplate { get; set; }
-    [Parameter] public bool Pageable { get; set; }
-    [Parameter] public int PageSize { get; set; } = 10;
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
@@ -508,10 +468,9 @@ public class TelerikListView<TItem> : TelerikComponentBase
         b.AddMultipleAttributes(1, OtherAttributes);
         b.AddAttribute(2, "class", Css("k-listview"));
         b.AddAttribute(3, "style", Style());
-        b.AddContent(4, HeaderTemplate);
         b.OpenElement(5, "div");
         b.AddAttribute(6, "class", "k-listview-content");
-        foreach (var item in Pageable ? (Data ?? []).Take(PageSize) : Data ?? [])
+        foreach (var item in Data ?? [])
         {
             b.OpenElement(7, "div");
             b.SetKey(item);

@@ -13,7 +13,8 @@ public class TelerikPdfViewer : TelerikComponentBase
 
     [Inject] private IJSRuntime JS { get; set; }
     [Parameter] public byte[] Data { get; set; }
-    [Parameter] public string FileName { get; set; } = "document.pdf";
+
+    private const string FileName = "document.pdf";
     [Parameter] public RenderFragment ChildContent { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)

@@ -25,12 +25,9 @@ public class GridColumn : TelerikComponentBase, IDisposable
     [Parameter] public string Title { get; set; }
     [Parameter] public bool? Visible { get; set; }
     [Parameter] public bool Filterable { get; set; } = true;
-    [Parameter] public bool Sortable { get; set; } = true;
-    [Parameter] public bool Groupable { get; set; } = true;
     [Parameter] public FilterMenuType? FilterMenuType { get; set; }
     [Parameter] public ColumnTextAlign? TextAlign { get; set; }
     [Parameter] public RenderFragment<object> Template { get; set; }
-    [Parameter] public RenderFragment HeaderTemplate { get; set; }
     [Parameter] public RenderFragment<FilterMenuTemplateContext> FilterMenuTemplate { get; set; }
     [Parameter] public RenderFragment<GridGroupTemplateContext> GroupHeaderTemplate { get; set; }
 
@@ -58,7 +55,6 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
 
     [Parameter] public IEnumerable<TItem> Data { get; set; }
     [Parameter] public RenderFragment GridColumns { get; set; }
-    [Parameter] public RenderFragment GridToolBarTemplate { get; set; }
     [Parameter] public bool Sortable { get; set; }
     [Parameter] public bool Pageable { get; set; }
     [Parameter] public int PageSize { get; set; } = 10;
@@ -77,20 +73,9 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
     [Parameter] public EventCallback<GridRowClickEventArgs> OnRowContextMenu { get; set; }
     [Parameter] public Action<GridRowRenderEventArgs> OnRowRender { get; set; }
     [Parameter] public EventCallback<GridStateEventArgs<TItem>> OnStateChanged { get; set; }
-    [Parameter] public EventCallback<GridStateEventArgs<TItem>> OnStateInit { get; set; }
 
     public void AddColumn(object column) { if (column is GridColumn c && !_columns.Contains(c)) _columns.Add(c); }
     public void RemoveColumn(object column) { if (column is GridColumn c) _columns.Remove(c); }
-
-    protected override async Task OnInitializedAsync()
-    {
-        if (OnStateInit.HasDelegate)
-        {
-            var args = new GridStateEventArgs<TItem> { GridState = GetState() };
-            await OnStateInit.InvokeAsync(args);
-            Apply(args.GridState);
-        }
-    }
 
     protected override async Task OnParametersSetAsync()
     {
@@ -129,7 +114,6 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         SortDescriptors = _sorts.ToList(),
         GroupDescriptors = _groups.ToList(),
         Page = _page,
-        Skip = (_page - 1) * PageSize,
         SelectedItems = _selected.ToList()
     };
 
@@ -260,13 +244,6 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         b.AddComponentParameter(7, "IsFixed", true);
         b.AddComponentParameter(8, "ChildContent", GridColumns);
         b.CloseComponent();
-        if (GridToolBarTemplate != null)
-        {
-            b.OpenElement(9, "div");
-            b.AddAttribute(10, "class", "k-toolbar k-grid-toolbar");
-            b.AddContent(11, GridToolBarTemplate);
-            b.CloseElement();
-        }
         b.OpenComponent<DeferredContent>(12);
         b.AddComponentParameter(13, "ChildContent", (RenderFragment)RenderTable);
         b.CloseComponent();
@@ -289,7 +266,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
             b.SetKey(c);
             b.AddAttribute(6, "class", "k-header");
             b.AddAttribute(7, "style", (c.Width != null ? "width:" + c.Width + ";" : "") + "position:relative;text-align:left");
-            var sortable = Sortable && c.Sortable && c.Field != null;
+            var sortable = Sortable && c.Field != null;
             b.OpenElement(8, "span");
             b.AddAttribute(9, "class", "k-column-title");
             if (sortable)
@@ -297,8 +274,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
                 b.AddAttribute(10, "style", "cursor:pointer");
                 b.AddAttribute(11, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ToggleSort(c)));
             }
-            if (c.HeaderTemplate != null) b.AddContent(12, c.HeaderTemplate);
-            else b.AddContent(13, c.Title ?? c.Field);
+            b.AddContent(13, c.Title ?? c.Field);
             var sort = _sorts.FirstOrDefault(s => s.Member == c.Field);
             if (sort != null) b.AddContent(14, sort.SortDirection == ListSortDirection.Ascending ? " \u25B2" : " \u25BC");
             b.CloseElement();
@@ -346,11 +322,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
                     b.OpenElement(33, "td");
                     b.AddAttribute(34, "colspan", Math.Max(1, cols.Count));
                     if (col?.GroupHeaderTemplate != null)
-                        b.AddContent(35, col.GroupHeaderTemplate(new GridGroupTemplateContext
-                        {
-                            Value = g, Field = group.Member,
-                            Items = items.Where(i => Equals(MemberAccess.Get(i, group.Member), g)).Cast<object>().ToList()
-                        }));
+                        b.AddContent(35, col.GroupHeaderTemplate(new GridGroupTemplateContext { Value = g }));
                     else b.AddContent(36, (col?.Title ?? group.Member) + ": " + FilterUtil.Format(g));
                     b.CloseElement();
                     b.CloseElement();
@@ -435,11 +407,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         b.AddAttribute(8, "style", "position:absolute;z-index:50;top:100%;left:0;min-width:12rem;padding:.5rem;background:var(--popup-bg, #fff);border:1px solid #ccc");
         if (c.FilterMenuTemplate != null)
         {
-            b.AddContent(9, c.FilterMenuTemplate(new FilterMenuTemplateContext
-            {
-                FilterDescriptor = menu, Field = c.Field,
-                Apply = () => ApplyFilter(c, menu), Clear = () => ClearFilter(c)
-            }));
+            b.AddContent(9, c.FilterMenuTemplate(new FilterMenuTemplateContext { FilterDescriptor = menu }));
         }
         else if (c.FilterMenuType == Blazor.FilterMenuType.CheckBoxList)
         {

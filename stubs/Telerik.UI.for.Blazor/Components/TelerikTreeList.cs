@@ -15,7 +15,6 @@ public class TreeListRowClickEventArgs : EventArgs
 {
     public object Item { get; set; }
     public EventArgs EventArgs { get; set; }
-    public string Field { get; set; }
     public bool ShouldRender { get; set; }
 }
 
@@ -27,11 +26,7 @@ public class TreeListCommandEventArgs : EventArgs
 public class TreeListState<TItem>
 {
     public ICollection<TItem> ExpandedItems { get; set; } = new List<TItem>();
-    public ICollection<TItem> SelectedItems { get; set; } = new List<TItem>();
     public IFilterDescriptor SearchFilter { get; set; }
-    public ICollection<IFilterDescriptor> FilterDescriptors { get; set; } = new List<IFilterDescriptor>();
-    public ICollection<SortDescriptor> SortDescriptors { get; set; } = new List<SortDescriptor>();
-    public int? Page { get; set; }
 }
 
 public class TreeListStateEventArgs<TItem> : EventArgs
@@ -67,7 +62,6 @@ public class TreeListSearchBox : TelerikComponentBase
 {
     [CascadingParameter] private ITreeListHost Host { get; set; }
     [Parameter] public string Placeholder { get; set; }
-    [Parameter] public int DebounceDelay { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
@@ -86,7 +80,6 @@ public class TreeListCommandButton : TelerikComponentBase
 {
     [Parameter] public object Icon { get; set; }
     [Parameter] public RenderFragment ChildContent { get; set; }
-    [Parameter] public bool Enabled { get; set; } = true;
     [Parameter] public EventCallback<TreeListCommandEventArgs> OnClick { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
@@ -94,7 +87,6 @@ public class TreeListCommandButton : TelerikComponentBase
         b.OpenElement(0, "button");
         b.AddAttribute(1, "type", "button");
         b.AddAttribute(2, "class", Css("k-button"));
-        b.AddAttribute(3, "disabled", !Enabled);
         b.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClick.InvokeAsync(new TreeListCommandEventArgs())));
         IconRenderer.Render(b, Icon);
         b.AddContent(5, ChildContent);
@@ -115,11 +107,11 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
     [Parameter] public RenderFragment TreeListColumns { get; set; }
     [Parameter] public RenderFragment TreeListToolBarTemplate { get; set; }
     [Parameter] public string ItemsField { get; set; } = "Items";
-    [Parameter] public string HasChildrenField { get; set; } = "HasChildren";
     [Parameter] public string IdField { get; set; } = "Id";
     [Parameter] public string ParentIdField { get; set; }
     [Parameter] public bool Pageable { get; set; }
-    [Parameter] public int PageSize { get; set; } = 10;
+
+    private const int PageSize = 10;
     [Parameter] public TreeListSelectionMode SelectionMode { get; set; }
     [Parameter] public IEnumerable<TItem> SelectedItems { get; set; }
     [Parameter] public EventCallback<IEnumerable<TItem>> SelectedItemsChanged { get; set; }
@@ -166,9 +158,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
     public TreeListState<TItem> GetState() => new()
     {
         ExpandedItems = _expanded.ToList(),
-        SelectedItems = _selected.ToList(),
-        SearchFilter = _searchFilter,
-        Page = _page
+        SearchFilter = _searchFilter
     };
 
     public Task SetStateAsync(TreeListState<TItem> state)
@@ -181,10 +171,9 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
     private void Apply(TreeListState<TItem> state)
     {
         _expanded = state.ExpandedItems?.ToList() ?? new List<TItem>();
-        if (state.SelectedItems != null && state.SelectedItems.Count > 0) _selected = state.SelectedItems.ToList();
         _searchFilter = state.SearchFilter;
         if (_searchFilter == null) _searchText = null;
-        _page = state.Page ?? 1;
+        _page = 1;
     }
 
     public void Rebind() => InvokeAsync(StateHasChanged);
@@ -279,7 +268,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
         var rows = new List<(TItem Item, int Level, bool HasChildren, bool Expanded)>();
         Collect(Roots(), 0, rows);
         var total = rows.Count;
-        if (Pageable && PageSize > 0) rows = rows.Skip((_page - 1) * PageSize).Take(PageSize).ToList();
+        if (Pageable) rows = rows.Skip((_page - 1) * PageSize).Take(PageSize).ToList();
 
         b.OpenElement(0, "table");
         b.AddAttribute(1, "class", "k-grid-table");
@@ -336,7 +325,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
         b.CloseElement();
         b.CloseElement();
 
-        if (Pageable && PageSize > 0)
+        if (Pageable)
         {
             var pages = Math.Max(1, (total + PageSize - 1) / PageSize);
             b.OpenElement(30, "div");

@@ -18,14 +18,7 @@ public class TreeViewItemDoubleClickEventArgs : EventArgs
 public class TreeViewBinding : ComponentBase, IDisposable
 {
     [CascadingParameter] private TelerikTreeView TreeView { get; set; }
-    [Parameter] public int? Level { get; set; }
-    [Parameter] public string IdField { get; set; } = "Id";
     [Parameter] public string ParentIdField { get; set; }
-    [Parameter] public string TextField { get; set; } = "Text";
-    [Parameter] public string ItemsField { get; set; } = "Items";
-    [Parameter] public string HasChildrenField { get; set; } = "HasChildren";
-    [Parameter] public string IconField { get; set; } = "Icon";
-    [Parameter] public RenderFragment<object> ItemTemplate { get; set; }
 
     protected override void OnInitialized() => TreeView?.AddBinding(this);
     public void Dispose() => TreeView?.RemoveBinding(this);
@@ -34,8 +27,8 @@ public class TreeViewBinding : ComponentBase, IDisposable
 
 public class TelerikTreeView : TelerikComponentBase
 {
+    private const string IdField = "Id", TextField = "Text", ItemsField = "Items", HasChildrenField = "HasChildren", IconField = "Icon";
     private readonly List<TreeViewBinding> _bindings = new();
-    private static readonly TreeViewBinding Default = new();
 
     [Parameter] public IEnumerable Data { get; set; }
     [Parameter] public RenderFragment TreeViewBindings { get; set; }
@@ -47,35 +40,29 @@ public class TelerikTreeView : TelerikComponentBase
     [Parameter] public IEnumerable<object> ExpandedItems { get; set; } = [];
     [Parameter] public EventCallback<IEnumerable<object>> ExpandedItemsChanged { get; set; }
     [Parameter] public EventCallback<TreeViewItemDoubleClickEventArgs> OnItemDoubleClick { get; set; }
-    [Parameter] public EventCallback<object> OnItemClick { get; set; }
 
     internal void AddBinding(TreeViewBinding b) { if (!_bindings.Contains(b)) _bindings.Add(b); }
     internal void RemoveBinding(TreeViewBinding b) => _bindings.Remove(b);
 
-    public void Rebind() => InvokeAsync(StateHasChanged);
-
-    private TreeViewBinding Binding(int level) =>
-        _bindings.FirstOrDefault(b => b.Level == level) ?? _bindings.FirstOrDefault(b => b.Level == null) ?? Default;
+    private string ParentIdField => _bindings.Select(b => b.ParentIdField).FirstOrDefault(f => f != null);
 
     private List<object> All => Data?.Cast<object>().ToList() ?? new List<object>();
 
     private IEnumerable<object> Children(object item, int level)
     {
-        var bind = Binding(level);
-        if (bind.ParentIdField != null)
+        if (ParentIdField != null)
         {
-            var id = MemberAccess.Get(item, bind.IdField);
-            return id == null ? [] : All.Where(i => Equals(MemberAccess.Get(i, Binding(level + 1).ParentIdField ?? bind.ParentIdField), id));
+            var id = MemberAccess.Get(item, IdField);
+            return id == null ? [] : All.Where(i => Equals(MemberAccess.Get(i, ParentIdField), id));
         }
-        return MemberAccess.Get(item, bind.ItemsField) is IEnumerable e ? e.Cast<object>() : [];
+        return MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.Cast<object>() : [];
     }
 
     private IEnumerable<object> Roots()
     {
-        var bind = Binding(0);
-        if (bind.ParentIdField == null) return All;
-        var ids = new HashSet<object>(All.Select(i => MemberAccess.Get(i, bind.IdField)).Where(i => i != null));
-        return All.Where(i => MemberAccess.Get(i, bind.ParentIdField) is not { } p || !ids.Contains(p));
+        if (ParentIdField == null) return All;
+        var ids = new HashSet<object>(All.Select(i => MemberAccess.Get(i, IdField)).Where(i => i != null));
+        return All.Where(i => MemberAccess.Get(i, ParentIdField) is not { } p || !ids.Contains(p));
     }
 
     private IEnumerable<object> Descendants(object item, int level)
@@ -165,9 +152,8 @@ public class TelerikTreeView : TelerikComponentBase
         b.AddAttribute(2, "style", "list-style:none;margin:0;padding-left:" + (level == 0 ? "0" : "1.25rem"));
         foreach (var item in items)
         {
-            var bind = Binding(level);
             var children = Children(item, level).ToList();
-            var hasChildren = children.Count > 0 || MemberAccess.Get(item, bind.HasChildrenField) is true;
+            var hasChildren = children.Count > 0 || MemberAccess.Get(item, HasChildrenField) is true;
             var expanded = (ExpandedItems ?? []).Contains(item);
             b.OpenElement(3, "li");
             b.SetKey(item);
@@ -197,13 +183,8 @@ public class TelerikTreeView : TelerikComponentBase
             }
             b.OpenElement(18, "span");
             b.AddAttribute(19, "class", "k-treeview-leaf");
-            b.AddAttribute(20, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnItemClick.InvokeAsync(item)));
-            if (bind.ItemTemplate != null) b.AddContent(21, bind.ItemTemplate(item));
-            else
-            {
-                IconRenderer.Render(b, MemberAccess.Get(item, bind.IconField));
-                b.AddContent(22, FilterUtil.Format(MemberAccess.Get(item, bind.TextField)));
-            }
+            IconRenderer.Render(b, MemberAccess.Get(item, IconField));
+            b.AddContent(22, FilterUtil.Format(MemberAccess.Get(item, TextField)));
             b.CloseElement();
             b.CloseElement();
             if (expanded && children.Count > 0 && level < 64) RenderLevel(b, children, level + 1);

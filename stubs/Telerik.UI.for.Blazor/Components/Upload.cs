@@ -34,7 +34,8 @@ public class TelerikUpload : TelerikComponentBase
 
     [Inject] private NavigationManager Navigation { get; set; }
     [Parameter] public string SaveUrl { get; set; }
-    [Parameter] public string SaveField { get; set; } = "files";
+
+    private const string SaveField = "files";
     [Parameter] public string Accept { get; set; }
     [Parameter] public List<string> AllowedExtensions { get; set; }
     [Parameter] public long? MaxFileSize { get; set; }
