@@ -108,6 +108,17 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         else InvokeAsync(StateHasChanged);
     }
 
+    /// <summary>The shown page (1-based); setting it shows that page.</summary>
+    public int CurrentPage
+    {
+        get => _page;
+        set
+        {
+            _page = Math.Max(1, value);
+            Rebind();
+        }
+    }
+
     public GridState<TItem> GetState() => new()
     {
         FilterDescriptors = _filters.ToList(),
