@@ -168,12 +168,12 @@ public class TelerikNotification : TelerikComponentBase
     {
         _shown.Add(model);
         InvokeAsync(StateHasChanged);
-        _ = Task.Delay(CloseAfterMs).ContinueWith(_ => Hide(model));
+        _ = Task.Delay(CloseAfterMs).ContinueWith(_ => InvokeAsync(() => Hide(model)));
     }
 
     private void Hide(NotificationModel model)
     {
-        if (_shown.Remove(model)) InvokeAsync(StateHasChanged);
+        if (_shown.Remove(model)) StateHasChanged();
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
