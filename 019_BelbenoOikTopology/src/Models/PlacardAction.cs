@@ -8,5 +8,8 @@ public enum PlacardAction
     None = 0,
     Ground = 1,
     Gap = 2,
-    Generator = 3
+    Generator = 3,
+    // Names DbService reads placard actions by.
+    GroundAvailable = Gap,
+    GroundGenerator = Generator
 }

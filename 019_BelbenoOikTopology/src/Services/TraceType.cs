@@ -8,5 +8,9 @@ public enum TraceType
     /// values.
     /// </summary>
     Simple,
-    ToClosestSource
+    ToClosestSource,
+    // Names the calculator uses: All marks without recording sources ("tracing to sources off"),
+    // ToFirstSource records sources along the first path found (the simple mode).
+    All = None,
+    ToFirstSource = Simple
 }

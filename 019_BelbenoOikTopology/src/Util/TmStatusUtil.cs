@@ -29,4 +29,13 @@ public static class TmStatusUtil
  
         return true;
     }
+
+    /// <summary>
+    /// A drawout (a status with a class) racked out into its maintenance position is out of the
+    /// circuit.
+    /// </summary>
+    public static bool IsDrawoutDisconnected(TmStatus tmStatus)
+    {
+        return tmStatus.ClassId > 0 && tmStatus.IsDrawoutUnderMaintenance;
+    }
 }
