@@ -103,7 +103,7 @@ internal sealed class TmServerConnection : IDisposable
         {
             lock (_sync)
             {
-                if (!IsConnected || _writer == null)
+                if (_writer == null || (!IsConnected && op != "connect"))
                     throw new TmNativeException("Нет связи с сервером");
                 _writer.WriteLine(message.ToJsonString());
                 _writer.Flush();
@@ -113,7 +113,9 @@ internal sealed class TmServerConnection : IDisposable
                 throw new TmNativeException($"Сервер не ответил на запрос {op}");
             var answer = tcs.Task.Result;
             if (answer["ok"]?.GetValue<bool>() != true)
-                throw new TmNativeException(answer["error"]?.GetValue<string>() ?? $"Ошибка запроса {op}");
+                throw answer["lost"] is null
+                    ? new TmServerRefusedException(answer["error"]?.GetValue<string>() ?? $"Ошибка запроса {op}")
+                    : new TmNativeException(answer["error"]!.GetValue<string>());
             return answer["result"] as JsonObject ?? new JsonObject();
         }
         catch (IOException e)
@@ -146,7 +148,6 @@ internal sealed class TmServerConnection : IDisposable
             {
                 _tcp = tcp;
                 _writer = writer;
-                IsConnected = true;
             }
 
             new Thread(() => ReadLoop(tcp, reader)) { IsBackground = true, Name = $"tmc-read-{Cid}" }.Start();
@@ -161,6 +162,7 @@ internal sealed class TmServerConnection : IDisposable
             UserName = result["userName"]?.GetValue<string>() ?? string.Empty;
             ErrorText = string.Empty;
             ReconnectCount++;
+            IsConnected = true;
         }
         catch (Exception e)
         {
@@ -173,7 +175,7 @@ internal sealed class TmServerConnection : IDisposable
             tcp?.Dispose();
             ErrorText = e is TmNativeException ? e.Message : $"Сервер недоступен: {e.Message}";
             // A refused login is final; an unreachable server is tried again.
-            _refused = e is TmNativeException && !e.Message.StartsWith("Сервер не ответил");
+            _refused = e is TmServerRefusedException;
         }
     }
 
@@ -182,7 +184,7 @@ internal sealed class TmServerConnection : IDisposable
         while (!_cts.IsCancellationRequested)
         {
             if (_cts.Token.WaitHandle.WaitOne(1000)) break;
-            if (!IsConnected) TryConnect();
+            if (!IsConnected && !_refused) TryConnect();
         }
     }
 
@@ -230,7 +232,7 @@ internal sealed class TmServerConnection : IDisposable
         }
         ErrorText = reason;
         foreach (var tcs in _pending.Values)
-            tcs.TrySetResult(new JsonObject { ["ok"] = false, ["error"] = reason });
+            tcs.TrySetResult(new JsonObject { ["ok"] = false, ["error"] = reason, ["lost"] = true });
     }
 
     private void DispatchDatagrams()
@@ -279,3 +281,8 @@ internal sealed class TmServerConnection : IDisposable
         ReconnectCount = 0;
     }
 }
+
+/// <summary>
+/// The server answered a request with an error (as opposed to a lost link).
+/// </summary>
+internal sealed class TmServerRefusedException(string message) : TmNativeException(message);
