@@ -274,7 +274,7 @@ public class TmWorker : BackgroundService
             // A status not yet initialised counts as changed on its first update, even if the
             // value equals the default.
             bool isModified = !tmStatus.IsInit;
-            int previousStatus = tmStatus.Status;
+            ushort previousStatus = tmStatus.Status;
 
             // обработка данных сигнала
             tmStatus.UpdateValueFromDatagram(buffer);
