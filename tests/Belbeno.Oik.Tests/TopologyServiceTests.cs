@@ -1,5 +1,6 @@
 using Xunit;
 using System.Collections.Concurrent;
+using System.Reflection;
 using System.Text.Json;
 using Belbeno.Oik.Tm.Api;
 using Belbeno.Oik.Tm.Dto;
@@ -31,8 +32,8 @@ public class TopologyServiceTests(TmServerFixture server)
         model.Node(source, breaker);
         model.Node(breaker, line);
         model.Node(line, groundSwitch);
-        var breakerStatus = model.Bind(breaker, 1);
-        model.Bind(groundSwitch, 0);
+        var breakerStatus = model.Bind(breaker, model.Status(1));
+        model.Bind(groundSwitch, model.Status(0));
         model.Save();
 
         using var service = new TopologyService(server.Server);
@@ -57,7 +58,7 @@ public sealed class TopologyModel : IDisposable
 {
     private const int Channel = 7;
     private readonly TmServerHost _server;
-    private readonly List<(Guid Id, int Obj, int ClassId, int ItemType, List<Guid> Terminals)> _equipment = [];
+    private readonly List<(Guid Id, int Obj, int ClassId, int ItemType, string TmLink, List<Guid> Terminals)> _equipment = [];
     private readonly List<(Guid Id, Guid EquipmentId, Guid CnId)> _terminals = [];
     private readonly List<(Guid Id, List<Guid> Terminals)> _nodes = [];
     private readonly List<NpgsqlCommand> _rows = [];
@@ -70,11 +71,12 @@ public sealed class TopologyModel : IDisposable
         _server = server;
     }
 
-    public Guid Add(int classId, int itemType = 0)
+    /// <summary>Equipment of the CIM class; a voltage source (item type 16) may name its status (tmlink).</summary>
+    public Guid Add(int classId, int itemType = 0, TmAddr tmLink = null)
     {
         var obj = _equipment.Count + 1;
         var id = GuidUtil.EncodeCimEquipment(Scheme, obj);
-        _equipment.Add((id, obj, classId, itemType, []));
+        _equipment.Add((id, obj, classId, itemType, tmLink?.ToString(), []));
         return id;
     }
 
@@ -93,10 +95,9 @@ public sealed class TopologyModel : IDisposable
         return node.Id;
     }
 
-    /// <summary>Binds the equipment to a new TM status of the stand-in (its main status binding).</summary>
-    public TmAddr Bind(Guid equipment, int value, int classId = 0, TmFlags flags = TmFlags.None)
+    /// <summary>Binds the equipment to a TM status (its main status binding).</summary>
+    public TmAddr Bind(Guid equipment, TmAddr addr)
     {
-        var addr = AddStatus(value, classId, flags);
         Row("INSERT INTO oik_sch_bindings (binding_type, tob_scheme, tob_type, tob_object, tma, tma_type) VALUES (4, @s, 4, @o, @tma, 1)",
             ("s", Scheme), ("o", Obj(equipment)), ("tma", addr.ToTma()));
         return addr;
@@ -114,7 +115,7 @@ public sealed class TopologyModel : IDisposable
     /// <summary>A place permitted for a portable ground, with the TM status that shows it.</summary>
     public TmAddr PermittedGround(Guid equipment, int value)
     {
-        var addr = AddStatus(value, 0, TmFlags.None);
+        var addr = Status(value);
         Row("INSERT INTO oik_placards_permitted_grounds (equipment_id, tob_scheme, tob_type, tob_object, tma_status) VALUES (@e, @s, 4, @o, @tma)",
             ("e", equipment), ("s", Scheme), ("o", Obj(equipment)), ("tma", addr.ToTma()));
         return addr;
@@ -124,8 +125,9 @@ public sealed class TopologyModel : IDisposable
     {
         foreach (var e in _equipment)
         {
-            Row("INSERT INTO oik_cim_equipment (id, name, class_id, scheme_item_type, terminals) VALUES (@id, @n, @c, @t, @terms)",
-                ("id", e.Id), ("n", $"tests {e.Obj}"), ("c", e.ClassId), ("t", e.ItemType), ("terms", e.Terminals.ToArray()));
+            Row("INSERT INTO oik_cim_equipment (id, name, class_id, scheme_item_type, tmlink, terminals) VALUES (@id, @n, @c, @t, @l, @terms)",
+                ("id", e.Id), ("n", $"tests {e.Obj}"), ("c", e.ClassId), ("t", e.ItemType), ("l", (object)e.TmLink ?? DBNull.Value),
+                ("terms", e.Terminals.ToArray()));
         }
         foreach (var t in _terminals)
         {
@@ -165,7 +167,8 @@ public sealed class TopologyModel : IDisposable
 
     private int Obj(Guid equipment) => _equipment.Single(e => e.Id == equipment).Obj;
 
-    private TmAddr AddStatus(int value, int classId, TmFlags flags)
+    /// <summary>A new TM status in the stand-in.</summary>
+    public TmAddr Status(int value, int classId = 0, TmFlags flags = TmFlags.None)
     {
         lock (_server.Store.Lock)
         {
@@ -228,6 +231,7 @@ public sealed class TopologyService : IDisposable
         Tms.MqttSubscribe(User, MqttKnownTopic.ITopoChangedAll);
         Tms.MqttSubscribe(User, MqttKnownTopic.ITopoChangedSome);
 
+        ForgetStopEvent();
         _thread = new Thread(() =>
         {
             try
@@ -242,6 +246,14 @@ public sealed class TopologyService : IDisposable
         _thread.Start();
         WaitFor((uint)MqttKnownTopic.ITopoChangedAll);
     }
+
+    /// <summary>
+    /// Each start is a new task process to the server: the native layer's stand-in keeps one stop
+    /// event per process, and once signalled it stays set, so the next registration (of this service
+    /// or of another task in the tests) is given a fresh one.
+    /// </summary>
+    private static void ForgetStopEvent() =>
+        typeof(Tms).GetField("_stopEventHandle", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, IntPtr.Zero);
 
     private void OnCallback(int size, nint buf, nint param)
     {
@@ -309,6 +321,7 @@ public sealed class TopologyService : IDisposable
     {
         _server.StopTask("Topology");
         var stopped = _thread.Join(15000);
+        ForgetStopEvent();
         Tms.Disconnect(User);
         Assert.True(stopped);
         Assert.Null(_failure);
