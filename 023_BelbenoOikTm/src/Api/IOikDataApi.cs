@@ -128,7 +128,8 @@ namespace Belbeno.Oik.Tm.Interfaces
     Task<bool> RemoveAlert(byte[] alertId, PreferApi prefer = PreferApi.Auto);
 
     // history
-    Task<IReadOnlyCollection<ITmAnalogRetro>> GetAnalogRetro(TmAnalog analog, TmAnalogRetroFilter filter, int retroNum = 0, PreferApi prefer = PreferApi.Auto);
+    /// <param name="needValues">The retro store to read (0: the default one).</param>
+    Task<IReadOnlyCollection<ITmAnalogRetro>> GetAnalogRetro(TmAnalog tag, TmAnalogRetroFilter filter, int needValues = 0, PreferApi prefer = PreferApi.Auto);
     Task<IReadOnlyCollection<ITmAnalogRetro>[]> GetAnalogsMicroSeries(IReadOnlyList<TmAnalog> analogs, PreferApi prefer = PreferApi.Auto);
     Task<IReadOnlyCollection<ITmAnalogRetro>> GetImpulseArchiveInstant(TmAnalog analog, TmAnalogRetroFilter filter, PreferApi prefer = PreferApi.Auto);
     Task<IReadOnlyCollection<ITmAnalogRetro>> GetImpulseArchiveAverage(TmAnalog analog, TmAnalogRetroFilter filter, PreferApi prefer = PreferApi.Auto);
@@ -162,6 +163,8 @@ namespace Belbeno.Oik.Tm.Interfaces
       GetAnalogRetro(new TmAnalog(new TmAddr(TmType.Analog, addr.Ch, addr.Rtu, addr.Point)), new TmAnalogRetroFilter(timeStart, timeEnd, step));
     Task<IReadOnlyCollection<ITmAnalogRetro>> GetImpulseArchiveInstant(TmAddr addr, string timeStart, string timeEnd) =>
       GetImpulseArchiveInstant(new TmAnalog(new TmAddr(TmType.Analog, addr.Ch, addr.Rtu, addr.Point)), new TmAnalogRetroFilter(timeStart, timeEnd));
+    Task<IReadOnlyCollection<ITmAnalogRetro>> GetImpulseArchiveAverage(TmAddr addr, string timeStart, string timeEnd, int step) =>
+      GetImpulseArchiveAverage(new TmAnalog(new TmAddr(TmType.Analog, addr.Ch, addr.Rtu, addr.Point)), new TmAnalogRetroFilter(timeStart, timeEnd, step));
 
     // the same calls under the older preference type
     Task<DateTime?> GetSystemTime(DataApiPreference preference) => GetSystemTime(preference.ToPreferApi());

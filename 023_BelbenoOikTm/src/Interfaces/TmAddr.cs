@@ -70,11 +70,11 @@ namespace Belbeno.Oik.Tm.Interfaces
       point = (ushort)p;
     }
 
-    public static TmAddr CreateFromTma(TmType type, int tma) => new TmAddr(type, tma);
+    public static TmAddr CreateFromTma(TmType tmType, int tma) => new TmAddr(tmType, tma);
 
-    public static TmAddr CreateFromTma(TmType type, uint tma) => new TmAddr(type, tma);
+    public static TmAddr CreateFromTma(TmType tmType, uint tma) => new TmAddr(tmType, tma);
 
-    public static TmAddr CreateFromTma(TmType type, long tma) => new TmAddr(type, unchecked((int)tma));
+    public static TmAddr CreateFromTma(TmType tmType, long tma) => new TmAddr(tmType, unchecked((int)tma));
 
     /// <summary>
     /// Builds an address from its three numeric parts as text; null when one does not parse or

@@ -115,13 +115,13 @@ namespace Belbeno.Oik.Tm.Interfaces
     public bool IsReserved => HasFlag(TmFlags.ResChannel);
     public bool IsRequested => HasFlag(TmFlags.Requested);
 
-    public static TmTag Create(TmAddr tmAddr)
+    public static TmTag Create(TmAddr tma)
     {
-      return tmAddr?.Type switch
+      return tma?.Type switch
       {
-        TmType.Status => new TmStatus(tmAddr),
-        TmType.Analog => new TmAnalog(tmAddr),
-        TmType.Accum => new TmAccum(tmAddr),
+        TmType.Status => new TmStatus(tma),
+        TmType.Analog => new TmAnalog(tma),
+        TmType.Accum => new TmAccum(tma),
         _ => null,
       };
     }
