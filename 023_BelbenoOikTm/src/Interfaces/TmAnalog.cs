@@ -88,7 +88,8 @@ namespace Belbeno.Oik.Tm.Interfaces
       set => Set(ref _code, value);
     }
 
-    public bool HasTeleregulation => Teleregulation != TmTeleregulation.None;
+    /// <summary>The analog can be regulated: its regulation kind is set, or the server flags it (StatusAps).</summary>
+    public bool HasTeleregulation => Teleregulation != TmTeleregulation.None || HasFlag(TmFlags.StatusAps);
 
     public bool IsAlarmLevel1 => HasFlag(TmFlags.LevelA);
     public bool IsAlarmLevel2 => HasFlag(TmFlags.LevelB);
@@ -144,6 +145,7 @@ namespace Belbeno.Oik.Tm.Interfaces
       yield return nameof(IsAlarmLevel2);
       yield return nameof(IsAlarmLevel3);
       yield return nameof(IsAlarmLevel4);
+      yield return nameof(HasTeleregulation);
     }
   }
 }
