@@ -93,3 +93,22 @@ public class TmFilterTests
     Assert.False(filter.IsConform(new TmStatus(1, 1, 1), null, DateTime.Now));
   }
 }
+
+public class TmFilterSavingTests
+{
+  [Fact]
+  public void SavedEventFilterReadsBack()
+  {
+    var filter = new TmEventFilter(new DateTime(2024, 1, 1), new DateTime(2024, 1, 2)) { Types = TmEventTypes.Alarm };
+    filter.AddTmAddr(new TmAddr(TmType.Status, 1, 2, 3));
+    filter.EnsureChannelAndRtuCollection().Add(4, new HashSet<int> { 5 });
+
+    var json = Newtonsoft.Json.JsonConvert.SerializeObject(filter);
+    var back = Newtonsoft.Json.JsonConvert.DeserializeObject<TmEventFilter>(json);
+
+    Assert.Equal(TmEventTypes.Alarm, back.Types);
+    Assert.Equal(new TmAddr(TmType.Status, 1, 2, 3), Assert.Single(back.TmAddrList));
+    Assert.True(back.IsConformChannelAndRtu(4, 5));
+    Assert.False(back.IsConformChannelAndRtu(4, 6));
+  }
+}

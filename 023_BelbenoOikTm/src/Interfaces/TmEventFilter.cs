@@ -11,8 +11,6 @@ namespace Belbeno.Oik.Tm.Interfaces
   /// </summary>
   public class TmEventFilter
   {
-    private readonly List<TmAddr> _tmAddrList = new List<TmAddr>();
-
     public TmEventFilter()
     {
     }
@@ -62,13 +60,14 @@ namespace Belbeno.Oik.Tm.Interfaces
     /// <summary>Channel to its RTUs; a null RTU set takes the whole channel.</summary>
     public Dictionary<int, HashSet<int>> ChannelAndRtuCollection { get; set; }
 
-    public IReadOnlyList<TmAddr> TmAddrList => _tmAddrList;
+    /// <summary>The chosen addresses; settable so a saved filter reads back.</summary>
+    public List<TmAddr> TmAddrList { get; set; } = new List<TmAddr>();
 
     /// <summary>True when the filter restricts more than the period.</summary>
     public bool IsAdvanced =>
       Types != TmEventTypes.None || Importances != TmEventImportances.None ||
       Categories is { Count: > 0 } || TmStatusClassIdList is { Count: > 0 } ||
-      ChannelAndRtuCollection is { Count: > 0 } || _tmAddrList.Count > 0 ||
+      ChannelAndRtuCollection is { Count: > 0 } || TmAddrList.Count > 0 ||
       PlacardTypeIds is { Count: > 0 } || NoteTagIds is { Count: > 0 } ||
       HasNoteComment || HasNoteTime || ExcludeFromReserve;
 
@@ -85,7 +84,7 @@ namespace Belbeno.Oik.Tm.Interfaces
         lines.Add("Каналы и КП: " + string.Join(", ", ChannelAndRtuCollection.Select(kv =>
           kv.Value is { Count: > 0 } ? string.Join(", ", kv.Value.Select(rtu => $"{kv.Key}:{rtu}")) : $"{kv.Key}")));
       }
-      if (_tmAddrList.Count > 0) lines.Add($"Адреса: {string.Join(", ", _tmAddrList)}");
+      if (TmAddrList.Count > 0) lines.Add($"Адреса: {string.Join(", ", TmAddrList)}");
       if (PlacardTypeIds is { Count: > 0 }) lines.Add($"Типы плакатов: {string.Join(", ", PlacardTypeIds)}");
       if (HasNoteComment) lines.Add("С комментарием");
       if (HasNoteTime) lines.Add("С временем заметки");
@@ -105,9 +104,9 @@ namespace Belbeno.Oik.Tm.Interfaces
 
     public void AddTmAddr(TmAddr tmAddr)
     {
-      if (tmAddr != null && !_tmAddrList.Contains(tmAddr))
+      if (tmAddr != null && !TmAddrList.Contains(tmAddr))
       {
-        _tmAddrList.Add(tmAddr);
+        TmAddrList.Add(tmAddr);
       }
     }
 
@@ -158,7 +157,7 @@ namespace Belbeno.Oik.Tm.Interfaces
       var tmAddr = ev.TmAddr;
       if (TmStatusClassIdList is { Count: > 0 } && (tmAddr?.Type != TmType.Status || !TmStatusClassIdList.Contains(ev.TmClassId))) return false;
       if (ChannelAndRtuCollection is { Count: > 0 } && (tmAddr == null || !IsConformChannelAndRtu(tmAddr.Ch, tmAddr.Rtu))) return false;
-      if (_tmAddrList.Count > 0 && (tmAddr == null || !_tmAddrList.Any(a => a.Equals(tmAddr.Ch, tmAddr.Rtu, tmAddr.Point) && (a.Type == TmType.Unknown || a.Type == tmAddr.Type)))) return false;
+      if (TmAddrList.Count > 0 && (tmAddr == null || !TmAddrList.Any(a => a.Equals(tmAddr.Ch, tmAddr.Rtu, tmAddr.Point) && (a.Type == TmType.Unknown || a.Type == tmAddr.Type)))) return false;
       return true;
     }
 
@@ -172,7 +171,7 @@ namespace Belbeno.Oik.Tm.Interfaces
       if (HasNoteComment && string.IsNullOrEmpty(action.NoteComment)) return false;
       if (HasNoteTime && action.NoteTime == null) return false;
       if (NoteTagIds is { Count: > 0 } && (action.NoteTagId == null || !NoteTagIds.Contains(action.NoteTagId.Value))) return false;
-      if (_tmAddrList.Count > 0 && (action.TmAddr == null || !_tmAddrList.Any(a => a.Equals(action.TmAddr.Ch, action.TmAddr.Rtu, action.TmAddr.Point)))) return false;
+      if (TmAddrList.Count > 0 && (action.TmAddr == null || !TmAddrList.Any(a => a.Equals(action.TmAddr.Ch, action.TmAddr.Rtu, action.TmAddr.Point)))) return false;
       return true;
     }
 
