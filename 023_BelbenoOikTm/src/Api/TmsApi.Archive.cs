@@ -37,7 +37,7 @@ public partial class TmsApi
             .Where(filter.IsConform)
             .ToList());
 
-    private static TmEvent ToTmEvent(JsonObject e)
+    internal static TmEvent ToTmEvent(JsonObject e)
     {
         var elix = e["elix"]!.GetValue<long>();
         var time = LocalTime(e["time"]);

@@ -301,6 +301,13 @@ public sealed class TmServerHost : IDisposable
                     throw new UnauthorizedAccessException("Лицензия отсутствует");
                 case "tree":
                     return Tree(r);
+                case "points":
+                {
+                    var list = new JsonArray();
+                    foreach (var p in Store.Points.Values.Where(p => p.Type == (string)r["type"]).OrderBy(p => (p.Ch, p.Rtu, p.Point)))
+                        list.Add(p.ToJson());
+                    return new JsonObject { ["items"] = list };
+                }
                 case "get":
                 {
                     var values = new JsonArray();
@@ -317,6 +324,12 @@ public sealed class TmServerHost : IDisposable
                     Require(p.Type == "status" ? TmStore.RightSetStatus : TmStore.RightSetAnalog, "установка значения");
                     var flags = p.Flags & ~TmStore.FlagUnreliable;
                     if ((bool?)r["manual"] == true) flags |= TmStore.FlagManuallySet;
+                    if (r["time"] is JsonNode time)
+                    {
+                        // a value set back-dated goes into the history at its time; the current value stays
+                        Store.AddBackdated(p, (double)r["value"]!, flags, DateTimeOffset.FromUnixTimeMilliseconds((long)time).UtcDateTime, UserName);
+                        return new JsonObject();
+                    }
                     if (Store.Apply(p, (double)r["value"]!, flags, DateTime.UtcNow, "set", UserName)) changed.Add(p);
                     return new JsonObject();
                 }
@@ -363,11 +376,172 @@ public sealed class TmServerHost : IDisposable
                     return new JsonObject();
                 case "events":
                 {
-                    var start = DateTimeOffset.FromUnixTimeMilliseconds((long)r["start"]!).UtcDateTime;
-                    var end = DateTimeOffset.FromUnixTimeMilliseconds((long)r["end"]!).UtcDateTime;
+                    // by time span, after a log position ("after"), or by log positions ("elixes")
+                    IEnumerable<TmEventRecord> events;
+                    if (r["after"] != null)
+                    {
+                        events = Store.Events.Where(e => e.Elix > (long)r["after"]!);
+                    }
+                    else if (r["elixes"] is JsonArray elixes)
+                    {
+                        var set = elixes.Select(x => (long)x!).ToHashSet();
+                        events = Store.Events.Where(e => set.Contains(e.Elix));
+                    }
+                    else
+                    {
+                        var start = DateTimeOffset.FromUnixTimeMilliseconds((long)r["start"]!).UtcDateTime;
+                        var end = DateTimeOffset.FromUnixTimeMilliseconds((long)r["end"]!).UtcDateTime;
+                        events = Store.Events.Where(e => e.Time >= start && e.Time <= end);
+                    }
                     var list = new JsonArray();
-                    foreach (var e in Store.Events.Where(e => e.Time >= start && e.Time <= end)) list.Add(e.ToJson());
-                    return new JsonObject { ["events"] = list };
+                    foreach (var e in events) list.Add(e.ToJson());
+                    return new JsonObject { ["events"] = list, ["last"] = Store.Events.Count };
+                }
+                case "ackevents":
+                {
+                    Require(TmStore.RightAck, "квитирование");
+                    var set = r["elixes"]!.AsArray().Select(x => (long)x!).ToHashSet();
+                    var acked = 0;
+                    foreach (var e in Store.Events.Where(e => !e.Acked && set.Contains(e.Elix)))
+                    {
+                        e.Acked = true;
+                        e.AckTime = DateTime.UtcNow;
+                        e.AckUser = UserName;
+                        acked++;
+                    }
+                    if (acked > 0) after.Add(() => _host.Broadcast("ELA"u8.ToArray()));
+                    return new JsonObject { ["acked"] = acked };
+                }
+                case "ackall":
+                {
+                    Require(TmStore.RightAck, "квитирование");
+                    var type = (string)r["type"] ?? "status";
+                    foreach (var p in Store.Points.Values.Where(p => p.Type == type && (p.Flags & TmStore.FlagUnacked) != 0))
+                    {
+                        p.Flags &= ~TmStore.FlagUnacked;
+                        Store.AddEvent("ack", p, p.Name, "квитировано", UserName);
+                        changed.Add(p);
+                    }
+                    if (changed.Count > 0) after.Add(() => _host.Broadcast("ELA"u8.ToArray()));
+                    return new JsonObject();
+                }
+                case "normal":
+                {
+                    var p = Point(r, "status");
+                    if (r["value"] != null)
+                    {
+                        Require(TmStore.RightFlags, "изменение нормального положения");
+                        p.NormalStatus = (int)r["value"]!;
+                        var abnormal = p.NormalStatus >= 0 && p.Value != p.NormalStatus;
+                        var flags = abnormal ? p.Flags | TmStore.FlagAbnormal : p.Flags & ~TmStore.FlagAbnormal;
+                        if (Store.Apply(p, p.Value, flags, DateTime.UtcNow, "flags", UserName)) changed.Add(p);
+                    }
+                    return new JsonObject { ["normal"] = p.NormalStatus };
+                }
+                case "blockevents":
+                {
+                    Require(TmStore.RightFlags, "блокировка событий");
+                    var p = Point(r);
+                    p.EventsBlockedUntil = r["until"] is JsonNode until
+                        ? DateTimeOffset.FromUnixTimeMilliseconds((long)until).UtcDateTime
+                        : null;
+                    return new JsonObject();
+                }
+                case "blocked":
+                {
+                    var list = new JsonArray();
+                    foreach (var p in Store.Points.Values.Where(p => p.EventsBlockedUntil > DateTime.UtcNow)) list.Add(p.ToJson());
+                    return new JsonObject { ["items"] = list };
+                }
+                case "techparams":
+                {
+                    Require(TmStore.RightSetAnalog, "изменение технологических параметров");
+                    Point(r, "analog").TechParams = r["params"]!.DeepClone().AsObject();
+                    return new JsonObject();
+                }
+                case "alarms":
+                {
+                    // the setpoints of one analog, or the active setpoints of all
+                    var points = r["ch"] != null ? [Point(r, "analog")] : Store.Points.Values.Where(p => p.Type == "analog");
+                    var list = new JsonArray();
+                    foreach (var p in points)
+                    foreach (var a in p.Alarms.Where(a => r["ch"] != null || a.IsActive(p.Value)))
+                    {
+                        list.Add(new JsonObject
+                        {
+                            ["ch"] = p.Ch, ["rtu"] = p.Rtu, ["point"] = p.Point, ["id"] = a.Id, ["name"] = a.Name,
+                            ["kind"] = a.Kind, ["threshold"] = a.Threshold, ["importance"] = a.Importance,
+                            ["active"] = a.IsActive(p.Value),
+                        });
+                    }
+                    return new JsonObject { ["items"] = list };
+                }
+                case "setalarm":
+                {
+                    Require(TmStore.RightSetAnalog, "изменение уставки");
+                    var alarm = Point(r, "analog").Alarms.FirstOrDefault(a => a.Id == (int)r["id"]!)
+                                ?? throw new KeyNotFoundException($"Нет уставки {r["id"]}");
+                    alarm.Threshold = (double)r["threshold"]!;
+                    return new JsonObject();
+                }
+                case "regulate":
+                {
+                    var p = Point(r, "analog");
+                    Require(TmStore.RightTelecontrol, "телерегулирование");
+                    if (!p.Telecontrol) throw new InvalidOperationException($"У объекта {p.Name} нет телерегулирования");
+                    var value = (string)r["command"] switch
+                    {
+                        "up" => p.Value + p.Step,
+                        "down" => p.Value - p.Step,
+                        _ => (double)r["value"]!,
+                    };
+                    Store.AddEvent("control", p, $"ТР {p.Name}", value.ToString(System.Globalization.CultureInfo.InvariantCulture), UserName);
+                    if (Store.Apply(p, value, p.Flags, DateTime.UtcNow, "analog", UserName)) changed.Add(p);
+                    return new JsonObject();
+                }
+                case "tcpassword":
+                    if (_user != null && _user.Password != (string)r["password"])
+                        throw new UnauthorizedAccessException("Неверный пароль");
+                    return new JsonObject();
+                case "classes":
+                    return new JsonObject { ["items"] = Store.Classes.GetValueOrDefault((string)r["type"] ?? "status")?.DeepClone() ?? new JsonArray() };
+                case "retros":
+                    return new JsonObject { ["items"] = Store.Retros.DeepClone() };
+                case "techobjects":
+                    return new JsonObject { ["items"] = Store.TechObjects.DeepClone() };
+                case "token":
+                {
+                    // a name the external application logs in with, with the user's rights
+                    var name = $"{UserName}-{Guid.NewGuid():N}"[..Math.Min(UserName.Length + 9, 40)];
+                    Store.Users.Add(new TmUser
+                    {
+                        Id = Store.Users.Count == 0 ? 1 : Store.Users.Max(u => u.Id) + 1, Name = name,
+                        Password = _user?.Password ?? "", Rights = _rights, Group = _user?.Group ?? "",
+                    });
+                    return new JsonObject { ["group"] = _user?.Group ?? "", ["name"] = name };
+                }
+                case "comtrade":
+                {
+                    // days are the folders of the oscillogram store, files the files of a day
+                    var list = new JsonArray();
+                    var day = (string)r["day"];
+                    var dir = day == null ? Store.ComtradePath : Path.Combine(Store.ComtradePath, Path.GetFileName(day));
+                    if (Store.ComtradePath.Length > 0 && Directory.Exists(dir))
+                    {
+                        var names = day == null ? Directory.GetDirectories(dir) : Directory.GetFiles(dir);
+                        foreach (var n in names.Select(Path.GetFileName).Order()) list.Add(n);
+                    }
+                    return new JsonObject { ["items"] = list };
+                }
+                case "comtradefile":
+                {
+                    var name = ((string)r["name"] ?? "").Replace('\\', '/');
+                    var path = Path.GetFullPath(Path.Combine(Store.ComtradePath, name));
+                    if (Store.ComtradePath.Length > 0 && !File.Exists(path) && !name.Contains('/'))
+                        path = Directory.EnumerateFiles(Store.ComtradePath, name, SearchOption.AllDirectories).FirstOrDefault() ?? path;
+                    if (Store.ComtradePath.Length == 0 || !path.StartsWith(Path.GetFullPath(Store.ComtradePath)) || !File.Exists(path))
+                        throw new KeyNotFoundException($"Нет файла {name}");
+                    return new JsonObject { ["content"] = Convert.ToBase64String(File.ReadAllBytes(path)) };
                 }
                 case "retro":
                 {
@@ -395,7 +569,7 @@ public sealed class TmServerHost : IDisposable
                 }
                 case "checkscript":
                     // the stand-in's points have no telecontrol scripts: nothing to check, the condition holds
-                    Point(r, "status");
+                    Point(r);
                     return new JsonObject { ["met"] = true, ["conditions"] = new JsonArray() };
                 case "overridescript":
                     // the stand-in's points have no telecontrol scripts: every telecontrol passes them

@@ -20,13 +20,33 @@ public sealed class TmPoint
     public bool Telecontrol;
     public DateTime Time = DateTime.UtcNow;
     public readonly List<(DateTime Time, double Value, uint Flags)> History = [];
+    public int NormalStatus = -1;
+    public DateTime? EventsBlockedUntil;
+    public JsonObject TechParams;
+    public double Step = 1;
+    public readonly List<TmAlarmDef> Alarms = [];
 
     public JsonObject ToJson() => new()
     {
         ["type"] = Type, ["ch"] = Ch, ["rtu"] = Rtu, ["point"] = Point, ["name"] = Name, ["value"] = Value,
         ["flags"] = Flags, ["unit"] = Unit, ["classId"] = ClassId, ["telecontrol"] = Telecontrol,
         ["time"] = new DateTimeOffset(Time).ToUnixTimeMilliseconds(),
+        ["normal"] = NormalStatus, ["techParams"] = TechParams?.DeepClone(),
     };
+}
+
+/// <summary>
+/// A setpoint of an analog: active while the value is above ("max") or below ("min") the threshold.
+/// </summary>
+public sealed class TmAlarmDef
+{
+    public int Id;
+    public string Name = "";
+    public string Kind = "max";
+    public double Threshold;
+    public int Importance;
+
+    public bool IsActive(double value) => Kind == "min" ? value < Threshold : value > Threshold;
 }
 
 public sealed class TmUser
@@ -50,12 +70,16 @@ public sealed class TmEventRecord
     public string State = "";
     public string User = "";
     public bool Acked;
+    public DateTime? AckTime;
+    public string AckUser = "";
+    public int Importance;
 
     public JsonObject ToJson() => new()
     {
         ["elix"] = Elix, ["time"] = new DateTimeOffset(Time).ToUnixTimeMilliseconds(), ["type"] = Type,
         ["pointType"] = PointType, ["ch"] = Ch, ["rtu"] = Rtu, ["point"] = Point, ["text"] = Text,
-        ["state"] = State, ["user"] = User, ["acked"] = Acked,
+        ["state"] = State, ["user"] = User, ["acked"] = Acked, ["importance"] = Importance,
+        ["ackTime"] = AckTime is { } t ? new DateTimeOffset(t).ToUnixTimeMilliseconds() : null, ["ackUser"] = AckUser,
     };
 }
 
@@ -67,6 +91,7 @@ public sealed class TmStore
     // Flag bits of TM values (as the Tm library's TmFlags numbers them).
     public const uint FlagUnreliable = 0x01;
     public const uint FlagManuallySet = 0x10;
+    public const uint FlagAbnormal = 0x04;
     public const uint FlagUnacked = 0x80;
     public const uint FlagTelecontrolPresent = 0x2000;
 
@@ -87,6 +112,10 @@ public sealed class TmStore
     public readonly List<TmUser> Users = [];
     public readonly List<TmEventRecord> Events = [];
     public readonly Dictionary<string, string> TaskConfigs = [];
+    public readonly Dictionary<string, JsonArray> Classes = [];
+    public JsonArray Retros = [];
+    public JsonArray TechObjects = [];
+    public string ComtradePath = "";
 
     public static TmStore Load(string seedPath)
     {
@@ -132,6 +161,17 @@ public sealed class TmStore
                             ClassId = (int?)p["classId"] ?? 0, Telecontrol = (bool?)p["telecontrol"] ?? false,
                         };
                         if (point.Telecontrol) point.Flags |= FlagTelecontrolPresent;
+                        point.NormalStatus = (int?)p["normal"] ?? -1;
+                        point.Step = (double?)p["step"] ?? 1;
+                        point.TechParams = p["techParams"]?.DeepClone() as JsonObject;
+                        foreach (var a in p["alarms"]?.AsArray() ?? [])
+                        {
+                            point.Alarms.Add(new TmAlarmDef
+                            {
+                                Id = (int)a!["id"]!, Name = (string)a["name"] ?? "", Kind = (string)a["kind"] ?? "max",
+                                Threshold = (double)a["threshold"]!, Importance = (int?)a["importance"] ?? 0,
+                            });
+                        }
                         point.History.Add((point.Time, point.Value, point.Flags));
                         store.Points[(type, ch, rtu, point.Point)] = point;
                     }
@@ -141,6 +181,13 @@ public sealed class TmStore
 
         foreach (var (key, value) in seed["taskConfigs"]?.AsObject() ?? [])
             store.TaskConfigs[key] = (string)value ?? "";
+        foreach (var type in new[] { "status", "analog" })
+            store.Classes[type] = seed[type + "Classes"]?.DeepClone() as JsonArray ?? [];
+        store.Retros = seed["retros"]?.DeepClone() as JsonArray ?? [];
+        store.TechObjects = seed["techObjects"]?.DeepClone() as JsonArray ?? [];
+        store.ComtradePath = (string)seed["comtradePath"] ?? "";
+        if (store.ComtradePath.Length > 0 && !Path.IsPathRooted(store.ComtradePath))
+            store.ComtradePath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(seedPath))!, store.ComtradePath);
         return store;
     }
 
@@ -191,13 +238,24 @@ public sealed class TmStore
         point.Flags = flags;
         point.Time = time;
         point.History.Add((time, value, flags));
-        if (changed)
+        if (changed && !(point.EventsBlockedUntil > DateTime.UtcNow))
         {
             var state = point.Type == "status" ? (value != 0 ? "ВКЛ" : "ОТКЛ")
                 : value.ToString(System.Globalization.CultureInfo.InvariantCulture) + (point.Unit.Length > 0 ? " " + point.Unit : "");
             AddEvent(eventType, point, point.Name, state, user);
         }
         return changed;
+    }
+
+    /// <summary>
+    /// A value of the past: kept in the history at its time, with a manual set event.
+    /// </summary>
+    public void AddBackdated(TmPoint point, double value, uint flags, DateTime time, string user)
+    {
+        var index = point.History.FindLastIndex(h => h.Time <= time) + 1;
+        point.History.Insert(index, (time, value, flags));
+        var state = point.Type == "status" ? (value != 0 ? "ВКЛ" : "ОТКЛ") : value.ToString(CultureInfo.InvariantCulture);
+        AddEvent("set", point, point.Name, $"{state} ({time.ToLocalTime():dd.MM.yyyy HH:mm:ss})", user);
     }
 
     /// <summary>
