@@ -1,0 +1,98 @@
+using System.Text.Json.Serialization;
+using Belbeno.Oik.Web.Shared.EndpointModels;
+
+namespace Belbeno.Oik.Web.Shared.Models;
+
+// The TM points as the API sends them. A point carries its full address ("tma", in the short
+// form "ch:rtu:point") so the client builds its own model from it alone.
+
+public class TmChannelDto
+{
+    [JsonPropertyName("id")] public int ChannelId { get; set; }
+
+    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+}
+
+public class TmRtuDto
+{
+    [JsonPropertyName("chId")] public int ChannelId { get; set; }
+
+    [JsonPropertyName("id")] public int RtuId { get; set; }
+
+    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+}
+
+public class TmStatusDto
+{
+    [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
+
+    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+
+    [JsonPropertyName("s")] public int Status { get; set; }
+
+    [JsonPropertyName("f")] public int Flags { get; set; }
+
+    [JsonPropertyName("s2")] public int S2Flags { get; set; }
+
+    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
+
+    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
+}
+
+public class TmAnalogDto
+{
+    [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
+
+    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+
+    [JsonPropertyName("v")] public float Value { get; set; }
+
+    [JsonPropertyName("u")] public string Unit { get; set; } = string.Empty;
+
+    [JsonPropertyName("f")] public int Flags { get; set; }
+
+    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
+
+    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
+}
+
+public class TmAccumDto
+{
+    [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
+
+    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+
+    [JsonPropertyName("v")] public float Value { get; set; }
+
+    [JsonPropertyName("u")] public string Unit { get; set; } = string.Empty;
+
+    [JsonPropertyName("f")] public int Flags { get; set; }
+
+    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
+
+    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
+}
+
+/// <summary>
+/// A status with its values and its properties (lookups, tag lists).
+/// </summary>
+public class SharedTmStatusDto : TmStatusDto
+{
+    [JsonPropertyName("cl")] public int? ClassId { get; set; }
+
+    [JsonPropertyName("imp")] public int Importance { get; set; }
+
+    [JsonPropertyName("ns")] public int NormalStatus { get; set; }
+}
+
+/// <summary>
+/// An analog with its values and its properties (lookups, tag lists).
+/// </summary>
+public class SharedTmAnalogDto : TmAnalogDto
+{
+    [JsonPropertyName("cl")] public int? ClassId { get; set; }
+
+    [JsonPropertyName("pr")] public int Precision { get; set; }
+
+    [JsonPropertyName("tr")] public int Teleregulation { get; set; }
+}
