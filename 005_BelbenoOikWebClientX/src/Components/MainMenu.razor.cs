@@ -1,4 +1,3 @@
-using Belbeno.Oik.Web.ClientX.Infrastructure;
 using Belbeno.Oik.Web.ClientX.Interfaces;
 using Belbeno.Oik.Web.ClientX.Models;
 using Belbeno.Oik.Web.ClientX.Resources;

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Web.ClientX.Components.Layout.Buttons;
 using Belbeno.Oik.Web.ClientX.Models;
 using Belbeno.Oik.Web.ClientX.Resources.Localization;
 using Microsoft.AspNetCore.Authorization;

@@ -39,7 +39,7 @@ public interface IOikHttpApi
     Task<AppConfig?> GetAppConfig();
 
     // Application.cs
-    Task<(bool isUrlAbsolute, string value)> GetServer();
+    Task<(bool IsOnline, string Host)> GetServer();
 
     // Application.cs
     Task<DateTime?> GetServerTime();
@@ -63,7 +63,7 @@ public interface IOikHttpApi
     Task<List<MapEntity>> GetMapsList();
 
     // DashboardProcess.razor
-    Task<MapEntity?> GetMap(int id);
+    Task<MapEntity> GetMap(int id);
     
     // DashboardImpulse
     Task<List<AnalogRetroPoint>> GetImpulseArchiveAverage(string analog, DateTime? startTime, DateTime? endTime, int step);
@@ -84,14 +84,14 @@ public interface IOikHttpApi
     Task<List<DocumentEntity>> GetDocumentCatalog();
 
     // DevScheme.razor
-    Task<(string name, DocumentType documentType, int? calculationMethod)> GetDocumentInfo(Guid id);
+    Task<(string, DocumentType, int?)> GetDocumentInfo(Guid id);
 
     // DevScheme.razor
     // DevDocuments
     Task<string> GetDocumentName(Guid id);
 
     // DevScheme.razor
-    Task<(string name, int process, int? level, bool parentBindingsUsed, SchemeExtraInfo? extraInfo)> GetSchemeInfo(Guid id);
+    Task<(string, int, int?, bool, SchemeExtraInfo)> GetSchemeInfo(Guid id);
 
     // DevScheme.razor
     Task<byte[]> GetSchemeContent(Guid id);
@@ -135,57 +135,57 @@ public interface IOikHttpApi
     Task<byte[]> GetExcelDashboardContent(Guid id);
 
     // NavDocumentTabItem.razor
-    Task<(string name, ReportSpecialty specialty)> GetReportInfo(Guid id);
+    Task<(string, ReportSpecialty)> GetReportInfo(Guid id);
 
     // NavDocumentTabItem.razor
     // DevDocuments
     Task<List<DocumentEntity>> FindReportsBySpecialty(ReportSpecialty specialty);
 
     // DevScheme.razor
-    Task<(string scriptCode, bool scriptCompileError)> GetDocumentCalcScript(Guid id);
+    Task<(string, bool)> GetDocumentCalcScript(Guid id);
 
 
     // SchemeChangesModal.razor
-    Task UpdateModelInfo(List<TopologyObject> tobs);
+    Task UpdateModelInfo(List<Tob> tobs);
 
     // SchemeChangesModal.razor
-    Task UpdateModelTopology(List<TopologyObject> tobs);
+    Task UpdateModelTopology(List<Tob> tobs);
 
     // SchemeChangesModal.razor
-    Task<List<CimEquipmentTrace>> GetModelTopologyTrace(TopologyObject tob, TmTopologyTraceType type);
+    Task<List<CimEquipmentTrace>> GetModelTopologyTrace(Tob tob, TmTopologyTraceType type);
 
     // SchemeChangesModal.razor
     Task UpdateModelEquipmentInfo(List<CimEquipmentInfo> equipment);
 
     // SchemeChangesModal.razor
-    Task<List<CimTopologyStatus>> GetModelTopologyTerminalsStatus(TopologyObject tob);
+    Task<List<CimTopologyStatus>> GetModelTopologyTerminalsStatus(Tob tob);
 
     // DevTmTagsEdit.razor
     Task<List<TmTagList>> GetTmTagLists();
 
     // DevTmTagsEdit.razor
-    Task<(string name, List<TmStatus> statuses, List<TmAnalog> analogs, List<TmAccum> accums)> GetTmTagList(Guid id);
+    Task<(string Name, List<TmStatus> Statuses, List<TmAnalog> Analogs, List<TmAccum> Accums)> GetTmTagList(Guid id);
 
     // DevTmTagsEdit.razor
     Task<List<TmChannel>> GetTmChannels();
 
     // DevTmTagsEdit.razor
-    Task<(string name, List<TmRtu> rtus)> GetTmRtus(int channelId);
+    Task<(string Name, List<TmRtu> Rtus)> GetTmRtus(int channelId);
 
     // DevTmTagsEdit.razor
-    Task<(List<TmChannel> channels, List<TmRtu> rtus)> GetTmChannelsAndRtus();
+    Task<(List<TmChannel> Channels, List<TmRtu> RTUs)> GetTmChannelsAndRtus();
 
     // DevTmTagsEdit.razor
-    Task<(string channelName, string rtuName)> GetTmCategories(int channelId, int rtuId);
+    Task<(string ChannelName, string RtuName)> GetTmCategories(int channelId, int rtuId);
 
     // DevTmTagsEdit.razor
-    Task<(string channelName, string rtuName, List<TmStatus> statuses)> GetTmStatuses(int channelId, int rtuId);
+    Task<(string ChannelName, string RtuName, List<TmStatus> Statuses)> GetTmStatuses(int channelId, int rtuId);
 
     // DevTmTagsEdit.razor
-    Task<(string channelName, string rtuName, List<TmAnalog> analogs)> GetTmAnalogs(int channelId, int rtuId);
+    Task<(string ChannelName, string RtuName, List<TmAnalog> Analogs)> GetTmAnalogs(int channelId, int rtuId);
 
     // DevTmTagsEdit.razor
-    Task<(string channelName, string rtuName, List<TmAccum> accums)> GetTmAccums(int channelId, int rtuId);
+    Task<(string channelName, string rtuName, List<TmAccum> tm)> GetTmAccums(int channelId, int rtuId);
 
     // DevScheme.razor
     Task UpdateTelemetry(List<TmStatus>? statuses, List<TmAnalog>? analogs, List<TmAccum>? accums);
@@ -215,10 +215,10 @@ public interface IOikHttpApi
     Task CreateTmTagNamedSet(string name, TmType tmType, IReadOnlyCollection<TmTag> tmTags);
 
     // DevScheme.razor
-    Task<(List<TmStatusRecord> statuses, List<TmAnalogRecord> analogs, List<TmAccumRecord> accums)> GetTmTagsNamedSetsUpdatedValues(string nameStatuses, string nameAnalogs, string nameAccums);
+    Task<(List<TmStatusRecord> Statuses, List<TmAnalogRecord> Analogs, List<TmAccumRecord> Accums)> GetTmTagsNamedSetsUpdatedValues(string nameStatuses, string nameAnalogs, string nameAccums);
 
     // DevScheme.razor
-    Task<(List<TmStatusRecord> statuses, List<TmAnalogRecord> analogs, List<TmAccumRecord> accums)> GetTmTagsNamedSetsAllValues(string nameStatuses, string nameAnalogs, string nameAccums);
+    Task<(List<TmStatusRecord> Statuses, List<TmAnalogRecord> Analogs, List<TmAccumRecord> Accums)> GetTmTagsNamedSetsAllValues(string nameStatuses, string nameAnalogs, string nameAccums);
 
     // DevScheme.razor
     Task DeleteTmTagNamedSet(string name, TmType tmType);
@@ -230,10 +230,10 @@ public interface IOikHttpApi
     Task<List<TmClassAnalog>> GetTmAnalogClasses();
 
     // TmControlModal.razor
-    Task<(List<TmStatus> statuses, int totalCount)> GetTmStatusLookup(TmLookupFilter filter);
+    Task<(List<TmStatus> Statuses, int TotalCount)> GetTmStatusLookup(TmLookupFilter filter);
 
     // TmControlModal.razor
-    Task<(List<TmAnalog> analogs, int totalCount)> GetTmAnalogLookup(TmLookupFilter filter);
+    Task<(List<TmAnalog> Analogs, int TotalCount)> GetTmAnalogLookup(TmLookupFilter filter);
 
     /// <summary>
     /// Lists the tags whose events are currently blocked. BlockTagEventsTemporarily adds to this
@@ -242,10 +242,10 @@ public interface IOikHttpApi
     Task<List<TmTag>> GetTmTagsWithBlockedEvents();
 
     // TmControlModal.razor
-    Task<(bool restricted, List<TmControlScriptCondition> conditions)> CheckControlScript(TmStatus tmStatus, TmControlCommand command);
+    Task<(bool IsScriptMet, List<TmControlScriptCondition> Conditions)> CheckControlScript(TmStatus tmStatus, TmControlCommand command);
 
     // TmControlModal.razor
-    Task<(bool restricted, List<TmControlScriptCondition> conditions)> CheckControlScript(TmAnalog tmAnalog);
+    Task<(bool IsScriptMet, List<TmControlScriptCondition> Conditions)> CheckControlScript(TmAnalog tmAnalog);
 
     // TmControlModal.razor
     Task UploadTempFile(string filename, string content);
@@ -337,7 +337,7 @@ public interface IOikHttpApi
     /// The type is passed as a plain int id, the same id checked by GetIsPlacardIndexTaken.
     /// equipmentName is optional here and in every other placard change.
     /// </summary>
-    Task AddPlacard(TopologyObject tob, int type, int? index, string comment, float scale, TmPlacardPosition position, string? equipmentName);
+    Task AddPlacard(Tob tob, int type, int? index, string comment, float scale, TmPlacardPosition position, string? equipmentName);
 
     /// <summary>
     /// A placard is identified by its id once created. Its type and target topology object are set

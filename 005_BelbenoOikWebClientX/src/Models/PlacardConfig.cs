@@ -6,7 +6,7 @@ using Belbeno.Oik.Web.ClientX.Models.Scheme;
 using Belbeno.Oik.Web.ClientX.Models.Tm;
 using Belbeno.Oik.Web.ClientX.Util;
 
-namespace Belbeno.Oik.Web.ClientX.Models;
+namespace Belbeno.Oik.Web.ClientX.Models.Scheme;
 
 public class PlacardConfig
 {

@@ -191,7 +191,9 @@ public enum SettingsSchemeUnackedStyle
     [Display(Name = "Мерцающая красная граница")]
     BlinkingRedBorder,
     [Display(Name = "Красная граница")]
-    ConstantRedBorder
+    ConstantRedBorder,
+    [Display(Name = "Мерцающая жёлтая подложка")]
+    BlinkingYellowBackground
 }
 
 public enum SettingsSchemeStartupLocation

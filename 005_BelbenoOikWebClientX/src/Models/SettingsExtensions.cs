@@ -20,4 +20,16 @@ public static class SettingsExtensions
             SettingsSchemeUnackedStyle.BlinkingRedBackground or
             SettingsSchemeUnackedStyle.BlinkingYellowBackground;
     }
+
+    /// <summary>The light themes (the page's light styles apply).</summary>
+    public static bool IsLightSubset(this SettingsTheme theme) => theme != SettingsTheme.Dark;
+
+    /// <summary>The CSS font family of the grids' font.</summary>
+    public static string GetFontFamily(this SettingsGridFontFamily fontFamily) => fontFamily switch
+    {
+        SettingsGridFontFamily.RobotoMono => "'Roboto Mono', monospace",
+        SettingsGridFontFamily.Consolas => "Consolas, monospace",
+        SettingsGridFontFamily.CourierNew => "'Courier New', monospace",
+        _ => "Roboto, sans-serif",
+    };
 }

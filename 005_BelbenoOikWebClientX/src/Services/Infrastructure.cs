@@ -322,7 +322,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
         /// The first value is the confirm result. The second is the extra toggle state, returned
         /// whether or not the dialog was confirmed.
         /// </summary>
-        public async Task<(bool, bool)> ConfirmWithExtraToggleAsync(ConfirmDialogModel model)
+        public async Task<(bool confirmed, bool extraValue)> ConfirmWithExtraToggleAsync(ConfirmDialogModel model)
         {
             await _eventBus.PublishAndWait(model);
             return (model.IsConfirmed, model.ExtraToggleValue);
@@ -333,7 +333,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
             return _jsInterop.Prompt(content, defaultValue);
         }
 
-        public async Task<(bool, string)> PromptAsync(PromptDialogModel model)
+        public async Task<(bool confirmed, string value)> PromptAsync(PromptDialogModel model)
         {
             await _eventBus.PublishAndWait(model);
             return (model.IsConfirmed, model.Value);
@@ -345,7 +345,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
             return (model.IsConfirmed, model.Value);
         }
 
-        public async Task<(bool, string, bool)> PromptWithExtraToggleAsync(PromptDialogModel model)
+        public async Task<(bool confirmed, string value, bool extraValue)> PromptWithExtraToggleAsync(PromptDialogModel model)
         {
             await _eventBus.PublishAndWait(model);
             return (model.IsConfirmed, model.Value, model.ExtraToggleValue);

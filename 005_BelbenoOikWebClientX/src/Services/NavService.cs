@@ -99,7 +99,7 @@ public class NavService : INavService
         DocumentType documentType;
         try
         {
-            (_, documentType) = await _api.GetDocumentInfo(docId);
+            (_, documentType, _) = await _api.GetDocumentInfo(docId);
         }
         catch
         {
@@ -135,7 +135,7 @@ public class NavService : INavService
         DocumentType documentType;
         try
         {
-            (_, documentType) = await _api.GetDocumentInfo(docId);
+            (_, documentType, _) = await _api.GetDocumentInfo(docId);
         }
         catch
         {
@@ -172,7 +172,7 @@ public class NavService : INavService
         DocumentType documentType;
         try
         {
-            (_, documentType) = await _api.GetDocumentInfo(docId);
+            (_, documentType, _) = await _api.GetDocumentInfo(docId);
         }
         catch
         {

@@ -1,27 +1,14 @@
 using System.Net.Http.Json;
 using System.Runtime.CompilerServices;
 using System.Security.Claims;
-using Belbeno.Oik.Web.ClientX.Authorization;
 using Belbeno.Oik.Web.ClientX.Interfaces;
-using Belbeno.Oik.Web.ClientX.Models.Db;
 using Belbeno.Oik.Web.ClientX.Models.Documents;
 using Belbeno.Oik.Web.ClientX.Models.Reports;
 using Belbeno.Oik.Web.ClientX.Models.Scheme;
-using Belbeno.Oik.Web.ClientX.Models.Setpoints;
 using Belbeno.Oik.Web.ClientX.Models.Tm;
-using Belbeno.Oik.Web.ClientX.Models.Transfer;
-using Belbeno.Oik.Web.ClientX.Models.Init;
-using Belbeno.Oik.Web.ClientX.Utils;
-using Belbeno.Oik.Web.Shared.EndpointModels.Admin;
-using Belbeno.Oik.Web.Shared.EndpointModels.ArcBase;
-using Belbeno.Oik.Web.Shared.EndpointModels.Db;
-using Belbeno.Oik.Web.Shared.EndpointModels.Docs;
 using Belbeno.Oik.Web.Shared.EndpointModels.Documents;
-using Belbeno.Oik.Web.Shared.EndpointModels.Logs;
 using Belbeno.Oik.Web.Shared.EndpointModels.Model;
-using Belbeno.Oik.Web.Shared.EndpointModels.Setpoints;
 using Belbeno.Oik.Web.Shared.EndpointModels.Tm;
-using Belbeno.Oik.Web.Shared.EndpointModels.Transfer;
 
 namespace Belbeno.Oik.Web.ClientX.Services;
 

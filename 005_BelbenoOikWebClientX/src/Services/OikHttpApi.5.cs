@@ -11,15 +11,8 @@ using Belbeno.Oik.Web.ClientX.Models.Scheme;
 using Belbeno.Oik.Web.ClientX.Models.Tm;
 using Belbeno.Oik.Web.Shared.EndpointModels;
 using Belbeno.Oik.Web.Shared.EndpointModels.Model;
-using Belbeno.Oik.Web.Shared.EndpointModels.Security;
-using Belbeno.Oik.Web.Shared.EndpointModels.StatesEvents;
-using Belbeno.Oik.Web.Shared.EndpointModels.Storage;
 using Belbeno.Oik.Web.Shared.EndpointModels.Tm;
-using Belbeno.Oik.Web.Shared.EndpointModels.TmEvents;
-using Belbeno.Oik.Web.Shared.EndpointModels.TmQualityCode;
 using Belbeno.Oik.Web.Shared.EndpointModels.TmTree;
-using Belbeno.Oik.Web.Shared.EndpointModels.TS;
-using Belbeno.Oik.Web.Shared.Reports;
 using Serilog;
 
 namespace Belbeno.Oik.Web.ClientX.Services;
@@ -77,6 +70,35 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
+    /// <summary>
+    /// The traced object is identified to the server by its CIM GUID.
+    /// </summary>
+    public async Task<List<CimEquipmentTrace>> GetModelTopologyTrace(Tob tob, TmTopologyTraceType type)
+    {
+        var data = new ModelTopologyTraceData
+        {
+            Request = new ModelTopologyTraceRequest
+            {
+                Id = tob.CimGuid,
+                TraceType = (int)type
+            }
+        };
+        await SendQuery(data);
+        // Each trace becomes a CimEquipmentTrace holding only equipment ids; no other
+        // equipment fields are filled.
+        return data.Response.Traces
+            .Select(trace => new CimEquipmentTrace
+            {
+                Equipment = trace.EquipmentIds
+                    .Select(id => new CimEquipmentInfo
+                    {
+                        Id = id,
+                    })
+                    .ToList()
+            })
+            .ToList();
+    }
+
     public async Task UploadTempFile(string filename, string content)
     {
         var data = new UploadTempFileData();

@@ -142,7 +142,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
 				Request = new()
 				{
 					Name = name,
-					TmType = tmType,
+					TmType = (int)tmType,
 					TmAddrStrings = tmTags.Select(x => x.TmAddr.ToShortString()).ToList()
 				}
 			};
@@ -202,7 +202,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
 				Request = new()
 				{
 					Name = name,
-					TmType = tmType
+					TmType = (int)tmType
 				}
 			};
 			await SendQuery(data);

@@ -26,7 +26,7 @@ public class TmService : ITmService
         _api = api;
     }
 
-    public async Task Telecontrol(TmStatus tmStatus, TopologyObject tob = null)
+    public async Task Telecontrol(TmStatus tmStatus, Tob tob = null)
     {
         if (!ValidateTelecontrol(tmStatus)) return;
 
@@ -523,7 +523,7 @@ public class TmService : ITmService
     /// status returns at once and the other early exits also allow. Every path that needs the
     /// operator's consent returns that dialog's answer directly.
     /// </summary>
-    private async Task<bool> ConfirmSwitchIsAllowedByTopology(TmStatus tmStatus, TopologyObject tob)
+    private async Task<bool> ConfirmSwitchIsAllowedByTopology(TmStatus tmStatus, Tob tob)
     {
         if (tmStatus.IsOn) 
             return true;
@@ -586,7 +586,7 @@ public class TmService : ITmService
         return true;
     }
     
-    public async Task SwitchStatusManually(TmStatus tmStatus, TopologyObject tob = null)
+    public async Task SwitchStatusManually(TmStatus tmStatus, Tob tob = null)
     {
         if (!_infr.CanUser(UserPermissions.ManualCommands))
         {

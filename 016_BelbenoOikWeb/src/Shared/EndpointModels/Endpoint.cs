@@ -75,11 +75,11 @@ public abstract class EndpointWithoutResponseData<TRequest> : Endpoint
 /// An endpoint whose answer is raw content (a file, or JSON the caller parses itself).
 /// </summary>
 public abstract class EndpointWithBytesResponseData<TRequest> : Endpoint
-    where TRequest : EndpointRequest, new()
+    where TRequest : EndpointRequest
 {
     public override string ResponseType => "application/octet-stream";
 
-    public TRequest Request { get; set; } = new();
+    public TRequest Request { get; set; }
 
     public byte[] Response { get; set; }
 

@@ -83,9 +83,9 @@ public class SchemeInfoResponse : EndpointResponse
     [JsonPropertyName("schId")] public int SchemeId { get; set; }
     [JsonPropertyName("groupId")] public int? GroupId { get; set; }
     [JsonPropertyName("isInModel")] public bool IsInModel { get; set; }
-    [JsonPropertyName("x")] public float? DefaultX { get; set; }
-    [JsonPropertyName("y")] public float? DefaultY { get; set; }
-    [JsonPropertyName("sc")] public float? DefaultScale { get; set; }
+    [JsonPropertyName("x")] public float DefaultX { get; set; }
+    [JsonPropertyName("y")] public float DefaultY { get; set; }
+    [JsonPropertyName("sc")] public float DefaultScale { get; set; } = 1f;
 }
 
 public class SchemeContentData : EndpointWithBytesResponseData<SchemeContentRequest>

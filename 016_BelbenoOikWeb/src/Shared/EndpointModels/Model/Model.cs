@@ -82,3 +82,27 @@ public class ModelEquipmentInfoResponse : EndpointResponse
         [JsonPropertyName("tmn")] public string TmStatusName { get; set; }
     }
 }
+
+public class ModelTopologyTraceData : EndpointData<ModelTopologyTraceRequest, ModelTopologyTraceResponse>
+{
+    public override UserPermissions RequiredPermission => UserPermissions.Tm;
+    public override string Route => "/api/model/topology-trace";
+}
+
+public class ModelTopologyTraceRequest : EndpointRequest
+{
+    [JsonPropertyName("id")] public Guid Id { get; set; }
+    /// <summary>The client's TmTopologyTraceType number.</summary>
+    [JsonPropertyName("tt")] public int TraceType { get; set; }
+}
+
+/// <summary>The traces found from the object: each a list of equipment ids.</summary>
+public class ModelTopologyTraceResponse : EndpointResponse
+{
+    [JsonPropertyName("tr")] public List<Dto> Traces { get; set; } = new();
+
+    public class Dto
+    {
+        [JsonPropertyName("eq")] public List<Guid> EquipmentIds { get; set; } = new();
+    }
+}
