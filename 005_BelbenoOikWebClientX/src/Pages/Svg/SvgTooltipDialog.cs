@@ -1,7 +1,5 @@
 using Belbeno.Oik.Web.ClientX.Components;
-using Belbeno.Oik.Web.ClientX.ExtensionMethods;
 using Belbeno.Oik.Web.ClientX.Interfaces;
-using Belbeno.Oik.Web.ClientX.Models.Svg;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
