@@ -2,3 +2,4 @@
 global using Microsoft.AspNetCore.Authorization;
 global using Microsoft.AspNetCore.Components;
 global using Microsoft.AspNetCore.Components.Web;
+global using Localization = Belbeno.Oik.Web.ClientX.Resources.Localization;

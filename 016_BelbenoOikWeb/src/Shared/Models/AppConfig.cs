@@ -4,6 +4,7 @@ namespace Belbeno.Oik.Web.Shared.Models;
 
 public enum MainMenuLocation
 {
+    None = -1,
     Top = 0,
     Left = 1,
 }
