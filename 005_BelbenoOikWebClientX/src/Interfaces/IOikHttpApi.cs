@@ -170,7 +170,7 @@ public interface IOikHttpApi
     Task<List<TmChannel>> GetTmChannels();
 
     // DevTmTagsEdit.razor
-    Task<(string Name, List<TmRtu> Rtus)> GetTmRtus(int channelId);
+    Task<(string name, List<TmRtu> rtus)> GetTmRtus(int channelId);
 
     // DevTmTagsEdit.razor
     Task<(List<TmChannel> Channels, List<TmRtu> RTUs)> GetTmChannelsAndRtus();
@@ -179,13 +179,13 @@ public interface IOikHttpApi
     Task<(string ChannelName, string RtuName)> GetTmCategories(int channelId, int rtuId);
 
     // DevTmTagsEdit.razor
-    Task<(string ChannelName, string RtuName, List<TmStatus> Statuses)> GetTmStatuses(int channelId, int rtuId);
+    Task<(string channelName, string rtuName, List<TmStatus> statuses)> GetTmStatuses(int channelId, int rtuId);
 
     // DevTmTagsEdit.razor
-    Task<(string ChannelName, string RtuName, List<TmAnalog> Analogs)> GetTmAnalogs(int channelId, int rtuId);
+    Task<(string channelName, string rtuName, List<TmAnalog> analogs)> GetTmAnalogs(int channelId, int rtuId);
 
     // DevTmTagsEdit.razor
-    Task<(string channelName, string rtuName, List<TmAccum> tm)> GetTmAccums(int channelId, int rtuId);
+    Task<(string channelName, string rtuName, List<TmAccum> accums)> GetTmAccums(int channelId, int rtuId);
 
     // DevScheme.razor
     Task UpdateTelemetry(List<TmStatus>? statuses, List<TmAnalog>? analogs, List<TmAccum>? accums);

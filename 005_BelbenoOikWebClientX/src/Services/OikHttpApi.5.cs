@@ -181,7 +181,7 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
-    public async Task<(string Name, List<TmRtu> Rtus)> GetTmRtus(int channelId)
+    public async Task<(string name, List<TmRtu> rtus)> GetTmRtus(int channelId)
     {
         var data = new TmRtusData
         {
@@ -221,7 +221,7 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
-    public async Task<(string ChannelName, string RtuName, List<TmAnalog> Analogs)> GetTmAnalogs(int channelId, int rtuId)
+    public async Task<(string channelName, string rtuName, List<TmAnalog> analogs)> GetTmAnalogs(int channelId, int rtuId)
     {
         var data = new TmAnalogsData
         {
@@ -236,7 +236,7 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
-    public async Task<(string ChannelName, string RtuName, List<TmStatus> Statuses)> GetTmStatuses(int channelId, int rtuId)
+    public async Task<(string channelName, string rtuName, List<TmStatus> statuses)> GetTmStatuses(int channelId, int rtuId)
     {
         var data = new TmStatusesData
         {

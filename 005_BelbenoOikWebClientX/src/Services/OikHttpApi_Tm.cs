@@ -17,7 +17,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
         /// Asks the server for all meter totals of one device on one channel and returns the names
         /// of both with the converted totals.
         /// </summary>
-        public async Task<(string channelName, string rtuName, List<TmAccum> tm)> GetTmAccums(int channelId, int rtuId)
+        public async Task<(string channelName, string rtuName, List<TmAccum> accums)> GetTmAccums(int channelId, int rtuId)
         {
             var data = new TmAccumsData
             {

@@ -53,32 +53,6 @@ public static class StringExtensions
         CalcScriptUtil.SplitFunctionArguments(functionInfo);
 }
 
-public static class EnumExtensions
-{
-    /// <summary>The member's [Description] (else its [Display] name, else its name).</summary>
-    public static string GetDescription(this Enum value)
-    {
-        var member = GetMember(value);
-        return member?.GetCustomAttribute<DescriptionAttribute>()?.Description
-               ?? member?.GetCustomAttribute<DisplayAttribute>()?.GetName()
-               ?? value.ToString();
-    }
-
-    /// <summary>The member's [Display] name (else its [Description], else its name).</summary>
-    public static string ToDisplayName(this Enum value)
-    {
-        var member = GetMember(value);
-        return member?.GetCustomAttribute<DisplayAttribute>()?.GetName()
-               ?? member?.GetCustomAttribute<DescriptionAttribute>()?.Description
-               ?? value.ToString();
-    }
-
-    public static bool IsValid(this Enum value) => Enum.IsDefined(value.GetType(), value);
-
-    private static MemberInfo? GetMember(Enum value) =>
-        value.GetType().GetMember(value.ToString()).FirstOrDefault();
-}
-
 public static class SkiaExtensions
 {
     public static SKRect CopyRect(this SKRect rect) => new(rect.Left, rect.Top, rect.Right, rect.Bottom);

@@ -73,6 +73,28 @@ public class TmStatus : TmTag
     {
     }
 
+    /// <summary>The two-bit state of a status with its S2 flags, as the lookups filter by it.</summary>
+    public enum StatusS2
+    {
+        Off = 0,
+        IsOn = 1,
+        Break = 2,
+        Malfunction = 3,
+    }
+
+    private static int FlagNumber(TmFlags flag) => flag switch
+    {
+        TmFlags.LevelA => 1,
+        TmFlags.LevelB => 2,
+        TmFlags.LevelC => 3,
+        TmFlags.LevelD => 4,
+        _ => 0,
+    };
+
+    public string GetCustomFlagName(TmFlags flag) => GetCustomFlagName(FlagNumber(flag));
+
+    public string GetCustomFlagStatus(TmFlags flag) => GetCustomFlagStatus(FlagNumber(flag));
+
     public string GetCustomFlagName(int flagNumber) =>
         flagNumber is >= 1 and <= 4 ? _customFlags[flagNumber - 1]?[0] : null;
 

@@ -24,7 +24,7 @@ public class WidgetConfig
     /// <summary>In grid cells; the widget's own default when 0.</summary>
     public int Width { get; set; }
     public bool IsHiddenOnMobile { get; set; }
-    public string? CustomIcon { get; set; }
+    public CustomIconConfig? CustomIcon { get; set; }
     public string? Uri { get; set; }
 
     public static WidgetConfig CreateFromDto(AppConfigResponse.WidgetDto dto) => new()
@@ -32,9 +32,16 @@ public class WidgetConfig
         Type = Enum.TryParse<WidgetType>(dto.Type, true, out var type) ? type : WidgetType.Unknown,
         Width = dto.Width,
         IsHiddenOnMobile = dto.IsHiddenOnMobile,
-        CustomIcon = dto.CustomIcon,
+        CustomIcon = dto.CustomIcon is null ? null : new CustomIconConfig { Url = dto.CustomIcon.Url, Title = dto.CustomIcon.Title },
         Uri = dto.Uri,
     };
+}
+
+/// <summary>A custom widget's picture and its title.</summary>
+public class CustomIconConfig
+{
+    public string Url { get; set; } = string.Empty;
+    public string Title { get; set; } = string.Empty;
 }
 
 public enum WidgetType

@@ -77,12 +77,18 @@ public class AppConfigResponse : EndpointResponse
         [JsonPropertyName("r")] public List<WidgetDto> RightWidgets { get; set; }
     }
 
+    public class CustomIconDto
+    {
+        [JsonPropertyName("url")] public string Url { get; set; } = string.Empty;
+        [JsonPropertyName("title")] public string Title { get; set; } = string.Empty;
+    }
+
     public class WidgetDto
     {
         [JsonPropertyName("t")] public string Type { get; set; } = string.Empty;
         [JsonPropertyName("w")] public int Width { get; set; }
         [JsonPropertyName("hm")] public bool IsHiddenOnMobile { get; set; }
-        [JsonPropertyName("ic")] public string CustomIcon { get; set; }
+        [JsonPropertyName("ic")] public CustomIconDto CustomIcon { get; set; }
         [JsonPropertyName("u")] public string Uri { get; set; }
     }
 }
