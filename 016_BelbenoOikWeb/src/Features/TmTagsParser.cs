@@ -13,7 +13,7 @@ namespace Belbeno.Oik.Web.Features
     /// </summary>
     public static class TmTagsParser
     {
-        public static TmAnalog ParseTmAnalog(string tmAddrString)
+        public static TmAnalog ParseTmAnalog(this string tmAddrString)
         {
             return new TmAnalog(ParseTmAddr(TmType.Analog, tmAddrString));
         }
@@ -92,7 +92,7 @@ namespace Belbeno.Oik.Web.Features
             return tmAnalogs;
         }
 
-        public static IReadOnlyCollection<TmAddr> ParseAnalogTmAddrAddressList(string tmAddrString)
+        public static IReadOnlyCollection<TmAddr> ParseAnalogTmAddrAddressList(this string tmAddrString)
         {
             // Unlike the list overloads, empty entries are dropped here, so two commas in a row
             // add no address.
@@ -105,7 +105,7 @@ namespace Belbeno.Oik.Web.Features
                 .ToList();
         }
 
-        public static IReadOnlyCollection<TmAddr> ParseStatusTmAddrAddressList(string tmAddrString)
+        public static IReadOnlyCollection<TmAddr> ParseStatusTmAddrAddressList(this string tmAddrString)
         {
             if (tmAddrString.IsNullOrEmpty())
                 return Array.Empty<TmAddr>();

@@ -1,4 +1,4 @@
-using Belbeno.Oik.Web.Infrastructure.Models;
+using Belbeno.Oik.Web.Shared.Models;
 using MediatR;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

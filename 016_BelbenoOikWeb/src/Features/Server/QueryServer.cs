@@ -2,7 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
 using FluentValidation;
-using Belbeno.Oik.Web.Infrastructure.Errors;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using AutoMapper;
 using FluentValidation;
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Web.Shared.Models;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Microsoft.AspNetCore.Http;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
-using Belbeno.Oik.Web.Infrastructure.Attributes;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Newtonsoft.Json;

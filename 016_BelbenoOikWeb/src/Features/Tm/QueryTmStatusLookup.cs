@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Web.Infrastructure.Attributes;
+using Belbeno.Oik.Web.Shared.Models;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Microsoft.AspNetCore.Mvc;

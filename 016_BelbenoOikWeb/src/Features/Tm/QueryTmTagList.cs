@@ -7,6 +7,7 @@ using AutoMapper;
 using Dapper;
 using FluentValidation;
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Web.Shared.Models;
 using Belbeno.Oik.Tm.Utils;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;

@@ -1,5 +1,6 @@
 using AutoMapper;
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Web.Shared.Models;
 
 namespace Belbeno.Oik.Web.Features.Tm;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using AutoMapper;
 using FluentValidation;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Web.Infrastructure.Errors;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Newtonsoft.Json;

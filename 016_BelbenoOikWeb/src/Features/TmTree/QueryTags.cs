@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using FluentValidation;
-using Belbeno.Oik.Web.Infrastructure.Errors;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Newtonsoft.Json;

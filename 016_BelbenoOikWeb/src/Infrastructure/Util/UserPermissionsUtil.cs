@@ -1,4 +1,5 @@
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Web.Shared.Models;
 using Belbeno.Oik.Web.Infrastructure.Models;
 
 namespace Belbeno.Oik.Web.Infrastructure.Util
