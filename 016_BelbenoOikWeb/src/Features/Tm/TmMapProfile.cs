@@ -12,9 +12,11 @@ public class TmMapProfile : Profile
 {
     public TmMapProfile()
     {
-        CreateMap<TmStatus, SharedTmStatusDto>();
+        CreateMap<TmStatus, SharedTmStatusDto>()
+            .ForMember(dest => dest.Flags, opt => opt.MapFrom(src => (int)src.Flags));
 
-        CreateMap<TmAnalog, SharedTmAnalogDto>();
+        CreateMap<TmAnalog, SharedTmAnalogDto>()
+            .ForMember(dest => dest.Flags, opt => opt.MapFrom(src => (int)src.Flags));
 
         // The browser gets captions and flags as positional arrays, so the element order in each
         // resolver is part of the response contract.
