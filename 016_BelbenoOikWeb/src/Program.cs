@@ -12,11 +12,14 @@ using FluentValidation.AspNetCore;
 using MediatR;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
 var builder = WebApplication.CreateBuilder(args);
+// The web client's files, from the build's static-asset manifest (as published files when there is none).
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddControllers()
     .AddNewtonsoftJson(o => o.SerializerSettings.ContractResolver = new SharedContractResolver());
