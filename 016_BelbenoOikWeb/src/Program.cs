@@ -68,6 +68,8 @@ builder.Services.AddAuthorization(o =>
 });
 
 Tms.InitNativeLibrary(false, true);
+// The handlers read snake_case columns (doc_type, user_id, plan_step...) into their properties.
+Dapper.DefaultTypeMap.MatchNamesWithUnderscores = true;
 
 var app = builder.Build();
 

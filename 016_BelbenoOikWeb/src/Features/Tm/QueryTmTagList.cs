@@ -9,6 +9,7 @@ using FluentValidation;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Web.Shared.Models;
 using Belbeno.Oik.Tm.Utils;
+using Belbeno.Oik.Web.Infrastructure.Models;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Newtonsoft.Json;
@@ -45,7 +46,7 @@ public class QueryTmTagList
     public List<SharedTmAnalogDto> Analogs { get; init; }
   }
 
-  public class ResponseNotFoundException : Exception
+  public class ResponseNotFoundException : NotFoundException
   { }
 
   public class Handler : IRequestHandler<Request, Response>

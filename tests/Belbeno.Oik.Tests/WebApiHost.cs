@@ -1,0 +1,68 @@
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Newtonsoft.Json.Linq;
+using Npgsql;
+using Xunit;
+
+namespace Belbeno.Oik.Tests;
+
+/// <summary>
+/// The web API (016) as its Program wires it, in-process, against the TM server stand-in of the
+/// "TmServer" collection and the database; settings can be overridden per host.
+/// </summary>
+public sealed class WebApiHost : WebApplicationFactory<Program>
+{
+    /// <summary>Settings over the tests' defaults (e.g. "Security:AllowCommands").</summary>
+    public Dictionary<string, string> Settings { get; init; } = new();
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder)
+    {
+        builder.UseSetting("Tm:Host", ".");
+        builder.UseSetting("Tm:Server", "TMS");
+        builder.UseSetting("Tm:AccessFlags", "AccessTm, AccessSetStatus, AccessSetAnalog, AccessTelecontrol, AccessRetro, AccessEvents");
+        builder.UseSetting("Security:AllowAnonymous", "false");
+        builder.UseSetting("Security:AllowCommands", "true");
+        builder.UseSetting("Security:AllowTelecontrol", "true");
+        foreach (var (key, value) in Settings) builder.UseSetting(key, value);
+    }
+
+    public async Task<HttpResponseMessage> Login(string user, string password)
+    {
+        return await CreateClient().PostAsJsonAsync("/api/user/login", new { username = user, password });
+    }
+
+    /// <summary>A client signed in as the user (the test seed's operator/op or viewer/v).</summary>
+    public async Task<HttpClient> SignIn(string user, string password)
+    {
+        var response = await Login(user, password);
+        Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+        var token = JObject.Parse(await response.Content.ReadAsStringAsync())["token"]!.ToString();
+        var client = CreateClient();
+        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+        return client;
+    }
+
+    public static async Task<JToken> GetJson(HttpClient client, string url)
+    {
+        var response = await client.GetAsync(url);
+        Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+        return JToken.Parse(await response.Content.ReadAsStringAsync());
+    }
+
+    /// <summary>Runs one SQL statement on the database with its values as parameters.</summary>
+    public static async Task Sql(string sql, params (string name, object value)[] parameters)
+    {
+        await using var connection = new NpgsqlConnection(
+            $"Host={Env("OIK_DB_HOST", "127.0.0.1")};Port={Env("OIK_DB_PORT", "5432")};Database={Env("OIK_DB_NAME", "oikdb")};" +
+            $"Username={Env("OIK_DB_USER", "oik")};Password={Env("OIK_DB_PASSWORD", "oik")}");
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value ?? DBNull.Value);
+        await command.ExecuteNonQueryAsync();
+    }
+
+    private static string Env(string name, string defaultValue) =>
+        Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : defaultValue;
+}
