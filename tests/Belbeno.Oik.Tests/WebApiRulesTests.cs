@@ -1,0 +1,205 @@
+using System.Net;
+using System.Net.Http.Json;
+using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Web.Infrastructure.Services;
+using Belbeno.Oik.Web.Infrastructure.Util;
+using Belbeno.Oik.Web.Shared.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Belbeno.Oik.Tests;
+
+/// <summary>
+/// The rules the web API's jobs rest on: sign-in and tokens, the permissions and the security
+/// settings that gate the commands, the refusals (401, 403, 404, 409) and the validators' rejects.
+/// </summary>
+[Collection("TmServer")]
+public class WebApiRulesTests : IClassFixture<WebApiHost>
+{
+    private readonly WebApiHost _host;
+
+    public WebApiRulesTests(TmServerFixture server, WebApiHost host)
+    {
+        _host = host;
+    }
+
+    private static Task<HttpResponseMessage> Telecontrol(HttpClient client, string status = "1:2:3", string command = "On")
+        => client.PostAsJsonAsync("/api/actions/telecontrol", new { s = status, cmd = command });
+
+    private static Task<HttpResponseMessage> Ack(HttpClient client)
+        => client.PostAsJsonAsync("/api/actions/ack", new { s = new[] { "1:2:3" } });
+
+    // Sign-in and tokens
+
+    [Fact]
+    public async Task WrongPassword_IsRefusedWithTheServersReason()
+    {
+        var response = await _host.Login("operator", "wrong");
+
+        Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        var error = JObject.Parse(await response.Content.ReadAsStringAsync());
+        Assert.False(string.IsNullOrEmpty((string)error["errors"]![""]![0]));
+    }
+
+    [Fact]
+    public async Task WithoutToken_ApiAnswers401()
+    {
+        var response = await _host.CreateClient().GetAsync("/api/tm-tree");
+
+        Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+    }
+
+    [Fact]
+    public async Task AfterSignOut_TheTokenIsRefused()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var logout = await client.PostAsync("/api/user/logout", null);
+        var after = await client.GetAsync("/api/tm-tree");
+
+        Assert.Equal(HttpStatusCode.OK, logout.StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, after.StatusCode);
+    }
+
+    // Permissions and security settings
+
+    [Fact]
+    public async Task Commands_WithoutTheRight_Are403()
+    {
+        var viewer = await _host.SignIn("viewer", "v");
+
+        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(viewer)).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await Ack(viewer)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Commands_WhenNotAllowed_Are403EvenWithTheRight()
+    {
+        using var host = new WebApiHost { Settings = { ["Security:AllowCommands"] = "false" } };
+        var client = await host.SignIn("operator", "op");
+
+        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(client)).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await Ack(client)).StatusCode);
+    }
+
+    [Fact]
+    public async Task Telecontrol_WhenNotAllowed_Is403_OtherCommandsPass()
+    {
+        using var host = new WebApiHost { Settings = { ["Security:AllowTelecontrol"] = "false" } };
+        var client = await host.SignIn("operator", "op");
+
+        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(client)).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await Ack(client)).StatusCode);
+    }
+
+    [Fact]
+    public async Task AnonymousAccess_HasEveryPermissionButNoCommands()
+    {
+        using var host = new WebApiHost { Settings = { ["Security:AllowAnonymous"] = "true" } };
+        var client = await host.SignIn("", "");
+
+        var user = await WebApiHost.GetJson(client, "/api/user");
+
+        Assert.False((bool)user["isLoggedIn"]);
+        Assert.Equal(ulong.MaxValue, (ulong)user["p"]);
+        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(client)).StatusCode);
+    }
+
+    [Fact]
+    public void Permissions_NeedBothTheAccessFlagAndTheUsersRight()
+    {
+        var user = new TmUserInfo(1, "operator", "", 0, TmUserPermissions.CONTR_HEAD | TmUserPermissions.SET_STATUS | TmUserPermissions.ACKNOWLEDGE);
+
+        var permissions = UserPermissionsUtil.PrepareUserPermissions(TmSecurityAccessFlags.AccessTm | TmSecurityAccessFlags.AccessSetStatus, user);
+
+        Assert.Equal(UserPermissions.Tm | UserPermissions.SetStatus | UserPermissions.Ack, permissions);
+    }
+
+    [Fact]
+    public void Documents_AreReadByOwnerGroupOrRight()
+    {
+        var service = new UserService(null!, null!);
+        var plain = new UserInfo(true, 5, 7, "u", "", UserPermissions.None);
+        var group = new UserInfo(true, 5, 7, "u", "", UserPermissions.ReadGroupDocuments);
+        var collective = new UserInfo(true, 5, 7, "u", "", UserPermissions.ReadCollectiveDocuments);
+
+        Assert.True(service.CanReadDocument(5, null, plain));
+        Assert.False(service.CanReadDocument(6, 7, plain));
+        Assert.True(service.CanReadDocument(6, 7, group));
+        Assert.False(service.CanReadDocument(6, 8, group));
+        Assert.True(service.CanReadDocument(null, null, collective));
+        Assert.False(service.CanReadDocument(6, null, collective));
+    }
+
+    // Refusals
+
+    [Fact]
+    public async Task Telecontrol_OfAStatusWithoutIt_Is409WithTheReason()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var response = await Telecontrol(client, "1:2:99");
+
+        Assert.Equal(HttpStatusCode.Conflict, response.StatusCode);
+        var problem = JObject.Parse(await response.Content.ReadAsStringAsync());
+        Assert.Equal("Ошибка ТУ", (string)problem["title"]);
+    }
+
+    [Fact]
+    public async Task Document_OfAnotherUser_Is403_AMissingOne404()
+    {
+        var id = Guid.NewGuid();
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id, group_id) VALUES (@id, 6, @name, 1, 99)",
+            ("id", id), ("name", "Чужой документ"));
+        try
+        {
+            var viewer = await _host.SignIn("viewer", "v");
+
+            Assert.Equal(HttpStatusCode.Forbidden, (await viewer.GetAsync($"/api/documents/{id}")).StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, (await viewer.GetAsync($"/api/documents/{Guid.NewGuid()}")).StatusCode);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", id));
+        }
+    }
+
+    [Fact]
+    public async Task MissingRows_Are404()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/api/tm/lists/{Guid.NewGuid()}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync($"/api/plan-charts/{Guid.NewGuid()}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/placards/987654.svg")).StatusCode);
+    }
+
+    // Validators
+
+    [Fact]
+    public async Task Validators_RejectIncompleteRequestsWith400()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var noCommand = await client.PostAsJsonAsync("/api/actions/telecontrol", new { s = "1:2:3" });
+        var noTags = await client.GetAsync("/api/tm/values");
+        var noAlertId = await client.PostAsJsonAsync("/api/actions/remove-alert", new { });
+        var noUser = await _host.CreateClient().PostAsJsonAsync("/api/user/login", new { username = "", password = "" });
+
+        Assert.Equal(HttpStatusCode.BadRequest, noCommand.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, noTags.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, noAlertId.StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, noUser.StatusCode);
+    }
+
+    [Fact]
+    public async Task BadAddress_Is400WithTheAddress()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var response = await client.GetAsync("/api/tm?s=abc");
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Equal("abc", (string)JObject.Parse(await response.Content.ReadAsStringAsync())["Detail"]);
+    }
+}
