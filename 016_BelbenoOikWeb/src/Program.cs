@@ -21,7 +21,11 @@ var builder = WebApplication.CreateBuilder(args);
 // The web client's files, from the build's static-asset manifest (as published files when there is none).
 builder.WebHost.UseStaticWebAssets();
 
-builder.Services.AddControllers()
+builder.Services.AddControllers(o =>
+    {
+        o.Conventions.Add(new ClientPostConvention());
+        o.ValueProviderFactories.Add(new JsonBodyQueryValueProviderFactory());
+    })
     .AddNewtonsoftJson(o => o.SerializerSettings.ContractResolver = new SharedContractResolver());
 builder.Services.AddFluentValidationAutoValidation();
 builder.Services.AddValidatorsFromAssemblyContaining<SharedWeb>();
