@@ -260,4 +260,43 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
 
         Assert.Contains("_framework/blazor.webassembly.js", page);
     }
+
+    [Fact]
+    public async Task ClientCall_PostWithItsRequestAsBody_IsAnsweredByTheQuery()
+    {
+        var client = await _host.SignIn("operator", "op");
+        var data = new Web.Shared.EndpointModels.Tm.TmValuesData
+        {
+            Request = new Web.Shared.EndpointModels.Tm.TmValuesRequest { Statuses = "1:2:3", Analogs = "1:2:4" }
+        };
+
+        var response = await client.PostAsync(data.GetUrl(),
+            new StringContent(data.GetRequestContent(), Encoding.UTF8, "application/json"));
+        var json = JObject.Parse(await response.Content.ReadAsStringAsync());
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Single(json["s"]!);
+        Assert.Single(json["a"]!);
+    }
+
+    [Fact]
+    public async Task Settings_OfTheUser_AndTheTreeForTheBrowser()
+    {
+        await WebApiHost.Sql("INSERT INTO oik_user (userid, json2) VALUES (1, @json) ON CONFLICT (userid) DO UPDATE SET json2 = @json",
+            ("json", "{\"ThemeId\":2}"));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var settings = await client.GetStringAsync("/api/settings/user");
+            var tree = await WebApiHost.GetJson(client, "/api/tm-tree/ch-and-rtu");
+
+            Assert.Equal("{\"ThemeId\":2}", settings);
+            Assert.Equal(2, (int)tree["rtu"]![0]!["id"]);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_user WHERE userid = 1");
+        }
+    }
 }

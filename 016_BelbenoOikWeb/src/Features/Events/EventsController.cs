@@ -28,6 +28,11 @@ namespace Belbeno.Oik.Web.Features.Events
             return response;
         }
 
+        [HttpGet("tags")]
+        [ProducesResponseType(200)]
+        public async Task<ActionResult<QueryTags.Response>> GetTags()
+            => await _mediator.Send(new QueryTags.Request());
+
         [HttpGet("latest")]
         [ProducesResponseType(200)]
         public async Task<ActionResult<QueryLatest.Response>> GetLatest([FromQuery] QueryLatest.Request request)

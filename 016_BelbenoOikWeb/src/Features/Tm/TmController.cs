@@ -51,6 +51,11 @@ public class TmController : ControllerBase
         return await _mediator.Send(request);
     }
     
+    [HttpGet("blocked-events")]
+    [ProducesResponseType(200)]
+    public async Task<ActionResult<QueryTmTagsWithBlockedEvents.Response>> GetTagsWithBlockedEvents()
+        => await _mediator.Send(new QueryTmTagsWithBlockedEvents.Request());
+
     [HttpGet("info")]
     [ProducesResponseType(200)]
     [ProducesResponseType(400)]

@@ -31,6 +31,14 @@ namespace Belbeno.Oik.Web.Features.TmTree
         /// The int constraint makes a non-numeric channelId miss this route instead of binding to
         /// zero, and the route value fills the Request's channelId.
         /// </summary>
+        [HttpGet("ch-and-rtu")]
+        public async Task<ActionResult<QueryChannelsAndRtus.Response>> GetChannelsAndRtus()
+            => await _mediator.Send(new QueryChannelsAndRtus.Request());
+
+        [HttpGet("{channelId:int}/{rtuId:int}/i")]
+        public async Task<ActionResult<QueryAccums.Response>> GetAccums([FromRoute] QueryAccums.Request request)
+            => await _mediator.Send(request);
+
         [HttpGet("{channelId:int}")]
         public async Task<ActionResult<QueryRtus.Response>> GetRtus([FromRoute] QueryRtus.Request request)
         {

@@ -15,6 +15,8 @@ namespace Belbeno.Oik.Web.Features.TmTree
             CreateMap<TmRtu, QueryRtus.Response.Dto>();
             CreateMap<TmStatus, QueryStatuses.Response.Dto>();
             CreateMap<TmAnalog, QueryAnalogs.Response.Dto>();
+            CreateMap<TmAccum, QueryAccums.Response.Dto>();
+            CreateMap<TmRtu, QueryChannelsAndRtus.Response.RtuDto>();
         }
     }
 }
