@@ -16,7 +16,7 @@ namespace Belbeno.Oik.Tm.Interfaces
 
     event EventHandler<MqttMessage> MqttMessageReceived;
     event EventHandler TmEventsAcked;
-    event EventHandler TmAlertsChanged;
+    event EventHandler<TmAlertEventArgs> TmAlertsChanged;
     event EventHandler UserInfoUpdated;
 
     // server
