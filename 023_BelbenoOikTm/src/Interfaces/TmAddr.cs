@@ -134,8 +134,6 @@ namespace Belbeno.Oik.Tm.Interfaces
     /// <summary>The address without the type prefix, "ch:rtu:point".</summary>
     public string ToShortString() => $"{Ch}:{Rtu}:{Point}";
 
-    public string ToUrlString() => $"{(int)Type}-{Ch}-{Rtu}-{Point}";
-
     public static TmAddr Parse(string s, TmType type = TmType.Unknown)
     {
       if (!TryParse(s, out var tmAddr, type))
