@@ -48,7 +48,6 @@ namespace Belbeno.Oik.Tm.Interfaces
     public TmEventImportances Importances { get; set; }
     public List<TmUserActionCategory> Categories { get; set; } = new List<TmUserActionCategory>();
     public List<int> TmStatusClassIdList { get; set; }
-    public List<int> ClassIdList => TmStatusClassIdList;
     public List<int> PlacardTypeIds { get; set; } = new List<int>();
     public List<Guid> NoteTagIds { get; set; } = new List<Guid>();
     public bool HasNoteComment { get; set; }
