@@ -31,6 +31,20 @@ public class TmDataApiMqttTests(TmServerFixture server)
     }
 
     [Fact]
+    public async Task AlertNotice_OfTheServer_ReachesTheAlertHandlers()
+    {
+        var api = TmDataApiValuesTests.Api("viewer", "v");
+        var changes = new BlockingCollection<TmAlertEventArgs>();
+        api.TmAlertsChanged += (_, e) => changes.Add(e);
+
+        await TmDataApiValuesTests.Api("operator", "op").MqttPublish(MqttKnownTopic.TmAlertAdd, "{\"Importance\":3}");
+
+        Assert.True(changes.TryTake(out var change, 5000));
+        Assert.Equal(TmAlertEventReason.Raise, change.Reason);
+        Assert.Equal(TmEventImportances.Imp3, change.Importance);
+    }
+
+    [Fact]
     public async Task Rpc_IsAnsweredOnItsResponseTopic_OrTimesOut()
     {
         var api = TmDataApiValuesTests.Api("operator", "op");

@@ -71,8 +71,8 @@ public class TmDataApiSqlTests(TmServerFixture server)
     public async Task Alert_IsRemovedOnlyWhenOffAndAcked()
     {
         var api = TmDataApiValuesTests.Api("operator", "op");
-        var changed = 0;
-        api.TmAlertsChanged += (_, _) => changed++;
+        var changes = new List<TmAlertEventArgs>();
+        api.TmAlertsChanged += (_, e) => changes.Add(e);
         var active = Guid.NewGuid().ToByteArray();
         var done = Guid.NewGuid().ToByteArray();
         const string insert = "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) VALUES (@id, 1, @active, false, @time, 'Ia', 0, @tma)";
@@ -83,9 +83,11 @@ public class TmDataApiSqlTests(TmServerFixture server)
         var alert = alerts.Single(a => a.Id.SequenceEqual(done));
         Assert.True(alert.CanRemove);
         Assert.False(await api.RemoveAlert(active));
-        Assert.Equal(0, changed);
+        Assert.Empty(changes);
         Assert.True(await api.RemoveAlert(alert));
-        Assert.Equal(1, changed);
+        var change = Assert.Single(changes);
+        Assert.Equal(TmAlertEventReason.Remove, change.Reason);
+        Assert.Equal(TmEventImportances.Imp1, change.Importance);
         Assert.DoesNotContain(await api.GetAlerts(), a => a.Id.SequenceEqual(done));
         await Execute("DELETE FROM oik_alerts WHERE alert_id = @id", ("id", active));
     }

@@ -185,14 +185,15 @@ public partial class OikDataApi
     /// </summary>
     public async Task<bool> RemoveAlert(byte[] alertId, PreferApi prefer = PreferApi.Auto)
     {
-        var removed = await WithSql(async db =>
+        var importance = await WithSql(async db =>
         {
             await using var command = new NpgsqlCommand(
-                "DELETE FROM oik_alerts WHERE alert_id = @id AND NOT active AND NOT unack", db);
+                "DELETE FROM oik_alerts WHERE alert_id = @id AND NOT active AND NOT unack RETURNING importance", db);
             command.Parameters.AddWithValue("id", alertId);
-            return await command.ExecuteNonQueryAsync().ConfigureAwait(false) > 0;
+            return await command.ExecuteScalarAsync().ConfigureAwait(false);
         });
-        if (removed) TmAlertsChanged(this, EventArgs.Empty);
-        return removed;
+        if (importance is not short removed) return false;
+        _tmAlertsChanged(this, new TmAlertEventArgs(TmAlertEventReason.Remove, TmEvent.ImportanceToFlag(removed)));
+        return true;
     }
 }

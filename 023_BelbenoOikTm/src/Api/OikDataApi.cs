@@ -41,7 +41,33 @@ public partial class OikDataApi : IOikDataApi
 
     public event EventHandler<MqttMessage> MqttMessageReceived = delegate { };
     public event EventHandler TmEventsAcked = delegate { };
-    public event EventHandler TmAlertsChanged = delegate { };
+    private EventHandler<TmAlertEventArgs> _tmAlertsChanged = delegate { };
+
+    /// <summary>
+    /// The server's alert notices (MQTT topics TmAlertAdd, TmAlertRemove, TmAlertChange, subscribed
+    /// with the first handler) and alerts removed through this API.
+    /// </summary>
+    public event EventHandler<TmAlertEventArgs> TmAlertsChanged
+    {
+        add
+        {
+            var first = _tmAlertsChanged.GetInvocationList().Length == 1;
+            _tmAlertsChanged += value;
+            if (!first) return;
+            try
+            {
+                foreach (var topic in AlertTopics) Tms.MqttSubscribe(_cid, topic);
+            }
+            catch (TmNativeException e)
+            {
+                Tms.PrintError(e.Message);
+            }
+        }
+        remove => _tmAlertsChanged -= value;
+    }
+
+    private static readonly MqttKnownTopic[] AlertTopics =
+        [MqttKnownTopic.TmAlertAdd, MqttKnownTopic.TmAlertRemove, MqttKnownTopic.TmAlertChange];
     public event EventHandler UserInfoUpdated = delegate { };
 
     public void SetCid(int cid)
@@ -84,9 +110,15 @@ public partial class OikDataApi : IOikDataApi
                 return;
             }
             MqttMessageReceived(this, message);
-            if ((MqttKnownTopic)message.SubscriptionId is MqttKnownTopic.TmAlertAdd or MqttKnownTopic.TmAlertRemove
-                or MqttKnownTopic.TmAlertChange)
-                TmAlertsChanged(this, EventArgs.Empty);
+            var reason = (MqttKnownTopic)message.SubscriptionId switch
+            {
+                MqttKnownTopic.TmAlertAdd => TmAlertEventReason.Raise,
+                MqttKnownTopic.TmAlertRemove => TmAlertEventReason.Remove,
+                MqttKnownTopic.TmAlertChange => TmAlertEventReason.Change,
+                _ => (TmAlertEventReason?)null,
+            };
+            if (reason != null)
+                _tmAlertsChanged(this, new TmAlertEventArgs(reason.Value, AlertImportance(message.Payload)));
         }
         else if (datagram is [(byte)'E', (byte)'L', (byte)'A', ..])
         {
@@ -95,6 +127,23 @@ public partial class OikDataApi : IOikDataApi
         else if (datagram is [(byte)'C', (byte)'F', ..])
         {
             UserInfoUpdated(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// The importance (0..3) an alert notice carries as "Importance" in its JSON payload, as a flag.
+    /// </summary>
+    private static TmEventImportances AlertImportance(byte[] payload)
+    {
+        try
+        {
+            return JsonNode.Parse(payload) is JsonObject o && o["Importance"] is JsonValue v && v.TryGetValue<int>(out var importance)
+                ? TmEvent.ImportanceToFlag(importance)
+                : TmEventImportances.None;
+        }
+        catch (System.Text.Json.JsonException)
+        {
+            return TmEventImportances.None;
         }
     }
 
