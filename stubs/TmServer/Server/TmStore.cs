@@ -94,6 +94,7 @@ public sealed class TmStore
     public const uint FlagAbnormal = 0x04;
     public const uint FlagUnacked = 0x80;
     public const uint FlagTelecontrolPresent = 0x2000;
+    public const uint FlagAnalogRegulated = 0x1000;
 
     // User rights (as the Tm library's TmAccessRights numbers them).
     public const uint RightSetStatus = 0x02, RightSetAnalog = 0x04, RightAck = 0x08, RightTelecontrol = 0x10,
@@ -160,7 +161,7 @@ public sealed class TmStore
                             Value = (double?)p["value"] ?? 0, Flags = (uint?)p["flags"] ?? 0, Unit = (string)p["unit"] ?? "",
                             ClassId = (int?)p["classId"] ?? 0, Telecontrol = (bool?)p["telecontrol"] ?? false,
                         };
-                        if (point.Telecontrol) point.Flags |= FlagTelecontrolPresent;
+                        if (point.Telecontrol) point.Flags |= FlagTelecontrolPresent | (type == "analog" ? FlagAnalogRegulated : 0);
                         point.NormalStatus = (int?)p["normal"] ?? -1;
                         point.Step = (double?)p["step"] ?? 1;
                         point.TechParams = p["techParams"]?.DeepClone() as JsonObject;
