@@ -612,7 +612,7 @@ public partial class OikDataApi : IOikDataApi
         => await Task.Run(() =>
         {
             var args = Addr(alarm.TmAnalog.TmAddr);
-            args["id"] = alarm.Id;
+            args["alarm"] = alarm.Id;
             args["threshold"] = value;
             if (!TryCall("setalarm", args)) return false;
             alarm.CompareValue = value;

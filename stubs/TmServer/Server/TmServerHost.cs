@@ -479,8 +479,8 @@ public sealed class TmServerHost : IDisposable
                 case "setalarm":
                 {
                     Require(TmStore.RightSetAnalog, "изменение уставки");
-                    var alarm = Point(r, "analog").Alarms.FirstOrDefault(a => a.Id == (int)r["id"]!)
-                                ?? throw new KeyNotFoundException($"Нет уставки {r["id"]}");
+                    var alarm = Point(r, "analog").Alarms.FirstOrDefault(a => a.Id == (int)r["alarm"]!)
+                                ?? throw new KeyNotFoundException($"Нет уставки {r["alarm"]}");
                     alarm.Threshold = (double)r["threshold"]!;
                     return new JsonObject();
                 }
