@@ -103,6 +103,28 @@ public class TmDataApiValuesTests(TmServerFixture server)
     }
 
     [Fact]
+    public async Task Setpoint_IsPresentWhileTheValueIsAbove_WithAnAlarmEvent()
+    {
+        var api = Api("operator", "op");
+        var analog = new TmAnalog(1, 2, 4);
+        var alarm = (TmAlarmValue)Assert.Single(await api.GetAnalogAlarms(analog));
+        Assert.Equal(1000f, alarm.CompareValue);
+        var elix = await api.GetCurrentEventsElix();
+
+        Assert.True(await api.SetAnalog(1, 2, 4, 1500f));
+        Assert.True(await api.HasPresentAlarms());
+        var ev = (await api.GetCurrentEvents(elix)).events.Single(e => e.Type == TmEventTypes.Alarm);
+        Assert.Equal("Перегрузка", ev.Text);
+        Assert.True(ev.ImportanceCritical);
+
+        Assert.False(await Api("viewer", "v").SetAlarmValue(alarm, 2000f));
+        Assert.True(await api.SetAlarmValue(alarm, 2000f));
+        Assert.False(await api.HasPresentAlarms());
+        Assert.True(await api.SetAlarmValue(alarm, 1000f));
+        Assert.True(await api.SetAnalog(1, 2, 4, 10.5f));
+    }
+
+    [Fact]
     public async Task BackdatedValue_IsInTheHistory_AndTheCurrentValueStays()
     {
         var api = Api("operator", "op");

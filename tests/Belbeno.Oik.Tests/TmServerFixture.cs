@@ -22,7 +22,8 @@ public sealed class TmServerFixture : IDisposable
             { "ch": 1, "name": "ПС Тестовая", "rtus": [
               { "rtu": 2, "name": "КП 2",
                 "statuses": [ { "point": 3, "name": "Выключатель В-1", "value": 0, "telecontrol": true } ],
-                "analogs": [ { "point": 4, "name": "Ia", "value": 10.5, "unit": "А" } ] } ] }
+                "analogs": [ { "point": 4, "name": "Ia", "value": 10.5, "unit": "А",
+                               "alarms": [ { "id": 1, "name": "Перегрузка", "kind": "max", "threshold": 1000, "importance": 3 } ] } ] } ] }
           ]
         }
         """;

@@ -27,6 +27,8 @@ public partial class OikDataApi
         ev.Importance = (int?)e["importance"] ?? 0;
         ev.AckTime = e["ackTime"] is JsonNode ackTime ? LocalTime(ackTime) : null;
         ev.AckUser = (string)e["ackUser"] ?? string.Empty;
+        ev.TmClassId = (int?)e["classId"] ?? 0;
+        if ((string)e["type"] == "alarm") ev.Type = TmEventTypes.Alarm;
         return ev;
     }
 

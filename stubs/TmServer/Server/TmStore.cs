@@ -73,6 +73,7 @@ public sealed class TmEventRecord
     public DateTime? AckTime;
     public string AckUser = "";
     public int Importance;
+    public int ClassId;
 
     public JsonObject ToJson() => new()
     {
@@ -80,6 +81,7 @@ public sealed class TmEventRecord
         ["pointType"] = PointType, ["ch"] = Ch, ["rtu"] = Rtu, ["point"] = Point, ["text"] = Text,
         ["state"] = State, ["user"] = User, ["acked"] = Acked, ["importance"] = Importance,
         ["ackTime"] = AckTime is { } t ? new DateTimeOffset(t).ToUnixTimeMilliseconds() : null, ["ackUser"] = AckUser,
+        ["classId"] = ClassId,
     };
 }
 
@@ -221,7 +223,7 @@ public sealed class TmStore
         var record = new TmEventRecord
         {
             Elix = Events.Count + 1, Time = DateTime.UtcNow, Type = type, Text = text, State = state, User = user,
-            PointType = point?.Type ?? "", Ch = point?.Ch ?? 0, Rtu = point?.Rtu ?? 0, Point = point?.Point ?? 0,
+            PointType = point?.Type ?? "", Ch = point?.Ch ?? 0, Rtu = point?.Rtu ?? 0, Point = point?.Point ?? 0, ClassId = point?.ClassId ?? 0,
         };
         Events.Add(record);
         return record;
@@ -233,6 +235,7 @@ public sealed class TmStore
     public bool Apply(TmPoint point, double value, uint flags, DateTime time, string eventType, string user)
     {
         var changed = point.Value != value || point.Flags != flags;
+        var alarmsBefore = point.Alarms.Where(a => a.IsActive(point.Value)).ToList();
         var statusChanged = point.Type == "status" && point.Value != value;
         if (statusChanged) flags |= FlagUnacked;
         point.Value = value;
@@ -244,6 +247,9 @@ public sealed class TmStore
             var state = point.Type == "status" ? (value != 0 ? "ВКЛ" : "ОТКЛ")
                 : value.ToString(System.Globalization.CultureInfo.InvariantCulture) + (point.Unit.Length > 0 ? " " + point.Unit : "");
             AddEvent(eventType, point, point.Name, state, user);
+            // a setpoint that became active or inactive
+            foreach (var alarm in point.Alarms.Where(a => a.IsActive(value) != alarmsBefore.Contains(a)))
+                AddEvent("alarm", point, alarm.Name, alarm.IsActive(value) ? "Активна" : "Снята", user).Importance = alarm.Importance;
         }
         return changed;
     }
