@@ -53,27 +53,36 @@ public partial class OikDataApi : IOikDataApi
         {
             var first = _tmAlertsChanged.GetInvocationList().Length == 1;
             _tmAlertsChanged += value;
-            if (!first) return;
-            try
-            {
-                foreach (var topic in AlertTopics) Tms.MqttSubscribe(_cid, topic);
-            }
-            catch (TmNativeException e)
-            {
-                Tms.PrintError(e.Message);
-            }
+            if (first) SubscribeToAlerts();
         }
         remove => _tmAlertsChanged -= value;
+    }
+
+    private void SubscribeToAlerts()
+    {
+        if (_cid == 0) return;
+        try
+        {
+            foreach (var topic in AlertTopics) Tms.MqttSubscribe(_cid, topic);
+        }
+        catch (TmNativeException e)
+        {
+            Tms.PrintError(e.Message);
+        }
     }
 
     private static readonly MqttKnownTopic[] AlertTopics =
         [MqttKnownTopic.TmAlertAdd, MqttKnownTopic.TmAlertRemove, MqttKnownTopic.TmAlertChange];
     public event EventHandler UserInfoUpdated = delegate { };
 
+    /// <summary>
+    /// The connection of the calls; alert notices are subscribed on it when handlers are already there.
+    /// </summary>
     public void SetCid(int cid)
     {
         _cid = cid;
         _tmsApi.SetCid(cid);
+        if (_tmAlertsChanged.GetInvocationList().Length > 1) SubscribeToAlerts();
     }
 
     public void SetCreateOikSqlConnection(Func<ICommonOikSqlConnection> createSqlConnection)
