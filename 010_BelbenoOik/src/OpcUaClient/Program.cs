@@ -1,6 +1,9 @@
 #region
 
+using Belbeno.Oik.OpcUaCli.Worker;
 using Belbeno.Oik.Tm.Helpers;
+using Opc.Ua;
+using Opc.Ua.Configuration;
 
 #endregion
 
@@ -9,6 +12,37 @@ namespace Belbeno.Oik.OpcUaClient;
 public class Program
 {
     private static nint StopEventHandle;
+
+    public static void Main(string[] args)
+    {
+        var tm = Tms.ParseTmCommandLineArguments();
+        var infra = new Infrastructure
+        {
+            MachineName = tm.Host,
+            PipeName = tm.TmServer,
+            UserName = tm.User,
+            Password = tm.Password,
+            ConfigPath = tm.ConfigPath,
+            ConfigIndex = tm.ConfigIndex,
+            Application = new ApplicationInstance
+            {
+                ApplicationName = Infrastructure.ApplicationName,
+                ApplicationType = ApplicationType.Client,
+                ConfigSectionName = Infrastructure.ApplicationName,
+            },
+        };
+        Console.CancelKeyPress += Console_CancelKeyPress;
+        AppDomain.CurrentDomain.ProcessExit += DefaultAD_ProcessExit;
+        AppDomain.CurrentDomain.DomainUnload += DefaultAD_DomainUnload;
+
+        var worker = new OpcUaCliWorker(infra);
+        if (worker.Init())
+        {
+            StopEventHandle = infra.StopEventHandle;
+            worker.Run();
+        }
+        worker.Terminate();
+    }
 
     private static void StopHandler()
     {

@@ -31,10 +31,20 @@ internal sealed class UaChannel : IDisposable
         var uri = new Uri(endpointUrl);
         var port = uri.IsDefaultPort || uri.Port <= 0 ? 4840 : uri.Port;
         _tcp = new TcpClient();
-        if (!_tcp.ConnectAsync(IPAddress.Loopback, port).Wait(timeoutMs))
+        try
+        {
+            if (!_tcp.ConnectAsync(IPAddress.Loopback, port).Wait(timeoutMs))
+                throw new ServiceResultException(StatusCodes.BadTimeout, $"no answer from {endpointUrl}");
+        }
+        catch (AggregateException e)
         {
             _tcp.Dispose();
-            throw new ServiceResultException(StatusCodes.BadTimeout, $"no answer from {endpointUrl}");
+            throw new ServiceResultException(StatusCodes.BadCommunicationError, $"{endpointUrl}: {e.InnerException?.Message}");
+        }
+        catch (ServiceResultException)
+        {
+            _tcp.Dispose();
+            throw;
         }
         var stream = _tcp.GetStream();
         _writer = new StreamWriter(stream, new UTF8Encoding(false)) { AutoFlush = true };
