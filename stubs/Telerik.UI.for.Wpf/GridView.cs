@@ -118,6 +118,19 @@ namespace Telerik.Windows.Controls
 
         public IColumnFilterDescriptor ColumnFilterDescriptor { get; }
 
+        /// <summary>A custom filtering UI for the column; it is prepared with the column when set.</summary>
+        public IFilteringControl FilteringControl
+        {
+            get => _filteringControl;
+            set
+            {
+                _filteringControl = value;
+                value?.Prepare(this);
+            }
+        }
+
+        IFilteringControl _filteringControl;
+
         public void ClearFilters()
         {
             ColumnFilterDescriptor.Clear();
@@ -283,6 +296,9 @@ namespace Telerik.Windows.Controls
         public new GridViewColumnCollection Columns { get; } = new();
 
         public CompositeFilterDescriptorCollection FilterDescriptors { get; } = new();
+
+        /// <summary>The selected cells as item + grid column.</summary>
+        public new IList<GridViewCellInfo> SelectedCells => base.SelectedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList();
 
         public bool ShowGroupPanel { get; set; }
         public bool ShowColumnFooters { get; set; }

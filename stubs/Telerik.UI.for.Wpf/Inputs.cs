@@ -15,6 +15,9 @@ namespace Telerik.Windows.Controls
     /// <summary>A text box that shows WatermarkContent while it is empty.</summary>
     public class RadWatermarkTextBox : TextBox
     {
+        /// <summary>The text as typed so far (Text may lag behind while a binding updates on focus loss).</summary>
+        public string CurrentText => Text;
+
         public static readonly DependencyProperty WatermarkContentProperty =
             DependencyProperty.Register(nameof(WatermarkContent), typeof(object), typeof(RadWatermarkTextBox), new PropertyMetadata(null, (d, _) => ((RadWatermarkTextBox)d).InvalidateVisual()));
 
@@ -64,6 +67,8 @@ namespace Telerik.Windows.Controls
         }
 
         public System.Security.SecureString SecurePassword => _box.SecurePassword;
+
+        public void Clear() => _box.Clear();
 
         public object WatermarkContent { get; set; }
 
@@ -189,6 +194,19 @@ namespace Telerik.Windows.Controls
             set => SetValue(SelectedValueProperty, value);
         }
 
+        /// <summary>The culture whose date and time patterns the picker shows and parses.</summary>
+        public CultureInfo Culture
+        {
+            get => _culture;
+            set
+            {
+                _culture = value;
+                Show();
+            }
+        }
+
+        CultureInfo _culture;
+
         public DateTime? DisplayDate { get; set; }
         public DateTime SelectableDateStart { get => _date.DisplayDateStart ?? DateTime.MinValue; set => _date.DisplayDateStart = value; }
         public DateTime SelectableDateEnd { get => _date.DisplayDateEnd ?? DateTime.MaxValue; set => _date.DisplayDateEnd = value; }
@@ -202,7 +220,8 @@ namespace Telerik.Windows.Controls
             if (_showing) return;
             var old = SelectedValue;
             DateTime? value = _date.SelectedDate;
-            if (value.HasValue && InputMode != InputMode.DatePicker && TimeSpan.TryParse(_time.Text, CultureInfo.CurrentCulture, out var t)) value = value.Value.Date + t;
+            var culture = Culture ?? CultureInfo.CurrentCulture;
+            if (value.HasValue && InputMode != InputMode.DatePicker && DateTime.TryParseExact(_time.Text, culture.DateTimeFormat.ShortTimePattern, culture, DateTimeStyles.None, out var t)) value = value.Value.Date + t.TimeOfDay;
             SelectedValue = value;
             if (old != value)
                 SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, old is null ? Array.Empty<object>() : new object[] { old }, value is null ? Array.Empty<object>() : new object[] { value }));
@@ -212,7 +231,9 @@ namespace Telerik.Windows.Controls
         {
             _showing = true;
             _date.SelectedDate = SelectedValue?.Date;
-            _time.Text = SelectedValue?.ToString("HH:mm:ss", CultureInfo.CurrentCulture) ?? "";
+            var culture = Culture ?? CultureInfo.CurrentCulture;
+            _date.Language = System.Windows.Markup.XmlLanguage.GetLanguage(culture.IetfLanguageTag);
+            _time.Text = SelectedValue?.ToString(culture.DateTimeFormat.ShortTimePattern, culture) ?? "";
             _time.Visibility = InputMode == InputMode.DatePicker ? Visibility.Collapsed : Visibility.Visible;
             _showing = false;
         }

@@ -16,11 +16,13 @@ using System.Windows.Shapes;
 
 namespace Telerik.Windows.Controls.Map
 {
-    /// <summary>A geographic point (degrees). Empty is the location that was never set.</summary>
+    /// <summary>A geographic point (degrees), compared by value. Empty is the location that was never set.</summary>
     [TypeConverter(typeof(LocationConverter))]
-    public struct Location : IEquatable<Location>
+    public sealed class Location : IEquatable<Location>
     {
         readonly bool _set;
+
+        public Location() { }
 
         public Location(double latitude, double longitude)
         {
@@ -29,14 +31,17 @@ namespace Telerik.Windows.Controls.Map
             _set = true;
         }
 
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
+        public double Latitude { get; }
+        public double Longitude { get; }
         public bool IsEmpty => !_set;
 
-        public static Location Empty => default;
+        public static Location Empty { get; } = new();
 
         /// <summary>The location under a point of the map's view (pixels from its top left).</summary>
         public static Location GetCoordinates(RadMap map, Point point) => map.ViewPointToLocation(point);
+
+        /// <summary>The view point (pixels from the map's top left) of this location.</summary>
+        public Point GetPoint(RadMap map) => map.LocationToViewPoint(this);
 
         /// <summary>"latitude,longitude" in invariant culture.</summary>
         public static Location Parse(string source)
@@ -46,11 +51,11 @@ namespace Telerik.Windows.Controls.Map
             return new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
         }
 
-        public bool Equals(Location other) => _set == other._set && Latitude.Equals(other.Latitude) && Longitude.Equals(other.Longitude);
+        public bool Equals(Location other) => other is not null && _set == other._set && Latitude.Equals(other.Latitude) && Longitude.Equals(other.Longitude);
         public override bool Equals(object obj) => obj is Location l && Equals(l);
         public override int GetHashCode() => HashCode.Combine(_set, Latitude, Longitude);
-        public static bool operator ==(Location a, Location b) => a.Equals(b);
-        public static bool operator !=(Location a, Location b) => !a.Equals(b);
+        public static bool operator ==(Location a, Location b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(Location a, Location b) => !(a == b);
 
         public override string ToString() => ToString(CultureInfo.InvariantCulture);
         public string ToString(IFormatProvider provider) => IsEmpty ? "" : string.Format(provider, "{0},{1}", Latitude, Longitude);
@@ -113,16 +118,22 @@ namespace Telerik.Windows.Controls.Map
         public double East => Southeast.Longitude;
         public double Width => East - West;
         public double Height => North - South;
-        public bool IsEmpty => Northwest.IsEmpty || Southeast.IsEmpty;
+        public bool IsEmpty => Northwest is null || Southeast is null || Northwest.IsEmpty || Southeast.IsEmpty;
         public Location Center => new((North + South) / 2, (West + East) / 2);
 
-        public bool Contains(Location l) => !IsEmpty && l.Latitude <= North && l.Latitude >= South && l.Longitude >= West && l.Longitude <= East;
+        /// <summary>The map whose size ZoomLevel is computed for.</summary>
+        public RadMap MapControl { get; set; }
+
+        /// <summary>The largest zoom level at which MapControl shows the whole box.</summary>
+        public double ZoomLevel => MapControl?.BestZoomLevel(this) ?? 1;
+
+        public bool Contains(Location l) => !IsEmpty && l is not null && l.Latitude <= North && l.Latitude >= South && l.Longitude >= West && l.Longitude <= East;
 
         public bool Intersects(LocationRect other) => !IsEmpty && !other.IsEmpty && other.West <= East && other.East >= West && other.South <= North && other.North >= South;
 
         public static LocationRect FromLocations(IEnumerable<Location> locations)
         {
-            var list = locations.Where(l => !l.IsEmpty).ToList();
+            var list = locations.Where(l => l is not null && !l.IsEmpty).ToList();
             if (list.Count == 0) return default;
             return new LocationRect(new Location(list.Max(l => l.Latitude), list.Min(l => l.Longitude)), new Location(list.Min(l => l.Latitude), list.Max(l => l.Longitude)));
         }
@@ -202,30 +213,10 @@ namespace Telerik.Windows.Controls.Map
         static object Member(object item, string name) => item?.GetType().GetProperty(name)?.GetValue(item) ?? item?.GetType().GetField(name)?.GetValue(item);
 
         public double GetDouble(object item, DataMember dataMember) => Member(item, dataMember.ToString()) is { } v ? Convert.ToDouble(v, CultureInfo.InvariantCulture) : double.NaN;
-        public HotSpot GetHotspot(object item) => Member(item, "HotSpot") as HotSpot ?? (item as DependencyObject)?.GetValue(MapLayer.HotSpotProperty) as HotSpot;
-        public Location GetLocation(object item) => Member(item, "Location") is Location l ? l : item is DependencyObject d ? MapLayer.GetLocation(d) : Location.Empty;
+        public HotSpot GetHotspot(object item) => Member(item, "HotSpot") as HotSpot ?? (item as DependencyObject)?.GetValue(VisualizationLayer.HotSpotProperty) as HotSpot;
+        public Location GetLocation(object item) => Member(item, "Location") is Location l ? l : item is DependencyObject d ? VisualizationLayer.GetLocation(d) : Location.Empty;
         public int GetZIndex(object item) => Member(item, "ZIndex") is int z ? z : 0;
-        public ZoomRange GetZoomRange(object item) => Member(item, "ZoomRange") is ZoomRange r ? r : item is DependencyObject d ? MapLayer.GetZoomRange(d) : ZoomRange.Empty;
-    }
-
-    /// <summary>Attached map values of an element placed in a layer.</summary>
-    public static class MapLayer
-    {
-        public static readonly DependencyProperty LocationProperty =
-            DependencyProperty.RegisterAttached("Location", typeof(Location), typeof(MapLayer), new FrameworkPropertyMetadata(Location.Empty, FrameworkPropertyMetadataOptions.AffectsParentArrange));
-
-        public static readonly DependencyProperty HotSpotProperty =
-            DependencyProperty.RegisterAttached("HotSpot", typeof(HotSpot), typeof(MapLayer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange));
-
-        public static readonly DependencyProperty ZoomRangeProperty =
-            DependencyProperty.RegisterAttached("ZoomRange", typeof(ZoomRange), typeof(MapLayer), new FrameworkPropertyMetadata(ZoomRange.Empty, FrameworkPropertyMetadataOptions.AffectsParentArrange));
-
-        public static Location GetLocation(DependencyObject d) => (Location)d.GetValue(LocationProperty);
-        public static void SetLocation(DependencyObject d, Location value) => d.SetValue(LocationProperty, value);
-        public static HotSpot GetHotSpot(DependencyObject d) => (HotSpot)d.GetValue(HotSpotProperty);
-        public static void SetHotSpot(DependencyObject d, HotSpot value) => d.SetValue(HotSpotProperty, value);
-        public static ZoomRange GetZoomRange(DependencyObject d) => (ZoomRange)d.GetValue(ZoomRangeProperty);
-        public static void SetZoomRange(DependencyObject d, ZoomRange value) => d.SetValue(ZoomRangeProperty, value);
+        public ZoomRange GetZoomRange(object item) => Member(item, "ZoomRange") is ZoomRange r ? r : item is DependencyObject d ? VisualizationLayer.GetZoomRange(d) : ZoomRange.Empty;
     }
 
     public interface INotifyLocationChanged
@@ -312,10 +303,18 @@ namespace Telerik.Windows.Controls.Map
 
         public bool IsLevelSupported(int level) => level >= MinZoomLevel && level <= MaxZoomLevel;
 
-        /// <summary>The tile's address, or null when there is none.</summary>
+        /// <summary>Headers sent with every tile request.</summary>
+        public System.Net.WebHeaderCollection WebHeaders { get; } = new();
+
+        /// <summary>The address of a tile; tile levels are zoom levels plus 8 (256 = 2^8 pixels per tile at zoom 0).</summary>
         protected abstract Uri GetTile(int tileLevel, int tilePositionX, int tilePositionY);
 
-        internal Uri TileUri(int level, int x, int y) => GetTile(level, x, y);
+        protected static int ConvertTileToZoomLevel(int tileLevel) => tileLevel - 8;
+
+        /// <summary>Whether a cached tile address still serves the given tile.</summary>
+        protected virtual bool IsValidCacheUri(int tileLevel, int tilePositionX, int tilePositionY, Uri uri) => GetTile(tileLevel, tilePositionX, tilePositionY) == uri;
+
+        internal Uri TileUri(int zoomLevel, int x, int y) => GetTile(zoomLevel + 8, x, y);
     }
 
     public abstract class MapProviderBase : DependencyObject, IDisposable
@@ -330,11 +329,12 @@ namespace Telerik.Windows.Controls.Map
     {
         string _current;
 
-        public Collection<IMapSource> MapSources { get; } = new();
+        /// <summary>The provider's sources by UniqueId.</summary>
+        public Dictionary<string, IMapSource> MapSources { get; } = new();
 
-        internal override IEnumerable<IMapSource> Sources => MapSources;
+        internal override IEnumerable<IMapSource> Sources => MapSources.Values;
 
-        public IMapSource CurrentSource => MapSources.FirstOrDefault(s => s.UniqueId == _current) ?? MapSources.FirstOrDefault();
+        public IMapSource CurrentSource => _current != null && MapSources.TryGetValue(_current, out var s) ? s : MapSources.Values.FirstOrDefault();
 
         public void SetMapSource(string uniqueId) => _current = uniqueId;
     }
@@ -364,7 +364,7 @@ namespace Telerik.Windows.Controls.Map
         readonly Dictionary<string, object> _values = new();
 
         public ExtendedData() { }
-        public ExtendedData(ExtendedPropertySet propertySet) => PropertySet = propertySet;
+        public ExtendedData(ExtendedPropertySet extendedPropertySet) => PropertySet = extendedPropertySet;
 
         public ExtendedPropertySet PropertySet { get; }
 
@@ -391,7 +391,29 @@ namespace Telerik.Windows.Controls.Map
         /// <summary>All locations that bound the shape.</summary>
         public abstract IEnumerable<Location> Locations { get; }
 
-        public LocationRect GeographicalBounds => LocationRect.FromLocations(Locations);
+        public LocationRect GeoBounds => LocationRect.FromLocations(Locations);
+
+        /// <summary>The north-west corner of the shape; setting it moves the whole shape there.</summary>
+        public virtual Location Location
+        {
+            get => GeoBounds.Northwest;
+            set
+            {
+                var from = GeoBounds.Northwest;
+                if (value is null || value.IsEmpty || from is null || from.IsEmpty) return;
+                Translate(value.Latitude - from.Latitude, value.Longitude - from.Longitude);
+                Changed(nameof(Location));
+            }
+        }
+
+        /// <summary>Moves every point of the shape by the given degrees.</summary>
+        protected virtual void Translate(double dLatitude, double dLongitude) { }
+
+        /// <summary>The visual the layer made for this shape.</summary>
+        public FrameworkElement Wrapper { get; internal set; }
+
+        public void UseHighlightFill() => IsHighlighted = true;
+        public void UseRegularFill() => IsHighlighted = false;
 
         /// <summary>The shape in the given map's view coordinates.</summary>
         internal abstract Geometry ToGeometry(Func<Location, Point> toView);
@@ -407,7 +429,7 @@ namespace Telerik.Windows.Controls.Map
         double _width, _height;
 
         /// <summary>The top-left corner; Width and Height are in degrees.</summary>
-        public Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
+        public override Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
         public double Width { get => _width; set { _width = value; Changed(nameof(Width)); } }
         public double Height { get => _height; set { _height = value; Changed(nameof(Height)); } }
 
@@ -421,7 +443,7 @@ namespace Telerik.Windows.Controls.Map
         Location _location;
         double _width, _height;
 
-        public Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
+        public override Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
         public double Width { get => _width; set { _width = value; Changed(nameof(Width)); } }
         public double Height { get => _height; set { _height = value; Changed(nameof(Height)); } }
         public double RadiusX { get; set; }
@@ -441,6 +463,12 @@ namespace Telerik.Windows.Controls.Map
 
         public override IEnumerable<Location> Locations => new[] { Point1, Point2 };
 
+        protected override void Translate(double dLat, double dLon)
+        {
+            _p1 = new Location(Point1.Latitude + dLat, Point1.Longitude + dLon);
+            _p2 = new Location(Point2.Latitude + dLat, Point2.Longitude + dLon);
+        }
+
         internal override Geometry ToGeometry(Func<Location, Point> toView) => new LineGeometry(toView(Point1), toView(Point2));
     }
 
@@ -453,6 +481,9 @@ namespace Telerik.Windows.Controls.Map
         public override IEnumerable<Location> Locations => Points ?? Enumerable.Empty<Location>();
 
         internal virtual bool IsClosed => false;
+
+        protected override void Translate(double dLat, double dLon) =>
+            _points = new LocationCollection(Points.Select(p => new Location(p.Latitude + dLat, p.Longitude + dLon)));
 
         internal override Geometry ToGeometry(Func<Location, Point> toView)
         {
@@ -521,7 +552,7 @@ namespace Telerik.Windows.Controls.Map
         {
             Width = 16;
             Height = 24;
-            MapLayer.SetHotSpot(this, new HotSpot { X = 0.5, Y = 1 });
+            VisualizationLayer.SetHotSpot(this, new HotSpot { X = 0.5, Y = 1 });
             Content = new Path
             {
                 Data = Geometry.Parse("M8,0 C3.6,0 0,3.6 0,8 C0,14 8,24 8,24 C8,24 16,14 16,8 C16,3.6 12.4,0 8,0 Z"),
@@ -534,8 +565,8 @@ namespace Telerik.Windows.Controls.Map
 
         public Location Location
         {
-            get => MapLayer.GetLocation(this);
-            set => MapLayer.SetLocation(this, value);
+            get => VisualizationLayer.GetLocation(this);
+            set => VisualizationLayer.SetLocation(this, value);
         }
     }
 
@@ -551,15 +582,14 @@ namespace Telerik.Windows.Controls.Map
 
     public class MapShapeOperationEventArgs : EventArgs
     {
-        public MapShapeOperationEventArgs(object item, FrameworkElement shape)
+        public MapShapeOperationEventArgs(MapShapeData data, FrameworkElement visualization)
         {
-            Item = item;
-            Shape = shape;
+            Data = data;
+            Visualization = visualization;
         }
 
-        public object Item { get; }
-        public FrameworkElement Shape { get; }
-        public IEnumerable<object> Items => new[] { Item };
+        public MapShapeData Data { get; }
+        public FrameworkElement Visualization { get; }
     }
 
     /// <summary>A layer asks its virtualization source for the items of the visible area.</summary>
@@ -577,6 +607,7 @@ namespace Telerik.Windows.Controls.Map
             ZoomLevel = zoomLevel;
         }
 
+        public VisualizationLayer Layer => _layer;
         public double MinZoom { get; }
         public double MaxZoom { get; }
         public double ZoomLevel { get; }
@@ -706,17 +737,26 @@ namespace Telerik.Windows.Controls.Map
         /// <summary>The box the view shows now.</summary>
         public LocationRect GetViewRect() => new(ViewPointToLocation(new Point(0, 0)), ViewPointToLocation(new Point(ActualWidth, ActualHeight)));
 
-        /// <summary>Centres the view on the box and picks the largest zoom level that shows it whole.</summary>
-        public void SetView(LocationRect rect, bool useSpringAnimations = false)
+        public LocationRect LocationRect => GetViewRect();
+
+        internal double BestZoomLevel(LocationRect rect)
         {
-            if (rect.IsEmpty) return;
             var nw = Projection.GeographicToLogical(rect.Northwest);
             var se = Projection.GeographicToLogical(rect.Southeast);
             var w = Math.Max(1e-12, Math.Abs(se.X - nw.X));
             var h = Math.Max(1e-12, Math.Abs(se.Y - nw.Y));
             var width = ActualWidth > 0 ? ActualWidth : 800;
             var height = ActualHeight > 0 ? ActualHeight : 600;
-            var zoom = Math.Floor(Math.Log2(Math.Min(width / (w * TileSize), height / (h * TileSize))));
+            return Math.Max(MinZoomLevel, Math.Min(MaxZoomLevel, Math.Floor(Math.Log2(Math.Min(width / (w * TileSize), height / (h * TileSize))))));
+        }
+
+        /// <summary>Centres the view on the box and picks the largest zoom level that shows it whole.</summary>
+        public void SetView(LocationRect rect, bool useSpringAnimations = false)
+        {
+            if (rect.IsEmpty) return;
+            var nw = Projection.GeographicToLogical(rect.Northwest);
+            var se = Projection.GeographicToLogical(rect.Southeast);
+            var zoom = BestZoomLevel(rect);
             Center = Projection.LogicalToGeographic(new Point((nw.X + se.X) / 2, (nw.Y + se.Y) / 2));
             ZoomLevel = zoom;
         }
@@ -859,7 +899,7 @@ namespace Telerik.Windows.Controls.Map
                     continue;
                 }
                 var location = layer.LocationOf(container);
-                if (location.IsEmpty)
+                if (location is null || location.IsEmpty)
                 {
                     child.Arrange(new Rect(child.DesiredSize));
                     continue;
@@ -886,6 +926,22 @@ namespace Telerik.Windows.Controls.Map
     /// </summary>
     public class VisualizationLayer : ItemsControl, IDisposable
     {
+        public static readonly DependencyProperty LocationProperty =
+            DependencyProperty.RegisterAttached("Location", typeof(Location), typeof(VisualizationLayer), new FrameworkPropertyMetadata(Location.Empty, FrameworkPropertyMetadataOptions.AffectsParentArrange));
+
+        public static readonly DependencyProperty HotSpotProperty =
+            DependencyProperty.RegisterAttached("HotSpot", typeof(HotSpot), typeof(VisualizationLayer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange));
+
+        public static readonly DependencyProperty ZoomRangeProperty =
+            DependencyProperty.RegisterAttached("ZoomRange", typeof(ZoomRange), typeof(VisualizationLayer), new FrameworkPropertyMetadata(ZoomRange.Empty, FrameworkPropertyMetadataOptions.AffectsParentArrange));
+
+        public static Location GetLocation(DependencyObject d) => (Location)d.GetValue(LocationProperty);
+        public static void SetLocation(DependencyObject d, Location value) => d.SetValue(LocationProperty, value);
+        public static HotSpot GetHotSpot(DependencyObject d) => (HotSpot)d.GetValue(HotSpotProperty);
+        public static void SetHotSpot(DependencyObject d, HotSpot value) => d.SetValue(HotSpotProperty, value);
+        public static ZoomRange GetZoomRange(DependencyObject d) => (ZoomRange)d.GetValue(ZoomRangeProperty);
+        public static void SetZoomRange(DependencyObject d, ZoomRange value) => d.SetValue(ZoomRangeProperty, value);
+
         RadMap _map;
         IMapItemsVirtualizationSource _virtualizationSource;
 
@@ -973,6 +1029,9 @@ namespace Telerik.Windows.Controls.Map
             _virtualizationSource.MapItemsRequest(this, new MapItemsRequestEventArgs(this, map.MinZoomLevel, map.MaxZoomLevel, rect.Northwest, rect.Southeast, map.ZoomLevel));
         }
 
+        /// <summary>Asks the virtualization source for the visible area's items again.</summary>
+        public void RefreshVirtualSource() => RequestItems();
+
         internal void SetVirtualItems(IEnumerable<object> items)
         {
             if (ItemsSource != null) return;
@@ -989,23 +1048,23 @@ namespace Telerik.Windows.Controls.Map
         internal Location LocationOf(MapItemContainer container)
         {
             var l = Accessor.GetLocation(container.Item);
-            if (!l.IsEmpty) return l;
-            return container.Content is DependencyObject d && VisualTreeHelper.GetChildrenCount(container) > 0 ? FirstLocation(container) : MapLayer.GetLocation(container);
+            if (!(l is null || l.IsEmpty)) return l;
+            return container.Content is DependencyObject d && VisualTreeHelper.GetChildrenCount(container) > 0 ? FirstLocation(container) : VisualizationLayer.GetLocation(container);
         }
 
         static Location FirstLocation(DependencyObject d)
         {
-            var own = MapLayer.GetLocation(d);
-            if (!own.IsEmpty) return own;
+            var own = VisualizationLayer.GetLocation(d);
+            if (own is not null && !own.IsEmpty) return own;
             for (var i = 0; i < VisualTreeHelper.GetChildrenCount(d); i++)
             {
                 var l = FirstLocation(VisualTreeHelper.GetChild(d, i));
-                if (!l.IsEmpty) return l;
+                if (!(l is null || l.IsEmpty)) return l;
             }
             return Location.Empty;
         }
 
-        internal HotSpot HotSpotOf(MapItemContainer container) => Accessor.GetHotspot(container.Item) ?? MapLayer.GetHotSpot(container) ?? (container.Content as DependencyObject)?.GetValue(MapLayer.HotSpotProperty) as HotSpot;
+        internal HotSpot HotSpotOf(MapItemContainer container) => Accessor.GetHotspot(container.Item) ?? VisualizationLayer.GetHotSpot(container) ?? (container.Content as DependencyObject)?.GetValue(VisualizationLayer.HotSpotProperty) as HotSpot;
 
         protected override DependencyObject GetContainerForItemOverride() => new MapItemContainer();
         protected override bool IsItemItsOwnContainerOverride(object item) => item is MapItemContainer;
@@ -1031,7 +1090,8 @@ namespace Telerik.Windows.Controls.Map
                     UpdateShape(container);
                 };
                 UpdateShape(container);
-                MapShapeVisualizationCreated?.Invoke(this, new MapShapeOperationEventArgs(item, path));
+                shape.Wrapper = path;
+                MapShapeVisualizationCreated?.Invoke(this, new MapShapeOperationEventArgs(shape, path));
                 return;
             }
             base.PrepareContainerForItemOverride(element, item);
@@ -1041,8 +1101,11 @@ namespace Telerik.Windows.Controls.Map
         protected override void ClearContainerForItemOverride(DependencyObject element, object item)
         {
             base.ClearContainerForItemOverride(element, item);
-            if (item is MapShapeData && element is MapItemContainer { ShapePath: { } path })
-                MapShapeVisualizationRemoved?.Invoke(this, new MapShapeOperationEventArgs(item, path));
+            if (item is MapShapeData shape && element is MapItemContainer { ShapePath: { } path })
+            {
+                shape.Wrapper = null;
+                MapShapeVisualizationRemoved?.Invoke(this, new MapShapeOperationEventArgs(shape, path));
+            }
         }
 
         static void ApplyFill(MapShapeData shape, Path path)
@@ -1067,7 +1130,9 @@ namespace Telerik.Windows.Controls.Map
         }
 
         /// <summary>The box holding all the given items (shapes by their bounds, others by their location).</summary>
-        public LocationRect GetBestView(IEnumerable<object> items) =>
+        public LocationRect GetBestView(IEnumerable<object> items) => BestView(items);
+
+        LocationRect BestView(IEnumerable<object> items) =>
             LocationRect.FromLocations(items.SelectMany(i => i is MapShapeData s ? s.Locations : new[] { Accessor.GetLocation(i) }));
 
         /// <summary>Builds the items' visuals again.</summary>
