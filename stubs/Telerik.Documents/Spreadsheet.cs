@@ -8,6 +8,8 @@ using Telerik.Documents.Common.Model;
 using Telerik.Windows.Documents.Spreadsheet.Model.Protection;
 using Telerik.Windows.Documents.Spreadsheet.Utilities;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Telerik.Windows.Controls")]
+
 namespace Telerik.Documents.Common.Model
 {
     public class ThemableColor : IEquatable<ThemableColor>
