@@ -198,7 +198,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public CellBorders Borders;
     }
 
-    public readonly struct CellIndex : IEquatable<CellIndex>
+    public sealed class CellIndex : IEquatable<CellIndex>
     {
         public CellIndex(int rowIndex, int columnIndex)
         {
@@ -208,11 +208,11 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
         public int RowIndex { get; }
         public int ColumnIndex { get; }
-        public bool Equals(CellIndex other) => other.RowIndex == RowIndex && other.ColumnIndex == ColumnIndex;
+        public bool Equals(CellIndex other) => other is not null && other.RowIndex == RowIndex && other.ColumnIndex == ColumnIndex;
         public override bool Equals(object obj) => obj is CellIndex c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(RowIndex, ColumnIndex);
-        public static bool operator ==(CellIndex a, CellIndex b) => a.Equals(b);
-        public static bool operator !=(CellIndex a, CellIndex b) => !a.Equals(b);
+        public static bool operator ==(CellIndex a, CellIndex b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(CellIndex a, CellIndex b) => !(a == b);
         public override string ToString() => NameConverter.ConvertCellIndexToName(RowIndex, ColumnIndex).Replace("$", "");
     }
 
@@ -253,6 +253,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public void SetValue(DateTime value) => Set(d => d.Value = new CellValue(value.ToOADate().ToString("R", CultureInfo.InvariantCulture), CellValueType.Number));
         public void SetValue(ICellValue value) => Set(d => d.Value = value as CellValue ?? new CellValue(value?.RawValue, value?.ValueType ?? CellValueType.Empty));
         public void SetValueAsText(string value) => Set(d => d.Value = new CellValue(value, CellValueType.Text));
+        public void ClearValue() => Set(d => d.Value = CellValue.Empty);
         public RangePropertyValue<ICellValue> GetValue() => new(false, First?.Value ?? CellValue.Empty);
 
         public void SetIsBold(bool value) => Set(d => d.IsBold = value);
@@ -269,7 +270,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public RangePropertyValue<IFill> GetFill() => new(false, First?.Fill ?? PatternFill.Default);
         public void SetBorders(CellBorders value) => Set(d => d.Borders = value);
         public void ClearBorders() => SetBorders(null);
-        public RangePropertyValue<CellBorders> GetBorders() => new(false, First?.Borders ?? CellBorders.CreateOutline(CellBorder.Default));
+        public CellBorders GetBorders() => First?.Borders ?? CellBorders.CreateOutline(CellBorder.Default);
 
         public void Clear(ClearType type) => Set(d =>
         {
@@ -343,7 +344,12 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public void ShowAll() => AreHidden = false;
     }
 
-    public class Worksheet
+    public abstract class Sheet
+    {
+        public string Name { get; set; }
+    }
+
+    public class Worksheet : Sheet
     {
         readonly Dictionary<CellIndex, CellData> _cells = new();
         string _password;
@@ -357,7 +363,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         }
 
         public Workbook Workbook { get; }
-        public string Name { get; set; }
         public Cells Cells { get; }
         public Columns Columns { get; }
         public Notes Notes { get; } = new();
@@ -483,8 +488,32 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             set => ActiveWorksheet = value;
         }
 
+        /// <summary>The sheets (here all worksheets).</summary>
+        public IEnumerable<Sheet> Sheets => Worksheets;
+
         public event EventHandler WorkbookContentChanged;
 
-        internal void RaiseContentChanged() => WorkbookContentChanged?.Invoke(this, EventArgs.Empty);
+        int _suspended;
+        bool _changedWhileSuspended;
+
+        /// <summary>Holds back content-change notifications until ResumeLayoutUpdate, which reports them once.</summary>
+        public void SuspendLayoutUpdate() => _suspended++;
+
+        public void ResumeLayoutUpdate()
+        {
+            if (_suspended == 0 || --_suspended > 0 || !_changedWhileSuspended) return;
+            _changedWhileSuspended = false;
+            WorkbookContentChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void RaiseContentChanged()
+        {
+            if (_suspended > 0)
+            {
+                _changedWhileSuspended = true;
+                return;
+            }
+            WorkbookContentChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace Telerik.Windows.Controls.Spreadsheet.Worksheets
 
     public class Selection
     {
-        internal CellIndex Active { get; set; }
+        internal CellIndex Active { get; set; } = new(0, 0);
         public SelectionRange ActiveRange => new(Active);
     }
 
@@ -63,7 +63,7 @@ namespace Telerik.Windows.Controls.Spreadsheet.Worksheets
     {
         internal const double RowHeight = 20, DefaultColumnWidth = 64, HeaderWidth = 40;
         internal Worksheet Sheet { get; set; }
-        internal CellIndex Active { get; set; }
+        internal CellIndex Active { get; set; } = new(0, 0);
         internal SizeI? VisibleSize { get; set; }
 
         internal double ColumnWidth(int c) => Sheet != null && Sheet.ColumnWidths.TryGetValue(c, out var w) ? w : DefaultColumnWidth;

@@ -20,22 +20,27 @@ namespace Telerik.Windows.Controls.Map
     [TypeConverter(typeof(LocationConverter))]
     public sealed class Location : IEquatable<Location>
     {
-        readonly bool _set;
+        bool _set;
 
         public Location() { }
 
         public Location(double latitude, double longitude)
         {
-            Latitude = latitude;
-            Longitude = longitude;
+            _latitude = latitude;
+            _longitude = longitude;
             _set = true;
         }
 
-        public double Latitude { get; }
-        public double Longitude { get; }
+        internal Location Copy() => IsEmpty ? new Location() : new Location(_latitude, _longitude);
+
+        public double Latitude { get => _latitude; set { _latitude = value; _set = true; } }
+        public double Longitude { get => _longitude; set { _longitude = value; _set = true; } }
         public bool IsEmpty => !_set;
 
-        public static Location Empty { get; } = new();
+        double _latitude, _longitude;
+
+        /// <summary>A new empty location (a fresh one each time, since locations can be changed).</summary>
+        public static Location Empty => new();
 
         /// <summary>The location under a point of the map's view (pixels from its top left).</summary>
         public static Location GetCoordinates(RadMap map, Point point) => map.ViewPointToLocation(point);
@@ -128,6 +133,11 @@ namespace Telerik.Windows.Controls.Map
         public double ZoomLevel => MapControl?.BestZoomLevel(this) ?? 1;
 
         public bool Contains(Location l) => !IsEmpty && l is not null && l.Latitude <= North && l.Latitude >= South && l.Longitude >= West && l.Longitude <= East;
+
+        public bool Intersect(LocationRect other) => Intersects(other);
+
+        /// <summary>Width (longitude) and height (latitude) in degrees.</summary>
+        public Size GeoSize => IsEmpty ? Size.Empty : new Size(Math.Abs(Width), Math.Abs(Height));
 
         public bool Intersects(LocationRect other) => !IsEmpty && !other.IsEmpty && other.West <= East && other.East >= West && other.South <= North && other.North >= South;
 
@@ -667,10 +677,11 @@ namespace Telerik.Windows.Controls.Map
             Focusable = true;
         }
 
+        /// <summary>The centre of the view. Copies go in and out, so a location changed in place and set again moves the map.</summary>
         public Location Center
         {
-            get => (Location)GetValue(CenterProperty);
-            set => SetValue(CenterProperty, value);
+            get => ((Location)GetValue(CenterProperty))?.Copy();
+            set => SetValue(CenterProperty, value?.Copy());
         }
 
         public double ZoomLevel
@@ -927,7 +938,7 @@ namespace Telerik.Windows.Controls.Map
     public class VisualizationLayer : ItemsControl, IDisposable
     {
         public static readonly DependencyProperty LocationProperty =
-            DependencyProperty.RegisterAttached("Location", typeof(Location), typeof(VisualizationLayer), new FrameworkPropertyMetadata(Location.Empty, FrameworkPropertyMetadataOptions.AffectsParentArrange));
+            DependencyProperty.RegisterAttached("Location", typeof(Location), typeof(VisualizationLayer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange));
 
         public static readonly DependencyProperty HotSpotProperty =
             DependencyProperty.RegisterAttached("HotSpot", typeof(HotSpot), typeof(VisualizationLayer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange));
