@@ -65,7 +65,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Utilities
     }
 }
 
-namespace Telerik.Windows.Documents.Spreadsheet.Core
+namespace Telerik.Windows.Documents.Spreadsheet.Model
 {
     public struct SizeI
     {
@@ -78,10 +78,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Core
         public int Width { get; set; }
         public int Height { get; set; }
     }
-}
 
-namespace Telerik.Windows.Documents.Spreadsheet.Model
-{
     public enum CellValueType { Empty, Number, Boolean, Text, Formula, Error, RichText }
 
     public interface ICellValue

@@ -15,7 +15,7 @@ using System.Windows.Media.Imaging;
 using Telerik.Windows.Controls.Spreadsheet;
 using Telerik.Windows.Controls.Spreadsheet.Worksheets;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Documents.Spreadsheet.Core;
+
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 
@@ -126,8 +126,25 @@ namespace Telerik.Windows.Controls.Spreadsheet.Worksheets
     }
 }
 
+namespace Telerik.Windows.Documents.Commands.Descriptors
+{
+    using System.Windows.Input;
+
+    public class CommandDescriptors
+    {
+        public ICommand ZoomInCommand { get; init; }
+        public ICommand ZoomOutCommand { get; init; }
+        public ICommand PageUpCommand { get; init; }
+        public ICommand PageDownCommand { get; init; }
+        public ICommand PrintCommand { get; init; }
+    }
+
+}
+
 namespace Telerik.Windows.Controls
 {
+    using Telerik.Windows.Documents.Commands.Descriptors;
+
     public enum IconsSet { Light, Dark }
 
     /// <summary>The icon set the controls' own icons are taken from.</summary>
@@ -378,29 +395,6 @@ namespace Telerik.Windows.Controls
         protected override bool IsItemItsOwnContainerOverride(object item) => item is TabItem;
     }
 
-    /// <summary>The ribbon of a RadRichTextBox: a Home tab with the text commands, then the tabs given in XAML.</summary>
-    public class RadRichTextBoxRibbonUI : RadRibbonView
-    {
-        public RadRichTextBoxRibbonUI()
-        {
-            var home = new RadRibbonTab { Header = "Home" };
-            var group = new RadRibbonGroup { Header = "Font" };
-            foreach (var (text, command) in new (string, ICommand)[] { ("B", EditingCommands.ToggleBold), ("I", EditingCommands.ToggleItalic), ("U", EditingCommands.ToggleUnderline), ("↶", ApplicationCommands.Undo), ("↷", ApplicationCommands.Redo) })
-                group.Items.Add(new Button { Content = text, Command = command, MinWidth = 24, Margin = new Thickness(1) });
-            home.Items.Add(group);
-            Items.Add(home);
-        }
-    }
-
-    public class CommandDescriptors
-    {
-        public ICommand ZoomInCommand { get; init; }
-        public ICommand ZoomOutCommand { get; init; }
-        public ICommand PageUpCommand { get; init; }
-        public ICommand PageDownCommand { get; init; }
-        public ICommand PrintCommand { get; init; }
-    }
-
     /// <summary>Shows the pages of a PDF (DocumentSource: a stream, a byte array or a file path) as images, one under another.</summary>
     public class RadPdfViewer : ContentControl
     {
@@ -486,4 +480,24 @@ namespace Telerik.Windows.Controls
             public void Execute(object parameter) => _run();
         }
     }
+}
+
+namespace Telerik.Windows.Controls.RichTextBoxUI
+{
+    using System.Windows.Input;
+
+    /// <summary>The ribbon of a RadRichTextBox: a Home tab with the text commands, then the tabs given in XAML.</summary>
+    public class RadRichTextBoxRibbonUI : RadRibbonView
+    {
+        public RadRichTextBoxRibbonUI()
+        {
+            var home = new RadRibbonTab { Header = "Home" };
+            var group = new RadRibbonGroup { Header = "Font" };
+            foreach (var (text, command) in new (string, ICommand)[] { ("B", EditingCommands.ToggleBold), ("I", EditingCommands.ToggleItalic), ("U", EditingCommands.ToggleUnderline), ("↶", ApplicationCommands.Undo), ("↷", ApplicationCommands.Redo) })
+                group.Items.Add(new Button { Content = text, Command = command, MinWidth = 24, Margin = new Thickness(1) });
+            home.Items.Add(group);
+            Items.Add(home);
+        }
+    }
+
 }

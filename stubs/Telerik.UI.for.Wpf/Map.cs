@@ -14,6 +14,24 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 
+namespace Telerik.Windows.Controls
+{
+    /// <summary>The point of an item's visual that sits on its Location (fractions of its size by default).</summary>
+    public class HotSpot
+    {
+        public double X { get; set; } = 0.5;
+        public double Y { get; set; } = 0.5;
+        public HotSpotUnit XUnits { get; set; } = HotSpotUnit.Fraction;
+        public HotSpotUnit YUnits { get; set; } = HotSpotUnit.Fraction;
+        public string ElementName { get; set; }
+
+        internal Point Offset(Size size) => new(XUnits == HotSpotUnit.Pixels ? X : X * size.Width, YUnits == HotSpotUnit.Pixels ? Y : Y * size.Height);
+    }
+
+    public enum HotSpotUnit { Fraction, Pixels, InsetPixels }
+
+}
+
 namespace Telerik.Windows.Controls.Map
 {
     /// <summary>A geographic point (degrees), compared by value. Empty is the location that was never set.</summary>
@@ -191,19 +209,6 @@ namespace Telerik.Windows.Controls.Map
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value) => ZoomRange.Parse((string)value);
     }
 
-    /// <summary>The point of an item's visual that sits on its Location (fractions of its size by default).</summary>
-    public class HotSpot
-    {
-        public double X { get; set; } = 0.5;
-        public double Y { get; set; } = 0.5;
-        public HotSpotUnit XUnits { get; set; } = HotSpotUnit.Fraction;
-        public HotSpotUnit YUnits { get; set; } = HotSpotUnit.Fraction;
-        public string ElementName { get; set; }
-
-        internal Point Offset(Size size) => new(XUnits == HotSpotUnit.Pixels ? X : X * size.Width, YUnits == HotSpotUnit.Pixels ? Y : Y * size.Height);
-    }
-
-    public enum HotSpotUnit { Fraction, Pixels, InsetPixels }
 
     public enum DataMember { Location, ZIndex, ZoomRange, MinScale, MaxScale, BaseZoomLevel, HotSpot, Geometry }
 
@@ -631,6 +636,115 @@ namespace Telerik.Windows.Controls.Map
     public interface IMapItemsVirtualizationSource
     {
         void MapItemsRequest(object sender, MapItemsRequestEventArgs eventArgs);
+    }
+
+    public class PreviewReadShapeDataCompletedEventArgs : EventArgs
+    {
+        public PreviewReadShapeDataCompletedEventArgs(IList<MapShapeData> items, Exception error)
+        {
+            Items = items;
+            Error = error;
+        }
+
+        public IList<MapShapeData> Items { get; }
+        public Exception Error { get; }
+    }
+
+    /// <summary>
+    /// Turns the items of Source into shapes: the property GeospatialPropertyName holds the geometry as
+    /// well-known text (POINT, LINESTRING, POLYGON and their MULTI forms); the item's other properties go
+    /// into the shape's ExtendedData. ReadAsync works on a background thread and raises
+    /// PreviewReadShapeDataCompleted on the reader's dispatcher.
+    /// </summary>
+    public class AsyncSqlGeospatialDataReader : DependencyObject
+    {
+        public System.Collections.IEnumerable Source { get; set; }
+        public string GeospatialPropertyName { get; set; }
+        public double PointSize { get; set; } = 0.0001;
+
+        public event EventHandler<PreviewReadShapeDataCompletedEventArgs> PreviewReadShapeDataCompleted;
+
+        /// <summary>Starts reading; returns -1 when there is nothing to read (no event follows), else 0.</summary>
+        public int ReadAsync()
+        {
+            var items = Source?.Cast<object>().ToList();
+            if (items == null || items.Count == 0 || string.IsNullOrEmpty(GeospatialPropertyName)) return -1;
+            var dispatcher = Dispatcher;
+            Task.Run(() =>
+            {
+                var shapes = new List<MapShapeData>();
+                Exception error = null;
+                try
+                {
+                    foreach (var item in items)
+                    {
+                        var props = item.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0).ToList();
+                        var wkt = props.FirstOrDefault(p => p.Name == GeospatialPropertyName)?.GetValue(item) as string;
+                        foreach (var shape in ParseWkt(wkt))
+                        {
+                            foreach (var p in props.Where(p => p.Name != GeospatialPropertyName))
+                                shape.ExtendedData.SetValue(p.Name, p.GetValue(item));
+                            shapes.Add(shape);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                dispatcher.BeginInvoke(new Action(() => PreviewReadShapeDataCompleted?.Invoke(this, new PreviewReadShapeDataCompletedEventArgs(shapes, error))));
+            });
+            return 0;
+        }
+
+        IEnumerable<MapShapeData> ParseWkt(string wkt)
+        {
+            if (string.IsNullOrWhiteSpace(wkt)) yield break;
+            var text = wkt.Trim();
+            var open = text.IndexOf('(');
+            if (open < 0) yield break;
+            var type = text[..open].Trim().ToUpperInvariant();
+            var body = text[open..];
+            static IEnumerable<string> Groups(string s)
+            {
+                // The parenthesised groups one level inside s ("((a),(b))" gives "(a)" and "(b)").
+                var depth = 0;
+                var start = -1;
+                for (var i = 0; i < s.Length; i++)
+                {
+                    if (s[i] == '(' && ++depth == 2) start = i;
+                    else if (s[i] == ')' && depth-- == 2) yield return s.Substring(start, i - start + 1);
+                }
+            }
+            static LocationCollection Points(string s) => new(s.Trim('(', ')', ' ').Split(',', StringSplitOptions.RemoveEmptyEntries).Select(pair =>
+            {
+                var xy = pair.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                return new Location(double.Parse(xy[1], CultureInfo.InvariantCulture), double.Parse(xy[0], CultureInfo.InvariantCulture));
+            }));
+            switch (type)
+            {
+                case "POINT":
+                    var p = Points(body)[0];
+                    yield return new EllipseData { Location = new Location(p.Latitude + PointSize / 2, p.Longitude - PointSize / 2), Width = PointSize, Height = PointSize };
+                    break;
+                case "MULTIPOINT":
+                    foreach (var q in Points(body.Replace("(", "").Replace(")", "")))
+                        yield return new EllipseData { Location = new Location(q.Latitude + PointSize / 2, q.Longitude - PointSize / 2), Width = PointSize, Height = PointSize };
+                    break;
+                case "LINESTRING":
+                    yield return new PolylineData { Points = Points(body) };
+                    break;
+                case "MULTILINESTRING":
+                    foreach (var g in Groups(body)) yield return new PolylineData { Points = Points(g) };
+                    break;
+                case "POLYGON":
+                    yield return new PolygonData { Points = Points(Groups(body).First()) };
+                    break;
+                case "MULTIPOLYGON":
+                    foreach (var polygon in Groups(body)) yield return new PolygonData { Points = Points(Groups(polygon).First()) };
+                    break;
+            }
+        }
     }
 
     public class ZoomLevelGrid

@@ -46,6 +46,11 @@ namespace Telerik.Windows.DragDrop
         }
     }
 
+    public enum DropPosition { Before, After, Inside }
+}
+
+namespace Telerik.Windows.DragDrop.Behaviors
+{
     public class DragDropState
     {
         public IEnumerable DraggedItems { get; set; }
@@ -56,11 +61,7 @@ namespace Telerik.Windows.DragDrop
         public bool IsSameControl { get; set; }
     }
 
-    public enum DropPosition { Before, After, Inside }
-}
 
-namespace Telerik.Windows.DragDrop.Behaviors
-{
     /// <summary>Decides what a list box may drag and drop; derived behaviours override the checks.</summary>
     public class ListBoxDragDropBehavior
     {
