@@ -402,6 +402,12 @@ namespace Telerik.Windows.Controls
                 System.Windows.Threading.DispatcherPriority.Background);
         }
 
+        protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
+        {
+            if (e.Column?.GetCellContent(e.Row)?.Parent is GridViewCell { IsReadOnly: true }) e.Cancel = true;
+            base.OnBeginningEdit(e);
+        }
+
         protected override DependencyObject GetContainerForItemOverride() => new GridViewRow { Template = RowTemplate };
 
         protected override bool IsItemItsOwnContainerOverride(object item) => item is GridViewRow;
@@ -417,6 +423,16 @@ namespace Telerik.Windows.Controls.GridView
 
     public class GridViewCell : DataGridCell
     {
+        public static new readonly DependencyProperty IsReadOnlyProperty =
+            DependencyProperty.Register(nameof(IsReadOnly), typeof(bool), typeof(GridViewCell), new PropertyMetadata(false));
+
+        /// <summary>When set (e.g. by a cell style), the cell cannot be edited.</summary>
+        public new bool IsReadOnly
+        {
+            get => (bool)GetValue(IsReadOnlyProperty) || base.IsReadOnly;
+            set => SetValue(IsReadOnlyProperty, value);
+        }
+
         public GridViewColumn GridViewColumn => Column as GridViewColumn;
         public GridViewRow ParentRow => FindParent<GridViewRow>(this);
         public object Value => GridViewColumn?.GetValueForItem(DataContext);
