@@ -355,8 +355,13 @@ namespace Telerik.Windows.Controls
             _syncingColumns = true;
             try
             {
-                foreach (var c in base.Columns.OfType<GridViewColumn>())
-                    if (!Columns.Contains(c)) Columns.Add(c);
+                // The grid's own column list is the truth after generation: mirror it in order.
+                var current = base.Columns.OfType<GridViewColumn>().ToList();
+                if (!current.SequenceEqual(Columns))
+                {
+                    Columns.Clear();
+                    foreach (var c in current) Columns.Add(c);
+                }
             }
             finally
             {

@@ -105,6 +105,9 @@ namespace Telerik.Windows.Controls
         {
             _target = element;
             PlacementTarget = element;
+            // The menu is not in the target's tree, so its bindings take the target's data context.
+            if (ReadLocalValue(DataContextProperty) == DependencyProperty.UnsetValue && element is FrameworkElement fe)
+                SetBinding(DataContextProperty, new System.Windows.Data.Binding(nameof(DataContext)) { Source = fe });
             var routed = EventManager.GetRoutedEvents().FirstOrDefault(r => r.Name == (EventName ?? "MouseRightButtonUp") && r.OwnerType.IsInstanceOfType(element))
                          ?? UIElement.MouseRightButtonUpEvent;
             element.AddHandler(routed, new RoutedEventHandler(OnTargetEvent), true);
