@@ -54,5 +54,6 @@ namespace Telerik.Windows.Controls
         public string GetString(string key) => GetStringOverride(key) ?? key;
     }
 
-    public enum TileType { Single, Double, Quadruple }
+    /// <summary>Tile sizes: Single (one cell), Double (two cells wide), Quadruple (two by two), Small (half a cell), Label (two cells wide, half high).</summary>
+    public enum TileType { Single, Double, Quadruple, Small, Label }
 }

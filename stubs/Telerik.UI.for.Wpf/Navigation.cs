@@ -198,8 +198,18 @@ namespace Telerik.Windows.Controls
 
         void ApplySize()
         {
-            Width = TileType == TileType.Single ? CellSize : CellSize * 2 + 4;
-            Height = TileType == TileType.Quadruple ? CellSize * 2 + 4 : CellSize;
+            Width = TileType switch
+            {
+                TileType.Small => CellSize / 2 - 2,
+                TileType.Single => CellSize,
+                _ => CellSize * 2 + 4,
+            };
+            Height = TileType switch
+            {
+                TileType.Quadruple => CellSize * 2 + 4,
+                TileType.Small or TileType.Label => CellSize / 2 - 2,
+                _ => CellSize,
+            };
             Margin = new Thickness(2);
         }
     }
