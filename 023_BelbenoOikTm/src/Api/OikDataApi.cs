@@ -41,13 +41,48 @@ public partial class OikDataApi : IOikDataApi
 
     public event EventHandler<MqttMessage> MqttMessageReceived = delegate { };
     public event EventHandler TmEventsAcked = delegate { };
-    public event EventHandler TmAlertsChanged = delegate { };
+    private EventHandler<TmAlertEventArgs> _tmAlertsChanged = delegate { };
+
+    /// <summary>
+    /// The server's alert notices (MQTT topics TmAlertAdd, TmAlertRemove, TmAlertChange, subscribed
+    /// with the first handler) and alerts removed through this API.
+    /// </summary>
+    public event EventHandler<TmAlertEventArgs> TmAlertsChanged
+    {
+        add
+        {
+            var first = _tmAlertsChanged.GetInvocationList().Length == 1;
+            _tmAlertsChanged += value;
+            if (first) SubscribeToAlerts();
+        }
+        remove => _tmAlertsChanged -= value;
+    }
+
+    private void SubscribeToAlerts()
+    {
+        if (_cid == 0) return;
+        try
+        {
+            foreach (var topic in AlertTopics) Tms.MqttSubscribe(_cid, topic);
+        }
+        catch (TmNativeException e)
+        {
+            Tms.PrintError(e.Message);
+        }
+    }
+
+    private static readonly MqttKnownTopic[] AlertTopics =
+        [MqttKnownTopic.TmAlertAdd, MqttKnownTopic.TmAlertRemove, MqttKnownTopic.TmAlertChange];
     public event EventHandler UserInfoUpdated = delegate { };
 
+    /// <summary>
+    /// The connection of the calls; alert notices are subscribed on it when handlers are already there.
+    /// </summary>
     public void SetCid(int cid)
     {
         _cid = cid;
         _tmsApi.SetCid(cid);
+        if (_tmAlertsChanged.GetInvocationList().Length > 1) SubscribeToAlerts();
     }
 
     public void SetCreateOikSqlConnection(Func<ICommonOikSqlConnection> createSqlConnection)
@@ -84,9 +119,15 @@ public partial class OikDataApi : IOikDataApi
                 return;
             }
             MqttMessageReceived(this, message);
-            if ((MqttKnownTopic)message.SubscriptionId is MqttKnownTopic.TmAlertAdd or MqttKnownTopic.TmAlertRemove
-                or MqttKnownTopic.TmAlertChange)
-                TmAlertsChanged(this, EventArgs.Empty);
+            var reason = (MqttKnownTopic)message.SubscriptionId switch
+            {
+                MqttKnownTopic.TmAlertAdd => TmAlertEventReason.Raise,
+                MqttKnownTopic.TmAlertRemove => TmAlertEventReason.Remove,
+                MqttKnownTopic.TmAlertChange => TmAlertEventReason.Change,
+                _ => (TmAlertEventReason?)null,
+            };
+            if (reason != null)
+                _tmAlertsChanged(this, new TmAlertEventArgs(reason.Value, AlertImportance(message.Payload)));
         }
         else if (datagram is [(byte)'E', (byte)'L', (byte)'A', ..])
         {
@@ -95,6 +136,23 @@ public partial class OikDataApi : IOikDataApi
         else if (datagram is [(byte)'C', (byte)'F', ..])
         {
             UserInfoUpdated(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// The importance (0..3) an alert notice carries as "Importance" in its JSON payload, as a flag.
+    /// </summary>
+    private static TmEventImportances AlertImportance(byte[] payload)
+    {
+        try
+        {
+            return JsonNode.Parse(payload) is JsonObject o && o["Importance"] is JsonValue v && v.TryGetValue<int>(out var importance)
+                ? TmEvent.ImportanceToFlag(importance)
+                : TmEventImportances.None;
+        }
+        catch (System.Text.Json.JsonException)
+        {
+            return TmEventImportances.None;
         }
     }
 
@@ -563,7 +621,7 @@ public partial class OikDataApi : IOikDataApi
         => await Task.Run(() =>
         {
             var args = Addr(alarm.TmAnalog.TmAddr);
-            args["id"] = alarm.Id;
+            args["alarm"] = alarm.Id;
             args["threshold"] = value;
             if (!TryCall("setalarm", args)) return false;
             alarm.CompareValue = value;

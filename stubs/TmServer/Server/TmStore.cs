@@ -73,6 +73,7 @@ public sealed class TmEventRecord
     public DateTime? AckTime;
     public string AckUser = "";
     public int Importance;
+    public int ClassId;
 
     public JsonObject ToJson() => new()
     {
@@ -80,6 +81,7 @@ public sealed class TmEventRecord
         ["pointType"] = PointType, ["ch"] = Ch, ["rtu"] = Rtu, ["point"] = Point, ["text"] = Text,
         ["state"] = State, ["user"] = User, ["acked"] = Acked, ["importance"] = Importance,
         ["ackTime"] = AckTime is { } t ? new DateTimeOffset(t).ToUnixTimeMilliseconds() : null, ["ackUser"] = AckUser,
+        ["classId"] = ClassId,
     };
 }
 
@@ -94,6 +96,7 @@ public sealed class TmStore
     public const uint FlagAbnormal = 0x04;
     public const uint FlagUnacked = 0x80;
     public const uint FlagTelecontrolPresent = 0x2000;
+    public const uint FlagAnalogRegulated = 0x1000;
 
     // User rights (as the Tm library's TmAccessRights numbers them).
     public const uint RightSetStatus = 0x02, RightSetAnalog = 0x04, RightAck = 0x08, RightTelecontrol = 0x10,
@@ -160,7 +163,7 @@ public sealed class TmStore
                             Value = (double?)p["value"] ?? 0, Flags = (uint?)p["flags"] ?? 0, Unit = (string)p["unit"] ?? "",
                             ClassId = (int?)p["classId"] ?? 0, Telecontrol = (bool?)p["telecontrol"] ?? false,
                         };
-                        if (point.Telecontrol) point.Flags |= FlagTelecontrolPresent;
+                        if (point.Telecontrol) point.Flags |= FlagTelecontrolPresent | (type == "analog" ? FlagAnalogRegulated : 0);
                         point.NormalStatus = (int?)p["normal"] ?? -1;
                         point.Step = (double?)p["step"] ?? 1;
                         point.TechParams = p["techParams"]?.DeepClone() as JsonObject;
@@ -220,7 +223,7 @@ public sealed class TmStore
         var record = new TmEventRecord
         {
             Elix = Events.Count + 1, Time = DateTime.UtcNow, Type = type, Text = text, State = state, User = user,
-            PointType = point?.Type ?? "", Ch = point?.Ch ?? 0, Rtu = point?.Rtu ?? 0, Point = point?.Point ?? 0,
+            PointType = point?.Type ?? "", Ch = point?.Ch ?? 0, Rtu = point?.Rtu ?? 0, Point = point?.Point ?? 0, ClassId = point?.ClassId ?? 0,
         };
         Events.Add(record);
         return record;
@@ -232,6 +235,7 @@ public sealed class TmStore
     public bool Apply(TmPoint point, double value, uint flags, DateTime time, string eventType, string user)
     {
         var changed = point.Value != value || point.Flags != flags;
+        var alarmsBefore = point.Alarms.Where(a => a.IsActive(point.Value)).ToList();
         var statusChanged = point.Type == "status" && point.Value != value;
         if (statusChanged) flags |= FlagUnacked;
         point.Value = value;
@@ -243,6 +247,9 @@ public sealed class TmStore
             var state = point.Type == "status" ? (value != 0 ? "ВКЛ" : "ОТКЛ")
                 : value.ToString(System.Globalization.CultureInfo.InvariantCulture) + (point.Unit.Length > 0 ? " " + point.Unit : "");
             AddEvent(eventType, point, point.Name, state, user);
+            // a setpoint that became active or inactive
+            foreach (var alarm in point.Alarms.Where(a => a.IsActive(value) != alarmsBefore.Contains(a)))
+                AddEvent("alarm", point, alarm.Name, alarm.IsActive(value) ? "Активна" : "Снята", user).Importance = alarm.Importance;
         }
         return changed;
     }
