@@ -26,6 +26,8 @@ public class WidgetConfig
     public bool IsHiddenOnMobile { get; set; }
     public CustomIconConfig? CustomIcon { get; set; }
     public string? Uri { get; set; }
+    /// <summary>The widget's subject: a document id, a tag's address, the key's statuses.</summary>
+    public string? Data { get; set; }
 
     public static WidgetConfig CreateFromDto(AppConfigResponse.WidgetDto dto) => new()
     {
@@ -34,6 +36,7 @@ public class WidgetConfig
         IsHiddenOnMobile = dto.IsHiddenOnMobile,
         CustomIcon = dto.CustomIcon is null ? null : new CustomIconConfig { Url = dto.CustomIcon.Url, Title = dto.CustomIcon.Title },
         Uri = dto.Uri,
+        Data = dto.Data,
     };
 }
 

@@ -90,5 +90,6 @@ public class AppConfigResponse : EndpointResponse
         [JsonPropertyName("hm")] public bool IsHiddenOnMobile { get; set; }
         [JsonPropertyName("ic")] public CustomIconDto CustomIcon { get; set; }
         [JsonPropertyName("u")] public string Uri { get; set; }
+        [JsonPropertyName("d")] public string Data { get; set; }
     }
 }
