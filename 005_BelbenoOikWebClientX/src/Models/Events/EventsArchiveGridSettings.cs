@@ -8,11 +8,14 @@ public class EventsArchiveGridSettings
     public GridColumnSettings Importance { get; private init; } = null!;
     public GridColumnSettings Time { get; private init; } = null!;
     public GridColumnSettings Text { get; private init; } = null!;
-    public GridColumnSettings State { get; private init; } = null!;
-    public GridColumnSettings Type { get; private init; } = null!;
+    public GridColumnSettings StateString { get; private init; } = null!;
+    public GridColumnSettings TypeString { get; private init; } = null!;
     public GridColumnSettings Username { get; private init; } = null!;
     public GridColumnSettings TmAddr { get; private init; } = null!;
-    public GridColumnSettings Notes { get; private init; } = null!;
+    public GridColumnSettings NoteComment { get; private init; } = null!;
+    public GridColumnSettings NoteTime { get; private init; } = null!;
+    public GridColumnSettings NoteTagName { get; private init; } = null!;
+    public GridColumnSettings Actions { get; private init; } = null!;
 
     private EventsArchiveGridSettings()
     {
@@ -33,11 +36,14 @@ public class EventsArchiveGridSettings
             Importance = FindOrDefault("Importance", true),
             Time = FindOrDefault("Time", true),
             Text = FindOrDefault("Text", true),
-            State = FindOrDefault("State", true),
-            Type = FindOrDefault("Type", true),
+            StateString = FindOrDefault("StateString", true),
+            TypeString = FindOrDefault("TypeString", false),
             Username = FindOrDefault("Username", true),
             TmAddr = FindOrDefault("TmAddr", false),
-            Notes = FindOrDefault("Notes", false),
+            NoteComment = FindOrDefault("NoteComment", false),
+            NoteTime = FindOrDefault("NoteTime", false),
+            NoteTagName = FindOrDefault("NoteTagName", false),
+            Actions = FindOrDefault("Actions", true),
         };
     }
 }

@@ -19,6 +19,11 @@ public class TmEventFilter
     public List<TmUserActionCategory> Categories { get; set; } = new();
     public TmEventSource Source { get; set; }
     public List<string> EquipmentList { get; set; } = new();
+
+    /// <summary>Whether more than the time, types and importances narrows the archive.</summary>
+    public bool IsAdvanced => !string.IsNullOrWhiteSpace(TmAddrList) || ExcludeFromReserve || HasNoteComment ||
+                              HasNoteTime || NoteTagIds.Count > 0 || StatusClassIdList.Count > 0 ||
+                              Categories.Count > 0 || Source != TmEventSource.Union || EquipmentList.Count > 0;
 }
 
 /// <summary>A saved events filter, by its name.</summary>

@@ -84,7 +84,9 @@ public enum TmEventSource
 {
 	Union			= 0,
 	TmEvents		= 1,
-	UserActions		= 2
+	UserActions		= 2,
+	All				= Union,
+	EventsArchive	= TmEvents
 }
 
 public enum TmAlarmType

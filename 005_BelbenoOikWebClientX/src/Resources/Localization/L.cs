@@ -23,4 +23,7 @@ public class L : LocalizedStrings
 
     public static string App_AccessDenied => Get(nameof(App_AccessDenied));
     public static string App_NotFound => Get(nameof(App_NotFound));
+    public static string EventsArchive__Filter_SourceUnion => Get(nameof(EventsArchive__Filter_SourceUnion));
+    public static string EventsArchive__Filter_SourceTmEvents => Get(nameof(EventsArchive__Filter_SourceTmEvents));
+    public static string EventsArchive__Filter_SourceUserActions => Get(nameof(EventsArchive__Filter_SourceUserActions));
 }
