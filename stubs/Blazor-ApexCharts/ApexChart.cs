@@ -64,7 +64,8 @@ public class ApexChart<TItem> : ComponentBase, IDisposable where TItem : class
         const double pad = 40;
         var fore = Options?.Chart?.ForeColor ?? "currentColor";
         var border = Options?.Grid?.BorderColor ?? Options?.Xaxis?.AxisBorder?.Color ?? "#ccc";
-        var all = Series.Select(s => (s, pts: s.GetPoints().Select(p => (x: ToX(p.X), y: p.Y.HasValue ? (double?)(double)p.Y.Value : null)).ToList())).ToList();
+        var all = Series.Select(s => (s, pts: s.GetPoints().Select(p => (x: ToX(p.X), y: p.Y.HasValue ? (double?)(double)p.Y.Value : null))
+            .OrderBy(p => p.x ?? double.MinValue).ToList())).ToList();
         var xs = all.SelectMany(a => a.pts).Where(p => p.x.HasValue).Select(p => p.x.Value).ToList();
         var ys = all.SelectMany(a => a.pts).Where(p => p.x.HasValue && p.y.HasValue).Select(p => p.y.Value).ToList();
 
@@ -144,16 +145,6 @@ public class ApexChart<TItem> : ComponentBase, IDisposable where TItem : class
                 }
                 builder.CloseRegion();
             }
-        }
-        else if (Options?.NoData != null)
-        {
-            builder.OpenElement(60, "text");
-            builder.AddAttribute(61, "x", (w / 2).ToString(CultureInfo.InvariantCulture));
-            builder.AddAttribute(62, "y", (h / 2).ToString(CultureInfo.InvariantCulture));
-            builder.AddAttribute(63, "text-anchor", "middle");
-            builder.AddAttribute(64, "fill", "currentColor");
-            builder.AddContent(65, Options.NoData.Text);
-            builder.CloseElement();
         }
         builder.CloseElement();
     }
