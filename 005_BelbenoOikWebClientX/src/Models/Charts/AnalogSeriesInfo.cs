@@ -17,5 +17,5 @@ public class AnalogSeriesInfo
     /// <summary>
     /// Starts empty, never null, when not set.
     /// </summary>
-    public List<AnalogRetroPoint> Points { get; init; } = [];
+    public List<AnalogRetroPoint> Points { get; set; } = [];
 }

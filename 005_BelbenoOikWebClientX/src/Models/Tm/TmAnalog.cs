@@ -17,7 +17,7 @@ public class TmAnalog : TmTag
     public int ClassId { get; set; }
     public string Unit { get; set; } = string.Empty;
     /// <summary>Digits after the decimal point.</summary>
-    public int Precision { get; set; } = 3;
+    public byte Precision { get; set; } = 3;
     public TmTeleregulation Teleregulation { get; set; }
 
     public bool HasTeleregulation => Teleregulation != default;
@@ -27,7 +27,7 @@ public class TmAnalog : TmTag
     public bool IsAlarmLevel4 => HasFlag(TmFlags.LevelD);
 
     public string ValueString => IsInit && !IsInvalid
-        ? Value.ToString("F" + Math.Clamp(Precision, 0, 15), CultureInfo.InvariantCulture)
+        ? Value.ToString("F" + Math.Min((int)Precision, 15), CultureInfo.InvariantCulture)
         : "???";
 
     public string ValueWithUnitString => string.IsNullOrEmpty(Unit) ? ValueString : $"{ValueString} {Unit}";
@@ -57,7 +57,7 @@ public class TmAnalog : TmTag
         if (dto is SharedTmAnalogDto full)
         {
             ClassId = full.ClassId ?? 0;
-            Precision = full.Precision;
+            Precision = (byte)full.Precision;
             Teleregulation = (TmTeleregulation)full.Teleregulation;
         }
         SetValue(dto.Value, dto.Flags, dto.ChangeTime);
@@ -68,7 +68,7 @@ public class TmAnalog : TmTag
         ClassId = dto.ClassId;
         Name = dto.Name;
         Unit = dto.Unit ?? string.Empty;
-        Precision = dto.Precision;
+        Precision = (byte)dto.Precision;
         Teleregulation = (TmTeleregulation)dto.Teleregulation;
         Refresh();
     }
