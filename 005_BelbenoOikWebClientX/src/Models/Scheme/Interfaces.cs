@@ -1,4 +1,4 @@
-using Util;
+using static Belbeno.Oik.Web.ClientX.Models.Scheme.Util;
 
 using SkiaSharp;
 
