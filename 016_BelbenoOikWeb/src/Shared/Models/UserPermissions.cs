@@ -2,7 +2,8 @@ namespace Belbeno.Oik.Web.Shared.Models;
 
 /// <summary>
 /// The signed-in user's rights, as the API puts them into the token's "permissions" claim and the
-/// client reads them (an anonymous session gets every bit).
+/// client reads them (an anonymous session gets every bit). The client's names for a right the API
+/// already names are the same bit.
 /// </summary>
 [Flags]
 public enum UserPermissions : ulong
@@ -19,19 +20,19 @@ public enum UserPermissions : ulong
     ReadCollectiveDocuments = 1UL << 8,
     ReadGroupDocuments = 1UL << 9,
     BlockManually = 1UL << 10,
-    GetAlertStatus = 1UL << 11,
-    Alert_Ack = 1UL << 12,
-    SendCommand = 1UL << 13,
-    ToggleAutQuitl = 1UL << 14,
-    SetManualValue = 1UL << 15,
-    ChangeTapNeutral = 1UL << 16,
-    PlacardForeverBlue = 1UL << 17,
-    TelecontrolWithoutControlScript = 1UL << 18,
-    ManualCommands = 1UL << 19,
-    ManualAnalogCommands = 1UL << 20,
-    ManuallyBlocking = 1UL << 21,
-    TmTagManualAck = 1UL << 22,
-    TmTagManualSet = 1UL << 23,
-    TmAnalogManualSet = 1UL << 24,
-    TmTagControlExecution = 1UL << 25,
+    GetAlertStatus = Events,
+    Alert_Ack = Ack,
+    SendCommand = 1UL << 11,
+    ToggleAutQuitl = 1UL << 12,
+    SetManualValue = 1UL << 13,
+    ChangeTapNeutral = 1UL << 14,
+    PlacardForeverBlue = 1UL << 15,
+    TelecontrolWithoutControlScript = 1UL << 16,
+    ManualCommands = SetStatus,
+    ManualAnalogCommands = SetAnalog,
+    ManuallyBlocking = BlockManually,
+    TmTagManualAck = Ack,
+    TmTagManualSet = SetStatus,
+    TmAnalogManualSet = SetAnalog,
+    TmTagControlExecution = Telecontrol,
 }
