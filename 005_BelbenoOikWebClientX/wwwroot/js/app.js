@@ -16,12 +16,12 @@
         document.documentElement.dataset.kendoCulture = cultureName;
     };
 
-    // Sounds are wwwroot/sounds/{name}.mp3; a new sound stops the one playing.
+    // Sounds are wwwroot/sounds/{name}.wav; a new sound stops the one playing.
     window.PlayAudioFile = (soundName) => {
         if (audio) {
             audio.pause();
         }
-        audio = new Audio("sounds/" + soundName + ".mp3");
+        audio = new Audio("sounds/" + soundName + ".wav");
         return audio.play().catch(() => { });
     };
 
