@@ -63,9 +63,10 @@ builder.Services.AddAuthorization(o =>
 {
     // One policy per permission (the controllers name "Tm", "Telecontrol", "Ack"...), from the
     // bits of the token's permissions claim.
-    foreach (var permission in Enum.GetValues<UserPermissions>())
+    foreach (var name in Enum.GetNames<UserPermissions>())
     {
-        o.AddPolicy(permission.ToString(), p => p.RequireAssertion(c =>
+        var permission = Enum.Parse<UserPermissions>(name);
+        o.AddPolicy(name, p => p.RequireAssertion(c =>
             ulong.TryParse(c.User.FindFirst(TokenIssuer.PermissionsClaim)?.Value, out var bits) &&
             ((UserPermissions)bits).HasFlag(permission)));
     }
