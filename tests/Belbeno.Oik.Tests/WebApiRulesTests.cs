@@ -73,6 +73,18 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
     }
 
     [Fact]
+    public async Task BlockingEvents_NeedsTheFlagsRight_AckAllTheAckRight()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var block = await client.PostAsJsonAsync("/api/actions/block-tag-events", new { tag = "#TC1:2:3", end = DateTime.Now.AddHours(1) });
+        var ackAll = await client.PostAsJsonAsync("/api/actions/ack-all", new { });
+
+        Assert.Equal(HttpStatusCode.Forbidden, block.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, ackAll.StatusCode);
+    }
+
+    [Fact]
     public async Task Commands_WhenNotAllowed_Are403EvenWithTheRight()
     {
         using var host = new WebApiHost { Settings = { ["Security:AllowCommands"] = "false" } };

@@ -345,4 +345,166 @@ public class ActionsController : ControllerBase
         }
     }
 
+
+    /// <summary>
+    /// Проверить регулирование по сценарию управления
+    /// </summary>
+    [HttpGet("regulate-script")]
+    [ProducesResponseType(200)]
+    public async Task<ActionResult<QueryTelecontrolScript.Response>> CheckTeleregulateScript([FromQuery] QueryTeleregulateScript.Request request)
+    {
+        return await _mediator.Send(request);
+    }
+
+    /// <summary>
+    /// Ввести пароль ТУ
+    /// </summary>
+    [HttpPost("telecontrol-password")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(403)]
+    [Authorize(Policy = "Telecontrol")]
+    public async Task<ActionResult> TelecontrolPassword([FromBody] CommandTelecontrolPassword.Request request)
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands || !_securityConfig.AllowTelecontrol)
+        {
+            return Forbid();
+        }
+        await _mediator.Send(request);
+        return Ok();
+    }
+
+    /// <summary>
+    /// Квитировать всё
+    /// </summary>
+    [HttpPost("ack-all")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(403)]
+    [Authorize(Policy = "Ack")]
+    public async Task<ActionResult> CommandAckAll()
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands)
+        {
+            return Forbid();
+        }
+        await _mediator.Send(new CommandAckAll.Request());
+        return Ok();
+    }
+
+    /// <summary>
+    /// Удалить тревоги
+    /// </summary>
+    [HttpPost("remove-alerts")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [Authorize(Policy = "Ack")]
+    public async Task<ActionResult> CommandRemoveAlerts([FromBody] CommandRemoveAlerts.Request request)
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands)
+        {
+            return Forbid();
+        }
+        await _mediator.Send(request);
+        return Ok();
+    }
+
+    /// <summary>
+    /// Заблокировать события телепараметра до заданного времени
+    /// </summary>
+    [HttpPost("block-tag-events")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(409, Type = typeof(ProblemDetails))]
+    [Authorize(Policy = "BlockManually")]
+    public Task<ActionResult> BlockTagEvents([FromBody] CommandBlockTagEvents.Request request)
+        => SendBlockTagEvents(request);
+
+    /// <summary>
+    /// Разблокировать события телепараметра
+    /// </summary>
+    [HttpPost("unblock-tag-events")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(409, Type = typeof(ProblemDetails))]
+    [Authorize(Policy = "BlockManually")]
+    public Task<ActionResult> UnblockTagEvents([FromBody] CommandBlockTagEvents.Request request)
+        => SendBlockTagEvents(new CommandBlockTagEvents.Request { Tag = request.Tag });
+
+    private async Task<ActionResult> SendBlockTagEvents(CommandBlockTagEvents.Request request)
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands)
+        {
+            return Forbid();
+        }
+        try
+        {
+            await _mediator.Send(request);
+            return Ok();
+        }
+        catch (CommandBlockTagEvents.ResponseException)
+        {
+            return Problem(statusCode: 409, title: "Ошибка блокировки событий");
+        }
+    }
+
+    /// <summary>
+    /// Установить состояние сигнала задним числом
+    /// </summary>
+    [HttpPost("set-status-backdate-manually")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(409, Type = typeof(ProblemDetails))]
+    [Authorize(Policy = "SetStatus")]
+    public Task<ActionResult> SetStatusBackdateManually([FromBody] CommandSetBackdateManually.Request request)
+        => SendSetBackdateManually(new CommandSetBackdateManually.Request { Status = request.Status, Value = request.Value, Time = request.Time });
+
+    /// <summary>
+    /// Установить значение измерения задним числом
+    /// </summary>
+    [HttpPost("set-analog-backdate-manually")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(409, Type = typeof(ProblemDetails))]
+    [Authorize(Policy = "SetAnalog")]
+    public Task<ActionResult> SetAnalogBackdateManually([FromBody] CommandSetBackdateManually.Request request)
+        => SendSetBackdateManually(new CommandSetBackdateManually.Request { Analog = request.Analog, Value = request.Value, Time = request.Time });
+
+    private async Task<ActionResult> SendSetBackdateManually(CommandSetBackdateManually.Request request)
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands)
+        {
+            return Forbid();
+        }
+        try
+        {
+            await _mediator.Send(request);
+            return Ok();
+        }
+        catch (CommandSetBackdateManually.ResponseException)
+        {
+            return Problem(statusCode: 409, title: "Ошибка ручного ввода");
+        }
+    }
+
+    /// <summary>
+    /// Переключить флаги измерения
+    /// </summary>
+    [HttpPost("switch-analog-flags")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [Authorize(Policy = "SetAnalog")]
+    public async Task<ActionResult> CommandSwitchAnalogFlags([FromBody] CommandSwitchAnalogFlags.Request request)
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands)
+        {
+            return Forbid();
+        }
+        await _mediator.Send(request);
+        return Ok();
+    }
 }
