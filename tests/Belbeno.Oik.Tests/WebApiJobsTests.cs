@@ -299,4 +299,38 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
             await WebApiHost.Sql("DELETE FROM oik_user WHERE userid = 1");
         }
     }
+
+    [Fact]
+    public async Task Placard_IsHungMovedEditedAndTakenDown()
+    {
+        var typeId = 910000 + Random.Shared.Next(1000);
+        var objectId = 800000 + Random.Shared.Next(1000);
+        var client = await _host.SignIn("operator", "op");
+
+        var add = await client.PostAsJsonAsync("/api/placards/add",
+            new { typId = typeId, idx = 7, comm = "Работают люди", sch = 1, typ = 1, obj = objectId, sc = 1.0, pos = 0, eq = "В-1" });
+        var placards = await WebApiHost.GetJson(client, "/api/placards");
+        var placard = placards["pl"]!.Single(p => (int)p["objId"] == objectId);
+        var id = (string)placard["id"];
+        try
+        {
+            var taken = await WebApiHost.GetJson(client, $"/api/placards/is-index-taken?typeid={typeId}&index=7");
+            var move = await client.PostAsJsonAsync("/api/placards/move", new { id, x = 10, y = 20, eq = "В-1" });
+            var update = await client.PostAsJsonAsync("/api/placards/update", new { id, idx = 8, comm = "Не включать", sc = 1.0, pos = 1, eq = "В-1" });
+            var remove = await client.PostAsJsonAsync("/api/placards/remove", new { id, eq = "В-1" });
+            var removeAgain = await client.PostAsJsonAsync("/api/placards/remove", new { id, eq = "В-1" });
+
+            Assert.Equal(HttpStatusCode.OK, add.StatusCode);
+            Assert.Equal("Работают люди", (string)placard["comm"]);
+            Assert.True((bool)taken["r"]);
+            Assert.Equal(HttpStatusCode.OK, move.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, update.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, remove.StatusCode);
+            Assert.Equal(HttpStatusCode.NotFound, removeAgain.StatusCode);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_placards_active WHERE tob_object = @obj", ("obj", objectId));
+        }
+    }
 }

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Web.Shared.Models;
 using MediatR;
 
 using Microsoft.AspNetCore.Authorization;
@@ -9,10 +10,12 @@ namespace Belbeno.Oik.Web.Features.Placards;
 public class PlacardsController : ControllerBase
 {
     private readonly IMediator _mediator;
+    private readonly SecurityConfig _securityConfig;
 
-    public PlacardsController(IMediator mediator)
+    public PlacardsController(IMediator mediator, SecurityConfig securityConfig)
     {
         _mediator = mediator;
+        _securityConfig = securityConfig;
     }
 
     [HttpGet]
@@ -41,5 +44,57 @@ public class PlacardsController : ControllerBase
         // The handler returns raw SVG markup as a string; the explicit content type lets browsers
         // render it as an image.
         return Content(content, "image/svg+xml");
+    }
+
+    /// <summary>
+    /// Whether a placard of the type already has the index.
+    /// </summary>
+    [HttpGet("is-index-taken")]
+    [ProducesResponseType(200)]
+    public async Task<ActionResult<QueryPlacardIndexTaken.Response>> IsIndexTaken([FromQuery] QueryPlacardIndexTaken.Request request)
+        => await _mediator.Send(request);
+
+    /// <summary>
+    /// Placards are blockings: like the commands, they need anonymous mode off and AllowCommands on.
+    /// </summary>
+    [HttpPost("add")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [Authorize(Policy = "Tm")]
+    public Task<ActionResult> Add([FromBody] CommandAddPlacard.Request request) => SendCommand(request);
+
+    [HttpPost("update")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(404)]
+    [Authorize(Policy = "Tm")]
+    public Task<ActionResult> Update([FromBody] CommandUpdatePlacard.Request request) => SendCommand(request);
+
+    [HttpPost("move")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(404)]
+    [Authorize(Policy = "Tm")]
+    public Task<ActionResult> Move([FromBody] CommandMovePlacard.Request request) => SendCommand(request);
+
+    [HttpPost("remove")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(404)]
+    [Authorize(Policy = "Tm")]
+    public Task<ActionResult> Remove([FromBody] CommandRemovePlacard.Request request) => SendCommand(request);
+
+    private async Task<ActionResult> SendCommand(IRequest request)
+    {
+        if (_securityConfig is { AllowAnonymous: true } || !_securityConfig.AllowCommands)
+        {
+            return Forbid();
+        }
+        await _mediator.Send(request);
+        return Ok();
     }
 }
