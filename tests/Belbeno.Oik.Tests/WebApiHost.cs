@@ -63,6 +63,18 @@ public sealed class WebApiHost : WebApplicationFactory<Program>
         await command.ExecuteNonQueryAsync();
     }
 
+    /// <summary>The first column of the first row of a query with its values as parameters.</summary>
+    public static async Task<object> SqlScalar(string sql, params (string name, object value)[] parameters)
+    {
+        await using var connection = new NpgsqlConnection(
+            $"Host={Env("OIK_DB_HOST", "127.0.0.1")};Port={Env("OIK_DB_PORT", "5432")};Database={Env("OIK_DB_NAME", "oikdb")};" +
+            $"Username={Env("OIK_DB_USER", "oik")};Password={Env("OIK_DB_PASSWORD", "oik")}");
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value ?? DBNull.Value);
+        return await command.ExecuteScalarAsync();
+    }
+
     private static string Env(string name, string defaultValue) =>
         Environment.GetEnvironmentVariable(name) is { Length: > 0 } value ? value : defaultValue;
 }

@@ -139,13 +139,21 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         {
             var client = await _host.SignIn("operator", "op");
 
+            var note = await client.PostAsJsonAsync("/api/events/notes", new
+            {
+                elix = new { r = BitConverter.ToUInt64(elix, 0), m = BitConverter.ToUInt64(elix, 8) },
+                comm = "Проверено"
+            });
             var archive = await WebApiHost.GetJson(client,
                 "/api/events/archive?start=2001-02-03T00:00:00&end=2001-02-04T00:00:00");
 
+            Assert.Equal(HttpStatusCode.OK, note.StatusCode);
             Assert.Contains(archive["ev"]!, e => e.ToString().Contains("Событие теста"));
+            Assert.Equal("Проверено", await WebApiHost.SqlScalar("SELECT note_comment FROM oik_event_log_notes WHERE elix = @elix", ("elix", elix)));
         }
         finally
         {
+            await WebApiHost.Sql("DELETE FROM oik_event_log_notes WHERE elix = @elix", ("elix", elix));
             await WebApiHost.Sql("DELETE FROM oik_event_log_elix WHERE elix = @elix", ("elix", elix));
         }
     }
@@ -331,6 +339,29 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         finally
         {
             await WebApiHost.Sql("DELETE FROM oik_placards_active WHERE tob_object = @obj", ("obj", objectId));
+        }
+    }
+
+    [Fact]
+    public async Task Map_ViewWithTheDesktopDefaults()
+    {
+        var mapId = 700000 + Random.Shared.Next(1000);
+        await WebApiHost.Sql("INSERT INTO oik_map (mapid, centerlatitude, centerlongitude, zoom) VALUES (@id, 55.75, 37.62, 10)", ("id", mapId));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var maps = await WebApiHost.GetJson(client, "/api/maps");
+            var map = await WebApiHost.GetJson(client, $"/api/maps/{mapId}");
+
+            Assert.Contains(maps["m"]!, m => (int)m["id"] == mapId);
+            Assert.Equal(55.75, (double)map["lat"]);
+            Assert.Equal(10, (int)map["z"]);
+            Assert.Equal(18, (int)map["zMax"]);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_map WHERE mapid = @id", ("id", mapId));
         }
     }
 }

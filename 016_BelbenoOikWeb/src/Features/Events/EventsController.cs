@@ -33,6 +33,20 @@ namespace Belbeno.Oik.Web.Features.Events
         public async Task<ActionResult<QueryTags.Response>> GetTags()
             => await _mediator.Send(new QueryTags.Request());
 
+        [HttpGet("filter-templates")]
+        [ProducesResponseType(200)]
+        public async Task<ActionResult<QueryFilterTemplates.Response>> GetFilterTemplates()
+            => await _mediator.Send(new QueryFilterTemplates.Request());
+
+        [HttpPost("notes")]
+        [ProducesResponseType(200)]
+        [ProducesResponseType(400)]
+        public async Task<ActionResult> SetNotes([FromBody] CommandSetNotes.Request request)
+        {
+            await _mediator.Send(request);
+            return Ok();
+        }
+
         [HttpGet("latest")]
         [ProducesResponseType(200)]
         public async Task<ActionResult<QueryLatest.Response>> GetLatest([FromQuery] QueryLatest.Request request)
