@@ -51,6 +51,46 @@ public class TmController : ControllerBase
         return await _mediator.Send(request);
     }
     
+    [HttpGet("values-from-retro")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    [Authorize(Policy = "Retro")]
+    public async Task<ActionResult<QueryTmValues.Response>> ShowValuesFromRetro([FromQuery] QueryTmValuesFromRetro.Request request)
+        => await _mediator.Send(request);
+
+    [HttpGet("named-sets/all")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    public async Task<ActionResult<QueryTmTagNamedSet.Response>> GetNamedSetsAll([FromQuery] QueryTmTagNamedSet.Request request)
+        => await _mediator.Send(request);
+
+    [HttpGet("named-sets/updated")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    public async Task<ActionResult<QueryTmTagNamedSet.Response>> GetNamedSetsUpdated([FromQuery] QueryTmTagNamedSet.Request request)
+    {
+        request.OnlyUpdated = true;
+        return await _mediator.Send(request);
+    }
+
+    [HttpPost("named-sets/create")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    public async Task<ActionResult> CreateNamedSet([FromBody] CommandTmTagNamedSet.Request request)
+    {
+        await _mediator.Send(request);
+        return Ok();
+    }
+
+    [HttpPost("named-sets/delete")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    public async Task<ActionResult> DeleteNamedSet([FromBody] CommandTmTagNamedSet.Request request)
+    {
+        await _mediator.Send(new CommandTmTagNamedSet.Request { Name = request.Name, TmType = request.TmType });
+        return Ok();
+    }
+
     [HttpGet("blocked-events")]
     [ProducesResponseType(200)]
     public async Task<ActionResult<QueryTmTagsWithBlockedEvents.Response>> GetTagsWithBlockedEvents()
