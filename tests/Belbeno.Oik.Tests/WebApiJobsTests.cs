@@ -364,4 +364,46 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
             await WebApiHost.Sql("DELETE FROM oik_map WHERE mapid = @id", ("id", mapId));
         }
     }
+
+    [Fact]
+    public async Task Documents_SchemeInfoAndCimContent()
+    {
+        var schemeDoc = Guid.NewGuid();
+        var cimDoc = Guid.NewGuid();
+        var schemeId = 600000 + Random.Shared.Next(1000);
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", schemeDoc), ("name", "Схема теста"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id) VALUES (@id, @sch)", ("id", schemeDoc), ("sch", schemeId));
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 88, @name, 1)", ("id", cimDoc), ("name", "CIM теста"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_cim_scheme (id, content) VALUES (@id, @content)", ("id", cimDoc), ("content", Encoding.UTF8.GetBytes("{\"e\":[]}")));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var info = await WebApiHost.GetJson(client, $"/api/scheme/{schemeDoc}/info");
+            var cim = await client.GetStringAsync($"/api/cim/{cimDoc}");
+
+            Assert.Equal("Схема теста", (string)info["n"]);
+            Assert.Equal(schemeId, (int)info["schId"]);
+            Assert.Equal("{\"e\":[]}", cim);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", schemeDoc));
+            await WebApiHost.Sql("DELETE FROM oik_doc_cim_scheme WHERE id = @id", ("id", cimDoc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @a OR id = @b", ("a", schemeDoc), ("b", cimDoc));
+        }
+    }
+
+    [Fact]
+    public async Task ImpulseArchive_SlicesOfAnAnalog()
+    {
+        var client = await _host.SignIn("operator", "op");
+        var end = DateTime.Now;
+        var start = end.AddMinutes(-10);
+
+        var slices = await WebApiHost.GetJson(client,
+            $"/api/impulse-archive/slices?analog=1:2:4&startTime={start:s}&endTime={end:s}&step=60");
+
+        Assert.NotEmpty(slices["retro"]!);
+    }
 }

@@ -26,6 +26,11 @@ namespace Belbeno.Oik.Web.Features.Documents
             return response;
         }
 
+        [HttpGet("{id:guid}/calc-script")]
+        [ProducesResponseType(200)]
+        public async Task<ActionResult<QueryCalcScript.Response>> GetCalcScript([FromRoute] QueryCalcScript.Request request)
+            => await _mediator.Send(request);
+
         /// <summary>
         /// The guid constraint makes a malformed id fail route matching, so it never reaches the
         /// handler.

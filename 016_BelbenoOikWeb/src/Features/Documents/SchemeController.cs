@@ -72,4 +72,32 @@ public class SchemeController: ControllerBase
     public async Task<ActionResult<QueryFindSchemesByTmAnalog.Response>> FindSchemesByTmAnalog(
         [FromRoute] QueryFindSchemesByTmAnalog.Request request)
         => await _mediator.Send(request);
+
+    [HttpGet("{id:guid}/info")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(403)]
+    [ProducesResponseType(404)]
+    public async Task<ActionResult<QuerySchemeInfo.Response>> GetSchemeInfo([FromRoute] QuerySchemeInfo.Request request)
+        => await _mediator.Send(request);
+
+    [HttpGet("{id:guid}/permitted-grounds/{usesParentBindings:int?}")]
+    [ProducesResponseType(200)]
+    public async Task<ActionResult<QuerySchemePermittedGrounds.Response>> GetSchemePermittedGrounds(
+        [FromRoute] QuerySchemePermittedGrounds.Request request)
+        => await _mediator.Send(request);
+
+    /// <summary>
+    /// The schemes that show a status or an analog, by the tag's short address in the query.
+    /// </summary>
+    [HttpGet("find")]
+    [ProducesResponseType(200)]
+    [ProducesResponseType(400)]
+    public async Task<ActionResult> FindSchemes([FromQuery(Name = "s")] string status, [FromQuery(Name = "a")] string analog)
+    {
+        if (!string.IsNullOrEmpty(status))
+            return Ok(await _mediator.Send(new QueryFindSchemesByTmStatus.Request { Status = status }));
+        if (!string.IsNullOrEmpty(analog))
+            return Ok(await _mediator.Send(new QueryFindSchemesByTmAnalog.Request { Analog = analog }));
+        return BadRequest();
+    }
 }

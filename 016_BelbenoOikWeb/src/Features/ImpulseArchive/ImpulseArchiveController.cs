@@ -39,6 +39,12 @@ namespace Belbeno.Oik.Web.Features.ImpulseArchive
             return response;
         }
 
+        [HttpGet("slices")]
+        [ProducesResponseType(200)]
+        [ProducesResponseType(400)]
+        public async Task<ActionResult<QueryInstant.Response>> GetSlices([FromQuery] QuerySlices.Request request)
+            => await _mediator.Send(request);
+
         /// <summary>
         /// This shares the binding and 400 behaviour of the instant and average endpoints.
         /// </summary>
