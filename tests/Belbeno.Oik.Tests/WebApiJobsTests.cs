@@ -406,4 +406,27 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
 
         Assert.NotEmpty(slices["retro"]!);
     }
+
+    [Fact]
+    public async Task ModelEquipment_NamesAndLinkedStatus_InTheOrderAsked()
+    {
+        var id = Guid.NewGuid();
+        await WebApiHost.Sql("INSERT INTO oik_cim_equipment (id, name, scheme_item_type, tmlink) VALUES (@id, @name, 3, '1:2:3')",
+            ("id", id), ("name", "Выключатель В-1"));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var info = await WebApiHost.GetJson(client, $"/api/model/equipment-info?ids={Guid.NewGuid()},{id}");
+
+            Assert.Equal("", (string)info["i"]![0]!["n"]);
+            Assert.Equal("Выключатель В-1", (string)info["i"]![1]!["n"]);
+            Assert.Equal(3, (int)info["i"]![1]!["typ"]);
+            Assert.Equal("Выключатель В-1", (string)info["i"]![1]!["tmn"]);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_cim_equipment WHERE id = @id", ("id", id));
+        }
+    }
 }

@@ -186,6 +186,16 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
         Assert.Equal(HttpStatusCode.NotFound, (await client.GetAsync("/api/placards/987654.svg")).StatusCode);
     }
 
+    [Fact]
+    public async Task TopologyRequest_WithoutTheTopologyService_Is502()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var response = await client.GetAsync($"/api/model/topology-trace?id={Guid.NewGuid()}&tt=1");
+
+        Assert.Equal(HttpStatusCode.BadGateway, response.StatusCode);
+    }
+
     // Validators
 
     [Fact]
