@@ -47,6 +47,8 @@ public class TmService : BackgroundService
             _tmCid = Tms.Connect(param.Host, param.TmServer, ApplicationName);
             if (!Tms.IsConnected(_tmCid))
                 throw new Exception(Tms.GetConnectionErrorText(_tmCid));
+            // ExecuteAsync now runs apart from the start, so the engines may ask before its first pass.
+            _tmsApi.SetCid(_tmCid);
         }
         catch (Exception e)
         {
