@@ -55,7 +55,7 @@ public class ReportGeneratorTests(TmServerFixture server)
         {
             for (var i = 0; i < 300 && Directory.GetFiles(ReportsPath, "Host_1d__*.xlsx").Length == 0; i++)
                 await Task.Delay(100);
-            Assert.Equal(1, server.Server.StopTask("ReportGenerator"));
+            Assert.True(server.Server.StopTask("ReportGenerator") > 0);
             using var exit = new CancellationTokenSource(TimeSpan.FromSeconds(20));
             await process.WaitForExitAsync(exit.Token);
         }

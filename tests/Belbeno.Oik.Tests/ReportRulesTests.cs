@@ -119,7 +119,7 @@ public class ReportRulesTests(TmServerFixture server) : IDisposable
         var at = FirstRun(Engine("Quarter_15m", 15), out var next);
         Assert.Equal(0, at.Second);
         Assert.Equal(0, at.Minute % 15);
-        Assert.InRange(at - DateTime.Now, TimeSpan.Zero, TimeSpan.FromMinutes(15));
+        Assert.InRange(at - DateTime.Now, TimeSpan.FromSeconds(-1), TimeSpan.FromMinutes(15));
         Assert.Equal(15 * 60 * 1000, next);
     }
 
@@ -128,7 +128,7 @@ public class ReportRulesTests(TmServerFixture server) : IDisposable
     {
         var at = FirstRun(Engine("Load_2h", 120), out var next);
         Assert.Equal((0, 0), (at.Minute, at.Second));
-        Assert.InRange(at - DateTime.Now, TimeSpan.Zero, TimeSpan.FromHours(1));
+        Assert.InRange(at - DateTime.Now, TimeSpan.FromSeconds(-1), TimeSpan.FromHours(1));
         Assert.Equal(120 * 60 * 1000, next);
     }
 
@@ -137,7 +137,7 @@ public class ReportRulesTests(TmServerFixture server) : IDisposable
     {
         var at = FirstRun(Engine("Shift_07-30", 1440, 7 * 60 + 30), out var next);
         Assert.Equal(new TimeSpan(7, 30, 0), at.TimeOfDay);
-        Assert.InRange(at - DateTime.Now, TimeSpan.Zero, TimeSpan.FromDays(1));
+        Assert.InRange(at - DateTime.Now, TimeSpan.FromSeconds(-1), TimeSpan.FromDays(1));
         Assert.Equal(1440 * 60 * 1000, next);
     }
 

@@ -12,7 +12,7 @@ internal static class ReportTemplates
     public static readonly string TemplatesPath = Path.Combine(AppContext.BaseDirectory, "templates");
     public static readonly string ReportsPath = Path.Combine(AppContext.BaseDirectory, "reports");
 
-    public static string Date(DateTime time) => time.ToString("dd.MM.yyyy HH:mm");
+    public static string Date(DateTime time) => time.ToString("dd.MM.yyyy HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 
     public static void Write(string path, IEnumerable<(string Cell, string Comment)> comments,
         IEnumerable<(string Cell, string Formula)> formulas = null)
