@@ -1,19 +1,13 @@
 // Stand-in for Telerik Reporting: the report model read from a .trdx definition (ReportXmlSerializer),
-// report sources, SQL data sources reached through provider factories registered by name, and
-// ReportProcessor, which runs a report's data source with the source's parameters and renders the
-// rows as PDF, CSV or an image-free HTML table.
-using System.Collections;
+// parameters, and SQL data sources reached through provider factories registered by name
+// (Telerik.Reporting.Processing.Data.DbProviderFactories). The report sources are in ReportSource.cs,
+// the rendering in Processing/.
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Data.Common;
-using System.Globalization;
 using System.IO;
-using System.Text;
 using System.Xml;
 using System.Xml.Linq;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
-using Telerik.Reporting.Processing.Data;
 
 namespace Telerik.Reporting.Processing.Data
 {
@@ -57,23 +51,9 @@ namespace Telerik.Reporting
             foreach (var p in parameters.ToList()) Add(p);
         }
 
+        public void Add(string name, object value) => Add(new Parameter(name, value));
+
         public Parameter this[string name] => this.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
-    }
-
-    public abstract class ReportSource
-    {
-        public ParameterCollection Parameters { get; } = new();
-    }
-
-    /// <summary>A report given by the path (or URI) of its definition file.</summary>
-    public class UriReportSource : ReportSource
-    {
-        public string Uri { get; set; }
-    }
-
-    public class InstanceReportSource : ReportSource
-    {
-        public IReportDocument ReportDocument { get; set; }
     }
 
     public interface IReportDocument
@@ -249,168 +229,6 @@ namespace Telerik.Reporting.XmlSerialization
             foreach (var p in uri.Descendants().Where(x => x.Name.LocalName == "Parameter"))
                 source.Parameters.Add(new Parameter((string)p.Attribute("Name"), (string)p.Elements().FirstOrDefault()?.Value ?? (string)p.Attribute("Value")));
             return source;
-        }
-    }
-}
-
-namespace Telerik.Reporting.Processing
-{
-    using Telerik.Reporting.XmlSerialization;
-
-    public class RenderingError
-    {
-        public RenderingError(string message) => Message = message;
-        public string Message { get; }
-    }
-
-    public class RenderingResult
-    {
-        public byte[] DocumentBytes { get; init; } = Array.Empty<byte>();
-        public string DocumentName { get; init; }
-        public string Extension { get; init; }
-        public string MimeType { get; init; }
-        public Exception[] Errors { get; init; } = Array.Empty<Exception>();
-        public bool HasErrors => Errors.Length > 0;
-    }
-
-    /// <summary>Runs a report's data and renders it: "PDF", "CSV" or "HTML".</summary>
-    public class ReportProcessor
-    {
-        public RenderingResult RenderReport(string format, ReportSource reportSource, Hashtable deviceInfo)
-        {
-            try
-            {
-                var report = Resolve(reportSource);
-                var table = GetData(report, reportSource);
-                var name = string.IsNullOrEmpty(report.Name) ? "Report" : report.Name;
-                return (format ?? "PDF").ToUpperInvariant() switch
-                {
-                    "CSV" => new RenderingResult { DocumentBytes = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(ToCsv(table))).ToArray(), DocumentName = name, Extension = "csv", MimeType = "text/csv" },
-                    "HTML" or "MHTML" => new RenderingResult { DocumentBytes = Encoding.UTF8.GetBytes(ToHtml(report, table)), DocumentName = name, Extension = "html", MimeType = "text/html" },
-                    _ => new RenderingResult { DocumentBytes = ToPdf(report, table), DocumentName = name, Extension = "pdf", MimeType = "application/pdf" },
-                };
-            }
-            catch (Exception ex)
-            {
-                return new RenderingResult { Errors = new[] { ex } };
-            }
-        }
-
-        /// <summary>The report a source names.</summary>
-        public static Report Resolve(ReportSource source) => source switch
-        {
-            InstanceReportSource { ReportDocument: Report r } => r,
-            UriReportSource { Uri: { } uri } => (Report)new ReportXmlSerializer().Deserialize(uri),
-            null => throw new ArgumentNullException(nameof(source)),
-            _ => throw new NotSupportedException($"{source.GetType().Name} is not supported."),
-        };
-
-        /// <summary>Runs the report's data source (or its first table's) with the source's parameter values.</summary>
-        public static DataTable GetData(Report report, ReportSource source)
-        {
-            var table = new DataTable(report.Name);
-            var data = report.DataSource as SqlDataSource
-                       ?? Flatten(report).OfType<DataItem>().Select(d => d.DataSource).OfType<SqlDataSource>().FirstOrDefault();
-            if (data?.SelectCommand == null) return table;
-            var factory = Telerik.Reporting.Processing.Data.DbProviderFactories.GetFactory(data.ProviderName);
-            using var connection = factory.CreateConnection();
-            connection.ConnectionString = data.ConnectionString;
-            connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = data.SelectCommand;
-            foreach (var p in data.Parameters)
-            {
-                var parameter = command.CreateParameter();
-                parameter.ParameterName = p.Name;
-                parameter.DbType = p.DbType;
-                parameter.Value = ParameterValue(p.Value, report, source) ?? DBNull.Value;
-                command.Parameters.Add(parameter);
-            }
-            using var reader = command.ExecuteReader();
-            table.Load(reader);
-            return table;
-        }
-
-        static object ParameterValue(object value, Report report, ReportSource source)
-        {
-            if (value is not string s || !s.TrimStart().StartsWith("=", StringComparison.Ordinal)) return value;
-            var expr = s.Trim().TrimStart('=').Trim();
-            const string prefix = "Parameters.";
-            if (!expr.StartsWith(prefix, StringComparison.Ordinal)) return value;
-            var name = expr[prefix.Length..].Split('.')[0];
-            return source?.Parameters[name]?.Value ?? report.ReportParameters.FirstOrDefault(p => p.Name == name)?.Value;
-        }
-
-        static IEnumerable<ReportItemBase> Flatten(ReportItemBase item) => item.Items.SelectMany(i => new[] { i }.Concat(Flatten(i)));
-
-        static string Cell(object v) => v is IFormattable f ? f.ToString(null, CultureInfo.CurrentCulture) : v?.ToString() ?? "";
-
-        static string ToCsv(DataTable t)
-        {
-            string Q(string s) => s.Contains(';') || s.Contains('"') || s.Contains('\n') ? "\"" + s.Replace("\"", "\"\"") + "\"" : s;
-            var sb = new StringBuilder();
-            sb.AppendLine(string.Join(";", t.Columns.Cast<DataColumn>().Select(c => Q(c.ColumnName))));
-            foreach (DataRow r in t.Rows) sb.AppendLine(string.Join(";", r.ItemArray.Select(v => Q(Cell(v)))));
-            return sb.ToString();
-        }
-
-        static string ToHtml(Report report, DataTable t)
-        {
-            Func<string, string> e = System.Net.WebUtility.HtmlEncode;
-            var sb = new StringBuilder($"<html><head><meta charset=\"utf-8\"><title>{e(report.Title ?? report.Name)}</title></head><body><h1>{e(report.Title ?? report.Name)}</h1><table border=\"1\"><tr>");
-            foreach (DataColumn c in t.Columns) sb.Append($"<th>{e(c.ColumnName)}</th>");
-            sb.Append("</tr>");
-            foreach (DataRow r in t.Rows) sb.Append("<tr>" + string.Concat(r.ItemArray.Select(v => $"<td>{e(Cell(v))}</td>")) + "</tr>");
-            return sb.Append("</table></body></html>").ToString();
-        }
-
-        static byte[] ToPdf(Report report, DataTable t)
-        {
-            if (OperatingSystem.IsWindows()) PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
-            using var pdf = new PdfDocument();
-            PdfPage page = null;
-            XGraphics g = null;
-            const double margin = 30, rowHeight = 14;
-            var y = 0.0;
-            var columns = Math.Max(1, t.Columns.Count);
-            var font = new XFont("Arial", 8);
-            var bold = new XFont("Arial", 8, XFontStyleEx.Bold);
-            void NewPage()
-            {
-                g?.Dispose();
-                page = pdf.AddPage();
-                page.Orientation = columns > 6 ? PdfSharp.PageOrientation.Landscape : PdfSharp.PageOrientation.Portrait;
-                g = XGraphics.FromPdfPage(page);
-                y = margin;
-                if (pdf.PageCount == 1)
-                {
-                    g.DrawString(report.Title ?? report.Name ?? "", new XFont("Arial", 14, XFontStyleEx.Bold), XBrushes.Black, margin, y + 12);
-                    y += 26;
-                }
-                Row(t.Columns.Cast<DataColumn>().Select(c => c.ColumnName), bold);
-            }
-            void Row(IEnumerable<string> cells, XFont f)
-            {
-                var width = (page.Width.Point - 2 * margin) / columns;
-                var x = margin;
-                foreach (var c in cells)
-                {
-                    g.DrawRectangle(XPens.Gray, x, y, width, rowHeight);
-                    g.DrawString(c, f, XBrushes.Black, new XRect(x + 2, y, width - 4, rowHeight), XStringFormats.CenterLeft);
-                    x += width;
-                }
-                y += rowHeight;
-            }
-            NewPage();
-            foreach (DataRow r in t.Rows)
-            {
-                if (y + rowHeight > page.Height.Point - margin) NewPage();
-                Row(r.ItemArray.Select(Cell), font);
-            }
-            g.Dispose();
-            using var ms = new MemoryStream();
-            pdf.Save(ms, false);
-            return ms.ToArray();
         }
     }
 }
