@@ -603,6 +603,7 @@ namespace Belbeno.Oik.OpcUaCli.Worker
                 OpcUaCfgIndexEl el0 = new OpcUaCfgIndexEl { Index = 0, Str = nodeId.ToString() };
 
                 int i = index.BinarySearch(el0);
+                while (i > 0 && index[i - 1].Str == el0.Str) i--;
                 for (; i >= 0 && i < index.Count; i++)
                 {
                     if (index[i].Str != el0.Str)
