@@ -5,6 +5,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Tm;
 /// </summary>
 public enum TmTopologyTraceType
 {
+    None = 0,
     VoltageSource = 1,
     GroundSource = 2,
     AdjacentSection = 3
