@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Belbeno.Oik.Tm.Helpers;
+using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Web;
 using Belbeno.Oik.Web.Infrastructure.Extensions;
 using Belbeno.Oik.Web.Infrastructure.Hubs;
@@ -16,6 +17,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Telerik.Reporting.Services;
 
 var builder = WebApplication.CreateBuilder(args);
 // The web client's files, from the build's static-asset manifest (as published files when there is none).
@@ -40,6 +42,8 @@ builder.Services.AddHttpContextAccessor();
 builder.Services.AddSingleton<UserSessions>();
 builder.Services.AddScoped<UserService>();
 builder.Services.AddScoped<IUserService>(sp => sp.GetRequiredService<UserService>());
+builder.Services.AddScoped<ICommonInfrastructure>(sp => sp.GetRequiredService<IUserService>().GetCurrentUserInfrastructure(false));
+builder.Services.AddScoped<IReportSourceResolver, TelerikReportSourceResolver>();
 
 var tokenIssuer = new TokenIssuer();
 builder.Services.AddSingleton(tokenIssuer);
@@ -75,6 +79,8 @@ builder.Services.AddAuthorization(o =>
 Tms.InitNativeLibrary(false, true);
 // The handlers read snake_case columns (doc_type, user_id, plan_step...) into their properties.
 Dapper.DefaultTypeMap.MatchNamesWithUnderscores = true;
+// The reports' SQL data sources name their provider "Npgsql".
+System.Data.Common.DbProviderFactories.RegisterFactory("Npgsql", Npgsql.NpgsqlFactory.Instance);
 
 var app = builder.Build();
 

@@ -429,4 +429,39 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
             await WebApiHost.Sql("DELETE FROM oik_cim_equipment WHERE id = @id", ("id", id));
         }
     }
+
+    [Fact]
+    public async Task Report_IsRenderedByTheReportService_WithItsData()
+    {
+        var id = Guid.NewGuid();
+        const string xml = "<Report Name=\"Тест\" Title=\"Отчёт теста\"><DataSources><SqlDataSource Name=\"ds\" ProviderName=\"Npgsql\" " +
+                           "ConnectionString=\"localOik\" SelectCommand=\"SELECT 42 AS answer\" /></DataSources></Report>";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 3, @name, 1)", ("id", id), ("name", "Отчёт теста"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_report (id, content, specialty) VALUES (@id, @content, 5)", ("id", id), ("content", Encoding.UTF8.GetBytes(xml)));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var clientId = (string)(await Post(client, "/api/report/clients", new { }))["clientId"];
+            var instanceId = (string)(await Post(client, $"/api/report/clients/{clientId}/instances", new { report = id.ToString(), parameterValues = new { } }))["instanceId"];
+            var documentId = (string)(await Post(client, $"/api/report/clients/{clientId}/instances/{instanceId}/documents", new { format = "HTML5Interactive" }))["documentId"];
+            var page = await WebApiHost.GetJson(client, $"/api/report/clients/{clientId}/instances/{instanceId}/documents/{documentId}/pages/1");
+            var info = await WebApiHost.GetJson(client, $"/api/report-info/{id}");
+
+            Assert.Contains("<td>42</td>", (string)page["pageContent"]);
+            Assert.Equal(5, (int)info["sp"]);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_doc_report WHERE id = @id", ("id", id));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", id));
+        }
+    }
+
+    private static async Task<JToken> Post(HttpClient client, string url, object body)
+    {
+        var response = await client.PostAsJsonAsync(url, body);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        return JToken.Parse(await response.Content.ReadAsStringAsync());
+    }
 }

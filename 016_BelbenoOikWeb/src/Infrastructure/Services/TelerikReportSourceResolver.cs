@@ -33,6 +33,8 @@ namespace Belbeno.Oik.Web.Infrastructure.Services
 
             using (var connection = _infr.CreateOikSqlConnection())
             {
+                // Taken before opening: an open connection no longer shows its password.
+                var connectionString = connection.DbConnection.ConnectionString;
                 connection.Open();
                 var content = connection.DbConnection.QueryFirstOrDefault<byte[]>(
                     "SELECT content FROM oik_doc_report WHERE id = @Id",
@@ -50,7 +52,7 @@ namespace Belbeno.Oik.Web.Infrastructure.Services
                 {
                     Xml = Encoding.UTF8
                         .GetString(content)
-                        .Replace("localOik", connection.DbConnection.ConnectionString)
+                        .Replace("localOik", connectionString)
                 };
             }
         }
