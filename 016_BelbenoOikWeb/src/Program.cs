@@ -11,6 +11,7 @@ using AutoMapper;
 using FluentValidation;
 using FluentValidation.AspNetCore;
 using MediatR;
+using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -47,7 +48,14 @@ builder.Services.AddScoped<IReportSourceResolver, TelerikReportSourceResolver>()
 
 var tokenIssuer = new TokenIssuer();
 builder.Services.AddSingleton(tokenIssuer);
-builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
+// A request with a token is its session's; without one, the shared anonymous session's when
+// anonymous access is allowed.
+builder.Services.AddAuthentication("Oik")
+    .AddPolicyScheme("Oik", "Oik", o => o.ForwardDefaultSelector = context =>
+        context.Request.Headers.Authorization.Count > 0 || context.Request.Query.ContainsKey("access_token")
+            ? JwtBearerDefaults.AuthenticationScheme
+            : AnonymousAuthenticationHandler.SchemeName)
+    .AddScheme<AuthenticationSchemeOptions, AnonymousAuthenticationHandler>(AnonymousAuthenticationHandler.SchemeName, null)
     .AddJwtBearer(o =>
     {
         o.MapInboundClaims = false;

@@ -118,6 +118,18 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
     }
 
     [Fact]
+    public async Task AnonymousAccess_ServesRequestsWithoutToken()
+    {
+        using var host = new WebApiHost { Settings = { ["Security:AllowAnonymous"] = "true" } };
+        var client = host.CreateClient();
+
+        var channels = await WebApiHost.GetJson(client, "/api/tm-tree");
+
+        Assert.Equal("ПС Тестовая", (string)channels["ch"]![0]!["n"]);
+        Assert.Equal(HttpStatusCode.Forbidden, (await Ack(client)).StatusCode);
+    }
+
+    [Fact]
     public void Permissions_NeedBothTheAccessFlagAndTheUsersRight()
     {
         var user = new TmUserInfo(1, "operator", "", 0, TmUserPermissions.CONTR_HEAD | TmUserPermissions.SET_STATUS | TmUserPermissions.ACKNOWLEDGE);

@@ -49,6 +49,23 @@ namespace Belbeno.Oik.Web.Infrastructure.Services
             return (infrastructure, null);
         }
 
+        private readonly object _anonymousLock = new();
+        private UserInfrastructure _anonymous;
+
+        /// <summary>
+        /// The one session that requests without a token share when anonymous access is allowed;
+        /// null when the server refuses it.
+        /// </summary>
+        public UserInfrastructure GetAnonymous()
+        {
+            lock (_anonymousLock)
+            {
+                if (_anonymous == null || Find(_anonymous.SessionId) == null)
+                    _anonymous = SignIn(null, null, true).Item1;
+                return _anonymous;
+            }
+        }
+
         public UserInfrastructure Find(string sessionId)
             => sessionId != null && _sessions.TryGetValue(sessionId, out var infrastructure) ? infrastructure : null;
 
