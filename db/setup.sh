@@ -32,6 +32,12 @@ for _ in $(seq 1 30); do
     sleep 1
 done
 pg_isready -h "$HOST" -p "$PORT"
+# The report generator's report definitions connect as postgres without a password (013 TelerikReportingEngine).
+HBA=$($SUDO runuser -u postgres -- psql -p "$PORT" -qtA -c "SHOW hba_file")
+if ! $SUDO grep -q "^host oikdb postgres 127.0.0.1/32 trust" "$HBA"; then
+    $SUDO sed -i "1i host oikdb postgres 127.0.0.1/32 trust\nhost oikdb postgres ::1/128 trust" "$HBA"
+    $SUDO runuser -u postgres -- psql -p "$PORT" -qtA -c "SELECT pg_reload_conf()" >/dev/null
+fi
 
 as_postgres() { $SUDO runuser -u postgres -- psql -p "$PORT" -v ON_ERROR_STOP=1 -qtA "$@"; }
 
