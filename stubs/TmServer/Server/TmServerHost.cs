@@ -11,7 +11,7 @@ using System.Text.Json.Nodes;
 
 namespace TmServer;
 
-public sealed class TmServerHost : IDisposable
+public sealed partial class TmServerHost : IDisposable
 {
     private readonly TcpListener _listener;
     private readonly List<Session> _sessions = [];
@@ -81,6 +81,7 @@ public sealed class TmServerHost : IDisposable
         {
             session.RelayIfFollowed(point);
             session.TraceIfFollowed(point);
+            session.DeltaTraceIfFollowed(point);
         }
     }
 
@@ -106,7 +107,7 @@ public sealed class TmServerHost : IDisposable
         foreach (var s in Sessions()) s.Close();
     }
 
-    private sealed class Session
+    private sealed partial class Session
     {
         private readonly TmServerHost _host;
         private readonly TcpClient _tcp;
@@ -231,12 +232,13 @@ public sealed class TmServerHost : IDisposable
                 else
                 {
                     _user = Store.Users.FirstOrDefault(u => u.Name == user && u.Password == password)
-                            ?? throw new UnauthorizedAccessException("Неверное имя пользователя или пароль");
+                            ?? throw _host.LoginRefused(user);
                     _rights = _user.Rights;
                 }
             }
             Application = (string)r["app"] ?? "";
             IsLoggedIn = true;
+            _host.LoggedIn(this);
             return new JsonObject { ["userId"] = _user?.Id ?? 0, ["userName"] = UserName };
         }
 
@@ -424,6 +426,7 @@ public sealed class TmServerHost : IDisposable
                     return new JsonObject();
                 }
                 default:
+                    if (op.StartsWith("cfs.") || op.StartsWith("delta.")) return HandleCfs(op, r);
                     throw new InvalidOperationException($"Неизвестный запрос {op}");
             }
         }

@@ -8,4 +8,9 @@ public class TmNativeException : Exception
     public TmNativeException(string message) : base(message)
     {
     }
+
+    /// <summary>
+    /// The server's error code, when it gives one.
+    /// </summary>
+    public uint Code { get; init; }
 }
