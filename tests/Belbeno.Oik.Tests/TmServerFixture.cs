@@ -16,7 +16,8 @@ public sealed class TmServerFixture : IDisposable
           "taskRights": ["set", "ack", "flags"],
           "users": [
             { "id": 1, "name": "operator", "password": "op", "rights": ["set", "ack", "telecontrol"] },
-            { "id": 2, "name": "viewer", "password": "v", "rights": [] }
+            { "id": 2, "name": "viewer", "password": "v", "rights": [] },
+            { "id": 3, "name": "admin", "password": "adm", "rights": ["set", "ack", "flags", "telecontrol", "admin"] }
           ],
           "channels": [
             { "ch": 1, "name": "ПС Тестовая", "rtus": [
