@@ -23,7 +23,14 @@ public class AuditLog : OikPage
     public IUserContext UserContext { get; set; }
 
     [Parameter]
-    public int LogType { get; set; }
+    public AuditTypes LogType { get; set; }
+
+    /// <summary>Which log the component reads.</summary>
+    public enum AuditTypes
+    {
+        Admin = 0,
+        Security = 1,
+    }
 
 	protected override void BuildRenderTree(RenderTreeBuilder builder)
 	{

@@ -369,7 +369,7 @@ public partial class BackupRestore : OikPage
 
             // The configuration is sent to the server only for CFS version 3.x. For other versions
             // only the deployment-started line is logged.
-            if (collection != null && OikConn.ComputerInfo is { CfsVer: var version } && version.StartsWith("3."))
+            if (collection != null && OikConn.ComputerInfo is { CfsVersion: var version } && version.StartsWith("3."))
             {
                 var (success, result) = await OikConn.CfsApi.RestoreMachineConfig(Path.Combine(file.Path, file.FileName));
 

@@ -1,5 +1,6 @@
 using Belbeno.Oik.Webadmin.Interfaces;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace Belbeno.Oik.Webadmin.Components
 {

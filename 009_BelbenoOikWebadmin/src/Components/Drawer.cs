@@ -7,6 +7,7 @@ using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Telerik.Blazor;
 using Telerik.Blazor.Components;
 using Telerik.FontIcons;
 
@@ -84,7 +85,7 @@ namespace Belbeno.Oik.Webadmin.Components
 
                 contentBuilder.OpenElement(20, "div");
                 contentBuilder.AddAttribute(21, "class", "mr-6");
-                contentBuilder.OpenComponent<ServiceControl>(22);
+                contentBuilder.OpenComponent<ServiceControl.ServiceControl>(22);
                 contentBuilder.CloseComponent();
                 contentBuilder.CloseElement();
 

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Models.PropertyGrid;

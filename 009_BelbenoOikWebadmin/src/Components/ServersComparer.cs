@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Belbeno.Oik.Tm.Common;
 using Belbeno.Oik.Tm.Interfaces;
 
 using Telerik.Blazor.Components;

@@ -67,7 +67,7 @@ namespace Belbeno.Oik.Webadmin.Components
         {
             // Without a live connection handle the data is dropped, so the loader is shown again,
             // and the next connected refresh rebuilds the tree from scratch.
-            if (OikConn.cfsApi.CfId == IntPtr.Zero)
+            if (OikConn.CfsApi.CfId == IntPtr.Zero)
             {
                 _serversFlatData = null;
                 return;
@@ -97,18 +97,18 @@ namespace Belbeno.Oik.Webadmin.Components
             // on this pass; they are read on the next refresh once the item is unchanged.
             if (_currentTraceItem != _lastCurrentTraceItem)
             {
-                await OikConn.cfsApi.StopTmServerTrace().ConfigureAwait(false);
+                await OikConn.CfsApi.StopTmServerTrace().ConfigureAwait(false);
                 _lastCurrentTraceItem = _currentTraceItem;
                 if (_traceEnabled && _currentTraceItem != null && _currentTraceItem.TraceObject != null)
                 {
-                    await OikConn.cfsApi
+                    await OikConn.CfsApi
                         .RegisterTmServerTracer(_currentTraceItem.TraceObject, _debugEnabled)
                         .ConfigureAwait(false);
                 }
             }
             else if (_traceEnabled)
             {
-                var traceRecords = await OikConn.cfsApi.TraceTmServerLogRecords().ConfigureAwait(false);
+                var traceRecords = await OikConn.CfsApi.TraceTmServerLogRecords().ConfigureAwait(false);
                 if (traceRecords != null)
                 {
                     foreach (var record in traceRecords)
@@ -137,7 +137,7 @@ namespace Belbeno.Oik.Webadmin.Components
 
         private async Task<bool> ReloadServersTree(List<ServersTreeItem> tree)
         {
-            var servers = await OikConn.cfsApi.GetTmServersInfo().ConfigureAwait(false);
+            var servers = await OikConn.CfsApi.GetTmServersInfo().ConfigureAwait(false);
 
             if (servers != null)
             {
@@ -368,7 +368,7 @@ namespace Belbeno.Oik.Webadmin.Components
         protected override async ValueTask DisposeAsyncCore()
         {
             // Stops any trace still registered for this page before the base disposal runs.
-            await OikConn.cfsApi.StopTmServerTrace();
+            await OikConn.CfsApi.StopTmServerTrace();
             await base.DisposeAsyncCore();
         }
 

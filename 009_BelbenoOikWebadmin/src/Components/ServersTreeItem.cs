@@ -1,9 +1,9 @@
 using System;
 
-using Belbeno.Oik.Tm.Common;
 using Belbeno.Oik.Tm.Interfaces;
 
 using Telerik.FontIcons;
+using Telerik.SvgIcons;
 
 namespace Belbeno.Oik.Webadmin.Components
 {
@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Webadmin.Components
         public uint Id { get; set; }
         public uint? ParentId { get; set; }
         public bool HasChildren { get; set; }
-        public FontIcon? Icon { get; set; }
+        public ISvgIcon? Icon { get; set; }
         public string? Title { get; set; }
         public string? Comment { get; set; }
         public DateTime? CreationTime { get; set; }

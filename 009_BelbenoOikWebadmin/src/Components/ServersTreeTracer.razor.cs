@@ -1,5 +1,4 @@
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Webadmin.Handlers;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Resources.Localization;

@@ -51,14 +51,14 @@ public class ShortInfo : OikPage {
         info = (MarkupString)"";
 
         // A zero CfId is treated as not connected even when a connection object exists.
-        if(OikConn == null || OikConn.cfsApi.CfId == (IntPtr)0) {
+        if(OikConn == null || OikConn.CfsApi.CfId == (IntPtr)0) {
             isConnected = false;
         } else {
             isConnected = OikConn.IsConnected;
 
             if(OikConn.ComputerInfo != null) {
                 StringBuilder sb = new StringBuilder();
-                sb.Append($" <b>{OikConn.ComputerInfo.ComputerName} v{OikConn.ComputerInfo.CfsVer}</b>");
+                sb.Append($" <b>{OikConn.ComputerInfo.ComputerName} v{OikConn.ComputerInfo.CfsVersion}</b>");
 
                 // Shows server time as local time plus the measured difference.
                 DateTime t = DateTime.Now + OikConn.ClockDiff;

@@ -3,7 +3,6 @@ using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Shared;
-using Belbeno.Oik.Webadmin.State;
 using Microsoft.AspNetCore.Components;
 using Telerik.Blazor;
 

@@ -2,6 +2,7 @@ using System.Collections;
 using System.ComponentModel.DataAnnotations;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Utils;
+using Belbeno.Oik.Tm.Native.Interfaces;
 using Belbeno.Oik.Webadmin.Extensions;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;

@@ -8,8 +8,8 @@ namespace Belbeno.Oik.Webadmin.Interfaces;
 public interface IJsInterop
 {
     Task<decimal> GetElementHeight(string id);
-    Task<decimal> GetElementWidth(string id);
-    Task SetElementWidth(string id, int width);
+    Task<decimal> GetElementWidth(string _id);
+    Task SetElementWidth(string _id, int width);
     Task<decimal> GetGridRowAvgHeight(string gridId);
     Task<decimal> GetGridContainerHeight(string gridId);
     Task<decimal> GetGridPagerHeight(string gridId);
@@ -18,9 +18,9 @@ public interface IJsInterop
     Task TriggerFileDownload(string fileName, string fileUrl);
     Task SpellcheckOff();
     Task SetAbsolutesRelativeLeftPosition(string baseId, string absoluteId, int offset);
-    Task<bool> IsOutOfBounds(string id);
+    Task<bool> IsOutOfBounds(string _id);
     Task Blur();
-    Task PreventNonNumericInput(string id, bool remove);
+    Task PreventNonNumericInput(string _id, bool remove = false);
     Task ClickElement(ElementReference element);
     Task<Models.BrowserDimensions> GetBrowserDimensions();
 }

@@ -39,7 +39,11 @@ namespace Belbeno.Oik.Webadmin.Interfaces
         Task<(int ResultCode, string ErrorMessage)> DoLoginAsync(string host, string login = "", string password = "");
         Task DoLogoutAsync();        
         Task ReLoginAsync();
-        Task ReloadInfo(bool computer = true, bool mstree = true, bool license = true);
+        Task ReloadInfo(bool computer = true, bool reloadConfigMonitors = true, bool license = true);
+        /// <summary>
+        /// The server's clock minus this machine's, as of the last computer info.
+        /// </summary>
+        TimeSpan ClockDiff { get; }
         void InitiateBackup(string progName, string pipeName, bool withRetro);
         void InitiateBackupRestoration(string progName, string pipeName, string filePath);
         Task<bool> BackupSecurity(string password);

@@ -1,12 +1,10 @@
 using Belbeno.Oik.Webadmin.Models.Monitors;
 using Belbeno.Oik.Webadmin.Models.PropertyGrid;
 using Belbeno.Oik.Webadmin.Models;
-using Belbeno.Oik.Webadmin.Models.SpecialState;
 using Telerik.Blazor.Components;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Api;
 using Belbeno.Oik.Tm.Interfaces.CfsDefs;
-using Belbeno.Oik.Tm.Exceptions;
 
 namespace Belbeno.Oik.Webadmin.Interfaces
 {

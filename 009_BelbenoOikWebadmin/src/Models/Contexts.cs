@@ -1,4 +1,5 @@
 using Belbeno.Oik.Tm.Interfaces;
+using Telerik.Blazor;
 using Telerik.Blazor.Components;
 
 namespace Belbeno.Oik.Webadmin.Models;

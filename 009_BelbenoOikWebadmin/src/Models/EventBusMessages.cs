@@ -63,6 +63,8 @@ public class AlertDialogModel(string content, string okButtonContent = "OK") : E
 {
     public string Content { get; } = content;
     public string OkButtonContent { get; } = okButtonContent;
+    /// <summary>Further lines shown under the text.</summary>
+    public List<string> ExtraContent { get; } = new();
 }
 
 public class ConfirmDialogModel(string title, string okButtonContent, string content = "") : EventBusMessage
@@ -72,6 +74,8 @@ public class ConfirmDialogModel(string title, string okButtonContent, string con
     public string Content { get; } = content;
     /// <summary>Text of an extra switch in the dialog; none when empty.</summary>
     public string ExtraToggleText { get; init; } = string.Empty;
+    /// <summary>Further lines shown under the text.</summary>
+    public List<string> ExtraContent { get; } = new();
     public bool ExtraToggleValue { get; set; }
     public bool IsConfirmed { get; set; }
 }
@@ -83,6 +87,7 @@ public class PromptDialogModel(string title, string okButtonContent, string valu
     {
         Text,
         Number,
+        Password,
     }
 
     public string Title { get; } = title;

@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 
 using Belbeno.Oik.Webadmin.Models.PropertyGrid.Attributes;
-using Belbeno.Oik.Webadmin.Models.PropertyGrid.Nodes.Attributes;
+using Belbeno.Oik.Webadmin.Models.PropertyGrid.Attributes;
 
 namespace Belbeno.Oik.Webadmin.Models;
 

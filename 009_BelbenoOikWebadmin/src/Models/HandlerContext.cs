@@ -1,4 +1,3 @@
-using Telerik.Blazor.Components.Editor;
 
 namespace Belbeno.Oik.Webadmin.Models
 {

@@ -50,31 +50,31 @@ public class PopupService : IPopupService
         return model.IsConfirmed;
     }
 
-    public async Task<(bool confirmed, bool extraToggleValue)> ConfirmWithExtraToggleAsync(ConfirmDialogModel model)
+    public async Task<(bool Confirmed, bool ExtraToggled)> ConfirmWithExtraToggleAsync(ConfirmDialogModel model)
     {
         await _eventBus.PublishAndWait(model);
         return (model.IsConfirmed, model.ExtraToggleValue);
     }
 
-    public async Task<(bool confirmed, string value)> PromptAsync(PromptDialogModel model)
+    public async Task<(bool Confirmed, string Result)> PromptAsync(PromptDialogModel model)
     {
         await _eventBus.PublishAndWait(model);
         return (model.IsConfirmed, model.Value);
     }
 
-    public async Task<(bool confirmed, string value)> MultilinePromptAsync(MultilinePromptDialogModel model)
+    public async Task<(bool Confirmed, string Result)> MultilinePromptAsync(MultilinePromptDialogModel model)
     {
         await _eventBus.PublishAndWait(model);
         return (model.IsConfirmed, model.Value);
     }
 
-    public async Task<(bool confirmed, string value)> SetPasswordAsync(SetPasswordDialogModel model)
+    public async Task<(bool Confirmed, string Password)> SetPasswordAsync(SetPasswordDialogModel model)
     {
         await _eventBus.PublishAndWait(model);
         return (model.IsConfirmed, model.Value);
     }
 
-    public async Task<(bool confirmed, int selectedIdx)> SelectAsync(SelectDialogModel model)
+    public async Task<(bool Confirmed, int SelectedIndex)> SelectAsync(SelectDialogModel model)
     {
         await _eventBus.PublishAndWait(model);
         return (model.IsConfirmed, model.SelectedIdx);

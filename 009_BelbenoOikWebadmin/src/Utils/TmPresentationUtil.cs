@@ -22,17 +22,17 @@ public static class TmPresentationUtil
     public static string GetTmImportanceClass(int? imp) =>
         imp switch
         {
-            (int)TmEvent.Importance.NotImportant => "!bg-green-500",
-            (int)TmEvent.Importance.ABitImportant => "!bg-blue-500",
-            (int)TmEvent.Importance.Important => "!bg-yellow-500",
-            (int)TmEvent.Importance.VeryImportant => "!bg-red-500",
+            0 => "!bg-green-500",
+            1 => "!bg-blue-500",
+            2 => "!bg-yellow-500",
+            3 => "!bg-red-500",
             _ => "",
         };
 
     public static string GetTmFlagName(TmFlags flag, TmType type) =>
         flag switch
         {
-            TmFlags.Blocked => L.Tm__TmTag_Flag_Unreliable,
+            TmFlags.Unreliable => L.Tm__TmTag_Flag_Unreliable,
             TmFlags.Invalid => L.Tm__TmTag_Flag_Invalid,
             TmFlags.ResChan => L.Tm__TmTag_Flag_ResChannel,
             TmFlags.Requested => L.Tm__TmTag_Flag_Requested,
@@ -54,10 +54,15 @@ public static class TmPresentationUtil
             _ => string.Empty,
         };
 
+    /// <summary>The image name of an analog's flag (assets/images/flags/Flag{name}.png).</summary>
+    public static string GetTmAnalogFlagIcon(TmFlags flag) => flag.ToString();
+
+    public static string GetTmAnalogFlagTitle(TmFlags flag) => GetTmFlagName(flag, TmType.Analog);
+
     public static string GetPseudoFlagTitle(PseudoFlags flag) =>
         flag switch
         {
-            PseudoFlags.HasTelemetrySource => L.Tm__TmTag_PseudoFlag_HasTelemetrySource,
+            PseudoFlags.HasTmProviders => L.Tm__TmTag_PseudoFlag_HasTelemetrySource,
             _ => string.Empty,
         };
 
@@ -68,16 +73,16 @@ public static class TmPresentationUtil
     public static string ImportanceToName(int importance, bool useShort = false) =>
         importance switch
         {
-            (int)TmEvent.Importance.NotImportant => useShort
+            0 => useShort
                 ? L.Tm__TmEventImp_Short_0
                 : L.Tm__TmEventImp_0,
-            (int)TmEvent.Importance.ABitImportant => useShort
+            1 => useShort
                 ? L.Tm__TmEventImp_Short_1
                 : L.Tm__TmEventImp_1,
-            (int)TmEvent.Importance.Important => useShort
+            2 => useShort
                 ? L.Tm__TmEventImp_Short_2
                 : L.Tm__TmEventImp_2,
-            (int)TmEvent.Importance.VeryImportant => useShort
+            3 => useShort
                 ? L.Tm__TmEventImp_Short_3
                 : L.Tm__TmEventImp_3,
             _ => string.Empty,

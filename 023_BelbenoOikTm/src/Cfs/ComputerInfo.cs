@@ -25,6 +25,8 @@ namespace Belbeno.Oik.Tm.Interfaces
     {
         public string ComputerName { get; set; }
         public string CfsVersion { get; set; }
+        /// <summary>Идентификатор программного ключа установки (имя её каталога архивов).</summary>
+        public string SoftwareKeyID { get; set; } = string.Empty;
         public string UserName { get; set; }
         public string UserAddr { get; set; }
         /// <summary>Маска доступа пользователя (MS_AccessRights).</summary>

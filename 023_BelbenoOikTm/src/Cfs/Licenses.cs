@@ -78,5 +78,14 @@ namespace Belbeno.Oik.Tm.Interfaces
     public class TmLicenseInfo
     {
         public List<LicenseDataItem> LicenseDataItems { get; set; } = new();
+        /// <summary>Ошибка, если сведения о лицензии не получены.</summary>
+        public LicenseInfoError Error { get; set; } = new();
+    }
+
+    /// <summary>Текст ошибки получения сведений о лицензии; пустой, если её нет.</summary>
+    public class LicenseInfoError
+    {
+        public string Value { get; set; } = string.Empty;
+        public bool IsEmpty => string.IsNullOrEmpty(Value);
     }
 }

@@ -48,6 +48,27 @@ namespace Belbeno.Oik.Tm.Interfaces
         public short RetakeTo { get; set; } = 20;
     }
 
+    /// <summary>Свойства ТМ-сервера: пассивный режим.</summary>
+    public class TmsNodeProperties : ReservedNodeProperties
+    {
+        public bool PassiveMode { get; set; }
+    }
+
+    /// <summary>Свойства сервера дорасчёта.</summary>
+    public class TmCalcNodeProperties : ChildNodeProperties
+    {
+        public bool FUnr { get; set; }
+        public bool SRel { get; set; }
+    }
+
+    /// <summary>Свойства внешней задачи.</summary>
+    public class ExternalTaskNodeProperties : ChildNodeProperties
+    {
+        public string TaskPath { get; set; } = string.Empty;
+        public string TaskArguments { get; set; } = string.Empty;
+        public string ConfigurationFilePath { get; set; } = string.Empty;
+    }
+
     public interface IRbsNodeProperties
     {
         string RbfDirectory { get; }

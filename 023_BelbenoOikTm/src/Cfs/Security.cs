@@ -7,15 +7,15 @@ namespace Belbeno.Oik.Tm.Interfaces
     public class PasswordPolicy
     {
         public bool AdminPasswordChange { get; set; }
-        public int PasswordTTL_Days { get; set; }
+        public int PasswordTtlDays { get; set; }
         public bool EnforcePasswordCheck { get; set; }
         public int MinPasswordLength { get; set; }
-        public bool PwdChars_Upper { get; set; }
-        public bool PwdChars_Digits { get; set; }
-        public bool PwdChars_Special { get; set; }
-        public bool PwdChars_NoRepeat { get; set; }
-        public bool PwdChars_NoSequential { get; set; }
-        public bool PwdChars_CheckDictonary { get; set; }
+        public bool PasswordCharsUpper { get; set; }
+        public bool PasswordCharsDigits { get; set; }
+        public bool PasswordCharsSpecial { get; set; }
+        public bool PasswordCharsNoRepeat { get; set; }
+        public bool PasswordCharsNoSequential { get; set; }
+        public bool PasswordCharsCheckDictionary { get; set; }
         public bool CheckOldPasswords { get; set; }
     }
 

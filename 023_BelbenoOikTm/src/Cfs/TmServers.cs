@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 namespace Belbeno.Oik.Tm.Interfaces
 {
     /// <summary>Процесс или поток сервера, который можно трассировать.</summary>
@@ -41,6 +42,8 @@ namespace Belbeno.Oik.Tm.Interfaces
     public class TmUser : ITmServerTraceable
     {
         public string Name { get; set; } = string.Empty;
+        public uint Signature { get; set; }
+        public uint Unique { get; set; }
         public string Comment { get; set; } = string.Empty;
         public uint ProcessId { get; set; }
         public uint ThreadId { get; set; }
@@ -115,5 +118,12 @@ namespace Belbeno.Oik.Tm.Interfaces
         TelRelayReceive = 4,
         TelRelaySend = 8,
         TelQueue = 16,
+    }
+
+    public static class TmServerExtensions
+    {
+        /// <summary>The servers with all their child servers.</summary>
+        public static IEnumerable<TmServer> Flatten(this IEnumerable<TmServer> servers) =>
+            servers?.SelectMany(s => new[] { s }.Concat(s.Children.Flatten())) ?? Enumerable.Empty<TmServer>();
     }
 }

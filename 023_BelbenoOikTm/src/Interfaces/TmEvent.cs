@@ -15,6 +15,10 @@ namespace Belbeno.Oik.Tm.Interfaces
     public string TypeString { get; set; } = string.Empty;
     public string Text { get; set; } = string.Empty;
     public string StateString { get; set; } = string.Empty;
+    /// <summary>Время фиксации события сервером (если отлично от времени события).</summary>
+    public DateTime? FixTime { get; set; }
+    public string ExplicitTypeString => TypeString;
+    public string ExplicitStateString => StateString;
     public string Username { get; set; } = string.Empty;
     public string TmAddrString { get; set; } = string.Empty;
     public TmType TmAddrType { get; set; }

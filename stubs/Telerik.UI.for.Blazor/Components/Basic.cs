@@ -9,14 +9,66 @@ namespace Telerik.Blazor.Components;
 
 public class TelerikRootComponent : TelerikComponentBase
 {
+    private DialogFactory _dialogs;
+
     [Parameter] public RenderFragment ChildContent { get; set; }
+
+    protected override void OnInitialized() => _dialogs = new DialogFactory(() => InvokeAsync(StateHasChanged));
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
         b.OpenElement(0, "div");
         b.AddAttribute(1, "class", Css("k-root"));
-        b.AddContent(2, ChildContent);
+        b.OpenComponent<CascadingValue<DialogFactory>>(2);
+        b.AddComponentParameter(3, "Value", _dialogs);
+        b.AddComponentParameter(4, "IsFixed", true);
+        b.AddComponentParameter(5, "ChildContent", ChildContent);
+        b.CloseComponent();
+        if (_dialogs.Alert is { } alert)
+        {
+            b.OpenComponent<TelerikDialog>(6);
+            b.AddComponentParameter(7, "Visible", true);
+            b.AddComponentParameter(8, "Title", alert.Title);
+            b.AddComponentParameter(9, "ShowCloseButton", false);
+            b.AddComponentParameter(10, "DialogContent", (RenderFragment)(c => c.AddContent(0, alert.Text)));
+            b.AddComponentParameter(11, "DialogButtons", (RenderFragment)(c =>
+            {
+                c.OpenElement(0, "button");
+                c.AddAttribute(1, "class", "k-button k-button-solid-primary");
+                c.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _dialogs.CloseAlert()));
+                c.AddContent(3, "OK");
+                c.CloseElement();
+            }));
+            b.CloseComponent();
+        }
         b.CloseElement();
+    }
+}
+
+/// <summary>
+/// The predefined dialogs (Telerik.Blazor.DialogFactory) the root component cascades; an alert shows until OK.
+/// </summary>
+public class DialogFactory
+{
+    private readonly Func<Task> _refresh;
+    private TaskCompletionSource _closed;
+
+    internal DialogFactory(Func<Task> refresh) => _refresh = refresh;
+
+    internal (string Text, string Title)? Alert { get; private set; }
+
+    public async Task AlertAsync(string text, string title = null)
+    {
+        _closed = new TaskCompletionSource();
+        Alert = (text, title);
+        await _refresh();
+        await _closed.Task;
+    }
+
+    internal void CloseAlert()
+    {
+        Alert = null;
+        _closed?.TrySetResult();
     }
 }
 

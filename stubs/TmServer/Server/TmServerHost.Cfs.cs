@@ -53,6 +53,7 @@ public sealed partial class TmServerHost
         public readonly Dictionary<(string Object, string User), JsonObject> Extended = [];
         public readonly List<string> BackupDigest = [];
         public readonly HashSet<string> StoppedProcesses = [];
+        public readonly Dictionary<string, HashSet<string>> ConfigEditors = [];
         public readonly DateTime Started = DateTime.UtcNow;
 
         public CfsState(TmServerHost host)
@@ -220,6 +221,15 @@ public sealed partial class TmServerHost
                     // the stand-in runs no processes of its own besides the servers of its tree
                     var running = !Cfs.StoppedProcesses.Contains(process) && ServerNames().Any(process.Contains);
                     return new JsonObject { ["running"] = running, ["name"] = running ? process : "" };
+                }
+                case "cfs.grab":
+                {
+                    var pipe = (string)r["pipe"] ?? "";
+                    if (!Cfs.ConfigEditors.TryGetValue(pipe, out var editors)) Cfs.ConfigEditors[pipe] = editors = [];
+                    var others = editors.Where(u => u != UserName).ToList();
+                    if ((bool?)r["grab"] == true) editors.Add(UserName);
+                    else editors.Remove(UserName);
+                    return new JsonObject { ["users"] = new JsonArray(others.Select(u => (JsonNode)u).ToArray()) };
                 }
                 case "cfs.testtmcalc":
                     throw new InvalidOperationException("Сервер не выполняет расчёты (нет tmcalc)");

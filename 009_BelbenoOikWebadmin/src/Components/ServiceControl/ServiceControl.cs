@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Belbeno.Oik.Tm.Interfaces;
+using CfsDefs = Belbeno.Oik.Tm.Interfaces.CfsDefs;
 using Belbeno.Oik.Tm.Utils;
 using Microsoft.Extensions.Logging;
 using Belbeno.Oik.Webadmin.Interfaces;

@@ -49,7 +49,7 @@ namespace Belbeno.Oik.Webadmin.Components.TmsMonitor
 			TmFlags.Abnormal => BelbenoSvgIcons.FlagAbnormal,
 			TmFlags.Alarm => BelbenoSvgIcons.FlagHasAlarm,
 			TmFlags.Invalid => BelbenoSvgIcons.FlagInvalid,
-			TmFlags.Inv => BelbenoSvgIcons.FlagInverted,
+			TmFlags.Inverted => BelbenoSvgIcons.FlagInverted,
 			TmFlags.InputHand => BelbenoSvgIcons.FlagManuallySet,
 			TmFlags.ManOff => BelbenoSvgIcons.FlagManuallyBlocked,
 			TmFlags.ResChannel => BelbenoSvgIcons.FlagResChannel,

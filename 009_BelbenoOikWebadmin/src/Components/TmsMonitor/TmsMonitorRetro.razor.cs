@@ -155,7 +155,7 @@ public class TmsMonitorRetro : OikComponent
 		{
 			case TmStatus status:
 				var response = await _tmsConn.TmsApi.GetStatusRetroEx(status,
-					new TmStatusRetroFilter(_startTime.Value, _endTime.Value, _stepSeconds));
+					new TmStatusRetroFilter(_startTime.Value, _endTime.Value, _stepSeconds ?? 0));
 				// The result is materialized once so the grid pages over a fixed list instead of
 				// enumerating the response again on each render.
 				_statusRetros = response.ToList();

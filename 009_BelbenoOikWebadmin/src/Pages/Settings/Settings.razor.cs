@@ -6,6 +6,7 @@ using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Shared;
 using Belbeno.Oik.Webadmin.Utils;
 using Belbeno.Oik.Tm.Interfaces;
+using CfsDefs = Belbeno.Oik.Tm.Interfaces.CfsDefs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;

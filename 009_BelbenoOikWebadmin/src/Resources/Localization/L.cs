@@ -39,6 +39,7 @@ namespace Belbeno.Oik.Webadmin.Resources.Localization
         public static string Button__Add => ResourceManager.GetString("Button__Add", Culture);
         public static string Button__Cancel => ResourceManager.GetString("Button__Cancel", Culture);
         public static string Button__ChangePassword => ResourceManager.GetString("Button__ChangePassword", Culture);
+        public static string Button__Clear => ResourceManager.GetString("Button__Clear", Culture);
         public static string Button__Close => ResourceManager.GetString("Button__Close", Culture);
         public static string Button__Confirm => ResourceManager.GetString("Button__Confirm", Culture);
         public static string Button__Connect => ResourceManager.GetString("Button__Connect", Culture);
@@ -233,6 +234,7 @@ namespace Belbeno.Oik.Webadmin.Resources.Localization
         public static string TmTagProperties__Button_OpenRetrospective => ResourceManager.GetString("TmTagProperties__Button_OpenRetrospective", Culture);
         public static string TmTagProperties__Button_RemoveFromUserList => ResourceManager.GetString("TmTagProperties__Button_RemoveFromUserList", Culture);
         public static string TmTagProperties__Button_ServiceInfo => ResourceManager.GetString("TmTagProperties__Button_ServiceInfo", Culture);
+        public static string TmTagProperties__Button_Telecontrol => ResourceManager.GetString("TmTagProperties__Button_Telecontrol", Culture);
         public static string TmTagProperties__Caption_Code => ResourceManager.GetString("TmTagProperties__Caption_Code", Culture);
         public static string TmTagProperties__Caption_CurrentState => ResourceManager.GetString("TmTagProperties__Caption_CurrentState", Culture);
         public static string TmTagProperties__Caption_CurrentValue => ResourceManager.GetString("TmTagProperties__Caption_CurrentValue", Culture);

@@ -71,7 +71,7 @@ public class CfsApi
         return Task.FromResult(nodes);
     }
 
-    public IntPtr CreateConfigurationTree(List<CfTreeNode> nodes) => Register(nodes);
+    public IntPtr CreateConfigurationTree(IEnumerable<CfTreeNode> nodes) => Register(nodes.ToList());
 
     /// <summary>
     /// Writes an open tree into a configuration file of the server.
@@ -406,6 +406,16 @@ public class CfsApi
         };
     }
 
+    /// <summary>
+    /// Marks the TM server's configuration as edited by this user; the other users editing it.
+    /// </summary>
+    public async Task<List<string>> GrabTmsConfig(string pipeName) =>
+        (await CallAsync("cfs.grab", new JsonObject { ["pipe"] = pipeName, ["grab"] = true }))["users"]!.AsArray()
+        .Select(u => (string)u).ToList();
+
+    public Task UnGrabTmsConfig(string pipeName) =>
+        CallAsync("cfs.grab", new JsonObject { ["pipe"] = pipeName, ["grab"] = false });
+
     // ---- licence (the server answers or refuses) ----
 
     public async Task<int> GetCurrentLicenseKeyCom() => (int)(await CallAsync("licence", new JsonObject { ["action"] = "key" }))["value"]!;
@@ -470,8 +480,8 @@ public class CfsApi
         }
     }
 
-    public Task OverrideReservePipe(string pipeName, uint signature) =>
-        CallAsync("cfs.reserveoverride", new JsonObject { ["pipe"] = pipeName, ["signature"] = signature });
+    public Task OverrideReservePipe(string pipeName, BroadcastServerSignature signature) =>
+        CallAsync("cfs.reserveoverride", new JsonObject { ["pipe"] = pipeName, ["signature"] = signature?.Signature ?? 0 });
 
     // ---- backup and restore ----
 

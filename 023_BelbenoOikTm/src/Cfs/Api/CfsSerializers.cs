@@ -56,7 +56,10 @@ public static class MsTreeSerializer
         var node = new MSTreeNode((string)json["prog"], parent);
         var p = json["properties"] as JsonObject ?? new JsonObject();
         node.Properties = p.ContainsKey("rbfDirectory") ? p.Deserialize<RbsNodeProperties>(Options)
+            : p.ContainsKey("passiveMode") ? p.Deserialize<TmsNodeProperties>(Options)
             : p.ContainsKey("type") ? p.Deserialize<ReservedNodeProperties>(Options)
+            : p.ContainsKey("fUnr") ? p.Deserialize<TmCalcNodeProperties>(Options)
+            : p.ContainsKey("taskPath") ? p.Deserialize<ExternalTaskNodeProperties>(Options)
             : p.ContainsKey("pipeName") ? p.Deserialize<ChildNodeProperties>(Options)
             : p.Deserialize<MSTreeNodeProperties>(Options);
         node.Children = json["children"]?.AsArray().Select(c => ToNode(c!.AsObject(), node)).ToList() ?? new();

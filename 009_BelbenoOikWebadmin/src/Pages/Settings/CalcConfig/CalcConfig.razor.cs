@@ -700,7 +700,7 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
         case RootItem:
           builder.OpenElement(39, "div");
           builder.AddAttribute(40, "class", "inline-flex align-middle");
-          builder.OpenComponent<BelbenoSvgIcon>(41);
+          builder.OpenComponent<Components.BelbenoSvgIcon>(41);
           builder.AddComponentParameter(42, "Icon", BelbenoSvgIcons.Folder);
           builder.AddComponentParameter(43, "class", "w-4.5 h-[13px] fill-svg-fill");
           builder.CloseComponent();
@@ -710,7 +710,7 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
           builder.OpenElement(44, "div");
           builder.AddAttribute(45, "class", "inline-flex items-center");
           builder.AddAttribute(46, "title", item.Name);
-          builder.OpenComponent<BelbenoSvgIcon>(47);
+          builder.OpenComponent<Components.BelbenoSvgIcon>(47);
           builder.AddComponentParameter(48, "Icon", BelbenoSvgIcons.File);
           builder.AddComponentParameter(49, "class", "w-[14px] h-4.5 fill-svg-fill mr-4");
           builder.CloseComponent();

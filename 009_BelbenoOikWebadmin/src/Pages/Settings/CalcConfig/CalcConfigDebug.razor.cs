@@ -4,7 +4,6 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Resources;
-using Belbeno.Oik.Webadmin.Services.Connection;
 using Belbeno.Oik.Webadmin.Shared;
 using Belbeno.Oik.Webadmin.Utils;
 using Microsoft.AspNetCore.Components;

@@ -2693,8 +2693,8 @@ public partial class TmsConfig : OikPage
                 ;
             var res = await PopupService.PromptAsync(mn);
 
-            if (res is not { result: true, input: not null } ||
-                !int.TryParse(res.input, out numNodes))
+            if (res is not { Confirmed: true, Result: not null } ||
+                !int.TryParse(res.Result, out numNodes))
             {
                 return;
             }
@@ -3106,7 +3106,7 @@ public partial class TmsConfig : OikPage
         {
             try
             {
-                var editingUsers = await GrabTmsConfig(PipeName);
+                var editingUsers = await OikConn.CfsApi.GrabTmsConfig(PipeName);
 
                 if (editingUsers.Count > 0)
                 {
@@ -3130,7 +3130,7 @@ public partial class TmsConfig : OikPage
         {
             try
             {
-                await UnGrabTmsConfig(PipeName);
+                await OikConn.CfsApi.UnGrabTmsConfig(PipeName);
             }
             catch (Exception e)
             {

@@ -42,9 +42,9 @@ public class TmsConfigSearch : ComponentBase
             builder.OpenElement(9, "div");
             builder.AddAttribute(10, "class", "flex justify-center items-center h-full mr-2");
 
-            builder.OpenComponent<BelbenoSvgIcon>(11);
+            builder.OpenComponent<Components.BelbenoSvgIcon>(11);
             builder.AddComponentParameter(12, "class", "fill-svg-fill h-4 w-4");
-            builder.AddComponentParameter(13, nameof(BelbenoSvgIcon.Icon), BelbenoSvgIcons.Search);
+            builder.AddComponentParameter(13, nameof(Components.BelbenoSvgIcon.Icon), BelbenoSvgIcons.Search);
             builder.CloseComponent();
 
             builder.CloseElement();
@@ -66,14 +66,14 @@ public class TmsConfigSearch : ComponentBase
                 """);
             builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClear));
 
-            builder.OpenComponent<BelbenoSvgIcon>(25);
+            builder.OpenComponent<Components.BelbenoSvgIcon>(25);
             builder.AddComponentParameter(26, "class", """
                 fill-svg-fill h-[10px] w-[10px] 
                              group-hover/clear:rotate-90
                              group-active/clear:rotate-[-90deg]  
                              transition-transform duration-300
                 """);
-            builder.AddComponentParameter(27, nameof(BelbenoSvgIcon.Icon), BelbenoSvgIcons.X);
+            builder.AddComponentParameter(27, nameof(Components.BelbenoSvgIcon.Icon), BelbenoSvgIcons.X);
             builder.CloseComponent();
 
             builder.CloseElement();
