@@ -29,11 +29,14 @@ public abstract class OikPage : OikComponent
 
     protected virtual Task Refresh() => Task.CompletedTask;
 
-    protected override void OnAfterRender(bool firstRender)
+    public override async Task SetParametersAsync(ParameterView parameters)
     {
-        if (_refreshStarted || !EnableRefreshes) return;
-        _refreshStarted = true;
-        _ = RefreshLoop();
+        if (!_refreshStarted)
+        {
+            _refreshStarted = true;
+            _ = RefreshLoop();
+        }
+        await base.SetParametersAsync(parameters);
     }
 
     private async Task RefreshLoop()

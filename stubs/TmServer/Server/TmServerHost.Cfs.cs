@@ -55,6 +55,7 @@ public sealed partial class TmServerHost
         public readonly HashSet<string> StoppedProcesses = [];
         public readonly Dictionary<string, HashSet<string>> ConfigEditors = [];
         public readonly DateTime Started = DateTime.UtcNow;
+        public bool MasterServiceRunning = true;
 
         public CfsState(TmServerHost host)
         {
@@ -309,13 +310,22 @@ public sealed partial class TmServerHost
                     Cfs.BackupDigest.Add((string)r["password"]);
                     Cfs.Log(Cfs.AdminLog, "Конфигурация", "Архив", UserName, "Добавлен пароль автоархива");
                     return new JsonObject();
+                case "cfs.masterservice":
+                    if (r["run"] != null)
+                    {
+                        RequireMs(MsServersAccess, "управление главной службой");
+                        Cfs.MasterServiceRunning = (bool)r["run"]!;
+                        Cfs.Log(Cfs.AdminLog, "Управление", "Главная служба", UserName,
+                            Cfs.MasterServiceRunning ? "Главная служба запущена" : "Главная служба остановлена");
+                    }
+                    return new JsonObject { ["running"] = Cfs.MasterServiceRunning };
                 case "cfs.reserveoverride":
                     RequireMs(MsServersAccess, "резервирование");
                     Cfs.ServerLog($"Резерв: канал {r["pipe"]} переназначен");
                     return new JsonObject();
                 case "cfs.backup":
                     RequireMs(MsDirectoryAccess, "архивирование");
-                    return Backup((uint?)r["type"] ?? 0, (string)r["server"]);
+                    return Backup((uint?)r["type"] ?? 0, (string)r["prog"], (string)r["server"], (bool?)r["retro"] ?? false);
                 case "cfs.restore":
                     RequireMs(MsWriteConfig, "восстановление конфигурации");
                     Restore(Convert.FromBase64String((string)r["content"]!), security: false);
@@ -403,6 +413,8 @@ public sealed partial class TmServerHost
         private JsonObject Security(JsonObject r)
         {
             var action = (string)r["action"];
+            // no user name: the user of the connection
+            if (string.IsNullOrEmpty((string)r["user"]) && _user != null) r["user"] = _user.Name;
             if (action.StartsWith("get"))
             {
                 var user = FindUser(r);
@@ -476,14 +488,17 @@ public sealed partial class TmServerHost
         /// <summary>
         /// Packs the server's files (and its users for a full backup) into a zip.
         /// </summary>
-        private JsonObject Backup(uint type, string server)
+        private JsonObject Backup(uint type, string prog, string server, bool withRetro)
         {
             using var memory = new MemoryStream();
             using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
             {
-                foreach (var file in Directory.GetFiles(Cfs.FilesRoot, "*", SearchOption.AllDirectories))
-                    zip.CreateEntryFromFile(file, Path.GetRelativePath(Cfs.FilesRoot, file).Replace('\\', '/'));
-                if (type >= 1)
+                // a server's backup holds its own folder, the user base only the users
+                var folder = prog == "msec" ? null : string.IsNullOrEmpty(server) ? Cfs.FilesRoot : Cfs.FullPath(Path.Combine("TM_SERVER", server));
+                if (folder != null && Directory.Exists(folder))
+                    foreach (var file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+                        zip.CreateEntryFromFile(file, Path.GetRelativePath(Cfs.FilesRoot, file).Replace('\\', '/'));
+                if (type >= 1 || prog == "msec")
                 {
                     var users = new JsonArray(Store.Users.Select(u => (JsonNode)new JsonObject
                     {
@@ -494,7 +509,9 @@ public sealed partial class TmServerHost
                 }
             }
             var stamp = DateTime.Now.ToString("yyyyMMdd_HHmmss");
-            var name = string.IsNullOrEmpty(server) ? $"{Store.ComputerName}_{stamp}.cfim" : $"{server}_{stamp}.pkf";
+            var name = prog == "msec" ? $"msec.{Store.ComputerName}.{stamp}.pkf"
+                : string.IsNullOrEmpty(server) ? $"{Store.ComputerName}_{stamp}.cfim"
+                : $"{(prog == "rbsrv" ? "rbs" : "tms")}_{server}_{stamp}{(withRetro ? "_retro" : "")}.pkf";
             Cfs.Log(Cfs.AdminLog, "Архив", "Архив", UserName, $"Создан архив {name}");
             return new JsonObject { ["name"] = name, ["content"] = Convert.ToBase64String(memory.ToArray()) };
         }

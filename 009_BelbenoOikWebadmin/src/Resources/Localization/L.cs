@@ -96,6 +96,8 @@ namespace Belbeno.Oik.Webadmin.Resources.Localization
         public static string DatepickerTimeInput__Time => ResourceManager.GetString("DatepickerTimeInput__Time", Culture);
         public static string DatepickerTimeInput__To => ResourceManager.GetString("DatepickerTimeInput__To", Culture);
         public static string Datepicker__SelectedTimeSpan => ResourceManager.GetString("Datepicker__SelectedTimeSpan", Culture);
+        public static string DefaultPasswordChange__Title => ResourceManager.GetString("DefaultPasswordChange__Title", Culture);
+        public static string Dialog__Alert => ResourceManager.GetString("Dialog__Alert", Culture);
         public static string Dialog__Alert_UploadFailed => ResourceManager.GetString("Dialog__Alert_UploadFailed", Culture);
         public static string Dialog__ConfirmDeleteComponent => ResourceManager.GetString("Dialog__ConfirmDeleteComponent", Culture);
         public static string Dialog__ConfirmDeleteComponentAndFollowing => ResourceManager.GetString("Dialog__ConfirmDeleteComponentAndFollowing", Culture);
@@ -141,12 +143,15 @@ namespace Belbeno.Oik.Webadmin.Resources.Localization
         public static string LogFilter__Button_Load => ResourceManager.GetString("LogFilter__Button_Load", Culture);
         public static string LogFilter__Label_MaxRecords => ResourceManager.GetString("LogFilter__Label_MaxRecords", Culture);
         public static string LogFilter__Selector_AllRecords => ResourceManager.GetString("LogFilter__Selector_AllRecords", Culture);
+        public static string Login__Error_WrongCredentials => ResourceManager.GetString("Login__Error_WrongCredentials", Culture);
         public static string Main__InfoTab => ResourceManager.GetString("Main__InfoTab", Culture);
         public static string Main__ThreadsTab => ResourceManager.GetString("Main__ThreadsTab", Culture);
         public static string Main__TreeTraceTab => ResourceManager.GetString("Main__TreeTraceTab", Culture);
         public static string MasterServiceLog__Column_Thread => ResourceManager.GetString("MasterServiceLog__Column_Thread", Culture);
         public static string MasterServiceTree__Button_SwitchReserveRoles => ResourceManager.GetString("MasterServiceTree__Button_SwitchReserveRoles", Culture);
         public static string MasterServiceTree__Error_FailedToSetAutobackupPassword => ResourceManager.GetString("MasterServiceTree__Error_FailedToSetAutobackupPassword", Culture);
+        public static string MasterServiceTree__Error_NoReserve => ResourceManager.GetString("MasterServiceTree__Error_NoReserve", Culture);
+        public static string MasterServiceTree__Error_ReserveNotConnected => ResourceManager.GetString("MasterServiceTree__Error_ReserveNotConnected", Culture);
         public static string MasterServiceTree__Error_TreeLoadError => ResourceManager.GetString("MasterServiceTree__Error_TreeLoadError", Culture);
         public static string MasterServiceTree__Error_TreeSaveError => ResourceManager.GetString("MasterServiceTree__Error_TreeSaveError", Culture);
         public static string MasterServiceTree__Message_RoleSwapSuccessfull => ResourceManager.GetString("MasterServiceTree__Message_RoleSwapSuccessfull", Culture);
@@ -164,7 +169,11 @@ namespace Belbeno.Oik.Webadmin.Resources.Localization
         public static string NavPanel__Files => ResourceManager.GetString("NavPanel__Files", Culture);
         public static string NavPanel__Info => ResourceManager.GetString("NavPanel__Info", Culture);
         public static string NavPanel__Journals => ResourceManager.GetString("NavPanel__Journals", Culture);
+        public static string NavPanel__Monitors => ResourceManager.GetString("NavPanel__Monitors", Culture);
+        public static string NavPanel__Security => ResourceManager.GetString("NavPanel__Security", Culture);
         public static string NavPanel__Settings => ResourceManager.GetString("NavPanel__Settings", Culture);
+        public static string Page__NoAccess => ResourceManager.GetString("Page__NoAccess", Culture);
+        public static string Page__NotFound => ResourceManager.GetString("Page__NotFound", Culture);
         public static string ServersTreeTrace__NoComponentSelected => ResourceManager.GetString("ServersTreeTrace__NoComponentSelected", Culture);
         public static string ServersTreeTracer__Column_Comment => ResourceManager.GetString("ServersTreeTracer__Column_Comment", Culture);
         public static string ServersTreeTracer__Column_Component => ResourceManager.GetString("ServersTreeTracer__Column_Component", Culture);

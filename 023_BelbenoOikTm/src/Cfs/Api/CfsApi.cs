@@ -480,6 +480,16 @@ public class CfsApi
         }
     }
 
+    /// <summary>
+    /// Whether the master service runs; with run given, starts or stops it first.
+    /// </summary>
+    public async Task<bool> MasterServiceRunning(bool? run = null)
+    {
+        var args = new JsonObject();
+        if (run != null) args["run"] = run.Value;
+        return (bool)(await CallAsync("cfs.masterservice", args))["running"]!;
+    }
+
     public Task OverrideReservePipe(string pipeName, BroadcastServerSignature signature) =>
         CallAsync("cfs.reserveoverride", new JsonObject { ["pipe"] = pipeName, ["signature"] = signature?.Signature ?? 0 });
 
@@ -489,14 +499,26 @@ public class CfsApi
     /// Saves the machine configuration (backupType: what to save) into a packed file in the local directory;
     /// reports its progress and the file name through the callback ("P<percent>", then "F<path>" or "E<error>").
     /// </summary>
-    public Task SaveMachineConfigEx(string localDirectory, uint backupType, TmNativeCallback callback, IntPtr callbackParam)
+    public Task SaveMachineConfigEx(string localDirectory, uint backupType, TmNativeCallback callback, IntPtr callbackParam) =>
+        Backup(localDirectory, new JsonObject { ["type"] = backupType }, callback, callbackParam);
+
+    /// <summary>
+    /// Saves the backup of one server of the master service (prog "pcsrv" / "rbsrv", its pipe name; with
+    /// retro or not), or of the user base (prog "msec"), into the local directory; reports as SaveMachineConfigEx.
+    /// </summary>
+    public Task SaveServerBackup(string localDirectory, string progName, string pipeName, bool withRetro,
+        TmNativeCallback callback, IntPtr callbackParam) =>
+        Backup(localDirectory, new JsonObject { ["prog"] = progName, ["server"] = pipeName, ["retro"] = withRetro },
+            callback, callbackParam);
+
+    private Task Backup(string localDirectory, JsonObject args, TmNativeCallback callback, IntPtr callbackParam)
     {
         return Task.Run(() =>
         {
             try
             {
                 Report(callback, callbackParam, "P0");
-                var r = Call("cfs.backup", new JsonObject { ["type"] = backupType }, 60000);
+                var r = Call("cfs.backup", args, 60000);
                 Directory.CreateDirectory(localDirectory);
                 var path = Path.Combine(localDirectory, (string)r["name"]!);
                 File.WriteAllBytes(path, Convert.FromBase64String((string)r["content"]!));
