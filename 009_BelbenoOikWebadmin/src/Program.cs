@@ -16,6 +16,8 @@ Tms.InitNativeLibrary(false, true);
 DirectoriesUtil.Initialize();
 
 var builder = WebApplication.CreateBuilder(args);
+// the stand-ins' and the framework's files from the build output, in every environment
+builder.WebHost.UseStaticWebAssets();
 var services = builder.Services;
 
 services.AddRazorComponents().AddInteractiveServerComponents();

@@ -213,7 +213,10 @@ public class WebadminCfsTests(TmServerFixture server)
         await File.WriteAllTextAsync(key, "key");
         try
         {
+            Assert.Equal(LicenseKeyType.None, new TmLicenseKey(await api.GetCurrentLicenseKeyCom()).Type);
+            Assert.Empty(await api.GetInstalledLicenseKeyFiles());
             await Assert.ThrowsAnyAsync<TmNativeException>(() => api.PutLicenseKeyFile(key));
+            Assert.Empty(await api.GetInstalledLicenseKeyFiles());
             await Assert.ThrowsAnyAsync<TmNativeException>(() => api.GetLicenseInfo());
             await Assert.ThrowsAnyAsync<TmNativeException>(() => api.SetLicenseKeyCom(new TmLicenseKey(LicenseKeyType.Soft, 0)));
         }

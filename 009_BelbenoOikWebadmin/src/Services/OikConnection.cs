@@ -24,6 +24,7 @@ public class OikConnection : IOikConnection
 
     private readonly IEventBus _eventBus;
     private readonly ILogger<OikConnection> _logger;
+    private readonly IUserContext _userContext;
     private readonly Dictionary<string, TmsConnection> _tmsConnections = new();
     private readonly Dictionary<string, DeltaConnection> _deltaConnections = new();
     private readonly Dictionary<string, AccessMasksDescriptor> _accessDescriptors = new();
@@ -31,9 +32,10 @@ public class OikConnection : IOikConnection
     private int _cid;
     private string _password = string.Empty;
 
-    public OikConnection(IEventBus eventBus, ILogger<OikConnection> logger)
+    public OikConnection(IEventBus eventBus, IUserContext userContext, ILogger<OikConnection> logger)
     {
         _eventBus = eventBus;
+        _userContext = userContext;
         _logger = logger;
         // kept in a field: the native layer holds the delegate while the connection lives
         _callback = (_, _, _) => { };
@@ -77,6 +79,8 @@ public class OikConnection : IOikConnection
         CfsApi = new CfsApi(cid);
         PasswordNeedsChangeResult = await Task.Run(() => Tms.CheckIfPasswordNeedsChange(cid));
         IsLoggedIn = true;
+        // the user's view state for this user and host
+        await _userContext.Initialize(login, host);
         await ReloadInfo();
         _eventBus.Publish(new AuthStateChanged());
         return (0, string.Empty);
@@ -243,14 +247,28 @@ public class OikConnection : IOikConnection
 
     public void RemoveDeltaConnection(string pipeName) => Release(_deltaConnections, pipeName);
 
+    /// <summary>
+    /// A connection nobody uses any more is closed a while later, so that a page still finishing its
+    /// requests on it (or a page opened again) does not find it gone.
+    /// </summary>
     private static void Release<T>(Dictionary<string, T> connections, string pipeName) where T : TmConnection
     {
         if (!connections.TryGetValue(pipeName, out var connection)) return;
         connection.DecreaseRefCount();
         if (connection.ReferenceCount > 0) return;
-        connections.Remove(pipeName);
-        connection.Dispose();
+        _ = Task.Delay(ReleaseDelay).ContinueWith(_ =>
+        {
+            lock (connections)
+            {
+                if (connection.ReferenceCount > 0 || !connections.TryGetValue(pipeName, out var current) || current != connection)
+                    return;
+                connections.Remove(pipeName);
+            }
+            connection.Dispose();
+        });
     }
+
+    private static readonly TimeSpan ReleaseDelay = TimeSpan.FromSeconds(30);
 
     public async Task StartMasterService()
     {

@@ -223,6 +223,15 @@ public sealed partial class TmServerHost
                     var running = !Cfs.StoppedProcesses.Contains(process) && ServerNames().Any(process.Contains);
                     return new JsonObject { ["running"] = running, ["name"] = running ? process : "" };
                 }
+                case "cfs.licence":
+                    // the stand-in has no licence: it reports none and refuses every key and every request for it
+                    return (string)r["action"] switch
+                    {
+                        "key" => new JsonObject { ["value"] = 0 },
+                        "types" => new JsonObject { ["types"] = new JsonArray(0) },
+                        "files" => new JsonObject { ["files"] = new JsonArray() },
+                        _ => throw new UnauthorizedAccessException("Лицензия отсутствует"),
+                    };
                 case "cfs.grab":
                 {
                     var pipe = (string)r["pipe"] ?? "";

@@ -416,36 +416,36 @@ public class CfsApi
     public Task UnGrabTmsConfig(string pipeName) =>
         CallAsync("cfs.grab", new JsonObject { ["pipe"] = pipeName, ["grab"] = false });
 
-    // ---- licence (the server answers or refuses) ----
+    // ---- licence (the server tells what it has, and accepts or refuses keys) ----
 
-    public async Task<int> GetCurrentLicenseKeyCom() => (int)(await CallAsync("licence", new JsonObject { ["action"] = "key" }))["value"]!;
+    public async Task<int> GetCurrentLicenseKeyCom() => (int)(await CallAsync("cfs.licence", new JsonObject { ["action"] = "key" }))["value"]!;
 
     public async Task<IReadOnlyCollection<LicenseKeyType>> GetAvailableLicenseKeyTypes() =>
-        (await CallAsync("licence", new JsonObject { ["action"] = "types" }))["types"]!.AsArray()
+        (await CallAsync("cfs.licence", new JsonObject { ["action"] = "types" }))["types"]!.AsArray()
         .Select(t => (LicenseKeyType)(int)t!).ToList();
 
     public Task SetLicenseKeyCom(TmLicenseKey key) =>
-        CallAsync("licence", new JsonObject { ["action"] = "setkey", ["value"] = key.ToInteger() });
+        CallAsync("cfs.licence", new JsonObject { ["action"] = "setkey", ["value"] = key.ToInteger() });
 
     public async Task<IReadOnlyCollection<string>> GetInstalledLicenseKeyFiles() =>
-        (await CallAsync("licence", new JsonObject { ["action"] = "files" }))["files"]!.AsArray().Select(f => (string)f).ToList();
+        (await CallAsync("cfs.licence", new JsonObject { ["action"] = "files" }))["files"]!.AsArray().Select(f => (string)f).ToList();
 
     public async Task PutLicenseKeyFile(string localPath) =>
-        await CallAsync("licence", new JsonObject
+        await CallAsync("cfs.licence", new JsonObject
         {
             ["action"] = "put", ["name"] = Path.GetFileName(localPath),
             ["content"] = Convert.ToBase64String(await File.ReadAllBytesAsync(localPath)),
         });
 
     public Task DeleteLicenseKeyFile(string name) =>
-        CallAsync("licence", new JsonObject { ["action"] = "delete", ["name"] = name });
+        CallAsync("cfs.licence", new JsonObject { ["action"] = "delete", ["name"] = name });
 
     /// <summary>
     /// The licence the server runs under.
     /// </summary>
     public async Task<TmLicenseInfo> GetLicenseInfo()
     {
-        await CallAsync("licence", new JsonObject { ["action"] = "info" });
+        await CallAsync("cfs.licence", new JsonObject { ["action"] = "info" });
         return new TmLicenseInfo();
     }
 
