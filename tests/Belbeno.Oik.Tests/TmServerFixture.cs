@@ -14,6 +14,7 @@ public sealed class TmServerFixture : IDisposable
         {
           "serverName": "TMS",
           "taskRights": ["set", "ack", "flags"],
+          "sql": { "user": "oik", "password": "oik", "port": 5432 },
           "users": [
             { "id": 1, "name": "operator", "password": "op", "rights": ["set", "ack", "telecontrol"] },
             { "id": 2, "name": "viewer", "password": "v", "rights": [] },
