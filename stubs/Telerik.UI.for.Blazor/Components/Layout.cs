@@ -178,7 +178,23 @@ public class TelerikTabStrip : TelerikComponentBase
 
     [Parameter] public RenderFragment ChildContent { get; set; }
 
-    internal void AddTab(TabStripTab t) { if (!_tabs.Contains(t)) _tabs.Add(t); }
+    internal void AddTab(TabStripTab t)
+    {
+        if (_tabs.Contains(t)) return;
+        _tabs.Add(t);
+        // a tab that shows up later (e.g. inside an AuthorizeView) gets its header too
+        if (_rendered) InvokeAsync(StateHasChanged);
+    }
+
+    private bool _rendered;
+    private int _headerCount;
+
+    protected override void OnAfterRender(bool firstRender)
+    {
+        _rendered = true;
+        // tabs that registered after the headers were drawn in the same pass
+        if (_headerCount != _tabs.Count) StateHasChanged();
+    }
     internal void RemoveTab(TabStripTab t) => _tabs.Remove(t);
     internal bool IsActive(TabStripTab t) => _tabs.IndexOf(t) == Math.Min(_active, Math.Max(0, _tabs.Count - 1));
 
@@ -206,6 +222,7 @@ public class TelerikTabStrip : TelerikComponentBase
             h.AddAttribute(1, "class", "k-tabstrip-items");
             h.AddAttribute(2, "role", "tablist");
             h.AddAttribute(3, "style", "order:-1;display:flex;gap:.25rem;list-style:none;margin:0;padding:0");
+            _headerCount = _tabs.Count;
             for (var i = 0; i < _tabs.Count; i++)
             {
                 var index = i;
