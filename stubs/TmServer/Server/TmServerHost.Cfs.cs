@@ -113,7 +113,19 @@ public sealed partial class TmServerHost
                 {
                     ["prog"] = "pcsrv",
                     ["properties"] = new JsonObject { ["pipeName"] = store.ServerName, ["type"] = 0 },
-                    ["children"] = new JsonArray(),
+                    // the TM server's Delta (polling) and its calculations
+                    ["children"] = new JsonArray(
+                        new JsonObject
+                        {
+                            ["prog"] = "delta_pc", ["properties"] = new JsonObject { ["pipeName"] = store.ServerName },
+                            ["children"] = new JsonArray(),
+                        },
+                        new JsonObject
+                        {
+                            ["prog"] = "tmcalc_pc",
+                            ["properties"] = new JsonObject { ["pipeName"] = store.ServerName, ["fUnr"] = false, ["sRel"] = false },
+                            ["children"] = new JsonArray(),
+                        }),
                 },
                 new JsonObject
                 {
@@ -123,12 +135,6 @@ public sealed partial class TmServerHost
                         ["pipeName"] = store.RbServerName, ["type"] = 0, ["rbfDirectory"] = "RBS",
                         ["redirectorPort"] = store.SqlPort,
                     },
-                    ["children"] = new JsonArray(),
-                },
-                new JsonObject
-                {
-                    ["prog"] = "delta_pc",
-                    ["properties"] = new JsonObject { ["pipeName"] = store.ServerName },
                     ["children"] = new JsonArray(),
                 }),
         };
@@ -369,9 +375,16 @@ public sealed partial class TmServerHost
             }
         }
 
+        /// <summary>The nodes of the master service tree below its root, parents first.</summary>
+        private IEnumerable<JsonNode> TreeNodes()
+        {
+            static IEnumerable<JsonNode> Below(JsonNode node) =>
+                (node["children"]?.AsArray() ?? []).SelectMany(c => new[] { c! }.Concat(Below(c!)));
+            return Below(JsonNode.Parse(File.ReadAllText(Cfs.MsTreePath))!);
+        }
+
         private IEnumerable<string> ServerNames() =>
-            (JsonNode.Parse(File.ReadAllText(Cfs.MsTreePath))!["children"]?.AsArray() ?? [])
-            .Select(c => (string)c!["properties"]?["pipeName"]).Where(n => !string.IsNullOrEmpty(n));
+            TreeNodes().Select(c => (string)c["properties"]?["pipeName"]).Where(n => !string.IsNullOrEmpty(n));
 
         private JsonArray Servers()
         {
@@ -381,12 +394,12 @@ public sealed partial class TmServerHost
             }).ToArray();
             var servers = new JsonArray();
             uint tid = 1;
-            foreach (var node in JsonNode.Parse(File.ReadAllText(Cfs.MsTreePath))!["children"]?.AsArray() ?? [])
+            foreach (var node in TreeNodes())
             {
                 var pipe = (string)node!["properties"]?["pipeName"];
                 if (string.IsNullOrEmpty(pipe)) continue;
                 var prog = (string)node["prog"];
-                var comment = prog switch { "pcsrv" => "(ТМ сервер)", "rbsrv" => "(Сервер архива)", "delta_pc" => "(Delta)", _ => $"({prog})" };
+                var comment = prog switch { "pcsrv" => "(ТМ сервер)", "rbsrv" => "(Сервер архива)", "delta_pc" => "(Delta)", "tmcalc_pc" => "(Дорасчет)", _ => $"({prog})" };
                 servers.Add(new JsonObject
                 {
                     ["name"] = pipe, ["comment"] = comment, ["pid"] = (uint)Environment.ProcessId, ["tid"] = tid++,
