@@ -445,7 +445,12 @@ public sealed partial class TmServerHost
                     "getpolicy" => new JsonObject
                     {
                         ["policy"] = Cfs.Policies.TryGetValue(user.Name, out var p) ? p.DeepClone()
-                            : new JsonObject { ["PasswordSet"] = user.Password.Length > 0, ["MustChangePassword"] = user.MustChangePassword, ["UserCategory"] = user.Group },
+                            : new JsonObject
+                            {
+                                ["PasswordSet"] = user.Password.Length > 0, ["MustChangePassword"] = user.MustChangePassword,
+                                ["UserCategory"] = user.Group, ["UserTemplate"] = "", ["EnabledMacs"] = "",
+                                ["NotBefore"] = "2000-01-01T00:00:00", ["NotAfter"] = "2100-01-01T00:00:00",
+                            },
                     },
                     "getmask" => new JsonObject
                     {
@@ -455,7 +460,11 @@ public sealed partial class TmServerHost
                     "getextended" => new JsonObject
                     {
                         ["data"] = Cfs.Extended.TryGetValue(((string)r["object"], user.Name), out var d) ? d.DeepClone()
-                            : new JsonObject { ["UserId"] = user.Id, ["UserNickname"] = user.Name },
+                            : new JsonObject
+                            {
+                                ["UserId"] = user.Id, ["GroupId"] = 0, ["UserNickname"] = user.Name, ["UserPassword"] = "",
+                                ["KeyId"] = "", ["Rights"] = Convert.ToBase64String(new byte[250]),
+                            },
                     },
                     _ => throw new InvalidOperationException($"Неизвестный запрос безопасности {action}"),
                 };
