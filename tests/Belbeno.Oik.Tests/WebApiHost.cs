@@ -12,7 +12,8 @@ namespace Belbeno.Oik.Tests;
 /// The web API (016) as its Program wires it, in-process, against the TM server stand-in of the
 /// "TmServer" collection and the database; settings can be overridden per host.
 /// </summary>
-public sealed class WebApiHost : WebApplicationFactory<Program>
+// Any type of the web API assembly names its entry point (009 has a Program too).
+public sealed class WebApiHost : WebApplicationFactory<Belbeno.Oik.Web.Features.Alerts.AlertsController>
 {
     /// <summary>Settings over the tests' defaults (e.g. "Security:AllowCommands").</summary>
     public Dictionary<string, string> Settings { get; init; } = new();
