@@ -3,12 +3,10 @@ using System.ComponentModel.DataAnnotations;
 using System.Dynamic;
 using System.Reflection.Emit;
 using AppBaseNs.DataServices;
-using Belbeno.Caliburn;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Tin.Core;
-using XmlUtilNs;
 
 
 namespace AppBaseNs.DataPresentation;

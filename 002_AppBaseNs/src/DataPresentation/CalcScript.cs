@@ -1,7 +1,6 @@
 using System;
 using Caliburn.Micro;
-using Belbeno.Caliburn;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 using Tin.Core;
 
 namespace AppBaseNs.DataPresentation;

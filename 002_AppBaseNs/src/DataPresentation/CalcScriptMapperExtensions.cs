@@ -1,5 +1,5 @@
 using AppBaseNs.DataServices;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 
 namespace AppBaseNs.DataPresentation;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
 using Tin.Core;
-using Tin.Core.Annotations;
 
 
 namespace AppBaseNs.DataPresentation;

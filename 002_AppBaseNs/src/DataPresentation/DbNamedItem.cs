@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using AppBaseNs.DataServices;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 
 namespace AppBaseNs.DataPresentation;
 

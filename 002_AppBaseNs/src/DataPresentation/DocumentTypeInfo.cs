@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AppBaseNs.DataServices;
-using AppBaseNs.DataUtils;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Utils;
 

@@ -2,9 +2,8 @@ using System;
 using AppBaseNs.DataServices;
 using System.ComponentModel.DataAnnotations;
 using AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 using Tin.Core;
-using XmlUtilNs;
 
 namespace AppBaseNs.DataPresentation
 {

@@ -1,6 +1,5 @@
 using System.Data;
 using AppBaseNs.Interfaces;
-using AppBaseNs.PMTElectroControl.Functions.Logging.UserActions;
 using AppBaseNs.TmServices;
 using Dapper;
 using Npgsql;

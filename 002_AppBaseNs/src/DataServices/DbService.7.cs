@@ -1,11 +1,8 @@
 using AppBaseNs.DataPresentation;
-using AppBaseNs.Infrastructure;
-using AppBaseNs.Models;
 using AppBaseNs.TmServices;
 using Dapper;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
-using Belbeno.Oik.Utils.ExtensionsUtils;
 using NpgsqlTypes;
 
 namespace AppBaseNs.DataServices;

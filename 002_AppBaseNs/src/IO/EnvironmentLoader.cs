@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using AppBaseNs.Interfaces;
-using AppBaseNs.UiBlocks;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 using Serilog.Events;

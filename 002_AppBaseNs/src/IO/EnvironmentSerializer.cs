@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using AppBaseNs.Interfaces;
-using AppBaseNs.UiBlocks;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 using System.Xml;

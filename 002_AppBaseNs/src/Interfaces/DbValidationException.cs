@@ -1,5 +1,4 @@
 using System;
-using Tin.Types;
 
 namespace AppBaseNs.Interfaces
 {

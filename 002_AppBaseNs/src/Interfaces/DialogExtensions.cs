@@ -2,7 +2,6 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Ui.Dialogs;
-using AppBaseNs.Ui.Dialogs.Editor;
 using AppBaseNs.Ui.Dialogs.Overview;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;

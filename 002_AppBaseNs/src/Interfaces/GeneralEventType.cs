@@ -1,6 +1,5 @@
 using Belbeno.Oik.Utils.Services;
 using Belbeno.Oik.Tm;
-using Belbeno.Oik.Tm.Triggers;
 
 namespace AppBaseNs.Interfaces
 {

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Utils.Colorspaces.AwesomeColors;
 using System;
 
 namespace AppBaseNs.Interfaces

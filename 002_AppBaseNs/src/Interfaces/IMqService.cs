@@ -1,5 +1,4 @@
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Utils.Extensions;
 
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;

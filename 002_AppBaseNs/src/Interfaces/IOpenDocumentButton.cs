@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Belbeno.Oik.Utils.Collections;
 
 namespace AppBaseNs.Interfaces
 {

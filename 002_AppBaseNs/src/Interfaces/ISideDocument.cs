@@ -1,6 +1,5 @@
 using System.Windows;
 using AppBaseNs.Interfaces;
-using AppBaseNs.UiBlocks.PropEditing;
 using Caliburn.Micro;
 
 namespace AppBaseNs.Interfaces

@@ -1,4 +1,3 @@
-using AppBaseNs.Interfaces.ViewParts;
 using Caliburn.Micro;
 
 namespace AppBaseNs.Interfaces

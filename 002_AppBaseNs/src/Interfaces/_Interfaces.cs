@@ -2,9 +2,6 @@ using AppBaseNs.DataServices;
 using System;
 using System.Windows;
 using System.Xml.Linq;
-using Tin.Types.Graphs;
-using Tin.Types.Ids;
-using Tin.Types.Resources;
 
 namespace AppBaseNs.Interfaces
 {

@@ -15,7 +15,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
-using AppBaseNs.EntryPoints;
 using System.Windows.Data;
 using System.Windows.Input;
 using AppBaseNs.DataPresentation;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AppBaseNs.ControlServices;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.InfrastructureNs;

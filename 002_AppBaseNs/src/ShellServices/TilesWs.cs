@@ -9,7 +9,6 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.IO;
 using AppBaseNs.Resources;
 using AppBaseNs.ShellServices;
-using AppBaseNs.Services;
 using System.Windows;
 using System.Windows.Input;
 using Belbeno.Oik.Utils;

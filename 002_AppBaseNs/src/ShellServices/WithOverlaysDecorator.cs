@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Xml;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Utils;
-using AppBaseNs.Utils.Events;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 

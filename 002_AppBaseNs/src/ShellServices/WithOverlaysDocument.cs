@@ -1,6 +1,5 @@
 using System;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Utils;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 

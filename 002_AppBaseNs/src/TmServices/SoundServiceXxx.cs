@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.InfrastractureNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Threads.FireService;
 
 namespace AppBaseNs.TmServices
 {

@@ -35,8 +35,8 @@ namespace AppBaseNs.UiServices
 					// is requested.
 					return opts.IsSmallCloseButton ? NormalTemplate : NormalTemplateWithoutSmallButtons;
 				
-				case DialogHeaderType.Fixed:
-				case DialogHeaderType.Float:
+				case DialogHeaderType.ThinHeader:
+				case DialogHeaderType.ThinHeaderAndOverlay:
 					return ThinTemplate;
 			}
 

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.DataPresentation;
-using Infr;
 using Tin.Core.Commands;
 
 

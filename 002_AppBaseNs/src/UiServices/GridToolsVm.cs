@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using AppBaseNs.Interfaces;
 using AppBaseNs.UiBlocks.ContextMenuNs;
-using AppBaseNs.Ui.Services;
-using AppBaseNs.Ui.Services.CommandServices.AbstractCommands;
 using Belbeno.Oik.Utils;
 using Serilog;
 using Telerik.Windows.Controls;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Parts;
 using Caliburn.Micro;
 using Telerik.Windows.Controls.Data.DataForm;
 

@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using System.Xml.Linq;
-using Infrastructure.Shell;
 using AppBaseNs.Interfaces;
 
 namespace AppBaseNs.Ui.Widgets {

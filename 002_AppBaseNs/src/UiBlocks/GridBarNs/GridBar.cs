@@ -1,4 +1,3 @@
-using AppBaseNs.UiBlocks.RtfDocumentNs;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 using System;
@@ -8,10 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using AppBaseNs.Controls.ListBoxes;
 using AppBaseNs.Interfaces;
 using AppBaseNs.Resources;
-using Belbeno.Oik.Utils.UiUtil;
 using Serilog.Events;
 using Tin.Core.Commands;
 

@@ -1,7 +1,6 @@
 using System.Text;
 using System.Xml;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Shared;
 using Tin.Core;
 
 namespace AppBaseNs.UiBlocks.GridBarNs {

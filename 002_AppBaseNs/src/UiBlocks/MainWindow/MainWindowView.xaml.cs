@@ -7,10 +7,8 @@ using AppBaseNs.UiBlocks.HotKeys;
 using System.Windows.Controls.Primitives;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.UiBlocks.Docking;
-using AppBaseNs.UiBlocks;
 using Serilog.Events;
-using AppBaseNs.InfrastructureNs.Bootstrapper;
+using AppBaseNs.InfrastructureNs;
 
 namespace AppBaseNs.UiBlocks.MainWindow
 {

@@ -2,7 +2,6 @@ using System;
 using Caliburn.Micro;
 using Serilog.Events;
 using Tin.Core;
-using Tin.Types;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;
 

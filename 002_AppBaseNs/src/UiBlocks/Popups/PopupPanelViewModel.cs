@@ -12,7 +12,6 @@ using Tin.Core;
 using Tin.Core.Commands;
 using AppBaseNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.UiBlocks.Pages;
 
 namespace AppBaseNs.UiBlocks.Popups
 {

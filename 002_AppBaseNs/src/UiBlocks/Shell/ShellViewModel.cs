@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Caliburn.Micro;
 using Tin.Core;
-using AppBaseNs.UiBlocks.PanelSide;
-using AppBaseNs.UiBlocks.PanelWs2;
 using AppBaseNs.Interfaces;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.TmServices;
-using AppBaseNs.WindowsComponent;
 
 namespace AppBaseNs.UiBlocks.Shell
 {

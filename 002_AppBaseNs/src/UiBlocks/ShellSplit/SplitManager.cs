@@ -1,8 +1,6 @@
 using System.Threading.Tasks;
 using System.Windows;
 using Tin.Core;
-using AppBaseNs.UiBlocks.PanelSide;
-using AppBaseNs.UiBlocks.PanelWs2;
 using AppBaseNs.Interfaces;
 using AppBaseNs.InfrastructureNs;
 

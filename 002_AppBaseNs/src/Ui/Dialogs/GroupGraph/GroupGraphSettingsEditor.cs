@@ -7,9 +7,6 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.Resources;
-using AppBaseNs.Resources.Icons;
-using AppBaseNs.Ui.Services;
-using AppBaseNs.Ui.Services.CommandServices.AbstractCommands;
 using Caliburn.Micro;
 using Belbeno.Oik.Tm;
 using Belbeno.Oik.Tm.Utils;
@@ -17,7 +14,6 @@ using Serilog;
 using Telerik.Windows.Data;
 using Tin.Core;
 using Tin.Core.Commands;
-using Tin.Core.Models;
 
 namespace AppBaseNs.Ui.Dialogs.GroupGraph
 {

@@ -6,7 +6,6 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
-using AppBaseNs.Utils;
 using Tin.Core;
 using Tin.Core.Commands;
 

@@ -14,12 +14,9 @@ using Belbeno.Oik.Utils;
 using Caliburn.Micro;
 
 using Npgsql;
-using AppBaseNs.DataAccess;
 using Belbeno.Oik.Tm;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.MainDock;
-using AppBaseNs.Ui.Documents.HistData;
 using NpgsqlTypes;
 using Serilog.Events;
 using Tin.Core;

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Belbeno.Oik.Utils;
 
-using AppBaseNs.Content;
 using AppBaseNs.DataServices;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AppBaseNs.Config;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;

@@ -4,7 +4,6 @@ using AppBaseNs.Interfaces;
 using Caliburn.Micro;
 using Serilog.Events;
 using Telerik.Windows.Controls;
-using Tin.Core.UI;
 
 namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
 {

@@ -11,17 +11,14 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Parts;
 using AppBaseNs.ShellServices;
 using AppBaseNs.Ui.Editors;
-using AppBaseNs.Utils;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop.Behaviors;
 using Tin.Core;
 using Tin.Core.Commands;
-using Tin.Core.UI;
 
 namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
 {

@@ -1,5 +1,4 @@
 using AppBaseNs.Interfaces;
-using AppBaseNs.Utils;
 using Caliburn.Micro;
 using System.Windows;
 using System.Windows.Controls;

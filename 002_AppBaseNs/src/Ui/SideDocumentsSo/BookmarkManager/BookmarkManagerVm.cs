@@ -8,7 +8,6 @@ using System.Linq;
 using System.Windows.Input;
 using static System.StringComparison;
 
-using AppBaseNs.Content;
 using AppBaseNs.DataServices;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;

@@ -12,7 +12,6 @@ using AppBaseNs.ShellServices;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Data;
 using Tin.Core;
-using Tin.Core.Collections;
 using Tin.Core.Commands;
 
 namespace AppBaseNs.Ui.SideDocumentsSo.UiProfilesManager

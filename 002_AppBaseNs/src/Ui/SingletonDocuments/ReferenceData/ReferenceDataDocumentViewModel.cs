@@ -1,7 +1,5 @@
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
-using AppBaseNs.Ui.Base;
-using AppBaseNs.Ui.Services;
 using System.ComponentModel.Composition;
 using CreationPolicy = System.ComponentModel.Composition.CreationPolicy;
 

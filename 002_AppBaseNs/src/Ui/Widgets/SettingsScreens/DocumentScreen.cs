@@ -1,8 +1,6 @@
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.SingletonDocuments.Theory;
-using AppBaseNs.Ui.Widgets.Views;
 using AppBaseNs.UiServices;
 using Tin.Core.Commands;
 

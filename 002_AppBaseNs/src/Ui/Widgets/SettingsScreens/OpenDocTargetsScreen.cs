@@ -1,7 +1,5 @@
 using AppBaseNs.DataPresentation;
-using AppBaseNs.EmbeddingSystems;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.Widgets.Views;
 using AppBaseNs.UiServices;
 using Tin.Core.Commands;
 

@@ -1,5 +1,4 @@
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.Widgets.Views;
 using Belbeno.Oik.Utils;
 using Tin.Core.Commands;
 

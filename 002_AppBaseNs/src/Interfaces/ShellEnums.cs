@@ -1,0 +1,64 @@
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>The side of the main window a side panel or a widget bar stands on.</summary>
+    public enum Sides { None = 0, Left, Top, Right, Bottom }
+
+    /// <summary>How a side or popup item behaves when shown and hidden.</summary>
+    [Flags]
+    public enum SideItemFlags
+    {
+        None = 0,
+        UsesHeader = 1,
+        UsesCloseButton = 2,
+        UsesMaximizeButton = 4,
+        MaximizedOnShow = 8,
+        StaysOpen = 16,
+        IsDisposeDocumentOnHide = 32,
+    }
+
+    public enum SideItemMarginType { Zero, Top1, Top2 }
+
+    /// <summary>Where a workspace holder lives: a tab of the shell, an extra window or the split panel.</summary>
+    public enum WorkspaceOwnerType { None, ShellTabs, ShellWindows, ShellSplit }
+
+    /// <summary>What of a holder's content the user may not change.</summary>
+    public enum WorkspaceHolderLockSeverity { None, Overlays, HideCaption, BedInstance, Report }
+
+    public enum WorkspaceType { None, Canvas, Tiles }
+
+    /// <summary>How a widget follows a link to a point.</summary>
+    public enum WidgetLinkType { Undefined, ToDocumentPoint, ToScreenPointTemporary, ToScreenPointForAllDocuments }
+
+    /// <summary>How a widget's settings take the key of their target.</summary>
+    public enum KeyInputMethod
+    {
+        None,
+        Default,
+        DefaultWithChoicesComboBox,
+        DefaultWithChoicesDialog,
+        TmaStatus,
+        TmaAnalog,
+        TmaAccum,
+        TmAddrList,
+        DocumentDocId,
+        DocumentTagDocId,
+        BookmarkDocId,
+        TmTagListDocId,
+        TmEventMonitorDocId,
+        UiProfileDocId,
+    }
+
+    public enum RunnerStatus { None, NotStarted, Starting, Started }
+
+    public enum ProcessResult { Undefined, Success, Error, Canceled }
+
+    public enum PollingStartApproach { None, Simple, Smart }
+
+    public enum PollingState { None, Started, Suspended, Resumed, Stopped }
+
+    public enum ShellPlusButtonState { Plus, Close, Disabled }
+
+    public enum TextBoxState { Undefined1, Undefined2, SelectAll, CaretToBegin, CaretToEnd }
+
+    public enum ToastLevel { Info, Error }
+}
