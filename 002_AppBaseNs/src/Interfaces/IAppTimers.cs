@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Infrastr;
 using Belbeno.Oik.Utils.Services;
 using System;
 using System.Threading;
