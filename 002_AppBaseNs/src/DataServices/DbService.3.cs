@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Interfaces;
 using Dapper;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.InfrastructureNs;
@@ -605,7 +606,7 @@ namespace AppBaseNs.DataServices
                 // category are returned, newest first.
                 var sqlCommand = @$"SELECT '{docId}'::uuid AS doc_id, extra_int AS doc_type, time, user_name, text
                             FROM oik_user_actions_log
-                            WHERE category = {(int)UserActionCategory.Document} AND extra_id = @DocumentId
+                            WHERE category = {(int)TmUserActionCategory.Documents} AND extra_id = @DocumentId
                             ORDER BY time DESC";
 
                 var results = await sql.DbConnection.QueryAsync<UserActionDocumentLogDto>(sqlCommand, new { DocumentId = docId });

@@ -420,7 +420,7 @@ namespace AppBaseNs.DataServices
             var query =
                 $@"SELECT @EquipmentId::uuid AS equipment_id, time, user_name, text
                             FROM oik_user_actions_log
-                            WHERE category = {(int)UserActionCategory.Placards} AND extra_id = @EquipmentId
+                            WHERE category = {(int)TmUserActionCategory.Placards} AND extra_id = @EquipmentId
                             ORDER BY time DESC";
 
             return (await sql.DbConnection.QueryAsync<UserActionEquipmentLogDto>(query, new { EquipmentId = equipmentId })).ToList();

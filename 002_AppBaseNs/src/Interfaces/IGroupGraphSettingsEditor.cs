@@ -1,3 +1,4 @@
+using Belbeno.Oik.Utils;
 using System.Collections.Generic;
 using AppBaseNs.DataServices;
 using AppBaseNs.UiServices;

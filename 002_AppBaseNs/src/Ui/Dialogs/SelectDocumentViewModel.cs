@@ -1,5 +1,6 @@
 #region
 
+using Belbeno.Oik.Tm.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
