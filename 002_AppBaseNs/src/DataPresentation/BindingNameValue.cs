@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Interfaces;
 using Tin.Core;
 
 namespace AppBaseNs.DataPresentation

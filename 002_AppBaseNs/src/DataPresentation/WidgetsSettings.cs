@@ -1,3 +1,4 @@
+using Belbeno.Oik.Utils;
 using System.ComponentModel.DataAnnotations;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;

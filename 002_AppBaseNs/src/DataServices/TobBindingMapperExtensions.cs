@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.DataPresentation;
 
 namespace AppBaseNs.DataServices;

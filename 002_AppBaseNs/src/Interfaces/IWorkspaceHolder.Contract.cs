@@ -1,3 +1,5 @@
+using System.Windows;
+using System.Windows.Input;
 using Belbeno.Oik.Utils.Services;
 using Caliburn.Micro;
 
@@ -5,32 +7,36 @@ namespace AppBaseNs.Interfaces
 {
     /// <summary>
     /// A tab, an extra window or the split panel of the shell holding one workspace. Activate,
-    /// Deactivate and TryClose are the synchronous forms the shell calls.
+    /// Deactivate, TryClose and CanClose are the synchronous forms the shell calls (as SpecialTab
+    /// implements them).
     /// </summary>
     public interface IWorkspaceHolder : IScreen, IChild
     {
+        bool IsSpecialTab { get; }
         IWorkspace Workspace { get; set; }
         WorkspaceOwnerType OwnerType { get; }
         bool IsWorkspaceLocked { get; }
-        bool IsContentLocked { get; }
-        bool IsDesignItem { get; set; }
+        bool IsSelected { get; set; }
         bool IsSingleton { get; }
         string SingletonItemId { get; }
-        int TempIndex { get; set; }
-        bool InGentleRemovingFromParent { get; }
+        bool InGentleRemovingFromParent { get; set; }
+        ICommand UiCloseCommand { get; }
+        WindowStartupLocation WindowStartupLocation { get; set; }
         EventHandlerCollection<IWorkspace, object> WorkspaceChangedEvent { get; }
-        EventHandlerCollection<WorkspaceOwnerType> OwnerChangedEvent { get; }
 
         void Activate();
         void Deactivate(bool close);
         void TryClose(bool? dialogResult = null);
-        void TryCloseSingle();
-        void CoerceOwnerType();
-        bool IsSystemDocument();
+        void CanClose(Action<bool> callback);
+        bool IsLoose();
+        WorkspaceOwnerType CoerceOwnerType();
+        IExtraWindowController TryGetWorkspaceWindow();
+        void ActivateWorkspace(IWorkspace workspace);
+        void CheckForActivateIn(WorkspaceOwnerType newOwnerType);
+        void ForceActivateContent();
     }
 
     internal interface IWorkspaceHolderInternal : IWorkspaceHolder
     {
-        void CanClose(Action<bool> callback);
     }
 }

@@ -1,13 +1,15 @@
 using System.Globalization;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.Interfaces
 {
-    public enum VarKeyType { Empty, UInt32, Guid, String }
+    public enum VarKeyType { Empty, UInt32, Guid, String, Tma }
 
     /// <summary>
     /// The key of a document factory, a document, an image...: a number, a Guid or a text. Its
     /// text form (SerializeToString) is read back by Deserialize: digits are a number, a Guid
-    /// is a Guid, anything else is a text.
+    /// is a Guid, a TM address (channel:RTU:point, with its kind's prefix) is an address, anything
+    /// else is a text.
     /// </summary>
     public sealed class VarKey : IEquatable<VarKey>
     {
@@ -17,12 +19,16 @@ namespace AppBaseNs.Interfaces
         public uint UInt32Value { get; }
         public Guid GuidValue { get; }
         public string StringValue { get; }
+        public TmaStruct TmaValue { get; }
 
         private VarKey() { Type = VarKeyType.Empty; }
 
         public VarKey(uint value) { Type = VarKeyType.UInt32; UInt32Value = value; }
         public VarKey(int value) : this(checked((uint)value)) { }
         public VarKey(Guid value) { Type = VarKeyType.Guid; GuidValue = value; }
+
+        public VarKey(TmaStruct value) { Type = VarKeyType.Tma; TmaValue = value; }
+        public VarKey(TmAddr value) : this(TmaStruct.FromTmAddr(value)) { }
 
         public VarKey(string value)
         {
@@ -70,6 +76,7 @@ namespace AppBaseNs.Interfaces
             text = text.Trim();
             if (uint.TryParse(text, NumberStyles.None, CultureInfo.InvariantCulture, out var u)) result = new VarKey(u);
             else if (Guid.TryParse(text, out var g)) result = new VarKey(g);
+            else if (TmaStruct.TryParse(TmaType.None, text, out var tma)) result = new VarKey(tma);
             else result = new VarKey(text);
             return true;
         }
@@ -87,6 +94,7 @@ namespace AppBaseNs.Interfaces
                 case VarKeyType.UInt32: value = UInt32Value.ToString(CultureInfo.InvariantCulture); break;
                 case VarKeyType.Guid: value = GuidValue.ToString("D"); break;
                 case VarKeyType.String: value = StringValue; break;
+                case VarKeyType.Tma: value = TmaValue.ToStringCore(true); break;
                 default: value = ""; break;
             }
             return withType ? Type.ToString() + separator + value : value;
@@ -94,12 +102,20 @@ namespace AppBaseNs.Interfaces
 
         public override string ToString() => ToStringCore();
 
+        /// <summary>The TM address this key holds; false for a key of another kind.</summary>
+        public bool TryAsTma(out TmaStruct tma)
+        {
+            tma = TmaValue;
+            return Type == VarKeyType.Tma;
+        }
+
+
         public bool Equals(VarKey other) =>
             other is not null && Type == other.Type && UInt32Value == other.UInt32Value &&
-            GuidValue == other.GuidValue && string.Equals(StringValue, other.StringValue, StringComparison.Ordinal);
+            GuidValue == other.GuidValue && TmaValue.Equals(other.TmaValue) && string.Equals(StringValue, other.StringValue, StringComparison.Ordinal);
 
         public override bool Equals(object obj) => Equals(obj as VarKey);
 
-        public override int GetHashCode() => HashCode.Combine(Type, UInt32Value, GuidValue, StringValue);
+        public override int GetHashCode() => HashCode.Combine(Type, UInt32Value, GuidValue, StringValue, TmaValue);
     }
 }

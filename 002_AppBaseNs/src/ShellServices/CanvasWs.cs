@@ -25,7 +25,7 @@ using ItemBase = AppBaseNs.UiBlocks.ContextMenuNs.ItemBase;
 namespace AppBaseNs.ShellServices
 {
     [ViewType(typeof(CanvasWsView))]
-    class CanvasWs : Conductor<IDocument>, ICanvasWorkspace, IHaveContextResources, IOverlayContainerOwner, ICanvasWorkspaceInternal, IServiceCollection
+    class CanvasWs : SyncConductor<IDocument>, ICanvasWorkspace, IHaveContextResources, IOverlayContainerOwner, ICanvasWorkspaceInternal, IServiceCollection
     {
         string _workspaceName;
         string _description;

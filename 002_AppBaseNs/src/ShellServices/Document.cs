@@ -26,7 +26,7 @@ using AppBaseNs.DataServices;
 
 namespace AppBaseNs.ShellServices
 {
-    public abstract partial class Document: Screen,
+    public abstract partial class Document: SyncScreen,
         IDocument,
         IDocumentBase,
         IHaveStates,

@@ -26,7 +26,7 @@ using Serilog.Events;
 
 namespace AppBaseNs.ShellServices
 {
-	public abstract class LightDocument : Screen, ILightDocument, IWidget, IDocumentBase, IHaveStates, IAutoDiscover, ICommand, ICellDocument, IOverlayDocument, IHaveContextResources, ITileDocument, ILightDocumentInternal, IDocumentBaseInternal, IViewLocatorAssistant, IInnerScreen, INotifyPropertyChanged
+	public abstract class LightDocument : SyncScreen, ILightDocument, IWidget, IDocumentBase, IHaveStates, IAutoDiscover, ICommand, ICellDocument, IOverlayDocument, IHaveContextResources, ITileDocument, ILightDocumentInternal, IDocumentBaseInternal, IViewLocatorAssistant, IInnerScreen, INotifyPropertyChanged
 	{
 		#region Ctor
 

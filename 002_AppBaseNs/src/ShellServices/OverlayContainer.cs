@@ -13,7 +13,7 @@ namespace AppBaseNs.ShellServices
     /// Conductor that keeps every overlay document active at once and reports removed or closed
     /// ones back to its owner.
     /// </summary>
-    internal sealed class OverlayContainer : Conductor<IOverlayDocument>.Collection.AllActive
+    internal sealed class OverlayContainer : SyncAllActiveConductor<IOverlayDocument>
     {
         private readonly IOverlayContainerOwner _owner;
         private bool _closing;

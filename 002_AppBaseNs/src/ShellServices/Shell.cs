@@ -33,7 +33,7 @@ namespace AppBaseNs.ShellServices;
 /// is current, hosts the designable toolbars, and routes every "open document" request to a tab,
 /// window, split or singleton.
 /// </summary>
-internal class Shell : Screen, IShell, IShellInternal, IPartImportsSatisfiedNotification
+internal class Shell : SyncScreen, IShell, IShellInternal, IPartImportsSatisfiedNotification
 {
     private readonly ShellTabContainer _tabContainer;
     private readonly ShellWinContainer _winContainer;

@@ -47,6 +47,16 @@ namespace AppBaseNs.ShellServices
 
     public event PropertyChangedEventHandler PropertyChanged;
 
+    // Caliburn.Micro.Core 5's asynchronous screen members: this tab does nothing on them either.
+    object IChild.Parent { get => Parent; set { } }
+    event AsyncEventHandler<ActivationEventArgs> IActivate.Activated { add { } remove { } }
+    event EventHandler<DeactivationEventArgs> IDeactivate.AttemptingDeactivation { add { } remove { } }
+    event AsyncEventHandler<DeactivationEventArgs> IDeactivate.Deactivated { add { } remove { } }
+    Task IActivate.ActivateAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+    Task IDeactivate.DeactivateAsync(bool close, CancellationToken cancellationToken) => Task.CompletedTask;
+    Task<bool> IGuardClose.CanCloseAsync(CancellationToken cancellationToken) => Task.FromResult(true);
+    Task IClose.TryCloseAsync(bool? dialogResult) => Task.CompletedTask;
+
     public void Activate() {}
 
     public void Deactivate(bool close) {}
@@ -72,7 +82,7 @@ namespace AppBaseNs.ShellServices
     /// <summary>
     /// Never in a separate window, so callers always get null.
     /// </summary>
-    public ExtraWindowController TryGetWorkspaceWindow() => null;
+    public IExtraWindowController TryGetWorkspaceWindow() => null;
 
     public bool IsSingleton { get; }
 

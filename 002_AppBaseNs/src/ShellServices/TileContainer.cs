@@ -10,7 +10,7 @@ namespace AppBaseNs.ShellServices
 /// Conductor that keeps every tile active at once. A tile leaving on close loses its owner type and
 /// parent, so it can be added to another container.
 /// </summary>
-internal sealed class TileContainer : Conductor<ITileDocument>.Collection.AllActive
+internal sealed class TileContainer : SyncAllActiveConductor<ITileDocument>
 {
     private readonly ITileContainerOwner _owner;
 

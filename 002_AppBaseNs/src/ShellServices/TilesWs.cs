@@ -16,7 +16,7 @@ using Belbeno.Oik.Utils;
 namespace AppBaseNs.ShellServices
 {
 [ViewType(typeof(TilesWsView))]
-public class TilesWs : Screen,
+public class TilesWs : SyncScreen,
     ITilesWorkspace,
     IHaveContextResources,
     ITileContainerOwner,

@@ -27,7 +27,7 @@ namespace AppBaseNs.Windows
     [ViewType(typeof(LoginView))]
     [Export(typeof(LoginViewModel))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class LoginViewModel : Screen
+    public class LoginViewModel : SyncScreen
     {
         private readonly Infrastructure _infr;
         private LoginService _loginService;

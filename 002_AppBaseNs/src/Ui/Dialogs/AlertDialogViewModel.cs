@@ -1,3 +1,4 @@
+using AppBaseNs.Interfaces;
 namespace AppBaseNs.Ui.Dialogs;
 
 using System.ComponentModel.Composition;

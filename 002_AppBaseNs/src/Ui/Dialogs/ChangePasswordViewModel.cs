@@ -1,3 +1,5 @@
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
 namespace AppBaseNs.Ui.Dialogs;
 
 using System.ComponentModel.Composition;

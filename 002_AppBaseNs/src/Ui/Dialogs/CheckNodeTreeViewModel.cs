@@ -1,3 +1,4 @@
+using AppBaseNs.Interfaces;
 using System.ComponentModel.Composition;
 
 namespace AppBaseNs.Ui.Dialogs;

@@ -1,3 +1,6 @@
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using System.ComponentModel.Composition;
 using Belbeno.Oik.Tm.Helpers;
 using Caliburn.Micro;
 

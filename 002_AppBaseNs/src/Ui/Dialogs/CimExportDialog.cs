@@ -1,3 +1,5 @@
+using AppBaseNs.Interfaces;
+using System.Windows.Input;
 using Npgsql;
 using System.Data;
 using System.Xml;

@@ -1,3 +1,5 @@
+using AppBaseNs.Interfaces;
+using System.ComponentModel.Composition;
 using Tin.Core.Commands;
 
 namespace AppBaseNs.Ui.Dialogs;

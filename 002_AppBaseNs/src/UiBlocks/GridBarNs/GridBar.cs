@@ -15,7 +15,7 @@ using Tin.Core.Commands;
 namespace AppBaseNs.UiBlocks.GridBarNs
 {
 	[ViewType(typeof(GridBarView))]
-	public class GridBar : Screen, IGridBar, IHaveContextResources
+	public class GridBar : SyncScreen, IGridBar, IHaveContextResources
 	{
 		#region Design flags
 

@@ -12,7 +12,7 @@ namespace AppBaseNs.UiBlocks.GridBarNs {
     /// Conductor that keeps every bar item active together and makes itself the parent of each
     /// item's document.
     /// </summary>
-    internal sealed class GridBarItemContainer : Conductor<IGridBarItem>.Collection.AllActive, IConductor {
+    internal sealed class GridBarItemContainer : SyncAllActiveConductor<IGridBarItem>, IConductor {
         private readonly GridBar _owner;
         private bool _closing;
         private bool _activateItemGuard;
@@ -93,7 +93,8 @@ namespace AppBaseNs.UiBlocks.GridBarNs {
         /// Close requests that arrive with a document instead of a bar item go through the owner's
         /// RemoveItem for the item that holds that document; anything else unmatched throws.
         /// </summary>
-        void IConductor.DeactivateItem(object item, bool close) {
+        Task IConductor.DeactivateItemAsync(object item, bool close, CancellationToken cancellationToken) { DeactivateItem(item, close); return Task.CompletedTask; }
+        private void DeactivateItem(object item, bool close) {
             if ( item is not IGridBarItem bitem) {
                 if ( close ) {
                     if (item is ICellDocument cdoc) {

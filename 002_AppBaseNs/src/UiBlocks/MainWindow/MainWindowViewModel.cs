@@ -22,7 +22,7 @@ namespace AppBaseNs.UiBlocks.MainWindow
     /// </summary>
     [Export(typeof(IMainWindow))]
     [ViewType(typeof(MainWindowView))]
-    public class MainWindowViewModel : Conductor<IShell>, IMainWindow, IPartImportsSatisfiedNotification
+    public class MainWindowViewModel : SyncConductor<IShell>, IMainWindow, IPartImportsSatisfiedNotification
     {
         #region Поля
 

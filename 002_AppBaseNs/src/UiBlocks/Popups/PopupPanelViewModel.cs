@@ -19,7 +19,7 @@ namespace AppBaseNs.UiBlocks.Popups
     /// Hosts one document at a time in the manager's shared Popup; showing another item replaces
     /// the previous document.
     /// </summary>
-    public class PopupPanelViewModel : Screen, IPopupPanel
+    public class PopupPanelViewModel : SyncScreen, IPopupPanel
     {
         private const double DefaultPopupWidth = 400;
         private const double LinuxPixelTheft = 1;

@@ -13,7 +13,7 @@ namespace AppBaseNs.UiBlocks.Popups;
 /// Side pop-up panel that shows one document at a time and is placed against the shell's top grid;
 /// hiding always clears the document.
 /// </summary>
-public class PopupPanelVm : Screen, IPopupPanel
+public class PopupPanelVm : SyncScreen, IPopupPanel
 {
     private const double DefaultPopupWidth= 400;
     /// <summary>

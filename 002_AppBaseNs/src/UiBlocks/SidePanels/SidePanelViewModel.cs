@@ -11,7 +11,7 @@ namespace AppBaseNs.UiBlocks.SidePanels;
 /// Side panel state for a shell; OnShow fills the backing fields from a SideItem, and OnHide clears
 /// Document and Visible.
 /// </summary>
-public class SidePanelViewModel : Screen, ISidePanel
+public class SidePanelViewModel : SyncScreen, ISidePanel
 {
     private readonly static Thickness ZeroMargin = new(0, 0, 0, 0);
 

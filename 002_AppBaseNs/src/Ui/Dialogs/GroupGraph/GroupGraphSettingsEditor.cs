@@ -1,3 +1,4 @@
+using Belbeno.Oik.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

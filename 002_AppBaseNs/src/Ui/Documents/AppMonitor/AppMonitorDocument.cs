@@ -1,3 +1,7 @@
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using Caliburn.Micro;
+using System.Windows.Input;
 namespace AppBaseNs.Ui.Documents.AppMonitor;
 
 using System.ComponentModel.Composition;

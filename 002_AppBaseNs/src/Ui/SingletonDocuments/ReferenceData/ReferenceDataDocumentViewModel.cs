@@ -1,3 +1,4 @@
+using Caliburn.Micro;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using System.ComponentModel.Composition;

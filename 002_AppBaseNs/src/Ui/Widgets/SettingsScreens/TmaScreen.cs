@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Utils;
 using Tin.Core.Commands;
