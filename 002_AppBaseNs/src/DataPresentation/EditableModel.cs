@@ -12,7 +12,7 @@ namespace AppBaseNs.DataPresentation
     /// <summary>
     /// Модель визуализации данных. Обертка, даюшая доступ к <seealso cref="ContentControl"/> в стиле MVVM.
     /// </summary>
-    public abstract class EditableModel : ModelBase, IEditableModel
+    public abstract class EditableModel : ModelBase, IEditableModel, IDataErrorInfo
     {
         /// <summary>
         /// Родительский объект. Используется для <seealso cref="IChild"/> interface.

@@ -1,8 +1,3 @@
-using AHelper = Belbeno.Oik.Utils.Helpers.AssemblyHelpers;
-using WShellImages = Belbeno.Oik.Utils.Icons.Wpf.Images;
-using WShellCodepoints = Belbeno.Oik.Utils.Icons.Wpf.Codepoints;
-using VAppImages = AppBaseNs.Icons.ImagesX48;
-using VAppCodepoints = AppBaseNs.Icons.CodepointsX48;
 using Application = System.Windows.Application;
 using System;
 

@@ -9,6 +9,7 @@ using Belbeno.Oik.Utils;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.Threads;
+using static AppBaseNs.DataServices.TmEventHubDto;
 using EventArgs = System.EventArgs;
 
 namespace AppBaseNs.TmServices
