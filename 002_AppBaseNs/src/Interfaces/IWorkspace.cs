@@ -39,7 +39,7 @@ namespace AppBaseNs.Interfaces
         void ForceActivateContent();
         void Close();
         void SerializeToFile(string filePath);
-        string SerializeToString(string rootElementName, XmlWriterSettings writerSettings = null);
+        void SerializeToString(System.Text.StringBuilder sb, string rootElementName, XmlWriterSettings writerSettings = null);
         void SerializeToXmlWriter(XmlWriter xmlWriter, string rootElementName);
         WorkspaceLoader.AdapterBase CreateLoaderAdapter(WorkspaceLoader loader);
         void IterateRegularDocuments<T>(Action<DocumentIterationContext, T> callback) where T : class, IDocument;

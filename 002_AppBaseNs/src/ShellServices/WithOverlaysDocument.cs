@@ -57,6 +57,15 @@ namespace AppBaseNs.ShellServices
 
         public event EventHandler FocusedOverlayChanged;
 
+        /// <summary>The container closed an overlay: a focused one loses the focus.</summary>
+        public void OnRemoveOverlay(IOverlayDocument item)
+        {
+            if (!ReferenceEquals(_focusedOverlay, item)) return;
+            _focusedOverlay = null;
+            NotifyOfPropertyChange(() => FocusedOverlay);
+            FocusedOverlayChanged?.Invoke(this, EventArgs.Empty);
+        }
+
 
         private void ActivateOverlayContainerItem(IOverlayDocument item)
         {

@@ -441,18 +441,18 @@ namespace AppBaseNs.TmServices
             }
         }
 
-        public override async Task StartAsync(CancellationToken cancellationToken)
+        public async Task StartAsync(CancellationToken cancellationToken)
         {
             Api.TmEventsAcked += OnServerAcked;
             // Taken before the loop starts, so only events newer than startup are fetched.
             CurrentElix = await Api.GetCurrentEventsElix();
-            await base.StartAsync(cancellationToken);
+            await base.StartAsync();
         }
 
-        public override async Task StopAsync(CancellationToken cancellationToken)
+        public async Task StopAsync(CancellationToken cancellationToken)
         {
             Api.TmEventsAcked -= OnServerAcked;
-            await base.StopAsync(cancellationToken);
+            await base.StopAsync();
         }
 
         protected override async Task DoJobAsync(CancellationToken stoppingToken)

@@ -20,7 +20,7 @@ public sealed class SchemeCustomizationEditorViewModel : Document, ISchemeCustom
     /// <summary>
     /// Clicking outside does not close the editor, so an edit in progress is not lost.
     /// </summary>
-    public override DialogOptions? GetDialogOptions() => new DialogOptions(DialogHeaderType.NormalHeader, false)
+    public override DialogOptions GetDialogOptions() => new DialogOptions(DialogHeaderType.NormalHeader, false)
     {
         CloseWhenClickOutside = false,
     };
