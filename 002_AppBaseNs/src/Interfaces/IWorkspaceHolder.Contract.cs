@@ -34,9 +34,12 @@ namespace AppBaseNs.Interfaces
         void ActivateWorkspace(IWorkspace workspace);
         void CheckForActivateIn(WorkspaceOwnerType newOwnerType);
         void ForceActivateContent();
+        void TryCloseSingle();
     }
 
     internal interface IWorkspaceHolderInternal : IWorkspaceHolder
     {
+        new WorkspaceOwnerType OwnerType { get; set; }
+        int TempIndex { get; set; }
     }
 }

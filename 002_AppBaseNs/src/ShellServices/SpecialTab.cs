@@ -98,6 +98,10 @@ namespace AppBaseNs.ShellServices
 
     public void ForceActivateContent() {}
 
+    public void TryCloseSingle() {}
+
+    public int TempIndex { get; set; }
+
     public EventHandlerCollection<IWorkspace, object> WorkspaceChangedEvent { get; }
   }
 }

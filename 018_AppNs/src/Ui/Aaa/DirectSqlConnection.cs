@@ -1,7 +1,6 @@
 using System.Timers;
 using Belbeno.Oik.Tm.Helpers;
 using Belbeno.Oik.Tm.Model;
-using Belbeno.Oik.Tm.Records;
 
 namespace AppNs.Ui.Aaa {
     public sealed class DirectSqlConnection : CommonOikSqlConnection {
@@ -15,17 +14,20 @@ namespace AppNs.Ui.Aaa {
         #region Overriden CommonOikSqlConnection members
 
         /// <summary>
-        /// The connection string is fixed here: the host, port, database and credentials cannot be
-        /// changed without rebuilding.
+        /// The database of this machine by default; the OIK_DB_HOST, OIK_DB_PORT, OIK_DB_NAME,
+        /// OIK_DB_USER and OIK_DB_PASSWORD environment settings point it elsewhere.
         /// </summary>
         protected override string BuildConnectionString()
         {
-            return
-                @"Host=10.0.1.12;
-                Port=5432;
-                Database=oikdb;
-                Username=postgres;
-                Password=YOUR_DB_PASSWORD";
+            var builder = new Npgsql.NpgsqlConnectionStringBuilder
+            {
+                Host = Environment.GetEnvironmentVariable("OIK_DB_HOST") ?? "127.0.0.1",
+                Port = int.TryParse(Environment.GetEnvironmentVariable("OIK_DB_PORT"), out var port) ? port : 5432,
+                Database = Environment.GetEnvironmentVariable("OIK_DB_NAME") ?? "oikdb",
+                Username = Environment.GetEnvironmentVariable("OIK_DB_USER") ?? "postgres",
+                Password = Environment.GetEnvironmentVariable("OIK_DB_PASSWORD"),
+            };
+            return builder.ConnectionString;
         }
 
         #endregion

@@ -1,7 +1,3 @@
-using Avalonia.Controls;
-using Avalonia.Controls.ApplicationLifetimes;
-using Avalonia.Platform.Storage;
-using Avalonia;
 using Microsoft.Win32;
 
 namespace Xpf.Sdk.Sdk
