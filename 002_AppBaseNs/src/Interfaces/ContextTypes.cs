@@ -43,6 +43,15 @@ namespace AppBaseNs.Interfaces
     {
     }
 
+    /// <summary>
+    /// A holder class that carries document registration attributes ([SingletonDocument],
+    /// [RegularDocument]...) for a document declared elsewhere; the registration scan of the
+    /// infrastructure reads them from these classes as from the documents' own.
+    /// </summary>
+    public abstract class TypeResolverBase : ITypeResolver
+    {
+    }
+
     /// <summary>A widget settings screen shown in the widget editor.</summary>
     public interface IWidgetTool
     {

@@ -1,5 +1,6 @@
 using AppBaseNs.Interfaces;
 using System.ComponentModel.Composition;
+using AppBaseNs.DataPresentation;
 
 namespace AppBaseNs.Ui.Dialogs;
 
