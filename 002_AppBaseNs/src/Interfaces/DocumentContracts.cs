@@ -84,3 +84,17 @@ namespace AppBaseNs.Interfaces
         ISelectVarKeyDialog SetOptions(SelectVarKeyOptions options);
     }
 }
+
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>The widget editor side document (WidgetEditorVm).</summary>
+    public interface IWidgetEditor : IDocument
+    {
+        void SetTarget(IWidget widget, DocumentRole role);
+    }
+
+    /// <summary>The list of server-side bar templates in the bars manager.</summary>
+    public interface IBarsTemplateList : IDocument
+    {
+    }
+}

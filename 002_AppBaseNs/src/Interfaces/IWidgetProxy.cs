@@ -13,8 +13,17 @@ namespace AppBaseNs.Interfaces
         void ChangeLinkType(WidgetLinkType newLinkType);
     }
 
+    /// <summary>Takes widgets dragged over a canvas document and dropped on it.</summary>
+    public interface IWidgetsReceiver
+    {
+        void OnDragEnter(object sender, System.Windows.DragEventArgs e);
+        void OnDragLeave(object sender, System.Windows.DragEventArgs e);
+        void OnDragOver(object sender, System.Windows.DragEventArgs e);
+        void OnDrop(object sender, System.Windows.DragEventArgs e);
+    }
+
     /// <summary>The widgets laid over a canvas document.</summary>
-    public interface IWidgetsScreen
+    public interface IWidgetsScreen : IWidgetsReceiver
     {
         bool IsDesignMode { get; set; }
         void ExitDesignModeWithSave();

@@ -62,3 +62,31 @@ namespace AppBaseNs.Interfaces
 
     public enum ToastLevel { Info, Error }
 }
+
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>Where a loop runner stands: in its job, asleep between jobs, or neither.</summary>
+    public enum LoopPoint { Undefined, InJob, InSleep }
+
+    /// <summary>The stage of a process dialog's work.</summary>
+    public enum ProcessStage { Undefined, Started, Done }
+
+    /// <summary>Which settings a settings dialog shows: none, the last saved, or new ones.</summary>
+    public enum SettingsType { None, LastSettings, NewSettings }
+
+    /// <summary>A workspace that hands out its services (the modal screen) to the documents in it.</summary>
+    public interface IServiceCollection
+    {
+        System.Collections.IEnumerable GetServices();
+    }
+
+    /// <summary>How a scheme document opens: the page, edit mode and what to highlight (Shell.OpenScheme).</summary>
+    public class SchemeContext
+    {
+        public int? PageId { get; set; }
+        public bool IsEditMode { get; set; }
+        public int? ElementToHighlight { get; set; }
+        public string ElementNameToHighlight { get; set; }
+        public Belbeno.Oik.Tm.Interfaces.TmAddr TmAddrToHighlight { get; set; }
+    }
+}
