@@ -1,3 +1,4 @@
+using Telerik.Windows.DragDrop;
 namespace AppBaseNs.Behaviors
 {
     using System;

@@ -1,3 +1,4 @@
+using AppBaseNs.Interfaces;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;

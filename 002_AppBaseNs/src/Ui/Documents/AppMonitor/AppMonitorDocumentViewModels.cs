@@ -1,3 +1,4 @@
+using Tin.Core;
 using System.Windows.Media;
 using AppBaseNs.Resources;
 

@@ -1,3 +1,4 @@
+using Telerik.Windows.DragDrop;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -1,3 +1,4 @@
+using AppBaseNs.Interfaces;
 using System.ComponentModel.Composition;
 using AppBaseNs.Ui.Editors;
 using AppBaseNs.UiServices;
