@@ -9,7 +9,6 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.IO;
 using AppBaseNs.Resources;
 using AppBaseNs.ShellServices;
-using AppBaseNs.Services;
 using System.Windows;
 using System.Windows.Input;
 using Belbeno.Oik.Utils;
@@ -17,7 +16,7 @@ using Belbeno.Oik.Utils;
 namespace AppBaseNs.ShellServices
 {
 [ViewType(typeof(TilesWsView))]
-public class TilesWs : Screen,
+public class TilesWs : SyncScreen,
     ITilesWorkspace,
     IHaveContextResources,
     ITileContainerOwner,

@@ -12,7 +12,6 @@ using Tin.Core;
 using Tin.Core.Commands;
 using AppBaseNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.UiBlocks.Pages;
 
 namespace AppBaseNs.UiBlocks.Popups
 {
@@ -20,7 +19,7 @@ namespace AppBaseNs.UiBlocks.Popups
     /// Hosts one document at a time in the manager's shared Popup; showing another item replaces
     /// the previous document.
     /// </summary>
-    public class PopupPanelViewModel : Screen, IPopupPanel
+    public class PopupPanelViewModel : SyncScreen, IPopupPanel
     {
         private const double DefaultPopupWidth = 400;
         private const double LinuxPixelTheft = 1;

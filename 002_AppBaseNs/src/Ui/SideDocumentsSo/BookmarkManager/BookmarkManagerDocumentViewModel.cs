@@ -1,3 +1,4 @@
+using Telerik.Windows.DragDrop;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -11,17 +12,14 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Parts;
 using AppBaseNs.ShellServices;
 using AppBaseNs.Ui.Editors;
-using AppBaseNs.Utils;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls;
 using Telerik.Windows.DragDrop.Behaviors;
 using Tin.Core;
 using Tin.Core.Commands;
-using Tin.Core.UI;
 
 namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
 {

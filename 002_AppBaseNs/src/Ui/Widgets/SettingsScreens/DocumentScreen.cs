@@ -1,8 +1,7 @@
+using System.Windows.Input;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.SingletonDocuments.Theory;
-using AppBaseNs.Ui.Widgets.Views;
 using AppBaseNs.UiServices;
 using Tin.Core.Commands;
 

@@ -1,5 +1,5 @@
+using System.Windows.Input;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.Widgets.Views;
 using Belbeno.Oik.Utils;
 using Tin.Core.Commands;
 
