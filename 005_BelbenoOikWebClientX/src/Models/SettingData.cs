@@ -243,7 +243,8 @@ public enum SettingsSchemeBreakerStyle
     [Display(Name = "Перпендикулярный нож")]
     Knife,
     [Display(Name = "СТО Газпром")]
-    Gazprom
+    Gazprom,
+    Raldeza,
 }
 
 /// <summary>
@@ -271,7 +272,9 @@ public enum SettingsSchemeLoadBreakerStyle
     [Display(Name = "Ромб+пластины (красный - зеленый)")]
     DiamondWithConnectorsRedGreen,
     [Display(Name = "Ромб+пластины+нож (Модус)")]
-    DiamondKnifeModusLike
+    DiamondKnifeModusLike,
+    Default,
+    Raldeza,
 }
 
 public enum SettingsSchemeDrawoutStyle
@@ -283,7 +286,11 @@ public enum SettingsSchemeDrawoutStyle
     [Display(Name = "Тележка в ремонте сбоку (Модус)")]
     ModusLike,
     [Display(Name = "СТО Газпром")]
-    Gazprom
+    Gazprom,
+    Ours,
+    Raldeza,
+    SimulateFuse,
+    SimulateFuseRaldeza,
 }
 
 public enum SettingsSchemeGroundDisconnectorStyle
@@ -291,7 +298,9 @@ public enum SettingsSchemeGroundDisconnectorStyle
     [Display(Name = "Перпендикулярный нож (ФСК)")]
     Knife,
     [Display(Name = "СТО Газпром")]
-    Gazprom
+    Gazprom,
+    Raldeza,
+    Default,
 }
 
 public enum SettingsSchemeDisconnectorStyle
@@ -309,7 +318,8 @@ public enum SettingsSchemeDisconnectorStyle
     [Display(Name = "СТО Газпром")]
     Gazprom,
     [Display(Name = "Большой нож (красный - зеленый)")]
-    KnifeRedGreen
+    KnifeRedGreen,
+    Raldeza,
 }
 
 public enum SettingsSchemeFuseDisconnectorStyle
@@ -317,7 +327,8 @@ public enum SettingsSchemeFuseDisconnectorStyle
     [Display(Name = "По умолчанию (ФСК)")]
     Default,
     [Display(Name = "СТО Газпром")]
-    Gazprom
+    Gazprom,
+    Raldeza,
 }
 
 public enum SettingsSchemePointBusBarStyle

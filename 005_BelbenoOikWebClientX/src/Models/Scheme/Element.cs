@@ -145,7 +145,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         /// Status takes precedence over analog, and analog over accumulator, when more than one
         /// main tag is set.
         /// </summary>
-        public TmTag MainTmTag => (TmTag)MainTmStatus ?? MainTmAnalog ?? MainTmAccum;
+        public TmTag MainTmTag => (TmTag)MainTmStatus ?? (TmTag)MainTmAnalog ?? MainTmAccum;
         public TmAddr MainTmAddr => MainTmStatus?.TmAddr ?? MainTmAnalog?.TmAddr ?? MainTmAccum?.TmAddr;
 
         public TobBinding HyperlinkBinding => Bindings.FirstOrDefault(b => b.BindingType == TobBindingType.Hyperlink);

@@ -35,3 +35,19 @@ public interface IDependableOnTopologyElement
 {
 	void UpdateTopology();
 }
+
+/// <summary>
+/// An element placed by its centre (X, Y) and drawn within Width by Height around it; the others
+/// are placed by their corners X1, Y1 to X2, Y2.
+/// </summary>
+public interface IXyElement
+{
+}
+
+/// <summary>
+/// A grounding device (ground disconnector, short circuitor): its normal-off mark has its own
+/// visibility setting, and highlighting of normal-off statuses passes it by.
+/// </summary>
+public interface IGroundingDeviceElement
+{
+}

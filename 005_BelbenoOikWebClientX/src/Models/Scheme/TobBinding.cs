@@ -12,7 +12,7 @@ public class TobBinding
     public TobBindingType BindingType { get; init; }
     public Tob Tob { get; init; } = null!;
     /// <summary>The bound tag, for the tag bindings.</summary>
-    public TmTag? TmTag { get; init; }
+    public TmTag? TmTag { get; set; }
     public string? Name { get; init; }
     public string? Value { get; init; }
     /// <summary>The bound object, for a ParentTob binding.</summary>

@@ -24,6 +24,16 @@ public class TmAccum : TmTag
     /// <summary>The value as the counter's load (with its unit).</summary>
     public string LoadString => string.IsNullOrEmpty(Unit) ? ValueString : $"{ValueString} {Unit}";
 
+    public string ValueWithUnitString => LoadString;
+
+    public string ValueStringWithPrecision(int precision) => IsInit && !IsInvalid
+        ? Value.ToString("F" + Math.Clamp(precision, 0, 15), CultureInfo.InvariantCulture)
+        : "???";
+
+    public string ValueStringWithFormat(string format) => !(IsInit && !IsInvalid) ? "???"
+        : string.IsNullOrEmpty(format) ? ValueString
+        : Value.ToString(format, CultureInfo.InvariantCulture);
+
     public TmAccum(TmAddr tmAddr) : base(tmAddr)
     {
     }

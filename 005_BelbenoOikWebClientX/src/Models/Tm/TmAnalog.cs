@@ -32,6 +32,19 @@ public class TmAnalog : TmTag
 
     public string ValueWithUnitString => string.IsNullOrEmpty(Unit) ? ValueString : $"{ValueString} {Unit}";
 
+    public string ValueStringWithPrecision(int precision) =>
+        IsInit && !IsInvalid ? FakeValueString(Value, precision) : "???";
+
+    public string ValueStringWithFormat(string format) =>
+        IsInit && !IsInvalid ? FakeValueStringWithFormat(Value, format) : "???";
+
+    /// <summary>Any value printed as this analog prints its own.</summary>
+    public string FakeValueString(float value, int precision) =>
+        value.ToString("F" + Math.Clamp(precision, 0, 15), CultureInfo.InvariantCulture);
+
+    public string FakeValueStringWithFormat(float value, string format) =>
+        string.IsNullOrEmpty(format) ? FakeValueString(value, Precision) : value.ToString(format, CultureInfo.InvariantCulture);
+
     public TmAnalog(TmAddr tmAddr) : base(tmAddr)
     {
     }

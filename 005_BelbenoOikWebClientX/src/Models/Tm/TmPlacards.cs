@@ -35,6 +35,8 @@ public class TmPlacard
     public TmPlacardPosition Position { get; init; }
     public float Scale { get; init; }
     public bool IsPermittedGround { get; init; }
+    public bool IsGround => Type?.Action == TmPlacardAction.Ground;
+    public bool IsGap => Type?.Action == TmPlacardAction.Gap;
 
     public static TmPlacard CreateFromDto(SchemePlacardDto dto) => Create(dto, false);
 

@@ -45,6 +45,8 @@ public abstract class TmTag : NotifyPropertyChanged
 
     public string ValueToDisplay { get; protected set; } = string.Empty;
 
+    /// <summary>The value comes from another TM provider (a mark on the scheme).</summary>
+    public bool HasTmProvider { get; set; }
     public bool IsUnreliable => HasFlag(TmFlags.Unreliable);
     public bool IsInvalid => HasFlag(TmFlags.Invalid);
     public bool IsAbnormal => HasFlag(TmFlags.Abnormal);

@@ -1,11 +1,15 @@
+using System.ComponentModel;
+
 namespace Belbeno.Oik.Web.ClientX.Models.Tm;
 
 /// <summary>
 /// A topology object (TOB) of a scheme: scheme, type and object numbers, its name and, once the
 /// model has answered, its topology state.
 /// </summary>
-public class Tob
+public class Tob : INotifyPropertyChanged
 {
+    public event PropertyChangedEventHandler PropertyChanged;
+
     public ushort Scheme { get; }
     public ushort Type { get; }
     public int Object { get; }
@@ -29,6 +33,24 @@ public class Tob
         Type = type;
         Object = obj;
         Name = name ?? string.Empty;
+        CimGuid = GuidUtil.EncodeCimEquipment(scheme, obj);
+    }
+
+    /// <summary>
+    /// Reads "scheme:type:object", the form NameOrDefault writes.
+    /// </summary>
+    public static bool TryParse(string s, out Tob tob)
+    {
+        tob = null;
+        var parts = s?.Split(':');
+        if (parts is not { Length: 3 } ||
+            !ushort.TryParse(parts[0], out var scheme) ||
+            !ushort.TryParse(parts[1], out var type) ||
+            !int.TryParse(parts[2], out var obj))
+            return false;
+
+        tob = new Tob(scheme, type, obj);
+        return true;
     }
 
     public void UpdateName(string name) => Name = name ?? string.Empty;
@@ -39,6 +61,7 @@ public class Tob
             : status.HasFlag(CimTopologyStatus.IsVoltaged) ? TmTopologyState.IsVoltaged
             : TmTopologyState.IsNotVoltaged;
         IsInit = true;
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TopologyState)));
     }
 
     public override string ToString() => NameOrDefault;

@@ -2,7 +2,7 @@ using Belbeno.Oik.Web.ClientX.Models.Tm;
 using Belbeno.Oik.Web.ClientX.Util;
 using SkiaSharp;
 using System;
-using static Modus;
+using static Belbeno.Oik.Web.ClientX.Models.Scheme.Modus;
 
 namespace Belbeno.Oik.Web.ClientX.Models.Scheme.Elements;
 

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Web.Shared.ViewModels.SchemeSettings;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Web.ClientX.Models.Scheme.Elements;

@@ -17,6 +17,14 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme.Elements;
 /// </summary>
 public class Transformer : Element, IXyElement, IResizableElement, IDependableOnTopologyElement
 {
+    /// <summary>
+    /// Subtypes the drawing tells apart.
+    /// </summary>
+    public enum Subtypes : byte
+    {
+        DoubleWindingOnVerticalAutotransformer = 1
+    }
+
     public class Winding
     {
         public VoltageLevel VoltageLevel { get; set; }
@@ -291,7 +299,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
 
         void DrawWindingScheme(Modus.WindingScheme scheme, float x, float y)
         {
-            if (scheme == Modus.WindingScheme.Unspecified)
+            if (scheme == Modus.WindingScheme.None)
             {
                 return;
             }
@@ -409,7 +417,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
 
         void DrawWindingConnector(Modus.WindingConnector conn, float x, float y, float offsetX = 0f, float offsetY = 0f)
         {
-            if (conn == Modus.WindingConnector.Unspecified)
+            if (conn == Modus.WindingConnector.None)
             {
                 return;
             }
@@ -520,7 +528,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
                     // the vertical-autotransformer subtype.
                     canvas.DrawLine(-_windingRadius, 0, -(_windingRadius + _connectorSize), 0, paint);
                     canvas.DrawLine(_windingRadius, 0, (_windingRadius + _connectorSize), 0, paint);
-                    if (Subtype == Subtypes.DoubleWindingOnVerticalAutotransformer)
+                    if (Subtype == (byte)Subtypes.DoubleWindingOnVerticalAutotransformer)
                     {
                         canvas.DrawLine(0, -_windingRadius, 0, -(_windingRadius + _connectorSize), paint); // header
                     }

@@ -1,0 +1,106 @@
+using Belbeno.Oik.Web.ClientX.Models.Tm;
+using SkiaSharp;
+
+namespace Belbeno.Oik.Web.ClientX.Models.Scheme;
+
+/// <summary>
+/// A placard (or a permitted ground) as drawn on an element: the icon of its type in a square at
+/// its position around the element's bound (centre or one of the eight sides and corners), sized
+/// by its scale. Its bound is what the cursor hits.
+/// </summary>
+public class ElementPlacard
+{
+    /// <summary>
+    /// Side of the placard square at scale 1.
+    /// </summary>
+    public const float Size = 24f;
+
+    private SKRect _bound;
+
+    public TmPlacard Placard { get; private set; }
+
+    public TmPlacardType Type { get; private set; }
+
+    public bool IsPermittedGround { get; private set; }
+
+    public SKRect Bound => _bound;
+
+    /// <summary>
+    /// A placard whose type is unknown is not drawn (null).
+    /// </summary>
+    public static ElementPlacard Create(Element element, TmPlacard placard)
+    {
+        if (placard?.Type == null)
+            return null;
+
+        var result = new ElementPlacard { Placard = placard, Type = placard.Type };
+        result.PrepareBound(element, placard.Position, placard.Scale);
+        return result;
+    }
+
+    public static ElementPlacard CreatePermittedGround(Element element, TmPlacardType type,
+        TmPlacardPosition position, float scale)
+    {
+        var result = new ElementPlacard { Type = type, IsPermittedGround = true };
+        result.PrepareBound(element, position, scale);
+        return result;
+    }
+
+    private void PrepareBound(Element element, TmPlacardPosition position, float scale)
+    {
+        var size = Size * (scale > 0 ? scale : 1f);
+        var b = element.Bound;
+        // Sides and corners put the square outside the element's bound, the centre on it.
+        var x = position switch
+        {
+            TmPlacardPosition.TopLeft or TmPlacardPosition.Left or TmPlacardPosition.BottomLeft => b.Left - size,
+            TmPlacardPosition.TopRight or TmPlacardPosition.Right or TmPlacardPosition.BottomRight => b.Right,
+            _ => b.MidX - size / 2
+        };
+        var y = position switch
+        {
+            TmPlacardPosition.TopLeft or TmPlacardPosition.Top or TmPlacardPosition.TopRight => b.Top - size,
+            TmPlacardPosition.BottomLeft or TmPlacardPosition.Bottom or TmPlacardPosition.BottomRight => b.Bottom,
+            _ => b.MidY - size / 2
+        };
+        _bound = SKRect.Create(x, y, size, size);
+    }
+
+    /// <summary>
+    /// The type's icon fills the square; a permitted ground is drawn on its own colour. A type
+    /// without a readable icon is drawn as a framed square with its name's first letter.
+    /// </summary>
+    public void Paint(SKCanvas canvas)
+    {
+        using var paint = new SKPaint();
+        paint.IsAntialias = true;
+
+        if (IsPermittedGround)
+        {
+            paint.Color = Draw.ColorPermittedGround;
+            canvas.DrawRect(_bound, paint);
+        }
+
+        using var bitmap = Type?.Icon is { Length: > 0 } icon ? SKBitmap.Decode(icon) : null;
+        if (bitmap != null)
+        {
+            canvas.DrawBitmap(bitmap, _bound, paint);
+            return;
+        }
+
+        paint.Color = SKColors.White;
+        canvas.DrawRect(_bound, paint);
+        paint.Color = SKColors.Red;
+        paint.IsStroke = true;
+        paint.StrokeWidth = 2;
+        canvas.DrawRect(_bound, paint);
+
+        if (!string.IsNullOrEmpty(Type?.Name))
+        {
+            paint.IsStroke = false;
+            paint.TextSize = _bound.Height * 0.7f;
+            paint.TextAlign = SKTextAlign.Center;
+            canvas.DrawText(Type.Name.Substring(0, 1), _bound.MidX, _bound.Bottom - _bound.Height * 0.22f, paint);
+        }
+    }
+}
