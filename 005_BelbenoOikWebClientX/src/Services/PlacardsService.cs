@@ -41,7 +41,7 @@ public class PlacardsService : IPlacardsService
                 // The global setting decides whether a duplicate blocks the placard or only asks
                 // the user.
                 result = _infr.GlobalSettings.IsSchemeGroundIndexObligatoryUnique
-                    ? SchemePlacardValidationResult.NonUniqueIndexError
+                    ? SchemePlacardValidationResult.NonUniqueIndexObligatory
                     : SchemePlacardValidationResult.NonUniqueIndexWarning;
             }
         }

@@ -17,6 +17,8 @@ public class PlacardEntity
     public string LocationScheme { get; init; } = string.Empty;
     public int LocationObject { get; init; }
     public Tob Tob { get; init; } = null!;
+    /// <summary>The placard's type, resolved from TypeId by the page (null when unknown).</summary>
+    public TmPlacardType? Type { get; set; }
 
     public static PlacardEntity CreateFromDto(PlacardsResponse.Dto dto) => new()
     {

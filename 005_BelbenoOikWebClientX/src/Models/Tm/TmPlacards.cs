@@ -10,6 +10,8 @@ public class TmPlacardType
     public string Name { get; init; } = string.Empty;
     public TmPlacardAction Action { get; init; }
     public byte[] Icon { get; init; } = Array.Empty<byte>();
+    /// <summary>The icon as SVG markup (the icon bytes hold the SVG text).</summary>
+    public string SvgIcon => System.Text.Encoding.UTF8.GetString(Icon);
 
     public static TmPlacardType CreateFromDto(PlacardTypesResponse.Dto dto) => new()
     {
