@@ -59,6 +59,7 @@ builder.Services.AddScoped<IClipboardService, ClipboardService>();
 builder.Services.AddScoped<IInfrastructure, Infrastructure>();
 builder.Services.AddScoped<INavService, NavService>();
 builder.Services.AddScoped<ITmService, TmService>();
+builder.Services.AddScoped<IPlacardsService, PlacardsService>();
 
 await builder.Build().RunAsync();
 

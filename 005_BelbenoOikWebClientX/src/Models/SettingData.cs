@@ -88,6 +88,40 @@ public enum SettingsTelemetryUpdateFrequency
     [Display(Name = "Раз в 10 секунд")]
     Once10Seconds
 }
+public enum SettingsTelemetryInfoUpdateFrequency
+{
+    [Display(Name = "Не обновлять")]
+    Never = 0,
+    [Display(Name = "Раз в минуту")]
+    Once1Minute = 1,
+    [Display(Name = "Раз в 10 минут")]
+    Once10Minutes = 2
+}
+
+public static class SettingsFrequencyExtensions
+{
+    /// <summary>
+    /// Unknown values give a 1 second period, never an exception.
+    /// </summary>
+    public static TimeSpan GetTimeSpan(this SettingsTelemetryUpdateFrequency frequency) => frequency switch
+    {
+        SettingsTelemetryUpdateFrequency.Once2Seconds => TimeSpan.FromSeconds(2),
+        SettingsTelemetryUpdateFrequency.Once5Seconds => TimeSpan.FromSeconds(5),
+        SettingsTelemetryUpdateFrequency.Once10Seconds => TimeSpan.FromSeconds(10),
+        _ => TimeSpan.FromSeconds(1)
+    };
+
+    /// <summary>
+    /// Minutes; Never and unknown values give 0 (no periodic refresh).
+    /// </summary>
+    public static int GetIntervalInMinutes(this SettingsTelemetryInfoUpdateFrequency frequency) => frequency switch
+    {
+        SettingsTelemetryInfoUpdateFrequency.Once1Minute => 1,
+        SettingsTelemetryInfoUpdateFrequency.Once10Minutes => 10,
+        _ => 0
+    };
+}
+
 
 /// <summary>
 /// Numbering starts at 1, so default(SettingsCornerLocation), which is 0, matches no named corner.

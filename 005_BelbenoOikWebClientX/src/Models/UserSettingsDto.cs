@@ -14,7 +14,11 @@ public class UserSettingsDto
     public bool IsSchemeTmChangeTimeVisible { get; set; }
     public bool CanSkipSwitchStatusManuallyConfirmation { get; set; }
     public SettingsTelemetryUpdateFrequency SchemeTelemetryUpdateFrequency { get; set; }
-    public SettingsTelemetryUpdateFrequency SchemeTelemetryInfoUpdateFrequency { get; set; }
+    public SettingsTelemetryInfoUpdateFrequency SchemeTelemetryInfoUpdateFrequency { get; set; }
+    public bool IsSchemeNavigatorVisibleByDefault { get; set; }
+    public SettingsCornerLocation SchemeNavigatorLocation { get; set; } = SettingsCornerLocation.BottomRight;
+    public int SchemeNavigatorMaxWidth { get; set; } = 500;
+    public int SchemeNavigatorMaxHeight { get; set; } = 300;
     public bool IsSchemeDeferredTelemetryInfoUpdate { get; set; }
     public bool IsCalcScriptLogAllowed { get; set; }
     public bool AlertsAskForTmTagBlockReason { get; set; }

@@ -51,6 +51,33 @@ public static class StringExtensions
     /// <summary>The function's name and its arguments from "name(arg, ...)".</summary>
     public static (string, List<object>) SplitFunctionArguments(this string functionInfo) =>
         CalcScriptUtil.SplitFunctionArguments(functionInfo);
+
+    /// <summary>
+    /// The file name and the arguments of a process line: a quoted first part or the text up to the
+    /// first space is the file name, the rest (trimmed) the arguments.
+    /// </summary>
+    public static (string, string) SplitFilenameArguments(this string processInfo)
+    {
+        var s = (processInfo ?? string.Empty).Trim();
+        if (s.StartsWith('"'))
+        {
+            var end = s.IndexOf('"', 1);
+            return end < 0 ? (s.Trim('"'), string.Empty) : (s[1..end], s[(end + 1)..].Trim());
+        }
+
+        var space = s.IndexOf(' ');
+        return space < 0 ? (s, string.Empty) : (s[..space], s[(space + 1)..].Trim());
+    }
+}
+
+public static class TimerExtensions
+{
+    /// <summary>Fires once after the delay (milliseconds).</summary>
+    public static void StartTimer(this System.Threading.Timer timer, int delay) =>
+        timer.Change(delay, System.Threading.Timeout.Infinite);
+
+    public static void StopTimer(this System.Threading.Timer timer) =>
+        timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 }
 
 public static class SkiaExtensions

@@ -19,6 +19,11 @@ public class ElementPlacard
 
     public TmPlacard Placard { get; private set; }
 
+    public Element Element { get; private set; }
+
+    private TmPlacardPosition _position;
+    private float _scale;
+
     public TmPlacardType Type { get; private set; }
 
     public bool IsPermittedGround { get; private set; }
@@ -33,23 +38,35 @@ public class ElementPlacard
         if (placard?.Type == null)
             return null;
 
-        var result = new ElementPlacard { Placard = placard, Type = placard.Type };
-        result.PrepareBound(element, placard.Position, placard.Scale);
+        var result = new ElementPlacard
+        {
+            Placard = placard, Type = placard.Type, Element = element,
+            _position = placard.Position, _scale = placard.Scale
+        };
+        result.PrepareBound();
         return result;
     }
 
     public static ElementPlacard CreatePermittedGround(Element element, TmPlacardType type,
         TmPlacardPosition position, float scale)
     {
-        var result = new ElementPlacard { Type = type, IsPermittedGround = true };
-        result.PrepareBound(element, position, scale);
+        var result = new ElementPlacard
+        {
+            Type = type, IsPermittedGround = true, Element = element, _position = position, _scale = scale
+        };
+        result.PrepareBound();
         return result;
     }
 
-    private void PrepareBound(Element element, TmPlacardPosition position, float scale)
+    /// <summary>
+    /// Places the square by the element's bound, its position and scale, shifted by the offset the
+    /// user moved the placard by.
+    /// </summary>
+    public void PrepareBound()
     {
-        var size = Size * (scale > 0 ? scale : 1f);
-        var b = element.Bound;
+        var size = Size * (_scale > 0 ? _scale : 1f);
+        var b = Element.Bound;
+        var position = _position;
         // Sides and corners put the square outside the element's bound, the centre on it.
         var x = position switch
         {
@@ -63,7 +80,7 @@ public class ElementPlacard
             TmPlacardPosition.BottomLeft or TmPlacardPosition.Bottom or TmPlacardPosition.BottomRight => b.Bottom,
             _ => b.MidY - size / 2
         };
-        _bound = SKRect.Create(x, y, size, size);
+        _bound = SKRect.Create(x + (Placard?.OffsetX ?? 0), y + (Placard?.OffsetY ?? 0), size, size);
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ using SkiaSharp;
 
 namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 {
-    public class Scene
+    public class Scene : IDisposable
     {
         private SchemeScriptEngine _scriptEngine;
         public const float BoundMargin = 50;
@@ -99,7 +99,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 
         public void AddTmTagListBinding(TobBinding binding,
             Guid id, string name,
-            List<TmAddr> statuses, List<TmAddr> analogs, List<TmAddr> accums)
+            List<TmStatus> statuses, List<TmAnalog> analogs, List<TmAccum> accums)
         {
             var element = FindElementByTob(binding.Tob);
             if (element == null)
@@ -108,7 +108,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             // Tags are deduplicated by address across the whole scene, so a list and ordinary
             // bindings for the same address share one object and one update.
             var schemeTmTagList = new SchemeTmTagList { Id = id, Name = name };
-            foreach (var tmAddr in statuses)
+            foreach (var tmAddr in statuses.Select(t => t.TmAddr))
             {
                 var tma = tmAddr.ToTma();
                 if (!IndexedTmStatuses.TryGetValue(tma, out var tmTag))
@@ -120,7 +120,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
                 schemeTmTagList.TmStatuses.Add(tmTag);
             }
 
-            foreach (var tmAddr in analogs)
+            foreach (var tmAddr in analogs.Select(t => t.TmAddr))
             {
                 var tma = tmAddr.ToTma();
                 if (!IndexedTmAnalogs.TryGetValue(tma, out var tmTag))
@@ -132,7 +132,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
                 schemeTmTagList.TmAnalogs.Add(tmTag);
             }
 
-            foreach (var tmAddr in accums)
+            foreach (var tmAddr in accums.Select(t => t.TmAddr))
             {
                 var tma = tmAddr.ToTma();
                 if (!IndexedTmAccums.TryGetValue(tma, out var tmTag))
@@ -699,6 +699,36 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             }
         }
 
+        /// <summary>
+        /// The whole scheme in small (each element as its filled bound) with the part the main
+        /// canvas shows framed.
+        /// </summary>
+        public void PaintNavigator(SKCanvas canvas, float navigatorScale,
+            float x, float y, float scale, int canvasWidth, int canvasHeight)
+        {
+            canvas.Clear(BgColor);
+            canvas.Save();
+            canvas.Scale(navigatorScale);
+
+            foreach (var element in SortedElements)
+                if (!element.IsHidden)
+                    element.PaintForNavigator(canvas);
+
+            using (var paint = new SKPaint())
+            {
+                paint.IsAntialias = true;
+                paint.Color = Draw.ColorNavigatorSelection.WithAlpha(Draw.NavigatorAlphaLevel);
+                var screen = GetCanvasScreen(x, y, scale, canvasWidth, canvasHeight);
+                canvas.DrawRect(screen, paint);
+                paint.IsStroke = true;
+                paint.StrokeWidth = 2 / navigatorScale;
+                paint.Color = Draw.ColorNavigatorSelection;
+                canvas.DrawRect(screen, paint);
+            }
+
+            canvas.Restore();
+        }
+
         public void SetBound()
         {
             // Left and top start at float.MaxValue and right and bottom at zero; with no elements
@@ -816,6 +846,34 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             {
                 element.IsSpecificHighlighted = false;
             }
+        }
+
+        public void SetElementWithPlacardToHighlight(Element element)
+        {
+            ClearElementWithPlacardToHighlight();
+
+            element.IsSpecificHighlighted = true;
+            IsSpecificHighlightActive = true;
+        }
+
+        public void ClearElementWithPlacardToHighlight()
+        {
+            IsSpecificHighlightActive = false;
+
+            foreach (var element in SortedElements)
+                element.IsSpecificHighlighted = false;
+        }
+
+        /// <summary>
+        /// Detaches the scene from the tags and objects it listens to.
+        /// </summary>
+        public void Dispose()
+        {
+            foreach (var tmTag in IndexedTmStatuses.Values.Cast<TmTag>()
+                         .Concat(IndexedTmAnalogs.Values).Concat(IndexedTmAccums.Values))
+                tmTag.PropertyChanged -= OnTmChanged;
+            foreach (var tob in Tobs)
+                tob.PropertyChanged -= OnTmChanged;
         }
 
         public Scene(int id, string content, int pageId, SchemeSettings schemeSettings)

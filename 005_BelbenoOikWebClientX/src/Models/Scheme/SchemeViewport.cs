@@ -59,7 +59,7 @@ public static class SchemeViewport
         return computedScale;
     }
 
-    public static (float, float) GetCenteredOffsets(
+    public static (float X, float Y) GetCenteredOffsets(
         float sceneWidth, float sceneHeight,
         float canvasWidth, float canvasHeight,
         float scale)
@@ -77,7 +77,7 @@ public static class SchemeViewport
     /// Puts the given scene point at the canvas centre, e.g. canvas 800 wide, point 100 at scale 2
     /// gives x offset 400 - 200 = 200.
     /// </summary>
-    public static (float, float) GetCenteredAtPointOffsets(
+    public static (float X, float Y) GetCenteredAtPointOffsets(
         float sceneX, float sceneY, 
         float canvasWidth, float canvasHeight,
         float scale)

@@ -36,6 +36,9 @@ public class TmPlacard
     public int TobObject { get; init; }
     public TmPlacardPosition Position { get; init; }
     public float Scale { get; init; }
+    /// <summary>Shift of the placard from its position, moved by the user on the scheme.</summary>
+    public int OffsetX { get; set; }
+    public int OffsetY { get; set; }
     public bool IsPermittedGround { get; init; }
     public bool IsGround => Type?.Action == TmPlacardAction.Ground;
     public bool IsGap => Type?.Action == TmPlacardAction.Gap;
