@@ -14,7 +14,7 @@ public interface IPlacardsService
     /// is no index.
     /// </summary>
     Task<SchemePlacardValidationResult> ValidatePlacard(int typeId, TmPlacardAction action, int? index, 
-        int? existingPlacardIndex);
+        int? existingPlacardIndex = null);
 
     Task<bool> ValidateGroundPlacardForElement(Element element);
 

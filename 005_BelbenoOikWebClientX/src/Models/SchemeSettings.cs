@@ -8,6 +8,13 @@ using Belbeno.Oik.Web.ClientX.Models.Scheme;
 /// </summary>
 public class SchemeSettings
 {
+    /// <summary>
+    /// Colour of an accumulator's value in its dialog (on a dark ground): white when unreliable or
+    /// invalid, as the scheme draws such values, otherwise green.
+    /// </summary>
+    public string GetTmAccumColor(Belbeno.Oik.Web.ClientX.Models.Tm.TmAccum tmAccum) =>
+        tmAccum.IsUnreliable || tmAccum.IsInvalid ? "#FFFFFF" : "#00FF00";
+
     public SettingsSchemeStartupLocation SchemeStartupLocation { get; init; }
 
     public float SchemeMinScale { get; init; }

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Web.ClientX.Models.Placards;
 using Belbeno.Oik.Web.ClientX.Components;
 using Belbeno.Oik.Web.ClientX.Interfaces;
 using Belbeno.Oik.Web.ClientX.Models.Scheme;
@@ -58,7 +59,7 @@ public partial class SchemePlacardsAddDialog : ComponentBase
         // The placard is only added after the service reports Ok; any other result leaves the
         // dialog open.
         var validateResult = await PlacardsService.ValidatePlacard(selectedType.Id, selectedType.Action, _config.Index);
-        if (validateResult != TmPlacardStringResult.Ok)
+        if (validateResult != SchemePlacardValidationResult.Ok)
         {
             return;
         }

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Web.ClientX.Models.Placards;
 using Belbeno.Oik.Web.ClientX.Components;
 using Belbeno.Oik.Web.ClientX.Interfaces;
 using Belbeno.Oik.Web.ClientX.Models.Scheme;
@@ -68,7 +69,7 @@ public partial class SchemePlacardsAddSpecificDialog : ComponentBase
         }
 
         var validateResult = await PlacardsService.ValidatePlacard(_type.Id, _type.Action, _config.Index);
-        if (validateResult != TmPlacardStringResult.Ok)
+        if (validateResult != SchemePlacardValidationResult.Ok)
         {
             return;
         }

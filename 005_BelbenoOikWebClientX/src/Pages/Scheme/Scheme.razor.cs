@@ -3136,7 +3136,7 @@ public class Scheme : OikPage, IDisposable
 
         RenderDialog(builder, 5, _isDialogPlacardsAddVisible, value => _isDialogPlacardsAddVisible = value, content =>
         {
-            content.OpenComponent<SchemePlacardAddDialog>(0);
+            content.OpenComponent<SchemePlacardsAddDialog>(0);
             content.AddComponentParameter(1, "Element", _dialogElement);
             content.AddComponentParameter(2, "OnCloseRequested", EventCallback.Factory.Create(this, CloseDialogs));
             content.CloseComponent();
@@ -3144,7 +3144,7 @@ public class Scheme : OikPage, IDisposable
 
         RenderDialog(builder, 6, _isDialogPlacardsAddSpecificVisible, value => _isDialogPlacardsAddSpecificVisible = value, content =>
         {
-            content.OpenComponent<SchemePlacardAddSpecificDialog>(0);
+            content.OpenComponent<SchemePlacardsAddSpecificDialog>(0);
             content.AddComponentParameter(1, "Element", _dialogElement);
             content.AddComponentParameter(2, "PlacardsAction", _dialogAction);
             content.AddComponentParameter(3, "OnCloseRequested", EventCallback.Factory.Create(this, CloseDialogs));
@@ -3153,7 +3153,7 @@ public class Scheme : OikPage, IDisposable
 
         RenderDialog(builder, 7, _isDialogPlacardsEditVisible, value => _isDialogPlacardsEditVisible = value, content =>
         {
-            content.OpenComponent<SchemePlacardEditDialog>(0);
+            content.OpenComponent<SchemePlacardsEditDialog>(0);
             content.AddComponentParameter(1, "Element", _dialogElement);
             content.AddComponentParameter(2, "Placard", _dialogPlacard);
             content.AddComponentParameter(3, "OnCloseRequested", EventCallback.Factory.Create(this, CloseDialogs));
@@ -3198,7 +3198,7 @@ public class Scheme : OikPage, IDisposable
 
         RenderDialog(builder, 12, _isDialogTmAlarmsVisible, value => _isDialogTmAlarmsVisible = value, content =>
         {
-            content.OpenComponent<SchemeTmAlarmDialog>(0);
+            content.OpenComponent<SchemeTmAlarmAnalogDialog>(0);
             content.AddComponentParameter(1, "TmAnalog", _dialogTmAlarmsAnalog);
             content.AddComponentParameter(2, "OnCloseRequested", EventCallback.Factory.Create(this, CloseDialogs));
             content.CloseComponent();

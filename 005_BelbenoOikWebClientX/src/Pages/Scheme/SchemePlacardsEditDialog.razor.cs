@@ -48,12 +48,12 @@ public partial class SchemePlacardsEditDialog
     // from a changed one.
     var validationResult = await PlacardsService.ValidatePlacard(Placard.TypeId, Placard.Type.Action, _config.Index, Placard.Index);
     // Any result other than Success leaves the dialog open with no message.
-    if (validationResult != IPlacardsService.ValidatePlacardOptions.Success)
+    if (validationResult != SchemePlacardValidationResult.Ok)
     {
       return;
     }
 
-    await PlacardsService.UpdatePlacard(Placard, _config.Index, _config.Comment ?? "", scale.Scale, _config.SelectedPosition);
+    await PlacardsService.UpdatePlacard(Element, Placard, _config.Index, _config.Comment ?? "", scale.Scale, _config.SelectedPosition);
     await OnCloseRequested.InvokeAsync();
   }
 }
