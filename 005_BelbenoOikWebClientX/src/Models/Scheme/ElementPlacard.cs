@@ -83,6 +83,32 @@ public class ElementPlacard
         _bound = SKRect.Create(x + (Placard?.OffsetX ?? 0), y + (Placard?.OffsetY ?? 0), size, size);
     }
 
+    private global::Svg.Skia.SKSvg _svgIcon;
+    private bool _isSvgIconRead;
+
+    private SKPicture GetSvgIcon()
+    {
+        if (!_isSvgIconRead)
+        {
+            _isSvgIconRead = true;
+            if (Type?.Icon is { Length: > 0 } icon)
+            {
+                try
+                {
+                    _svgIcon = new global::Svg.Skia.SKSvg();
+                    using var stream = new MemoryStream(icon);
+                    _svgIcon.Load(stream);
+                }
+                catch (Exception)
+                {
+                    _svgIcon = null;
+                }
+            }
+        }
+
+        return _svgIcon?.Picture;
+    }
+
     /// <summary>
     /// The type's icon fills the square; a permitted ground is drawn on its own colour. A type
     /// without a readable icon is drawn as a framed square with its name's first letter.
@@ -98,10 +124,24 @@ public class ElementPlacard
             canvas.DrawRect(_bound, paint);
         }
 
-        using var bitmap = Type?.Icon is { Length: > 0 } icon ? SKBitmap.Decode(icon) : null;
+        using var data = Type?.Icon is { Length: > 0 } icon ? SKData.CreateCopy(icon) : null;
+        using var codec = data != null ? SKCodec.Create(data) : null;
+        using var bitmap = codec != null ? SKBitmap.Decode(codec) : null;
         if (bitmap != null)
         {
             canvas.DrawBitmap(bitmap, _bound, paint);
+            return;
+        }
+
+        // Icons kept as SVG text are drawn as vector pictures, scaled into the square.
+        if (GetSvgIcon() is { } picture && picture.CullRect.Width > 0 && picture.CullRect.Height > 0)
+        {
+            canvas.Save();
+            canvas.Translate(_bound.Left, _bound.Top);
+            canvas.Scale(_bound.Width / picture.CullRect.Width, _bound.Height / picture.CullRect.Height);
+            canvas.Translate(-picture.CullRect.Left, -picture.CullRect.Top);
+            canvas.DrawPicture(picture);
+            canvas.Restore();
             return;
         }
 
