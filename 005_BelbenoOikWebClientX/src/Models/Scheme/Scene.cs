@@ -55,8 +55,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 
         public List<Tob> Tobs { get; } = new List<Tob>();
 
-        public List<SchemeCustomization> Customizations { get; } = new List<SchemeCustomization>();
-
         public SchemeLevel Level { get; private set; }
 
         public SchemeFlags Flags { get; private set; }
@@ -77,7 +75,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         public float SchemeCurrentScale { get; private set; }
 
 
-        public void ClearBindings() => SortedElements.ForEach(b => b.ClearBindings());
 
         /// <summary>
         /// Binding pipeline: the element is found by the binding tob, then the telemetry tag is
@@ -334,14 +331,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
                     tob.UpdateTopologyStatus(CimTopologyStatus.None);
         }
 
-        public void UpdateChangedElementsTopology(Dictionary<Guid, CimTopologyStatus> changedElements)
-        {
-            // An equipment id can map to several elements when parent bindings are used; elements
-            // without a tob are skipped.
-            foreach (var changedElement in changedElements)
-            foreach (var element in FindElementsByCimGuid(changedElement.Key))
-                element.Tob?.UpdateTopologyStatus(changedElement.Value);
-        }
 
         public void UpdateElementsWithTobs()
         {
@@ -362,7 +351,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         {
             // Customizations apply in ascending Order, so a later one overrides an earlier one on
             // the same element.
-            foreach (var customization in Customizations.OrderBy(c => c.Order))
+            foreach (var customization in (SchemeSettings?.Customizations ?? []).OrderBy(c => c.Order))
             foreach (var element in SortedElements)
                 element.HandleCustomizationIfNeeded(customization);
         }
@@ -1370,13 +1359,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             }
         }
 
-        public void AddCustomization(SchemeCustomization customization)
-        {
-            if (customization == null)
-                return;
-
-            Customizations.Add(customization);
-        }
 
         public Element FindElementUnderCursor(float x, float y, float sceneScale)
         {
@@ -1422,7 +1404,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 
         public Element FindElementById(int id) => IndexedElements.TryGetValue(id, out var element) ? element : null;
 
-        public bool HasElement(int id) => IndexedElements.ContainsKey(id);
 
         /// <summary>
         /// Ищет элементы, содержащие привязку к объекту CIM
@@ -1462,14 +1443,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         public Element FindElementByTob(Tob tob) => tob == null ? null : FindElementById((int)tob.Object);
 
         public Element FindElementByHyperlink(string link) => FindElementByName(link);
-
-        /// <summary>
-        /// Longest names first, then reverse ordinal within a length, so a caller matching names
-        /// inside text tries longer names before their shorter prefixes.
-        /// </summary>
-        public List<string> GetAllVoltageLevelsNames() => SortedElements.Where(element => element.VoltageLevel != null)
-            .Select(element => element.VoltageLevel.Name).Distinct().OrderByDescending(name => name.Length)
-            .ThenByDescending(name => name).ToList();
 
         public List<Element> FindElementsByType(int type) => SortedElements.Where(el => el.Type == type).ToList();
 
