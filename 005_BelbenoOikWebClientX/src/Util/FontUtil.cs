@@ -38,6 +38,12 @@ public static class FontUtil
         };
     }
 
+    /// <summary>
+    /// SVG text is drawn in the scheme's default font.
+    /// </summary>
+    public static void RegisterSvgTypeface(global::Svg.Skia.SKSvg svg) =>
+        svg.Settings.TypefaceProviders.Insert(0, new Belbeno.Oik.Web.ClientX.Models.Svg.SvgTypefaceProvider());
+
     private static SKTypeface Create(SKFontStyleWeight weight, SKFontStyleSlant slant) =>
         SKTypeface.FromFamilyName(DefaultFontFamily, weight, SKFontStyleWidth.Normal, slant) ?? SKTypeface.Default;
 }

@@ -638,7 +638,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Svg
                 2 => tmStatus.Flag2Status,
                 3 => tmStatus.Flag3Status,
                 4 => tmStatus.Flag4Status,
-                _ => TmStatus.InvalidStatusCaption
+                _ => tmStatus.InvalidStatusCaption
             };
         }
 

@@ -1,5 +1,6 @@
 using Belbeno.Oik.Web.ClientX.Components;
 using Belbeno.Oik.Web.ClientX.Interfaces;
+using Belbeno.Oik.Web.ClientX.Models.Svg;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
