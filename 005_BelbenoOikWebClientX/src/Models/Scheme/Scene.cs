@@ -867,11 +867,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 
         public Scene(int id, string content, int pageId, SchemeSettings schemeSettings)
         {
-            void SetSchemeSettingsForFont()
-            {
-                SchemeSettings = schemeSettings;
-            }
-
             void SetProperties(ref JsonScheme jsonScheme, ref JsonSchemePage jsonPage)
             {
                 Version = jsonScheme.Version ?? "";
@@ -948,7 +943,9 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
                 PrepareSortedElements();
             }
 
-            SetSchemeSettingsForFont();
+            // The scheme's font is the client's default font (FontUtil), set up from the global
+            // settings.
+            SchemeSettings = schemeSettings;
             JsonScheme jsonScheme;
             try
             {
