@@ -325,6 +325,10 @@ public enum SettingsSchemeDrawoutStyle
     Raldeza,
     SimulateFuse,
     SimulateFuseRaldeza,
+    ClassicPlus,
+    ClassicMinus,
+    CellCheckup,
+    CellMaintenance,
 }
 
 public enum SettingsSchemeGroundDisconnectorStyle

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Web.Shared.EndpointModels.CimScheme;
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme;
 

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Web.Shared.Models.CimScheme;
 using SkiaSharp;
 using Svg.Skia;
 using System.Buffers;
@@ -88,6 +87,7 @@ public enum CimBindingType
     /// </summary>
     [Description("Документ - левая кнопка (в уникальной вкладке)")]
     DocumentForClickUniqueTab = 27,
+    FileDownload = 28,
 }
 
 /// <summary>
@@ -134,6 +134,20 @@ public interface IFigureElement
 public interface IXyComplexElement
 {
     List<Util.Xy> Xy { set; }
+}
+
+/// <summary>
+/// An element placed by its centre (X, Y); the others are placed by their corners.
+/// </summary>
+public interface IXyElement
+{
+}
+
+/// <summary>
+/// A grounding device: its normal-off mark has its own visibility setting.
+/// </summary>
+public interface IGroundingDeviceElement
+{
 }
 
 public interface IDeviceElement

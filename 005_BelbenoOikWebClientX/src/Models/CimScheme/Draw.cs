@@ -56,6 +56,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
         #region Colors
 
         public static readonly SKColor ColorUnreliable = new SKColor(255, 255, 255);
+        public static readonly SKColor ColorUnreliableRaldeza = new SKColor(255, 53, 255);
         public static readonly SKColor ColorProcessDevice = new SKColor(220, 200, 40);
         public static readonly SKColor ColorFailure = new SKColor(255, 0, 0);
         public static readonly SKColor ColorManuallySet = new SKColor(50, 205, 50);
@@ -111,17 +112,17 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
 
         public static void DrawRectInCenter(this SKCanvas canvas, float widthRadius, float heightRadius, SKPaint paint)
         {
-            canvas.DrawRect(Util.Util.RectInCenter(widthRadius, heightRadius), paint);
+            canvas.DrawRect(Util.RectInCenter(widthRadius, heightRadius), paint);
         }
 
         public static void DrawSquareInCenter(this SKCanvas canvas, float radius, SKPaint paint)
         {
-            canvas.DrawRect(Util.Util.SquareInCenter(radius), paint);
+            canvas.DrawRect(Util.SquareInCenter(radius), paint);
         }
 
         public static void DrawSquare(this SKCanvas canvas, float x, float y, float radius, SKPaint paint)
         {
-            canvas.DrawRect(Util.Util.Square(x, y, radius), paint);
+            canvas.DrawRect(Util.Square(x, y, radius), paint);
         }
 
         public static void DrawRectWithCoords(this SKCanvas canvas, float x1, float y1, float x2, float y2, SKPaint paint)
@@ -199,18 +200,18 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
                 canvas, 
                 x,
                 y, 
-                Util.Util.DrawoutContactDirection.Up, 
-                Util.Util.DrawoutContactParts.Default,
+                Util.DrawoutContactDirection.Up, 
+                Util.DrawoutContactParts.Default,
                 paint);
         }
 
-        public static void DrawDrawoutContactUp(this SKCanvas canvas, float x, float y, Util.Util.DrawoutContactParts parts, SKPaint paint)
+        public static void DrawDrawoutContactUp(this SKCanvas canvas, float x, float y, Util.DrawoutContactParts parts, SKPaint paint)
         {
             DrawDrawoutContact(
                 canvas, 
                 x,
                 y, 
-                Util.Util.DrawoutContactDirection.Up, 
+                Util.DrawoutContactDirection.Up, 
                 parts,
                 paint);
         }
@@ -221,31 +222,31 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
                 canvas, 
                 x,
                 y, 
-                Util.Util.DrawoutContactDirection.Down, 
-                Util.Util.DrawoutContactParts.Default,
+                Util.DrawoutContactDirection.Down, 
+                Util.DrawoutContactParts.Default,
                 paint);
         }
 
-        public static void DrawDrawoutContactDown(this SKCanvas canvas, float x, float y, Util.Util.DrawoutContactParts parts, SKPaint paint)
+        public static void DrawDrawoutContactDown(this SKCanvas canvas, float x, float y, Util.DrawoutContactParts parts, SKPaint paint)
         {
             DrawDrawoutContact(
                 canvas, 
                 x,
                 y, 
-                Util.Util.DrawoutContactDirection.Down, 
+                Util.DrawoutContactDirection.Down, 
                 parts,
                 paint);
         }
 
-        private static void DrawDrawoutContact(this SKCanvas canvas, float x, float y, Util.Util.DrawoutContactDirection direction, Util.Util.DrawoutContactParts parts, SKPaint paint)
+        private static void DrawDrawoutContact(this SKCanvas canvas, float x, float y, Util.DrawoutContactDirection direction, Util.DrawoutContactParts parts, SKPaint paint)
         {
             // Down gives factor +1, so the chevron arms sit above the tip (y - size) and the shape
             // opens upward; Up flips every vertical offset by multiplying with -1.
-            float factor = direction == Util.Util.DrawoutContactDirection.Down ? 1.0F : -1.0F;
+            float factor = direction == Util.DrawoutContactDirection.Down ? 1.0F : -1.0F;
 
             using var path = new SKPath();
 
-            if (parts.HasFlag(Util.Util.DrawoutContactParts.FirstHalf))
+            if (parts.HasFlag(Util.DrawoutContactParts.FirstHalf))
             {
                 path.MoveTo(x - DrawoutContactSize, y - DrawoutContactSize * factor);
                 path.LineTo(x, y);
@@ -254,7 +255,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
 
             // The flags are tested independently, so several halves can be combined into one path;
             // each part starts with MoveTo so the strokes stay disconnected.
-            if (parts.HasFlag(Util.Util.DrawoutContactParts.LastHalf))
+            if (parts.HasFlag(Util.DrawoutContactParts.LastHalf))
             {
                 // LastHalf repeats the first chevron shifted 5 units back along the direction,
                 // e.g. Down at y=100 puts the second tip at y=95 with arms at y=91.
@@ -264,7 +265,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
                 path.LineTo(x + DrawoutContactSize, yOffset - DrawoutContactSize * factor);
             }
 
-            if (parts.HasFlag(Util.Util.DrawoutContactParts.SpecialLastHalf))
+            if (parts.HasFlag(Util.DrawoutContactParts.SpecialLastHalf))
             {
                 // The special variant sits 8 units back (padding 5 + 3) and adds a horizontal bar
                 // through its tip, 8 units wide.
@@ -276,7 +277,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
                 path.LineTo(x + DrawoutContactSize, yOffset);
             }
 
-            if (parts.HasFlag(Util.Util.DrawoutContactParts.ReversedLastHalf))
+            if (parts.HasFlag(Util.DrawoutContactParts.ReversedLastHalf))
             {
                 // The reversed chevron sits 10 units back (special padding 8 + 2) and uses +size
                 // instead of -size, so it points the opposite way to the other chevrons.

@@ -9,6 +9,8 @@ using Jint.Parser;
 using System.Text.RegularExpressions;
 using Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements;
 
+using Belbeno.Oik.Web.ClientX.Models.Scheme;
+
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme;
 
 public abstract class Element

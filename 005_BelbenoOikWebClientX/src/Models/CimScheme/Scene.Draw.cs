@@ -1,6 +1,8 @@
 using Belbeno.Oik.Web.ClientX.Util;
 using SkiaSharp;
 
+using Belbeno.Oik.Web.ClientX.Models.Scheme;
+
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme;
 
 public partial class Scene
@@ -228,8 +230,8 @@ public partial class Scene
                 paint.IsStroke = false;
                 paint.Color = SKColors.Red;
                 break;
-            case SettingsSchemeUnackedStyle.BlinkingRectangleWithoutText:
-            case SettingsSchemeUnackedStyle.BlinkingRectangleWithText:
+            case SettingsSchemeUnackedStyle.BlinkingRedBorder:
+            case SettingsSchemeUnackedStyle.ConstantRedBorder:
                 paint.IsStroke = true;
                 paint.StrokeWidth = 3f;
                 paint.Color = SKColors.Red;

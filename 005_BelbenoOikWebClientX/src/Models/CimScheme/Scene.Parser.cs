@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 
+using Belbeno.Oik.Web.ClientX.Models.Scheme;
+
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme;
 
 partial class Scene

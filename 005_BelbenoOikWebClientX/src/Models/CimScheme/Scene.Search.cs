@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements;
+using Belbeno.Oik.Web.ClientX.Models.Tm;
 using Belbeno.Oik.Web.ClientX.Util;
 using SkiaSharp;
 
@@ -14,12 +15,6 @@ public class SearchSpecialQuery
     public SearchSpecialQueryType Type { get; set; }
     public Guid GuidValue { get; set; }
     public int IntValue { get; set; }
-}
-
-public enum SearchSpecialQueryType
-{
-    Id,
-    Type
 }
 
 public partial class Scene

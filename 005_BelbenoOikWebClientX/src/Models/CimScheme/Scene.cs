@@ -7,6 +7,8 @@ using Newtonsoft.Json;
 using Serilog;
 using SkiaSharp;
 
+using Belbeno.Oik.Web.ClientX.Models.Scheme;
+
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme;
 
 /// <summary>

@@ -6,6 +6,8 @@ using Belbeno.Oik.Web.Shared.Models;
 using Jint;
 using Jint.Parser;
 
+using Belbeno.Oik.Web.ClientX.Models.Scheme;
+
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
 {
     public partial class SchemeScriptEngine

@@ -1,7 +1,6 @@
 using Belbeno.Oik.Web.ClientX.Util;
 using SkiaSharp;
 using SkiaSharp.Views.Blazor;
-using TmExchange.Conf.ParsedConf;
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements;
 

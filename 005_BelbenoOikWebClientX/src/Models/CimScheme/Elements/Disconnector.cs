@@ -75,7 +75,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
         // flag is set.
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {
@@ -112,7 +112,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
         canvas.DrawLine(-4f, -8f, 4f, -8f, paint);
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
             // Every state except off keeps the bottom contact bar; the off state shows a circle
             // instead.
             DrawBottomConnectWhenOn(paint);
@@ -169,7 +169,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
         canvas.DrawLine(-4f, -8f, 4f, -8f, paint);
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {
@@ -317,7 +317,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
         canvas.DrawLine(-4f, 8f, 4f, 8f, paint);
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {

@@ -40,7 +40,7 @@ public class DrawoutContact : Element, IXyElement, IDeviceElement, IDependableOn
         else if (deviceStatus.IsUnreliable)
         {
             DrawBottomContactFull(8f, paint);
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsMalfunction)
         {

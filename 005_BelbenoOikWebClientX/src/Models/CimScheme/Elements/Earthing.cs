@@ -1,4 +1,4 @@
-using Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
+using static Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
 {

@@ -1,4 +1,4 @@
-using Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
+using static Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
@@ -22,7 +22,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
 
         public byte Weight { get; set; }
 
-        public Util.Draw.LineStyle Style { get; set; }
+        public Draw.LineStyle Style { get; set; }
 
         public int FigureWidth { get; set; }
 

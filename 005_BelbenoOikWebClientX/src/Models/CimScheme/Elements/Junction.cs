@@ -1,5 +1,4 @@
 using SkiaSharp;
-using Belbeno.Oik.Web.SharedX.Models.CIM.Criteria;
 
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements

@@ -3,6 +3,7 @@ using SkiaSharp;
 using Topten.RichTextKit;
 using static Belbeno.Oik.Web.ClientX.Util.FontUtil;
 
+using static Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements;
 
 /// <summary>

@@ -1,5 +1,8 @@
 using Belbeno.Oik.Web.ClientX.Util;
 using SkiaSharp;
+using static Belbeno.Oik.Web.ClientX.Models.CimScheme.Util;
+
+using Belbeno.Oik.Web.ClientX.Models.Scheme;
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements;
 
