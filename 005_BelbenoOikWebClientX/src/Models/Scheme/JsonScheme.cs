@@ -100,9 +100,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         public byte? St { get; set; }
         public string Ts { get; set; }
         public string Ti { get; set; }
-        public string Tii { get; set; }
-        public byte? TiiV { get; set; }
-        public byte? TiiL { get; set; }
         public string Tob { get; set; }
         public string AZone { get; set; }
         public byte? TrMode { get; set; }
