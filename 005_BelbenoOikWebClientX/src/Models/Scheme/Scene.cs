@@ -426,6 +426,9 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 
         private Element _elementToHighlight;
 
+        /// <summary>
+        /// The web client shows schemes only (never set); device states read it.
+        /// </summary>
         public bool IsEditMode { get; set; }
 
         public SchemeSettings SchemeSettings { get; set; }
@@ -516,8 +519,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
                 if (ShowPermittedGrounds && element.IsGroundPermitted && !element.HasGroundPlacard)
                     placardsHighlighted.Add(element);
 
-                // Binding highlights apply only in edit mode and status highlights only outside
-                // it, so the two groups never show together.
+                // Status highlights apply only outside edit mode.
                 if (!IsEditMode)
                 {
                     if (IsHighlightNormalOffForNonGroundingStatusesActive &&
