@@ -10,6 +10,8 @@ public class TmPlacardType
     public string Name { get; init; } = string.Empty;
     public TmPlacardAction Action { get; init; }
     public byte[] Icon { get; init; } = Array.Empty<byte>();
+    /// <summary>The icon as SVG markup (the icon bytes hold the SVG text).</summary>
+    public string SvgIcon => System.Text.Encoding.UTF8.GetString(Icon);
 
     public static TmPlacardType CreateFromDto(PlacardTypesResponse.Dto dto) => new()
     {
@@ -34,7 +36,12 @@ public class TmPlacard
     public int TobObject { get; init; }
     public TmPlacardPosition Position { get; init; }
     public float Scale { get; init; }
+    /// <summary>Shift of the placard from its position, moved by the user on the scheme.</summary>
+    public int OffsetX { get; set; }
+    public int OffsetY { get; set; }
     public bool IsPermittedGround { get; init; }
+    public bool IsGround => Type?.Action == TmPlacardAction.Ground;
+    public bool IsGap => Type?.Action == TmPlacardAction.Gap;
 
     public static TmPlacard CreateFromDto(SchemePlacardDto dto) => Create(dto, false);
 
