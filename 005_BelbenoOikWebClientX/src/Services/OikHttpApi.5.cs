@@ -11,15 +11,8 @@ using Belbeno.Oik.Web.ClientX.Models.Scheme;
 using Belbeno.Oik.Web.ClientX.Models.Tm;
 using Belbeno.Oik.Web.Shared.EndpointModels;
 using Belbeno.Oik.Web.Shared.EndpointModels.Model;
-using Belbeno.Oik.Web.Shared.EndpointModels.Security;
-using Belbeno.Oik.Web.Shared.EndpointModels.StatesEvents;
-using Belbeno.Oik.Web.Shared.EndpointModels.Storage;
 using Belbeno.Oik.Web.Shared.EndpointModels.Tm;
-using Belbeno.Oik.Web.Shared.EndpointModels.TmEvents;
-using Belbeno.Oik.Web.Shared.EndpointModels.TmQualityCode;
 using Belbeno.Oik.Web.Shared.EndpointModels.TmTree;
-using Belbeno.Oik.Web.Shared.EndpointModels.TS;
-using Belbeno.Oik.Web.Shared.Reports;
 using Serilog;
 
 namespace Belbeno.Oik.Web.ClientX.Services;
@@ -77,6 +70,35 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
+    /// <summary>
+    /// The traced object is identified to the server by its CIM GUID.
+    /// </summary>
+    public async Task<List<CimEquipmentTrace>> GetModelTopologyTrace(Tob tob, TmTopologyTraceType type)
+    {
+        var data = new ModelTopologyTraceData
+        {
+            Request = new ModelTopologyTraceRequest
+            {
+                Id = tob.CimGuid,
+                TraceType = (int)type
+            }
+        };
+        await SendQuery(data);
+        // Each trace becomes a CimEquipmentTrace holding only equipment ids; no other
+        // equipment fields are filled.
+        return data.Response.Traces
+            .Select(trace => new CimEquipmentTrace
+            {
+                Equipment = trace.EquipmentIds
+                    .Select(id => new CimEquipmentInfo
+                    {
+                        Id = id,
+                    })
+                    .ToList()
+            })
+            .ToList();
+    }
+
     public async Task UploadTempFile(string filename, string content)
     {
         var data = new UploadTempFileData();
@@ -159,7 +181,7 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
-    public async Task<(string Name, List<TmRtu> Rtus)> GetTmRtus(int channelId)
+    public async Task<(string name, List<TmRtu> rtus)> GetTmRtus(int channelId)
     {
         var data = new TmRtusData
         {
@@ -199,7 +221,7 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
-    public async Task<(string ChannelName, string RtuName, List<TmAnalog> Analogs)> GetTmAnalogs(int channelId, int rtuId)
+    public async Task<(string channelName, string rtuName, List<TmAnalog> analogs)> GetTmAnalogs(int channelId, int rtuId)
     {
         var data = new TmAnalogsData
         {
@@ -214,7 +236,7 @@ public partial class OikHttpApi : IOikHttpApi
     }
 
     /// <inheritdoc />
-    public async Task<(string ChannelName, string RtuName, List<TmStatus> Statuses)> GetTmStatuses(int channelId, int rtuId)
+    public async Task<(string channelName, string rtuName, List<TmStatus> statuses)> GetTmStatuses(int channelId, int rtuId)
     {
         var data = new TmStatusesData
         {
