@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
-using AppBaseNs.Feature;
+using static AppBaseNs.Feature;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Tob.Data;

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Cim.Data;
 using Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree3;
 

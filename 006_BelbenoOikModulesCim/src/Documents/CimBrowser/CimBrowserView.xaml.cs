@@ -9,7 +9,6 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using IoC = Caliburn.Micro.IoC;
 using Node = Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree3.Node;
-using OperativeDataContext = Belbeno.Oik.Modules.Cim.DataModel.OperativeDataContext;
 
 namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser
 {

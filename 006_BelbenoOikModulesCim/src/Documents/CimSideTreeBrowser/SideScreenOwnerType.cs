@@ -1,6 +1,4 @@
 using AppBaseNs.DataPresentation;
-using AppBaseNs.Tm;
-using AppBaseNs.Utilities;
 using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Cim.Documents.CimSideTreeBrowser

@@ -112,7 +112,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
         /// </summary>
         public void ProceedLinkMode(ConductingEquipmentTmStatusRole linkRole)
         {
-            if (linkRole == ConductingEquipmentTmStatusRole.Default)
+            if (linkRole == ConductingEquipmentTmStatusRole.Unknown)
             {
                 this.IsLinkCommandVisible = false;
                 this.IsLinkCommandEnabled = false;

@@ -77,7 +77,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                     // otherwise the command does nothing.
                     var linkRole = _owner.CurrentLinkRole;
 
-                    if (linkRole == ConductingEquipmentTmStatusRole.Default)
+                    if (linkRole == ConductingEquipmentTmStatusRole.Unknown)
                     {
                         return;
                     }
@@ -310,7 +310,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                 foreach (var tmStatusNode in conductingEquipmentNode.Nodes.OfType<TmStatusNode>())
                 {
                     // The remove button is shown only while a link role is chosen.
-                    tmStatusNode.IsRemoveCommandVisible = linkRole != ConductingEquipmentTmStatusRole.Default;
+                    tmStatusNode.IsRemoveCommandVisible = linkRole != ConductingEquipmentTmStatusRole.Unknown;
                 }
             }
         }

@@ -1,0 +1,7 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.Dummy.Interfaces;
+
+public interface IDummyDocument : IDocument
+{
+}
