@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
 using System.ComponentModel.Composition;
 

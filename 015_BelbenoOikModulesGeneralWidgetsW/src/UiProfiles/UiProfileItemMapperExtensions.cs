@@ -1,5 +1,5 @@
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
 
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.UiProfiles;
 

@@ -1,10 +1,9 @@
 using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Ui.Widgets;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using AppBaseNs.Ui.Widgets;
 
-using Belbeno.Oik.AppBase.Ui.Widgets.WidgetBank;
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.Interfaces;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
-using AppBaseNs.Common;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;

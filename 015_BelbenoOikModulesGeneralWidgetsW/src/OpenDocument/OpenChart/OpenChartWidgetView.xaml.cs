@@ -1,7 +1,5 @@
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.Themes;
-using AppBaseNs.Ui.Widgets.Views;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
 using AutoMapper;
 
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataServices;
 
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument {
     public class DocumentItemMapProfile : Profile {

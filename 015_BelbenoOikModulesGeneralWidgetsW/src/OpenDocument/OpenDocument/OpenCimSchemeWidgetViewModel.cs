@@ -5,7 +5,7 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
 using System.Windows.Input;
 using Tin.Core.Commands;
-using AppBaseNs.UiBlocks;
+using ContextMenuNs = AppBaseNs.UiBlocks.ContextMenuNs;
 using Telerik.Windows.Controls;
 using System.Linq;
 using AppBaseNs.Interfaces;

@@ -7,9 +7,7 @@ using System.Windows.Input;
 
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
-using AppBaseNs.DataServices.Interfaces;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.Themes;
 using AppBaseNs.Ui.Widgets;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 

@@ -1,3 +1,12 @@
+using System.ComponentModel.Composition;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.Ui.Widgets;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
+using Telerik.Windows.Controls;
+using Tin.Core.Commands;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenMap;
 
 /// <summary>

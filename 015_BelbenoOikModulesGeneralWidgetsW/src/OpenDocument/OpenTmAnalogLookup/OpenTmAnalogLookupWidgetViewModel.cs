@@ -1,3 +1,9 @@
+using System.ComponentModel.Composition;
+using AppBaseNs.Interfaces;
+using AppBaseNs.Ui.Widgets;
+using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
+using Telerik.Windows.Controls;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmAnalogLookup;
 
 /// <summary>

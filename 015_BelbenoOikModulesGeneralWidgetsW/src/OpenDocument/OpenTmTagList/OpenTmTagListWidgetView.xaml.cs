@@ -1,3 +1,5 @@
+using System.Windows.Controls;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
 
 /// <summary>

@@ -1,3 +1,13 @@
+using System.ComponentModel.Composition;
+using System.Windows.Input;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.Ui.Widgets;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
+using Telerik.Windows.Controls;
+using Tin.Core.Commands;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
 
 /// <summary>

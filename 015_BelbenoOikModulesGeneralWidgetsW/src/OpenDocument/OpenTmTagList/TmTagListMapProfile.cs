@@ -1,6 +1,6 @@
 using AutoMapper;
 
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
 
 

@@ -1,3 +1,5 @@
+using System.Windows.Controls;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Server.ConnectivityWidget;
 
 public partial class ConnectivityWidgetView : UserControl

@@ -1,6 +1,5 @@
-using Belbeno.Oik.AppBase.Ui.Widgets.WidgetBank;
-using Belbeno.Oik.AppBase.Ui.Widgets;
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.Ui.Widgets;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
 using System.ComponentModel.Composition;
 using Telerik.Windows.Controls;

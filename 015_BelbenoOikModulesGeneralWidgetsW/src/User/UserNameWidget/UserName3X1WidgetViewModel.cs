@@ -1,5 +1,4 @@
-using Belbeno.Oik.AppBase.Ui.Widgets.WidgetBank;
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.GeneralWidgets.Interfaces;
 using System.ComponentModel.Composition;
 

@@ -1,7 +1,7 @@
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Ui.Widgets;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.ShellServices;
+using AppBaseNs.DataServices;
+using AppBaseNs.Ui.Widgets;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
 using System;
 using Caliburn.Micro;
 using System.ComponentModel.Composition;
