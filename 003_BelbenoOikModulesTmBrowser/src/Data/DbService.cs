@@ -1,5 +1,4 @@
 using AppBaseNs.Interfaces;
-using NotSupportedDatabaseException = AppBaseNs.ShellServices.NotSupportedDatabaseException;
 
 namespace Belbeno.Oik.Modules.TmBrowser.Data
 {

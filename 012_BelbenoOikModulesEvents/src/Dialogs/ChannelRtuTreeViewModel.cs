@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AppBaseNs;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
-using Tin.Core.Linq;
 using AppBaseNs.Ui.Dialogs;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;

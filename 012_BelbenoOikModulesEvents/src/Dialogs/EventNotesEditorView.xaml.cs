@@ -3,7 +3,6 @@ namespace Belbeno.Oik.Modules.Events.Dialogs;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Domain;
 
 public partial class EventNotesEditorView : UserControl
 {

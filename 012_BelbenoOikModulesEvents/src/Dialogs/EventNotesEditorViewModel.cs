@@ -8,10 +8,7 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using AppBaseNs.TmServices;
 using Caliburn.Micro;
-using Domain;
 using Interfaces;
-using Tm.Extensions;
-using Utils.Extensions;
 
 /// <summary>
 /// NonShared so each opened event gets its own editor state instead of reusing a previous event's

@@ -8,7 +8,6 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
-using Domain;
 using Interfaces;
 using Tm.Interfaces;
 

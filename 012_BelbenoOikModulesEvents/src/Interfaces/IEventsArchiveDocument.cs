@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using AppBaseNs.DataServices;
-using AppBaseNs.ExternalDocs;
 using AppBaseNs.Interfaces;
 using AppBaseNs.TmServices;
 using Belbeno.Oik.Tm.Interfaces;

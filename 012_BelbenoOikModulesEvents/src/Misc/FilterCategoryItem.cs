@@ -43,7 +43,7 @@ namespace Belbeno.Oik.Modules.Events.Misc
         {
             var raw = (TmUserActionCategory[])Enum.GetValues(typeof(TmUserActionCategory));
             var result = new BindableCollection<FilterCategoryItem>(
-                raw.Where(cat => cat != TmUserActionCategory.None)
+                raw.Distinct().Where(cat => cat != TmUserActionCategory.None)
                     .Select(cat => new FilterCategoryItem(cat.GetDescription(), cat)));
             return result;
         }

@@ -1,6 +1,6 @@
 using System.Windows;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase.ShellServices;
+using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.TmBrowser.Model;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;

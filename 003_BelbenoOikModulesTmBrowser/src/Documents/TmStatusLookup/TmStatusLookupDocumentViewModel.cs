@@ -2,7 +2,6 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
-using AppBaseNs.TmManagers;
 using AppBaseNs.UiBlocks.HotKeys;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.TmBrowser.Interfaces;

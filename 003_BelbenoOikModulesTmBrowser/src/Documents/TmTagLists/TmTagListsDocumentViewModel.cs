@@ -13,7 +13,6 @@ using AppBaseNs.ShellServices;
 using AppBaseNs.UiBlocks.HotKeys;
 using Caliburn.Micro;
 using Tin.Core.Commands;
-using Tin.Core.Extensions;
 using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 using Belbeno.Oik.Modules.TmBrowser.Model;
 using Belbeno.Oik.Tm.Interfaces;

@@ -13,7 +13,6 @@ using AppBaseNs.ShellServices;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.UiBlocks.HotKeys;
 using AppBaseNs.UiServices;
-using AppBaseNs.XtraReportsTools;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;

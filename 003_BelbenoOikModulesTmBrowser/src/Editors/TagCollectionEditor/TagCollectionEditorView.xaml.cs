@@ -1,4 +1,3 @@
-using AppBaseNs.Utils;
 using System.Windows.Controls;
 
 namespace Belbeno.Oik.Modules.TmBrowser.Editors.TagCollectionEditor;

@@ -7,7 +7,6 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.Ui.Widgets;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Services;
-using Tin.Core.Extensions;
 
 namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 {

@@ -2,7 +2,6 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.TmBrowser.Data;
-using Belbeno.Oik.Modules.TmBrowser.Widgets.Base;
 using Belbeno.Oik.Tm.Interfaces;
 using System.Windows;
 using System.ComponentModel.Composition;

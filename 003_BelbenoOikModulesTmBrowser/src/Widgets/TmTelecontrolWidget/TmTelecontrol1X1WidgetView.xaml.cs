@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using TmViewModels.Presentation;
 
 namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmTelecontrolWidget
 {

@@ -7,8 +7,6 @@ using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls;
-using TmViewModels.Presentation;
-using TmViewModels.ShellServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using AppBaseNs.DataPresentation;

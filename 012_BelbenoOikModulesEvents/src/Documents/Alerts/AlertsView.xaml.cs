@@ -6,7 +6,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Belbeno.Oik.Modules.Events.Interfaces;
 using Belbeno.Oik.Utils;
-using AppBaseNs.Services;
 using AppBaseNs.TmServices;
 
 namespace Belbeno.Oik.Modules.Events.Documents.Alerts {

@@ -3,22 +3,19 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase;
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Events.Misc;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
-using Tin.Serialization;
 using Tin.Core.Commands;
 using Tin.Core;
 using Telerik.Windows.Data;
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Generic;
 using Belbeno.Oik.Tm;
-using Belbeno.Oik.Tm.Misc;
-using static Belbeno.Oik.AppBase.DataServices.TmEventBrokerDto;
+using static AppBaseNs.DataServices.TmEventBrokerDto;
 using System.ComponentModel;
-using Tin.Core.Types;
 
 
 

@@ -1,0 +1,10 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
+
+/// <summary>
+/// Alarm signals present or not acknowledged.
+/// </summary>
+public interface IApsDocument : IDocument
+{
+}

@@ -1,0 +1,10 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
+
+/// <summary>
+/// Widget contract.
+/// </summary>
+public interface ITmAnalogGaugeLinearHor1X1Widget : IDocument
+{
+}

@@ -1,0 +1,10 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
+
+/// <summary>
+/// Widget contract.
+/// </summary>
+public interface ITmStatusText2X2Widget : IDocument
+{
+}

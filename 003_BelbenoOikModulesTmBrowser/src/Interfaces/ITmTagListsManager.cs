@@ -1,0 +1,10 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
+
+/// <summary>
+/// Настройка пользовательских списков (506), side document.
+/// </summary>
+public interface ITmTagListsManager : IDocument
+{
+}

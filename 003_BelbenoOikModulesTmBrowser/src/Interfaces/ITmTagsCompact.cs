@@ -1,0 +1,10 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
+
+/// <summary>
+/// Compact telemetry browser (502), split document.
+/// </summary>
+public interface ITmTagsCompact : IDocument
+{
+}

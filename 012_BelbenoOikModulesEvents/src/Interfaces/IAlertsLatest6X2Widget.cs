@@ -1,0 +1,11 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.Events.Interfaces
+{
+    /// <summary>
+    /// Widget contract.
+    /// </summary>
+    public interface IAlertsLatest6X2Widget : IDocument
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using AppBaseNs.Interfaces;
+
+namespace Belbeno.Oik.Modules.Events.Interfaces
+{
+    /// <summary>
+    /// Widget contract.
+    /// </summary>
+    public interface IEventsLatest6X1Widget : IDocument
+    {
+    }
+}
