@@ -1,5 +1,5 @@
 using AutoMapper;
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Tm.Interfaces;
 

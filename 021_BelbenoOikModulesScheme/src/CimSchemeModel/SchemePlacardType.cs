@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.DataServices;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel;
 

@@ -3,8 +3,7 @@ using Belbeno.Oik.Utils;
 using Jint;
 using Jint.Native.Object;
 using Jint.Parser;
-using static Belbeno.Oik.AppBaseNs.Implementation;
-using static Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel;
 

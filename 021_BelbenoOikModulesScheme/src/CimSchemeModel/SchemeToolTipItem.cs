@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Belbeno.Oik.AppBase.DataPresentation.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel;

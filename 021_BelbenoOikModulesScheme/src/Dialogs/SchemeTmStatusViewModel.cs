@@ -5,7 +5,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using AppBaseNs.DataModels;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.CimSchemeModel;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces

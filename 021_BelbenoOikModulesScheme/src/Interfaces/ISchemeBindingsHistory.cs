@@ -1,6 +1,6 @@
 using System;
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataPresentation;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

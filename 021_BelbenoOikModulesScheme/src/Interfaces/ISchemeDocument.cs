@@ -1,8 +1,8 @@
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.DataPresentation;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -1,5 +1,5 @@
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -1,5 +1,5 @@
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 

@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces

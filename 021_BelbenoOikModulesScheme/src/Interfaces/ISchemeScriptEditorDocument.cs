@@ -1,5 +1,5 @@
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataPresentation;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

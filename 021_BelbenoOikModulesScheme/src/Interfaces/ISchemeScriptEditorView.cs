@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.DataPresentation;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

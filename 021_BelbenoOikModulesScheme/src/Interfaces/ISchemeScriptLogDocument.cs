@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

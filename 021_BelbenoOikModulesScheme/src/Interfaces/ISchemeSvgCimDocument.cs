@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces;

@@ -1,9 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 using System.Collections.Generic;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces

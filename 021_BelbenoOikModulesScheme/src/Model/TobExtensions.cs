@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBase.DataPresentation;
+using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 
 namespace Belbeno.Oik.Modules.Scheme.Model

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Modules.Scheme.Services;
 using Belbeno.Oik.Utils;

@@ -1,4 +1,4 @@
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 using System.Collections.Generic;
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 {

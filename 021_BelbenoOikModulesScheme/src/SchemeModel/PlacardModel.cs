@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.DataServices;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel;
 

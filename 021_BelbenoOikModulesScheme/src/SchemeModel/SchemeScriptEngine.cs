@@ -7,7 +7,7 @@ using Jint.Parser;
 using Serilog;
 using SkiaSharp;
 
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 

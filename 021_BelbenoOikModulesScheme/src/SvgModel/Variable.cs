@@ -1,6 +1,3 @@
-using Belbeno.Oik.Modules.Scheme.Enums;
-using Belbeno.Oik.Modules.Scheme.Structures;
-using Belbeno.Oik.Modules.Scheme.SvgModel.EventModel;
 using SkiaSharp;
 using Svg.DataTypes;
 using Svg.Pathing;

@@ -1,7 +1,6 @@
 using System;
 using SkiaSharp;
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;
-using AppBaseNs = Belbeno.Oik.AppBase;
 /// <summary>
 /// Breaker symbol drawn in a 16x16 box centred on the origin; the look depends on the scheme-wide
 /// breaker style, not on the element itself.

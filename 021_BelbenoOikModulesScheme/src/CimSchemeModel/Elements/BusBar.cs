@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using SkiaSharp;
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;
-using AppBaseNs = Belbeno.Oik.AppBase;
 /// <summary>
 /// Polyline busbar whose size comes from its points, so Width and Height are 0. PointsOnBusBar
 /// holds the junction points drawn over the line.

@@ -1,6 +1,5 @@
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
-using AppBaseNs.Drawing;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;

@@ -1,5 +1,4 @@
 using AppBaseNs.DataServices;
-using AppBaseNs.Drawing;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;

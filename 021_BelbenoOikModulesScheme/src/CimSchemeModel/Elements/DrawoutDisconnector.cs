@@ -1,7 +1,6 @@
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
-using AppBaseNs.Drawing;
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;

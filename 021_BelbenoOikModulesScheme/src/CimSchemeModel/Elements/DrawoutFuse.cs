@@ -1,4 +1,3 @@
-using AppBaseNs.Drawing;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;

@@ -1,5 +1,5 @@
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
 using SkiaSharp;
 using static Belbeno.Oik.Modules.Scheme.Model.Util;
 

@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Tm.Interfaces;
 using Serilog;

@@ -1,5 +1,5 @@
 using AppBaseNs.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Serilog;
 using SkiaSharp;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Belbeno.Oik.Modules.Scheme.Model;
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 using SkiaSharp;
 using Math = System.Math;
 

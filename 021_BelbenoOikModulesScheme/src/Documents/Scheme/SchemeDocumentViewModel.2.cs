@@ -1,13 +1,10 @@
 using AppBaseNs.DataPresentation;
-using AppBaseNs.DataPresentation.Navigation;
 using AppBaseNs.DataServices;
-using AppBaseNs.HelperClasses;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
-using Belbeno.Oik.Modules.Scheme.Resources;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using Belbeno.Oik.Modules.Scheme.Services;
 using Belbeno.Oik.Tm.Interfaces;

@@ -1,4 +1,3 @@
-using AppBaseNs = Belbeno.Oik.AppBase;
 using SchemeModel = Belbeno.Oik.Modules.Scheme.SchemeModel;
 using Model = Belbeno.Oik.Modules.Scheme.Model;
 using System;

@@ -1,48 +1,27 @@
 using System;
 using System.Collections.Generic;
 using Belbeno.Oik.Tm.Interfaces;
-using AppBaseNs.Constants;
 using AppBaseNs.DataServices;
-using AppBaseNs.DataServices.DataSources.Grpc;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Services;
 using AppBaseNs.ShellServices;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.Model;
-using AppBaseNs.Data;
-using AppBaseNs.Data.Grpc;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using AppBaseNs.OikNs;
-using Tin.Core.Serialization;
 using Tin.Core.Commands;
-using AppBaseNs.Helpers;
-using AppBaseNs.LogNs;
 using SkiaSharp;
 using static Belbeno.Oik.Modules.Scheme.SchemeModel.Scene;
 using System.Windows.Controls;
-using AppBaseNs.UiBlocks.Windows;
-using Belbeno.Oik.Modules.Scheme.Views.Context;
-using AppBaseNs.File;
-using AppBaseNs.Interfaces.DiagnosticTagNs;
-using AppBaseNs.Placemark.Data;
 using AppBaseNs.UiBlocks;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 {
-    using Belbeno.Oik.Modules.Scheme.Operations;
-    using Belbeno.Oik.Modules.Scheme.Persistence;
-    using Belbeno.Oik.Modules.Scheme.Providers;
     using Belbeno.Oik.Modules.Scheme.SchemeModel;
-    using Belbeno.Oik.Modules.Scheme.Utils;
-    using Belbeno.Oik.Modules.Scheme.Views;
-    using Belbeno.Oik.Modules.Scheme.Views.ObjectInfo;
     using static Belbeno.Oik.Modules.Scheme.SchemeModel.Scene;
-    using static Tin.Core.Helpers.StringHelper;
 
     public sealed partial class SchemeDocumentViewModel: Document, ISchemeDocument, ISchemeSvgCimDocument
     {

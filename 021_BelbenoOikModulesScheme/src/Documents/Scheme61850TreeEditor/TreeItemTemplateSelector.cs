@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Belbeno.Oik.AppBase.DataPresentation;
+using AppBaseNs.DataPresentation;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme61850TreeEditor;
 

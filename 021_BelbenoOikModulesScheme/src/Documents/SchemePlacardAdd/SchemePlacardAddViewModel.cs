@@ -7,13 +7,10 @@ using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using Belbeno.Oik.Modules.Scheme.Services;
 using Belbeno.Oik.Utils;
 using AppBaseNs.DataPresentation;
-using Belbeno.Oik.Modules.Scheme.Repo;
 using Belbeno.Oik.Modules.Scheme.Model;
 using AppBaseNs.Interfaces;
-using AppBaseNs.ExtendedModel;
 using AppBaseNs.ShellServices;
 using AppBaseNs.DataServices;
-using AppBaseNs.UISupport.Input;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemePlacardAdd
 {

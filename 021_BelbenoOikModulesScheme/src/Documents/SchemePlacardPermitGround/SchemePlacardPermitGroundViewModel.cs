@@ -7,12 +7,10 @@ using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using Belbeno.Oik.Tm;
 using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.Interfaces;
-using AppBaseNs.ExtendedModel;
 using AppBaseNs.ShellServices;
 using System;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
-using AppBaseNs.UISupport.Input;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemePlacardPermitGround
 {

@@ -1,10 +1,5 @@
-using Belbeno.Oik.AppBase.DataPresentation.Operations;
-using Belbeno.Oik.AppBase.ShellServices;
-using Belbeno.Oik.Modules.Scheme.Controllers;
-using Belbeno.Oik.Modules.Scheme.Documents.Svg.Operations;
-using Belbeno.Oik.Modules.Scheme.Documents.Svg.Operations.BackendOperations;
+using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.Scheme.Model;
-using Belbeno.Oik.Modules.Scheme.Operations;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using Tin.Core;
 

@@ -1,4 +1,3 @@
-using Modus;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements;

@@ -1,4 +1,3 @@
-using Belbeno.Oik.Modules.Scheme.Model.Topology;
 using Belbeno.Oik.Modules.Scheme.Model;
 using SkiaSharp;
 

@@ -1,6 +1,6 @@
 using static System.Net.Mime.MediaTypeNames;
 using SkiaSharp;
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements;
 

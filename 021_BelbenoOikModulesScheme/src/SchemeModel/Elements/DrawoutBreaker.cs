@@ -1,5 +1,5 @@
 using AppBaseNs.DataPresentation;
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements;

@@ -1,6 +1,6 @@
 using AppBaseNs.DataPresentation;
 
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 
 using SkiaSharp;
 

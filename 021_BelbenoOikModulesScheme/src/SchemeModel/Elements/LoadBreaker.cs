@@ -1,5 +1,5 @@
 using Belbeno.Oik.Modules.Scheme.Model;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.DataPresentation;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements

@@ -1,6 +1,5 @@
 using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.Model;
-using Belbeno.Oik.Modules.Scheme.ViewModel;
 using SkiaSharp;
 using Svg;
 

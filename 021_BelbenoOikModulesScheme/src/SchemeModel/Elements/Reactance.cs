@@ -1,5 +1,4 @@
 using Belbeno.Oik.Modules.Scheme.Model;
-using Belbeno.Oik.Modules.Scheme.ViewModel;
 using SkiaSharp;
 using Svg;
 

@@ -1,5 +1,3 @@
-using Belbeno.Oik.Modules.Scheme.ViewModel;
-using ShellInfrastructureLib;
 using SkiaSharp;
 using Svg;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Belbeno.Oik.Modules.Scheme.Model;
-using Belbeno.Oik.Modules.Scheme.ViewModel;
 using SkiaSharp;
 using Svg;
 using Topten.RichTextKit;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SkiaSharp;
 
-namespace Belbeno.Oik.Modules.Scheme.Models
+namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 {
     public static class Modus
     {

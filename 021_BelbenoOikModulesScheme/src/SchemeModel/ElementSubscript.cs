@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using SkiaSharp;
 
-namespace Belbeno.Oik.Modules.Scheme.Models
+namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 {
     /// <summary>
     /// Fields are stored in declaration order with no padding between them; reordering or retyping
