@@ -231,7 +231,7 @@ public class Scene
     TmStatusChanged = new EventHandlerCollection<Tm.Interfaces.TmStatus>();
     TmAnalogChanged = new EventHandlerCollection<Tm.Interfaces.TmAnalog>();
     TmAccumChanged = new EventHandlerCollection<Tm.Interfaces.TmAccum>();
-    TobChanged = new EventHandlerCollection<AppBaseNs.DataPresentation.Tob>();
+    TobChanged = new EventHandlerCollection<Tob>();
     ScriptPropertyChanged = new EventHandlerCollection<Element, (string propertyName, string message)>();
     ScriptMessageLogged = new EventHandlerCollection<string>();
   }
@@ -1511,7 +1511,7 @@ public class Scene
 
   public EventHandlerCollection<Tm.Interfaces.TmAccum> TmAccumChanged { get; }
 
-  public EventHandlerCollection<AppBaseNs.DataPresentation.Tob> TobChanged { get; }
+  public EventHandlerCollection<Tob> TobChanged { get; }
 
   public Serilog.ILogger Logger { get; }
 

@@ -6,6 +6,7 @@ using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.Model;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {

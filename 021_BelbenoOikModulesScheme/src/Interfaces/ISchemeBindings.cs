@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using AppBaseNs.Interfaces;
 using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -1,6 +1,7 @@
 using System;
 using AppBaseNs.Interfaces;
 using AppBaseNs.DataPresentation;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -3,6 +3,7 @@ using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using AppBaseNs.DataPresentation;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -1,6 +1,7 @@
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -1,5 +1,6 @@
 using AppBaseNs.InfrastructureNs;
 using Topten.RichTextKit;
+using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.Model;
 

@@ -1,5 +1,6 @@
 using AppBaseNs.DataPresentation;
 using Caliburn.Micro;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Model;
 

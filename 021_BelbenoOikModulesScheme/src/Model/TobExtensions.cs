@@ -1,5 +1,6 @@
 using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Model
 {

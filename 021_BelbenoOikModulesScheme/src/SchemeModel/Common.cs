@@ -5,6 +5,7 @@ using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Modules.Scheme.Services;
 using Belbeno.Oik.Utils;
 using SkiaSharp;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel;
 

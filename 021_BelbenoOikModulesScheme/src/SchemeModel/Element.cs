@@ -187,7 +187,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
         public TmAddr DeprecatedModusTmAddr { get; set; }
 
-        public AppBaseNs.DataPresentation.Tob DeprecatedModusParentTob { get; set; }
+        public Tob DeprecatedModusParentTob { get; set; }
 
         /// <summary>
         /// Ссылка на документ
@@ -206,7 +206,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
         public TmAccum MainTmAccum { get; set; }
 
-        public AppBaseNs.DataPresentation.Tob Tob { get; set; }
+        public Tob Tob { get; set; }
 
 
         public ElementPlacard PermittedGround { get; set; }
@@ -215,9 +215,9 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
         private readonly List<ElementPlacard> _placards = new List<ElementPlacard>();
 
-        public List<AppBaseNs.DataPresentation.TobBinding> Bindings => _bindings;
+        public List<TobBinding> Bindings => _bindings;
 
-        private readonly List<AppBaseNs.DataPresentation.TobBinding> _bindings = new List<AppBaseNs.DataPresentation.TobBinding>();
+        private readonly List<TobBinding> _bindings = new List<TobBinding>();
 
         public bool IsSpecificHighlighted { get; set; }
 
@@ -244,23 +244,23 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
         public TmAddr MainTmAddr => ((TmTag)MainTmStatus ?? (TmTag)MainTmAnalog ?? MainTmAccum)?.TmAddr;
 
-        public AppBaseNs.DataPresentation.TobBinding HyperlinkBinding => Bindings.FirstOrDefault(b => b.BindingType == AppBaseNs.DataServices.TobBindingType.SchemeHyperlink);
+        public TobBinding HyperlinkBinding => Bindings.FirstOrDefault(b => b.BindingType == TobBindingType.SchemeHyperlink);
 
         /// <summary>
         /// The first binding among parent, worksheet through procedure (an inclusive enum range)
         /// and SchemeForClick is used, in list order rather than by type priority.
         /// </summary>
-        public AppBaseNs.DataPresentation.TobBinding DocumentForClickBinding => Bindings.FirstOrDefault(b =>
-            b.BindingType == AppBaseNs.DataServices.TobBindingType.parent || 
-            (b.BindingType >= AppBaseNs.DataServices.TobBindingType.worksheet && 
-            b.BindingType <= AppBaseNs.DataServices.TobBindingType.procedure) || 
-            b.BindingType == AppBaseNs.DataServices.TobBindingType.SchemeForClick);
+        public TobBinding DocumentForClickBinding => Bindings.FirstOrDefault(b =>
+            b.BindingType == TobBindingType.parent || 
+            (b.BindingType >= TobBindingType.worksheet && 
+            b.BindingType <= TobBindingType.procedure) || 
+            b.BindingType == TobBindingType.SchemeForClick);
 
-        public AppBaseNs.DataPresentation.TobBinding ProcessForClickBinding => Bindings.FirstOrDefault(b => b.BindingType == AppBaseNs.DataServices.TobBindingType.process);
+        public TobBinding ProcessForClickBinding => Bindings.FirstOrDefault(b => b.BindingType == TobBindingType.process);
 
-        public AppBaseNs.DataPresentation.TobBinding ScriptForClickBinding => Bindings.FirstOrDefault(b => b.BindingType == AppBaseNs.DataServices.TobBindingType.SchemeScriptNew);
+        public TobBinding ScriptForClickBinding => Bindings.FirstOrDefault(b => b.BindingType == TobBindingType.SchemeScriptNew);
 
-        public List<AppBaseNs.DataPresentation.TobBinding> TechParamBindings => Bindings.Where(b => b.BindingType == AppBaseNs.DataServices.TobBindingType.tuType).ToList();
+        public List<TobBinding> TechParamBindings => Bindings.Where(b => b.BindingType == TobBindingType.tuType).ToList();
 
         /// <summary>
         /// True at 0, 180 and -180 degrees; other right angles and any other angles give false.
@@ -284,7 +284,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
         /// <summary>
         /// Возвращает tob или псевдо tob.
         /// </summary>
-        public AppBaseNs.DataPresentation.Tob TobOrPseudo => Tob ?? CreatePseudoTob();
+        public Tob TobOrPseudo => Tob ?? CreatePseudoTob();
 
         /// <summary>
         /// Falls back from the Tob name to the main tag name and then to Name; an empty Tob or tag
@@ -363,7 +363,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             return sceneScale >= MinScaleFromDetailLevel;
         }
 
-        public void AddBinding(AppBaseNs.DataPresentation.TobBinding binding)
+        public void AddBinding(TobBinding binding)
         {
             _bindings.Add(binding);
         }
@@ -538,9 +538,9 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             BasePaintHighlight(canvas, color);
         }
 
-        public AppBaseNs.DataPresentation.Tob CreatePseudoTob()
+        public Tob CreatePseudoTob()
         {
-            return new AppBaseNs.DataPresentation.Tob(Scheme, Type, Id, DisplayName);
+            return new Tob(Scheme, Type, Id, DisplayName);
         }
 
         /// <summary>
@@ -557,10 +557,10 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
             switch (Tob.TopologyState)
             {
-                case AppBaseNs.DataServices.TmTopologyState.NotVoltaged:
+                case TmTopologyState.NotVoltaged:
                     Color = ColorIsNotVoltaged;
                     break;
-                case AppBaseNs.DataServices.TmTopologyState.Grounded:
+                case TmTopologyState.Grounded:
                     Color = ColorIsGrounded;
                     break;
                 default:

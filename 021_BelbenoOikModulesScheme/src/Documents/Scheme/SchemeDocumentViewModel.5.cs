@@ -5,22 +5,23 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Belbeno.Oik.Utils;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 {
     public sealed partial class SchemeDocumentViewModel : AppBaseNs.ShellServices.Document, Interfaces.ISchemeDocument, Interfaces.ISchemeSvgCimDocument
     {
-        private async System.Threading.Tasks.Task AddDeprecatedModusParentBinding(AppBaseNs.DataPresentation.Tob tob, AppBaseNs.DataPresentation.Tob parentTob)
+        private async System.Threading.Tasks.Task AddDeprecatedModusParentBinding(Tob tob, Tob parentTob)
         {
             await _infr.DbService.AddParentBinding(tob, parentTob);
         }
 
-        private async System.Threading.Tasks.Task AddDeprecatedModusHyperlinkBinding(AppBaseNs.DataPresentation.Tob tob, string link)
+        private async System.Threading.Tasks.Task AddDeprecatedModusHyperlinkBinding(Tob tob, string link)
         {
             await _infr.DbService.AddHyperlinkBinding(tob, link, link);
         }
 
-        private async System.Threading.Tasks.Task<bool> AddDeprecatedModusActiveZoneBinding(AppBaseNs.DataPresentation.Tob tob, string activeZone)
+        private async System.Threading.Tasks.Task<bool> AddDeprecatedModusActiveZoneBinding(Tob tob, string activeZone)
         {
             // Only the document name from the binding is used to find the target document.
             var (documentName, _, _) = Utils.BindingUtil.ParseDocumentBinding(activeZone);
@@ -30,7 +31,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 return false; // техдокумента нет в базе
 
             // The found document id is stored as the binding value.
-            await _infr.DbService.AddNameValueBinding(tob, AppBaseNs.DataServices.TobBindingType.ActiveZone, activeZone, viewDocumentId.ToString(), line: 0);
+            await _infr.DbService.AddNameValueBinding(tob, TobBindingType.ActiveZone, activeZone, viewDocumentId.ToString(), line: 0);
             return true;
         }
 

@@ -5,6 +5,7 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Modules.Scheme.Services;
+using Belbeno.Oik.Tm.Interfaces;
 using AppBase = AppBaseNs.ShellServices.Document;
 using SchemePlacard = Belbeno.Oik.Modules.Scheme.SchemeModel.ElementPlacard;
 using SchemeElement = Belbeno.Oik.Modules.Scheme.SchemeModel.Element;

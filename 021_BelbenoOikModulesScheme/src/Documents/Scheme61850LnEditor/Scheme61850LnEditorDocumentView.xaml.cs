@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using Telerik.Windows;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme61850LnEditor;
 

@@ -1,6 +1,7 @@
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeBindingsEditor;
 
 using AppBaseNs.DataServices;
+using Belbeno.Oik.Tm.Interfaces;
 
 /// <summary>
 /// Clipboard payload holding every kind of link of one element; each list starts empty, so a

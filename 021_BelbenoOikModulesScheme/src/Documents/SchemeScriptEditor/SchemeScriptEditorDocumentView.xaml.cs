@@ -1,3 +1,10 @@
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.SyntaxEditor.Taggers;
+using Telerik.Windows.Controls.SyntaxEditor.Palettes;
+using Telerik.Windows.Controls.SyntaxEditor.UI;
+using Telerik.Windows.SyntaxEditor.Core.Tagging;
+using Telerik.Windows.SyntaxEditor.Core.Text;
+using System.Windows.Controls;
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.ComponentModel.Composition;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 

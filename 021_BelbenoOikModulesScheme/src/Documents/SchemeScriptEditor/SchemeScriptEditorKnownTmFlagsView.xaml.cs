@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 
 /// <summary>

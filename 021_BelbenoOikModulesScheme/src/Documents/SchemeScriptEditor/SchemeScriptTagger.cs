@@ -1,3 +1,9 @@
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.SyntaxEditor.Taggers;
+using Telerik.Windows.Controls.SyntaxEditor.Palettes;
+using Telerik.Windows.Controls.SyntaxEditor.UI;
+using Telerik.Windows.SyntaxEditor.Core.Tagging;
+using Telerik.Windows.SyntaxEditor.Core.Text;
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 
 public class SchemeScriptTagger : WordTaggerBase

@@ -1,4 +1,5 @@
 using AppBaseNs.DataPresentation;
+using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements;
 
