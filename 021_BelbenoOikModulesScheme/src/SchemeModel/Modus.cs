@@ -397,6 +397,35 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             Center,
         }
 
+        public enum ExtraHorizontalAlignment : byte
+        {
+            Left = 0,
+            Center = 1,
+            Right = 2
+        }
+
+        public enum ExtraVerticalAlignment : byte
+        {
+            Top = 0,
+            Center = 1,
+            Bottom = 2
+        }
+
+        public enum TextVerticalAlignment : byte
+        {
+            Top = 1,
+            Center = 2,
+            Bottom = 3
+        }
+
+        public enum WindingTapArrow : byte
+        {
+            None = 0,
+            Linear = 1,
+            NonLinear = 2,
+            Tuning = 3
+        }
+
         public enum TextAlignment : byte
         {
             Left = 1,

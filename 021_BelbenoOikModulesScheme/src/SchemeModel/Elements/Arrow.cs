@@ -35,12 +35,12 @@ public class Arrow : XyComplexElement {
     /// <summary>
     /// Стиль линии
     /// </summary>
-    public LineStyle Style { get; set; }
+    public Modus.LineStyle Style { get; set; }
     
     /// <summary>
     /// Тип стрелки линии
     /// </summary>
-    public ArrowType ArrowType { get; set; }
+    public Modus.ArrowType ArrowType { get; set; }
 
     /// <summary>
     /// Отрисовывает элемент на объекте <see cref="SKCanvas"/>
