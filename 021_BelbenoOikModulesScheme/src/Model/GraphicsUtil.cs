@@ -1,3 +1,4 @@
+using SkiaSharp;
 namespace Belbeno.Oik.Modules.Scheme.Model;
 
 public static class GraphicsUtil

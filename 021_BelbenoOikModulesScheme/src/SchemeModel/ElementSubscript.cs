@@ -1,3 +1,4 @@
+using Belbeno.Oik.Modules.Scheme.Model;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 

@@ -63,7 +63,7 @@ public class Arrow : XyComplexElement {
         var wingsLengthCalculated = Weight > 1 ? wingsLength * Weight : wingsLength;
         Draw.DrawArrow(canvas, x1, y1, x2, y2, wingsLengthCalculated, false, paint);
         // A double arrow adds a reversed arrowhead on the same last segment.
-        if (ArrowType == ArrowType.Double) Draw.DrawReverseArrow(canvas, x1, y1, x2, y2, wingsLengthCalculated, false, paint);
+        if (ArrowType == Modus.ArrowType.Double) Draw.DrawReverseArrow(canvas, x1, y1, x2, y2, wingsLengthCalculated, false, paint);
         Draw.SetPathEffect(paint, Style, Weight * Scene.SchemeCurrentScale);
         PrepareRelativePath(path, false);
         canvas.DrawPath(path, paint);

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Interfaces;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 using static Belbeno.Oik.Modules.Scheme.Model.Util;
