@@ -15,6 +15,6 @@ namespace Belbeno.Oik.Modules.Scheme.Interfaces
         /// </summary>
         void SetObjectBindingsAndMode(TmTechObject tob,
             IEnumerable<TmTechObjectBinding> bindings,
-            SchemeObjectBindingMode mode);
+            SchemeObjectBindingsMode mode);
     }
 }

@@ -48,5 +48,10 @@ namespace Belbeno.Oik.Modules.Scheme.Interfaces {
         /// Статус включенных переносных заземлений
         /// </summary>
         public static readonly SchemeObjectBindingsMode PortableGround = new SchemeObjectBindingsMode("ПЗ");
+
+        /// <summary>
+        /// Оперативная блокировка (привязки реализации оператором)
+        /// </summary>
+        public static readonly SchemeObjectBindingsMode OperLock = new SchemeObjectBindingsMode("ОБ");
     }
 }

@@ -38,7 +38,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindings
         /// <summary>
         /// Режим
         /// </summary>
-        public SchemeObjectBindingMode Mode
+        public SchemeObjectBindingsMode Mode
         {
             get => _mode;
             private set
@@ -48,7 +48,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindings
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(Mode)));
             }
         }
-        private SchemeObjectBindingMode _mode;
+        private SchemeObjectBindingsMode _mode;
 
         /// <summary>
         /// Объект телемеханики
@@ -113,7 +113,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindings
         /// Replaces the object, mode and both lists in one call. A null bindings sequence leaves
         /// both lists empty and both containers hidden.
         /// </summary>
-        public void SetObjectBindingsAndMode(TmTechObject tob, IEnumerable<TmTechObjectBinding> bindings, SchemeObjectBindingMode mode)
+        public void SetObjectBindingsAndMode(TmTechObject tob, IEnumerable<TmTechObjectBinding> bindings, SchemeObjectBindingsMode mode)
         {
             TmTechObject = tob;
             Mode = mode;
@@ -140,38 +140,38 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindings
                 // A binding whose tag is neither a status nor an analog is skipped in every mode.
                 if (b.TmTag is TmStatus sb)
                 {
-                    if (b.Mode == TmTechObjectBindingMode.OperatorRealization && Mode == SchemeObjectBindingMode.OperLock)
+                    if (b.Mode == TmTechObjectBindingMode.OperatorRealization && Mode == SchemeObjectBindingsMode.OperLock)
                     {
                         sbindings.Add(sb);
                     }
-                    else if (b.Mode == TmTechObjectBindingMode.RelayProtectionRealization && Mode == SchemeObjectBindingMode.RelayProtection)
+                    else if (b.Mode == TmTechObjectBindingMode.RelayProtectionRealization && Mode == SchemeObjectBindingsMode.RelayProtection)
                     {
                         sbindings.Add(sb);
                     }
-                    else if (Mode == SchemeObjectBindingMode.DamageLocation)
+                    else if (Mode == SchemeObjectBindingsMode.DamageLocation)
                     {
                         sbindings.Add(sb);
                     }
                 }
                 else if (b.TmTag is TmAnalog ab)
                 {
-                    if (b.Mode == TmTechObjectBindingMode.Damage && Mode == SchemeObjectBindingMode.DamageLocation)
+                    if (b.Mode == TmTechObjectBindingMode.Damage && Mode == SchemeObjectBindingsMode.DamageLocation)
                     {
                         abindings.Add(ab);
                     }
-                    else if (b.Mode == TmTechObjectBindingMode.TechnicalParam && Mode == SchemeObjectBindingMode.TechParams)
+                    else if (b.Mode == TmTechObjectBindingMode.TechnicalParam && Mode == SchemeObjectBindingsMode.TechParams)
                     {
                         abindings.Add(ab);
                     }
-                    else if (b.Mode == TmTechObjectBindingMode.RelayProtectionRealization && Mode == SchemeObjectBindingMode.RelayProtection)
+                    else if (b.Mode == TmTechObjectBindingMode.RelayProtectionRealization && Mode == SchemeObjectBindingsMode.RelayProtection)
                     {
                         abindings.Add(ab);
                     }
-                    else if (b.Mode == TmTechObjectBindingMode.Regime && Mode == SchemeObjectBindingMode.Regime)
+                    else if (b.Mode == TmTechObjectBindingMode.Regime && Mode == SchemeObjectBindingsMode.Regime)
                     {
                         abindings.Add(ab);
                     }
-                    else if (Mode == SchemeObjectBindingMode.Measurements)
+                    else if (Mode == SchemeObjectBindingsMode.Measurements)
                     {
                         abindings.Add(ab);
                     }
