@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {
     public partial class SchemeBindingsHistoryView : UserControl, IComponentConnector
     {
+        public SchemeBindingsHistoryView()
+        {
+            InitializeComponent();
+        }
     }
 }

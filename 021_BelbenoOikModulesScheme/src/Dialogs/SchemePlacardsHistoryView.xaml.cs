@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {
     public partial class SchemePlacardsHistoryView : UserControl, IComponentConnector
     {
+        public SchemePlacardsHistoryView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {
     public partial class SchemeTmAccumView : UserControl, IComponentConnector
     {
+        public SchemeTmAccumView()
+        {
+            InitializeComponent();
+        }
     }
 }

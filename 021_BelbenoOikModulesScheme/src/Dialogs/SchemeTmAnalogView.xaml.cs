@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {
     public partial class SchemeTmAnalogView : UserControl, IComponentConnector
     {
+        public SchemeTmAnalogView()
+        {
+            InitializeComponent();
+        }
     }
 }

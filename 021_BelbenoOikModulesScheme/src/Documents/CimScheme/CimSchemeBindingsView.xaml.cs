@@ -9,6 +9,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
         /// </summary>
         public CimSchemeBindingsView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -12,6 +12,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
         /// </summary>
         public CimSchemeToolsView()
         {
+            InitializeComponent();
         }
     }
 }

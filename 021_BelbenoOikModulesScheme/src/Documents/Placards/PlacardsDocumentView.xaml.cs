@@ -13,6 +13,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Placards
         /// </summary>
         public PlacardsDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

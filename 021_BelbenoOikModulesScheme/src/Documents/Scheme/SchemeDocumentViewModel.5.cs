@@ -327,6 +327,22 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             IsNavigatorVisible = !IsNavigatorVisible;
         }
 
+        private bool _isDialogWindowReady;
+
+        public void CanvasMainPaintSurface(SkiaSharp.Views.Desktop.SKPaintSurfaceEventArgs e)
+        {
+            // The overview is not painted until its dialog size has been applied, so no frame is
+            // drawn at the wrong fit.
+            if (IsOverview && !_isDialogWindowReady)
+                return;
+            _scene?.Paint(e.Surface.Canvas, X, Y, Scale, e.Info.Width, e.Info.Height);
+        }
+
+        public void CanvasControlPaintSurface(SkiaSharp.Views.Desktop.SKPaintSurfaceEventArgs e)
+        {
+            _scene?.PaintUnacked(e.Surface.Canvas, X, Y, Scale, e.Info.Width, e.Info.Height);
+        }
+
         public void CanvasNavigatorPaintSurface(SkiaSharp.Views.Desktop.SKPaintSurfaceEventArgs e)
         {
             if (!IsOverview && IsNavigatorVisible)

@@ -12,6 +12,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeBindingsEditor
         /// </summary>
         public SchemeBindingsEditorDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

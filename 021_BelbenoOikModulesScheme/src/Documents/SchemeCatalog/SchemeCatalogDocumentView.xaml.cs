@@ -10,6 +10,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeCatalog
         /// </summary>
         public SchemeCatalogDocumentView()
         {
+            InitializeComponent();
         }
 
 

@@ -4,6 +4,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeMenu
 {
     public partial class SchemeMenuDocumentView : UserControl
     {
+        public SchemeMenuDocumentView()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Clearing the selection lets the same item be picked again and keeps the list from
         /// showing a selected row.

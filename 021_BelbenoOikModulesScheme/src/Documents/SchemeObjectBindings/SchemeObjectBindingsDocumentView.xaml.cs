@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindings
 {
     public partial class SchemeObjectBindingsDocumentView : UserControl
     {
+        public SchemeObjectBindingsDocumentView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindingsEditor
     
     public partial class SchemeObjectBindingsEditorDocumentView : UserControl
     {
+        public SchemeObjectBindingsEditorDocumentView()
+        {
+            InitializeComponent();
+        }
     }
 }
