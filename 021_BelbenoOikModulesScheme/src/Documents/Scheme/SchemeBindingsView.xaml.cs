@@ -8,4 +8,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme;
 /// </summary>
 public partial class SchemeBindingsView : UserControl
 {
+    public SchemeBindingsView()
+    {
+        InitializeComponent();
+    }
 }

@@ -10,6 +10,7 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.Model;
 using System.ComponentModel;
+using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Input;
 using Tin.Core.Commands;
@@ -23,6 +24,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
     using Belbeno.Oik.Modules.Scheme.SchemeModel;
     using static Belbeno.Oik.Modules.Scheme.SchemeModel.Scene;
 
+    [Export(typeof(ISchemeDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
+    [RegularDocument(FactoryId = FactoryIds.Scheme, DocumentType = typeof(ISchemeDocument), FactoryName = "Схема", IconKey = "|TabScheme")]
     public sealed partial class SchemeDocumentViewModel: Document, ISchemeDocument, ISchemeSvgCimDocument
     {
         #region Fields

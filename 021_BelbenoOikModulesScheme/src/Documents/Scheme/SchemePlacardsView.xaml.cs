@@ -7,4 +7,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme;
 /// </summary>
 public partial class SchemePlacardsView : UserControl
 {
+    public SchemePlacardsView()
+    {
+        InitializeComponent();
+    }
 }

@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme;
 
 internal partial class SchemeToolsView : UserControl
 {
+    public SchemeToolsView()
+    {
+        InitializeComponent();
+    }
 }

@@ -5,6 +5,10 @@ using System.Windows.Controls;
 /// <summary>
 /// Empty code-behind; the markup and the view model supply all content.
 /// </summary>
-public class SchemeAlarmsDocumentView : UserControl
+public partial class SchemeAlarmsDocumentView : UserControl
 {
+    public SchemeAlarmsDocumentView()
+    {
+        InitializeComponent();
+    }
 }

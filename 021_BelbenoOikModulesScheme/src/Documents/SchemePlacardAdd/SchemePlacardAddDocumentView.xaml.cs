@@ -6,6 +6,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemePlacardAdd
     {
         public SchemePlacardAddDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -7,4 +7,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemePlacardAdd;
 /// </summary>
 public partial class SchemePlacardAddView : UserControl
 {
+    public SchemePlacardAddView()
+    {
+        InitializeComponent();
+    }
 }

@@ -6,6 +6,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemePlacardEdit
     {
         public SchemePlacardEditDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -10,5 +10,6 @@ public partial class SchemePlacardPermitGroundDocumentView : UserControl
     /// </summary>
     public SchemePlacardPermitGroundDocumentView()
     {
+        InitializeComponent();
     }
 }

@@ -10,5 +10,6 @@ public partial class SchemePlacardsDocumentView : UserControl
     /// </summary>
     public SchemePlacardsDocumentView()
     {
+        InitializeComponent();
     }
 }

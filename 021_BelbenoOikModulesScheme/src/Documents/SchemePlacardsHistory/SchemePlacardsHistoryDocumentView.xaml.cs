@@ -10,5 +10,6 @@ public partial class SchemePlacardsHistoryDocumentView : UserControl
     /// </summary>
     public SchemePlacardsHistoryDocumentView()
     {
+        InitializeComponent();
     }
 }

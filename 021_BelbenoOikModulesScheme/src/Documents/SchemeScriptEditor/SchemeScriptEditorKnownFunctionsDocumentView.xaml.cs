@@ -10,5 +10,6 @@ public partial class SchemeScriptEditorKnownFunctionsDocumentView : UserControl
     /// </summary>
     public SchemeScriptEditorKnownFunctionsDocumentView()
     {
+        InitializeComponent();
     }
 }

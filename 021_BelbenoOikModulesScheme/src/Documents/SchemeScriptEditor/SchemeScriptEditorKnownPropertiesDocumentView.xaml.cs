@@ -10,5 +10,6 @@ public partial class SchemeScriptEditorKnownPropertiesDocumentView : UserControl
     /// </summary>
     public SchemeScriptEditorKnownPropertiesDocumentView()
     {
+        InitializeComponent();
     }
 }

@@ -6,4 +6,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 /// </summary>
 public partial class SchemeScriptEditorKnownPropertiesView : UserControl
 {
+    public SchemeScriptEditorKnownPropertiesView()
+    {
+        InitializeComponent();
+    }
 }

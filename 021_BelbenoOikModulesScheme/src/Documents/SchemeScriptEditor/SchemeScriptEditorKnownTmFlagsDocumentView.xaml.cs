@@ -10,5 +10,6 @@ public partial class SchemeScriptEditorKnownTmFlagsDocumentView : UserControl
     /// </summary>
     public SchemeScriptEditorKnownTmFlagsDocumentView()
     {
+        InitializeComponent();
     }
 }

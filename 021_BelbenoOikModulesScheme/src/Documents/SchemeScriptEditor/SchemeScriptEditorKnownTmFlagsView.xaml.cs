@@ -6,4 +6,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 /// </summary>
 public partial class SchemeScriptEditorKnownTmFlagsView : UserControl
 {
+    public SchemeScriptEditorKnownTmFlagsView()
+    {
+        InitializeComponent();
+    }
 }

@@ -13,6 +13,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptLog
         /// </summary>
         public SchemeScriptLogDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -10,6 +10,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTm
         /// </summary>
         public SchemeTmDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

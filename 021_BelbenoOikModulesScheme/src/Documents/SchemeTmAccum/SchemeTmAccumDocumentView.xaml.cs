@@ -11,5 +11,6 @@ public partial class SchemeTmAccumDocumentView : UserControl
 	/// </summary>
 	public SchemeTmAccumDocumentView()
 	{
+	    InitializeComponent();
 	}
 }

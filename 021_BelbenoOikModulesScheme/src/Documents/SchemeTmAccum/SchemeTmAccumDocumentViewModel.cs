@@ -15,7 +15,7 @@ using Belbeno.Oik.Tm.Interfaces;
 /// Popup for one integral (metered) value; it has no polling and no control actions.
 /// </summary>
 [RegularDocumentAttribute(
-    FactoryId = 122,
+    FactoryId = 107,
     DocumentType = typeof(ISchemeTmAccumDocument),
     FactoryName = "Интегральное измерение на схеме")]
 [Export(typeof(ISchemeTmAccumDocument)), PartCreationPolicy(CreationPolicy.NonShared)]

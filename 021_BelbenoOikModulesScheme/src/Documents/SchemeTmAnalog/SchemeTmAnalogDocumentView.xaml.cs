@@ -11,5 +11,6 @@ public partial class SchemeTmAnalogDocumentView : UserControl
 	/// </summary>
 	public SchemeTmAnalogDocumentView()
 	{
+	    InitializeComponent();
 	}
 }

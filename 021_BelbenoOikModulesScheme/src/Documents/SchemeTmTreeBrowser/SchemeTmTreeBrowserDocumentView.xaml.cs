@@ -9,5 +9,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTmTreeBrowser
 {
     public partial class SchemeTmTreeBrowserDocumentView : UserControl
     {
+        public SchemeTmTreeBrowserDocumentView()
+        {
+            InitializeComponent();
+        }
     }
 }
