@@ -1,6 +1,5 @@
 using System;
 using SkiaSharp;
-using Belbeno.Oik.AppBase;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Utils;
 
@@ -792,7 +791,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
         /// <param name="paint">Кисть для рисования.</param>
         /// <param name="style">Тип линии.</param>
         /// <param name="possibleWeight">Возможная толщина порта рисования.</param>
-        public static void SetPathEffect(this SKPaint paint, DataPresentation.SettingsSchemeLineStyle style, float possibleWeight)
+        public static void SetPathEffect(this SKPaint paint, AppBaseNs.DataPresentation.SettingsSchemeLineStyle style, float possibleWeight)
         {
             // At a possible weight of 0.25 or less, the path effect is left as it is. Dashes would
             // not show at that width.
@@ -804,17 +803,17 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
             // dash pattern it already had, so callers must reset it themselves.
             switch (style)
             {
-                case DataPresentation.SettingsSchemeLineStyle.Dash:
+                case AppBaseNs.DataPresentation.SettingsSchemeLineStyle.Dash:
                     // This effect and the two below are shared static instances given to every
                     // paint. They must not be disposed through a paint.
                     paint.PathEffect = LineStyleDash;
                     break;
 
-                case DataPresentation.SettingsSchemeLineStyle.Dot:
+                case AppBaseNs.DataPresentation.SettingsSchemeLineStyle.Dot:
                     paint.PathEffect = LineStyleDot;
                     break;
 
-                case DataPresentation.SettingsSchemeLineStyle.DashDot:
+                case AppBaseNs.DataPresentation.SettingsSchemeLineStyle.DashDot:
                     paint.PathEffect = LineStyleDashDot;
                     break;
             }

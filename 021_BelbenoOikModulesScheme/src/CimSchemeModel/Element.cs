@@ -8,7 +8,7 @@ using Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements;
 using AppBaseNs.DataServices;
 using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.Model;
-using Jint = global::Jint.Engine;
+using JintEngine = global::Jint.Engine;
 using Belbeno.Oik.Tm.Interfaces;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -22,7 +22,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 		public const float BoundMargin = 2;
 
 		private SKRect _bound;
-		private Jint _scriptEngine;
+		private JintEngine _scriptEngine;
 
 		public Scene Scene { get; set; }
 		public SKRect Bound { get => _bound; }
@@ -911,7 +911,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 				return;
 			}
 
-			_scriptEngine = new Jint();
+			_scriptEngine = new JintEngine();
 			_scriptEngine
 				.SetValue(SchemeScriptFn.LogDebug.ToLowerFirstChar(), new Action<string>(LogMessage))
 				.SetValue(SchemeScriptFn.InitTmStatus.ToLowerFirstChar(), new Func<int, int, int, int>(InitTmStatus))
