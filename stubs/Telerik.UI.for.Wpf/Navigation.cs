@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for WPF: RadTabControl/RadTabItem, RadTreeView/RadTreeViewItem (with
-// Selection/PreviewSelectionChanged, ItemClick and load-on-demand), RadListBox/RadListBoxItem and
+// Selection/PreviewSelectionChanged, PreviewCollapsed, ItemClick and load-on-demand), RadListBox/RadListBoxItem and
 // RadTileList/Tile (tiles sized by TileType in a wrapping panel).
 using System.Collections;
 using System.Windows;
@@ -51,6 +51,19 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        // A handled PreviewCollapsed keeps the item expanded.
+        protected override void OnCollapsed(RoutedEventArgs e)
+        {
+            var preview = new RadRoutedEventArgs(RadTreeView.PreviewCollapsedEvent, this);
+            RaiseEvent(preview);
+            if (preview.Handled)
+            {
+                IsExpanded = true;
+                return;
+            }
+            base.OnCollapsed(e);
+        }
+
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
@@ -73,6 +86,9 @@ namespace Telerik.Windows.Controls
 
         public static readonly RoutedEvent LoadOnDemandEvent =
             EventManager.RegisterRoutedEvent("LoadOnDemand", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadTreeView));
+
+        public static readonly RoutedEvent PreviewCollapsedEvent =
+            EventManager.RegisterRoutedEvent("PreviewCollapsed", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadTreeView));
 
         bool _reverting;
 
@@ -108,6 +124,12 @@ namespace Telerik.Windows.Controls
         {
             add => AddHandler(ItemClickEvent, value);
             remove => RemoveHandler(ItemClickEvent, value);
+        }
+
+        public event RadRoutedEventHandler PreviewCollapsed
+        {
+            add => AddHandler(PreviewCollapsedEvent, value);
+            remove => RemoveHandler(PreviewCollapsedEvent, value);
         }
 
         public event RadRoutedEventHandler LoadOnDemand
