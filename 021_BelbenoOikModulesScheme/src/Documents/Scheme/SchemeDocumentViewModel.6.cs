@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Svg;
-using Svg.CIM;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -209,7 +208,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 StartDeferredTelemetryInfoUpdate(scene);
         }
 
-        private async Task ElementRightMouseDown(object sender, ElementRightMouseDownArgs e)
+        private async Task InputBreakerSwitch()
         {
             if (AreMouseActionsDisabled)
                 return;
@@ -256,7 +255,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             }
         }
 
-        private async void ResetAcknowledgedBreaker_Click(object sender, ExecutedEventArgs e)
+        private async void ResetAcknowledgedBreaker_Click(object sender, EventArgs e)
         {
             CloseCanvasToolTip();
 
@@ -269,7 +268,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             }
         }
 
-        private async void AnalogTechParamsBreaker_Click(object sender, ExecutedEventArgs e)
+        private async void AnalogTechParamsBreaker_Click(object sender, EventArgs e)
         {
             CloseCanvasToolTip();
 

@@ -7,7 +7,6 @@ using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
-using SchemeSvgCimDocument = Belbeno.Oik.Modules.Scheme.SchemeModel.SchemeSvgCimDocument;
 using FocusManager = System.Windows.Input.FocusManager;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeSearch;
