@@ -32,7 +32,7 @@ public class SchemeRetroTimeStepOption : PropertyChangedBase
             }
 
             _isChecked = value;
-            OnPropertyChanged(nameof(IsChecked));
+            NotifyOfPropertyChange(nameof(IsChecked));
         }
     }
 

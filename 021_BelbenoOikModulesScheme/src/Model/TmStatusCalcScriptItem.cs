@@ -30,7 +30,7 @@ public class TmStatusCalcScriptItem : PropertyChangedBase
             }
 
             _isEnabled = value;
-            OnPropertyChanged(nameof(IsEnabled));
+            NotifyOfPropertyChange(nameof(IsEnabled));
         }
     }
 

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Modules.Scheme.Model;
 using System;
 using System.Collections.Generic;
 using SkiaSharp;
@@ -27,9 +28,12 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
         /// Replaces the family for captions measured and painted after this call; existing Bound
         /// values are not recomputed.
         /// </summary>
-        public static void OverrideDefaultFontFamily(string fontFamily)
+        public static void OverrideDefaultFontFamily(string fontFamily, bool isEmbeddedFont)
         {
-            DefaultFontFamily = fontFamily;
+            // A null family falls back to the first preferred family installed; the typefaces the
+            // elements draw with come from FontUtil, set up here too.
+            DefaultFontFamily = fontFamily ?? GetDefaultFontFamily();
+            FontUtil.SetupDefaultFont(DefaultFontFamily, isEmbeddedFont);
         }
 
         /// <summary>
@@ -395,6 +399,15 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             Right,
             Bottom,
             Center,
+        }
+
+        public enum FlowDirection : byte
+        {
+            None = 0,
+            Up = 1,
+            Down = 2,
+            Left = 3,
+            Right = 4
         }
 
         public enum ExtraHorizontalAlignment : byte

@@ -590,27 +590,27 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
                 // it, so the two groups never show together.
                 if (IsEditMode)
                 {
-                    if (IsHighlightExtraBindingActive && element.Bindings.HasExtraBinding())
+                    if (IsHighlightExtraBindingActive && SchemeBindingsService.HasExtraBinding(element.Bindings))
                         extraBindingElements.Add(element);
 
                     if (IsHighlightMainStatusBindingActive &&
-                        element.Bindings.HasMainTmStatusBinding())
+                        SchemeBindingsService.HasMainTmStatusBinding(element.Bindings))
                         mainStatusBindingElements.Add(element);
 
                     if (IsHighlightMainAnalogBindingActive &&
-                        element.Bindings.HasMainTmAnalogBinding())
+                        SchemeBindingsService.HasMainTmAnalogBinding(element.Bindings))
                         mainAnalogBindingElements.Add(element);
 
                     if (IsHighlightParentBindingActive &&
-                        element.Bindings.HasParentBinding())
+                        SchemeBindingsService.HasParentBinding(element.Bindings))
                         parentBindingElements.Add(element);
 
                     // An element can be added twice to quickBindingElements when it matches both
                     // the address and the tob, in which case its mark is painted twice.
-                    if (_tmAddrToHighlight != null && element.Bindings.HasSpecificTmAddrBinding(_tmAddrToHighlight))
+                    if (_tmAddrToHighlight != null && SchemeBindingsService.HasSpecificTmAddrBinding(element.Bindings, _tmAddrToHighlight))
                         quickBindingElements.Add(element);
 
-                    if (_tobToHighlight != null && element.Bindings.HasSpecificParentTobBinding(_tobToHighlight))
+                    if (_tobToHighlight != null && SchemeBindingsService.HasSpecificParentTobBinding(element.Bindings, _tobToHighlight))
                         quickBindingElements.Add(element);
                 }
                 else
@@ -1432,7 +1432,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
                 case ModusElement.PipeHeatVentValve:
                     return new Valve();
                 case ModusElement.Container:
-                    return new Container();
+                    return new Elements.Container();
                 case ModusElement.GraphicTable:
                     return new Table();
                 case ModusElement.Substation:

@@ -34,7 +34,7 @@ public class SearchResult {
     /// <param name="element">Элемент с результатом</param>
     /// <param name="text">Текст результата поиска</param>
     /// <param name="relevance">Релевантность совпадения</param>
-    public SearchResult(Element element, string text, float relevance) {
+    public SearchResult(Element element, string text = "", float relevance = 1f) {
         // The element must not be null, because the display name is read from it right away in the
         // constructor. That name is computed once here and does not follow later changes to the
         // element.

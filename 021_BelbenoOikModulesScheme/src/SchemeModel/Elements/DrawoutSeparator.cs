@@ -37,7 +37,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 			paint.Style = SKPaintStyle.Stroke;
 			UpdatePaintWeight(paint);
 
-			DeviceStatus deviceStatus = new DeviceStatus(Scene, MainTmStatus, Bindings, DefaultState, extended: true);
+			DeviceStatus deviceStatus = new DeviceStatus(Scene, MainTmStatus, Bindings, DefaultState, isDrawout: true);
 
 			// Racked-out states first draw only the first half of each contact; what follows
 			// depends on the drawout style setting.

@@ -70,7 +70,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 			// anything left is drawn as off.
 			if (deviceStatus.IsUnreliable)
 			{
-				DrawUnreliableMark(canvas, deviceStatus);
+				DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
 			}
 			else if (deviceStatus.IsIntermediate)
 			{
@@ -124,7 +124,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 			if (deviceStatus.IsUnreliable)
 			{
 				// SKColor.Empty as fill leaves the mark unfilled, and only its border is drawn.
-				DrawUnreliableMark(canvas, deviceStatus, fill: SKColor.Empty, border: Draw.ColorUnreliableRaldeza);
+				DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6, SKColor.Empty, Draw.ColorUnreliableRaldeza);
 			}
 			else if (deviceStatus.IsIntermediate)
 			{

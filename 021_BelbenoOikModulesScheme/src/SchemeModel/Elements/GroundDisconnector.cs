@@ -92,7 +92,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 
 			if (deviceStatus.IsUnreliable)
 			{
-				DrawUnreliableMark(canvas, deviceStatus);
+				DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
 			}
 			else if (deviceStatus.IsIntermediate)
 			{
@@ -202,7 +202,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 
 			if (deviceStatus.IsUnreliable)
 			{
-				DrawUnreliableMark(canvas, deviceStatus, fill: SKColor.Empty,  border: Draw.ColorUnreliableRaldeza);
+				DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6, SKColor.Empty, Draw.ColorUnreliableRaldeza);
 			}
 			else if (deviceStatus.IsIntermediate)
 			{

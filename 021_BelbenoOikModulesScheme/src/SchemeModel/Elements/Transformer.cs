@@ -503,12 +503,12 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
             {
                 case Modus.WindingTapArrow.Linear:
                     canvas.DrawLine(-d, d, d, -d, paint);
-                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, paint: paint);
+                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, false, paint);
                     break;
 
                 case Modus.WindingTapArrow.NonLinear:
                     canvas.DrawLine(-d, d, d, -d, paint);
-                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, paint: paint);
+                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, false, paint);
                     canvas.DrawLine(-(d + 5), d, -d, d, paint);
                     break;
 

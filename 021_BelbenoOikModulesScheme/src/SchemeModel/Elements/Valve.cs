@@ -80,9 +80,9 @@ public class Valve : Element, IXyElement, IDeviceElement
         {
             // Draws unreliable mark.
             if (IsNotPerpendicular) 
-                DrawUnreliableMark(canvas, deviceStatus, 5, 0);
+                DrawUnreliableMark(canvas, deviceStatus, 5, 0, 5);
             else
-                DrawUnreliableMark(canvas, deviceStatus, 0, -5);
+                DrawUnreliableMark(canvas, deviceStatus, 0, -5, 5);
 
             // An unreliable valve is always filled with the unreliable colour, whatever the style.
             paint.Color = Draw.ColorUnreliable;
