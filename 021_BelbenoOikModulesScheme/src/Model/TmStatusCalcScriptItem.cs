@@ -1,5 +1,6 @@
 using AppBaseNs.DataPresentation;
 using Caliburn.Micro;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Model;
 
@@ -29,7 +30,7 @@ public class TmStatusCalcScriptItem : PropertyChangedBase
             }
 
             _isEnabled = value;
-            OnPropertyChanged(nameof(IsEnabled));
+            NotifyOfPropertyChange(nameof(IsEnabled));
         }
     }
 

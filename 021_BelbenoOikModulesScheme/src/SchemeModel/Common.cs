@@ -1,10 +1,11 @@
 using System;
 using System.Linq;
-using Belbeno.Oik.AppBaseNs.DataServices;
+using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Belbeno.Oik.Modules.Scheme.Services;
 using Belbeno.Oik.Utils;
 using SkiaSharp;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel;
 

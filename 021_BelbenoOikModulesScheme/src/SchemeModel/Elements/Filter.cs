@@ -1,4 +1,5 @@
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using Belbeno.Oik.Modules.Scheme.Model;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 
 using SkiaSharp;
 
