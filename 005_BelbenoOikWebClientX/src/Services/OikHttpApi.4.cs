@@ -156,7 +156,7 @@ public partial class OikHttpApi : IOikHttpApi
     {
         if (tobs.Count == 0) return;
         var data = new ModelTopologyData
-            { Request = new ModelTopologyRequest { Ids = string.Join(",", tobs.Select(tob => tob.CimGuid.ToString())) } };
+            { Request = new ModelTopologyRequest { Ids = string.Join(",", tobs.Select(tob => $"{tob.Scheme}:{tob.Type}:{tob.Object}")) } };
         await SendQuery(data);
         for (int i = 0; i < tobs.Count; i++)
         {

@@ -232,7 +232,7 @@ public partial class OikHttpApi : IOikHttpApi
             },
         };
         await SendQuery(data);
-        return (data.Response.ChannelName, data.Response.RtuName, data.Response.Analogs.Select(TmAnalog.CreateFromDto).ToList());
+        return (data.Response.ChannelName, data.Response.RtuName, data.Response.Analogs.Select(dto => TmAnalog.CreateFromDto(dto, channelId, rtuId)).ToList());
     }
 
     /// <inheritdoc />
@@ -247,7 +247,7 @@ public partial class OikHttpApi : IOikHttpApi
             },
         };
         await SendQuery(data);
-        return (data.Response.ChannelName, data.Response.RtuName, data.Response.Statuses.Select(TmStatus.CreateFromDto).ToList());
+        return (data.Response.ChannelName, data.Response.RtuName, data.Response.Statuses.Select(dto => TmStatus.CreateFromDto(dto, channelId, rtuId)).ToList());
     }
     #endregion
 }

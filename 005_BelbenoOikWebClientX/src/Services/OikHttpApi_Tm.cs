@@ -35,7 +35,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
             return (
                 data.Response.ChannelName,
                 data.Response.RtuName,
-                data.Response.Accums.Select(TmAccum.CreateFromDto).ToList()
+                data.Response.Accums.Select(dto => TmAccum.CreateFromDto(dto, channelId, rtuId)).ToList()
                 );
         }
 

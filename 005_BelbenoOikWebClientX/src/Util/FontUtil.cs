@@ -17,6 +17,12 @@ public static class FontUtil
     public static void SetupDefaultFont(string fontFamily = "Arial")
     {
         DefaultFontFamily = fontFamily;
+        // The typefaces are made when a scheme first draws text (GetTypeface), not when the settings name the family.
+        _regular = null;
+    }
+
+    private static void CreateTypefaces()
+    {
         _regular = Create(SKFontStyleWeight.Normal, SKFontStyleSlant.Upright);
         _bold = Create(SKFontStyleWeight.Bold, SKFontStyleSlant.Upright);
         _italic = Create(SKFontStyleWeight.Normal, SKFontStyleSlant.Italic);
@@ -27,7 +33,7 @@ public static class FontUtil
     {
         if (_regular is null)
         {
-            SetupDefaultFont(DefaultFontFamily);
+            CreateTypefaces();
         }
         return (bold, italic) switch
         {

@@ -35,6 +35,14 @@ public class TmAccum : TmTag
         return accum;
     }
 
+    /// <summary>From an entry of the TM tree's list of one RTU, which gives the point alone.</summary>
+    public static TmAccum CreateFromDto(TmAccumDto dto, int channelId, int rtuId)
+    {
+        var accum = new TmAccum(new TmAddr(TmType.Accum, channelId, rtuId, dto.TmAddrPoint));
+        accum.UpdateFromDto(dto);
+        return accum;
+    }
+
     public void UpdateFromDto(TmAccumDto dto)
     {
         Name = dto.Name;

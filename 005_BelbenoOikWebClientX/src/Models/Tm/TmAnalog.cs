@@ -47,6 +47,14 @@ public class TmAnalog : TmTag
         return analog;
     }
 
+    /// <summary>From an entry of the TM tree's list of one RTU, which gives the point alone.</summary>
+    public static TmAnalog CreateFromDto(TmAnalogDto dto, int channelId, int rtuId)
+    {
+        var analog = new TmAnalog(new TmAddr(TmType.Analog, channelId, rtuId, dto.TmAddrPoint));
+        analog.UpdateFromDto(dto);
+        return analog;
+    }
+
     public static TmAnalog CreateFromFullDto(SharedTmAnalogDto dto) => CreateFromDto(dto);
 
     public void UpdateFromDto(TmAnalogDto dto)

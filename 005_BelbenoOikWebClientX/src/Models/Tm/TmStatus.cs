@@ -119,6 +119,14 @@ public class TmStatus : TmTag
         return status;
     }
 
+    /// <summary>From an entry of the TM tree's list of one RTU, which gives the point alone.</summary>
+    public static TmStatus CreateFromDto(TmStatusDto dto, int channelId, int rtuId)
+    {
+        var status = new TmStatus(new TmAddr(TmType.Status, channelId, rtuId, dto.TmAddrPoint));
+        status.UpdateFromDto(dto);
+        return status;
+    }
+
     public static TmStatus CreateFromFullDto(SharedTmStatusDto dto) => CreateFromDto(dto);
 
     public void UpdateFromDto(TmStatusDto dto)

@@ -26,6 +26,9 @@ public class TmStatusDto
 {
     [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
 
+    /// <summary>The point number alone, as the TM tree's lists give it (their channel and RTU are the request's).</summary>
+    [JsonPropertyName("id")] public int TmAddrPoint { get; set; }
+
     [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
 
     [JsonPropertyName("s")] public int Status { get; set; }
@@ -43,6 +46,9 @@ public class TmAnalogDto
 {
     [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
 
+    /// <summary>The point number alone, as the TM tree's lists give it (their channel and RTU are the request's).</summary>
+    [JsonPropertyName("id")] public int TmAddrPoint { get; set; }
+
     [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
 
     [JsonPropertyName("v")] public float Value { get; set; }
@@ -59,6 +65,9 @@ public class TmAnalogDto
 public class TmAccumDto
 {
     [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
+
+    /// <summary>The point number alone, as the TM tree's lists give it (their channel and RTU are the request's).</summary>
+    [JsonPropertyName("id")] public int TmAddrPoint { get; set; }
 
     [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
 

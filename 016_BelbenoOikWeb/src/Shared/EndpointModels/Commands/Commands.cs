@@ -188,11 +188,11 @@ public class AckData : EndpointWithoutResponseData<AckRequest>
     public override string Route => "/api/actions/ack";
 }
 
-/// <summary>Comma-joined short addresses of the statuses and analogs to acknowledge.</summary>
+/// <summary>Comma-joined short addresses of the statuses and analogs to acknowledge (sent as arrays).</summary>
 public class AckRequest : EndpointRequest
 {
-    [JsonPropertyName("s")] public string Statuses { get; set; } = string.Empty;
-    [JsonPropertyName("a")] public string Analogs { get; set; } = string.Empty;
+    [JsonPropertyName("s"), JsonConverter(typeof(CommaListJsonConverter))] public string Statuses { get; set; } = string.Empty;
+    [JsonPropertyName("a"), JsonConverter(typeof(CommaListJsonConverter))] public string Analogs { get; set; } = string.Empty;
 }
 
 public class AckAllData : EndpointWithoutResponseData<EmptyEndpointRequest>

@@ -14,15 +14,15 @@ public class EventsArchiveRequest : EndpointRequest
 {
     [JsonPropertyName("start")] public DateTime? StartTime { get; set; }
     [JsonPropertyName("end")] public DateTime? EndTime { get; set; }
-    [JsonPropertyName("importances")] public int Importances { get; set; }
-    [JsonPropertyName("types")] public int Types { get; set; }
+    [JsonPropertyName("imp")] public int Importances { get; set; }
+    [JsonPropertyName("typ")] public int Types { get; set; }
     [JsonPropertyName("s")] public string Statuses { get; set; } = string.Empty;
     [JsonPropertyName("a")] public string Analogs { get; set; } = string.Empty;
     [JsonPropertyName("excludeFromReserve")] public bool ExcludeFromReserve { get; set; }
     [JsonPropertyName("hasNoteComment")] public bool? HasNoteComment { get; set; }
     [JsonPropertyName("hasNoteTime")] public bool? HasNoteTime { get; set; }
     [JsonPropertyName("noteTagIds")] public string NoteTagIds { get; set; } = string.Empty;
-    [JsonPropertyName("classIds")] public string StatusClassIds { get; set; } = string.Empty;
+    [JsonPropertyName("cl")] public string StatusClassIds { get; set; } = string.Empty;
     [JsonPropertyName("uaCategories")] public string UserActionsCategories { get; set; } = string.Empty;
     [JsonPropertyName("source")] public int Source { get; set; }
     [JsonPropertyName("equipment")] public string Equipment { get; set; } = string.Empty;
@@ -31,9 +31,9 @@ public class EventsArchiveRequest : EndpointRequest
 public class EventsArchiveResponse : EndpointResponse
 {
     /// <summary>How many events are in the list.</summary>
-    [JsonPropertyName("c")] public int Count { get; set; }
+    [JsonPropertyName("count")] public int Count { get; set; }
     /// <summary>How many events matched (the list may be cut).</summary>
-    [JsonPropertyName("tc")] public int TotalCount { get; set; }
+    [JsonPropertyName("totalCount")] public int TotalCount { get; set; }
     [JsonPropertyName("ev")] public List<SharedEventDto> Events { get; set; } = new();
 }
 

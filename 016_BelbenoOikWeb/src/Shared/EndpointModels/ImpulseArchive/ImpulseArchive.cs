@@ -12,7 +12,7 @@ public class ImpulseArchiveRetroDto
 
 public class ImpulseArchiveResponse : EndpointResponse
 {
-    [JsonPropertyName("r")] public List<ImpulseArchiveRetroDto> Retro { get; set; } = new();
+    [JsonPropertyName("retro")] public List<ImpulseArchiveRetroDto> Retro { get; set; } = new();
 }
 
 public class ImpulseArchiveAverageData : EndpointData<ImpulseArchiveAverageRequest, ImpulseArchiveResponse>
@@ -24,8 +24,8 @@ public class ImpulseArchiveAverageData : EndpointData<ImpulseArchiveAverageReque
 public class ImpulseArchiveAverageRequest : EndpointRequest
 {
     [JsonPropertyName("analog")] public string Analog { get; set; } = string.Empty;
-    [JsonPropertyName("start")] public DateTime? StartTime { get; set; }
-    [JsonPropertyName("end")] public DateTime? EndTime { get; set; }
+    [JsonPropertyName("startTime")] public DateTime? StartTime { get; set; }
+    [JsonPropertyName("endTime")] public DateTime? EndTime { get; set; }
     [JsonPropertyName("step")] public int Step { get; set; }
 }
 
@@ -38,8 +38,8 @@ public class ImpulseArchiveInstantData : EndpointData<ImpulseArchiveInstantReque
 public class ImpulseArchiveInstantRequest : EndpointRequest
 {
     [JsonPropertyName("analog")] public string Analog { get; set; } = string.Empty;
-    [JsonPropertyName("start")] public DateTime? StartTime { get; set; }
-    [JsonPropertyName("end")] public DateTime? EndTime { get; set; }
+    [JsonPropertyName("startTime")] public DateTime? StartTime { get; set; }
+    [JsonPropertyName("endTime")] public DateTime? EndTime { get; set; }
 }
 
 public class ImpulseArchiveSlicesData : EndpointData<ImpulseArchiveSlicesRequest, ImpulseArchiveResponse>
@@ -51,7 +51,7 @@ public class ImpulseArchiveSlicesData : EndpointData<ImpulseArchiveSlicesRequest
 public class ImpulseArchiveSlicesRequest : EndpointRequest
 {
     [JsonPropertyName("analog")] public string Analog { get; set; } = string.Empty;
-    [JsonPropertyName("start")] public DateTime? StartTime { get; set; }
-    [JsonPropertyName("end")] public DateTime? EndTime { get; set; }
+    [JsonPropertyName("startTime")] public DateTime? StartTime { get; set; }
+    [JsonPropertyName("endTime")] public DateTime? EndTime { get; set; }
     [JsonPropertyName("step")] public int Step { get; set; }
 }

@@ -35,7 +35,7 @@ public class ModelTopologyData : EndpointData<ModelTopologyRequest, ModelTopolog
 
 public class ModelTopologyRequest : EndpointRequest
 {
-    [JsonPropertyName("ids")] public string Ids { get; set; } = string.Empty;
+    [JsonPropertyName("tobs")] public string Ids { get; set; } = string.Empty;
 }
 
 public class ModelTopologyResponse : EndpointResponse

@@ -10,7 +10,7 @@ public class ServerData : EndpointWithoutRequestData<ServerResponse>
 public class ServerResponse : EndpointResponse
 {
     [JsonPropertyName("host")] public string Host { get; set; } = string.Empty;
-    [JsonPropertyName("name")] public string ServerName { get; set; } = string.Empty;
+    [JsonPropertyName("server")] public string ServerName { get; set; } = string.Empty;
     [JsonPropertyName("isOnline")] public bool IsOnline { get; set; }
 }
 

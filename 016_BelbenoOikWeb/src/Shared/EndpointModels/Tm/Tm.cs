@@ -178,7 +178,7 @@ public class TmTagListRequest : EndpointRequest
 
 public class TmTagListResponse : EndpointResponse
 {
-    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+    [JsonPropertyName("name")] public string Name { get; set; } = string.Empty;
     [JsonPropertyName("s")] public List<SharedTmStatusDto> Statuses { get; set; } = new();
     [JsonPropertyName("a")] public List<SharedTmAnalogDto> Analogs { get; set; } = new();
     [JsonPropertyName("c")] public List<TmAccumDto> Accums { get; set; } = new();
