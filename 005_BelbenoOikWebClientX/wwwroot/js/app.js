@@ -52,9 +52,9 @@
 
     window.GetGridRowAvgHeight = (gridId) => {
         const grid = document.getElementById(gridId);
-        if (!grid) return 0;
+        if (!grid) return -1;
         const rows = grid.querySelectorAll("tbody tr");
-        if (rows.length === 0) return 0;
+        if (rows.length === 0) return -1;
         let total = 0;
         rows.forEach(r => total += r.getBoundingClientRect().height);
         return total / rows.length;

@@ -159,7 +159,7 @@ public class TmTagListsResponse : EndpointResponse
     public class Dto
     {
         [JsonPropertyName("id")] public Guid Id { get; set; }
-        [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
+        [JsonPropertyName("name")] public string Name { get; set; } = string.Empty;
         [JsonPropertyName("isPublic")] public bool IsPublic { get; set; }
     }
 }
