@@ -191,7 +191,7 @@ public partial class OikHttpApi : IOikHttpApi
             },
         };
         await SendQuery(data);
-        return (data.Response.ChannelName, data.Response.Rtus.Select(TmRtu.CreateFromDto).ToList());
+        return (data.Response.ChannelName, data.Response.Rtus.Select(dto => TmRtu.CreateFromChannelDto(dto, channelId)).ToList());
     }
 
     /// <inheritdoc />

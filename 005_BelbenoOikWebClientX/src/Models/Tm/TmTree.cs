@@ -18,6 +18,9 @@ public class TmRtu
     public string Name { get; init; } = string.Empty;
 
     public static TmRtu CreateFromDto(TmRtuDto dto) => new() { ChannelId = dto.ChannelId, RtuId = dto.RtuId, Name = dto.Name };
+
+    /// <summary>From an entry of one channel's list, which leaves the channel to the request.</summary>
+    public static TmRtu CreateFromChannelDto(TmRtuDto dto, int channelId) => new() { ChannelId = channelId, RtuId = dto.RtuId, Name = dto.Name };
 }
 
 public class TmClassStatus
