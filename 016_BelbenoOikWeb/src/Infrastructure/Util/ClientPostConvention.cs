@@ -39,7 +39,7 @@ namespace Belbeno.Oik.Web.Infrastructure.Util
 
     /// <summary>
     /// The JSON body of such a POST as query values: arrays joined by commas, the way the query
-    /// strings carry address and id lists.
+    /// strings carry address and id lists; names match in any case, as in a query string.
     /// </summary>
     public class JsonBodyQueryValueProviderFactory : IValueProviderFactory
     {
@@ -56,7 +56,7 @@ namespace Belbeno.Oik.Web.Infrastructure.Util
             if (string.IsNullOrWhiteSpace(body) || JToken.Parse(body) is not JObject json)
                 return;
 
-            var values = new Dictionary<string, StringValues>();
+            var values = new Dictionary<string, StringValues>(System.StringComparer.OrdinalIgnoreCase);
             foreach (var property in json.Properties())
             {
                 values[property.Name] = property.Value switch
