@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
-using Belbeno.Oik.Tm;
 using Npgsql;
 using Telerik.Windows.Controls.Map;
 

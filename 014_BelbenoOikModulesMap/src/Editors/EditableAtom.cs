@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Misc;
 using AppBaseNs.Resources;
 using Belbeno.Oik.Modules.Map.DataServices;
 using Belbeno.Oik.Modules.Map.Documents.Common;

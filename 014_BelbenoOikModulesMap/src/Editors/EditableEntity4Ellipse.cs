@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using AppBaseNs.Misc;
 using Belbeno.Oik.Modules.Map.Documents.Common;
 using Belbeno.Oik.Modules.Map.Interfaces;
 

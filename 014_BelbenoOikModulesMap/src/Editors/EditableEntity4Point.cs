@@ -10,7 +10,6 @@ using Telerik.Windows.Controls.Map;
 
 using Tin.Core.Commands;
 
-using Belbeno.Oik.Tm;
 
 using AppBaseNs.Interfaces;
 using AppBaseNs.DataPresentation;

@@ -4,9 +4,7 @@ using System.Windows.Input;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Map.Documents.Common;
 using Belbeno.Oik.Modules.Map.Interfaces;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Tm.Requests;
 using Serilog;
 using Tin.Core;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Controls;
 using AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.Interfaces;
 
 namespace Belbeno.Oik.Modules.Map.Editors
 {

@@ -4,7 +4,7 @@ using AppBaseNs.UiServices;
 using Belbeno.Oik.Modules.Map.Editors.SubScreens;
 using Belbeno.Oik.Modules.Map.Interfaces;
 using Caliburn.Micro;
-using Belbeno.Oik.Map.Interfaces;
+using Belbeno.Oik.Modules.Map.Interfaces;
 
 namespace Belbeno.Oik.Modules.Map.Editors
 {

@@ -1,10 +1,9 @@
 using AppBaseNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.JoFeature;
 using AppBaseNs.UiServices;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.Map.Interfaces;
+using AppBaseNs.Interfaces;
+using Belbeno.Oik.Modules.Map.Interfaces;
 using Belbeno.Oik.Modules.Map.Editors.SubScreens;
 using Belbeno.Oik.Modules.Map.Model;
 using Belbeno.Oik.Utils;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Ui.Converters;
 
 namespace Belbeno.Oik.Modules.Map.Editors
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Belbeno.Oik.Modules.Map.Resources;
 
 namespace Belbeno.Oik.Modules.Map.Model
 {

@@ -1,16 +1,10 @@
 using System;
-using Belbeno.CoreWpf;
 using AppBaseNs.Interfaces;
 using System.Runtime.CompilerServices;
-using Belbeno.Utils;
 using Tin.Core;
 using System.Threading.Tasks;
 using AppBaseNs.DataPresentation;
-using AppBaseNs.Models.Events;
-using Belbeno.Oik.Models.Events;
-using Belbeno.Oik.Modules.Base.Models.Events;
 using Telerik.Windows.Controls;
-using Belbeno.Oik.Modules.Tm.Models.Events;
 using Belbeno.Oik.Modules.Documents.Documents.ExcelDashboard;
 using Caliburn.Micro;
 

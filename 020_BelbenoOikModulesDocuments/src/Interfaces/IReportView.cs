@@ -1,14 +1,8 @@
-using Belbeno.CoreWpf;
 using AppBaseNs.Interfaces;
 using System.Runtime.CompilerServices;
-using Belbeno.Utils;
 using Tin.Core;
 using AppBaseNs.DataPresentation;
-using AppBaseNs.Models.Events;
-using Belbeno.Oik.Models.Events;
-using Belbeno.Oik.Modules.Base.Models.Events;
 using Telerik.Windows.Controls;
-using Belbeno.Oik.Modules.Tm.Models.Events;
 
 namespace Belbeno.Oik.Modules.Documents.Interfaces {
     /* Начало DynVM-модели интерфейса "IReportView" */

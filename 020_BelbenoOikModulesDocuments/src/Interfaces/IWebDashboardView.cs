@@ -1,15 +1,9 @@
-using Belbeno.CoreWpf;
 using AppBaseNs.Interfaces;
 using System.Runtime.CompilerServices;
-using Belbeno.Utils;
 using Tin.Core;
 using System.Threading.Tasks;
 using AppBaseNs.DataPresentation;
-using AppBaseNs.Models.Events;
-using Belbeno.Oik.Models.Events;
-using Belbeno.Oik.Modules.Base.Models.Events;
 using Telerik.Windows.Controls;
-using Belbeno.Oik.Modules.Tm.Models.Events;
 using System.IO;
 
 namespace Belbeno.Oik.Modules.Documents.Interfaces {

@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBaseNs.Interfaces;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Tm.Dto;
 using Belbeno.Oik.Utils;
 using Belbeno.Oik.Utils.Services;

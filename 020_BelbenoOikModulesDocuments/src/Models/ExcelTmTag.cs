@@ -3,7 +3,6 @@ using System.Windows.Media;
 using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Utils;
-using Belbeno.Oik.Utils.Extensions;
 using Telerik.Documents.Common.Model;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Color = System.Windows.Media.Color;

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.ShellServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.Chart.Interfaces;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.GraphX

@@ -5,8 +5,8 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.ShellServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.Chart.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 

@@ -11,14 +11,11 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Chart.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
-using AppBase.Reports;
-using AppBase.Interfaces;
-using AppBase.ShellServices;
-using AppBase.UiBlocks.ContextMenu;
-using AppBase.UiMacroses;
-using AppBase.UiServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using AppBaseNs.UiServices;
 using RelayCommand = Tin.Core.Commands.RelayCommand;
-using AppBase.UiBlocks.SystemProgress;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 {

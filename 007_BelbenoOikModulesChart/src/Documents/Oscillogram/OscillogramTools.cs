@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using AppBase.ShellServices;
+using AppBaseNs.ShellServices;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 {

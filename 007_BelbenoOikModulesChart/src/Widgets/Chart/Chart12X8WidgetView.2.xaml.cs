@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Belbeno.Oik.Modules.Chart.Services;
 using Telerik.Windows.Controls.ChartView;
 
 namespace Belbeno.Oik.Modules.Chart.Widgets.Chart

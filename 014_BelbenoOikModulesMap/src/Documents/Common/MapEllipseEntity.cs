@@ -1,7 +1,6 @@
 using System.Windows;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Map.DataServices;
-using Belbeno.Oik.Modules.Map.Documents.Widgets;
 using Belbeno.Oik.Modules.Map.Misc;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls.Map;

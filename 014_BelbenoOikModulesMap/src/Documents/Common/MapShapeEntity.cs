@@ -2,7 +2,6 @@ using System.Xml;
 using System.Xml.Linq;
 using AppBaseNs.IO;
 using AppBaseNs.Interfaces;
-using AppBaseNs.Logger;
 using AppBaseNs.Resources;
 using Belbeno.Oik.Modules.Map.DataServices;
 using Belbeno.Oik.Modules.Map.Misc;

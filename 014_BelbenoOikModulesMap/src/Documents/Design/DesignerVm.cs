@@ -1,6 +1,5 @@
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
-using AppBaseNs.JoFeature;
 using AppBaseNs.Resources;
 using AppBaseNs.ShellServices;
 using AppBaseNs.UiBlocks.ContextMenuNs;

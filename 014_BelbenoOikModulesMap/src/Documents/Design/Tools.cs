@@ -1,4 +1,4 @@
-using Belbeno.Oik.AppBaseNs.ShellServices;
+using AppBaseNs.ShellServices;
 
 namespace Belbeno.Oik.Modules.Map.Documents.Design;
 

@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using Telerik.Windows.Controls.Map;
 using JetBrains.Annotations;
 using Caliburn.Micro;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Modules.Map.DataServices;
 using System.Windows;
 using System.Windows.Input;

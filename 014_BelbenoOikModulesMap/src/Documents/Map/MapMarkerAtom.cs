@@ -7,7 +7,6 @@ using Belbeno.Oik.Modules.Map.DataServices;
 using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.Interfaces;
 using AppBaseNs.IO;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Utils;
 using JetBrains.Annotations;
 

@@ -2,7 +2,6 @@ using AppBaseNs.Resources;
 using Telerik.Windows.Controls.Map;
 using JetBrains.Annotations;
 using Caliburn.Micro;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Modules.Map.DataServices;
 
 namespace Belbeno.Oik.Modules.Map.Documents.Map

@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using Telerik.Windows.Controls.Map;
 using JetBrains.Annotations;
 using Caliburn.Micro;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Modules.Map.DataServices;
 using AppBaseNs.IO;

@@ -5,7 +5,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Map;
 using JetBrains.Annotations;
 using Caliburn.Micro;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Modules.Map.DataServices;
 using System.Windows.Media;
 using System.Windows;

@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using System.ComponentModel.Composition;
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.ShellServices;
-using Belbeno.Oik.AppBaseNs.Threads;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.Threads;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Modules.Map.DataServices;
 using Belbeno.Oik.Modules.Map.Documents.Common;

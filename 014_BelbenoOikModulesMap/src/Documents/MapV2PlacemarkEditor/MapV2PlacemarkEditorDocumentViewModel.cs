@@ -1,10 +1,8 @@
-using AppBaseNs.Caliburn;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
-using Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor.Items;
 using Belbeno.Oik.Modules.Map.Interfaces;
 using Belbeno.Oik.Modules.Map.Services;
 using Belbeno.Oik.Modules.Map.V2Model;

@@ -6,7 +6,6 @@ using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Map.Interfaces;
 using Belbeno.Oik.Modules.Map.V2Model;
-using static Belbeno.Oik.Modules.Map.Wpf.Reflection;
 
 namespace Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor
 {

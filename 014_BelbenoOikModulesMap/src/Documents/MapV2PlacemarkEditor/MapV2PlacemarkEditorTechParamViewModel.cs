@@ -11,7 +11,6 @@ using Belbeno.Oik.Modules.Map.Interfaces;
 using Belbeno.Oik.Modules.Map.V2Model;
 using Newtonsoft.Json;
 using Tin.Core.Commands;
-using static Belbeno.Oik.Modules.Map.Wpf.Reflection;
 
 namespace Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor
 {

@@ -7,10 +7,10 @@ using System.Collections.Generic;
 using Belbeno.Oik.Utils;
 using Belbeno.Oik.Tm.Interfaces;
 using Newtonsoft.Json;
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.Interfaces;
 using System.Linq;
-using Belbeno.Oik.AppBase;
-using Belbeno.Oik.AppBase.ShellServices;
+using AppBaseNs;
+using AppBaseNs.ShellServices;
 using System;
 using System.Windows;
 

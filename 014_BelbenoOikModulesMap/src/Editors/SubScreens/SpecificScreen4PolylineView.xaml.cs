@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using DotNetKit.Windows;
-using ExtraEditControls;
 
 namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
 {

@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel.Composition;
-using AppBase.DataServices;
-using AppBase.Interfaces;
-using AppBase.ShellServices;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;

@@ -1,7 +1,5 @@
-using AppBaseNs.ContextResources;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
-using AppBaseNs.DataServices.Messaging.Contract;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using AppBaseNs.TmServices;

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using AppBaseNs.DataPresentation;
 

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using AppBaseNs.Ui.Editors;

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using AppBaseUi;
 using Telerik.Windows.Controls.GridView;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.DocumentsManager

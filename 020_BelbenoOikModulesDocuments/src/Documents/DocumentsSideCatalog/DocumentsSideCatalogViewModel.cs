@@ -9,7 +9,7 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;
 using Belbeno.Oik.Utils;
-using Belbeno.Oik.AppBase;
+using AppBaseNs;
 using AppBaseNs.Interfaces;
 using System.Runtime.CompilerServices;
 using AppBaseNs.DataPresentation;

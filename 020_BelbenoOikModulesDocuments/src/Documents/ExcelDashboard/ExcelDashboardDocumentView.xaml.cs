@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using AppBaseNs.DataPresentation;
-using AppBaseNs.Interfaces.UI;
 
 using Belbeno.Oik.Modules.Documents.Interfaces;
 

@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel.Composition;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Interfaces;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;
 using Belbeno.Oik.Tm.Interfaces;

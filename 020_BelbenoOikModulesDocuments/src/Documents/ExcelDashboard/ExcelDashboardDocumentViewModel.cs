@@ -1,10 +1,10 @@
 using System.ComponentModel.Composition;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.ShellServices;
-using Belbeno.Oik.AppBase.UiServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.UiServices;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;
 using Belbeno.Oik.Tm.Interfaces;

@@ -7,7 +7,6 @@ using System.ComponentModel.Composition;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using AppBaseNs.Common;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;

@@ -1,8 +1,8 @@
 using System.ComponentModel.Composition;
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.UiBlocks.ContextMenuNs;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.UiBlocks.ContextMenuNs;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls.TreeView;

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Belbeno.Oik.AppBase.ShellServices;
+using AppBaseNs.ShellServices;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.PdfViewer
 {

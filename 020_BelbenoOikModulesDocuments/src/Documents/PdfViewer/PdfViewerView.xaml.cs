@@ -1,9 +1,9 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.UiBlocks.ContextMenuNs;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.UiBlocks.ContextMenuNs;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Telerik.Windows.Controls.Data.DataFilter;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using AppBaseNs.DataServices;
-using AppBaseNs.Extensions;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using AppBaseNs.UiServices;

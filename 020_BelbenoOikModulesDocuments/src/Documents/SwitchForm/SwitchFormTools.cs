@@ -1,5 +1,4 @@
-using Belbeno.Oik.AppBaseNs.SerilogNs;
-using Belbeno.Oik.AppBaseNs.ShellServices;
+using AppBaseNs.ShellServices;
 using System.Windows;
 using System.Windows.Controls;
 
