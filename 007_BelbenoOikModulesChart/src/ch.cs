@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.Chart
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
 	[System.CodeDom.Compiler.GeneratedCodeAttribute("PropertyChanged.Fody", "4.1.0.0")]
 	[System.Diagnostics.DebuggerNonUserCode]
-	internal static class ch
+	internal static class VmProps
 	{
 		// ReSharper disable InconsistentNaming
 		internal static readonly PropertyChangedEventArgs _timeSpan = new PropertyChangedEventArgs("_timeSpan");

@@ -29,4 +29,10 @@ public partial class OscillogramCatalogDocumentView
         // Every resize changes how many rows fit, so the page size is recomputed each time.
         UpdatePageSize();
     }
+
+    private void UpdatePageSize()
+    {
+        // As the documents catalog: 40 px for the header, 35 px per row.
+        CatalogPager.PageSize = (int) ((Catalog.ActualHeight - 40) / 35);
+    }
 }

@@ -28,7 +28,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class OscillogramDocumentViewModel : Document, IOscillogramDocument
     {
-        private readonly AppBase.Interfaces.IInfrastructure _infr;
+        private readonly AppBaseNs.Interfaces.IInfrastructure _infr;
         private readonly IOikDataApi _api;
         private IOscillogramDocumentView _view;
         private OscillogramItem oscillogram;
@@ -61,7 +61,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
         }
 
         [ImportingConstructor]
-        public OscillogramDocumentViewModel(IOikDataApi api, AppBase.Interfaces.IInfrastructure infr)
+        public OscillogramDocumentViewModel(IOikDataApi api, AppBaseNs.Interfaces.IInfrastructure infr)
         {
             _api = api;
             _infr = infr;

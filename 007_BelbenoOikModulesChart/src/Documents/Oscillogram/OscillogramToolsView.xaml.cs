@@ -6,5 +6,6 @@ internal partial class OscillogramToolsView : UserControl
     /// <inheritdoc />
     public OscillogramToolsView()
     {
+        InitializeComponent();
     }
 }

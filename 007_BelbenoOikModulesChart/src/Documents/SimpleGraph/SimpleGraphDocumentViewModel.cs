@@ -711,9 +711,9 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     }
 
     /// <summary>
-    /// Режим графика: <see cref="AppBase.Interfaces.ChartDataMode.Slice"/> — срезы на
-    /// заданном шаге, <see cref="AppBase.Interfaces.ChartDataMode.Average"/> — средние
-    /// за заданный шаг, <see cref="AppBase.Interfaces.ChartDataMode.Instant"/> —
+    /// Режим графика: <see cref="AppBaseNs.Interfaces.ChartDataMode.Slice"/> — срезы на
+    /// заданном шаге, <see cref="AppBaseNs.Interfaces.ChartDataMode.Average"/> — средние
+    /// за заданный шаг, <see cref="AppBaseNs.Interfaces.ChartDataMode.Instant"/> —
     /// мгновенные значения. В онлайн-режиме средние недоступны.
     /// </summary>
     private ChartDataMode _dataMode = ChartDataMode.Slice;
@@ -1793,7 +1793,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     {
         TmAddr tmAddr = null!;
         var text = Clipboard.GetText();
-        if (!TmAddr.TryParse(text, ref tmAddr, TmType.Unknown))
+        if (!TmAddr.TryParse(text, out tmAddr, TmType.Unknown))
         {
             ShowToast("Буфер обмена не содержит ТМ-адрес");
         }

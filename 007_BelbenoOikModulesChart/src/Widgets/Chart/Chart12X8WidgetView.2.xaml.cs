@@ -3,14 +3,8 @@ using Telerik.Windows.Controls.ChartView;
 
 namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 {
+    // The constructor stands in Chart12X8WidgetView.xaml.cs; this piece names the base class.
     public partial class Chart12X8WidgetView : UserControl
     {
-        /// <summary>
-        /// The view has no code-behind logic; everything it shows comes through bindings.
-        /// </summary>
-        public Chart12X8WidgetView()
-        {
-            InitializeComponent();
-        }
     }
 }

@@ -227,7 +227,7 @@ public class Chart12X8WidgetViewModel : LightDocument, IChart12X8Widget
         TmAddr addr = default;
         foreach (var addrStr in tmAddresses)
         {
-            if (TmAddr.TryParse(addrStr.Trim(), ref addr, TmType.Analog) == false)
+            if (TmAddr.TryParse(addrStr.Trim(), out addr, TmType.Analog) == false)
             {
                 IsReady = false;
                 ErrorMessage = "Ошибочный ТМ-адрес: " + addrStr;

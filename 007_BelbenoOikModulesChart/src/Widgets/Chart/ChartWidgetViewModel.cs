@@ -22,10 +22,10 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 		private const string TooltipTimeFormat = "HH:mm:ss";
 		private readonly IOikDataApi _api;
 		private UpdateService? _updateService;
-		private AppBase.DataPresentation.ChartParameters _parameters;
+		private AppBaseNs.DataPresentation.ChartParameters _parameters;
 		private TmAnalog _tmAnalog;
 		private const int UpdateInterval = 2000;
-		private AppBase.DataPresentation.ChartWidgetSettings _config;
+		private AppBaseNs.DataPresentation.ChartWidgetSettings _config;
 		private bool _isThisModeEnabled;
 
 		public override DocIdUsageFlags DocIdUsageFlags => DocIdUsageFlags.WidgetAllowedDocIdChange;
@@ -36,9 +36,9 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 		
 		public override Telerik.Windows.Controls.TileType TileType => Telerik.Windows.Controls.TileType.Quadruple;
 
-		public Caliburn.Micro.IObservableCollection<AppBase.DataPresentation.ChartPoint> Points { get; }
+		public Caliburn.Micro.IObservableCollection<AppBaseNs.DataPresentation.ChartPoint> Points { get; }
 		
-		public AppBase.DataPresentation.ChartParameters? Parameters
+		public AppBaseNs.DataPresentation.ChartParameters? Parameters
 		{
 			get => _parameters;
 			private set
@@ -60,7 +60,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 			}
 		}
 
-		public AppBase.DataPresentation.ChartWidgetSettings Config
+		public AppBaseNs.DataPresentation.ChartWidgetSettings Config
 		{
 			get => _config;
 			set
@@ -89,7 +89,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 		public ChartWidgetViewModel(IOikDataApi api, IInfrastructure infr)
 		{
 			_api = api;
-			Points = new Caliburn.Micro.BindableCollection<AppBase.DataPresentation.ChartPoint>();
+			Points = new Caliburn.Micro.BindableCollection<AppBaseNs.DataPresentation.ChartPoint>();
 			OverrideCommandTargets(VarKeys.SimpleGraph, null);
 			Width = 80;
 			Height = 80;
@@ -97,7 +97,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 			RowSpan = 2;
 			// When the settings instance is replaced, the chart is refreshed right away instead of
 			// waiting for the next poll. The returned task is not awaited.
-			AddConfigurationProvider<AppBase.DataPresentation.ChartWidgetSettings>(DataObjectEditMethod.PropertyNameWrappers)
+			AddConfigurationProvider<AppBaseNs.DataPresentation.ChartWidgetSettings>(DataObjectEditMethod.PropertyNameWrappers)
 				.SetOnReplaceInstance((p, config, _) =>
 				{
 					Config = config;
@@ -110,7 +110,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 		
 		protected override void OnInitialize()
 		{
-			Config = TryGetConfiguration<AppBase.DataPresentation.ChartWidgetSettings>();
+			Config = TryGetConfiguration<AppBaseNs.DataPresentation.ChartWidgetSettings>();
 		}
 		
 		protected override void OnPollingActivated(bool isFirst)
@@ -138,7 +138,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 
 			TmAnalog = new TmAnalog(tag.Ch, tag.Rtu, tag.Point);
 			await _api.UpdateTagPropertiesAndClassData(TmAnalog);
-			Parameters = AppBase.DataPresentation.ChartParameters.Create(TmAnalog.TechParameters);
+			Parameters = AppBaseNs.DataPresentation.ChartParameters.Create(TmAnalog.TechParameters);
 			TargetDocId = newId;
 			return true;
 		}
@@ -174,7 +174,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 			var points = new List<ITmAnalogRetro>();
 			switch (Config.Mode)
 			{
-				case AppBase.DataPresentation.ChartWidgetSettingsMode.Impulse:
+				case AppBaseNs.DataPresentation.ChartWidgetSettingsMode.Impulse:
 				{
 					if (IsImpulseArchiveEnabled)
 					{
@@ -192,7 +192,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 
 					break;
 				}
-				case AppBase.DataPresentation.ChartWidgetSettingsMode.ImpulseAverage:
+				case AppBaseNs.DataPresentation.ChartWidgetSettingsMode.ImpulseAverage:
 					if (IsImpulseArchiveEnabled)
 					{
 						IsThisModeEnabled = true;
@@ -208,7 +208,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 					}
 
 					break;
-				case AppBase.DataPresentation.ChartWidgetSettingsMode.MicroSeries:
+				case AppBaseNs.DataPresentation.ChartWidgetSettingsMode.MicroSeries:
 					if (AreMicroSeriesEnabled)
 					{
 						IsThisModeEnabled = true;
@@ -237,7 +237,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 
 			((Caliburn.Micro.INotifyPropertyChangedEx)Points).IsNotifying = false;
 			Points.Clear();
-			Points.AddRange(AppBase.DataPresentation.ChartPointUtil.CreateFromITmAnalogRetro(points));
+			Points.AddRange(AppBaseNs.DataPresentation.ChartPointUtil.CreateFromITmAnalogRetro(points));
 			((Caliburn.Micro.INotifyPropertyChangedEx)Points).IsNotifying = true;
 			((Caliburn.Micro.INotifyPropertyChangedEx)Points).Refresh();
 			// An empty result shows only the name and unit. When the server lacks the selected
@@ -249,7 +249,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 					// Only the MicroSeries mode and the two impulse modes can set
 					// IsThisModeEnabled to false, so any other mode here means the impulse
 					// archive.
-					var modeName = Config.Mode == AppBase.DataPresentation.ChartWidgetSettingsMode.MicroSeries
+					var modeName = Config.Mode == AppBaseNs.DataPresentation.ChartWidgetSettingsMode.MicroSeries
 						? "микросерии не поддерживаются сервером"
 						: "импульс-архив не поддерживается сервером";
 					ToolTip = $"{TmAnalog.Name}, {TmAnalog.Unit} ({modeName})";

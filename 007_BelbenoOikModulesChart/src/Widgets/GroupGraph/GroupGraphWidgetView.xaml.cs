@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.GroupGraph
 {
     public partial class GroupGraphWidgetView : UserControl
     {
+        public GroupGraphWidgetView()
+        {
+            InitializeComponent();
+        }
     }
 }

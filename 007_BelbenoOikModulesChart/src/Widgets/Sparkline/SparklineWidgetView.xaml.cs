@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Sparkline
 {
     public partial class SparklineWidgetView : UserControl
     {
+        public SparklineWidgetView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -42,15 +42,15 @@ public partial class DocumentsSideCatalogDocumentView
     }
 }
 
-[AppBase.Interfaces.RegularDocument(FactoryId = 703, DocumentType = typeof(IDocumentsSideCatalogDocument), FactoryName = "Каталог документов")]
+[AppBaseNs.Interfaces.RegularDocument(FactoryId = 703, DocumentType = typeof(IDocumentsSideCatalogDocument), FactoryName = "Каталог документов")]
 [Export(typeof(IDocumentsSideCatalogDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocumentsSideCatalogDocument
 {
-    private readonly AppBase.Interfaces.IInfrastructure _infr;
-    private readonly AppBase.Interfaces.IShell _shell;
+    private readonly AppBaseNs.Interfaces.IInfrastructure _infr;
+    private readonly AppBaseNs.Interfaces.IShell _shell;
     private readonly DbService _dbService;
 
-    public override AppBase.Interfaces.PollingStartApproach PollingStartApproach => AppBase.Interfaces.PollingStartApproach.InstantStart;
+    public override AppBaseNs.Interfaces.PollingStartApproach PollingStartApproach => AppBaseNs.Interfaces.PollingStartApproach.InstantStart;
 
     private ICollectionView catalogView1;
     public ICollectionView CatalogView
@@ -66,7 +66,7 @@ public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocuments
     public IObservableCollection<DocumentTag> AutoTags { get; } = new BindableCollection<DocumentTag>();
 
     [ImportingConstructor]
-    public DocumentsSideCatalogDocumentViewModel(AppBase.Interfaces.IInfrastructure infr, AppBase.Interfaces.IShell shell, DbService dbService)
+    public DocumentsSideCatalogDocumentViewModel(AppBaseNs.Interfaces.IInfrastructure infr, AppBaseNs.Interfaces.IShell shell, DbService dbService)
     {
         _infr = infr;
         _shell = shell;
@@ -290,7 +290,7 @@ public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocuments
         var sortedList = new System.Collections.Generic.List<DocumentTag>(AutoTags);
         AutoTags.Clear();
         // Popularity order puts the most common types first; any other setting sorts by name.
-        if (_infr.DataContext.GetUserSettings().DocumentsTagsOrder == AppBase.DataPresentation.SettingsDocumentsTagsOrder.Popularity)
+        if (_infr.DataContext.GetUserSettings().DocumentsTagsOrder == AppBaseNs.DataPresentation.SettingsDocumentsTagsOrder.Popularity)
             AutoTags.AddRange(sortedList.OrderByDescending(t => t.Popularity));
         else
             AutoTags.AddRange(sortedList.OrderBy(t => t.Name));
