@@ -110,9 +110,9 @@ public class ExcelScene
         foreach (var specName in WorkBook.Names)
         {
             var spec = specName.Name;
-            var tmType = spec.StartsWith(TmType.TC.ToString())
+            var tmType = spec.StartsWith("TC")
                 ? TmType.TC
-                : spec.StartsWith(TmType.TT.ToString()) ? TmType.TT : TmType.None;
+                : spec.StartsWith("TT") ? TmType.TT : TmType.None;
             if (tmType == TmType.None) continue;
             var parts = spec.Trim().Split('.');
             if (parts.Length < 3) continue;

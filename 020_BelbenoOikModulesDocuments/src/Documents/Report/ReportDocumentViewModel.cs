@@ -19,6 +19,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Newtonsoft.Json;
 using Telerik.Reporting;
+using IReportDocument = Belbeno.Oik.Modules.Documents.Interfaces.IReportDocument;
 using Tin.Core.Commands;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.Report
