@@ -13,7 +13,6 @@ using Belbeno.Oik.Tm.Dto;
 using Belbeno.Oik.Tm.Interfaces;
 using Serilog.Events;
 using SerilogTimings.Extensions;
-using Telerik.Windows.Documents.Spreadsheet.Core;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Spreadsheet.Model;

@@ -14,7 +14,6 @@ using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;
 using Belbeno.Oik.Tm.Interfaces;
-using Telerik.Windows.Documents.Spreadsheet.Core;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Spreadsheet.Utilities;

@@ -11,7 +11,6 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Services;
 using Belbeno.Oik.Utils;
 using SerilogTimings.Extensions;
-using Telerik.Windows.Documents.Spreadsheet.Core;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Spreadsheet.Utilities;
 using Tin.Core.Commands;

@@ -5,7 +5,6 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Utils;
-using Telerik.Windows.Controls.TreeView;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.PdfViewer
 {

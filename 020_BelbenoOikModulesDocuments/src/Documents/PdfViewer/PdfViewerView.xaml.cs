@@ -5,7 +5,6 @@ using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using Belbeno.Oik.Modules.Documents.Interfaces;
-using Telerik.Windows.Controls.Data.DataFilter;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.PdfViewer
 {

@@ -5,7 +5,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.RichTextBoxUI;
 using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
-using Telerik.Windows.Documents.UI;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.Word
 {
