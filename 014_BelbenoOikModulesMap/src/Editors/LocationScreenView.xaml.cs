@@ -2,5 +2,10 @@ namespace Belbeno.Oik.Modules.Map.Editors
 {
     internal partial class LocationScreenView
     {
+        public LocationScreenView()
+        {
+            InitializeComponent();
+        }
+
     }
 }

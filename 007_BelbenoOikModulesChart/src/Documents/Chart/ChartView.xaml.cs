@@ -12,6 +12,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Chart
         /// </summary>
         public ChartView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -7,4 +7,9 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design;
 /// </summary>
 internal partial class ToolsView : UserControl
 {
+    public ToolsView()
+    {
+        InitializeComponent();
+    }
+
 }

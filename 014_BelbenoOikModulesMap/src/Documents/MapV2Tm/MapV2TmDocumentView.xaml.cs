@@ -11,6 +11,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2Tm
         /// </summary>
         public MapV2TmDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -8,6 +8,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for AtomsScreen, chosen by OverrideViewType.
         /// </summary>
-        public AtomsView() { }
+        public AtomsView() {
+            InitializeComponent(); }
     }
 }

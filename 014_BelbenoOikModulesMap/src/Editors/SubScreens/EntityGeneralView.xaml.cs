@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for EntityGeneralScreen, chosen by OverrideViewType.
         /// </summary>
-        public EntityGeneralView() { }
+        public EntityGeneralView() {
+            InitializeComponent(); }
     }
 }

@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for ShapeGeneralScreen, chosen by OverrideViewType.
         /// </summary>
-        public ShapeGeneralView() { }
+        public ShapeGeneralView() {
+            InitializeComponent(); }
     }
 }

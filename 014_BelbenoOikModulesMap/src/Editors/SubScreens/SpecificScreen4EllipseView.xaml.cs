@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Ellipse, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4EllipseView() { }
+        public SpecificScreen4EllipseView() {
+            InitializeComponent(); }
     }
 }

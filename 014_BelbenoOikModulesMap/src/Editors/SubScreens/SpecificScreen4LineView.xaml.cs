@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Line, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4LineView() { }
+        public SpecificScreen4LineView() {
+            InitializeComponent(); }
     }
 }

@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Polyline and SpecificScreen4Polygon.
         /// </summary>
-        public SpecificScreen4PolylineView() { }
+        public SpecificScreen4PolylineView() {
+            InitializeComponent(); }
     }
 }

@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Rectangle, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4RectangleView() { }
+        public SpecificScreen4RectangleView() {
+            InitializeComponent(); }
     }
 }

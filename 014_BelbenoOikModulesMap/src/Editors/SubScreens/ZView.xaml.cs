@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for ZScreen, chosen by OverrideViewType.
         /// </summary>
-        public ZView() { }
+        public ZView() {
+            InitializeComponent(); }
     }
 }

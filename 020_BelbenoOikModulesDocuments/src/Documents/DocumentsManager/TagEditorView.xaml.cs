@@ -7,5 +7,6 @@ public partial class TagEditorView : UserControl
 {
     public TagEditorView()
     {
+        InitializeComponent();
     }
 }

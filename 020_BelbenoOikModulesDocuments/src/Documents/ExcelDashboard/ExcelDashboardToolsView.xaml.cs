@@ -4,4 +4,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboard;
 
 internal partial class ExcelDashboardToolsView : UserControl
 {
+    public ExcelDashboardToolsView()
+    {
+        InitializeComponent();
+    }
+
 }

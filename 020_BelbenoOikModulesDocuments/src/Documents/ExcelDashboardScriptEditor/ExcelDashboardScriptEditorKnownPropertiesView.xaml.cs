@@ -4,4 +4,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboardScriptEditor;
 
 public partial class ExcelDashboardScriptEditorKnownPropertiesView : UserControl
 {
+    public ExcelDashboardScriptEditorKnownPropertiesView()
+    {
+        InitializeComponent();
+    }
+
 }

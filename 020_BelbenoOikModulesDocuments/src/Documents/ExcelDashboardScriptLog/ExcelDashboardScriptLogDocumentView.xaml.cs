@@ -5,4 +5,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboardScriptLog;
 
 public partial class ExcelDashboardScriptLogDocumentView : UserControl
 {
+    public ExcelDashboardScriptLogDocumentView()
+    {
+        InitializeComponent();
+    }
+
 }

@@ -4,5 +4,10 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
 {
     public partial class FrequencyControlParameterResultView : UserControl
     {
+        public FrequencyControlParameterResultView()
+        {
+            InitializeComponent();
+        }
+
     }
 }

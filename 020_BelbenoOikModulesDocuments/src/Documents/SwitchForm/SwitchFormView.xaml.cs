@@ -7,5 +7,6 @@ public partial class SwitchFormView : UserControl
     /// <inheritdoc />
     public SwitchFormView()
     {
+        InitializeComponent();
     }
 }

@@ -11,6 +11,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Word
         /// </summary>
         public WordDashboardToolsView()
         {
+            InitializeComponent();
         }
     }
 }
