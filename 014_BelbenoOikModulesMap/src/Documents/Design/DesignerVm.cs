@@ -1552,7 +1552,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
             var dto = entity.ToDto();
             if (isInsert) command.Parameters["mapid"].Value = context.MapDto.MapId;
             command.Parameters["id"].Value = dto.Id;
-            command.Parameters["entitytype"].Value = dto.EntityType;
+            command.Parameters["entitytype"].Value = (int)dto.EntityType;
             command.Parameters["xml2"].Value = dto.Stage2Xml;
             command.Parameters["latitude"].Value = dto.Latitude.ToDbNull();
             command.Parameters["longitude"].Value = dto.Longitude.ToDbNull();

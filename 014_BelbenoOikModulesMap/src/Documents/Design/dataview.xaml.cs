@@ -43,7 +43,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
             }
 
             // Reset filters
-            foreach (GridViewColumn col in this.GridViewElement.Columns)
+            foreach (Telerik.Windows.Controls.GridViewColumn col in this.GridViewElement.Columns)
             {
                 col.ClearFilters();
             }
