@@ -2,10 +2,5 @@ namespace Belbeno.Oik.Modules.Map.Editors
 {
     internal partial class LocationScreenView
     {
-        public LocationScreenView()
-        {
-            InitializeComponent();
-        }
-
     }
 }

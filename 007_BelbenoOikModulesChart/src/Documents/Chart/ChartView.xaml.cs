@@ -6,10 +6,6 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Chart
 {
     public partial class ChartView : UserControl
     {
-        /// <summary>
-        /// Leaves the component uninitialized, so the XAML content is never loaded into this
-        /// control.
-        /// </summary>
         public ChartView()
         {
             InitializeComponent();

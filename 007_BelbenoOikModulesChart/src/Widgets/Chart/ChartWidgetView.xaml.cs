@@ -6,7 +6,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 	{
 		public ChartWidgetView()
 		{
-		    InitializeComponent();
+			InitializeComponent();
 		}
 	}
 }

@@ -11,5 +11,4 @@ internal partial class ToolsView : UserControl
     {
         InitializeComponent();
     }
-
 }

@@ -7,11 +7,9 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor
     /// </summary>
     public partial class MapV2PlacemarkEditorDocumentView : UserControl
     {
-        /// <summary>
-        /// InitializeComponent is not called here, so no XAML content is loaded into this control.
-        /// </summary>
         public MapV2PlacemarkEditorDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

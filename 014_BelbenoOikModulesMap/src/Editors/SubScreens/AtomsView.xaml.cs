@@ -8,7 +8,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for AtomsScreen, chosen by OverrideViewType.
         /// </summary>
-        public AtomsView() {
-            InitializeComponent(); }
+        public AtomsView() { InitializeComponent(); }
     }
 }

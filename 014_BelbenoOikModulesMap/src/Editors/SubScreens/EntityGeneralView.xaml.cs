@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for EntityGeneralScreen, chosen by OverrideViewType.
         /// </summary>
-        public EntityGeneralView() {
-            InitializeComponent(); }
+        public EntityGeneralView() { InitializeComponent(); }
     }
 }

@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for ShapeGeneralScreen, chosen by OverrideViewType.
         /// </summary>
-        public ShapeGeneralView() {
-            InitializeComponent(); }
+        public ShapeGeneralView() { InitializeComponent(); }
     }
 }

@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Ellipse, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4EllipseView() {
-            InitializeComponent(); }
+        public SpecificScreen4EllipseView() { InitializeComponent(); }
     }
 }

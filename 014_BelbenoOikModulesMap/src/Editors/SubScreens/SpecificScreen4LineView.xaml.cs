@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Line, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4LineView() {
-            InitializeComponent(); }
+        public SpecificScreen4LineView() { InitializeComponent(); }
     }
 }

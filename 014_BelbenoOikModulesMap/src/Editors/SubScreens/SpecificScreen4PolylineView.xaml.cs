@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Polyline and SpecificScreen4Polygon.
         /// </summary>
-        public SpecificScreen4PolylineView() {
-            InitializeComponent(); }
+        public SpecificScreen4PolylineView() { InitializeComponent(); }
     }
 }

@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Rectangle, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4RectangleView() {
-            InitializeComponent(); }
+        public SpecificScreen4RectangleView() { InitializeComponent(); }
     }
 }

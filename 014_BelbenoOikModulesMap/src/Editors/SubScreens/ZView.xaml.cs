@@ -7,7 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for ZScreen, chosen by OverrideViewType.
         /// </summary>
-        public ZView() {
-            InitializeComponent(); }
+        public ZView() { InitializeComponent(); }
     }
 }

@@ -8,5 +8,4 @@ internal partial class ExcelDashboardToolsView : UserControl
     {
         InitializeComponent();
     }
-
 }

@@ -8,5 +8,4 @@ public partial class ExcelDashboardScriptEditorKnownPropertiesView : UserControl
     {
         InitializeComponent();
     }
-
 }
