@@ -9,5 +9,6 @@ public partial class DocumentHistoryView : UserControl
     /// </summary>
     public DocumentHistoryView()
     {
+        InitializeComponent();
     }
 }

@@ -10,5 +10,6 @@ internal partial class ToolsView : UserControl {
   /// Builds the catalog toolbar view.
   /// </summary>
   public ToolsView() {
+    InitializeComponent();
   }
 }

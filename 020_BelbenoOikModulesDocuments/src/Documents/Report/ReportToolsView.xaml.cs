@@ -15,6 +15,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
     {
         public ReportToolsView()
         {
+            InitializeComponent();
         }
     }
 }
