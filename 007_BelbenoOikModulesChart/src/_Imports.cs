@@ -36,4 +36,8 @@ global using Application = System.Windows.Forms.Application;
 global using Timer = System.Windows.Forms.Timer;
 global using Telerik.Windows.Data;
 global using Form = System.Windows.Forms.Form;
+global using UserControl = System.Windows.Controls.UserControl;
+global using Size = System.Windows.Size;
+global using Point = System.Windows.Point;
+global using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 global using SerilogTimings;

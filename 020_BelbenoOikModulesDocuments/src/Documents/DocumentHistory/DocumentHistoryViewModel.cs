@@ -30,9 +30,9 @@ public sealed class DocumentHistoryViewModel : Document, IDocumentHistory
     /// <summary>
     /// Only one input is expected to be set. If both are, Update uses Document1's Id.
     /// </summary>
-    private XxxDocumentItem? _document1;
+    private DocumentEntity? _document1;
     private Doc? _document2;
-    private XxxDocumentItem? Document1
+    private DocumentEntity? Document1
     {
         get => _document1;
         set
@@ -71,7 +71,7 @@ public sealed class DocumentHistoryViewModel : Document, IDocumentHistory
         CloseWhenClickOutside = true
     };
 
-    IDocumentHistory IDocumentHistory.SetInput(XxxDocumentItem document)
+    IDocumentHistory IDocumentHistory.SetInput(DocumentEntity document)
     {
         Document1 = document;
         // document must not be null, since its Name is read right away.

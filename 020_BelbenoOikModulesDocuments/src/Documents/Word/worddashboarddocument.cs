@@ -27,7 +27,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Word
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class WordDashboardDocumentViewModel : Document, IWordDashboardDocument
     {
-        private const DocumentType DocType = DocumentType.Word;
+        private const DocumentType DocType = DocumentType.WordDashboard;
 
         #region Document identity fields
 
