@@ -33,8 +33,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
 
                 // HasAnalysisResult is derived from this field, so its notification has to be
                 // raised here too, or bindings to it go stale.
-                OnPropertyChanged(nameof(HasAnalysisResult));
-                OnPropertyChanged(nameof(AnalysisResult));
+                NotifyOfPropertyChange(nameof(HasAnalysisResult));
+                NotifyOfPropertyChange(nameof(AnalysisResult));
             }
         }
 
@@ -52,7 +52,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _isBreach = value;
-                OnPropertyChanged(nameof(IsBreach));
+                NotifyOfPropertyChange(nameof(IsBreach));
             }
         }
 
@@ -67,7 +67,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _criteria1 = value;
-                OnPropertyChanged(nameof(Criteria1));
+                NotifyOfPropertyChange(nameof(Criteria1));
             }
         }
 
@@ -82,7 +82,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _criteria2 = value;
-                OnPropertyChanged(nameof(Criteria2));
+                NotifyOfPropertyChange(nameof(Criteria2));
             }
         }
 
@@ -97,7 +97,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _criteria3 = value;
-                OnPropertyChanged(nameof(Criteria3));
+                NotifyOfPropertyChange(nameof(Criteria3));
             }
         }
 
@@ -112,7 +112,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _isVisible = value;
-                OnPropertyChanged(nameof(IsVisible));
+                NotifyOfPropertyChange(nameof(IsVisible));
             }
         }
 
@@ -127,7 +127,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _isNotFrequency = value;
-                OnPropertyChanged(nameof(IsNotFrequency));
+                NotifyOfPropertyChange(nameof(IsNotFrequency));
             }
         }
 
@@ -142,7 +142,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _isDeleteEnable = value;
-                OnPropertyChanged(nameof(IsDeleteEnable));
+                NotifyOfPropertyChange(nameof(IsDeleteEnable));
             }
         }
 
@@ -157,7 +157,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _dateEnd = value;
-                OnPropertyChanged(nameof(DateEnd));
+                NotifyOfPropertyChange(nameof(DateEnd));
             }
         }
 
@@ -172,7 +172,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                     return;
 
                 _dateStart = value;
-                OnPropertyChanged(nameof(DateStart));
+                NotifyOfPropertyChange(nameof(DateStart));
             }
         }
 

@@ -11,9 +11,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
                 _tmTag = value;
                 // IsConditionOk and ConditionText are computed from TmTag, CompareType and
                 // CompareValue, so each of these setters announces both.
-                OnPropertyChanged(nameof(IsConditionOk));
-                OnPropertyChanged(nameof(ConditionText));
-                OnPropertyChanged(nameof(TmTag));
+                NotifyOfPropertyChange(nameof(IsConditionOk));
+                NotifyOfPropertyChange(nameof(ConditionText));
+                NotifyOfPropertyChange(nameof(TmTag));
             }
         }
 
@@ -22,9 +22,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_compareType == value) return;
                 _compareType = value;
-                OnPropertyChanged(nameof(IsConditionOk));
-                OnPropertyChanged(nameof(ConditionText));
-                OnPropertyChanged(nameof(CompareType));
+                NotifyOfPropertyChange(nameof(IsConditionOk));
+                NotifyOfPropertyChange(nameof(ConditionText));
+                NotifyOfPropertyChange(nameof(CompareType));
             }
         }
 
@@ -33,9 +33,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_compareValue == value) return;
                 _compareValue = value;
-                OnPropertyChanged(nameof(IsConditionOk));
-                OnPropertyChanged(nameof(ConditionText));
-                OnPropertyChanged(nameof(CompareValue));
+                NotifyOfPropertyChange(nameof(IsConditionOk));
+                NotifyOfPropertyChange(nameof(ConditionText));
+                NotifyOfPropertyChange(nameof(CompareValue));
             }
         }
 
@@ -44,7 +44,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_isTemporary == value) return;
                 _isTemporary = value;
-                OnPropertyChanged(nameof(IsTemporary));
+                NotifyOfPropertyChange(nameof(IsTemporary));
             }
         }
 
@@ -53,7 +53,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_isCurrentSwitch == value) return;
                 _isCurrentSwitch = value;
-                OnPropertyChanged(nameof(IsCurrentSwitch));
+                NotifyOfPropertyChange(nameof(IsCurrentSwitch));
             }
         }
         

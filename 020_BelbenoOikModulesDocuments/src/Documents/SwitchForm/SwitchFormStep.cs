@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_idx == value) return;
                 _idx = value;
-                OnPropertyChanged(nameof(Idx));
+                NotifyOfPropertyChange(nameof(Idx));
             }
         }
 
@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_type == value) return;
                 _type = value;
-                OnPropertyChanged(nameof(Type));
+                NotifyOfPropertyChange(nameof(Type));
             }
         }
 
@@ -28,7 +28,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_isCompleted == value) return;
                 _isCompleted = value;
-                OnPropertyChanged(nameof(IsCompleted));
+                NotifyOfPropertyChange(nameof(IsCompleted));
             }
         }
 
@@ -37,7 +37,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (_isActive == value) return;
                 _isActive = value;
-                OnPropertyChanged(nameof(IsActive));
+                NotifyOfPropertyChange(nameof(IsActive));
             }
         }
         
@@ -60,8 +60,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (string.Equals(_message, value, StringComparison.Ordinal)) return;
                 _message = value;
-                OnPropertyChanged(nameof(Text));
-                OnPropertyChanged(nameof(Message));
+                NotifyOfPropertyChange(nameof(Text));
+                NotifyOfPropertyChange(nameof(Message));
             }
         }
         public override string ButtonText => "Подтверждено";
@@ -76,8 +76,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (Equals(_conditions, value)) return;
                 _conditions = value;
-                OnPropertyChanged(nameof(Text));
-                OnPropertyChanged(nameof(Conditions));
+                NotifyOfPropertyChange(nameof(Text));
+                NotifyOfPropertyChange(nameof(Conditions));
             }
         }
         public override string ButtonText => "Значения проверены";
@@ -114,8 +114,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (Equals(_conditions, value)) return;
                 _conditions = value;
-                OnPropertyChanged(nameof(Text));
-                OnPropertyChanged(nameof(Conditions));
+                NotifyOfPropertyChange(nameof(Text));
+                NotifyOfPropertyChange(nameof(Conditions));
             }
         }
         public override string ButtonText => "Значения проверены";
@@ -150,8 +150,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
             set {
                 if (Equals(_tags, value)) return;
                 _tags = value;
-                OnPropertyChanged(nameof(Text));
-                OnPropertyChanged(nameof(Tags));
+                NotifyOfPropertyChange(nameof(Text));
+                NotifyOfPropertyChange(nameof(Tags));
             }
         }
         public override string ButtonText => "Снято с контроля";
@@ -188,9 +188,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm {
                 _condition = value;
                 // ButtonText depends on the condition's current state, but here it is announced
                 // only when the Condition object is replaced, not when its IsConditionOk changes.
-                OnPropertyChanged(nameof(ButtonText));
-                OnPropertyChanged(nameof(Text));
-                OnPropertyChanged(nameof(Condition));
+                NotifyOfPropertyChange(nameof(ButtonText));
+                NotifyOfPropertyChange(nameof(Text));
+                NotifyOfPropertyChange(nameof(Condition));
             }
         }
         /// <summary>
