@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using AppBaseNs;
 using AppBaseNs.Interfaces;
+using static AppBaseNs.JoFeature;
 using AppBaseNs.UiServices;
 using Caliburn.Micro;
 using AppBaseNs.Interfaces;
@@ -13,7 +14,6 @@ using Belbeno.Oik.Utils;
 using Serilog;
 using Telerik.Windows.Controls.Map;
 using Tin.Core;
-using Tin.Txt;
 
 namespace Belbeno.Oik.Modules.Map.Editors
 {

@@ -1,5 +1,6 @@
 using AppBaseNs;
 using AppBaseNs.Interfaces;
+using static AppBaseNs.JoFeature;
 using AppBaseNs.UiServices;
 using Caliburn.Micro;
 using AppBaseNs.Interfaces;

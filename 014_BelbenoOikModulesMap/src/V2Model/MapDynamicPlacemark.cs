@@ -3,7 +3,6 @@ using System.Windows.Media;
 using Caliburn.Micro;
 using Belbeno.Oik.Tm.Interfaces;
 using Telerik.Windows.Controls.Map;
-using Tin.Core.Extensions;
 
 namespace Belbeno.Oik.Modules.Map.V2Model
 {

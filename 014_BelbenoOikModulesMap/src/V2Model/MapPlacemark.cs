@@ -8,7 +8,6 @@ using GeoJSON.Net.Geometry;
 using Belbeno.Oik.Modules.Map.Util;
 using Belbeno.Oik.Tm.Interfaces;
 using Telerik.Windows.Controls.Map;
-using Tin.Core.Extensions;
 
 #endregion
 

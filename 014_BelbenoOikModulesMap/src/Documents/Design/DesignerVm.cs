@@ -1,5 +1,6 @@
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
+using static AppBaseNs.JoFeature;
 using AppBaseNs.Resources;
 using AppBaseNs.ShellServices;
 using AppBaseNs.UiBlocks.ContextMenuNs;

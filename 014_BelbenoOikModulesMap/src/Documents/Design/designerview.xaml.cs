@@ -7,6 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
     using System.Windows.Input;
     using AppBaseNs.DataPresentation;
     using AppBaseNs.Interfaces;
+    using static AppBaseNs.JoFeature;
     using Belbeno.Oik.Modules.Map.Documents.Common;
     using Belbeno.Oik.Modules.Map.Interfaces;
     using Belbeno.Oik.Modules.Map.Misc;
