@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Gemstone.COMTRADE;
+using Parser = Gemstone.COMTRADE.Parser;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 {
