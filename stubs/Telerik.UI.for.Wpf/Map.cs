@@ -334,7 +334,7 @@ namespace Telerik.Windows.Controls.Map
 
     public abstract class MapProviderBase : DependencyObject, IDisposable
     {
-        public virtual ISpatialReference SpatialReference { get; set; } = new MercatorProjection();
+        public virtual ISpatialReference SpatialReference { get; } = new MercatorProjection();
         public virtual void Dispose() { }
         internal abstract IEnumerable<IMapSource> Sources { get; }
     }

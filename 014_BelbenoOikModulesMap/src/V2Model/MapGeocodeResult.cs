@@ -49,10 +49,10 @@ namespace Belbeno.Oik.Modules.Map.V2Model
             get
             {
                 // A nameless result shows its type description; a nameless result of the Default
-                // type shows an empty string.
+                // (Unknown) type shows an empty string.
                 if (String.IsNullOrEmpty(Name))
                 {
-                    if (Type == MapGeocodingType.Default)
+                    if (Type == MapGeocodingType.Unknown)
                         return String.Empty;
                     return Type.GetDescription();
                 }

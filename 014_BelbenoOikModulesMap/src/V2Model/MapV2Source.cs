@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Net;
 using System.Text.RegularExpressions;
 using Telerik.Windows.Controls.Map;
+using Belbeno.Oik.Modules.Map.Util;
 
 namespace Belbeno.Oik.Modules.Map.V2Model;
 

@@ -135,7 +135,7 @@ internal class Doc(Guid id, string name) : ObjectBase(id, name)
     /// <summary>
     /// Документ является личным?
     /// </summary>
-    public bool IsPersonal => Ownership == DocumentOwnership.SentToMe;
+    public bool IsPersonal => Ownership == DocumentOwnership.Personal;
 
     /// <summary>
     /// Документ является групповым?
@@ -153,14 +153,14 @@ internal class Doc(Guid id, string name) : ObjectBase(id, name)
     public void SetOwnership(DocumentOwnership ownership, int userId, int groupId)
     {
         // Leaves at most one of UserId and GroupId set. Any other ownership value clears both,
-        // which ToOwnership reads as ForAll.
+        // which ToOwnership reads as Collective.
         switch (ownership)
         {
             case DocumentOwnership.Group:
                 UserId = null;
                 GroupId = groupId;
                 break;
-            case DocumentOwnership.SentToMe:
+            case DocumentOwnership.Personal:
                 UserId = userId;
                 GroupId = null;
                 break;
@@ -176,9 +176,9 @@ internal class Doc(Guid id, string name) : ObjectBase(id, name)
     /// </summary>
     public static DocumentOwnership ToOwnership(int? userId, int? groupId)
     {
-        // UserId takes precedence: userId 5 with groupId 3 gives SentToMe.
-        if (userId.HasValue) return DocumentOwnership.SentToMe;
+        // UserId takes precedence: userId 5 with groupId 3 gives Personal.
+        if (userId.HasValue) return DocumentOwnership.Personal;
         if (groupId.HasValue) return DocumentOwnership.Group;
-        return DocumentOwnership.ForAll;
+        return DocumentOwnership.Collective;
     }
 }

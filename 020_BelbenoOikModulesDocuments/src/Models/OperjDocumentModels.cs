@@ -52,7 +52,7 @@ public class DocumentEntity
     {
         if (userId.HasValue) return DocumentOwnership.Personal;
         if (groupId.HasValue) return DocumentOwnership.Group;
-        return DocumentOwnership.System;
+        return DocumentOwnership.Collective;
     }
 }
 

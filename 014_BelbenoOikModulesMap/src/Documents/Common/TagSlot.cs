@@ -54,7 +54,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Common {
 		}
 
 		public bool IsValidDefinition() {
-			return TagPurpose != TagPurpose.None && TmAddr != null;
+			return TagPurpose != TagPurpose.Unknown && TmAddr != null;
 		}
 
 

@@ -92,7 +92,7 @@ public sealed class DocumentUpdateInfoViewModel : AppBaseNs.ShellServices.Docume
       res.Add(DocumentOwnership.Collective);
     if (this._userService.CanUpdateGroupDocuments())
       res.Add(DocumentOwnership.Group);
-    res.Add(DocumentOwnership.User);
+    res.Add(DocumentOwnership.Personal);
     return res;
   }
   /// <summary>

@@ -237,7 +237,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         if (docType == DocumentType.Undefined) { return; }
 
         var dialog = _infr.MakeDocumentByIoC<IDocumentUpdateInfo>().
-            SetInput(string.Empty, DocumentOwnership.User, "Создать документ");
+            SetInput(string.Empty, DocumentOwnership.Personal, "Создать документ");
         
         if (!await GetRelevantModalService().ShowAsync(dialog)) { return; }
 
@@ -300,7 +300,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         var docName = Path.GetFileNameWithoutExtension(filename);
         
         var dialog = _infr.MakeDocumentByIoC<IDocumentUpdateInfo>().
-            SetInput(docName, DocumentOwnership.User, "Создать документ");
+            SetInput(docName, DocumentOwnership.Personal, "Создать документ");
 
         if (!await GetRelevantModalService().ShowAsync(dialog)) { return; }
 
@@ -330,7 +330,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         // dropped file.
         if (data is not string[] files) { return; }
         var dialog = _infr.MakeDocumentByIoC<IDocumentUpdateInfo>().
-            SetInput(null, DocumentOwnership.User, "Добавить документы").SetNoNameQuery();
+            SetInput(null, DocumentOwnership.Personal, "Добавить документы").SetNoNameQuery();
         
         if (!await GetRelevantModalService().ShowAsync(dialog)) { return; }
         
