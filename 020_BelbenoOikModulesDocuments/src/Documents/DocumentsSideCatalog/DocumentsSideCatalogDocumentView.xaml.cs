@@ -14,7 +14,7 @@ using Belbeno.Oik.Modules.Documents.Models;
 using Belbeno.Oik.Tm.Utils;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls.GridView;
-using Document = AppBase.ShellServices.Document;
+using Document = AppBaseNs.ShellServices.Document;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.DocumentsSideCatalog;
 
