@@ -364,14 +364,16 @@ namespace Telerik.Windows.Controls.Map
         public DoubleCollection StrokeDashArray { get; set; }
     }
 
-    /// <summary>Named values attached to a shape.</summary>
+    /// <summary>Named values attached to a shape; a value not set reads as the one registered.</summary>
     public class ExtendedPropertySet
     {
-        readonly Dictionary<string, Type> _properties = new();
+        readonly Dictionary<string, (Type Type, object Value)> _properties = new();
 
-        public void RegisterProperty(string name, string displayName, Type type, object defaultValue) => _properties[name] = type;
+        public void RegisterProperty(string propertyKey, string propertyName, Type propertyType, object value) => _properties[propertyKey] = (propertyType, value);
 
         public IEnumerable<string> Names => _properties.Keys;
+
+        internal object DefaultValue(string propertyKey) => _properties.TryGetValue(propertyKey, out var p) ? p.Value : null;
     }
 
     public class ExtendedData
@@ -383,7 +385,7 @@ namespace Telerik.Windows.Controls.Map
 
         public ExtendedPropertySet PropertySet { get; }
 
-        public object GetValue(string propertyName) => _values.TryGetValue(propertyName, out var v) ? v : null;
+        public object GetValue(string propertyName) => _values.TryGetValue(propertyName, out var v) ? v : PropertySet?.DefaultValue(propertyName);
         public void SetValue(string propertyName, object value) => _values[propertyName] = value;
     }
 

@@ -11,6 +11,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.IO;
 using AppBaseNs.Interfaces;
 using System.Diagnostics.CodeAnalysis;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System.Windows.Media;
 
 namespace Belbeno.Oik.Modules.Map.Documents.Map
