@@ -40,4 +40,5 @@ global using UserControl = System.Windows.Controls.UserControl;
 global using Size = System.Windows.Size;
 global using Point = System.Windows.Point;
 global using MouseEventArgs = System.Windows.Input.MouseEventArgs;
+global using ColorConverter = System.Windows.Media.ColorConverter;
 global using SerilogTimings;
