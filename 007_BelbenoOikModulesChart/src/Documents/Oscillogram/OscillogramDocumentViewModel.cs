@@ -11,14 +11,11 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Chart.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
-using AppBase.Reports;
-using AppBase.Interfaces;
-using AppBase.ShellServices;
-using AppBase.UiBlocks.ContextMenu;
-using AppBase.UiMacroses;
-using AppBase.UiServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using AppBaseNs.UiServices;
 using RelayCommand = Tin.Core.Commands.RelayCommand;
-using AppBase.UiBlocks.SystemProgress;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 {
@@ -31,7 +28,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class OscillogramDocumentViewModel : Document, IOscillogramDocument
     {
-        private readonly AppBase.Interfaces.IInfrastructure _infr;
+        private readonly AppBaseNs.Interfaces.IInfrastructure _infr;
         private readonly IOikDataApi _api;
         private IOscillogramDocumentView _view;
         private OscillogramItem oscillogram;
@@ -64,7 +61,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
         }
 
         [ImportingConstructor]
-        public OscillogramDocumentViewModel(IOikDataApi api, AppBase.Interfaces.IInfrastructure infr)
+        public OscillogramDocumentViewModel(IOikDataApi api, AppBaseNs.Interfaces.IInfrastructure infr)
         {
             _api = api;
             _infr = infr;

@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using DotNetKit.Windows;
-using ExtraEditControls;
 
 namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
 {
@@ -9,6 +7,6 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
         /// <summary>
         /// View for SpecificScreen4Ellipse, chosen by OverrideViewType.
         /// </summary>
-        public SpecificScreen4EllipseView() { }
+        public SpecificScreen4EllipseView() { InitializeComponent(); }
     }
 }
