@@ -180,6 +180,17 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             BoosterType3,
         }
 
+        /// <summary>
+        /// A breaker's subtype: the scheme settings give each kind its own breaker style.
+        /// </summary>
+        public enum BreakerType : byte
+        {
+            Oil = 1,
+            Air,
+            Vacuum,
+            Cf6,
+        }
+
         public enum CapacitorBankType : byte
         {
             Default = 1,
