@@ -41,6 +41,19 @@ namespace AppBaseNs.InfrastructureNs
             _container.Compose(batch);
         }
 
+        /// <summary>Adds an instance under the contract of the given type (a module's instances for IoC).</summary>
+        public static void AddToIoc(Type contractType, object instance)
+        {
+            var contract = AttributedModelServices.GetContractName(contractType);
+            var metadata = new Dictionary<string, object>
+            {
+                [CompositionConstants.ExportTypeIdentityMetadataName] = AttributedModelServices.GetTypeIdentity(contractType),
+            };
+            var batch = new CompositionBatch();
+            batch.AddExport(new Export(contract, metadata, () => instance));
+            _container.Compose(batch);
+        }
+
         /// <summary>Global set-up before composition: encodings, native library, conventions, styles.</summary>
         protected virtual void ConfigureRuntime()
         {

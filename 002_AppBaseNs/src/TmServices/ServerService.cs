@@ -46,6 +46,11 @@ namespace AppBaseNs.TmServices {
 		#region properties
 
 		public Infrastructure Infr {get;}
+
+		public ServerService(Infrastructure infr) {
+			Infr = infr;
+			_connectionKeeper = new ConnectionKeeper(this);
+		}
 		
 		/// <inheritdoc/>
 		public OikConnectionState ConnectionState => _connectionState;

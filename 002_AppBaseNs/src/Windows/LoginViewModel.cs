@@ -16,7 +16,6 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Tin.Core;
 using Tin.Core.Commands;
-using CustomizedCallCimGenerator = JoFeature.CustomizedCallCimGenerator;
 
 namespace AppBaseNs.Windows
 {
@@ -420,7 +419,7 @@ namespace AppBaseNs.Windows
 
                             #region Кормление собаки
 
-                            if (CustomizedCallCimGenerator.IsEnabled)
+                            if (JoFeature.CustomizedCallCimGenerator.IsEnabled)
                             {
                                 var validPassword = _view.GetPassword();
 

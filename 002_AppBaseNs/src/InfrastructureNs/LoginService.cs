@@ -1,0 +1,107 @@
+using AppBaseNs.Interfaces;
+using Belbeno.Oik.Tm;
+using Belbeno.Oik.Tm.Interfaces;
+
+namespace AppBaseNs.InfrastructureNs
+{
+    /// <summary>
+    /// One login attempt cycle of the login window: the login settings last saved, the
+    /// connection to the TM server through the Tm library (with the data API's callback), the
+    /// user's info, the server's SQL redirector and a test connection to the OIK database. Ok
+    /// hands the connection to the infrastructure; otherwise disposing disconnects it.
+    /// </summary>
+    internal sealed class LoginService : IDisposable
+    {
+        private const string ApplicationName = "Belbeno.Oik.App";
+
+        private readonly Infrastructure _infr;
+        private TmUserInfo _userInfo;
+        private bool _isHandedOver;
+
+        public LoginService(Infrastructure infr)
+        {
+            _infr = infr;
+            var settings = infr.LocalSettings;
+            LoginInfo = new LoginInfo
+            {
+                MainServerInput = settings.MainServerInput,
+                BackupServerInput = settings.BackupServerInput,
+                User = settings.User,
+                IsSmartCardMode = settings.IsSmartCardMode,
+                SqlUser = settings.SqlUser,
+                SqlDbname = settings.SqlDbname,
+                SqlConnectTimeoutInSec = settings.SqlConnectTimeoutInSec,
+            };
+            LoginInfo.Coerce();
+        }
+
+        public LoginInfo LoginInfo { get; }
+
+        public int TmCid { get; private set; }
+
+        public void SetUserCredentials(string password) => Tms.SetUserCredentials(LoginInfo.User, password);
+
+        /// <summary>
+        /// Connects in the order the results tell: server input, TM server, user info, SQL
+        /// redirector, database.
+        /// </summary>
+        public async Task<(LoginResult Result, string Message)> TryConnect()
+        {
+            try
+            {
+                if (!LoginInfo.BuildTmConnectionString())
+                    return (LoginResult.MissingMainServerInput, null);
+
+                var host = LoginInfo.MainMachineTms;
+                var tmServer = LoginInfo.MainTms;
+                TmCid = await Task.Run(() => Tms.Connect(host, tmServer, ApplicationName, _infr.OikDataApi.TmCallback));
+                if (TmCid == 0 || !Tms.IsConnected(TmCid))
+                    return (LoginResult.TmsConnectFailed, TmCid == 0 ? null : Tms.GetConnectionErrorText(TmCid));
+
+                _userInfo = Tms.GetUserInfo(TmCid, tmServer);
+                if (_userInfo == null)
+                    return (LoginResult.NoUserInfo, null);
+
+                if (!_infr.OikSqlApi.UseTmServerCredentials(TmCid, tmServer))
+                    return (LoginResult.NoSqlRedirector, null);
+                LoginInfo.SqlRedirectorPort = _infr.OikSqlApi.Port;
+
+                using (var sql = _infr.OikSqlApi.CreateConnection())
+                {
+                    await sql.OpenAsync();
+                }
+            }
+            catch (Npgsql.NpgsqlException e)
+            {
+                return (LoginResult.NoSqlConnection, e.Message);
+            }
+            catch (Exception e)
+            {
+                return (LoginResult.Exception, e.Message);
+            }
+            return (LoginResult.Ok, null);
+        }
+
+        /// <summary>The login is done: the infrastructure takes over the connection.</summary>
+        public void Ok()
+        {
+            LoginInfo.IsLoginDone = true;
+            _infr.OnLoginSucceeded(LoginInfo, TmCid, _userInfo);
+            _isHandedOver = true;
+        }
+
+        public void Disconnect()
+        {
+            if (TmCid != 0 && !_isHandedOver)
+                Tms.Disconnect(TmCid);
+            TmCid = 0;
+            _userInfo = null;
+        }
+
+        public void Dispose()
+        {
+            if (!_isHandedOver)
+                Disconnect();
+        }
+    }
+}
