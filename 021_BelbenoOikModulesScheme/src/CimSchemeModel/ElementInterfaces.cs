@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Belbeno.Oik.Modules.Scheme.Model.Util;
+using static Belbeno.Oik.Modules.Scheme.Model.Util;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
@@ -48,5 +48,19 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
     public interface IXyComplexElement
     {
         List<Xy> Xy { set; }
+    }
+
+    /// <summary>
+    /// An element placed by its centre X, Y, unlike the elements spanning X1, Y1 to X2, Y2.
+    /// </summary>
+    public interface IXyElement
+    {
+    }
+
+    /// <summary>
+    /// A grounding device: the normally-off mark follows the grounding setting, not the non-grounding one.
+    /// </summary>
+    public interface IGroundingDeviceElement
+    {
     }
 }

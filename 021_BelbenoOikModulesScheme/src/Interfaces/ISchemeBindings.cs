@@ -1,7 +1,8 @@
 using System.Collections.Generic;
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -1,6 +1,7 @@
 using System;
-using Belbeno.Oik.AppBaseNs.Interfaces;
-using Belbeno.Oik.AppBaseNs.DataPresentation;
+using AppBaseNs.Interfaces;
+using AppBaseNs.DataPresentation;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Interfaces
 {

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.Model;
 using Svg;
-using Svg.CIM;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -13,13 +12,9 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
-using AppBaseNs.UI;
-using AppBaseNs.UI.Controls;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
-using Belbeno.Oik.Modules.Scheme.Utils;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
-using Belbeno.Oik.Modules.Scheme.Model.SchemeElements;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -213,7 +208,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 StartDeferredTelemetryInfoUpdate(scene);
         }
 
-        private async Task ElementRightMouseDown(object sender, ElementRightMouseDownArgs e)
+        private async Task InputBreakerSwitch()
         {
             if (AreMouseActionsDisabled)
                 return;
@@ -260,7 +255,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             }
         }
 
-        private async void ResetAcknowledgedBreaker_Click(object sender, ExecutedEventArgs e)
+        private async void ResetAcknowledgedBreaker_Click(object sender, EventArgs e)
         {
             CloseCanvasToolTip();
 
@@ -273,7 +268,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             }
         }
 
-        private async void AnalogTechParamsBreaker_Click(object sender, ExecutedEventArgs e)
+        private async void AnalogTechParamsBreaker_Click(object sender, EventArgs e)
         {
             CloseCanvasToolTip();
 

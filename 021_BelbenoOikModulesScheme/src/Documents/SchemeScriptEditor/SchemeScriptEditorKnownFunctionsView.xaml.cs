@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 
 /// <summary>
@@ -5,4 +6,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 /// </summary>
 public partial class SchemeScriptEditorKnownFunctionsView : UserControl
 {
+    public SchemeScriptEditorKnownFunctionsView()
+    {
+        InitializeComponent();
+    }
 }

@@ -1,4 +1,3 @@
-using Modus;
 using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements;
@@ -36,12 +35,12 @@ public class Arrow : XyComplexElement {
     /// <summary>
     /// Стиль линии
     /// </summary>
-    public LineStyle Style { get; set; }
+    public Modus.LineStyle Style { get; set; }
     
     /// <summary>
     /// Тип стрелки линии
     /// </summary>
-    public ArrowType ArrowType { get; set; }
+    public Modus.ArrowType ArrowType { get; set; }
 
     /// <summary>
     /// Отрисовывает элемент на объекте <see cref="SKCanvas"/>
@@ -64,7 +63,7 @@ public class Arrow : XyComplexElement {
         var wingsLengthCalculated = Weight > 1 ? wingsLength * Weight : wingsLength;
         Draw.DrawArrow(canvas, x1, y1, x2, y2, wingsLengthCalculated, false, paint);
         // A double arrow adds a reversed arrowhead on the same last segment.
-        if (ArrowType == ArrowType.Double) Draw.DrawReverseArrow(canvas, x1, y1, x2, y2, wingsLengthCalculated, false, paint);
+        if (ArrowType == Modus.ArrowType.Double) Draw.DrawReverseArrow(canvas, x1, y1, x2, y2, wingsLengthCalculated, false, paint);
         Draw.SetPathEffect(paint, Style, Weight * Scene.SchemeCurrentScale);
         PrepareRelativePath(path, false);
         canvas.DrawPath(path, paint);

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Interfaces;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 using static Belbeno.Oik.Modules.Scheme.Model.Util;
@@ -502,12 +503,12 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
             {
                 case Modus.WindingTapArrow.Linear:
                     canvas.DrawLine(-d, d, d, -d, paint);
-                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, paint: paint);
+                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, false, paint);
                     break;
 
                 case Modus.WindingTapArrow.NonLinear:
                     canvas.DrawLine(-d, d, d, -d, paint);
-                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, paint: paint);
+                    Draw.DrawArrow(canvas, -d, d, d, -d, 6, false, paint);
                     canvas.DrawLine(-(d + 5), d, -d, d, paint);
                     break;
 

@@ -1,8 +1,9 @@
+using Belbeno.Oik.Modules.Scheme.Model;
 using System;
 using System.Collections.Generic;
 using SkiaSharp;
 
-namespace Belbeno.Oik.Modules.Scheme.Models
+namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 {
     public static class Modus
     {
@@ -27,9 +28,12 @@ namespace Belbeno.Oik.Modules.Scheme.Models
         /// Replaces the family for captions measured and painted after this call; existing Bound
         /// values are not recomputed.
         /// </summary>
-        public static void OverrideDefaultFontFamily(string fontFamily)
+        public static void OverrideDefaultFontFamily(string fontFamily, bool isEmbeddedFont)
         {
-            DefaultFontFamily = fontFamily;
+            // A null family falls back to the first preferred family installed; the typefaces the
+            // elements draw with come from FontUtil, set up here too.
+            DefaultFontFamily = fontFamily ?? GetDefaultFontFamily();
+            FontUtil.SetupDefaultFont(DefaultFontFamily, isEmbeddedFont);
         }
 
         /// <summary>
@@ -395,6 +399,44 @@ namespace Belbeno.Oik.Modules.Scheme.Models
             Right,
             Bottom,
             Center,
+        }
+
+        public enum FlowDirection : byte
+        {
+            None = 0,
+            Up = 1,
+            Down = 2,
+            Left = 3,
+            Right = 4
+        }
+
+        public enum ExtraHorizontalAlignment : byte
+        {
+            Left = 0,
+            Center = 1,
+            Right = 2
+        }
+
+        public enum ExtraVerticalAlignment : byte
+        {
+            Top = 0,
+            Center = 1,
+            Bottom = 2
+        }
+
+        public enum TextVerticalAlignment : byte
+        {
+            Top = 1,
+            Center = 2,
+            Bottom = 3
+        }
+
+        public enum WindingTapArrow : byte
+        {
+            None = 0,
+            Linear = 1,
+            NonLinear = 2,
+            Tuning = 3
         }
 
         public enum TextAlignment : byte

@@ -1,7 +1,8 @@
+using Belbeno.Oik.Web.ClientX.Util;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 
-namespace Belbeno.Oik.Modules.Scheme.Models
+namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 {
     /// <summary>
     /// Fields are stored in declaration order with no padding between them; reordering or retyping
@@ -125,7 +126,7 @@ namespace Belbeno.Oik.Modules.Scheme.Models
                 paint.IsAntialias = true;
                 // This font setup must stay identical to the one in Paint, otherwise the measured
                 // box no longer matches the drawn text.
-                paint.Typeface = SKTypeface.FromFamilyName(Modus.DefaultFontFamily, Style.HasFlag(Modus.TextStyles.Bold) ? SKFontStyleWeight.Bold : SKFontStyleWeight.Medium, SKFontStyleWidth.Normal, Style.HasFlag(Modus.TextStyles.Italic) ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
+                paint.Typeface = SKTypeface.FromFamilyName(FontUtil.DefaultFontFamily, Style.HasFlag(Modus.TextStyles.Bold) ? SKFontStyleWeight.Bold : SKFontStyleWeight.Medium, SKFontStyleWidth.Normal, Style.HasFlag(Modus.TextStyles.Italic) ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
 
                 var bounds = new SKRect();
                 // Measures the tight glyph box of Text, so text without ascenders or descenders
@@ -318,7 +319,7 @@ namespace Belbeno.Oik.Modules.Scheme.Models
                 fontSize *= Modus.GetScale(Element.ScalePower);
                 paint.TextSize = Util.FontPtToPx(fontSize);
                 paint.IsAntialias = true;
-                paint.Typeface = SKTypeface.FromFamilyName(Modus.DefaultFontFamily, Style.HasFlag(Modus.TextStyles.Bold) ? SKFontStyleWeight.Bold : SKFontStyleWeight.Medium, SKFontStyleWidth.Normal, Style.HasFlag(Modus.TextStyles.Italic) ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
+                paint.Typeface = SKTypeface.FromFamilyName(FontUtil.DefaultFontFamily, Style.HasFlag(Modus.TextStyles.Bold) ? SKFontStyleWeight.Bold : SKFontStyleWeight.Medium, SKFontStyleWidth.Normal, Style.HasFlag(Modus.TextStyles.Italic) ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright);
 
                 paint.Color = Color;
                 paint.TextAlign = SKTextAlign.Left;
