@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using Telerik.Windows.Controls.Map;
 using JetBrains.Annotations;
 using Caliburn.Micro;
-using Belbeno.Oik.Tm;
 using Belbeno.Oik.Modules.Map.DataServices;
 using System.Windows;
 using Belbeno.Oik.Utils;
@@ -12,6 +11,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.IO;
 using AppBaseNs.Interfaces;
 using System.Diagnostics.CodeAnalysis;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using System.Windows.Media;
 
 namespace Belbeno.Oik.Modules.Map.Documents.Map

@@ -6,19 +6,20 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Belbeno.Oik.AppBase.DataPresentation;
-using Belbeno.Oik.AppBase.DataServices;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.AppBase.ShellServices;
-using Belbeno.Oik.AppBase.TmServices;
-using Belbeno.Oik.AppBase.UiBlocks.ContextMenuNs;
-using Belbeno.Oik.AppBase.UiServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.TmServices;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using AppBaseNs.UiServices;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Newtonsoft.Json;
 using Telerik.Reporting;
+using IReportDocument = Belbeno.Oik.Modules.Documents.Interfaces.IReportDocument;
 using Tin.Core.Commands;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.Report
