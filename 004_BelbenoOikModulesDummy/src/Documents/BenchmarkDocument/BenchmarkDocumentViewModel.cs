@@ -19,6 +19,9 @@ namespace Belbeno.Oik.Modules.Dummy.Documents.BenchmarkDocument
     /// NonShared gives every opened document its own instance, so each has its own log, stopwatch
     /// and lists.
     /// </summary>
+    [RegularDocument(FactoryId = 100003,
+        DocumentType = typeof(IBenchmarkDocument),
+        FactoryName = "Benchmark")]
     [Export(typeof(IBenchmarkDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class BenchmarkDocumentViewModel : Document, IBenchmarkDocument
