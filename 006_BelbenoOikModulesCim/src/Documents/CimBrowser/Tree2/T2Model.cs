@@ -10,6 +10,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Tin.Core;
 using Tin.Core.Commands;
+using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 
 namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
@@ -176,7 +177,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                 await connection.OpenAsync();
 
                 string Sql1 = "select * from cim_equipment where container_id=@Id "
-                                  + $"and category={(int)CimEquipmentCategory.ConductingEquipment}";
+                                  + $"and category={(int)CimClassCategoryId.ConductingEquipment}";
                 IEnumerable<EquipmentBaseDto> items = await connection.DbConnection.QueryAsync<EquipmentBaseDto>(sql: Sql1, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
 
                 if (taskContext.IsCanceled)
@@ -210,7 +211,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                                   + "join cim_terminal t2 on t2.id = ANY(t1.terminals) "
                                   + "join cim_equipment t3 on t3.id = ANY(t2.aux_equipments) "
                                   + "where t1.container_id = @Id "
-                                  + $"and t1.category={(int)CimEquipmentCategory.ConductingEquipment}";
+                                  + $"and t1.category={(int)CimClassCategoryId.ConductingEquipment}";
                 IEnumerable<AuxiliaryEquipmentDto> auxiliaryEquipments = await connection.DbConnection.QueryAsync<AuxiliaryEquipmentDto>(sql: Sql2, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
 
                 if (taskContext.IsCanceled)
@@ -238,7 +239,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                 }
 
                 string Sql3 = "select t2.* from cim_equipment t1 inner join cim_equipment_tm t2 on t2.equipment_id = t1.id where t1.container_id = @Id "
-                                             + $"and t1.category={(int)CimEquipmentCategory.ConductingEquipment}";
+                                             + $"and t1.category={(int)CimClassCategoryId.ConductingEquipment}";
                 IEnumerable<EquipmentTmStatusDto> equipmentTmStatuses = await connection.DbConnection.QueryAsync<EquipmentTmStatusDto>(sql: Sql3, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
 
                 if (taskContext.IsCanceled)
