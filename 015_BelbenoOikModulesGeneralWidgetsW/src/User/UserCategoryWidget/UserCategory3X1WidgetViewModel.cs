@@ -18,7 +18,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.User.UserCategoryWidget;
     Glyph = '\xE801')]
 [Export(typeof(IUserCategory3X1Widget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-public sealed class UserCategory3X1WidgetViewModel : UserCategoryBaseWidgetViewModel
+public sealed class UserCategory3X1WidgetViewModel : UserCategoryBaseWidgetViewModel, IUserCategory3X1Widget
 {
 	public override TileType TileType => TileType.Double;
 
