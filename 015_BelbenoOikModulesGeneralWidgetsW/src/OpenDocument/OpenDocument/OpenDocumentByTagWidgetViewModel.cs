@@ -32,6 +32,8 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
     Glyph = '\ue900'
 )]
 [ViewType(typeof(OpenDocumentByTagWidgetView))]
+[Export(typeof(IOpenDocumentByTagWidget))]
+[PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class OpenDocumentByTagWidgetViewModel : ButtonBase, IOpenDocumentByTagWidget
 {
     private readonly IInfrastructure _infr;

@@ -27,6 +27,8 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
     Glyph = '\ue900'
 )]
 [ViewType(typeof(OpenDocumentCatalogWidgetView))]
+[Export(typeof(IOpenDocumentCatalogWidget))]
+[PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class OpenDocumentCatalogWidgetViewModel : ButtonBase, IOpenDocumentCatalogWidget
 {
     private readonly IShell _shell;
