@@ -41,7 +41,7 @@ public class InitialModule : InitialModuleBase, IModule, ITechModelApi
         DbService = new DbService(this);
     }
 
-    public override IEnumerable<(Type type, object instance)> GetInstancesForIoc()
+    public override IEnumerable<(Type TypeWithoutNs, object Instance)> GetInstancesForIoc()
     {
         yield return (typeof(ITechModelApi), this);
     }
