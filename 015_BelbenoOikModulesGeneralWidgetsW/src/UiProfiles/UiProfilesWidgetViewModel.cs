@@ -143,7 +143,7 @@ public sealed class UiProfilesWidgetViewModel : DelegateButton, IUiProfilesWidge
 		}
 
 		// Проверка типа
-		if (newId.Type != VarKeyType.Unsigned32)
+		if (newId.Type != VarKeyType.UInt32)
 		{
 			ShowToastError("Ошибка: некорректный идентификатор профиля");
 			return false;

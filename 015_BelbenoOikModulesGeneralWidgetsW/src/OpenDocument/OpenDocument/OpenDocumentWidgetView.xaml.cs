@@ -137,7 +137,7 @@ public sealed class OpenDocumentWidgetViewModel
             return true;
         }
 
-        if (newId.Type != VarKeyType.GuidType)
+        if (newId.Type != VarKeyType.Guid)
         {
             ShowToastError("Ошибка: некорректный идентификатор документа");
             return false;
