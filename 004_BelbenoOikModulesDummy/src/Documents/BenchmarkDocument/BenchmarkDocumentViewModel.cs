@@ -10,7 +10,6 @@ using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Dummy.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Tm.Utils;
 using Belbeno.Oik.Utils;
 
 namespace Belbeno.Oik.Modules.Dummy.Documents.BenchmarkDocument

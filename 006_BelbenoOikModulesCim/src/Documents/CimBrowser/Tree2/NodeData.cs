@@ -1,7 +1,6 @@
 using System;
 using Belbeno.Oik.Modules.Cim.Data;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Tm.Utils;
 using Belbeno.Oik.Utils;
 
 namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
