@@ -22,7 +22,6 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 /// own instance and state.
 /// </summary>
 [Export(typeof(IOpenDocumentByTagWidget))]
-[PartCreationPolicy(CreationPolicy.NonShared)]
 [Widget(
     FactoryId = 1116u,
     DocumentType = typeof(IOpenDocumentByTagWidget),

@@ -17,7 +17,6 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 /// auto-tag.
 /// </summary>
 [Export(typeof(IOpenDocumentCatalogWidget))]
-[PartCreationPolicy(CreationPolicy.NonShared)]
 [Widget(
     FactoryId = 1109u,
     DocumentType = typeof(IOpenDocumentCatalogWidget),
