@@ -22,6 +22,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 /// own instance and state.
 /// </summary>
 [Export(typeof(IOpenDocumentByTagWidget))]
+[PartCreationPolicy(CreationPolicy.NonShared)]
 [Widget(
     FactoryId = 1116u,
     DocumentType = typeof(IOpenDocumentByTagWidget),
@@ -31,8 +32,6 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
     Glyph = '\ue900'
 )]
 [ViewType(typeof(OpenDocumentByTagWidgetView))]
-[Export(typeof(IOpenDocumentByTagWidget))]
-[PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class OpenDocumentByTagWidgetViewModel : ButtonBase, IOpenDocumentByTagWidget
 {
     private readonly IInfrastructure _infr;

@@ -17,6 +17,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 /// auto-tag.
 /// </summary>
 [Export(typeof(IOpenDocumentCatalogWidget))]
+[PartCreationPolicy(CreationPolicy.NonShared)]
 [Widget(
     FactoryId = 1109u,
     DocumentType = typeof(IOpenDocumentCatalogWidget),
@@ -26,8 +27,6 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
     Glyph = '\ue900'
 )]
 [ViewType(typeof(OpenDocumentCatalogWidgetView))]
-[Export(typeof(IOpenDocumentCatalogWidget))]
-[PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class OpenDocumentCatalogWidgetViewModel : ButtonBase, IOpenDocumentCatalogWidget
 {
     private readonly IShell _shell;
