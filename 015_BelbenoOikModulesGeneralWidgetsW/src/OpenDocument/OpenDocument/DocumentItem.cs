@@ -1,3 +1,5 @@
+using AppBaseNs.DataServices;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 
 public class DocumentItem

@@ -1,3 +1,5 @@
+using AppBaseNs.DataServices;
+
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
 
 internal static class TmTagListMapperExtensions
