@@ -121,7 +121,7 @@ public sealed class StartProcessWidgetViewModel : DelegateButton, IStartProcessW
 
 		switch (Config?.CaptionMode)
 		{
-			case StartProcessWidgetCaptionMode.Filename:
+			case StartProcessWidgetCaptionMode.Name:
 				ConfigCaption = Path.GetFileName(Config.Filename);
 				ToolTip = "Запустить " + ConfigCaption;
 				return;

@@ -175,11 +175,11 @@ public sealed class UiProfilesWidgetViewModel : DelegateButton, IUiProfilesWidge
 		{
 			switch (Config?.CaptionMode)
 			{
-				case OpenDocumentWidgetCaptionMode.ProfileName:
+				case OpenDocumentWidgetCaptionMode.Name:
 					ConfigCaption = Profile.Name;
 					break;
 
-				case OpenDocumentWidgetCaptionMode.CustomCaption:
+				case OpenDocumentWidgetCaptionMode.Custom:
 					ConfigCaption = Config.CustomCaption;
 					break;
 

@@ -168,13 +168,13 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenBookmark
             // A null Config or an unknown mode falls to default and gives an empty caption.
             switch (Config?.CaptionMode)
             {
-                case OpenDocumentWidgetCaptionMode.BookmarkName:
+                case OpenDocumentWidgetCaptionMode.Name:
                     ConfigCaption = Bookmark?.Name;
                     break;
-                case OpenDocumentWidgetCaptionMode.CustomText:
+                case OpenDocumentWidgetCaptionMode.Custom:
                     ConfigCaption = Config.CustomCaption;
                     break;
-                case OpenDocumentWidgetCaptionMode.Empty:
+                case OpenDocumentWidgetCaptionMode.None:
                 default:
                     ConfigCaption = "";
                     break;
@@ -192,10 +192,10 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenBookmark
             // Null Config or a ClickCommand outside these two cases makes a main click do nothing.
             switch (Config?.ClickCommand)
             {
-                case OpenDocumentWidgetCommand.OpenNewTab:
+                case OpenDocumentWidgetCommand.OpenInNewTab:
                     OpenInNewTab();
                     break;
-                case OpenDocumentWidgetCommand.OpenCurrentTab:
+                case OpenDocumentWidgetCommand.OpenInThisTab:
                     OpenInThisTab();
                     break;
             }
@@ -209,10 +209,10 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenBookmark
         {
             switch (Config?.ClickCommand)
             {
-                case OpenDocumentWidgetCommand.OpenNewTab:
+                case OpenDocumentWidgetCommand.OpenInNewTab:
                     OpenInThisTab();
                     break;
-                case OpenDocumentWidgetCommand.OpenCurrentTab:
+                case OpenDocumentWidgetCommand.OpenInThisTab:
                     OpenInNewTab();
                     break;
             }

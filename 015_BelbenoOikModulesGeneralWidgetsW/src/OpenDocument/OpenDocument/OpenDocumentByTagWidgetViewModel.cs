@@ -178,7 +178,7 @@ public sealed class OpenDocumentByTagWidgetViewModel : ButtonBase, IOpenDocument
         // tooltip falls back to the generic text.
         switch (Config?.CaptionMode)
         {
-            case OpenDocumentByTagCaptionMode.Tag:
+            case OpenDocumentByTagCaptionMode.Name:
                 ConfigCaption = DocumentTag;
                 break;
             case OpenDocumentByTagCaptionMode.Custom:
@@ -224,13 +224,13 @@ public sealed class OpenDocumentByTagWidgetViewModel : ButtonBase, IOpenDocument
         // With no settings or an unlisted command the document opens in a new tab.
         switch (Config?.ClickCommand)
         {
-            case OpenDocumentWidgetCommand.InThisTab:
+            case OpenDocumentWidgetCommand.OpenInThisTab:
                 OpenInThisTab(docId, docType);
                 return;
-            case OpenDocumentWidgetCommand.WithGlobalDocId:
+            case OpenDocumentWidgetCommand.OpenWithGlobalDocId:
                 OpenWithGlobalDocId(docId, docType);
                 return;
-            case OpenDocumentWidgetCommand.InOverview:
+            case OpenDocumentWidgetCommand.OpenOverview:
                 OpenOverviewGlobal(docId, docType);
                 return;
             default:

@@ -76,7 +76,7 @@ public sealed class OpenDocumentCatalogWidgetViewModel : ButtonBase, IOpenDocume
     private void UpdateCaptionAndTooltip()
     {
         // DocType.None means no filter: a null context opens the whole catalogue.
-        if (Config.DocType == DocumentType.None)
+        if (Config.DocType == DocumentType.Undefined)
         {
             _catalogContext = null;
             ToolTip = "Открыть каталог документов";
@@ -102,10 +102,10 @@ public sealed class OpenDocumentCatalogWidgetViewModel : ButtonBase, IOpenDocume
     {
         switch (Config?.ClickCommand)
         {
-            case OpenDocumentCatalogWidgetCommand.InNewTab:
+            case OpenDocumentCatalogWidgetCommand.OpenInNewTab:
                 OpenInNewTab();
                 return;
-            case OpenDocumentCatalogWidgetCommand.InThisTab:
+            case OpenDocumentCatalogWidgetCommand.OpenInThisTab:
                 OpenInThisTab();
                 return;
         }
@@ -117,10 +117,10 @@ public sealed class OpenDocumentCatalogWidgetViewModel : ButtonBase, IOpenDocume
         // tab.
         switch (Config?.ClickCommand)
         {
-            case OpenDocumentCatalogWidgetCommand.InNewTab:
+            case OpenDocumentCatalogWidgetCommand.OpenInNewTab:
                 OpenInThisTab();
                 return;
-            case OpenDocumentCatalogWidgetCommand.InThisTab:
+            case OpenDocumentCatalogWidgetCommand.OpenInThisTab:
                 OpenInNewTab();
                 return;
         }

@@ -172,11 +172,11 @@ public sealed class OpenDocumentWidgetViewModel
             // omits the name.
             switch (Config?.CaptionMode)
             {
-                case OpenDocumentWidgetCaptionMode.RealDocumentName:
+                case OpenDocumentWidgetCaptionMode.Name:
                     ConfigCaption = Document?.Name;
                     break;
 
-                case OpenDocumentWidgetCaptionMode.UserCaption:
+                case OpenDocumentWidgetCaptionMode.Custom:
                     ConfigCaption = Config.CustomCaption;
                     break;
 
@@ -259,7 +259,7 @@ public sealed class OpenDocumentWidgetViewModel
         else
         {
             // Without a linked document the catalog is opened instead.
-            _ = _shell.OpenDocumentInThisTab(FindTargetWorkspaceHolder(),
+            _shell.OpenDocumentInThisTab(FindTargetWorkspaceHolder(),
             VarKeys.DocumentsCatalog, null, null);
         }
     }
@@ -275,7 +275,7 @@ public sealed class OpenDocumentWidgetViewModel
         else
         {
             // For the catalog the extra true argument is passed; with a linked document it is not.
-            _ = _shell.OpenDocumentInNewTab(
+            _shell.OpenDocumentInNewTab(
                 VarKeys.DocumentsCatalog, null, null, true);
         }
     }
@@ -368,7 +368,7 @@ public sealed class OpenDocumentWidgetViewModel
 
     public override async Task<IList<VarKeyPresentation>?> GetDocIdChoicesAsync()
     {
-        List<DocumentDto> documents = await _infr.DbService.GetDocumentsCatalog();
+        IReadOnlyCollection<DocumentDto> documents = await _infr.DbService.GetDocumentsCatalog();
 
         // Each catalog entry becomes a choice keyed by its Guid, with the document type name as
         // the third value.

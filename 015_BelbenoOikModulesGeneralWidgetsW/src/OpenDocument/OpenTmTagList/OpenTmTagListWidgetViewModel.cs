@@ -150,7 +150,7 @@ public sealed class OpenTmTagListWidgetViewModel : ButtonBase, IOpenTmTagListWid
             // generic tooltip below.
             switch (Config?.CaptionMode)
             {
-                case OpenDocumentWidgetCaptionMode.ObjectName:
+                case OpenDocumentWidgetCaptionMode.Name:
                     ConfigCaption = TmTagList?.Name;
                     break;
 
@@ -190,7 +190,7 @@ public sealed class OpenTmTagListWidgetViewModel : ButtonBase, IOpenTmTagListWid
                 OpenInNewTab();
                 break;
 
-            case OpenDocumentWidgetCommand.ActivateExisting:
+            case OpenDocumentWidgetCommand.OpenInThisTab:
                 OpenInThisTab();
                 break;
         }
@@ -207,7 +207,7 @@ public sealed class OpenTmTagListWidgetViewModel : ButtonBase, IOpenTmTagListWid
                 OpenInThisTab();
                 break;
 
-            case OpenDocumentWidgetCommand.ActivateExisting:
+            case OpenDocumentWidgetCommand.OpenInThisTab:
                 OpenInNewTab();
                 break;
         }
