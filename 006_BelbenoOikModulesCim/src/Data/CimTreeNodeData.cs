@@ -75,7 +75,7 @@ namespace Belbeno.Oik.Modules.Cim.Data
                             // Analog group containers are modelled as plain OtherEquipment, not as
                             // a container.
                             case CimClassCategoryId.AnalogGroupsContainer: return new OtherEquipment(this);
-                            case CimClassCategoryId.OtherEquipmentContainer: return new OtherEquipmentContainer(this);
+                            case CimClassCategoryId.EquipmentContainer: return new OtherEquipmentContainer(this);
                             default: return new UnknownObject(this);
                         }
                     }
