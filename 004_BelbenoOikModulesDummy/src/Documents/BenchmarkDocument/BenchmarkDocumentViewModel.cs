@@ -10,7 +10,6 @@ using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Dummy.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Tm.Utils;
 using Belbeno.Oik.Utils;
 
 namespace Belbeno.Oik.Modules.Dummy.Documents.BenchmarkDocument
@@ -19,6 +18,9 @@ namespace Belbeno.Oik.Modules.Dummy.Documents.BenchmarkDocument
     /// NonShared gives every opened document its own instance, so each has its own log, stopwatch
     /// and lists.
     /// </summary>
+    [RegularDocument(FactoryId = 100003,
+        DocumentType = typeof(IBenchmarkDocument),
+        FactoryName = "Benchmark")]
     [Export(typeof(IBenchmarkDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class BenchmarkDocumentViewModel : Document, IBenchmarkDocument
