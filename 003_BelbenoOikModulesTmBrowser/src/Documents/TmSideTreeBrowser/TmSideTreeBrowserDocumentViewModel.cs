@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 
 namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
 

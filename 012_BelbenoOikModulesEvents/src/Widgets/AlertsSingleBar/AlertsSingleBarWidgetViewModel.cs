@@ -10,6 +10,7 @@ using AppBaseNs.TmServices;
 using AppBaseNs.Ui.Widgets;
 using Belbeno.Oik.Utils;
 using Telerik.Windows.Controls;
+using Belbeno.Oik.Modules.Events.Interfaces;
 
 namespace Belbeno.Oik.Modules.Events.Widgets.AlertsSingleBar;
 
