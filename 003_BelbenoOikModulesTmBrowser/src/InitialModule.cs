@@ -10,6 +10,7 @@ using Caliburn.Micro;
 using AppBaseNs.InfrastructureNs;
 using Belbeno.Oik.Utils;
 using AppBaseNs.DataServices;
+using DbService = Belbeno.Oik.Modules.TmBrowser.Data.DbService;
 
 namespace Belbeno.Oik.Modules.TmBrowser
 {

@@ -204,7 +204,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
                 OnPropertyChanged(nameof(DocOwnerType));
             }
         }
-        TmSideTreeBrowserOwnerType _docOwnerType = TmSideTreeBrowserOwnerType.None;
+        TmSideTreeBrowserOwnerType _docOwnerType = TmSideTreeBrowserOwnerType.Unknown;
 
         public string BindingButtonTooltip => DocOwnerType switch {
             TmSideTreeBrowserOwnerType.Scheme => "Использовать для привязки на схеме",

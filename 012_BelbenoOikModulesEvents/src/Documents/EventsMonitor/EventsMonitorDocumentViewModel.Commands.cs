@@ -135,7 +135,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
 
             if (item.HasActionDocument && item.UserAction?.ExtraId != null)
             {
-                await TryOpenDocumentInLocation(location, item.UserAction.ExtraId.Value, DocumentType.None);
+                await TryOpenDocumentInLocation(location, item.UserAction.ExtraId.Value, DocumentType.Undefined);
             }
         }
 

@@ -186,16 +186,16 @@ public class AlertsSingleBarWidgetViewModel : OpenDocumentButton, IAlertsSingleB
 		// importance.
 		switch (Config?.Importance)
 		{
-			case AlertSingleBarImportance.Normal:
+			case AlertSingleBarImportance.Imp0:
 				ConfigImportance = TmEvent.ImportanceNormal;
 				break;
-			case AlertSingleBarImportance.Significant:
+			case AlertSingleBarImportance.Imp1:
 				ConfigImportance = TmEvent.ImportanceSignificant;
 				break;
-			case AlertSingleBarImportance.High:
+			case AlertSingleBarImportance.Imp2:
 				ConfigImportance = TmEvent.ImportanceHigh;
 				break;
-			case AlertSingleBarImportance.Critical:
+			case AlertSingleBarImportance.Imp3:
 				ConfigImportance = TmEvent.ImportanceCritical;
 				break;
 			default:
