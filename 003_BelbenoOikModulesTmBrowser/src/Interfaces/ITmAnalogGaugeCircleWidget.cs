@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogGaugeCircleWidget : IDocument
+public interface ITmAnalogGaugeCircleWidget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogGaugeCompassWidget : IDocument
+public interface ITmAnalogGaugeCompassWidget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogGaugeLinearHor2X1Widget : IDocument
+public interface ITmAnalogGaugeLinearHor2X1Widget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogGaugeLinearVert1X1Widget : IDocument
+public interface ITmAnalogGaugeLinearVert1X1Widget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogGaugeQuadrantWidget : IDocument
+public interface ITmAnalogGaugeQuadrantWidget : IWidget
 {
 }

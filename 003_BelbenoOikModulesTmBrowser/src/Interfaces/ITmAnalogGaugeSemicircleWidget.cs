@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogGaugeSemicircleWidget : IDocument
+public interface ITmAnalogGaugeSemicircleWidget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogText2X2Widget : IDocument
+public interface ITmAnalogText2X2Widget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogText5X3Widget : IDocument
+public interface ITmAnalogText5X3Widget : IWidget
 {
 }

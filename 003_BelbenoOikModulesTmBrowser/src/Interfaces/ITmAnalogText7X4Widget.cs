@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmAnalogText7X4Widget : IDocument
+public interface ITmAnalogText7X4Widget : IWidget
 {
 }

@@ -5,6 +5,6 @@ namespace Belbeno.Oik.Modules.TmBrowser.Interfaces;
 /// <summary>
 /// Widget contract.
 /// </summary>
-public interface ITmStatusIndicator1X1Widget : IDocument
+public interface ITmStatusIndicator1X1Widget : IWidget
 {
 }

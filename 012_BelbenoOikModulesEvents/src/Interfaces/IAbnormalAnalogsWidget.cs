@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IAbnormalAnalogsWidget : IDocument
+    public interface IAbnormalAnalogsWidget : IWidget
     {
     }
 }

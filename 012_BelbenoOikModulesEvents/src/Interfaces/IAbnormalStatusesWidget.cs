@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IAbnormalStatusesWidget : IDocument
+    public interface IAbnormalStatusesWidget : IWidget
     {
     }
 }

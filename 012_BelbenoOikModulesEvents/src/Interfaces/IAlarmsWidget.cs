@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IAlarmsWidget : IDocument
+    public interface IAlarmsWidget : IWidget
     {
     }
 }

@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IAlertsLatest6X1Widget : IDocument
+    public interface IAlertsLatest6X1Widget : IWidget
     {
     }
 }

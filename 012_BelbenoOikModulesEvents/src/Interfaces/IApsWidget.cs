@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IApsWidget : IDocument
+    public interface IApsWidget : IWidget
     {
     }
 }

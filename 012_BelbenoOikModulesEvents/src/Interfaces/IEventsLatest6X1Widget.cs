@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IEventsLatest6X1Widget : IDocument
+    public interface IEventsLatest6X1Widget : IWidget
     {
     }
 }

@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Events.Interfaces
     /// <summary>
     /// Widget contract.
     /// </summary>
-    public interface IEventsLatest6X2Widget : IDocument
+    public interface IEventsLatest6X2Widget : IWidget
     {
     }
 }
