@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Data;
 /// on a real change, and names are compared ordinally, so a case-only rename still counts as a
 /// change.
 /// </summary>
-public class TmTagList : PropertyChangedBase
+public class TmTagList : Tin.Core.ModelBase
 {
     private Guid _id;
 

@@ -7,7 +7,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Model;
 /// <summary>
 /// Bindable saved tag list. Each setter notifies only on a real change.
 /// </summary>
-public class TmTagList: PropertyChangedBase
+public class TmTagList: Tin.Core.ModelBase
 {
     private Guid id;
     private string name;

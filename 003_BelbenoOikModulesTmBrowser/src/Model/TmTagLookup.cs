@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Model
     /// <summary>
     /// Класс для вывода на табличную форму списка классов ТС для фильтрации выборки
     /// </summary>
-    public class TmTagLookupClass : PropertyChangedBase
+    public class TmTagLookupClass : Tin.Core.ModelBase
     {
         #region Public properties
 
@@ -68,7 +68,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Model
     /// <summary>
     /// Класс для вывода на форму списка вариантов параметра "время суток"
     /// </summary>
-    public class TmTagLookupTimeOption : PropertyChangedBase
+    public class TmTagLookupTimeOption : Tin.Core.ModelBase
     {
         #region Public properties
 
@@ -122,7 +122,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Model
     /// <summary>
     /// Класс для вывода на форму списка состояний в архивном сигнале
     /// </summary>
-    public class TmStatusLookupS2Status : PropertyChangedBase
+    public class TmStatusLookupS2Status : Tin.Core.ModelBase
     {
         #region Public properties
 

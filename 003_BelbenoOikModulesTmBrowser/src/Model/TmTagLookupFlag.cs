@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Model
     /// One selectable flag for a tag filter list. Flag and Name are fixed at construction and only
     /// IsChecked changes.
     /// </summary>
-    public class TmTagLookupFlag: PropertyChangedBase
+    public class TmTagLookupFlag: Tin.Core.ModelBase
     {
         private bool isChecked = false;
 

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.Events.Misc
   /// <summary>
   /// Checkable status class in the class filter.
   /// </summary>
-  public class FilterClassItem : PropertyChangedBase
+  public class FilterClassItem : Tin.Core.ModelBase
   {
     private bool _isChecked;
 

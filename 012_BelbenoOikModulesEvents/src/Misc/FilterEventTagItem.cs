@@ -5,7 +5,7 @@ using Caliburn.Micro;
 
 namespace Belbeno.Oik.Modules.Events.Misc
 {
-	public class FilterEventTagItem : PropertyChangedBase
+	public class FilterEventTagItem : Tin.Core.ModelBase
 	{
 		private bool _isChecked;
 

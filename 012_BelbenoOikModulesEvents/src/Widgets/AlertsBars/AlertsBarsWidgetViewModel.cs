@@ -172,7 +172,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.AlertsBars
     /// Glow state for one importance: unacked alarms blink with the phase, acknowledged but actual
     /// alarms glow steadily, otherwise the bar is dark.
     /// </summary>
-    public class Bar : PropertyChangedBase
+    public class Bar : Tin.Core.ModelBase
     {
         public int Importance { get; }
 
