@@ -1,22 +1,19 @@
 using System.ComponentModel.Composition;
 using AppBaseNs;
 using AppBaseNs.Interfaces;
-using AppBaseNs.JoFeature;
+using static AppBaseNs.JoFeature;
 using AppBaseNs.UiServices;
 using Caliburn.Micro;
-using Belbeno.Oik.AppBase.Interfaces;
-using Belbeno.Oik.Map.Interfaces;
+using AppBaseNs.Interfaces;
+using Belbeno.Oik.Modules.Map.Interfaces;
 using Belbeno.Oik.Modules.Map.Editors.SubScreens;
 using Belbeno.Oik.Modules.Map.Interfaces;
 using Belbeno.Oik.Modules.Map.Model;
-using Belbeno.Oik.Tm.Container;
 using Belbeno.Oik.Tm.Interfaces;
-using Belbeno.Oik.Tm.Requests;
 using Belbeno.Oik.Utils;
 using Serilog;
 using Telerik.Windows.Controls.Map;
 using Tin.Core;
-using Tin.Txt;
 
 namespace Belbeno.Oik.Modules.Map.Editors
 {

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 
 namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
 
@@ -203,7 +204,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
                 OnPropertyChanged(nameof(DocOwnerType));
             }
         }
-        TmSideTreeBrowserOwnerType _docOwnerType = TmSideTreeBrowserOwnerType.None;
+        TmSideTreeBrowserOwnerType _docOwnerType = TmSideTreeBrowserOwnerType.Unknown;
 
         public string BindingButtonTooltip => DocOwnerType switch {
             TmSideTreeBrowserOwnerType.Scheme => "Использовать для привязки на схеме",

@@ -1,12 +1,10 @@
-using AppBase.Com;
-using AppBase.DataPresentation;
-using AppBase.DataServices;
-using AppBase.Interfaces;
-using AppBase.ShellServices;
-using AppBase.UiBlocks.ContextMenu;
-using AppBase.UiServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.UiBlocks.ContextMenuNs;
+using AppBaseNs.UiServices;
 using Caliburn.Micro;
-using Belbeno.Oik.Com;
 using Belbeno.Oik.Modules.Chart.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Services;
@@ -37,6 +35,7 @@ using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Tin.Core.Commands;
+using Belbeno.Oik.Modules.Documents.Documents.FrequencyControl;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph;
 
@@ -713,9 +712,9 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     }
 
     /// <summary>
-    /// Режим графика: <see cref="AppBase.Interfaces.ChartDataMode.Slice"/> — срезы на
-    /// заданном шаге, <see cref="AppBase.Interfaces.ChartDataMode.Average"/> — средние
-    /// за заданный шаг, <see cref="AppBase.Interfaces.ChartDataMode.Instant"/> —
+    /// Режим графика: <see cref="AppBaseNs.Interfaces.ChartDataMode.Slice"/> — срезы на
+    /// заданном шаге, <see cref="AppBaseNs.Interfaces.ChartDataMode.Average"/> — средние
+    /// за заданный шаг, <see cref="AppBaseNs.Interfaces.ChartDataMode.Instant"/> —
     /// мгновенные значения. В онлайн-режиме средние недоступны.
     /// </summary>
     private ChartDataMode _dataMode = ChartDataMode.Slice;
@@ -1795,7 +1794,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     {
         TmAddr tmAddr = null!;
         var text = Clipboard.GetText();
-        if (!TmAddr.TryParse(text, ref tmAddr, TmType.Unknown))
+        if (!TmAddr.TryParse(text, out tmAddr, TmType.Unknown))
         {
             ShowToast("Буфер обмена не содержит ТМ-адрес");
         }

@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboard;
 
 internal partial class ExcelDashboardToolsView : UserControl
 {
+    public ExcelDashboardToolsView()
+    {
+        InitializeComponent();
+    }
 }
