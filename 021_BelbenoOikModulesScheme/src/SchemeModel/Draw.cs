@@ -290,13 +290,13 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 			// paint keeps any earlier dash.
 			switch (style)
 			{
-				case SettingsSchemeLineStyle.Dash:
+				case SettingsSchemeLineStyle.DashLine:
 					paint.PathEffect = LineStyleDash;
 					break;
-				case SettingsSchemeLineStyle.Dot:
+				case SettingsSchemeLineStyle.DotLine:
 					paint.PathEffect = LineStyleDot;
 					break;
-				case SettingsSchemeLineStyle.DashDot:
+				case SettingsSchemeLineStyle.DashDotLine:
 					paint.PathEffect = LineStyleDashDot;
 					break;
 			}

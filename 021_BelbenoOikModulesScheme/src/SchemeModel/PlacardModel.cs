@@ -74,13 +74,13 @@ public class PlacardPositionOption
         return new[]
         {
             new PlacardPositionOption(PlacardPosition.TopLeft,      "↖"),
-            new PlacardPositionOption(PlacardPosition.TopCenter,    "↑"),
+            new PlacardPositionOption(PlacardPosition.Top,          "↑"),
             new PlacardPositionOption(PlacardPosition.TopRight,     "↗"),
-            new PlacardPositionOption(PlacardPosition.CenterLeft,   "←"),
-            new PlacardPositionOption(PlacardPosition.CenterCenter, "□"),
-            new PlacardPositionOption(PlacardPosition.CenterRight,  "→"),
+            new PlacardPositionOption(PlacardPosition.Left,         "←"),
+            new PlacardPositionOption(PlacardPosition.Center,       "□"),
+            new PlacardPositionOption(PlacardPosition.Right,        "→"),
             new PlacardPositionOption(PlacardPosition.BottomLeft,   "↙"),
-            new PlacardPositionOption(PlacardPosition.BottomCenter, "↓"),
+            new PlacardPositionOption(PlacardPosition.Bottom,       "↓"),
             new PlacardPositionOption(PlacardPosition.BottomRight,  "↘"),
         };
     }
