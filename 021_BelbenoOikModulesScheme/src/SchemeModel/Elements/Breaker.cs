@@ -73,9 +73,7 @@ public class Breaker : Element, IXyElement, IDeviceElement, IDependableOnTopolog
                 PaintCircle(canvas, deviceStatus, SKColor.Empty, ColorRed);
                 break;
 
-            // The load breaker borrows this diamond for its own transparent-red style.
             case SettingsSchemeBreakerStyle.DiamondTransparentRed:
-            case SettingsSchemeBreakerStyle.DiamondTransparentRedLoadBreakerDeviceStatusMarker:
                 PaintDiamond(canvas, deviceStatus, SKColor.Empty, ColorRed);
                 break;
             

@@ -46,9 +46,7 @@ public class Disconnector: Element, IXyElement, IDeviceElement, IDependableOnTop
             case SettingsSchemeDisconnectorStyle.CylinderGreenRed:
                 PaintCylinder(canvas, deviceStatus, ColorGreen, ColorRed);
                 break;
-            // The load breaker borrows this knife for its own two-circle style.
             case SettingsSchemeDisconnectorStyle.KnifeTwoCircles:
-            case SettingsSchemeDisconnectorStyle.KnifeTwoCirclesLoadBreakerDeviceStatusMarker:
                 PaintKnifeTwoCirclesStyle(canvas, deviceStatus);
                 break;
             case SettingsSchemeDisconnectorStyle.CylinderTransparentRed:

@@ -38,13 +38,13 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 				case SettingsSchemeLoadBreakerStyle.Triangle:
 					PaintTriangleStyle(canvas, deviceStatus);
 					break;
-				case SettingsSchemeLoadBreakerStyle.DiamondRedGreenPinConnectors:
+				case SettingsSchemeLoadBreakerStyle.DiamondWithConnectorsGreenRed:
 					PaintDiamondWithConnectors(canvas, deviceStatus, ColorGreen, ColorRed);
 					break;
 				case SettingsSchemeLoadBreakerStyle.KnifeTwoCircles:
 					PaintKnifeTwoCirclesStyle(canvas);
 					break;
-				case SettingsSchemeLoadBreakerStyle.DiamondTransparentRedPinConnectors:
+				case SettingsSchemeLoadBreakerStyle.DiamondTransparentRed:
 					PaintDiamondTransparentRedStyle(canvas);
 					break;
 				case SettingsSchemeLoadBreakerStyle.Raldeza:
@@ -52,7 +52,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 					break;
 				// This is the same diamond with the fill colours swapped, so "on" is green and
 				// "off" is red.
-				case SettingsSchemeLoadBreakerStyle.DiamondRedGreenPinConnectorsInversed:
+				case SettingsSchemeLoadBreakerStyle.DiamondWithConnectorsRedGreen:
 					PaintDiamondWithConnectors(canvas, deviceStatus, ColorRed, ColorGreen);
 					break;
 				case SettingsSchemeLoadBreakerStyle.DiamondKnifeModusLike:
@@ -99,7 +99,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 				ScalePower = ScalePower
 			};
 			Bindings.ForEach(b => disconnector.AddBinding(b));
-			disconnector.PaintCertainStyle(canvas, SettingsSchemeDisconnectorStyle.KnifeTwoCirclesLoadBreakerDeviceStatusMarker);
+			disconnector.PaintCertainStyle(canvas, SettingsSchemeDisconnectorStyle.KnifeTwoCircles);
 		}
 
 		private void PaintDiamondTransparentRedStyle(SKCanvas canvas)
@@ -115,7 +115,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 				ScalePower = ScalePower
 			};
 			Bindings.ForEach(b => breaker.AddBinding(b));
-			breaker.PaintCertainStyle(canvas, SettingsSchemeBreakerStyle.DiamondTransparentRedLoadBreakerDeviceStatusMarker);
+			breaker.PaintCertainStyle(canvas, SettingsSchemeBreakerStyle.DiamondTransparentRed);
 		}
 
 		private void PaintTriangleStyle(SKCanvas canvas, DeviceStatus deviceStatus)
