@@ -737,9 +737,9 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
         public void PaintUnacked(SKCanvas canvas, float x, float y, float scale, int canvasWidth, int canvasHeight)
         {
-            // Returns before clearing, so with NotHighlight the unacked layer is left as it was
+            // Returns before clearing, so with None the unacked layer is left as it was
             // drawn last time.
-            if (SchemeSettings.SchemeUnackedStyle == SettingsSchemeUnackedStyle.NotHighlight)
+            if (SchemeSettings.SchemeUnackedStyle == SettingsSchemeUnackedStyle.None)
                 return;
 
             // Clear with no colour fills with transparent, so this layer is meant to be composed
@@ -752,12 +752,12 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             {
                 switch (SchemeSettings.SchemeUnackedStyle)
                 {
-                    case SettingsSchemeUnackedStyle.HighlightRedRect:
+                    case SettingsSchemeUnackedStyle.BlinkingRedBackground:
                         paint.IsStroke = false;
                         paint.Color = SKColors.Red;
                         break;
-                    case SettingsSchemeUnackedStyle.HighlightRedRectVideo:
-                    case SettingsSchemeUnackedStyle.HighlightImpuls:
+                    case SettingsSchemeUnackedStyle.BlinkingRedBorder:
+                    case SettingsSchemeUnackedStyle.ConstantRedBorder:
                         paint.IsStroke = true;
                         paint.StrokeWidth = 3;
                         paint.Color = SKColors.Red;

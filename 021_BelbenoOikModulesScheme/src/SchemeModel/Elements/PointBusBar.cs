@@ -28,7 +28,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
         /// </summary>
         public override void Paint(SKCanvas canvas)
         {
-            if (Scene.SchemeSettings.SchemePointBusBarStyle == AppBaseNs.DataPresentation.SettingsSchemePointBusBarStyle.BrightColor)
+            if (Scene.SchemeSettings.SchemePointBusBarStyle == AppBaseNs.DataPresentation.SettingsSchemePointBusBarStyle.WithBorder)
             {
                 // With a weight of 4 this gives an outer radius of 3 and an inner radius of 2,
                 // leaving a 1-unit coloured ring.

@@ -43,15 +43,15 @@ public class Valve : Element, IXyElement, IDeviceElement
 
         switch (style)
         {
-            case SettingsSchemeValveStyle.StyleOneMonochrome:
+            case SettingsSchemeValveStyle.BlackGreen:
                 PaintValve(canvas, deviceStatus, ColorBlack, ColorGreen);
                 break;
             
-            case SettingsSchemeValveStyle.StyleTwoCommon:
+            case SettingsSchemeValveStyle.RedGreen:
                 PaintValve(canvas, deviceStatus, ColorRed, ColorGreen);
                 break;
 
-            case SettingsSchemeValveStyle.StyleThreeReverse:
+            case SettingsSchemeValveStyle.GreenRed:
                 PaintValve(canvas, deviceStatus, ColorGreen, ColorRed);
                 break;
 
