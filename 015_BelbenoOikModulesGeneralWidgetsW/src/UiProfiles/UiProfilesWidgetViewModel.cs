@@ -143,7 +143,7 @@ public sealed class UiProfilesWidgetViewModel : DelegateButton, IUiProfilesWidge
 		}
 
 		// Проверка типа
-		if (newId.Type != VarKeyType.Unsigned32)
+		if (newId.Type != VarKeyType.UInt32)
 		{
 			ShowToastError("Ошибка: некорректный идентификатор профиля");
 			return false;
@@ -175,11 +175,11 @@ public sealed class UiProfilesWidgetViewModel : DelegateButton, IUiProfilesWidge
 		{
 			switch (Config?.CaptionMode)
 			{
-				case OpenDocumentWidgetCaptionMode.ProfileName:
+				case OpenDocumentWidgetCaptionMode.Name:
 					ConfigCaption = Profile.Name;
 					break;
 
-				case OpenDocumentWidgetCaptionMode.CustomCaption:
+				case OpenDocumentWidgetCaptionMode.Custom:
 					ConfigCaption = Config.CustomCaption;
 					break;
 
