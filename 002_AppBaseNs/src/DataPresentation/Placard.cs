@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Interfaces;
 using AppBaseNs.DataServices;
 using System.Collections.Generic;
 

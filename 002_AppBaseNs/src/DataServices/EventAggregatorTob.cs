@@ -5,6 +5,6 @@ namespace AppBaseNs.DataServices
     /// </summary>
     public class EventAggregatorTob
     {
-        public DataPresentation.Tob Tob { get; set; }
+        public Belbeno.Oik.Tm.Interfaces.Tob Tob { get; set; }
     }
 }

@@ -13,6 +13,8 @@ using AppBaseNs.TmServices;
 using AppBaseNs.Ui.Widgets;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.UiBlocks.GridBarNs;
+using AppBaseNs.UiBlocks.Popups;
+using AppBaseNs.UiBlocks.SidePanels;
 using AppBaseNs.Windows;
 using AutoMapper;
 using Belbeno.Oik.Tm.Api;
@@ -42,6 +44,7 @@ namespace AppBaseNs.InfrastructureNs
         private IWindowManager _windowManager;
         private bool _isAppLoaded;
         private readonly List<(string ItemId, IDocFactory Factory, SideDocumentAttribute Attribute)> _sideItems = [];
+        private readonly List<(string ItemId, IDocFactory Factory, PopupDocumentAttribute Attribute)> _popupItems = [];
         private const string WidgetEditorItemId = "WidgetEditor";
 
         protected Infrastructure()
@@ -80,6 +83,8 @@ namespace AppBaseNs.InfrastructureNs
         public IDocFactoryService<IDocument> RegularDocFactoryService { get; } = new DocFactoryService<IDocument>(DocumentRoles.Regular);
         public IDocFactoryService<IWidget> WidgetFactoryService { get; } = new DocFactoryService<IWidget>(DocumentRoles.Widget);
         public IWorkspaceSingletonManager WorkspaceSingletonManager { get; private set; }
+        public ISidePanelManager SidePanelManager { get; private set; }
+        public IPopupManager PopupManager { get; private set; }
 
         public EventHandlerCollection<EnumBarModifyingType, IGridBar> BarModifiedEvent { get; } = new();
         public EventHandlerCollection ModelTopologyTracesChanged { get; } = new();
@@ -213,9 +218,11 @@ namespace AppBaseNs.InfrastructureNs
             MqService = new MqTmService(this);
             TmEventBrokerInternal = new TmEventBroker(this, OikDataApi, ServerServiceInternal);
             SoundService = new SoundService(this);
-            WindowModalService = new GlobalModalService(_windowManager);
+            WindowModalService = new UiServices.GlobalModalService(_windowManager);
             WorkspaceSingletonManager = new WorkspaceSingletonManager(this);
             LockOverlay = new LockOverlayViewModel(this);
+            SidePanelManager = new ShellSidePanelManager(this);
+            PopupManager = new PopupManager(this);
 
             var pack1 = IoC.Get<ServicesPack1Registrator>();
             pack1.WindowService = WorkspaceSingletonManager as IWindowService;
@@ -306,6 +313,9 @@ namespace AppBaseNs.InfrastructureNs
                         case SideDocumentAttribute side:
                             _sideItems.Add((factoryId.AsString(), def.AsFactory(), side));
                             break;
+                        case PopupDocumentAttribute popup:
+                            _popupItems.Add((factoryId.AsString(), def.AsFactory(), popup));
+                            break;
                     }
                 }
             }
@@ -384,14 +394,20 @@ namespace AppBaseNs.InfrastructureNs
 
         public void OnShellCreated(IShell shell) => Shell = shell;
 
-        /// <summary>The side documents the classes declare become the shell's side items.</summary>
+        /// <summary>The side and popup documents the classes declare become the shell's side and popup items.</summary>
         public void OnShellLoadedBegin(IShell shell)
         {
             Shell = shell;
+            SidePanelManager.Initialize();
+            ((PopupManager)PopupManager).Initialize();
             foreach (var (itemId, factory, side) in _sideItems)
             {
                 shell.SidePanelManager.AddItem(itemId, factory, side.Sides, side.SideItemFlags,
                                                factory.FactoryName, isDisposeDocumentOnHide: side.DisposeOnHide);
+            }
+            foreach (var (itemId, factory, popup) in _popupItems)
+            {
+                PopupManager.AddItem(itemId, factory, popup.SideItemFlags, factory.FactoryName, popup.DisposeOnHide);
             }
             OnShellLoadedHook1();
         }

@@ -12,7 +12,7 @@ using AppBaseNs.Interfaces;
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
 using Tin.Core;
-using static AppBaseNs.DataServices.TobBindingType;
+using static Belbeno.Oik.Tm.Interfaces.TobBindingType;
 
 #endregion
 
