@@ -81,7 +81,7 @@ namespace AppBaseNs.InfrastructureNs
         public OikSqlApi OikSqlApi { get; } = new();
 
         public IDocFactoryService<IDocument> RegularDocFactoryService { get; } = new DocFactoryService<IDocument>(DocumentRoles.Regular);
-        public IDocFactoryService<IWidget> WidgetFactoryService { get; } = new DocFactoryService<IWidget>(DocumentRoles.Widget);
+        public IDocFactoryService<IWidget> WidgetFactoryService { get; } = new DocFactoryService<IWidget>(DocumentRoles.Widgets);
         public IWorkspaceSingletonManager WorkspaceSingletonManager { get; private set; }
         public ISidePanelManager SidePanelManager { get; private set; }
         public IPopupManager PopupManager { get; private set; }
@@ -93,7 +93,8 @@ namespace AppBaseNs.InfrastructureNs
 
         #region State
 
-        public ILoginInfo LoginInfo { get; private set; } = new LoginInfo();
+        public ILoginInfo LoginInfo => _loginInfo;
+        private LoginInfo _loginInfo = new();
         public int TmCid { get; private set; }
         public TmUserInfo TmUserInfo { get; private set; }
         public AppLoadingContext AppLoadingContext { get; private set; }
@@ -244,7 +245,7 @@ namespace AppBaseNs.InfrastructureNs
             pack2.ServerService = ServerServiceInternal;
             pack2.SoundService = SoundService;
             pack2.UserService = UserService;
-            pack2.TmTelecontrolService = new TmTelecontrolService(OikDataApi);
+            pack2.TmTelecontrolService = new TmTelecontrolService(this, OikDataApi);
 
             OnInitialize();
 
@@ -341,7 +342,7 @@ namespace AppBaseNs.InfrastructureNs
         /// </summary>
         internal void OnLoginSucceeded(LoginInfo loginInfo, int tmCid, TmUserInfo userInfo)
         {
-            LoginInfo = loginInfo;
+            _loginInfo = loginInfo;
             TmCid = tmCid;
             TmUserInfo = userInfo;
             OikDataApi.SetCid(tmCid);
@@ -476,8 +477,8 @@ namespace AppBaseNs.InfrastructureNs
         public bool ReOpenSqlRedirector(bool force)
         {
             if (TmCid == 0) return false;
-            if (force) Belbeno.Oik.Tm.Tms.CloseSqlRedirector(TmCid);
-            var ok = OikSqlApi.UseTmServerCredentials(TmCid, LoginInfo.MainTms);
+            if (force) Belbeno.Oik.Tm.Helpers.Tms.CloseSqlRedirector(TmCid);
+            var ok = OikSqlApi.UseTmServerCredentials(TmCid, _loginInfo.MainTms);
             if (ok && force) Npgsql.NpgsqlConnection.ClearAllPools();
             return ok;
         }
@@ -488,7 +489,7 @@ namespace AppBaseNs.InfrastructureNs
             try
             {
                 ServerServiceInternal.EnsureStopped();
-                if (TmCid != 0) Belbeno.Oik.Tm.Tms.Disconnect(TmCid);
+                if (TmCid != 0) Belbeno.Oik.Tm.Helpers.Tms.Disconnect(TmCid);
                 TmCid = 0;
                 if (await LoginAsync())
                 {
@@ -528,15 +529,50 @@ namespace AppBaseNs.InfrastructureNs
         public IWidget MakeWidget(VarKey factoryId, VarKey docId = null, object documentContext = null)
             => WidgetFactoryService.FindFactory(factoryId)?.MakeDocument(docId, documentContext);
 
-        public ICellDocument MakeCellDocument(VarKey factoryId) => MakeDocument(factoryId) as ICellDocument;
+        public ICellDocument MakeCellDocument(VarKey factoryId) => MakeDocumentForRole(DocumentRole.BarItem, factoryId, null, null, null, false, false) as ICellDocument;
 
-        /// <summary>A copy of the document made by its factory with the same id, filled from its saved form.</summary>
+        public IOverlayDocument MakeOverlay(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null)
+            => MakeDocumentForRole(DocumentRole.Overlay, factoryId, iocType, docId, documentContext, false, false) as IOverlayDocument;
+
+        public ITileDocument MakeTileDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null)
+            => MakeDocumentForRole(DocumentRole.Tile, factoryId, iocType, docId, documentContext, false, false) as ITileDocument;
+
+        /// <summary>
+        /// A document for its role: regular documents from the regular factories, widgets (overlay,
+        /// bar cell, tile) from the widget factories; with no factory, the contract type from IoC.
+        /// </summary>
+        public IDocumentBase MakeDocumentForRole(DocumentRole role, VarKey factoryId, Type contractType, VarKey docId, object documentContext, bool waitContent, bool inLoading)
+        {
+            IDocFactory factory = role == DocumentRole.Regular
+                ? RegularDocFactoryService.FindFactory(factoryId)
+                : WidgetFactoryService.FindFactory(factoryId);
+            if (factory != null)
+                return factory.MakeDocument<IDocumentBase>(docId, documentContext, waitContent, inLoading);
+            if (contractType == null)
+                return null;
+            var document = (IDocumentBase)IoC.GetInstance(contractType, null);
+            if (!VarKey.IsNull(docId)) document.DocId = docId;
+            return document;
+        }
+
+        /// <summary>
+        /// A copy of the document: its saved form (as a widget on a canvas, a bar cell, or a
+        /// regular document) built again by the document loader.
+        /// </summary>
         public IDocumentBase Clone(IDocumentBase document)
         {
-            var factory = (IDocFactory)RegularDocFactoryService.FindFactory(document.FactoryId) ?? WidgetFactoryService.FindFactory(document.FactoryId);
-            var copy = factory?.MakeDocument(document.DocId);
-            copy?.CopyFrom(document);
-            return copy;
+            var role = document switch
+            {
+                IOverlayDocument => DocumentRole.Overlay,
+                ICellDocument => DocumentRole.BarItem,
+                _ => DocumentRole.Regular,
+            };
+            var sb = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(sb, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                document.Serialize(writer, role, "doc");
+            }
+            return IO.DocumentLoader.BuildDocumentFromXElement(System.Xml.Linq.XElement.Parse(sb.ToString()), role);
         }
 
         public IWorkspace CreateWorkspace(WorkspaceType workspaceType) => workspaceType switch

@@ -1,5 +1,5 @@
 using AppBaseNs.Interfaces;
-using Belbeno.Oik.Tm;
+using Belbeno.Oik.Tm.Helpers;
 using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.InfrastructureNs

@@ -31,4 +31,14 @@ internal interface IInfrastructureInternal : IInfrastructure
 
     CanvasWs CreateCanvasWorkspace ();
     TilesWs  CreateTilesWorkspace  ();
+
+    IMainWindow MainWindow { get; }
+    ISidePanelManager SidePanelManager { get; }
+    IPopupManager PopupManager { get; }
+    IWorkspaceSingletonManager WorkspaceSingletonManager { get; }
+    IDocument CreateStartPage();
+    void ShowDocumentForLiveEventMonitor(string monitorId = null, bool useSingleton = true, IWorkspaceHolder preferredHolder = null);
+    IOverlayDocument MakeOverlay(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null);
+    ITileDocument MakeTileDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null);
+    IDocumentBase MakeDocumentForRole(DocumentRole role, VarKey factoryId, Type contractType, VarKey docId, object documentContext, bool waitContent, bool inLoading);
 }

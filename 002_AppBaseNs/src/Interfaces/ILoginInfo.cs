@@ -13,4 +13,5 @@ public interface ILoginInfo
     string TmsConnectionString   { get; } // mb parsed MainServerInput + flags
     string RbsConnectionString   { get; }
     string User                  { get; }
+    bool   IsLoginDone           { get; }
 }

@@ -12,6 +12,8 @@ namespace AppBaseNs.Interfaces
         /// <summary>
         /// Notification output and notice output are switched independently.
         /// </summary>
+        string Label { set; get; }
+        bool IsDebugMode { set; get; }
         bool IsPrintNotification { set; get; }
         bool IsPrintNotice { set; get; }
         /// <summary>

@@ -48,5 +48,18 @@ namespace AppBaseNs.Interfaces
         public void Activate() => _ = ((IActivate)this).ActivateAsync();
 
         public void Deactivate(bool close) => _ = ((IDeactivate)this).DeactivateAsync(close);
+
+        /// <summary>
+        /// Sets the field and raises PropertyChanged when the value differs; true when it changed
+        /// (the screens' form of ModelBase.SetPropertyValue).
+        /// </summary>
+        protected bool SetPropertyValue<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+            field = value;
+            NotifyOfPropertyChange(propertyName);
+            return true;
+        }
     }
 }

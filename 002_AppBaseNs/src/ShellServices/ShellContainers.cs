@@ -144,14 +144,15 @@ namespace AppBaseNs.ShellServices
 
         public void DeactivateItem(IWorkspaceHolder item, bool close) => _ = DeactivateItemAsync(item, close);
 
-        private void OnItemDeactivated(object sender, DeactivationEventArgs e)
+        private Task OnItemDeactivated(object sender, DeactivationEventArgs e)
         {
             var item = (IWorkspaceHolder)sender;
             if (!e.WasClosed || !_windows.Remove(item))
-                return;
+                return Task.CompletedTask;
             item.Deactivated -= OnItemDeactivated;
             Items.Remove(item);
             _shell.OnWorkspaceHolderRemoved((IWorkspaceHolderInternal)item, WorkspaceOwnerType.ShellWindows);
+            return Task.CompletedTask;
         }
 
         /// <summary>Takes the holder out of its window without closing it; false when it has none.</summary>

@@ -25,7 +25,7 @@ namespace AppBaseNs.UiServices
 
         protected override void OnActivate()
         {
-            Document.Activate();
+            _ = Document.ActivateAsync();
         }
 
         protected override void OnDeactivate(bool close)

@@ -61,7 +61,7 @@ namespace AppBaseNs.UiServices
         {
             if (_presenters.Remove(dialogProxy, out var presenter))
                 presenter.CloseWindow(true);
-            dialogProxy.Document.Deactivate(true);
+            _ = dialogProxy.Document.DeactivateAsync(true);
         }
 
         #endregion IDialogService

@@ -54,9 +54,9 @@ namespace AppBaseNs.UiServices
             var proxy = new DialogProxy<IDocument>(this, document, out var onceTask, onOk);
             prepareDialog?.Invoke(proxy);
             if (_dialogs.Count > 0)
-                _dialogs.Peek().Document.Deactivate(false);
+                _ = _dialogs.Peek().Document.DeactivateAsync(false);
             _dialogs.Push(proxy);
-            document.Activate();
+            _ = document.ActivateAsync();
             OnDialogsChanged();
             return onceTask;
         }
@@ -70,9 +70,9 @@ namespace AppBaseNs.UiServices
         {
             if (_dialogs.Count == 0 || !ReferenceEquals(_dialogs.Peek(), dialogProxy))
                 return;
-            _dialogs.Pop().Document.Deactivate(true);
+            _ = _dialogs.Pop().Document.DeactivateAsync(true);
             if (_dialogs.Count > 0 && IsActive)
-                _dialogs.Peek().Document.Activate();
+                _ = _dialogs.Peek().Document.ActivateAsync();
             OnDialogsChanged();
         }
 
@@ -91,13 +91,13 @@ namespace AppBaseNs.UiServices
         {
             Activate();
             if (_dialogs.Count > 0)
-                _dialogs.Peek().Document.Activate();
+                _ = _dialogs.Peek().Document.ActivateAsync();
         }
 
         public void Suspend()
         {
             if (_dialogs.Count > 0)
-                _dialogs.Peek().Document.Deactivate(false);
+                _ = _dialogs.Peek().Document.DeactivateAsync(false);
         }
 
         /// <summary>Closing the workspace cancels its dialogs, the top one first.</summary>

@@ -1,3 +1,4 @@
+using AppBaseNs.IO;
 using AppBaseNs.Interfaces;
 using System.Windows.Input;
 using Npgsql;
