@@ -13,6 +13,7 @@ using AppBaseNs.TmServices;
 using AppBaseNs.Ui.Widgets;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.UiBlocks.GridBarNs;
+using AppBaseNs.UiBlocks.HotKeys;
 using AppBaseNs.UiBlocks.Popups;
 using AppBaseNs.UiBlocks.SidePanels;
 using AppBaseNs.Windows;
@@ -674,6 +675,61 @@ namespace AppBaseNs.InfrastructureNs
         }
 
         #endregion Files
+
+        #region Hot keys
+
+        /// <summary>
+        /// The hot key a key press means in a window: the keys of the workspace's document and of
+        /// the workspace, those that fit the window and the design mode; its command gets the
+        /// context's parameter.
+        /// </summary>
+        public HotKeyPresentation ResolveHotKey(HotKeysCollectorContext context, System.Windows.Input.KeyEventArgs e)
+        {
+            var workspace = context.WorkspaceHolder?.Workspace;
+            if (workspace is ICanvasWorkspace { Bed: IDocument bed })
+                context.AddResultItems(bed.CollectHotKeys());
+            if (workspace is IDocument workspaceDocument)
+                context.AddResultItemsIfNotExists(workspaceDocument.CollectHotKeys());
+            var hotKey = context.ResultItems?.FirstOrDefault(it => it.IsConform(context) && it.IsMatch(e));
+            hotKey?.UpdateCommandParameterForContext(context);
+            return hotKey;
+        }
+
+        public void ExecuteHotKeyCommand(HotKeyPresentation hotKey)
+        {
+            if (hotKey.Command?.CanExecute(hotKey.CommandParameter) == true)
+                hotKey.Command.Execute(hotKey.CommandParameter);
+        }
+
+        #endregion Hot keys
+
+        #region Folders
+
+        /// <summary>This machine's folder of the client (beside its local settings).</summary>
+        public string CommonDirPath => LocalSettingsDto.GetDirPath();
+
+        /// <summary>The folder of the TM server connected to.</summary>
+        public string ConnectionDependDirPath => EnsureDir(Path.Combine(CommonDirPath, ToDirName(LoginInfo.TmsConnectionString)));
+
+        /// <summary>The folder of the logged-in user on that server.</summary>
+        public string UserDirPath => EnsureDir(Path.Combine(ConnectionDependDirPath, ToDirName(LoginInfo.User)));
+
+        public string EnsureReportsPath() => EnsureDir(Path.Combine(UserDirPath, "Reports"));
+
+        public string EnsureDocumentsPath() => EnsureDir(Path.Combine(UserDirPath, "Documents"));
+
+        public string EnsureOscillogramsPath() => EnsureDir(Path.Combine(UserDirPath, "Oscillograms"));
+
+        private static string EnsureDir(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        private static string ToDirName(string name)
+            => string.IsNullOrEmpty(name) ? "_" : string.Concat(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c));
+
+        #endregion Folders
 
         #region UI lock
 
