@@ -123,7 +123,7 @@ namespace AppBaseNs.InfrastructureNs
 
         #region Local settings
 
-        public static void UpdateLocalSettings(SettingsTheme themeId)
+        public void UpdateLocalSettings(SettingsTheme themeId)
         {
             _localSettings.ThemeId = themeId;
             LocalSettingsDto.Save(_localSettings);
@@ -538,6 +538,12 @@ namespace AppBaseNs.InfrastructureNs
         public ITileDocument MakeTileDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null)
             => MakeDocumentForRole(DocumentRole.Tile, factoryId, iocType, docId, documentContext, false, false) as ITileDocument;
 
+        public T MakeOverlay<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, IOverlayDocument
+            => MakeOverlay(factoryId, iocType, docId, documentContext) as T;
+
+        public T MakeTileDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, ITileDocument
+            => MakeTileDocument(factoryId, iocType, docId, documentContext) as T;
+
         /// <summary>
         /// A document for its role: regular documents from the regular factories, widgets (overlay,
         /// bar cell, tile) from the widget factories; with no factory, the contract type from IoC.
@@ -676,6 +682,31 @@ namespace AppBaseNs.InfrastructureNs
 
         #endregion Files
 
+        #region Window geometry
+
+        /// <summary>The main window's DPI, its scale, and the virtual screen in WPF units (set when the main window loads).</summary>
+        public double Dpi { get; set; } = 96;
+        public double DpiRatio { get; set; } = 1;
+        public Rect WpfVirtualScreen { get; set; } = new(SystemParameters.VirtualScreenLeft, SystemParameters.VirtualScreenTop,
+                                                          SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenHeight);
+
+        /// <summary>A window there is sized and at least partly on the virtual screen.</summary>
+        public bool IsValidWindowPosition(WorkspacePreferences preferences)
+            => preferences.Width > 0 && preferences.Height > 0
+               && WpfVirtualScreen.IntersectsWith(new Rect(preferences.Left, preferences.Top, preferences.Width, preferences.Height));
+
+        /// <summary>Moves and shrinks the window into the virtual screen.</summary>
+        public void CoerceWindowPosition(WorkspacePreferences preferences)
+        {
+            var screen = WpfVirtualScreen;
+            preferences.Width = Math.Min(preferences.Width, screen.Width);
+            preferences.Height = Math.Min(preferences.Height, screen.Height);
+            preferences.Left = Math.Clamp(preferences.Left, screen.Left, screen.Right - preferences.Width);
+            preferences.Top = Math.Clamp(preferences.Top, screen.Top, screen.Bottom - preferences.Height);
+        }
+
+        #endregion Window geometry
+
         #region Hot keys
 
         /// <summary>
@@ -733,16 +764,51 @@ namespace AppBaseNs.InfrastructureNs
 
         #region UI lock
 
-        public void LockUi()
+        /// <summary>Locks the workplace: the lock overlay covers the windows until the password is given again.</summary>
+        public Task LockUi()
         {
             IsUiLocked = true;
             NotifyOfPropertyChange(nameof(IsUiLocked));
+            return Task.CompletedTask;
         }
 
         public void UnlockUi()
         {
             IsUiLocked = false;
             NotifyOfPropertyChange(nameof(IsUiLocked));
+        }
+
+        /// <summary>Dialogs go to modal windows only: before the shell is up, or while a modal window is open.</summary>
+        public bool IsModalMode => Shell == null || ((UiServices.GlobalModalService)WindowModalService).DialogCount > 0;
+
+        /// <summary>No external scheme editor runs; otherwise the user is told (when asked) and the answer is no.</summary>
+        public bool IsSafeToCloseApplication(bool showBusyJobs)
+        {
+            if (ModusEditor.IsSafeToCloseApplication)
+                return true;
+            if (showBusyJobs)
+                WindowModalService.Alert("Закройте запущенные редакторы схем");
+            return false;
+        }
+
+        /// <summary>
+        /// Logs out to the login window when nothing runs that would be lost; without a normal
+        /// database link the user confirms leaving unsaved data.
+        /// </summary>
+        public async Task<bool> TryLogoutAsync()
+        {
+            if (!IsSafeToCloseApplication(true))
+                return false;
+            var sqlState = ServerService.SqlConnectionState;
+            if (sqlState != SqlConnectionState.Normal && !WindowModalService.Confirm(new ConfirmDialogOptions
+                {
+                    Title = "Выход из системы",
+                    Content = "Подтвердите выход из системы без сохранения данных" + Environment.NewLine + sqlState.ToText(),
+                    OkButtonContent = "Выйти из системы",
+                }))
+                return false;
+            await ReLoginAsync();
+            return true;
         }
 
         #endregion UI lock

@@ -17,7 +17,7 @@ namespace AppBaseNs.Interfaces
         /// Normal maps to an empty string, so the result can be bound directly and shows nothing.
         /// Unknown states give "?". DbValidationException uses these texts as its messages.
         /// </summary>
-        public static string ToText(SqlConnectionState value)
+        public static string ToText(this SqlConnectionState value)
         {
             switch (value)
             {

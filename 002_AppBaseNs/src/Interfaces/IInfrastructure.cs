@@ -43,6 +43,13 @@ namespace AppBaseNs.Interfaces
         bool IsConnected { get; }
         bool IsLoginAfterDone { get; }
         bool InShutdown { get; }
+        bool InReLogin { get; }
+        bool IsUiLocked { get; }
+        bool IsModalMode { get; }
+        Task LockUi();
+        void UnlockUi();
+        Task<bool> TryLogoutAsync();
+        void UpdateLocalSettings(DataPresentation.SettingsTheme themeId);
         bool IsUiFreezed { get; }
         bool InEditUiProfiles { get; set; }
         bool NeedCheckUiProfile { get; set; }

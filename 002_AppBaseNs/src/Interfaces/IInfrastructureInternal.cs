@@ -40,5 +40,9 @@ internal interface IInfrastructureInternal : IInfrastructure
     void ShowDocumentForLiveEventMonitor(string monitorId = null, bool useSingleton = true, IWorkspaceHolder preferredHolder = null);
     IOverlayDocument MakeOverlay(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null);
     ITileDocument MakeTileDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null);
+    T MakeOverlay<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, IOverlayDocument;
+    T MakeTileDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, ITileDocument;
+    bool IsValidWindowPosition(WorkspacePreferences preferences);
+    void CoerceWindowPosition(WorkspacePreferences preferences);
     IDocumentBase MakeDocumentForRole(DocumentRole role, VarKey factoryId, Type contractType, VarKey docId, object documentContext, bool waitContent, bool inLoading);
 }

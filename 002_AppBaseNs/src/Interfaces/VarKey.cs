@@ -60,7 +60,7 @@ namespace AppBaseNs.Interfaces
         }
 
         /// <summary>Reads the text form; an empty text gives null when nullIfEmpty, else the empty key.</summary>
-        public static VarKey Deserialize(string text, bool nullIfEmpty)
+        public static VarKey Deserialize(string text, bool nullIfEmpty = false)
         {
             if (!TryDeserialize(text, out var result, nullIfEmpty)) throw new FormatException($"Not a key: '{text}'");
             return result;

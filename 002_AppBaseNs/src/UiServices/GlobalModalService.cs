@@ -24,6 +24,9 @@ namespace AppBaseNs.UiServices
             _windowManager = windowManager;
         }
 
+        /// <summary>The dialogs open in modal windows now.</summary>
+        public int DialogCount => _presenters.Count;
+
         #region IDialogService
 
         public Task<bool> ShowAsync(IDocument document, Action<IDialogProxy> prepareDialog = null, Func<bool> onOk = null)
