@@ -179,9 +179,9 @@ namespace AppBaseNs.DataServices
         public DbValidationResult Validate(DbValidationAction action)
         {
             var cs = _serverService.SqlConnectionState;
-            if (cs == SqlConnectionState.Disconnected)
+            if (cs == SqlConnectionState.NoConnection)
                 return DbValidationResult.NoConnection;
-            else if ((action & DbValidationAction.InsertOrUpdateOrDelete) != 0 && cs == SqlConnectionState.ReadOnly)
+            else if ((action & DbValidationAction.Write) != 0 && cs == SqlConnectionState.ReadOnly)
                 return DbValidationResult.ReadOnly;
             else
                 return DbValidationResult.Ok;

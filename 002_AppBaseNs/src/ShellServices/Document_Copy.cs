@@ -244,11 +244,12 @@ namespace AppBaseNs.ShellServices
             }
             else
             {
-                EventHandler<ActivationEventArgs> t = null;
+                AsyncEventHandler<ActivationEventArgs> t = null;
                 t = (s, e) =>
                 {
                     Activated -= t;  // Временный обработчик
                     taskSource.SetResult(null);
+                    return Task.CompletedTask;
                 };
                 Activated += t;
             }

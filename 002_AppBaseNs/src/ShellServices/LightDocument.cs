@@ -765,10 +765,11 @@ namespace AppBaseNs.ShellServices
 
 			return source.Task;
 
-			void handlerWrapper(object s, ActivationEventArgs e)
+			Task handlerWrapper(object s, ActivationEventArgs e)
 			{
 				Activated -= handlerWrapper;
 				source.SetResult(null);
+				return Task.CompletedTask;
 			}
 		}
 

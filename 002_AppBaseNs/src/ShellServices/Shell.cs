@@ -259,8 +259,11 @@ internal class Shell : SyncScreen, IShell, IShellInternal, IPartImportsSatisfied
     {
         // Asks the tab container, then the window container. The shell can close only if both
         // agree; the list of closable items is ignored.
-        new DefaultCloseStrategy<IGuardClose>(false).Execute(new IGuardClose[] { _tabContainer, _winContainer }, (canClose, closable) => callback(canClose));
+        _ = CanCloseContainersAsync(callback);
     }
+
+    private async Task CanCloseContainersAsync(Action<bool> callback)
+        => callback((await new DefaultCloseStrategy<IGuardClose>(false).ExecuteAsync(new IGuardClose[] { _tabContainer, _winContainer })).CloseCanOccur);
 
     protected IResult GetCanCloseResultOfTabs()
     {
