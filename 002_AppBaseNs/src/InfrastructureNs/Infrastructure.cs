@@ -13,6 +13,9 @@ using AppBaseNs.TmServices;
 using AppBaseNs.Ui.Widgets;
 using AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.UiBlocks.GridBarNs;
+using AppBaseNs.UiBlocks.HotKeys;
+using AppBaseNs.UiBlocks.Popups;
+using AppBaseNs.UiBlocks.SidePanels;
 using AppBaseNs.Windows;
 using AutoMapper;
 using Belbeno.Oik.Tm.Api;
@@ -42,6 +45,7 @@ namespace AppBaseNs.InfrastructureNs
         private IWindowManager _windowManager;
         private bool _isAppLoaded;
         private readonly List<(string ItemId, IDocFactory Factory, SideDocumentAttribute Attribute)> _sideItems = [];
+        private readonly List<(string ItemId, IDocFactory Factory, PopupDocumentAttribute Attribute)> _popupItems = [];
         private const string WidgetEditorItemId = "WidgetEditor";
 
         protected Infrastructure()
@@ -78,8 +82,10 @@ namespace AppBaseNs.InfrastructureNs
         public OikSqlApi OikSqlApi { get; } = new();
 
         public IDocFactoryService<IDocument> RegularDocFactoryService { get; } = new DocFactoryService<IDocument>(DocumentRoles.Regular);
-        public IDocFactoryService<IWidget> WidgetFactoryService { get; } = new DocFactoryService<IWidget>(DocumentRoles.Widget);
+        public IDocFactoryService<IWidget> WidgetFactoryService { get; } = new DocFactoryService<IWidget>(DocumentRoles.Widgets);
         public IWorkspaceSingletonManager WorkspaceSingletonManager { get; private set; }
+        public ISidePanelManager SidePanelManager { get; private set; }
+        public IPopupManager PopupManager { get; private set; }
 
         public EventHandlerCollection<EnumBarModifyingType, IGridBar> BarModifiedEvent { get; } = new();
         public EventHandlerCollection ModelTopologyTracesChanged { get; } = new();
@@ -88,7 +94,8 @@ namespace AppBaseNs.InfrastructureNs
 
         #region State
 
-        public ILoginInfo LoginInfo { get; private set; } = new LoginInfo();
+        public ILoginInfo LoginInfo => _loginInfo;
+        private LoginInfo _loginInfo = new();
         public int TmCid { get; private set; }
         public TmUserInfo TmUserInfo { get; private set; }
         public AppLoadingContext AppLoadingContext { get; private set; }
@@ -116,7 +123,7 @@ namespace AppBaseNs.InfrastructureNs
 
         #region Local settings
 
-        public static void UpdateLocalSettings(SettingsTheme themeId)
+        public void UpdateLocalSettings(SettingsTheme themeId)
         {
             _localSettings.ThemeId = themeId;
             LocalSettingsDto.Save(_localSettings);
@@ -213,9 +220,11 @@ namespace AppBaseNs.InfrastructureNs
             MqService = new MqTmService(this);
             TmEventBrokerInternal = new TmEventBroker(this, OikDataApi, ServerServiceInternal);
             SoundService = new SoundService(this);
-            WindowModalService = new GlobalModalService(_windowManager);
+            WindowModalService = new UiServices.GlobalModalService(_windowManager);
             WorkspaceSingletonManager = new WorkspaceSingletonManager(this);
             LockOverlay = new LockOverlayViewModel(this);
+            SidePanelManager = new ShellSidePanelManager(this);
+            PopupManager = new PopupManager(this);
 
             var pack1 = IoC.Get<ServicesPack1Registrator>();
             pack1.WindowService = WorkspaceSingletonManager as IWindowService;
@@ -237,7 +246,7 @@ namespace AppBaseNs.InfrastructureNs
             pack2.ServerService = ServerServiceInternal;
             pack2.SoundService = SoundService;
             pack2.UserService = UserService;
-            pack2.TmTelecontrolService = new TmTelecontrolService(OikDataApi);
+            pack2.TmTelecontrolService = new TmTelecontrolService(this, OikDataApi);
 
             OnInitialize();
 
@@ -306,6 +315,9 @@ namespace AppBaseNs.InfrastructureNs
                         case SideDocumentAttribute side:
                             _sideItems.Add((factoryId.AsString(), def.AsFactory(), side));
                             break;
+                        case PopupDocumentAttribute popup:
+                            _popupItems.Add((factoryId.AsString(), def.AsFactory(), popup));
+                            break;
                     }
                 }
             }
@@ -331,7 +343,7 @@ namespace AppBaseNs.InfrastructureNs
         /// </summary>
         internal void OnLoginSucceeded(LoginInfo loginInfo, int tmCid, TmUserInfo userInfo)
         {
-            LoginInfo = loginInfo;
+            _loginInfo = loginInfo;
             TmCid = tmCid;
             TmUserInfo = userInfo;
             OikDataApi.SetCid(tmCid);
@@ -384,14 +396,20 @@ namespace AppBaseNs.InfrastructureNs
 
         public void OnShellCreated(IShell shell) => Shell = shell;
 
-        /// <summary>The side documents the classes declare become the shell's side items.</summary>
+        /// <summary>The side and popup documents the classes declare become the shell's side and popup items.</summary>
         public void OnShellLoadedBegin(IShell shell)
         {
             Shell = shell;
+            SidePanelManager.Initialize();
+            ((PopupManager)PopupManager).Initialize();
             foreach (var (itemId, factory, side) in _sideItems)
             {
                 shell.SidePanelManager.AddItem(itemId, factory, side.Sides, side.SideItemFlags,
                                                factory.FactoryName, isDisposeDocumentOnHide: side.DisposeOnHide);
+            }
+            foreach (var (itemId, factory, popup) in _popupItems)
+            {
+                PopupManager.AddItem(itemId, factory, popup.SideItemFlags, factory.FactoryName, popup.DisposeOnHide);
             }
             OnShellLoadedHook1();
         }
@@ -460,8 +478,8 @@ namespace AppBaseNs.InfrastructureNs
         public bool ReOpenSqlRedirector(bool force)
         {
             if (TmCid == 0) return false;
-            if (force) Belbeno.Oik.Tm.Tms.CloseSqlRedirector(TmCid);
-            var ok = OikSqlApi.UseTmServerCredentials(TmCid, LoginInfo.MainTms);
+            if (force) Belbeno.Oik.Tm.Helpers.Tms.CloseSqlRedirector(TmCid);
+            var ok = OikSqlApi.UseTmServerCredentials(TmCid, _loginInfo.MainTms);
             if (ok && force) Npgsql.NpgsqlConnection.ClearAllPools();
             return ok;
         }
@@ -472,7 +490,7 @@ namespace AppBaseNs.InfrastructureNs
             try
             {
                 ServerServiceInternal.EnsureStopped();
-                if (TmCid != 0) Belbeno.Oik.Tm.Tms.Disconnect(TmCid);
+                if (TmCid != 0) Belbeno.Oik.Tm.Helpers.Tms.Disconnect(TmCid);
                 TmCid = 0;
                 if (await LoginAsync())
                 {
@@ -512,15 +530,56 @@ namespace AppBaseNs.InfrastructureNs
         public IWidget MakeWidget(VarKey factoryId, VarKey docId = null, object documentContext = null)
             => WidgetFactoryService.FindFactory(factoryId)?.MakeDocument(docId, documentContext);
 
-        public ICellDocument MakeCellDocument(VarKey factoryId) => MakeDocument(factoryId) as ICellDocument;
+        public ICellDocument MakeCellDocument(VarKey factoryId) => MakeDocumentForRole(DocumentRole.BarItem, factoryId, null, null, null, false, false) as ICellDocument;
 
-        /// <summary>A copy of the document made by its factory with the same id, filled from its saved form.</summary>
+        public IOverlayDocument MakeOverlay(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null)
+            => MakeDocumentForRole(DocumentRole.Overlay, factoryId, iocType, docId, documentContext, false, false) as IOverlayDocument;
+
+        public ITileDocument MakeTileDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null)
+            => MakeDocumentForRole(DocumentRole.Tile, factoryId, iocType, docId, documentContext, false, false) as ITileDocument;
+
+        public T MakeOverlay<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, IOverlayDocument
+            => MakeOverlay(factoryId, iocType, docId, documentContext) as T;
+
+        public T MakeTileDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, ITileDocument
+            => MakeTileDocument(factoryId, iocType, docId, documentContext) as T;
+
+        /// <summary>
+        /// A document for its role: regular documents from the regular factories, widgets (overlay,
+        /// bar cell, tile) from the widget factories; with no factory, the contract type from IoC.
+        /// </summary>
+        public IDocumentBase MakeDocumentForRole(DocumentRole role, VarKey factoryId, Type contractType, VarKey docId, object documentContext, bool waitContent, bool inLoading)
+        {
+            IDocFactory factory = role == DocumentRole.Regular
+                ? RegularDocFactoryService.FindFactory(factoryId)
+                : WidgetFactoryService.FindFactory(factoryId);
+            if (factory != null)
+                return factory.MakeDocument<IDocumentBase>(docId, documentContext, waitContent, inLoading);
+            if (contractType == null)
+                return null;
+            var document = (IDocumentBase)IoC.GetInstance(contractType, null);
+            if (!VarKey.IsNull(docId)) document.DocId = docId;
+            return document;
+        }
+
+        /// <summary>
+        /// A copy of the document: its saved form (as a widget on a canvas, a bar cell, or a
+        /// regular document) built again by the document loader.
+        /// </summary>
         public IDocumentBase Clone(IDocumentBase document)
         {
-            var factory = (IDocFactory)RegularDocFactoryService.FindFactory(document.FactoryId) ?? WidgetFactoryService.FindFactory(document.FactoryId);
-            var copy = factory?.MakeDocument(document.DocId);
-            copy?.CopyFrom(document);
-            return copy;
+            var role = document switch
+            {
+                IOverlayDocument => DocumentRole.Overlay,
+                ICellDocument => DocumentRole.BarItem,
+                _ => DocumentRole.Regular,
+            };
+            var sb = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(sb, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                document.Serialize(writer, role, "doc");
+            }
+            return IO.DocumentLoader.BuildDocumentFromXElement(System.Xml.Linq.XElement.Parse(sb.ToString()), role);
         }
 
         public IWorkspace CreateWorkspace(WorkspaceType workspaceType) => workspaceType switch
@@ -623,18 +682,133 @@ namespace AppBaseNs.InfrastructureNs
 
         #endregion Files
 
+        #region Window geometry
+
+        /// <summary>The main window's DPI, its scale, and the virtual screen in WPF units (set when the main window loads).</summary>
+        public double Dpi { get; set; } = 96;
+        public double DpiRatio { get; set; } = 1;
+        public Rect WpfVirtualScreen { get; set; } = new(SystemParameters.VirtualScreenLeft, SystemParameters.VirtualScreenTop,
+                                                          SystemParameters.VirtualScreenWidth, SystemParameters.VirtualScreenHeight);
+
+        /// <summary>A window there is sized and at least partly on the virtual screen.</summary>
+        public bool IsValidWindowPosition(WorkspacePreferences preferences)
+            => preferences.Width > 0 && preferences.Height > 0
+               && WpfVirtualScreen.IntersectsWith(new Rect(preferences.Left, preferences.Top, preferences.Width, preferences.Height));
+
+        /// <summary>Moves and shrinks the window into the virtual screen.</summary>
+        public void CoerceWindowPosition(WorkspacePreferences preferences)
+        {
+            var screen = WpfVirtualScreen;
+            preferences.Width = Math.Min(preferences.Width, screen.Width);
+            preferences.Height = Math.Min(preferences.Height, screen.Height);
+            preferences.Left = Math.Clamp(preferences.Left, screen.Left, screen.Right - preferences.Width);
+            preferences.Top = Math.Clamp(preferences.Top, screen.Top, screen.Bottom - preferences.Height);
+        }
+
+        #endregion Window geometry
+
+        #region Hot keys
+
+        /// <summary>
+        /// The hot key a key press means in a window: the keys of the workspace's document and of
+        /// the workspace, those that fit the window and the design mode; its command gets the
+        /// context's parameter.
+        /// </summary>
+        public HotKeyPresentation ResolveHotKey(HotKeysCollectorContext context, System.Windows.Input.KeyEventArgs e)
+        {
+            var workspace = context.WorkspaceHolder?.Workspace;
+            if (workspace is ICanvasWorkspace { Bed: IDocument bed })
+                context.AddResultItems(bed.CollectHotKeys());
+            if (workspace is IDocument workspaceDocument)
+                context.AddResultItemsIfNotExists(workspaceDocument.CollectHotKeys());
+            var hotKey = context.ResultItems?.FirstOrDefault(it => it.IsConform(context) && it.IsMatch(e));
+            hotKey?.UpdateCommandParameterForContext(context);
+            return hotKey;
+        }
+
+        public void ExecuteHotKeyCommand(HotKeyPresentation hotKey)
+        {
+            if (hotKey.Command?.CanExecute(hotKey.CommandParameter) == true)
+                hotKey.Command.Execute(hotKey.CommandParameter);
+        }
+
+        #endregion Hot keys
+
+        #region Folders
+
+        /// <summary>This machine's folder of the client (beside its local settings).</summary>
+        public string CommonDirPath => LocalSettingsDto.GetDirPath();
+
+        /// <summary>The folder of the TM server connected to.</summary>
+        public string ConnectionDependDirPath => EnsureDir(Path.Combine(CommonDirPath, ToDirName(LoginInfo.TmsConnectionString)));
+
+        /// <summary>The folder of the logged-in user on that server.</summary>
+        public string UserDirPath => EnsureDir(Path.Combine(ConnectionDependDirPath, ToDirName(LoginInfo.User)));
+
+        public string EnsureReportsPath() => EnsureDir(Path.Combine(UserDirPath, "Reports"));
+
+        public string EnsureDocumentsPath() => EnsureDir(Path.Combine(UserDirPath, "Documents"));
+
+        public string EnsureOscillogramsPath() => EnsureDir(Path.Combine(UserDirPath, "Oscillograms"));
+
+        private static string EnsureDir(string path)
+        {
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        private static string ToDirName(string name)
+            => string.IsNullOrEmpty(name) ? "_" : string.Concat(name.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c));
+
+        #endregion Folders
+
         #region UI lock
 
-        public void LockUi()
+        /// <summary>Locks the workplace: the lock overlay covers the windows until the password is given again.</summary>
+        public Task LockUi()
         {
             IsUiLocked = true;
             NotifyOfPropertyChange(nameof(IsUiLocked));
+            return Task.CompletedTask;
         }
 
         public void UnlockUi()
         {
             IsUiLocked = false;
             NotifyOfPropertyChange(nameof(IsUiLocked));
+        }
+
+        /// <summary>Dialogs go to modal windows only: before the shell is up, or while a modal window is open.</summary>
+        public bool IsModalMode => Shell == null || ((UiServices.GlobalModalService)WindowModalService).DialogCount > 0;
+
+        /// <summary>No external scheme editor runs; otherwise the user is told (when asked) and the answer is no.</summary>
+        public bool IsSafeToCloseApplication(bool showBusyJobs)
+        {
+            if (ModusEditor.IsSafeToCloseApplication)
+                return true;
+            if (showBusyJobs)
+                WindowModalService.Alert("Закройте запущенные редакторы схем");
+            return false;
+        }
+
+        /// <summary>
+        /// Logs out to the login window when nothing runs that would be lost; without a normal
+        /// database link the user confirms leaving unsaved data.
+        /// </summary>
+        public async Task<bool> TryLogoutAsync()
+        {
+            if (!IsSafeToCloseApplication(true))
+                return false;
+            var sqlState = ServerService.SqlConnectionState;
+            if (sqlState != SqlConnectionState.Normal && !WindowModalService.Confirm(new ConfirmDialogOptions
+                {
+                    Title = "Выход из системы",
+                    Content = "Подтвердите выход из системы без сохранения данных" + Environment.NewLine + sqlState.ToText(),
+                    OkButtonContent = "Выйти из системы",
+                }))
+                return false;
+            await ReLoginAsync();
+            return true;
         }
 
         #endregion UI lock
