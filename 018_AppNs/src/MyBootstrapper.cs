@@ -69,6 +69,7 @@ namespace AppNs {
             yield return typeof(IMapV2Document).Assembly;
             yield return typeof(IDocumentsCatalogDocument).Assembly;
             yield return typeof(ICimTreeBrowserDocument).Assembly;
+            yield return typeof(Belbeno.Oik.Modules.Tob.Interfaces.IModule).Assembly;
         }
 
         /// <summary>
