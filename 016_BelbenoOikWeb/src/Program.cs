@@ -43,8 +43,10 @@ builder.Services.AddHttpContextAccessor();
 builder.Services.AddSingleton<UserSessions>();
 builder.Services.AddScoped<UserService>();
 builder.Services.AddScoped<IUserService>(sp => sp.GetRequiredService<UserService>());
-builder.Services.AddScoped<ICommonInfrastructure>(sp => sp.GetRequiredService<IUserService>().GetCurrentUserInfrastructure(false));
-builder.Services.AddScoped<IReportSourceResolver, TelerikReportSourceResolver>();
+// The session's infrastructure is handed to the resolver, not registered: the container would
+// dispose it (and the session's TM connection) at the end of the request.
+builder.Services.AddScoped<IReportSourceResolver>(sp =>
+    new TelerikReportSourceResolver(sp.GetRequiredService<IUserService>().GetCurrentUserInfrastructure(false)));
 
 var tokenIssuer = new TokenIssuer();
 builder.Services.AddSingleton(tokenIssuer);

@@ -33,8 +33,16 @@ public class ReportViewer : ComponentBase
     [Parameter] public PageMode PageMode { get; set; }
     [Parameter] public double Scale { get; set; } = 1;
     [Parameter] public ClientEventsOptions ClientEvents { get; set; }
+    [Parameter] public string AuthenticationToken { get; set; }
 
-    private HttpClient Client() => new() { BaseAddress = new Uri(Navigation.BaseUri) };
+    private HttpClient Client()
+    {
+        var client = new HttpClient { BaseAddress = new Uri(Navigation.BaseUri) };
+        // The service's requests carry the token as a bearer token, as the real viewer's do.
+        if (!string.IsNullOrEmpty(AuthenticationToken))
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", AuthenticationToken);
+        return client;
+    }
 
     private static async Task<string> Read(HttpResponseMessage r, string property)
     {

@@ -28,10 +28,13 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Report
 
         [Inject] private IInfrastructure Infrastructure { get; set; }
 
+        [Inject] private ITokenService TokenService { get; set; }
+
         private readonly Dictionary<string, object> _reportParameters = new();
 
         private bool _isInit;
         private string _loadErrorMessage = string.Empty;
+        private string _token;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -81,6 +84,8 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Report
             {
                 Ready = "trvEventHandlers.ready",
             });
+            // The report service (016's ReportController) takes the signed-in user's token.
+            builder.AddComponentParameter(14, "AuthenticationToken", _token);
             builder.CloseComponent();
         }
 
@@ -94,6 +99,7 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Report
             _loadErrorMessage = string.Empty;
             try
             {
+                _token = await TokenService.GetToken();
                 var (name, specialty) = await Api.GetReportInfo(DocId);
                 var reportContext = HandleReportContext(name, specialty, Infrastructure.ReportContext);
                 Infrastructure.ReportContext = reportContext;
