@@ -3,6 +3,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Services;
+using Belbeno.Oik.Webadmin.Utils;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Server.ProtectedBrowserStorage;
 using Microsoft.AspNetCore.DataProtection;
@@ -152,6 +153,43 @@ public class WebadminTests(TmServerFixture server)
         ((MsTreeNodePropertyPresentation)tms.Properties).NoStart = false;
         tree.Children!.RemoveAt(tree.Children.Count - 1);
         await connection.CfsApi.SaveFullMSTree(tree.ToModel());
+    }
+
+    [Fact]
+    public async Task Settings_TmServerConfigIsReadChangedAndSaved()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+
+        // the TM server tab's schema: its tags, the server's properties among them
+        var local = Path.Combine(Path.GetTempPath(), $"webadmin-{Guid.NewGuid():N}-tms_hlp.ini");
+        Assert.True((await connection.CfsApi.GetFile(local, Path.Combine(await connection.CfsApi.GetBasePath(), "tms_hlp.ini"))).Item1);
+        using (var schema = new IniManager(local))
+        {
+            Assert.Contains(schema.GetPrivateSection("SERVER"), p => p is { Key: "A", Value: "ServerName`ServerPort" });
+        }
+        File.Delete(local);
+
+        // the tab's tree under its TM_SERVER root, a port changed and saved, then read back
+        var root = new CfTreeNode("TM_SERVER", null);
+        var (handle, _) = await connection.CfsApi.OpenConfigurationTree("TM_SERVER/TMS/tms.cfg");
+        var server = Assert.Single(await connection.CfsApi.GetCfTree(handle, root));
+        connection.CfsApi.FreeConfigurationTreeHandle(handle);
+        Assert.Same(root, server.Parent);
+        Assert.Equal("TMS", server.CfProperties["ServerName"]);
+        var port = server.CfProperties["ServerPort"];
+        server.CfProperties["ServerPort"] = "17721";
+        handle = connection.CfsApi.CreateConfigurationTree([server]);
+        Assert.True((await connection.CfsApi.SaveConfigurationTree(handle, "TM_SERVER/TMS/tms.cfg")).Item1);
+        connection.CfsApi.FreeConfigurationTreeHandle(handle);
+
+        (handle, _) = await connection.CfsApi.OpenConfigurationTree("TM_SERVER/TMS/tms.cfg");
+        var saved = Assert.Single(await connection.CfsApi.GetCfTree(handle, root));
+        Assert.Equal("17721", saved.CfProperties["ServerPort"]);
+        saved.CfProperties["ServerPort"] = port;
+        await connection.CfsApi.SaveConfigurationTree(handle, "TM_SERVER/TMS/tms.cfg");
+        connection.CfsApi.FreeConfigurationTreeHandle(handle);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the TM server's configuration service (master service): configuration and other files
-// kept in a folder of the stand-in (setting TMSERVER_FILES, else a folder in the temp directory), the
+// kept in a folder of the stand-in (setting TMSERVER_FILES, else a folder in the temp directory; the files
+// shipped in files/ beside the program are copied in at start when missing), the
 // master service tree, servers, threads, logs, user security (policies, access masks, extended data),
 // backup and restore of the files, and the Delta server's trace. Licence requests stay refused.
 
@@ -64,6 +65,16 @@ public sealed partial class TmServerHost
                 : Path.Combine(Path.GetTempPath(), $"oik-tmserver-files-{host.Port}");
             Directory.CreateDirectory(FilesRoot);
             if (!File.Exists(MsTreePath)) File.WriteAllText(MsTreePath, DefaultMsTree(host.Store).ToJsonString());
+            // the server's own files shipped beside the program (files/), those not yet in the store
+            var shipped = Path.Combine(AppContext.BaseDirectory, "files");
+            if (Directory.Exists(shipped))
+                foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+                {
+                    var target = Path.Combine(FilesRoot, Path.GetRelativePath(shipped, file));
+                    if (File.Exists(target)) continue;
+                    Directory.CreateDirectory(Path.GetDirectoryName(target)!);
+                    File.Copy(file, target);
+                }
         }
 
         public string MsTreePath => Path.Combine(FilesRoot, "mstree.json");
