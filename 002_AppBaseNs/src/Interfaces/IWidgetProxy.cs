@@ -27,5 +27,6 @@ namespace AppBaseNs.Interfaces
     {
         bool IsDesignMode { get; set; }
         void ExitDesignModeWithSave();
+        void ExitDesignModeWithoutSave();
     }
 }
