@@ -5,11 +5,6 @@ using Telerik.Windows.Controls;
 namespace AppBaseNs.Ui.SideDocumentsSo.UiProfilesManager
 {
     /// <summary>
-    /// Lets the view model move focus to the name box without referencing the concrete view type.
-    /// </summary>
-    public interface IUiProfilesManagerView { void SetFocusToNewNameTextBox(); }
-
-    /// <summary>
     /// Interaction logic for ManagerView.xaml
     /// </summary>
     public partial class ManagerView : UserControl, IUiProfilesManagerView
