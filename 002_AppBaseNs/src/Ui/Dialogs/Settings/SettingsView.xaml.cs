@@ -78,7 +78,7 @@ namespace AppBaseNs.Ui.Dialogs.Settings
                     propertyDefinition.Visibility = Visibility.Collapsed;
             }
 
-            if (propertyDefinition.SourceProperty.Name == nameof(AppSettings.UseSound))
+            if (propertyDefinition.SourceProperty.Name == nameof(UserSettings.UseSound))
             {
                 // Reads the stored app settings, not the object being edited. If the view model is
                 // not attached yet, the row stays visible.
