@@ -18,5 +18,16 @@ namespace AppBaseNs.Ui.Documents.AppMonitor
         {
             _viewModel = viewModel;
         }
+
+        /// <summary>The rows are bound to the model's collections, so a refresh needs nothing more here.</summary>
+        public void OnRefresh()
+        {
+        }
+
+        /// <summary>The view holds no resources of its own; it only lets go of its model.</summary>
+        public void OnDispose()
+        {
+            _viewModel = null;
+        }
     }
 }
