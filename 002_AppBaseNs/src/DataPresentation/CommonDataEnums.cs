@@ -15,7 +15,18 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "В уникальной вкладке")]
         UniqueTab = 2,
         [Display(Name = "Во всплывающем окне")]
-        Overview = 3
+        Overview = 3,
+        ActiveTab = ThisTab,
+        GlobalDocId = 4,
+        ModalDialog = 5,
+        NewFarTab = 6,
+        TradeWorkspace = 7,
+        InNewTab = NewTab,
+        InCurrentTab = ThisTab,
+        InUniqueTab = UniqueTab,
+        InOverview = Overview,
+        ModalWindow = ModalDialog,
+        NewLinkedTab = 8,
     }
 
     /// <summary>
@@ -254,7 +265,8 @@ namespace AppBaseNs.DataPresentation
         Knife = 8,
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 9
+        Gazprom = 9,
+        Raldeza = 10,
     }
 
     public enum SettingsSchemeDisconnectorStyle
@@ -279,6 +291,16 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "Большой нож (красный - зеленый)")]
         KnifeRedGreen = 6,
+        Single = Knife,
+        Default = Knife,
+        Double = KnifeTwoCircles,
+        Raldeza = 7,
+        DisconnectorKnifeCircle = KnifeCircle,
+        DisconnectorCylinder = CylinderGreenRed,
+        DisconnectorKnifeTwoCircles = KnifeTwoCircles,
+        DisconnectorCylinderOnlyRed = CylinderTransparentRed,
+        DisconnectorRaldeza = Raldeza,
+        DisconnectorKnifeRedGreen = KnifeRedGreen,
     }
 
     public enum SettingsSchemeDrawoutStyle
@@ -293,7 +315,17 @@ namespace AppBaseNs.DataPresentation
         ModusLike = 2,
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 3
+        Gazprom = 3,
+        FirstHalf = 4,
+        LastHalf = 5,
+        ReversedLastHalf = 6,
+        Alternative = Special,
+        AlternativeExtended = 7,
+        RaldezaElrelio = 8,
+        SubstationsQuaridor = 9,
+        SubstationsRza = 10,
+        Classic = Default,
+        Filled = 11,
     }
 
     public enum SettingsSchemeFont
@@ -317,7 +349,8 @@ namespace AppBaseNs.DataPresentation
         Default = 0,
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 1
+        Gazprom = 1,
+        Raldeza = 2,
     }
 
     public enum SettingsSchemeGroundDisconnectorStyle
@@ -327,7 +360,8 @@ namespace AppBaseNs.DataPresentation
 
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 1
+        Gazprom = 1,
+        Raldeza = 2,
     }
 
     public enum SettingsSchemeLineStyle
@@ -351,6 +385,8 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "1")]
         On = 1,
+        WhenOn = On,
+        NormalOff = Off,
     }
 
     /// <summary>
@@ -390,7 +426,9 @@ namespace AppBaseNs.DataPresentation
         Center = 1,
 
         [Display(Name = "По центру (+масштаб по окну)")]
-        CenterFitToWindow = 2
+        CenterFitToWindow = 2,
+        ActualSize = 3,
+        FitToWindow = CenterFitToWindow,
     }
 
     public enum SettingsSchemeUnackedStyle
@@ -405,7 +443,13 @@ namespace AppBaseNs.DataPresentation
         BlinkingRedBorder = 2,
 
         [Display(Name = "Красная граница")]
-        ConstantRedBorder = 3
+        ConstantRedBorder = 3,
+        Blinking = BlinkingRedBackground,
+        BlinkingWithFrame = BlinkingRedBorder,
+        Disabled = None,
+        Fill = 4,
+        Frame = ConstantRedBorder,
+        FrameAnimation = BlinkingRedBorder,
     }
 
     public enum SettingsSchemeValveStyle
@@ -515,6 +559,7 @@ namespace AppBaseNs.DataPresentation
         None = 0,
         [Display(Name = "Открыть график")]
         OpenChart = 1,
+        SimpleGraphReport = OpenChart,
     }
 
     public enum TmStatusWidgetClickCommand
@@ -526,7 +571,9 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Открыть график")]
         OpenChart = 2,
         [Display(Name = "Подать команду ТУ")]
-        Telecontrol = 3
+        Telecontrol = 3,
+        EventsArchive = OpenEventsArchive,
+        SimpleGraph = OpenChart,
     }
 
     public enum TmTagWidgetCaptionMode
@@ -548,7 +595,14 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Больше")]
         Larger = 2,
         [Display(Name = "Ещё больше")]
-        EvenLarger = 3
+        EvenLarger = 3,
+        Auto = 4,
+        M = Regular,
+        S = Smaller,
+        Large = Larger,
+        Medium = Regular,
+        Small = Smaller,
+        Normal = Regular,
     }
 
     public enum TmTelecontrolWidgetCommand
@@ -559,5 +613,8 @@ namespace AppBaseNs.DataPresentation
         SwitchOn = 1,
         [Display(Name = "Отключить")]
         SwitchOff = 2,
+        Auto = Switch,
+        On = SwitchOn,
+        Off = SwitchOff,
     }
 }

@@ -26,5 +26,9 @@ public enum SettingsSchemeLoadBreakerStyle
     DiamondWithConnectorsRedGreen,
 
     [Display(Name = "Ромб+пластины+нож (Модус)")]
-    DiamondKnifeModusLike
+    DiamondKnifeModusLike,
+    Raldeza = 8,
+    GreenOnRed = DiamondWithConnectorsGreenRed,
+    RedOnGreen = DiamondWithConnectorsRedGreen,
+    CimElements = 9,
 }

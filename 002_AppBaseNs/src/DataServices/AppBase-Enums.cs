@@ -465,6 +465,7 @@ namespace AppBaseNs.DataServices
         BottomLeft,
         Bottom,
         BottomRight,
+        Aside = 9,
     }
 
     /// <summary>
@@ -548,6 +549,11 @@ namespace AppBaseNs.DataServices
         Res0800 = (1 << 11),
         Res1000 = (1 << 12),
         Res2000 = (1 << 13),
+        IsModel = Model,
+        ParentLinksConvert = (1 << 14),
+        UseParentBindings = (1 << 15),
+        Parsed = (1 << 16),
+        IsNewStyleSchemeMdi = (1 << 17),
     }
 
     /// <summary>

@@ -13,6 +13,19 @@ namespace AppBaseNs.Interfaces
         NormalHeader,
         ThinHeader,
         ThinHeaderAndOverlay,
+        Title = 6,
+        Infrastructural = 7,
+        Modern = 8,
+        Overlay = 9,
+        AsEditableEntity = 10,
+        CloseHeader = 11,
+        Normal = NormalHeader,
+        Window = 12,
+        WithoutButtons = 13,
+        New = 14,
+        OkClose = 15,
+        Bar = 16,
+        CloseOnly = 17,
     }
 
     /// <summary>
@@ -34,6 +47,12 @@ namespace AppBaseNs.Interfaces
         GlobalModal,
         WorkspaceModal,
         LocalUnmodal,
+        WindowModal = 3,
+        Inner = 4,
+        Bed = 5,
+        MainWindow = 6,
+        PopupMouseAbsolute = 7,
+        BlockOverlay = 8,
     }
 
     public enum DisplayNameType
@@ -62,6 +81,11 @@ namespace AppBaseNs.Interfaces
         Retro = 2,
         /// <summary>Быстрый архив, агрегированный интервалами времени</summary>
         ImpulseArchiveSlices = 3,
+        DbCrews = 4,
+        DbAverage = ImpulseArchiveSlices,
+        DbImpulse = ImpulseArchive,
+        Retrospective = Retro,
+        FrequencyControl = 5,
     }
     /// <summary>
     /// Values start at 1, so default(ChartTimeSpan), which is 0, matches no member. From
@@ -104,6 +128,24 @@ namespace AppBaseNs.Interfaces
         CurrentMonth = 16,
         [Display(Name = "Предыдущий месяц")]
         PreviousMonth = 17,
+        Last5Minutes = FiveMinutes,
+        Last6Hours = SixHours,
+        Last3Days = ThreeDays,
+        LastDay = OneDay,
+        Last30Seconds = ThirtySeconds,
+        LastMinute = OneMinute,
+        Last15Minutes = FifteenMinutes,
+        Last30Minutes = ThirtyMinutes,
+        LastHour = OneHour,
+        LastWeek = SevenDays,
+        LastMonth = OneMonth,
+        Day = OneDay,
+        TwoMinute = 18,
+        TenMinute = 19,
+        HalfHour = ThirtyMinutes,
+        Hour = OneHour,
+        Week = SevenDays,
+        Month = OneMonth,
     }
 
     /// <summary>
@@ -116,7 +158,12 @@ namespace AppBaseNs.Interfaces
         [Display(Name = "Средние + макс/мин")]
         Averages,
         [Display(Name = "Мгновенные")]
-        Instant
+        Instant,
+        CutData = Slices,
+        InstantValues = Instant,
+        AverageValues = Averages,
+        Slice = Slices,
+        Average = Averages,
     }
 
 }

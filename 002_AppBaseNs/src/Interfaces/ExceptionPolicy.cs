@@ -8,5 +8,6 @@ namespace AppBaseNs.Interfaces
         SuppressExceptions,
         ThrowOriginalException,
         ThrowIgnoreException,
+        Recast = 3,
     }
 }

@@ -5,7 +5,20 @@ namespace AppBaseNs.Interfaces
     /// <summary>
     /// Undefined is 0, so an unset edit method reads as Undefined.
     /// </summary>
-    public enum DataObjectEditMethod { Undefined, Custom, PropertyGrid, DataForm }
+    public enum DataObjectEditMethod { Undefined, Custom, PropertyGrid, DataForm,
+        OverwriteAll = 4,
+        Dialog = 5,
+        InPlace = 6,
+        DlgInputOK = 7,
+        PropertyNameWrappers = 8,
+        External = 9,
+        Object = 10,
+        ByElementDialog = 11,
+        View = 12,
+        Static = 13,
+        ReadFromOptionsXml = 14,
+        FromStore = 15,
+    }
 
     public interface IConfigurationProvider
     {
