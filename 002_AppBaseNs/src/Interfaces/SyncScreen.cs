@@ -1,3 +1,5 @@
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
 using Caliburn.Micro;
 
 namespace AppBaseNs.Interfaces
@@ -61,5 +63,10 @@ namespace AppBaseNs.Interfaces
             NotifyOfPropertyChange(propertyName);
             return true;
         }
+
+        /// <summary>The screens' form of ModelBase.OnPropertyChanged: raises PropertyChanged for the property.</summary>
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null) => NotifyOfPropertyChange(propertyName);
+
+        protected void OnPropertyChanged<TProperty>(Expression<Func<TProperty>> property) => NotifyOfPropertyChange(property);
     }
 }

@@ -109,5 +109,7 @@ namespace AppBaseNs.UiServices
             NotifyOfPropertyChange(propertyName);
             return true;
         }
+
+        protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => NotifyOfPropertyChange(propertyName);
     }
 }
