@@ -1,5 +1,6 @@
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Tm.Infrastr;
+using Belbeno.Oik.Utils;
 using Belbeno.Oik.Utils.Services;
 using Serilog.Events;
 using UiUtil = Belbeno.Oik.Utils.UiUtil;
