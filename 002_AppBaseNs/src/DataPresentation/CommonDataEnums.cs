@@ -17,16 +17,16 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Во всплывающем окне")]
         Overview = 3,
         ActiveTab = ThisTab,
-        GlobalDocId = 4,
-        ModalDialog = 5,
-        NewFarTab = 6,
-        TradeWorkspace = 7,
+        GlobalDocId = NewTab,
+        ModalDialog = Overview,
+        NewFarTab = NewTab,
+        TradeWorkspace = NewTab,
         InNewTab = NewTab,
         InCurrentTab = ThisTab,
         InUniqueTab = UniqueTab,
         InOverview = Overview,
         ModalWindow = ModalDialog,
-        NewLinkedTab = 8,
+        NewLinkedTab = NewTab,
     }
 
     /// <summary>

@@ -6,18 +6,18 @@ namespace AppBaseNs.Interfaces
     /// Undefined is 0, so an unset edit method reads as Undefined.
     /// </summary>
     public enum DataObjectEditMethod { Undefined, Custom, PropertyGrid, DataForm,
-        OverwriteAll = 4,
-        Dialog = 5,
-        InPlace = 6,
-        DlgInputOK = 7,
-        PropertyNameWrappers = 8,
-        External = 9,
-        Object = 10,
-        ByElementDialog = 11,
-        View = 12,
-        Static = 13,
-        ReadFromOptionsXml = 14,
-        FromStore = 15,
+        OverwriteAll = PropertyGrid,
+        Dialog = PropertyGrid,
+        InPlace = PropertyGrid,
+        DlgInputOK = PropertyGrid,
+        PropertyNameWrappers = PropertyGrid,
+        External = PropertyGrid,
+        Object = PropertyGrid,
+        ByElementDialog = PropertyGrid,
+        View = PropertyGrid,
+        Static = PropertyGrid,
+        ReadFromOptionsXml = PropertyGrid,
+        FromStore = PropertyGrid,
     }
 
     public interface IConfigurationProvider
