@@ -16,17 +16,17 @@ namespace AppBaseNs.DataPresentation
         UniqueTab = 2,
         [Display(Name = "Во всплывающем окне")]
         Overview = 3,
-        ActiveTab = ThisTab,
-        GlobalDocId = NewTab,
-        ModalDialog = Overview,
-        NewFarTab = NewTab,
-        TradeWorkspace = NewTab,
-        InNewTab = NewTab,
-        InCurrentTab = ThisTab,
-        InUniqueTab = UniqueTab,
-        InOverview = Overview,
-        ModalWindow = ModalDialog,
-        NewLinkedTab = NewTab,
+        [System.ComponentModel.Browsable(false)] ActiveTab = ThisTab,
+        [System.ComponentModel.Browsable(false)] GlobalDocId = NewTab,
+        [System.ComponentModel.Browsable(false)] ModalDialog = Overview,
+        [System.ComponentModel.Browsable(false)] NewFarTab = NewTab,
+        [System.ComponentModel.Browsable(false)] TradeWorkspace = NewTab,
+        [System.ComponentModel.Browsable(false)] InNewTab = NewTab,
+        [System.ComponentModel.Browsable(false)] InCurrentTab = ThisTab,
+        [System.ComponentModel.Browsable(false)] InUniqueTab = UniqueTab,
+        [System.ComponentModel.Browsable(false)] InOverview = Overview,
+        [System.ComponentModel.Browsable(false)] ModalWindow = ModalDialog,
+        [System.ComponentModel.Browsable(false)] NewLinkedTab = NewTab,
     }
 
     /// <summary>
@@ -291,16 +291,16 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "Большой нож (красный - зеленый)")]
         KnifeRedGreen = 6,
-        Single = Knife,
-        Default = Knife,
-        Double = KnifeTwoCircles,
+        [System.ComponentModel.Browsable(false)] Single = Knife,
+        Default = 8,
+        [System.ComponentModel.Browsable(false)] Double = KnifeTwoCircles,
         Raldeza = 7,
-        DisconnectorKnifeCircle = KnifeCircle,
-        DisconnectorCylinder = CylinderGreenRed,
-        DisconnectorKnifeTwoCircles = KnifeTwoCircles,
-        DisconnectorCylinderOnlyRed = CylinderTransparentRed,
-        DisconnectorRaldeza = Raldeza,
-        DisconnectorKnifeRedGreen = KnifeRedGreen,
+        [System.ComponentModel.Browsable(false)] DisconnectorKnifeCircle = KnifeCircle,
+        [System.ComponentModel.Browsable(false)] DisconnectorCylinder = CylinderGreenRed,
+        [System.ComponentModel.Browsable(false)] DisconnectorKnifeTwoCircles = KnifeTwoCircles,
+        [System.ComponentModel.Browsable(false)] DisconnectorCylinderOnlyRed = CylinderTransparentRed,
+        [System.ComponentModel.Browsable(false)] DisconnectorRaldeza = Raldeza,
+        [System.ComponentModel.Browsable(false)] DisconnectorKnifeRedGreen = KnifeRedGreen,
     }
 
     public enum SettingsSchemeDrawoutStyle
@@ -319,12 +319,12 @@ namespace AppBaseNs.DataPresentation
         FirstHalf = 4,
         LastHalf = 5,
         ReversedLastHalf = 6,
-        Alternative = Special,
+        [System.ComponentModel.Browsable(false)] Alternative = Special,
         AlternativeExtended = 7,
         RaldezaElrelio = 8,
         SubstationsQuaridor = 9,
         SubstationsRza = 10,
-        Classic = Default,
+        Classic = 12,
         Filled = 11,
     }
 
@@ -385,8 +385,8 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "1")]
         On = 1,
-        WhenOn = On,
-        NormalOff = Off,
+        [System.ComponentModel.Browsable(false)] WhenOn = On,
+        [System.ComponentModel.Browsable(false)] NormalOff = Off,
     }
 
     /// <summary>
@@ -428,7 +428,7 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "По центру (+масштаб по окну)")]
         CenterFitToWindow = 2,
         ActualSize = 3,
-        FitToWindow = CenterFitToWindow,
+        [System.ComponentModel.Browsable(false)] FitToWindow = CenterFitToWindow,
     }
 
     public enum SettingsSchemeUnackedStyle
@@ -444,12 +444,12 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "Красная граница")]
         ConstantRedBorder = 3,
-        Blinking = BlinkingRedBackground,
-        BlinkingWithFrame = BlinkingRedBorder,
-        Disabled = None,
+        [System.ComponentModel.Browsable(false)] Blinking = BlinkingRedBackground,
+        [System.ComponentModel.Browsable(false)] BlinkingWithFrame = BlinkingRedBorder,
+        [System.ComponentModel.Browsable(false)] Disabled = None,
         Fill = 4,
-        Frame = ConstantRedBorder,
-        FrameAnimation = BlinkingRedBorder,
+        [System.ComponentModel.Browsable(false)] Frame = ConstantRedBorder,
+        [System.ComponentModel.Browsable(false)] FrameAnimation = BlinkingRedBorder,
     }
 
     public enum SettingsSchemeValveStyle
@@ -559,7 +559,7 @@ namespace AppBaseNs.DataPresentation
         None = 0,
         [Display(Name = "Открыть график")]
         OpenChart = 1,
-        SimpleGraphReport = OpenChart,
+        [System.ComponentModel.Browsable(false)] SimpleGraphReport = OpenChart,
     }
 
     public enum TmStatusWidgetClickCommand
@@ -572,8 +572,8 @@ namespace AppBaseNs.DataPresentation
         OpenChart = 2,
         [Display(Name = "Подать команду ТУ")]
         Telecontrol = 3,
-        EventsArchive = OpenEventsArchive,
-        SimpleGraph = OpenChart,
+        [System.ComponentModel.Browsable(false)] EventsArchive = OpenEventsArchive,
+        [System.ComponentModel.Browsable(false)] SimpleGraph = OpenChart,
     }
 
     public enum TmTagWidgetCaptionMode
@@ -597,12 +597,12 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Ещё больше")]
         EvenLarger = 3,
         Auto = 4,
-        M = Regular,
-        S = Smaller,
-        Large = Larger,
-        Medium = Regular,
-        Small = Smaller,
-        Normal = Regular,
+        [System.ComponentModel.Browsable(false)] M = Regular,
+        [System.ComponentModel.Browsable(false)] S = Smaller,
+        [System.ComponentModel.Browsable(false)] Large = Larger,
+        [System.ComponentModel.Browsable(false)] Medium = Regular,
+        [System.ComponentModel.Browsable(false)] Small = Smaller,
+        [System.ComponentModel.Browsable(false)] Normal = Regular,
     }
 
     public enum TmTelecontrolWidgetCommand
@@ -613,8 +613,8 @@ namespace AppBaseNs.DataPresentation
         SwitchOn = 1,
         [Display(Name = "Отключить")]
         SwitchOff = 2,
-        Auto = Switch,
-        On = SwitchOn,
-        Off = SwitchOff,
+        [System.ComponentModel.Browsable(false)] Auto = Switch,
+        [System.ComponentModel.Browsable(false)] On = SwitchOn,
+        [System.ComponentModel.Browsable(false)] Off = SwitchOff,
     }
 }

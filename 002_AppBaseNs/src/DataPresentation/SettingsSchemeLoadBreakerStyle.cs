@@ -28,7 +28,7 @@ public enum SettingsSchemeLoadBreakerStyle
     [Display(Name = "Ромб+пластины+нож (Модус)")]
     DiamondKnifeModusLike,
     Raldeza = 8,
-    GreenOnRed = DiamondWithConnectorsGreenRed,
-    RedOnGreen = DiamondWithConnectorsRedGreen,
+    [System.ComponentModel.Browsable(false)] GreenOnRed = DiamondWithConnectorsGreenRed,
+    [System.ComponentModel.Browsable(false)] RedOnGreen = DiamondWithConnectorsRedGreen,
     CimElements = 9,
 }
