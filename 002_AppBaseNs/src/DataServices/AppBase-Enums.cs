@@ -421,7 +421,8 @@ namespace AppBaseNs.DataServices
         [System.ComponentModel.Description("Чистовик")]
         Committed = 1,
         [System.ComponentModel.Description("Заменена")]
-        Superseded = 2
+        Superseded = 2,
+        [System.ComponentModel.Browsable(false)] Completed = Committed,
     }
 
     /// <summary>
@@ -512,6 +513,7 @@ namespace AppBaseNs.DataServices
 
         [System.ComponentModel.Description("Нет (все элементы)")]
         Any,
+        [System.ComponentModel.Browsable(false)] AnyCustomization = Any,
     }
 
     /// <summary>

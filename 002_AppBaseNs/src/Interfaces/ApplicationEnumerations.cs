@@ -140,12 +140,12 @@ namespace AppBaseNs.Interfaces
         [System.ComponentModel.Browsable(false)] LastWeek = SevenDays,
         [System.ComponentModel.Browsable(false)] LastMonth = OneMonth,
         [System.ComponentModel.Browsable(false)] Day = OneDay,
-        TwoMinute = 18,
-        TenMinute = 19,
+        [System.ComponentModel.Browsable(false)] TwoMinute = 18,
+        [System.ComponentModel.Browsable(false)] TenMinute = 19,
         [System.ComponentModel.Browsable(false)] HalfHour = ThirtyMinutes,
-        [System.ComponentModel.Browsable(false)] Hour = OneHour,
+        [System.ComponentModel.Browsable(false)] Hour = 20,
         [System.ComponentModel.Browsable(false)] Week = SevenDays,
-        [System.ComponentModel.Browsable(false)] Month = OneMonth,
+        [System.ComponentModel.Browsable(false)] Month = 21,
     }
 
     /// <summary>

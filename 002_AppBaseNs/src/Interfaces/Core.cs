@@ -4,7 +4,10 @@ using System.Windows.Controls;
 namespace AppBaseNs.Interfaces
 {
     public enum CanCloseReturnCode { True, False, ThrowException, CallbackHandled }
-    public enum ConfirmSaveDialogResult { SaveChanges, DiscardChanges, Cancel }
+    public enum ConfirmSaveDialogResult { SaveChanges, DiscardChanges, Cancel,
+        Save = SaveChanges,
+        Discard = DiscardChanges,
+    }
     /// <summary>
     /// None is 0 and is the default. Unknown is 1.
     /// </summary>

@@ -9,5 +9,7 @@ namespace AppBaseNs.Interfaces
     /// <summary>
     /// Dev is 0 and is the default stage.
     /// </summary>
-    public enum AppStage { Dev, Alpha, Beta, Release }
+    public enum AppStage { Dev, Alpha, Beta, Release,
+        Dummy = 4,
+    }
 }

@@ -10,6 +10,12 @@ namespace AppBaseNs.Interfaces
         Status = 1,
         Analog = 2,
         Accum = 3,
+        Tm = Status,
+        A = Analog,
+        Pa = Analog,
+        Tit = Analog,
+        Ts = Status,
+        AnaRealValue = Analog,
     }
 
     /// <summary>

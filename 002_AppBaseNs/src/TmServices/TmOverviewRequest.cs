@@ -5,7 +5,9 @@ namespace AppBaseNs.TmServices
 		Undefined,
 		FullConnection,
 		WithoutSqlConnection,
-		NoConnection
+		NoConnection,
+		PartialConnection_Sql = WithoutSqlConnection,
+		PartialConnection_Tm = 4,
 	}
 
 	/// <summary>
