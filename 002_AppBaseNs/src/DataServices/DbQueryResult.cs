@@ -93,5 +93,6 @@ namespace AppBaseNs.DataServices
         NotFound = 1,
         Forbidden = 2,
         HasOwnUniqueEditor = 3,
+        Valid = Ok,
     }
 }

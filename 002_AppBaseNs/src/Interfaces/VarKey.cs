@@ -3,7 +3,9 @@ using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.Interfaces
 {
-    public enum VarKeyType { Empty, UInt32, Guid, String, Tma }
+    public enum VarKeyType { Empty, UInt32, Guid, String, Tma,
+        Uuid = Guid,
+    }
 
     /// <summary>
     /// The key of a document factory, a document, an image...: a number, a Guid or a text. Its
