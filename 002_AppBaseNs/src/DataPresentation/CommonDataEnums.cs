@@ -15,7 +15,18 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "В уникальной вкладке")]
         UniqueTab = 2,
         [Display(Name = "Во всплывающем окне")]
-        Overview = 3
+        Overview = 3,
+        [System.ComponentModel.Browsable(false)] ActiveTab = ThisTab,
+        [System.ComponentModel.Browsable(false)] GlobalDocId = NewTab,
+        [System.ComponentModel.Browsable(false)] ModalDialog = Overview,
+        [System.ComponentModel.Browsable(false)] NewFarTab = NewTab,
+        [System.ComponentModel.Browsable(false)] TradeWorkspace = NewTab,
+        [System.ComponentModel.Browsable(false)] InNewTab = NewTab,
+        [System.ComponentModel.Browsable(false)] InCurrentTab = ThisTab,
+        [System.ComponentModel.Browsable(false)] InUniqueTab = UniqueTab,
+        [System.ComponentModel.Browsable(false)] InOverview = Overview,
+        [System.ComponentModel.Browsable(false)] ModalWindow = ModalDialog,
+        [System.ComponentModel.Browsable(false)] NewLinkedTab = NewTab,
     }
 
     /// <summary>
@@ -254,7 +265,8 @@ namespace AppBaseNs.DataPresentation
         Knife = 8,
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 9
+        Gazprom = 9,
+        Raldeza = 10,
     }
 
     public enum SettingsSchemeDisconnectorStyle
@@ -279,6 +291,16 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "Большой нож (красный - зеленый)")]
         KnifeRedGreen = 6,
+        [System.ComponentModel.Browsable(false)] Single = Knife,
+        Default = 8,
+        [System.ComponentModel.Browsable(false)] Double = KnifeTwoCircles,
+        Raldeza = 7,
+        [System.ComponentModel.Browsable(false)] DisconnectorKnifeCircle = KnifeCircle,
+        [System.ComponentModel.Browsable(false)] DisconnectorCylinder = CylinderGreenRed,
+        [System.ComponentModel.Browsable(false)] DisconnectorKnifeTwoCircles = KnifeTwoCircles,
+        [System.ComponentModel.Browsable(false)] DisconnectorCylinderOnlyRed = CylinderTransparentRed,
+        [System.ComponentModel.Browsable(false)] DisconnectorRaldeza = Raldeza,
+        [System.ComponentModel.Browsable(false)] DisconnectorKnifeRedGreen = KnifeRedGreen,
     }
 
     public enum SettingsSchemeDrawoutStyle
@@ -293,7 +315,17 @@ namespace AppBaseNs.DataPresentation
         ModusLike = 2,
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 3
+        Gazprom = 3,
+        FirstHalf = 4,
+        LastHalf = 5,
+        ReversedLastHalf = 6,
+        [System.ComponentModel.Browsable(false)] Alternative = Special,
+        AlternativeExtended = 7,
+        RaldezaElrelio = 8,
+        SubstationsQuaridor = 9,
+        SubstationsRza = 10,
+        Classic = 12,
+        Filled = 11,
     }
 
     public enum SettingsSchemeFont
@@ -317,7 +349,8 @@ namespace AppBaseNs.DataPresentation
         Default = 0,
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 1
+        Gazprom = 1,
+        Raldeza = 2,
     }
 
     public enum SettingsSchemeGroundDisconnectorStyle
@@ -327,7 +360,8 @@ namespace AppBaseNs.DataPresentation
 
 
         [Display(Name = "СТО Газпром")]
-        Gazprom = 1
+        Gazprom = 1,
+        Raldeza = 2,
     }
 
     public enum SettingsSchemeLineStyle
@@ -351,6 +385,8 @@ namespace AppBaseNs.DataPresentation
 
         [Display(Name = "1")]
         On = 1,
+        [System.ComponentModel.Browsable(false)] WhenOn = On,
+        [System.ComponentModel.Browsable(false)] NormalOff = Off,
     }
 
     /// <summary>
@@ -390,7 +426,9 @@ namespace AppBaseNs.DataPresentation
         Center = 1,
 
         [Display(Name = "По центру (+масштаб по окну)")]
-        CenterFitToWindow = 2
+        CenterFitToWindow = 2,
+        ActualSize = 3,
+        [System.ComponentModel.Browsable(false)] FitToWindow = CenterFitToWindow,
     }
 
     public enum SettingsSchemeUnackedStyle
@@ -405,7 +443,13 @@ namespace AppBaseNs.DataPresentation
         BlinkingRedBorder = 2,
 
         [Display(Name = "Красная граница")]
-        ConstantRedBorder = 3
+        ConstantRedBorder = 3,
+        [System.ComponentModel.Browsable(false)] Blinking = BlinkingRedBackground,
+        [System.ComponentModel.Browsable(false)] BlinkingWithFrame = BlinkingRedBorder,
+        [System.ComponentModel.Browsable(false)] Disabled = None,
+        Fill = 4,
+        [System.ComponentModel.Browsable(false)] Frame = ConstantRedBorder,
+        [System.ComponentModel.Browsable(false)] FrameAnimation = BlinkingRedBorder,
     }
 
     public enum SettingsSchemeValveStyle
@@ -515,6 +559,7 @@ namespace AppBaseNs.DataPresentation
         None = 0,
         [Display(Name = "Открыть график")]
         OpenChart = 1,
+        [System.ComponentModel.Browsable(false)] SimpleGraphReport = OpenChart,
     }
 
     public enum TmStatusWidgetClickCommand
@@ -526,7 +571,9 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Открыть график")]
         OpenChart = 2,
         [Display(Name = "Подать команду ТУ")]
-        Telecontrol = 3
+        Telecontrol = 3,
+        [System.ComponentModel.Browsable(false)] EventsArchive = OpenEventsArchive,
+        [System.ComponentModel.Browsable(false)] SimpleGraph = OpenChart,
     }
 
     public enum TmTagWidgetCaptionMode
@@ -548,7 +595,14 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Больше")]
         Larger = 2,
         [Display(Name = "Ещё больше")]
-        EvenLarger = 3
+        EvenLarger = 3,
+        Auto = 4,
+        [System.ComponentModel.Browsable(false)] M = Regular,
+        [System.ComponentModel.Browsable(false)] S = Smaller,
+        [System.ComponentModel.Browsable(false)] Large = Larger,
+        [System.ComponentModel.Browsable(false)] Medium = Regular,
+        [System.ComponentModel.Browsable(false)] Small = Smaller,
+        [System.ComponentModel.Browsable(false)] Normal = Regular,
     }
 
     public enum TmTelecontrolWidgetCommand
@@ -559,5 +613,8 @@ namespace AppBaseNs.DataPresentation
         SwitchOn = 1,
         [Display(Name = "Отключить")]
         SwitchOff = 2,
+        [System.ComponentModel.Browsable(false)] Auto = Switch,
+        [System.ComponentModel.Browsable(false)] On = SwitchOn,
+        [System.ComponentModel.Browsable(false)] Off = SwitchOff,
     }
 }

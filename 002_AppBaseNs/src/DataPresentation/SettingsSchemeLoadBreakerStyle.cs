@@ -26,5 +26,9 @@ public enum SettingsSchemeLoadBreakerStyle
     DiamondWithConnectorsRedGreen,
 
     [Display(Name = "Ромб+пластины+нож (Модус)")]
-    DiamondKnifeModusLike
+    DiamondKnifeModusLike,
+    Raldeza = 8,
+    [System.ComponentModel.Browsable(false)] GreenOnRed = DiamondWithConnectorsGreenRed,
+    [System.ComponentModel.Browsable(false)] RedOnGreen = DiamondWithConnectorsRedGreen,
+    CimElements = 9,
 }

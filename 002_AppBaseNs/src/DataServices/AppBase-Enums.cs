@@ -421,7 +421,8 @@ namespace AppBaseNs.DataServices
         [System.ComponentModel.Description("Чистовик")]
         Committed = 1,
         [System.ComponentModel.Description("Заменена")]
-        Superseded = 2
+        Superseded = 2,
+        [System.ComponentModel.Browsable(false)] Completed = Committed,
     }
 
     /// <summary>
@@ -465,6 +466,7 @@ namespace AppBaseNs.DataServices
         BottomLeft,
         Bottom,
         BottomRight,
+        Aside = 9,
     }
 
     /// <summary>
@@ -511,6 +513,7 @@ namespace AppBaseNs.DataServices
 
         [System.ComponentModel.Description("Нет (все элементы)")]
         Any,
+        [System.ComponentModel.Browsable(false)] AnyCustomization = Any,
     }
 
     /// <summary>
@@ -548,6 +551,11 @@ namespace AppBaseNs.DataServices
         Res0800 = (1 << 11),
         Res1000 = (1 << 12),
         Res2000 = (1 << 13),
+        IsModel = Model,
+        ParentLinksConvert = (1 << 14),
+        UseParentBindings = (1 << 15),
+        Parsed = (1 << 16),
+        IsNewStyleSchemeMdi = (1 << 17),
     }
 
     /// <summary>

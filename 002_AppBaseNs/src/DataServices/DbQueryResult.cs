@@ -50,7 +50,31 @@ namespace AppBaseNs.DataServices
         [System.ComponentModel.Description("Документ Word")]     WordDashboard      = 7,
         [System.ComponentModel.Description("CIM-схема-V1")]      CimSchemeDeprecated = 8,
         [System.ComponentModel.Description("CIM-схема-V2")]      CimSchemePreview    = 88,
-        [System.ComponentModel.Description("Бланк переключений")]SwitchForm         = 9
+        [System.ComponentModel.Description("Бланк переключений")]SwitchForm         = 9,
+        [System.ComponentModel.Browsable(false)] CimScheme = CimSchemePreview,
+        WebPage = 89,
+        EmailMessage = 90,
+        ModusScheme = 91,
+        [System.ComponentModel.Browsable(false)] DocReport = Report,
+        AccountInvoice = 92,
+        AccountInvoiceFNS = 93,
+        IncomingPaymentOrder = 94,
+        OutgoingPaymentOrder = 95,
+        PriceList = 96,
+        InventoryReport = 97,
+        RejectionCertificate = 98,
+        ActReconciliation = 99,
+        KF7 = 100,
+        Dashboard = 101,
+        Table = 102,
+        Note = 103,
+        Text = 104,
+        Spreadsheet = 105,
+        [System.ComponentModel.Browsable(false)] Unknown = Undefined,
+        [System.ComponentModel.Browsable(false)] None = Undefined,
+        [System.ComponentModel.Browsable(false)] SchemeCim = CimSchemePreview,
+        SchemeDrawingCim = 106,
+        RegularDocument = 107,
     }
     
     /// <summary>
@@ -69,5 +93,6 @@ namespace AppBaseNs.DataServices
         NotFound = 1,
         Forbidden = 2,
         HasOwnUniqueEditor = 3,
+        Valid = Ok,
     }
 }

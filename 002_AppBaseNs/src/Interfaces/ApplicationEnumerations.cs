@@ -13,6 +13,19 @@ namespace AppBaseNs.Interfaces
         NormalHeader,
         ThinHeader,
         ThinHeaderAndOverlay,
+        Title = NormalHeader,
+        Infrastructural = NormalHeader,
+        Modern = ThinHeader,
+        Overlay = ThinHeaderAndOverlay,
+        AsEditableEntity = NormalHeader,
+        CloseHeader = NormalHeader,
+        Normal = NormalHeader,
+        Window = NormalHeader,
+        WithoutButtons = NoHeader,
+        New = NormalHeader,
+        OkClose = NormalHeader,
+        Bar = ThinHeader,
+        CloseOnly = ThinHeader,
     }
 
     /// <summary>
@@ -34,6 +47,12 @@ namespace AppBaseNs.Interfaces
         GlobalModal,
         WorkspaceModal,
         LocalUnmodal,
+        WindowModal = 3,
+        Inner = LocalUnmodal,
+        Bed = LocalUnmodal,
+        MainWindow = WindowModal,
+        PopupMouseAbsolute = LocalUnmodal,
+        BlockOverlay = WorkspaceModal,
     }
 
     public enum DisplayNameType
@@ -62,6 +81,11 @@ namespace AppBaseNs.Interfaces
         Retro = 2,
         /// <summary>Быстрый архив, агрегированный интервалами времени</summary>
         ImpulseArchiveSlices = 3,
+        DbCrews = 4,
+        DbAverage = ImpulseArchiveSlices,
+        DbImpulse = ImpulseArchive,
+        Retrospective = Retro,
+        FrequencyControl = 5,
     }
     /// <summary>
     /// Values start at 1, so default(ChartTimeSpan), which is 0, matches no member. From
@@ -104,6 +128,24 @@ namespace AppBaseNs.Interfaces
         CurrentMonth = 16,
         [Display(Name = "Предыдущий месяц")]
         PreviousMonth = 17,
+        [System.ComponentModel.Browsable(false)] Last5Minutes = FiveMinutes,
+        [System.ComponentModel.Browsable(false)] Last6Hours = SixHours,
+        [System.ComponentModel.Browsable(false)] Last3Days = ThreeDays,
+        [System.ComponentModel.Browsable(false)] LastDay = OneDay,
+        [System.ComponentModel.Browsable(false)] Last30Seconds = ThirtySeconds,
+        [System.ComponentModel.Browsable(false)] LastMinute = OneMinute,
+        [System.ComponentModel.Browsable(false)] Last15Minutes = FifteenMinutes,
+        [System.ComponentModel.Browsable(false)] Last30Minutes = ThirtyMinutes,
+        [System.ComponentModel.Browsable(false)] LastHour = OneHour,
+        [System.ComponentModel.Browsable(false)] LastWeek = SevenDays,
+        [System.ComponentModel.Browsable(false)] LastMonth = OneMonth,
+        [System.ComponentModel.Browsable(false)] Day = OneDay,
+        [System.ComponentModel.Browsable(false)] TwoMinute = 18,
+        [System.ComponentModel.Browsable(false)] TenMinute = 19,
+        [System.ComponentModel.Browsable(false)] HalfHour = ThirtyMinutes,
+        [System.ComponentModel.Browsable(false)] Hour = 20,
+        [System.ComponentModel.Browsable(false)] Week = SevenDays,
+        [System.ComponentModel.Browsable(false)] Month = 21,
     }
 
     /// <summary>
@@ -116,7 +158,12 @@ namespace AppBaseNs.Interfaces
         [Display(Name = "Средние + макс/мин")]
         Averages,
         [Display(Name = "Мгновенные")]
-        Instant
+        Instant,
+        [System.ComponentModel.Browsable(false)] CutData = Slices,
+        [System.ComponentModel.Browsable(false)] InstantValues = Instant,
+        [System.ComponentModel.Browsable(false)] AverageValues = Averages,
+        [System.ComponentModel.Browsable(false)] Slice = Slices,
+        [System.ComponentModel.Browsable(false)] Average = Averages,
     }
 
 }

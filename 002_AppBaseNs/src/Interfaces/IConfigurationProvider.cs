@@ -5,7 +5,20 @@ namespace AppBaseNs.Interfaces
     /// <summary>
     /// Undefined is 0, so an unset edit method reads as Undefined.
     /// </summary>
-    public enum DataObjectEditMethod { Undefined, Custom, PropertyGrid, DataForm }
+    public enum DataObjectEditMethod { Undefined, Custom, PropertyGrid, DataForm,
+        OverwriteAll = PropertyGrid,
+        Dialog = PropertyGrid,
+        InPlace = PropertyGrid,
+        DlgInputOK = PropertyGrid,
+        PropertyNameWrappers = PropertyGrid,
+        External = PropertyGrid,
+        Object = PropertyGrid,
+        ByElementDialog = PropertyGrid,
+        View = PropertyGrid,
+        Static = PropertyGrid,
+        ReadFromOptionsXml = PropertyGrid,
+        FromStore = PropertyGrid,
+    }
 
     public interface IConfigurationProvider
     {
