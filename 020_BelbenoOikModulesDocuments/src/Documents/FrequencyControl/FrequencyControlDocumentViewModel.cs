@@ -458,7 +458,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
           var startCurrHour = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0);
           SetNewRange(startCurrHour, startCurrHour.AddHours(1));
           break;
-        case ChartTimeSpan.LastHour:
+        case ChartTimeSpan.PreviousHour:
           var pastDateHour = new DateTime(now.Year, now.Month, now.Day, now.Hour, 0, 0).AddHours(-1);
           SetNewRange(pastDateHour, pastDateHour.AddHours(1));
           break;
@@ -472,7 +472,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
           var startCurrMon = new DateTime(today.Year, today.Month, 1);
           SetNewRange(startCurrMon, startCurrMon.AddMonths(1));
           break;
-        case ChartTimeSpan.LastMonth:
+        case ChartTimeSpan.PreviousMonth:
           var startLastMon = new DateTime(today.Year, today.Month, 1).AddMonths(-1);
           SetNewRange(startLastMon, startLastMon.AddMonths(1));
           break;

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Utils;
 using System.Collections.Generic;
 using Belbeno.Oik.Modules.Scheme.Model;
 using static Belbeno.Oik.Modules.Scheme.Model.Util;

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Utils;
 using Belbeno.Oik.Tm.Interfaces;
 using System.Runtime.InteropServices;
 using SkiaSharp;
