@@ -1,6 +1,7 @@
 // Stand-in for Telerik UI for WPF, RadGridView (Telerik.Windows.Controls, .GridView): a WPF DataGrid
 // whose columns are GridViewColumns, whose rows and cells are GridViewRow/GridViewCell (so styles
-// written for them apply), and which filters its rows through FilterDescriptors and the columns' filters.
+// written for them apply), and which filters its rows through FilterDescriptors and the columns' filters;
+// FilteringDropDown, a funnel button whose popup holds a filtering UI while IsDropDownOpen.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -421,6 +422,46 @@ namespace Telerik.Windows.Controls
 
 namespace Telerik.Windows.Controls.GridView
 {
+    /// <summary>A funnel toggle; its popup shows DropDownContent (a column's filtering UI) while IsDropDownOpen.</summary>
+    public class FilteringDropDown : Control
+    {
+        public static readonly DependencyProperty IsDropDownOpenProperty =
+            DependencyProperty.Register(nameof(IsDropDownOpen), typeof(bool), typeof(FilteringDropDown), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty DropDownContentProperty =
+            DependencyProperty.Register(nameof(DropDownContent), typeof(object), typeof(FilteringDropDown));
+
+        public FilteringDropDown()
+        {
+            var toggle = new FrameworkElementFactory(typeof(ToggleButton));
+            toggle.SetValue(ContentControl.ContentProperty, "\u25BD");
+            toggle.SetBinding(ToggleButton.IsCheckedProperty, new Binding(nameof(IsDropDownOpen)) { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            var popup = new FrameworkElementFactory(typeof(Popup));
+            popup.SetValue(Popup.StaysOpenProperty, false);
+            popup.SetValue(Popup.PlacementProperty, PlacementMode.Bottom);
+            popup.SetBinding(Popup.IsOpenProperty, new Binding(nameof(IsDropDownOpen)) { RelativeSource = RelativeSource.TemplatedParent, Mode = BindingMode.TwoWay });
+            var content = new FrameworkElementFactory(typeof(ContentPresenter));
+            content.SetBinding(ContentPresenter.ContentProperty, new Binding(nameof(DropDownContent)) { RelativeSource = RelativeSource.TemplatedParent });
+            popup.AppendChild(content);
+            var panel = new FrameworkElementFactory(typeof(Grid));
+            panel.AppendChild(toggle);
+            panel.AppendChild(popup);
+            Template = new ControlTemplate(typeof(FilteringDropDown)) { VisualTree = panel };
+        }
+
+        public bool IsDropDownOpen
+        {
+            get => (bool)GetValue(IsDropDownOpenProperty);
+            set => SetValue(IsDropDownOpenProperty, value);
+        }
+
+        public object DropDownContent
+        {
+            get => GetValue(DropDownContentProperty);
+            set => SetValue(DropDownContentProperty, value);
+        }
+    }
+
     public class GridViewRow : DataGridRow
     {
         public RadGridView GridViewDataControl => ItemsControl.ItemsControlFromItemContainer(this) as RadGridView;

@@ -133,6 +133,18 @@ namespace Telerik.Windows.Controls
 
         public event RadRangeBaseValueChangedEventHandler ValueChanged;
 
+        /// <summary>The text shown in the input box.</summary>
+        public string ContentText => _text.Text;
+
+        /// <summary>Selects length characters of the input box's text from start.</summary>
+        public void Select(int start, int length) => _text.Select(start, length);
+
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (ReferenceEquals(e.NewFocus, this)) _text.Focus();
+        }
+
         object Coerce(double? v) => v is null ? null : Math.Max(Minimum, Math.Min(Maximum, IsInteger ? Math.Round(v.Value) : v.Value));
 
         void Commit()

@@ -1,6 +1,7 @@
 // Stand-in for Telerik UI for WPF: RadTabControl/RadTabItem, RadTreeView/RadTreeViewItem (with
 // Selection/PreviewSelectionChanged, PreviewCollapsed, ItemClick and load-on-demand), RadListBox/RadListBoxItem and
-// RadTileList/Tile (tiles sized by TileType in a wrapping panel).
+// RadTileList/Tile (tiles sized by TileType in a wrapping panel). RadTreeView.SelectedItem binds two-way;
+// BringPathIntoView expands a PathSeparator-joined path of TextSearch.TextPath texts and scrolls to its last item.
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
@@ -94,18 +95,86 @@ namespace Telerik.Windows.Controls
 
         public bool IsLoadOnDemandEnabled { get; set; }
 
+        public static readonly new DependencyProperty SelectedItemProperty =
+            DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(RadTreeView),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((RadTreeView)d).Select(e.NewValue)));
+
+        bool _syncing;
+
         public new object SelectedItem
         {
-            get => base.SelectedItem;
-            set
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
+        }
+
+        public string PathSeparator { get; set; } = "\\";
+
+        void Select(object value)
+        {
+            if (_syncing) return;
+            if (value == null)
             {
-                if (value == null)
-                {
-                    if (ItemContainerGeneratorFor(base.SelectedItem) is TreeViewItem current) current.IsSelected = false;
-                    return;
-                }
-                if (ItemContainerGeneratorFor(value) is TreeViewItem item) item.IsSelected = true;
+                if (ItemContainerGeneratorFor(base.SelectedItem) is TreeViewItem current) current.IsSelected = false;
+                return;
             }
+            if (ItemContainerGeneratorFor(value) is TreeViewItem item) item.IsSelected = true;
+        }
+
+        void SyncSelectedItem(object value)
+        {
+            _syncing = true;
+            try
+            {
+                SetCurrentValue(SelectedItemProperty, value);
+            }
+            finally
+            {
+                _syncing = false;
+            }
+        }
+
+        /// <summary>
+        /// Expands the items along path (their TextSearch.TextPath texts joined by PathSeparator) and scrolls the last one
+        /// into view, offset keeping that much room to its left and above it. It is selected if it is the SelectedItem.
+        /// </summary>
+        public void BringPathIntoView(string path, Point offset = default)
+        {
+            if (string.IsNullOrEmpty(path)) return;
+            var textPath = TextSearch.GetTextPath(this);
+            ItemsControl parent = this;
+            TreeViewItem container = null;
+            foreach (var part in path.Split(PathSeparator))
+            {
+                if (container != null)
+                {
+                    container.IsExpanded = true;
+                    container.UpdateLayout();
+                }
+                object found = null;
+                foreach (var item in parent.Items)
+                    if (TextOf(item, textPath) == part) { found = item; break; }
+                if (found == null) return;
+                if (parent.ItemContainerGenerator.ContainerFromItem(found) is not TreeViewItem next)
+                {
+                    parent.UpdateLayout();
+                    next = parent.ItemContainerGenerator.ContainerFromItem(found) as TreeViewItem;
+                }
+                if (next == null) return;
+                container = next;
+                parent = next;
+            }
+            if (Equals(parent.ItemContainerGenerator.ItemFromContainer(container), SelectedItem) || Equals(container.DataContext, SelectedItem))
+                container.IsSelected = true;
+            container.BringIntoView(new Rect(-offset.X, -offset.Y, container.ActualWidth + offset.X, container.ActualHeight + offset.Y));
+        }
+
+        static string TextOf(object item, string textPath)
+        {
+            if (string.IsNullOrEmpty(textPath)) return item is TreeViewItem t ? t.Header?.ToString() : item?.ToString();
+            var value = item;
+            foreach (var name in textPath.Split('.'))
+                value = value?.GetType().GetProperty(name)?.GetValue(value);
+            return value?.ToString();
         }
 
         public event SelectionChangedEventHandler SelectionChanged
@@ -167,6 +236,7 @@ namespace Telerik.Windows.Controls
             RaiseEvent(preview);
             if (preview.Handled)
             {
+                SyncSelectedItem(e.OldValue);
                 _reverting = true;
                 try
                 {
@@ -179,6 +249,7 @@ namespace Telerik.Windows.Controls
                 }
                 return;
             }
+            SyncSelectedItem(e.NewValue);
             RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent, removed, added));
         }
     }
