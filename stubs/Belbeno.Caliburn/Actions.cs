@@ -155,7 +155,7 @@ namespace Caliburn.Micro
         }
     }
 
-    /// <summary>Gives the values of a message's parameters: $eventArgs (and its properties), $source, $this, or literal values.</summary>
+    /// <summary>Gives the values of a message's parameters: $eventArgs (and its properties), $source, $this, $dataContext, or literal values.</summary>
     public static class MessageBinder
     {
         public static readonly Dictionary<string, Func<ActionExecutionContext, object>> SpecialValues =
@@ -164,6 +164,7 @@ namespace Caliburn.Micro
                 { "$eventargs", c => c.EventArgs },
                 { "$source", c => c.Source },
                 { "$this", c => c.Source },
+                { "$dataContext", c => c.Source?.DataContext },
             };
 
         public static object[] DetermineParameters(ActionExecutionContext context, ParameterInfo[] requiredParameters)

@@ -1,5 +1,5 @@
 // Stand-in for Tin.Core's ModelBase: the base of the app's bindable models, a Caliburn
-// PropertyChangedBase with the OnPropertyChanged and SetPropertyValue forms the models call.
+// PropertyChangedBase with the OnPropertyChanged, SetPropertyValue and SetPropertyReference forms the models call.
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
@@ -31,6 +31,24 @@ namespace Tin.Core
             }
 
             field = value;
+            NotifyOfPropertyChange(propertyName);
+            return true;
+        }
+
+        /// <summary>
+        /// Sets a reference field when it holds another object: calls onChanged with the old and the new
+        /// object, then raises PropertyChanged; true when it changed.
+        /// </summary>
+        protected bool SetPropertyReference<T>(ref T field, T value, Action<T, T> onChanged, [CallerMemberName] string propertyName = null) where T : class
+        {
+            if (ReferenceEquals(field, value))
+            {
+                return false;
+            }
+
+            var oldValue = field;
+            field = value;
+            onChanged?.Invoke(oldValue, value);
             NotifyOfPropertyChange(propertyName);
             return true;
         }
