@@ -1,5 +1,6 @@
 using System;
 using Belbeno.Oik.Utils;
+using AppBaseNs.InfrastructureNs;
 
 namespace AppBaseNs.InfrastractureNs
 {

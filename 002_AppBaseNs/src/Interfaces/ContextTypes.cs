@@ -52,6 +52,12 @@ namespace AppBaseNs.Interfaces
     {
     }
 
+    /// <summary>A document registration that also resolves the id of the document it opens (null: the id asked for).</summary>
+    public abstract class DocParamsResolverBase : TypeResolverBase, IDocParamsResolver
+    {
+        public virtual VarKey ResolveDocId() => null;
+    }
+
     /// <summary>A widget settings screen shown in the widget editor.</summary>
     public interface IWidgetTool
     {

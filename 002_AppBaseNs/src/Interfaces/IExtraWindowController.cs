@@ -14,7 +14,7 @@ namespace AppBaseNs.Interfaces
         /// <summary>
         /// The meaning of asIs is set by the implementation.
         /// </summary>
-        void Show(bool asIs);
+        void Show(bool asIs = false);
 
         /// <summary>
         /// The settings object is passed through as WorkspacePreferences.

@@ -82,7 +82,7 @@ namespace AppBaseNs.ShellServices
         /// <summary>
         /// Only the inner document is written, so the decorator adds nothing to the saved XML.
         /// </summary>
-        public override void Serialize(XmlWriter writer, DocumentRole role)
+        public override void Serialize(XmlWriter writer, DocumentRole role, string addElementWithName = null)
         {
             _document.Serialize(writer, role);
         }

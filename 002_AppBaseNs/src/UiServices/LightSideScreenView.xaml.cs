@@ -2,7 +2,6 @@ using Belbeno.Oik.Utils;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
-using static Tin.Core.CoreMethods;
 
 using AppBaseNs.Interfaces;
 using System.Windows.Automation.Peers;

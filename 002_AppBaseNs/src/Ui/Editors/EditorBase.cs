@@ -214,6 +214,19 @@ public abstract class EditorBase : DialogBase, IEditorDocument
         {
             Content = Data.GetInputLabel();
         }
+
+        RegisterChildScreens();
+    }
+
+    /// <summary>Creates the inner screens over the assigned Data.</summary>
+    protected virtual void RegisterChildScreens()
+    { }
+
+    /// <summary>The inner screen is activated and deactivated with this editor.</summary>
+    protected void RegisterChildScreen(Caliburn.Micro.Screen screen)
+    {
+        screen.Parent = this;
+        screen.ConductWith(this);
     }
 
     protected virtual void OnPrepareDialog(IDialogProxy dialogProxy)

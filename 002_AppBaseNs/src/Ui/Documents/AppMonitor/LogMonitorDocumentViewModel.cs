@@ -6,7 +6,7 @@ namespace AppBaseNs.Ui.Documents.AppMonitor;
 
 using System.ComponentModel.Composition;
 
-[SingletonDocument(FactoryId = nameof(LogMonitor), DocumentType = typeof (LogMonitorDocumentViewModel), FactoryName = @"Log Monitor")]
+[SingletonDocument(FactoryId = nameof(FactoryIds.LogMonitor), DocumentType = typeof (LogMonitorDocumentViewModel), FactoryName = @"Log Monitor")]
 public sealed class DocumentRegistration2 : TypeResolverBase;
 
 /// <summary>

@@ -107,5 +107,25 @@ namespace AppBaseNs.Ui.SideDocuments.WindowList
             Items.Clear();
             Items.AddRange(_infr.Shell.GetExtraWindows().Select(w => new Item(this, w)));
         }
+
+        /// <summary>One extra window of the shell, as the list shows it.</summary>
+        public class Item : ModelBase
+        {
+            private readonly IExtraWindowController _controller;
+
+            public Item(WindowListViewModel owner, IExtraWindowController controller)
+            {
+                Owner = owner;
+                _controller = controller;
+            }
+
+            public WindowListViewModel Owner { get; }
+
+            public string Title => _controller.GetWindowTitle();
+
+            public IExtraWindowController GetWindowController() => _controller;
+
+            public override string ToString() => Title;
+        }
     }
 }
