@@ -115,7 +115,7 @@ public class TmDataApiValuesTests(TmServerFixture server)
         Assert.True(await api.HasPresentAlarms());
         var ev = (await api.GetCurrentEvents(elix)).events.Single(e => e.Type == TmEventTypes.Alarm);
         Assert.Equal("Перегрузка", ev.Text);
-        Assert.True(ev.ImportanceCritical);
+        Assert.Equal(TmEvent.ImportanceCritical, ev.Importance);
 
         Assert.False(await Api("viewer", "v").SetAlarmValue(alarm, 2000f));
         Assert.True(await api.SetAlarmValue(alarm, 2000f));

@@ -43,10 +43,10 @@ namespace Belbeno.Oik.Tm.Interfaces
     public bool HasTmStatus => TmAddr?.Type == TmType.Status;
     public bool HasTmAnalog => TmAddr?.Type == TmType.Analog;
 
-    public bool ImportanceNormal => Importance == 0;
-    public bool ImportanceSignificant => Importance == 1;
-    public bool ImportanceHigh => Importance == 2;
-    public bool ImportanceCritical => Importance == 3;
+    public const int ImportanceNormal = 0;
+    public const int ImportanceSignificant = 1;
+    public const int ImportanceHigh = 2;
+    public const int ImportanceCritical = 3;
 
     public string ImportanceName => ImportanceToName(Importance);
     public string ImportanceAlias => ImportanceToAlias(Importance);
