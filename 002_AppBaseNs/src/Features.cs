@@ -10,6 +10,7 @@ namespace AppBaseNs {
         public static FeatureFlag Search => StageFlag.Dev;
         public static FeatureFlag EmptyPageTest => StageFlag.Dev;
         public static FeatureFlag SplitLayout => StageFlag.Dev;
+        public static FeatureFlag DevOnly => StageFlag.Dev;
     }
 
     /// <summary>

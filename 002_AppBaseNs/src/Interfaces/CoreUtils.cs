@@ -220,6 +220,13 @@ namespace AppBaseNs.Interfaces
                 }
             }
         }
+
+        /// <summary>Adds the items in their order (a grid's column collection).</summary>
+        public static void AddRange<T>(this System.Collections.ObjectModel.Collection<T> collection, System.Collections.Generic.IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                collection.Add(item);
+        }
     }
 
 }

@@ -78,6 +78,13 @@ namespace AppBaseNs.Interfaces
             WriteCore(logger(), level, null, $"[{topic}.{verbosity}] {message()}");
         }
 
+        /// <summary>As Write with a topic and an exception, to the logger the caller gives.</summary>
+        public static void Write(Func<ILogger> logger, LogEventLevel level, Exception exception, int topic, int verbosity, Func<string> message, bool always = false)
+        {
+            if (!always && !TestWrite(level, topic, verbosity)) return;
+            WriteCore(logger(), level, exception, $"[{topic}.{verbosity}] {message?.Invoke()}");
+        }
+
         public static void OutputToFileStart()
         {
             lock (Sync)

@@ -45,6 +45,7 @@ namespace AppBaseNs.Interfaces
         public static VarKey Placards { get; } = new VarKey(FactoryIds.Placards);
         public static VarKey EventsMonitor { get; } = new VarKey(FactoryIds.EventsMonitor);
 
+        public static VarKey DocumentsManager { get; } = new VarKey(FactoryIds.DocumentsManager);
         public static VarKey DocumentsCatalog { get; } = new VarKey(FactoryIds.DocumentsCatalog);
         public static VarKey DocumentsSideCatalog { get; } = new VarKey(FactoryIds.DocumentsSideCatalog);
         public static VarKey PdfViewer { get; } = new VarKey(FactoryIds.PdfViewer);
@@ -82,6 +83,7 @@ namespace AppBaseNs.Interfaces
         public static VarKey MapVz { get; } = new VarKey(FactoryIds.MapVzDocument);
 
         public static VarKey TmTreeBrowser { get; } = new VarKey(FactoryIds.TmTreeBrowser);
+        public static VarKey TmTagsCompactSplit { get; } = new VarKey(FactoryIds.TmTagsCompactSplit);
         public static VarKey TmStatusLookup { get; } = new VarKey(FactoryIds.TmStatusLookup);
         public static VarKey TmAnalogLookup { get; } = new VarKey(FactoryIds.TmAnalogLookup);
 

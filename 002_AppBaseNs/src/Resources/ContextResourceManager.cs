@@ -68,9 +68,9 @@ public sealed class ContextResourceManager : IContextResourceManager
     /// The captions are in index order and must stay in step with the R{index}.xaml files. The
     /// optional -1 entry means no preset is applied.
     /// </summary>
-    public IEnumerable<KeyValuePair<int, string>> GetNames(bool withNull)
+    public IEnumerable<KeyValuePair<int, string>> GetNames(bool includeEmpty)
     {
-        if (withNull)
+        if (includeEmpty)
         {
             yield return new(-1, "Как на странице");
         }

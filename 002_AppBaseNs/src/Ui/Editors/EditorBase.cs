@@ -27,6 +27,15 @@ public abstract class EditorBase : DialogBase, IEditorDocument
         return Data?.DialogOptions ?? base.GetDialogOptions();
     }
 
+    /// <summary>The view last attached; derived editors keep it typed.</summary>
+    protected object View { get; private set; }
+
+    protected override void OnViewAttached(object view, object context)
+    {
+        View = view;
+        base.OnViewAttached(view, context);
+    }
+
     #region Internals
 
     public EditorMode EditorMode { get; private set; }
@@ -230,6 +239,14 @@ public abstract class EditorBase : DialogBase, IEditorDocument
     }
 
     protected virtual void OnPrepareDialog(IDialogProxy dialogProxy)
+    { }
+
+    /// <summary>Runs once the data is assigned and backed up, before the dialog shows.</summary>
+    protected virtual void OnShowBefore()
+    { }
+
+    /// <summary>Runs when the dialog has closed, before a cancelled edit is restored.</summary>
+    protected virtual void OnShowAfter(bool dialogResult)
     { }
 
     /// <summary>

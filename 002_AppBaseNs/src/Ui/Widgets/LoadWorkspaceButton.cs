@@ -27,7 +27,7 @@ namespace AppBaseNs.Ui.Widgets {
 		private async void DoJobAsync() {
 			IInfrastructure infr = Caliburn.Micro.IoC.Get<IInfrastructure>();
 			// When no holder is found, a new one is created for this load.
-			IWorkspaceHolder wsh = FindTargetWorkspaceHolder() ?? infr.CreateWorkspaceHolder(null, false);
+			IWorkspaceHolder wsh = FindTargetWorkspaceHolder() ?? infr.CreateWorkspaceHolder(null, WorkspaceHolderLockSeverity.None);
 			await infr.BuildAndActivateWorkspaceAsyncOld(wsh, TargetWorkspaceId, false);
 		}
 

@@ -2,6 +2,8 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using System.Windows.Input;
+using Tin.Core.Commands;
+using Belbeno.Oik.Utils;
 namespace AppBaseNs.Ui.Documents.AppMonitor;
 
 using System.ComponentModel.Composition;
@@ -187,7 +189,7 @@ sealed class AppMonitorDocumentViewModel : Document
 			{
 				// Same caption as the line above; this row shows the tail as a hex string, empty
 				// when the tail is null.
-				Values.Add(new ValuePresentation("EventBroker.TailElix", (_infr.TmEventBrokerInternal.TailElix?.ToByteArray()).ToBase16String(true)));
+				Values.Add(new ValuePresentation("EventBroker.TailElix", ConvertUtils.ToBase16String(_infr.TmEventBrokerInternal.TailElix?.ToByteArray(), true)));
 			}
 			{
 				Values.Add(new ValuePresentation("EventBroker.ExecutingTaskStatus", _infr.TmEventBrokerInternal.ExecutingTaskStatus));

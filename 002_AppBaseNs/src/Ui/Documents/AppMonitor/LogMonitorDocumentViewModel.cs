@@ -2,6 +2,8 @@ using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using System.Windows.Input;
+using Tin.Core.Commands;
+using Belbeno.Oik.Utils;
 namespace AppBaseNs.Ui.Documents.AppMonitor;
 
 using System.ComponentModel.Composition;
@@ -141,7 +143,7 @@ sealed class LogMonitorDocumentViewModel : Document
 			}
 			{
 				// Hex form of the same tail; empty text when the tail is null.
-				Values.Add(new ValuePresentation("EventBroker.TailElix", (_infr.TmEventBrokerInternal.TailElix?.ToByteArray()).ToBase16String(true)));
+				Values.Add(new ValuePresentation("EventBroker.TailElix", ConvertUtils.ToBase16String(_infr.TmEventBrokerInternal.TailElix?.ToByteArray(), true)));
 			}
 			{
 				Values.Add(new ValuePresentation("EventBroker.ExecutingTaskStatus", _infr.TmEventBrokerInternal.ExecutingTaskStatus));

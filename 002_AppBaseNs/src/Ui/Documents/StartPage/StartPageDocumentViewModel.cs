@@ -104,7 +104,7 @@ public class StartPageDocumentViewModel : Document, IStartPageDocument
       _shell.OpenDocumentInNewTab(document.TargetFactoryId, document.TargetDocId);
     else
       _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), document.TargetFactoryId, document.TargetDocId,
-        suppressSingleton: _shell.IsSuppressSingleton());
+        isSuppressSingleton: _shell.IsSuppressSingleton());
   }
 
   public void OpenBookmark(StartPageBookmark item)

@@ -72,10 +72,10 @@ public class StartPageViewModel : Document, IStartPage
 
 	private void PopulateStartPageItemsDocuments() {
 		StartPageDocuments.AddRange(new[] {
-			new StartPageDocument("Документы",           ImageUri.StartPageDocumentCatalog, VarKeys.XxxDocumentsCatalog),
+			new StartPageDocument("Документы",           ImageUri.StartPageDocumentCatalog, VarKeys.DocumentsCatalog),
 			new StartPageDocument("Карта",               ImageUri.StartPageMapV2,           VarKeys.MapV2,             VarKeys.MapV2),
 			new StartPageDocument("База данных телеметрии", ImageUri.StartPageTmTree,           VarKeys.TmTreeBrowser),
-			new StartPageDocument("Архив событий",       ImageUri.StartPageEventsArchive,   VarKeys.ArchEvents),
+			new StartPageDocument("Архив событий",       ImageUri.StartPageEventsArchive,   VarKeys.EventsArchive),
 			new StartPageDocument("Графики",             ImageUri.StartPageSimpleGraph,     VarKeys.SimpleGraph),
 			new StartPageDocument("Осциллограммы",       ImageUri.StartPageOscillogram,     VarKeys.Oscillogram),
 			new StartPageDocument("Контроль сигналов",   ImageUri.StartPageTmStatusLookup,  VarKeys.TmStatusLookup),
@@ -92,7 +92,7 @@ public class StartPageViewModel : Document, IStartPage
 		// Each monitor gets a live-events tile keyed by its Id. With no monitors, a single
 		// configurator tile is shown instead, so the tile is never missing.
 		if (monitors.Any()) {
-			StartPageDocuments.AddRange(monitors.OfType<ITmEventMonitor>().Select(monitor => new StartPageDocument(monitor.Name, ImageUri.StartPageEventsMonitor, VarKeys.LiveEvents, new VarKey(monitor.Id))));
+			StartPageDocuments.AddRange(monitors.OfType<ITmEventMonitor>().Select(monitor => new StartPageDocument(monitor.Name, ImageUri.StartPageEventsMonitor, VarKeys.EventsMonitor, new VarKey(monitor.Id))));
 		} else {
 			StartPageDocuments.Add(new StartPageDocument("Настройка событий", ImageUri.StartPageEventsMonitor, VarKeys.EventsConfigurator));
 		}

@@ -203,7 +203,7 @@ public class BarsManagerDocumentViewModel : Document, IBarsManagerDocument, IPar
         base.OnDeactivate(close);
     }
 
-    private void OnBarModified(int code, IGridBar bar)
+    private void OnBarModified(EnumBarModifyingType code, IGridBar bar)
     {
         RefreshModelAndView();
     }

@@ -22,7 +22,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager;
 /// </summary>
 [Export(typeof(IBarsTemplateList))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-public class BarsTemplateListViewModel : Document, IBarsTemplateList, IPartImportsSatisfiedNotification
+public class BarsTemplateListViewModel : Document, IBarsTemplateList, IPartImportsSatisfiedNotification, ITemplateOwner
 {
     private IInfrastructure _infr;
     private IShell _shell;

@@ -1,8 +1,19 @@
 using System.Windows.Input;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
+using Caliburn.Micro;
 
 namespace AppBaseNs.Ui.SingletonDocuments.BarsManager;
+
+/// <summary>The template list a row belongs to (either generation of it): its rows and the row commands.</summary>
+public interface ITemplateOwner
+{
+    BindableCollection<Template> Templates { get; }
+    ICommand TemplateRemoveCommand { get; }
+    ICommand TemplateUpCommand { get; }
+    ICommand TemplateDownCommand { get; }
+    ICommand TemplateBuildBarCommand { get; }
+}
 
 /// <summary>
 /// A template row; commands are taken from the owner, and locked templates get only the build
@@ -10,14 +21,14 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager;
 /// </summary>
 public class Template : BarsTemplate
 {
-    private readonly BarsTemplateListViewModel _owner;
+    private readonly ITemplateOwner _owner;
     
     public ICommand? RemoveCommand { get; }
     public ICommand? UpCommand { get; }
     public ICommand? DownCommand { get; }
     public ICommand? BuildBarCommand { get; }
 
-    public Template(BarsTemplateListViewModel owner, BarsTemplateDto dto)
+    public Template(ITemplateOwner owner, BarsTemplateDto dto)
     {
         _owner = owner;
         // Copies the DTO fields, including IsLocked, before the lock check below.

@@ -244,7 +244,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
             base.OnDeactivate(close);
         }
 
-        private void OnBarModified(int code, IGridBar bar)
+        private void OnBarModified(EnumBarModifyingType code, IGridBar bar)
         {
             RefreshModelAndView();
         }

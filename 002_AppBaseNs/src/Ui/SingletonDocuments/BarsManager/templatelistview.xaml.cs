@@ -36,7 +36,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
     [ViewType(typeof(TemplateListView))]
     [Export(typeof(IBarsTemplateListDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class TemplateListVm : Document, IBarsTemplateListDocument, IPartImportsSatisfiedNotification
+    public class TemplateListVm : Document, IBarsTemplateListDocument, IPartImportsSatisfiedNotification, ITemplateOwner
     {
         private IInfrastructure _infr;
         public IInfrastructure Infr => _infr;

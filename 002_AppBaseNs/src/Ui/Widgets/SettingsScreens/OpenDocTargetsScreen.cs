@@ -1,6 +1,7 @@
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.UiServices;
+using Caliburn.Micro;
 using Tin.Core.Commands;
 
 namespace AppBaseNs.Ui.Widgets.SettingsScreens;

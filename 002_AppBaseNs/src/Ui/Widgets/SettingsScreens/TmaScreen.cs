@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Input;
 using AppBaseNs.Interfaces;
 using Belbeno.Oik.Utils;

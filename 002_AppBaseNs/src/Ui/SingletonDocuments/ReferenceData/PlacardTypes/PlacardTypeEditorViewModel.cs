@@ -136,7 +136,7 @@ public sealed class PlacardTypeEditorViewModel
     /// </summary>
     public void LoadIconFromFile()
     {
-        if (!_infr.TryGetOpenFileName("svg", "Svg|*.svg", out var filename))
+        if (!_infr.TryGetOpenFileName("svg", "Svg|*.svg", null, out var filename))
         {
             return;
         }

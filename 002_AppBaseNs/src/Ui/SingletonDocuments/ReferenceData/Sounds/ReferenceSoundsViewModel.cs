@@ -100,7 +100,7 @@ public sealed class ReferenceSoundsViewModel : Document, IReferenceSounds
             return;
 
         string fileName;
-        if (!_infr.TryGetOpenFileName("wav", "Wav|*.wav", out fileName!))
+        if (!_infr.TryGetOpenFileName("wav", "Wav|*.wav", null, out fileName!))
             return;
 
         byte[] bytes;
