@@ -509,21 +509,26 @@ namespace AppBaseNs.InfrastructureNs
 
         public T MakeDocumentByIoC<T>() where T : class => IoC.Get<T>();
 
-        public T MakeDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, IDocument
-            => MakeDocument(factoryId, iocType, docId, documentContext) as T;
+        public T MakeDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null, Action<T> customSetup = null) where T : class, IDocument
+            => MakeDocument(factoryId, iocType, docId, documentContext, customSetup == null ? null : d => customSetup(d as T)) as T;
 
         /// <summary>
         /// A document of the regular factory; with no such factory, the IoC type given (or null).
         /// </summary>
         public IDocument MakeDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null)
+            => MakeDocument(factoryId, iocType, docId, documentContext, null);
+
+        /// <summary>customSetup runs on the new document before its factory customization.</summary>
+        private IDocument MakeDocument(VarKey factoryId, Type iocType, VarKey docId, object documentContext, Action<IDocument> customSetup)
         {
             var factory = RegularDocFactoryService.FindFactory(factoryId);
             if (factory != null)
-                return factory.MakeDocument(docId, documentContext);
+                return factory.MakeDocument(docId, documentContext, false, customSetup);
             if (iocType == null)
                 return null;
             var document = (IDocument)IoC.GetInstance(iocType, null);
             if (!VarKey.IsNull(docId)) document.DocId = docId;
+            customSetup?.Invoke(document);
             return document;
         }
 

@@ -27,6 +27,7 @@ namespace AppBaseNs.Interfaces
         public const string QuickTmTagList = nameof(QuickTmTagList);
         public const string ModelTopologyTrace = nameof(ModelTopologyTrace);
         public const string ReferenceData = nameof(ReferenceData);
+        public const string GraphicPlanList = nameof(GraphicPlanList);
         
         /// <summary>
         /// Scheme-related documents start at 100.

@@ -12,7 +12,7 @@ namespace AppBaseNs.Interfaces
         /// exitCallback gets the dialog result and the document; prepareDialog may set up the
         /// dialog proxy first.
         /// </summary>
-        bool ShowModal<TDoc>(TDoc document, Action<bool, TDoc> exitCallback,
+        bool ShowModal<TDoc>(TDoc document, Action<bool, TDoc> exitCallback = null,
             Action<IDialogProxy> prepareDialog = null, Func<bool> onOk = null)
             where TDoc : class, IDocument;
 

@@ -65,7 +65,7 @@ namespace AppBaseNs.Interfaces
         EventHandlerCollection ModelTopologyTracesChanged { get; }
 
         // documents and workspaces
-        T MakeDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null) where T : class, IDocument;
+        T MakeDocument<T>(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null, Action<T> customSetup = null) where T : class, IDocument;
         IDocument MakeDocument(VarKey factoryId, Type iocType = null, VarKey docId = null, object documentContext = null);
         T MakeDocumentByIoC<T>() where T : class;
         ICellDocument MakeCellDocument(VarKey factoryId);

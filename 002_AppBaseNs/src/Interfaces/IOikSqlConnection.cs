@@ -23,5 +23,7 @@ namespace AppBaseNs.Interfaces
         int ClientMinMessagesDebugLevel { set; get; }
         int OikDebugLevel { set; get; }
         int VerbosityGroup { set; get; }
+
+        Task OpenAsync(CancellationToken cancellationToken);
     }
 }

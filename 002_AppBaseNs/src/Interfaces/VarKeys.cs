@@ -87,6 +87,7 @@ namespace AppBaseNs.Interfaces
 
         public static VarKey TmTagListsEditor { get; } = new VarKey(FactoryIds.TmTagListsEditor);        
         public static VarKey TmTagLists { get; } = new VarKey(FactoryIds.TmTagLists);
+        public static VarKey GraphicPlanList { get; } = new VarKey(FactoryIds.GraphicPlanList);
 
         public static VarKey TmSideTreeBrowser { get; } = new VarKey(FactoryIds.TmSideTreeBrowser);
 

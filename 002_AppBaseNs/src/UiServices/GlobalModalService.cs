@@ -75,7 +75,7 @@ namespace AppBaseNs.UiServices
 
         private static void Wait(Task task) => task.GetAwaiter().GetResult();
 
-        public bool ShowModal<TDoc>(TDoc document, Action<bool, TDoc> exitCallback, Action<IDialogProxy> prepareDialog = null, Func<bool> onOk = null)
+        public bool ShowModal<TDoc>(TDoc document, Action<bool, TDoc> exitCallback = null, Action<IDialogProxy> prepareDialog = null, Func<bool> onOk = null)
             where TDoc : class, IDocument
         {
             var result = Wait(ShowAsync(document, prepareDialog, onOk));

@@ -40,7 +40,7 @@ namespace AppBaseNs.UiServices
 		{
 			_infr = infr;
 			_isSaveSort = isSaveSort;
-			OverrideViewType(isCompact ? typeof(GridToolsCompactView) : typeof(GridToolsView));
+			OverrideViewType(isCompact ? typeof(GridToolsView2) : typeof(GridToolsView));
 			SaveCurrentSettingsCommand = new RelayCommand(p =>
 				{
 					// Before Setup, the grid and id are still null and this command has no

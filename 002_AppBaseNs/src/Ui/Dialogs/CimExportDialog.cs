@@ -1,4 +1,7 @@
 using AppBaseNs.IO;
+using AppBaseNs.DataServices;
+using Caliburn.Micro;
+using Tin.Core.Commands;
 using AppBaseNs.Interfaces;
 using System.Windows.Input;
 using Npgsql;

@@ -15,7 +15,7 @@ using Tin.Core.Commands;
 
 namespace AppBaseNs.Ui.Dialogs
 {
-    public class ProcessDialog : DialogBase, IProcessDialog
+    public class ProcessDialog : DialogBase, IProcessDialog, IProcessDialogApi
     {
         /// <summary>
         /// The configure callback runs before ConfigureComplete, so any size it sets is kept

@@ -24,7 +24,7 @@ namespace AppBaseNs.Ui.Dialogs.GroupGraph
     /// </summary>
     [Export(typeof(IGroupGraphSettingsEditor))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class GroupGraphSettingsEditor : DialogBase, IGroupGraphSettingsEditor
+    internal sealed class GroupGraphSettingsEditor : DialogBase, IGroupGraphSettingsEditor, IGroupGraphItemOwner
     {
         private GroupGraphSettingsEditorView _view;
         private string _widgetCaption;
@@ -115,7 +115,7 @@ namespace AppBaseNs.Ui.Dialogs.GroupGraph
             // in between.
             ItemTagPasteCommand = RelayCommand.Create<Item>((item) =>
             {
-                if (!TmaStruct.TryParse(System.Windows.Clipboard.GetText(), out var tm)) return;
+                if (!TmaStruct.TryParse(TmaType.Analog, System.Windows.Clipboard.GetText(), out var tm)) return;
                 item.TmaStruct = tm;
                 // Refresh is needed because assigning TmaStruct alone may not notify the row
                 // bindings.

@@ -18,7 +18,7 @@ using Belbeno.Oik.Tm.Utils;
 namespace AppBaseNs.Ui.Dialogs.GroupGraph
 {
     [Export(typeof(IGroupGraphSettingsEditor)), PartCreationPolicy(CreationPolicy.NonShared)]
-    internal sealed class GroupGraphSettingsEditorViewModel : DialogBase, IGroupGraphSettingsEditor
+    internal sealed class GroupGraphSettingsEditorViewModel : DialogBase, IGroupGraphSettingsEditor, IGroupGraphItemOwner
     {
         private GroupGraphSettingsEditorView _view;
 
@@ -110,7 +110,7 @@ namespace AppBaseNs.Ui.Dialogs.GroupGraph
             // text validates as an analog parameter, and text that fails to parse is ignored.
             ItemTagPasteCommand = RelayCommand.Create<Item>(item =>
             {
-                if (!TmaStruct.TryParse(Clipboard.GetText(), out var tmaStruct)) return;
+                if (!TmaStruct.TryParse(TmaType.Analog, Clipboard.GetText(), out var tmaStruct)) return;
                 item.TmaStruct = tmaStruct;
                 // Refresh makes bindings reread the row after the direct property change.
                 item.Refresh();
@@ -164,9 +164,16 @@ namespace AppBaseNs.Ui.Dialogs.GroupGraph
     /// One row of the editor; it shares the owner's remove and paste commands so every row runs the
     /// same logic.
     /// </summary>
+    /// <summary>The editor a row takes its commands from (either generation of the editor).</summary>
+    interface IGroupGraphItemOwner
+    {
+        System.Windows.Input.ICommand ItemRemoveCommand { get; }
+        System.Windows.Input.ICommand ItemTagPasteCommand { get; }
+    }
+
     class Item : ModelBase
     {
-        private readonly GroupGraphSettingsEditorViewModel _owner;
+        private readonly IGroupGraphItemOwner _owner;
 
         private TmaStruct _tmaStruct;
 
@@ -189,7 +196,7 @@ namespace AppBaseNs.Ui.Dialogs.GroupGraph
         public System.Windows.Input.ICommand RemoveCommand { get; }
         public System.Windows.Input.ICommand TagPasteCommand { get; }
 
-        public Item(GroupGraphSettingsEditorViewModel owner, GroupGraphSettingsDto dto)
+        public Item(IGroupGraphItemOwner owner, GroupGraphSettingsDto dto)
         {
             // Notifications are off while the fields are filled so building a row raises no change
             // events. A null dto gives an empty row.

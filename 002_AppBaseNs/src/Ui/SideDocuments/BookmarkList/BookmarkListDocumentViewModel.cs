@@ -202,7 +202,7 @@ public class Bookmark : EditableBookmark
 	/// <summary>
 	/// The owner parameter is not used; only the dto fields are copied.
 	/// </summary>
-	public Bookmark(BookmarkListDocumentViewModel owner, PageDto dto)
+	public Bookmark(IBookmarkListDocument owner, PageDto dto)
 	{
 		dto.CopyTo(this);
 	}

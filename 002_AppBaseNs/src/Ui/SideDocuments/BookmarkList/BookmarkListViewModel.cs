@@ -194,7 +194,7 @@ namespace AppBaseNs.Ui.SideDocuments.BookmarkList
                 targetWorkspaceHolder = null;
             }
             // 11.10.2024 Иначе по закладкам бралось bed оригинального документа, игнорируя расширения из иных bed-файлов 
-            _infr.BuildAndActivateWorkspaceAsync(targetWorkspaceHolder, bookmark.Id, bookmark.XmlContent, bookmark.Name, usePageQualifier: true, loadOptions: LoadOptions.None);
+            _infr.BuildAndActivateWorkspaceAsync(targetWorkspaceHolder, bookmark.Id, bookmark.XmlContent, bookmark.Name, true, LoadOptions.None);
         }
 
         private void PopulateBookmarks()

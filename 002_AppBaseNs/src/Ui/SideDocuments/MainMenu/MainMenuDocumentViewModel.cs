@@ -17,7 +17,7 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
     [System.ComponentModel.Composition.Export(typeof(IMainMenuDocument))]
     [System.ComponentModel.Composition.PartCreationPolicy(
         System.ComponentModel.Composition.CreationPolicy.NonShared)]
-    public class MainMenuDocumentViewModel : Document, IMainMenuDocument, IOrderParentContextResources
+    public class MainMenuDocumentViewModel : Document, IMainMenuDocument, IOrderParentContextResources, IMainMenuItemOwner
     {
         private CommandItemEx _windowsItem;
 
@@ -25,7 +25,7 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
         /// One command serves every item. Each item passes itself as the parameter, and ItemExecute
         /// tells them apart by that.
         /// </summary>
-        internal System.Windows.Input.ICommand ItemUniversalCommand { get; }
+        public System.Windows.Input.ICommand ItemUniversalCommand { get; }
 
         public BindableCollection<ItemBase> Items { get; } = new();
 
@@ -219,7 +219,7 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
             }
 
             // A null holder leaves the choice of placement to the shell.
-            Infrastructure.Shell.ShowDocument(item.TargetDocFactoryId, inCurTab? Infrastructure.Shell.CurrentTabWorkspaceHolder : null, suppressSingleton: isSuppressSingleton);
+            Infrastructure.Shell.ShowDocument(item.TargetDocFactoryId, inCurTab? Infrastructure.Shell.CurrentTabWorkspaceHolder : null, isSuppressSingleton: isSuppressSingleton);
         }
 
         private CommandItemEx MakeItem(string displayName, VarKey targetDocFactoryId, Uri iconUri = null)
@@ -265,6 +265,12 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
         }
     }
 
+    /// <summary>The menu an item takes its command from (either generation of the main menu).</summary>
+    public interface IMainMenuItemOwner
+    {
+        System.Windows.Input.ICommand ItemUniversalCommand { get; }
+    }
+
     public class CommandItemEx : CommandItem
     {
         public VarKey TargetDocFactoryId { get; set; }
@@ -280,7 +286,7 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
         /// <summary>
         /// This item opens a document by factory id. ExecuteDelegate stays null.
         /// </summary>
-        public CommandItemEx(MainMenuDocumentViewModel owner, string displayName, VarKey targetDocFactoryId, Uri iconUri = null)
+        public CommandItemEx(IMainMenuItemOwner owner, string displayName, VarKey targetDocFactoryId, Uri iconUri = null)
         {
             DisplayName = displayName;
             TargetDocFactoryId = targetDocFactoryId;
@@ -292,7 +298,7 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
         /// <summary>
         /// This item runs a delegate. TargetDocFactoryId stays unset.
         /// </summary>
-        public CommandItemEx(MainMenuDocumentViewModel owner, string displayName, Action<CommandItemEx> execute, Uri iconUri = null)
+        public CommandItemEx(IMainMenuItemOwner owner, string displayName, Action<CommandItemEx> execute, Uri iconUri = null)
         {
             DisplayName = displayName;
             ExecuteDelegate = execute;
@@ -345,7 +351,7 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
 
         private void RunEditorOld()
         {
-            ILoginInfo loginInfo = Infr.LoginInfo;
+            var loginInfo = Infr.LoginInfo;
             // Blocks synchronously on the token request.
             var (userGroup, assignedName) = Infr.OikDataApi.GenerateTokenForExternalApp()
                 .GetAwaiter()

@@ -17,14 +17,14 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
     [ViewType(typeof(MainMenuView))]
     [PopupDocument(FactoryId = "MainMenu", FactoryName = "Главное меню", DocumentType = typeof(IMainMenuDocument))]
     [Export(typeof(IMainMenuDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
-    public class MainMenuViewModel : Document, IMainMenuDocument
+    public class MainMenuViewModel : Document, IMainMenuDocument, IMainMenuItemOwner
     {
         /// <summary>
         /// Kept so OnActivate can refresh its enabled state; null until LoadModel has run.
         /// </summary>
         private CommandItemEx _windowsItem;
 
-        internal ICommand ItemUniversalCommand { get; }
+        public ICommand ItemUniversalCommand { get; }
 
         public BindableCollection<ItemBase> Items { get; } = new BindableCollection<ItemBase>();
 

@@ -29,7 +29,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
     [Export(typeof(IBookmarkManagerDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class BookmarkManagerDocumentViewModel : Document, IPartImportsSatisfiedNotification,
-        IBookmarkManagerDocument
+        IBookmarkManagerDocument, IBookmarkManagerItemOwner
     {
         #region Fields
 
@@ -185,7 +185,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
             ItemOpenInNewTabCommand = new RelayCommand(async p =>
             {
                 var item = (Item)p;
-                var workspaceHolder = Infr.CreateWorkspaceHolder();
+                var workspaceHolder = Infr.CreateWorkspaceHolder(null, WorkspaceHolderLockSeverity.None);
                 await Infr.BuildAndActivateWorkspaceAsync(workspaceHolder, item.Id, item.XmlContent, item.Name, true);
             });
 
@@ -439,11 +439,24 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
         }
     }
 
+    /// <summary>The manager an item takes its commands and lists from (either generation).</summary>
+    public interface IBookmarkManagerItemOwner
+    {
+        ICommand ItemUpCommand { get; }
+        ICommand ItemDownCommand { get; }
+        ICommand ItemOpenInNewTabCommand { get; }
+        ICommand ItemRemoveCommand { get; }
+        ICommand ItemUpdateCommand { get; }
+        ICommand ItemEditCommand { get; }
+        BindableCollection<Item> OwnItems { get; }
+        BindableCollection<Item> ForeignItems { get; }
+    }
+
     public class Item : EditableBookmark
     {
         public bool IsSeparator { get; }
 
-        private readonly BookmarkManagerDocumentViewModel _owner;
+        private readonly IBookmarkManagerItemOwner _owner;
 
         public ICommand RemoveCommand { get; }
         public ICommand UpCommand { get; }
@@ -457,7 +470,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
             IsSeparator = true;
         }
 
-        public Item(BookmarkManagerDocumentViewModel owner, PageDto dto)
+        public Item(IBookmarkManagerItemOwner owner, PageDto dto)
         {
             _owner = owner;
             dto.CopyTo(this);

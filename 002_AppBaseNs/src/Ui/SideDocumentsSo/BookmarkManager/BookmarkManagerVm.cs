@@ -37,7 +37,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager;
 [Export(typeof(IBookmarkManagerDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
 public class BookmarkManagerVm : Document,
     IPartImportsSatisfiedNotification,
-    IBookmarkManagerDocument
+    IBookmarkManagerDocument, IBookmarkManagerItemOwner
 {
 	#region infra
 

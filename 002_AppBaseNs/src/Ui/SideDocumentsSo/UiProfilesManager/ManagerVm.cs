@@ -27,7 +27,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.UiProfilesManager
                   StaysOpen = true)]
     [Export(typeof(IUiProfilesManagerDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public sealed class ManagerVm : Document, IUiProfilesManagerDocument
+    public sealed class ManagerVm : Document, IUiProfilesManagerDocument, IUiProfilesItemOwner
     {
         private IUiProfilesManagerView _view;
         public IInfrastructure Infr { get; }
@@ -155,7 +155,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.UiProfilesManager
                 // profile.
                 using (var x = new EnvironmentSerializer { IgnoreSystemDocuments = true })
                 {
-                    x.SerializeToString(sb);
+                    x.SerializeToString(sb, "environment");
                     // A layout without widgets is rejected and nothing is written to the database.
                     if (!x.GotWidgets)
                     {

@@ -25,7 +25,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.UiProfilesManager;
 				Sides = Sides.Right)]
 [Export(typeof(IUiProfilesManagerDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-public sealed class UiProfilesManagerDocumentViewModel : Document, IUiProfilesManagerDocument
+public sealed class UiProfilesManagerDocumentViewModel : Document, IUiProfilesManagerDocument, IUiProfilesItemOwner
 {
 	[ImportingConstructor]
 	public UiProfilesManagerDocumentViewModel(IInfrastructure infr)
@@ -293,9 +293,19 @@ public sealed class UiProfilesManagerDocumentViewModel : Document, IUiProfilesMa
 	#endregion
 }
 
+/// <summary>The manager a profile item takes its commands from and marks modified (either generation).</summary>
+public interface IUiProfilesItemOwner
+{
+	ICommand ItemRemoveCommand { get; }
+	ICommand ItemRenameCommand { get; }
+	ICommand ItemApplyCommand { get; }
+	ICommand ItemSelectForLoginCommand { get; }
+	bool IsModified { get; set; }
+}
+
 public class Item : ModelBase
 {
-	public Item(UiProfilesManagerDocumentViewModel owner, UiProfileDto dto)
+	public Item(IUiProfilesItemOwner owner, UiProfileDto dto)
 	{
 		// Suppresses change tracking while fields are filled, so loading does not mark the manager
 		// modified.
@@ -332,7 +342,7 @@ public class Item : ModelBase
 		IsSplit = contentInfo.IsSplit;
 	}
 
-	private readonly UiProfilesManagerDocumentViewModel _owner;
+	private readonly IUiProfilesItemOwner _owner;
 
 	public ICommand RemoveCommand { get; }
 	public ICommand RenameCommand { get; }
