@@ -4,8 +4,9 @@ namespace AppBaseNs.DataServices;
 
 /// <summary>
 /// Reads a row column by column in select order: each Get...Next reads the next column, and
-/// every ReadAsync starts again at the first. ChangeReader points the proxy at another reader.
-/// The reader itself is disposed by its owner, not by the proxy.
+/// every ReadAsync starts again at the first. A NULL reads as the type's default (0, false,
+/// Guid.Empty) or, for the nullable and string forms, as null. ChangeReader points the proxy at
+/// another reader. The reader itself is disposed by its owner, not by the proxy.
 /// </summary>
 public sealed class NpgsqlDataReaderProxy : IDisposable
 {
@@ -29,22 +30,20 @@ public sealed class NpgsqlDataReaderProxy : IDisposable
     return await _reader.ReadAsync(cancellationToken);
   }
 
-  public int GetInt32Next() => _reader.GetInt32(_ordinal++);
+  public int GetInt32Next() => GetNext(_reader.GetInt32);
 
-  public bool GetBooleanNext() => _reader.GetBoolean(_ordinal++);
+  public bool GetBooleanNext() => GetNext(_reader.GetBoolean);
 
-  public Guid GetGuidNext() => _reader.GetGuid(_ordinal++);
+  public Guid GetGuidNext() => GetNext(_reader.GetGuid);
 
-  public Guid? GetNullableGuidNext()
+  public Guid? GetNullableGuidNext() => GetNext<Guid?>(ordinal => _reader.GetGuid(ordinal));
+
+  public string? GetStringNext() => GetNext(_reader.GetString);
+
+  private T GetNext<T>(Func<int, T> read)
   {
     var ordinal = _ordinal++;
-    return _reader.IsDBNull(ordinal) ? null : _reader.GetGuid(ordinal);
-  }
-
-  public string? GetStringNext()
-  {
-    var ordinal = _ordinal++;
-    return _reader.IsDBNull(ordinal) ? null : _reader.GetString(ordinal);
+    return _reader.IsDBNull(ordinal) ? default : read(ordinal);
   }
 
   public void Dispose()
