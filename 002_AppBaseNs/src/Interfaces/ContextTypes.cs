@@ -36,6 +36,7 @@ namespace AppBaseNs.Interfaces
     /// <summary>A modal service that belongs to one workspace (its modal screen).</summary>
     public interface IWorkspaceModalService : IModalService
     {
+        void CloseDialogs();
     }
 
     /// <summary>A document or a widget settings screen handed a type by a resolver (document registration).</summary>

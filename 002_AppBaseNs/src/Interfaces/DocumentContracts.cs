@@ -35,7 +35,10 @@ namespace AppBaseNs.Interfaces
 
     public interface IGraphicPlanListDocument : IDocument { }
 
-    public interface IWidgetEditorDocument : IDocument { }
+    public interface IWidgetEditorDocument : IDocument
+    {
+        void SetTarget(IWidget widget, DocumentRole role);
+    }
 
     public interface IBarsTemplateListDocument : IDocument { }
 
@@ -88,9 +91,8 @@ namespace AppBaseNs.Interfaces
 namespace AppBaseNs.Interfaces
 {
     /// <summary>The widget editor side document (WidgetEditorVm).</summary>
-    public interface IWidgetEditor : IDocument
+    public interface IWidgetEditor : IWidgetEditorDocument
     {
-        void SetTarget(IWidget widget, DocumentRole role);
     }
 
     /// <summary>The list of server-side bar templates in the bars manager.</summary>

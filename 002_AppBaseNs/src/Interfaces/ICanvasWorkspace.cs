@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace AppBaseNs.Interfaces
 {
-    public interface ICanvasWorkspace : IWorkspace, IOverlayContainerOwner
+    public interface ICanvasWorkspace : IWorkspace, IOverlayContainerOwner, IHaveContextResources
     {
         bool IsGlobalDocument { get; }
         System.Guid GlobalDocId { get; set; }

@@ -11,6 +11,8 @@ namespace AppBaseNs.Interfaces
     {
         bool Visible { get; set; }
         Thickness Margin { get; }
+        int RowSpan { get; }
+        int ColSpan { get; }
 
         /// <summary>
         /// Writes into a writer supplied by the caller.

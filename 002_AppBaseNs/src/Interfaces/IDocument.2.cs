@@ -70,6 +70,8 @@ namespace AppBaseNs.Interfaces
         /// </summary>
         double Height { get; set; }
         double Width { get; set; }
+        HorizontalAlignment HorizontalAlignment { get; }
+        VerticalAlignment VerticalAlignment { get; }
 
         void ApplyNormalDialogSize();
         /// <summary>

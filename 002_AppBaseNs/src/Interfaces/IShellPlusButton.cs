@@ -17,7 +17,12 @@ namespace AppBaseNs.Interfaces
         WidgetLinkType LinkType { get; set; }
         WidgetLinkType SavedLinkType { get; set; }
         void MarkAsExists();
+        bool IsExists { get; }
+        bool IsModified { get; set; }
+        bool IsSelected { get; set; }
         bool Visible { get; set; }
+        int RowSpan { get; }
+        int ColSpan { get; }
         double BorderThickness { get; set; }
         /// <summary>
         /// Size is one of several size members, together with Width and Height.
@@ -58,6 +63,7 @@ namespace AppBaseNs.Interfaces
         /// well.
         /// </summary>
         void Serialize(System.Xml.XmlWriter writer);
+        void TryClose(bool? dialogResult = null);
     }
 
     /// <summary>

@@ -16,6 +16,8 @@ namespace AppBaseNs.Interfaces
         IWorkspace Workspace { get; set; }
         WorkspaceOwnerType OwnerType { get; }
         bool IsWorkspaceLocked { get; }
+        bool IsContentLocked { get; }
+        bool IsBedLocked { get; }
         bool IsSelected { get; set; }
         bool IsSingleton { get; }
         string SingletonItemId { get; }
@@ -23,6 +25,11 @@ namespace AppBaseNs.Interfaces
         ICommand UiCloseCommand { get; }
         WindowStartupLocation WindowStartupLocation { get; set; }
         EventHandlerCollection<IWorkspace, object> WorkspaceChangedEvent { get; }
+        EventHandlerCollection<WorkspaceOwnerType> OwnerChangedEvent { get; }
+        /// <summary>The tab header's look, set by the shell view when the tabs get narrow.</summary>
+        double TabMaxWidth { get; set; }
+        bool IsIcon { get; set; }
+        bool IsCloseButton { get; set; }
 
         void Activate();
         void Deactivate(bool close);
@@ -35,6 +42,7 @@ namespace AppBaseNs.Interfaces
         void CheckForActivateIn(WorkspaceOwnerType newOwnerType);
         void ForceActivateContent();
         void TryCloseSingle();
+        bool IsSystemDocument();
     }
 
     internal interface IWorkspaceHolderInternal : IWorkspaceHolder

@@ -1,4 +1,5 @@
 using AppBaseNs.UiBlocks.ContextMenuNs;
+using AppBaseNs.Ui.Widgets.SettingsScreens;
 using Caliburn.Micro;
 
 namespace AppBaseNs.Interfaces
@@ -22,6 +23,9 @@ namespace AppBaseNs.Interfaces
 
         public void AddCommand(CommandItem item) => Commands.Add(item);
 
+        /// <summary>The parts of every group, group by group.</summary>
+        public List<Part> GetAllParts() => Groups.SelectMany(group => group.Parts).ToList();
+
         /// <summary>A titled group of settings screens.</summary>
         public class Group
         {
@@ -33,7 +37,7 @@ namespace AppBaseNs.Interfaces
         /// <summary>One settings screen of a group; a read-only part shows without editing.</summary>
         public class Part
         {
-            public IScreen Screen { get; set; }
+            public ScreenBase Screen { get; set; }
 
             public bool ReadOnly { get; set; }
         }

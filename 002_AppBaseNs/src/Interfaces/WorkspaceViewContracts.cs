@@ -4,6 +4,7 @@ namespace AppBaseNs.Interfaces
     public interface ITilesWorkspaceView
     {
         void OnModelLoaded(ITilesWorkspace viewModel);
+        void ReplaceContextResources(System.Windows.ResourceDictionary dict);
     }
 
     /// <summary>The view of a workspace holder.</summary>

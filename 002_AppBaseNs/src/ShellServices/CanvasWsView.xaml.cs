@@ -152,7 +152,7 @@ public partial class CanvasWsView : UserControl, ICanvasWorkspaceView
         button.SetResourceReference(StyleProperty, SharedResources.SystemCloseButtonStyleKey);
         button.Click += (s, e) =>
         {
-            dialogProxy.Close(isCanceled: false, afterRender: true);
+            dialogProxy.Close(false, calledBySystemUi: true);
         };
 
         var label = new Label
@@ -161,11 +161,11 @@ public partial class CanvasWsView : UserControl, ICanvasWorkspaceView
             Margin = new(0, 0, 0, 10),
         };
         // A fixed caption takes priority; otherwise the label follows FullDisplayName through a
-        // binding on the proxy, which is the inherited DataContext.
+        // binding on the document, which is the inherited DataContext.
         if (dialogProxy.Caption != null)
             label.Content = dialogProxy.Caption;
         else
-            label.SetBinding(ContentProperty, new Binding(nameof(dialogProxy.FullDisplayName)));
+            label.SetBinding(ContentProperty, new Binding(nameof(dialogProxy.Document.FullDisplayName)));
 
         var contentControl = new ContentControl();
         // Context is chosen as MemContext or the document's ViewContext, but only the document's

@@ -603,7 +603,7 @@ namespace AppBaseNs.ShellServices
             }
             else
             {
-                invoker = action => Execute.OnUIThreadAsync(action);
+                invoker = action => Execute.BeginOnUIThread(action);
             }
 
             invoker(() => TryChangePollingStateImpl(newState));
@@ -689,7 +689,7 @@ namespace AppBaseNs.ShellServices
                 // BelbenoIgnoreException is only logged; any other error is rethrown after the
                 // toast.
                 if (e is BelbenoIgnoreException ignoreException)
-                    JoLog.Write(LogEventLevel.Error, ignoreException, 10, 10, $"Document[{RuntimeId}:{DisplayName}]");
+                    JoLog.Write(LogEventLevel.Error, 10, 10, $"Document[{RuntimeId}:{DisplayName}]", ignoreException);
                 else
                     OikException.SafeReThrow(e, null);
             }

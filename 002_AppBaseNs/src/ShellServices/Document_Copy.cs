@@ -1043,12 +1043,12 @@ namespace AppBaseNs.ShellServices
 
         public void ShowToast(string content)
         {
-            Infrastructure.ToastService.Show(parent: this, content, false);
+            Infrastructure.ToastService.Show(this, content, false);
         }
 
         public void ShowToastError(string content)
         {
-            Infrastructure.ToastService.ShowError(parent: this, content, true);
+            Infrastructure.ToastService.ShowError(this, content, true);
         }
 
         #endregion Toast

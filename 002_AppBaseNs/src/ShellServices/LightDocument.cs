@@ -49,6 +49,7 @@ namespace AppBaseNs.ShellServices
 
 		private readonly IInfrastructureInternal _infr;
 		public IInfrastructure Infrastructure { get { return _infr; } }
+		protected IWorkspaceSingletonManager WorkspaceSingletonManager => _infr.WorkspaceSingletonManager;
 
 		#endregion
 
@@ -1777,7 +1778,7 @@ namespace AppBaseNs.ShellServices
 			}
 			else
 			{
-				run = (action) => Execute.OnUIThreadAsync(action);
+				run = (action) => Execute.BeginOnUIThread(action);
 			}
 			run(() => TryChangePollingStateImpl(newState));
 		}

@@ -39,6 +39,16 @@ namespace AppBaseNs.ShellServices
 
     public bool IsWorkspaceLocked { get; }
 
+    public bool IsContentLocked { get; }
+
+    public bool IsBedLocked { get; }
+
+    public double TabMaxWidth { get; set; }
+
+    public bool IsIcon { get; set; }
+
+    public bool IsCloseButton { get; set; }
+
     public event EventHandler<ActivationEventArgs> Activated;
 
     public event EventHandler<DeactivationEventArgs> AttemptingDeactivation;
@@ -103,5 +113,9 @@ namespace AppBaseNs.ShellServices
     public int TempIndex { get; set; }
 
     public EventHandlerCollection<IWorkspace, object> WorkspaceChangedEvent { get; }
+
+    public EventHandlerCollection<WorkspaceOwnerType> OwnerChangedEvent { get; }
+
+    public bool IsSystemDocument() => false;
   }
 }

@@ -16,6 +16,7 @@ namespace AppBaseNs.ShellServices
         private readonly IInfrastructure _infr;
         private WorkspaceOwnerType _ownerType;
         private bool _isSelected;
+        private double _tabMaxWidth = double.PositiveInfinity;
         private ICommand _uiCloseCommand;
 
         public WorkspaceHolder(IInfrastructure infr, IWorkspace workspace, WorkspaceHolderLockSeverity lockSeverity, string singletonItemId = null)
@@ -53,6 +54,27 @@ namespace AppBaseNs.ShellServices
         public EventHandlerCollection<IWorkspace, object> WorkspaceChangedEvent { get; } = new EventHandlerCollection<IWorkspace, object>();
 
         public bool IsWorkspaceLocked => LockSeverity != WorkspaceHolderLockSeverity.None;
+
+        /// <summary>From Overlays up the user adds no widgets and edits no design.</summary>
+        public bool IsContentLocked => LockSeverity >= WorkspaceHolderLockSeverity.Overlays;
+
+        /// <summary>From BedInstance up the holder keeps the document it was made with.</summary>
+        public bool IsBedLocked => LockSeverity >= WorkspaceHolderLockSeverity.BedInstance;
+
+        public double TabMaxWidth
+        {
+            get => _tabMaxWidth;
+            set
+            {
+                if (_tabMaxWidth.Equals(value)) return;
+                _tabMaxWidth = value;
+                NotifyOfPropertyChange();
+            }
+        }
+
+        public bool IsIcon { get; set; } = true;
+
+        public bool IsCloseButton { get; set; } = true;
 
         public bool IsSelected
         {
@@ -117,5 +139,7 @@ namespace AppBaseNs.ShellServices
 
         /// <summary>Closes this holder alone (the tab's close button and menu item).</summary>
         public void TryCloseSingle() => TryClose();
+
+        public bool IsSystemDocument() => Workspace?.GetCurrentDocument()?.IsSystemDocument == true;
     }
 }

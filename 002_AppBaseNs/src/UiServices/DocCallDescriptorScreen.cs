@@ -120,7 +120,7 @@ namespace AppBaseNs.UiServices
 
 			// Falls back to the serialized key when the factory is not found, e.g. "name, DocId =
 			// key".
-			var factoryName = RegularDocFactoryService.FindFactory(factoryId)?.FactoryName
+			var factoryName = Infr.RegularDocFactoryService.FindFactory(factoryId)?.FactoryName
 			                  ?? factoryId.SerializeToString();
 
 			if (!VarKey.IsNull(docId))

@@ -47,7 +47,7 @@ namespace AppBaseNs.UiServices
 			Visible = true;
 			Refresh();
 			if (Content is IActivate activate)
-				activate.Activate();
+				_ = activate.ActivateAsync();
 			VisibleChangedEvent.RaiseOnCurrentThread(true);
 		}
 
@@ -57,7 +57,7 @@ namespace AppBaseNs.UiServices
 				return;
 
 			if (Content is IDeactivate deactivate)
-				deactivate.Deactivate(false);
+				_ = deactivate.DeactivateAsync(false);
 			Content = null;
 			Visible = false;
 			Refresh();

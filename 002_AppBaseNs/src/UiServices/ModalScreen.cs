@@ -11,7 +11,7 @@ namespace AppBaseNs.UiServices
     /// and resumes it with its own activation, and closes the dialogs when it closes. The dialog's
     /// place can be fixed (left/top) or left to the layout, and its size toggled to full.
     /// </summary>
-    public sealed class ModalScreen : SyncScreen, IModalScreen, IDialogService, IDialogServiceInternal
+    public sealed class ModalScreen : SyncScreen, IModalScreen, IDialogService, IDialogServiceInternal, IWorkspaceModalService
     {
         private readonly Stack<IDialogProxyInternal> _dialogs = new();
 
@@ -48,6 +48,16 @@ namespace AppBaseNs.UiServices
 
         public Task<bool> ShowAsync(IDocument document, string title)
             => ShowCore(document, proxy => proxy.Caption = title, null);
+
+        public Task<bool> ShowModalAsync(IDocument document, Action<IDialogContext> prepareDialog = null, Func<bool> onOk = null)
+            => ShowCore(document, null, onOk);
+
+        /// <summary>Cancels the open dialogs, the top one first.</summary>
+        public void CloseDialogs()
+        {
+            foreach (var dialog in _dialogs.ToArray())
+                dialog.Close(false);
+        }
 
         private Task<bool> ShowCore(IDocument document, Action<IDialogProxy> prepareDialog, Func<bool> onOk)
         {

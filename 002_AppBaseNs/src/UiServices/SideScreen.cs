@@ -406,6 +406,9 @@ namespace AppBaseNs.UiServices
             PanelStateChangedEvent.Raise(false, "");
         }
 
+        /// <summary>The canvas workspace this screen sits in, or null (the overlays hide under an open panel).</summary>
+        private ICanvasWorkspace TryGetCanvasWorkspace() => Tin.Core.ModelUtility.FindAncestor<IWorkspace>(Parent) as ICanvasWorkspace;
+
         private void OnHide()
         {
             Visible = false;

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Caliburn.Micro;
 using AppBaseNs.Interfaces;
 using AppBaseNs.Ui.Dialogs;
 using System.ComponentModel.Composition;

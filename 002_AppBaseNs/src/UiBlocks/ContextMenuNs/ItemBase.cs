@@ -41,6 +41,8 @@ namespace AppBaseNs.UiBlocks.ContextMenuNs
 		public ICommand Command { get; set; }
 
 		public object CommandParameter { get; set; }
+
+		public string ToolTipContent { get; set; }
 	}
 
 

@@ -139,7 +139,7 @@ namespace AppBaseNs.UiBlocks.Shell
 			base.OnGotKeyboardFocus(e);
 			// The view model arrives in OnModelLoadedHook1. Focus events before that are not
 			// forwarded.
-			if (_viewModel.IsNull())
+			if (_viewModel == null)
 			{
 				return;
 			}

@@ -83,7 +83,7 @@ public class BookmarkListDocumentViewModel : Document, IPartImportsSatisfiedNoti
 		var newName = "";
 		if (cw != null)
 		{
-			if (cw.ShortDisplayNameType == ShortDisplayNameType.WorkspaceName)
+			if (cw.ShortDisplayNameType == DisplayNameType.Identity)
 				newName = cw.WorkspaceName;
 			else
 			{

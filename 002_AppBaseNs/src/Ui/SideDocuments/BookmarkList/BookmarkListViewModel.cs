@@ -132,7 +132,7 @@ namespace AppBaseNs.Ui.SideDocuments.BookmarkList
             string curName = "";
             if (tabWorkspace != null)
             {
-                if (tabWorkspace.ShortDisplayNameType == ShortDisplayType.Workspace)
+                if (tabWorkspace.ShortDisplayNameType == DisplayNameType.Identity)
                 {
                     curName = tabWorkspace.WorkspaceName;
                 }

@@ -15,7 +15,7 @@ namespace AppBaseNs.Ui.SideDocuments.WidgetEditor;
     Sides = Sides.Right,
     DisposeOnHide = true)]
 [ViewType(typeof(WidgetEditorView))]
-[Export(typeof(IWidgetEditor)), PartCreationPolicy(CreationPolicy.NonShared)]
+[Export(typeof(IWidgetEditor)), Export(typeof(IWidgetEditorDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
 public class WidgetEditorVm : Document, IPartImportsSatisfiedNotification, IWidgetEditor
 {
     protected override void OnBaseCreated()

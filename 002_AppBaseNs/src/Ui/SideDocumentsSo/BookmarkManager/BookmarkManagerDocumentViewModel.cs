@@ -327,7 +327,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
             var newName = "";
             if (workspace != null)
             {
-                if (workspace.ShortDisplayNameType == ShortDisplayNameType.WorkspaceName)
+                if (workspace.ShortDisplayNameType == DisplayNameType.Identity)
                 {
                     newName = workspace.WorkspaceName;
                 }

@@ -249,7 +249,7 @@ public class BookmarkManagerVm : Document,
 			// Suggested bookmark name: the workspace name for Kind-style titles, otherwise the
 			// full title. A canvas with an empty bed is named "Виджеты". It is empty when no
 			// workspace is open.
-			if (workspace.ShortDisplayNameType == ShortDisplayNameTypes.Kind)
+			if (workspace.ShortDisplayNameType == DisplayNameType.Identity)
 				name = workspace.WorkspaceName;
 			else {
 				name = workspace.FullDisplayName;
