@@ -1,5 +1,5 @@
-// Stand-in for Tin.Core's ModelUtility: finding, from a model, the nearest model of a kind up its
-// chain of Caliburn parents (IChild.Parent), starting with the model itself.
+// Stand-in for Tin.Core's ModelUtility: finding, from a model, the nearest model of a kind (or that
+// provides a service) up its chain of Caliburn parents (IChild.Parent), starting with the model itself.
 using Caliburn.Micro;
 
 namespace Tin.Core
@@ -17,6 +17,13 @@ namespace Tin.Core
             }
 
             return null;
+        }
+
+        /// <summary>The nearest model up the chain from start (itself first) that provides the service T.</summary>
+        public static bool TryFindService<T>(object start, out T service) where T : class
+        {
+            service = FindAncestor<T>(start);
+            return service != null;
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Belbeno.Oik.Utils;
+using Belbeno.Oik.Tm.Utils;
 
 namespace AppBaseNs.DataServices
 {

@@ -160,7 +160,7 @@ namespace AppBaseNs.DataServices
         /// </summary>
         public async Task<List<CheckNode>> DbReadChannelAndRtuTree(CheckNode rootNode = null)
         {
-            List<CheckNode> channels = await DbReadTmsChannels(rootNode);
+            List<CheckNode> channels = await GetChNamesListChecker(rootNode);
             await PopulateWithRtus(channels);
             return channels;
         }

@@ -674,6 +674,16 @@ public partial class DbService
         await sql.DbConnection.ExecuteAsync(sqlExpr, new { Id = id });
     }
     
+    // The synchronous forms the plan list calls; run off the calling (UI) thread.
+
+    public IReadOnlyCollection<GraphicPlanDto> DbReadGraphicPlans() => Task.Run(() => GetGraphicPlans()).GetAwaiter().GetResult();
+
+    public void DbInsertGraphicPlan(GraphicPlanDto plan) => Task.Run(() => CreateGraphicPlan(plan)).GetAwaiter().GetResult();
+
+    public void DbUpdateGraphicPlan(GraphicPlanDto plan) => Task.Run(() => UpdateGraphicPlan(plan)).GetAwaiter().GetResult();
+
+    public void DbDeleteGraphicPlan(Guid id) => Task.Run(() => DeleteGraphicPlan(id)).GetAwaiter().GetResult();
+
     #endregion
 
     #region ЗАГРУЗКА КАРТЫ

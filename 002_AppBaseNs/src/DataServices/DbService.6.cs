@@ -241,6 +241,14 @@ namespace AppBaseNs.DataServices
             return await sql.DbConnection.QueryFirstOrDefaultAsync<int>(query, new { SchemeId = schemeId });
         }
 
+        public async Task<int> GetSchemeBindingsCount(int schemeId)
+        {
+            using var sql = _infr.CreateOikSqlConnection();
+            await sql.OpenAsync();
+            const string query = "SELECT count(*) FROM oik_sch_bindings WHERE tob_scheme = @SchemeId";
+            return await sql.DbConnection.QueryFirstOrDefaultAsync<int>(query, new { SchemeId = schemeId });
+        }
+
         public async Task<IReadOnlyCollection<PlacardDto>> GetSchemePermittedGroundsIncludingParents(int schemeId)
         {
             using var sql = _infr.CreateOikSqlConnection();
@@ -522,6 +530,35 @@ namespace AppBaseNs.DataServices
                                    VALUES
                                    (@Id, @Name, @Action, @Icon, @Priority)";
             await sql.DbConnection.ExecuteAsync(query, placardType);
+        }
+
+        /// <summary>Writes the edited type over the stored one with the original id (the id itself may change).</summary>
+        public async Task UpdatePlacardType(PlacardType placardType, int originalId)
+        {
+            ValidateAndThrow(DbValidationAction.Update);
+            using var sql = _infr.CreateOikSqlConnection();
+            await sql.OpenAsync();
+            const string query = @"UPDATE oik_placards_types
+                                   SET id = @Id, name = @Name, action = @Action, icon = @Icon, priority = @Priority
+                                   WHERE id = @OriginalId";
+            await sql.DbConnection.ExecuteAsync(query, new
+            {
+                placardType.Id,
+                placardType.Name,
+                placardType.Action,
+                placardType.Icon,
+                placardType.Priority,
+                OriginalId = originalId,
+            });
+        }
+
+        public async Task DeletePlacardType(PlacardType placardType)
+        {
+            ValidateAndThrow(DbValidationAction.Delete);
+            using var sql = _infr.CreateOikSqlConnection();
+            await sql.OpenAsync();
+            const string query = "DELETE FROM oik_placards_types WHERE id = @Id";
+            await sql.DbConnection.ExecuteAsync(query, new { placardType.Id });
         }
         #endregion
     }

@@ -28,6 +28,24 @@ public partial class DbService
         return bytes;
     }
 
+    /// <summary>The size in bytes of every stored sound file, by its id.</summary>
+    public async Task<Dictionary<int, long>> GetAllSoundFilesLengths()
+    {
+        ValidateAndThrow(DbValidationAction.Select);
+
+        using var sql = _infr.CreateOikSqlConnection();
+
+        await sql.OpenAsync();
+
+        var rows = await sql.DbConnection.QueryAsync<(int Id, long Length)>(
+            @"SELECT id, coalesce(octet_length(bin1), 0)::bigint
+                                   FROM oik_itembynumid
+                                   WHERE contenttype = @ContentType",
+            new { ContentType = (short)1 });
+
+        return rows.ToDictionary(row => row.Id, row => row.Length);
+    }
+
     public async Task UpdateSoundFile(int fileId, string name, byte[] bytes)
     {
         // Null or empty data is ignored silently: no row is written and the timestamp in oik_vars

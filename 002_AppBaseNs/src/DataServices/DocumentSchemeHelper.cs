@@ -135,7 +135,7 @@ namespace AppBaseNs.DataServices
                 message.AppendLine();
                 message.Append($"- плакатов на схеме: {placardsCount}");
             }
-            var widgetsCount = await DbService.GetWidgetsCount(ItemType.Document, schemeId);
+            var widgetsCount = await DbService.GetWidgetsCount((int)WidgetSchemeScope.Scheme, schemeId);
             if (widgetsCount > 0)
             {
                 message.AppendLine();

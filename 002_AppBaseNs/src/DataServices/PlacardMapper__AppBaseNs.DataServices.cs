@@ -1,5 +1,6 @@
 using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Tm.Dto;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.DataServices;
 

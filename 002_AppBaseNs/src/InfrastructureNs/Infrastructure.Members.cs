@@ -3,12 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
+using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.IO;
 using AppBaseNs.Resources;
@@ -24,6 +27,59 @@ namespace AppBaseNs.InfrastructureNs
     /// </summary>
     public abstract partial class Infrastructure
     {
+        #region Identity of this client
+
+        /// <summary>The build of the running software: version and build time.</summary>
+        public string SoftwareTimestamp => $"{AppBuildVersion} {AppBuildDateTime:dd.MM.yyyy HH:mm}";
+
+        /// <summary>The first IPv4 address of this machine; null when it has none.</summary>
+        public string LocalIpAddress => Dns.GetHostAddresses(Dns.GetHostName())
+            .FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork)?.ToString();
+
+        /// <summary>
+        /// The start of the application name every database connection of this client carries
+        /// (machine and process), so the server's session list shows which sessions are its own.
+        /// </summary>
+        public string ConnectionIdentityPrefix { get; } = $"oik:{Environment.MachineName}:{Environment.ProcessId}:";
+
+        #endregion
+
+        #region Clearing the space (side panel) on a press
+
+        /// <summary>Raised on the pressed element before a press in the shell clears the side panel; handling it keeps the panel.</summary>
+        public static readonly RoutedEvent ClearSpaceSignalEvent = EventManager.RegisterRoutedEvent(
+            "ClearSpaceSignal", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(Infrastructure));
+
+        /// <summary>Set on an element (inherited by its children), a press on it never clears the side panel.</summary>
+        public static readonly DependencyProperty ClearSpaceSignalDisabledProperty = DependencyProperty.RegisterAttached(
+            "ClearSpaceSignalDisabled", typeof(bool), typeof(Infrastructure),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.Inherits));
+
+        public static bool GetClearSpaceSignalDisabled(DependencyObject element)
+            => (bool)element.GetValue(ClearSpaceSignalDisabledProperty);
+
+        #endregion
+
+        #region Editing an object in the property grid
+
+        /// <summary>The object wrapped for the property grid editor with the options' captions and sizes.</summary>
+        public EditableObject CreateEditableObject(object dataObject, PropertyGridEditorOptions options, DialogOptions? dialogOptions)
+        {
+            var editable = new EditableObject(dataObject, DataObjectEditMethod.PropertyGrid)
+            {
+                OkButtonContent = options.OkButtonContent,
+                CancelButtonContent = options.CancelButtonContent,
+                DialogWidth = options.DialogWidth,
+                DialogHeight = options.DialogHeight,
+                LabelColumnWidth = options.LabelColumnWidth,
+            };
+            if (dialogOptions.HasValue)
+                editable.DialogOptions = dialogOptions.Value;
+            return editable;
+        }
+
+        #endregion
+
         #region User action
 
         /// <summary>What the user is doing now (documents read it, e.g. closing a single page asks to save).</summary>

@@ -37,8 +37,9 @@ namespace AppBaseNs.InfrastructureNs
             {
                 Pooling = _usePool,
             };
-            if (!string.IsNullOrEmpty(Label))
-                builder.ApplicationName = Label;
+            builder.ApplicationName = string.IsNullOrEmpty(Label)
+                ? _infr.ConnectionIdentityPrefix
+                : _infr.ConnectionIdentityPrefix + Label;
             return builder.ConnectionString;
         }
 

@@ -5,6 +5,7 @@ using AppBaseNs.Ui.Dialogs;
 using AppBaseNs.Ui.Dialogs.Overview;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
+using Caliburn.Micro;
 
 namespace AppBaseNs.Interfaces
 {
@@ -117,6 +118,14 @@ namespace AppBaseNs.Interfaces
     #endregion
 
     #region prompt
+
+    /// <summary>Sets the check the entered data must pass before the dialog closes with Ok (null: none).</summary>
+    public static T SetValidationHandler<T>(this T dialog, Func<T, bool> validationHandler) where T : class, IDialogDocument
+    {
+      if (dialog is DialogBase dialogBase)
+        dialogBase.ValidationHandler = validationHandler == null ? null : () => validationHandler(dialog);
+      return dialog;
+    }
 
     public async static Task<bool> TryPromptAsync(this IDialogService dialogService, Action<string> resultCallback, PromptStringDialogOptions options, Func<IPromptStringDialog, bool> validationHandler = null)
     {

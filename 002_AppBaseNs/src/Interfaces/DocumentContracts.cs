@@ -81,6 +81,7 @@ namespace AppBaseNs.Interfaces
 
     public interface ISelectVarKeyDialog : IDialogDocument
     {
+        DataPresentation.VarKeyPresentation CurrentItem { get; }
         ISelectVarKeyDialog SetOptions(SelectVarKeyOptions options);
     }
 }

@@ -8,6 +8,18 @@ namespace AppBaseNs.Interfaces
     /// <summary>The kinds of messages the polling and running loops log.</summary>
     public enum JoLogCategory { Running, WaitEvents, MethodEntry }
 
+    /// <summary>The category of a logged error (I: the infrastructure).</summary>
+    public enum LogCater { I }
+
+    /// <summary>The subject of a logged error within its category.</summary>
+    public enum LogSubj { I_Error }
+
+    /// <summary>Topics of the diagnostic messages (JoLog.Write with a topic and a verbosity).</summary>
+    public static class JoEventIdRichType
+    {
+        public const int APP_INFO = 1;
+    }
+
     /// <summary>
     /// The desktop client's logging facade over Serilog. Plain messages go to the global logger.
     /// Diagnostic messages carry a topic and a verbosity: they are written when the topic is on
@@ -58,6 +70,9 @@ namespace AppBaseNs.Interfaces
         public static void Write(LogEventLevel level, string message) => WriteCore(Log.Logger, level, null, message);
 
         public static void Write(LogEventLevel level, Exception exception, string message) => WriteCore(Log.Logger, level, exception, message);
+
+        public static void Write(LogEventLevel level, Exception exception, LogCater category, LogSubj subject, string message)
+            => WriteCore(Log.Logger, level, exception, $"[{category}.{subject}] {message}");
 
         public static void Write(LogEventLevel level, int topic, int verbosity, Func<string> message, Exception exception = null, bool always = false)
         {

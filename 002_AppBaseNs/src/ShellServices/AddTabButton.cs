@@ -21,7 +21,7 @@ namespace AppBaseNs.ShellServices
 			// it throws InvalidCastException.
 			CanvasWs canvasWs = ((Interfaces.IInfrastructureInternal)Infrastructure).CreateCanvasWorkspace();
 
-			var doc = Infrastructure.CreateStartPage();
+			var doc = ((Interfaces.IInfrastructureInternal)Infrastructure).CreateStartPage();
 			if (doc != null)
 			{
 				// With no start page, the tab still opens with an empty workspace.

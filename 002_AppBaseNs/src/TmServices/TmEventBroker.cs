@@ -465,7 +465,7 @@ namespace AppBaseNs.TmServices
             if (AlertsDigest2Changed == null)
                 return;
 
-            var alertsDigest = await Infr.DbService.GetActiveAlertsDigest2();
+            var alertsDigest = await Infr.DbService.GetAlertsDigest();
             WorkPoint = "CheckAlertsDigest2 GOT Data";
             var changed = false;
 

@@ -5,7 +5,7 @@ namespace AppBaseNs.Ui.Dialogs;
 
 /// <summary>
 /// A document shown as a dialog: its message and button captions, and Ok/Cancel. DoOk closes
-/// with true once ValidateOk passes and OnOkBegin has run; DoCancel closes with false.
+/// with true once ValidateOk and the caller's validation handler pass and OnOkBegin has run; DoCancel closes with false.
 /// </summary>
 public abstract class DialogBase : Document, IDialogDocument
 {
@@ -31,6 +31,9 @@ public abstract class DialogBase : Document, IDialogDocument
         set { _cancelButtonContent = value; NotifyOfPropertyChange(); }
     }
 
+    /// <summary>The caller's check of the entered data (SetValidationHandler); Ok is refused while it gives false.</summary>
+    internal Func<bool> ValidationHandler { get; set; }
+
     /// <summary>Whether the entered data allow closing with Ok.</summary>
     protected virtual bool ValidateOk() => true;
 
@@ -39,7 +42,7 @@ public abstract class DialogBase : Document, IDialogDocument
 
     public void DoOk()
     {
-        if (!ValidateOk()) return;
+        if (!ValidateOk() || ValidationHandler?.Invoke() == false) return;
         OnOkBegin();
         TryClose(true);
     }

@@ -3,6 +3,7 @@ namespace AppBaseNs.Ui.Documents.AppMonitor;
 using System.Windows;
 using System.Windows.Controls;
 using Caliburn.Micro;
+using AppBaseNs.Interfaces;
 
 partial class LogMonitorDocumentView : UserControl
 {
