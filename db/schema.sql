@@ -47,6 +47,29 @@ CREATE TABLE IF NOT EXISTS oik_itembyguid_withname (
     orderix integer,
     json1 json
 );
+-- The user's pages (bookmarks of workspaces); each user orders the public pages of others for himself
+CREATE TABLE IF NOT EXISTS oik_page (
+    id uuid PRIMARY KEY,
+    name text,
+    ownerid integer,
+    orderix integer,
+    ispublic boolean NOT NULL DEFAULT false,
+    contentinfo text,
+    xmlcontent xml
+);
+CREATE TABLE IF NOT EXISTS oik_page_order (
+    userid integer,
+    page_id uuid,
+    orderix integer,
+    PRIMARY KEY (userid, page_id)
+);
+-- The user's saved UI settings (grid layouts), by a string id
+CREATE TABLE IF NOT EXISTS oik_uiitem (
+    ownerid integer,
+    id text,
+    xml1 xml,
+    PRIMARY KEY (ownerid, id)
+);
 CREATE TABLE IF NOT EXISTS oik_vars (
     id integer PRIMARY KEY,
     timestamp1 timestamp,

@@ -693,5 +693,178 @@ namespace AppBaseNs.DataServices
             // json1 now takes priority when it is read.
             UpdateNamedItemJson1(id, json1);
         }
+
+        #region The data context's collections (DataContext)
+
+        // Event tags
+
+        public void DbInsertEventTag(TmEventTag tag)
+        {
+            ValidateAndThrow(DbValidationAction.Insert);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("INSERT INTO oik_event_log_tags (id, name, order_ix) VALUES (@Id, @Name, @OrderIx)", tag);
+        }
+
+        public void DbUpdateEventTagName(Guid id, string name)
+        {
+            ValidateAndThrow(DbValidationAction.Update);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("UPDATE oik_event_log_tags SET name = @Name WHERE id = @Id", new { Id = id, Name = name });
+        }
+
+        public void DbDeleteEventTag(Guid id)
+        {
+            ValidateAndThrow(DbValidationAction.Delete);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("DELETE FROM oik_event_log_tags WHERE id = @Id", new { Id = id });
+        }
+
+        public void DbUpdateEventTagsOrder(IEnumerable<TmEventTag> tags)
+        {
+            ValidateAndThrow(DbValidationAction.Update);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("UPDATE oik_event_log_tags SET order_ix = @OrderIx WHERE id = @Id", tags);
+        }
+
+        // The user's saved UI settings (grid layouts), by a string id
+
+        public List<DbUiItemDto> DbReadUiItems()
+        {
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            return sql.DbConnection.Query<DbUiItemDto>("SELECT id, xml1::text AS xml1 FROM oik_uiitem WHERE ownerid = @OwnerId",
+                new { OwnerId = _userService.GetUserId() }).ToList();
+        }
+
+        public void DbSaveUiItem(DbUiItemDto dto)
+        {
+            ValidateAndThrow(DbValidationAction.InsertOrUpdate);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute(@"INSERT INTO oik_uiitem (ownerid, id, xml1) VALUES (@OwnerId, @Id, @Xml1::xml)
+                                       ON CONFLICT (ownerid, id) DO UPDATE SET xml1 = EXCLUDED.xml1",
+                new { OwnerId = _userService.GetUserId(), dto.Id, dto.Xml1 });
+        }
+
+        public void DbDeleteUiItem(string id)
+        {
+            ValidateAndThrow(DbValidationAction.Delete);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("DELETE FROM oik_uiitem WHERE ownerid = @OwnerId AND id = @Id",
+                new { OwnerId = _userService.GetUserId(), Id = id });
+        }
+
+        // Pages (bookmarks): the user's own and the public pages of others, each user ordering the latter for himself
+
+        public List<PageDto> DbReadPages()
+        {
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            return sql.DbConnection.Query<PageDto>(
+                @"SELECT p.id, p.name, p.ownerid,
+                         CASE WHEN p.ownerid = @UserId THEN p.orderix ELSE coalesce(o.orderix, 0) END AS orderix,
+                         p.ispublic, p.contentinfo, p.xmlcontent::text AS xmlcontent, p.ownerid = @UserId AS ismy
+                  FROM oik_page p
+                    LEFT JOIN oik_page_order o ON o.page_id = p.id AND o.userid = @UserId
+                  WHERE p.ownerid = @UserId OR p.ispublic",
+                new { UserId = _userService.GetUserId() }).ToList();
+        }
+
+        public void DbInsertPage(PageDto dto)
+        {
+            ValidateAndThrow(DbValidationAction.Insert);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute(@"INSERT INTO oik_page (id, name, ownerid, orderix, ispublic, contentinfo, xmlcontent)
+                                       VALUES (@Id, @Name, @OwnerId, @OrderIx, @IsPublic, @ContentInfo, @XmlContent::xml)", dto);
+        }
+
+        public void DbUpdatePageContent(Guid id, string contentInfo, string xmlContent)
+        {
+            ValidateAndThrow(DbValidationAction.Update);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("UPDATE oik_page SET contentinfo = @ContentInfo, xmlcontent = @XmlContent::xml WHERE id = @Id",
+                new { Id = id, ContentInfo = contentInfo, XmlContent = xmlContent });
+        }
+
+        public void DbUpdatePageEditableData(PageDto dto)
+        {
+            ValidateAndThrow(DbValidationAction.Update);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("UPDATE oik_page SET name = @Name, orderix = @OrderIx, ispublic = @IsPublic WHERE id = @Id", dto);
+        }
+
+        public void DbUpdatePageOrderIx(Guid id, int orderIx)
+        {
+            ValidateAndThrow(DbValidationAction.Update);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("UPDATE oik_page SET orderix = @OrderIx WHERE id = @Id", new { Id = id, OrderIx = orderIx });
+        }
+
+        public void DbUpdateForeignPageOrderIx(Guid id, int orderIx)
+        {
+            ValidateAndThrow(DbValidationAction.InsertOrUpdate);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute(@"INSERT INTO oik_page_order (userid, page_id, orderix) VALUES (@UserId, @Id, @OrderIx)
+                                       ON CONFLICT (userid, page_id) DO UPDATE SET orderix = EXCLUDED.orderix",
+                new { UserId = _userService.GetUserId(), Id = id, OrderIx = orderIx });
+        }
+
+        public void DbDeletePage(Guid id)
+        {
+            ValidateAndThrow(DbValidationAction.Delete);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute("DELETE FROM oik_page_order WHERE page_id = @Id; DELETE FROM oik_page WHERE id = @Id", new { Id = id });
+        }
+
+        // The CIM model the tree browsers and the dialogs show (oik_cim_*)
+
+        public async Task<CimModelSnapshot> DbReadCimModel()
+        {
+            using var sql = _infr.CreateOikSqlConnection();
+            await sql.OpenAsync();
+            var substations = (await sql.DbConnection.QueryAsync<CimSubstationNodeDto>(
+                "SELECT id, name, scheme_id AS homeschemeid FROM oik_cim_substation ORDER BY name")).ToList();
+            var bays = (await sql.DbConnection.QueryAsync<CimBayNodeDto>(
+                "SELECT id, substation_id AS zsubid, basevoltage_id AS basevoltageid, name AS nkey FROM oik_cim_equipment WHERE class_id = @Bay",
+                new { Bay = (int)CimClassId.Bay })).ToList();
+            var voltageLevels = (await sql.DbConnection.QueryAsync<CimVoltageLevelNodeDto>(
+                "SELECT id, modus_key AS moduskey, voltage_in_volts AS voltageinvolts FROM oik_cim_basevoltage")).ToList();
+            // Equipment is every conducting class and the transformer windings, not the containers
+            // nor the topology objects; its container is its bay.
+            var equipment = (await sql.DbConnection.QueryAsync<CimEquipmentNodeDto>(
+                @"SELECT id, class_id AS classid, name, substation_id AS zsubid, basevoltage_id AS basevoltageid,
+                         container_id AS bayid, scheme_item_type AS schemeitemtype
+                  FROM oik_cim_equipment
+                  WHERE class_id >= @FirstEquipmentClass OR class_id IN (@Line, @CouplingDevice, @TransformerWinding)",
+                new
+                {
+                    FirstEquipmentClass = (int)CimClassId.CimBreaker,
+                    Line = (int)CimClassId.Line,
+                    CouplingDevice = (int)CimClassId.CouplingDevice,
+                    TransformerWinding = (int)CimClassId.TransformerWinding,
+                })).ToList();
+            // A winding stands at the voltages of its terminals.
+            var windingVoltages = (await sql.DbConnection.QueryAsync<(Guid WindingId, Guid VoltageId)>(
+                @"SELECT t.equipment_id, t.basevoltage_id
+                  FROM oik_cim_terminal t JOIN oik_cim_equipment e ON e.id = t.equipment_id
+                  WHERE e.class_id = @TransformerWinding AND t.basevoltage_id IS NOT NULL",
+                new { TransformerWinding = (int)CimClassId.TransformerWinding }))
+                .GroupBy(row => row.WindingId)
+                .ToDictionary(group => group.Key, group => (IReadOnlyCollection<Guid>)group.Select(row => row.VoltageId).ToList());
+            return CimModelSnapshot.Build(substations, bays, voltageLevels, equipment, windingVoltages);
+        }
+
+        #endregion
     }
 }
