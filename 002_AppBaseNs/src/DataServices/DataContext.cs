@@ -10,8 +10,8 @@ namespace AppBaseNs.DataServices
     /// <summary>
     /// The client's cache of what it reads from the database once per login: the user's and the
     /// application's settings, the presentation (name and glyph) of the widget groups, the user's
-    /// pages (bookmarks), bar templates and saved UI settings, the event tags, the TM status
-    /// classes and the CIM model. Assigning settings, and every change made through the update
+    /// pages (bookmarks), bar templates and saved UI settings, the event tags, the TM status and
+    /// analog classes, the placard types and the CIM model. Assigning settings, and every change made through the update
     /// APIs, stores them in the database too.
     /// </summary>
     public partial class DataContext
@@ -24,6 +24,8 @@ namespace AppBaseNs.DataServices
         private readonly Dictionary<string, DbUiItemDto> _uiItems = new();
         private readonly Dictionary<Guid, TmEventTag> _eventTags = new();
         private readonly Dictionary<int, TmClassStatus> _tmStatusesClasses = new();
+        private readonly Dictionary<int, TmClassAnalog> _tmAnalogsClasses = new();
+        private readonly Dictionary<int, PlacardType> _placardTypes = new();
         private UserSettingsDto _userSettings;
         private AppSettingsDto _appSettings;
 
@@ -57,6 +59,11 @@ namespace AppBaseNs.DataServices
         public IReadOnlyDictionary<Guid, TmEventTag> EventTags => _eventTags;
 
         public IReadOnlyDictionary<int, TmClassStatus> TmStatusesClasses => _tmStatusesClasses;
+
+        public IReadOnlyDictionary<int, TmClassAnalog> TmAnalogsClasses => _tmAnalogsClasses;
+
+        /// <summary>The placard types as read at login (their changes take effect at the next login).</summary>
+        public IReadOnlyDictionary<int, PlacardType> PlacardTypes => _placardTypes;
 
         /// <summary>The CIM model as read at login.</summary>
         public CimModelSnapshot CimModel { get; private set; }
@@ -99,6 +106,13 @@ namespace AppBaseNs.DataServices
             _tmStatusesClasses.Clear();
             foreach (var statusClass in await _infr.OikDataApi.GetStatusesClasses())
                 _tmStatusesClasses[statusClass.Id] = statusClass;
+            _tmAnalogsClasses.Clear();
+            foreach (var analogClass in await _infr.OikDataApi.GetAnalogsClasses())
+                _tmAnalogsClasses[analogClass.Id] = analogClass;
+
+            _placardTypes.Clear();
+            foreach (var placardType in await db.GetPlacardTypes())
+                _placardTypes[placardType.Id] = placardType;
 
             CimModel = await db.DbReadCimModel();
         });
