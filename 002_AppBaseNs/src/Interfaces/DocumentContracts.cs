@@ -84,6 +84,7 @@ namespace AppBaseNs.Interfaces
 
     public interface ISelectVarKeyDialog : IDialogDocument
     {
+        DataPresentation.VarKeyPresentation CurrentItem { get; }
         ISelectVarKeyDialog SetOptions(SelectVarKeyOptions options);
     }
 }
