@@ -10,6 +10,13 @@ namespace AppBaseNs {
         public static FeatureFlag Search => StageFlag.Dev;
         public static FeatureFlag EmptyPageTest => StageFlag.Dev;
         public static FeatureFlag SplitLayout => StageFlag.Dev;
+
+        // Verbosities of the loops' messages in their JoLogCategory topic (as the TM services' loops:
+        // failures 5, lifecycle 20).
+        public const int AsyncPoll = 5;
+        public const int AsyncPollHelper = 10;
+        public const int LoopLifecycleLog = 20;
+        public const int AsyncPollCorner = 30;
     }
 
     /// <summary>

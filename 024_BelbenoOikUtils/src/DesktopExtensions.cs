@@ -36,6 +36,25 @@ public static class DesktopExtensions
         return result;
     }
 
+    /// <summary>Writes the exception with its inner exceptions and stack traces to the console.</summary>
+    public static void WriteExceptionToConsole(this Exception exception) => Console.WriteLine(exception);
+
+    /// <summary>
+    /// Whether the text holds the query: as a substring, or as a whole word when isWholeWord
+    /// (bounded by non-word characters or the ends of the text).
+    /// </summary>
+    public static bool IsMatch(this string text, string query, bool isCaseSensitive, bool isWholeWord)
+    {
+        if (text == null) return false;
+        if (!isWholeWord) return text.Contains(query, isCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+        return System.Text.RegularExpressions.Regex.IsMatch(text, @"\b" + System.Text.RegularExpressions.Regex.Escape(query) + @"\b",
+            isCaseSensitive ? System.Text.RegularExpressions.RegexOptions.None : System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+    }
+
+    /// <summary>The text on one line: each line break becomes a space.</summary>
+    public static string RemoveNewLines(this string text) =>
+        text?.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ');
+
     public static DateTime StripSeconds(this DateTime time) => time.AddTicks(-(time.Ticks % TimeSpan.TicksPerMinute));
 
     public static DateTime StripMilliSeconds(this DateTime time) => time.AddTicks(-(time.Ticks % TimeSpan.TicksPerSecond));

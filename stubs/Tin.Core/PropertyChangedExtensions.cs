@@ -1,7 +1,9 @@
 // Stand-in for Tin.Core's SetPropertyValue form on any Caliburn notifying object (screens,
 // PropertyChangedBase): the same rule as ModelBase.SetPropertyValue, for classes that derive from
 // Caliburn's bases instead of ModelBase.
+using System;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;
 
@@ -22,5 +24,10 @@ namespace Tin.Core
             owner.NotifyOfPropertyChange(propertyName);
             return true;
         }
+
+        /// <summary>As above, with the property named by an expression (() => Name).</summary>
+        public static bool SetPropertyValue<TValue>(this INotifyPropertyChangedEx owner, ref TValue field, TValue value,
+            Expression<Func<TValue>> property) =>
+            owner.SetPropertyValue(ref field, value, property.GetMemberInfo().Name);
     }
 }

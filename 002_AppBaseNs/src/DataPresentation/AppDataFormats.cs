@@ -192,7 +192,7 @@ namespace AppBaseNs.DataPresentation
         {
 			// The widget is made from the factory only to read its cell size below; it is not put
 			// into the data object.
-			var document = Infrastructure.Instance.MakeWidget(factoryId, contextType: null, prevDocId: null, prevObject: null, setup: null);
+			var document = Infrastructure.Instance.MakeWidget(factoryId);
 
             var dataObject = new DataObject();
             var text = new StringBuilder();

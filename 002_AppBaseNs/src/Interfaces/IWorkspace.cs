@@ -30,6 +30,7 @@ namespace AppBaseNs.Interfaces
         string GetToolCollectionKey();
         void NotifyOfDisplayPropertiesChange();
         bool HasIdentity();
+        bool IsTrue(Guid? id);
         IWorkspaceHolder TryGetWorkspaceHolder();
         bool IsLoose();
         Task WaitViewLoadedAsync();

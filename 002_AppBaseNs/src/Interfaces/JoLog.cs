@@ -5,8 +5,23 @@ using Serilog.Events;
 
 namespace AppBaseNs.Interfaces
 {
-    /// <summary>The kinds of messages the polling and running loops log.</summary>
-    public enum JoLogCategory { Running, WaitEvents, MethodEntry }
+    /// <summary>
+    /// The kinds of messages the polling and running loops log; each is a topic (/logt_T_V), the
+    /// running loops' the same as the TM services' loop topic.
+    /// </summary>
+    public enum JoLogCategory { Running = 2, WaitEvents = 4, MethodEntry = 5 }
+
+    /// <summary>Topics of the application's own services (I: infrastructure, its timers).</summary>
+    public static class LogCater
+    {
+        public const int I = 1;
+    }
+
+    /// <summary>Verbosities within a LogCater topic: I_Error, the infrastructure's caught errors.</summary>
+    public static class LogSubj
+    {
+        public const int I_Error = 0;
+    }
 
     /// <summary>
     /// The desktop client's logging facade over Serilog. Plain messages go to the global logger.
@@ -70,6 +85,18 @@ namespace AppBaseNs.Interfaces
             if (!always && !TestWrite(level, topic, verbosity)) return;
             WriteCore(Log.Logger, level, exception, $"[{topic}.{verbosity}] {message}");
         }
+
+        public static void Write(LogEventLevel level, Exception exception, int topic, int verbosity, string message)
+        {
+            if (!TestWrite(level, topic, verbosity)) return;
+            WriteCore(Log.Logger, level, exception, $"[{topic}.{verbosity}] {message}");
+        }
+
+        public static void Write(LogEventLevel level, JoLogCategory category, int verbosity, Func<string> message, Exception exception = null, bool always = false) =>
+            Write(level, (int)category, verbosity, message, exception, always);
+
+        public static void Write(LogEventLevel level, Exception exception, JoLogCategory category, int verbosity, string message) =>
+            Write(level, exception, (int)category, verbosity, message);
 
         /// <summary>As Write with a topic, to the logger the caller gives (a document's own logger).</summary>
         public static void Write(Func<ILogger> logger, LogEventLevel level, int topic, int verbosity, Func<string> message)

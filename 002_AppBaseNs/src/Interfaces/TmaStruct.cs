@@ -46,6 +46,8 @@ namespace AppBaseNs.Interfaces
 
         public TmAddr ToTmAddr() => new TmAddr((TmType)(int)Type, Ch, Rtu, Point);
 
+        public int ToSqlTma() => ToTmAddr().ToSqlTma();
+
         public static TmaStruct FromTmAddr(TmAddr tmAddr) =>
             tmAddr == null ? new TmaStruct(TmaType.None) : new TmaStruct((TmaType)(int)tmAddr.Type, tmAddr.Ch, tmAddr.Rtu, tmAddr.Point);
 
@@ -78,6 +80,9 @@ namespace AppBaseNs.Interfaces
             result = parsed;
             return true;
         }
+
+        /// <summary>A text address of any kind.</summary>
+        public static bool TryParse(string text, out TmaStruct result) => TryParse(TmaType.None, text, out result);
 
         /// <summary>What the user typed in an address box: as TryParse.</summary>
         public static bool TryParseInput(TmaType type, string text, out TmaStruct result) => TryParse(type, text, out result);

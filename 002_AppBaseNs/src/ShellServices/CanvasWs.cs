@@ -1562,7 +1562,7 @@ namespace AppBaseNs.ShellServices
 
                     case "ContextResourcesIndex":
                         // A missing or malformed value gives -1, which means no context resources.
-                        Workspace.ContextResourcesIndex = element.Value.ParseInt(-1);
+                        Workspace.ContextResourcesIndex = ConvertUtils.ParseInt(element.Value, -1);
                         break;
 
                     default:

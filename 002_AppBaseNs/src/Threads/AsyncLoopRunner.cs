@@ -54,7 +54,7 @@ public abstract class AsyncLoopRunner : IDisposable
 		IInfrastructure infr,
 		ExecutionContextType executionContextType,
 		int sleepAfterJobInMilliseconds,
-		bool useAwake)
+		bool useAwake = false)
 	{
 		Label = label;
 		UseAwake = useAwake;

@@ -72,8 +72,8 @@ public class TmAnalogService : ITmAnalogService {
 		// server.
 		float value = float.MinValue;
 		if (!await PrepareModalService().TryPromptFloatAsync(result => { value = result; },
-			    caption: $"Введите новое значение порога для \"{alarm.Name}\"",
-			    actionName: "Установить значение",
+			    content: $"Введите новое значение порога для \"{alarm.Name}\"",
+			    okButtonContent: "Установить значение",
 			    defaultValue: alarm.CompareValue,
 			    precision: alarm.TmAnalog.Precision,
 			    unit: alarm.TmAnalog.Unit)) {

@@ -106,10 +106,10 @@ namespace AppBaseNs.TmServices
             {
                 foreach (var newItem in newItemsList)
                 {
-                    newItem.Num = ++NextItemNum;
+                    newItem.LocalNum = ++NextItemNum;
                     _items.Add(newItem);
                     // Added to the unacked list even when already acknowledged;
-                    // ProceedUnackedItems skips those by their IsAcked flag.
+                    // ProceedUnackedItems skips those by their IsLocalAcked flag.
                     _unackedList.Add(newItem);
 
                     if (!newItem.Event.IsAcked)
@@ -174,7 +174,7 @@ namespace AppBaseNs.TmServices
                 {
                     foreach (var kinItem in kinItems)
                     {
-                        kinItem.IsAcked = true;
+                        kinItem.IsLocalAcked = true;
                         _unackedList.Remove(kinItem);
                     }
                 }
@@ -185,7 +185,7 @@ namespace AppBaseNs.TmServices
             }
             // The item is marked even when GlobalAck returned false, so local acknowledgement
             // never waits on the server answer.
-            item.IsAcked = true;
+            item.IsLocalAcked = true;
             lock (_itemsSynchronizer)
                 _unackedList.Remove(item);
             ProceedUnackedItems();
@@ -206,7 +206,7 @@ namespace AppBaseNs.TmServices
             {
                 foreach (var tmEventProxy in items)
                 {
-                    tmEventProxy.IsAcked = true;
+                    tmEventProxy.IsLocalAcked = true;
                     _unackedList.Remove(tmEventProxy);
                 }
             }
@@ -276,14 +276,14 @@ namespace AppBaseNs.TmServices
                 return;
             IEnumerable<TmEventProxy> acked;
             lock (_itemsSynchronizer)
-                acked = _items.Where(it => it.IsAcked).ToArray();
+                acked = _items.Where(it => it.IsLocalAcked).ToArray();
             RemoveRange(acked);
         }
 
         private bool RemoveItemCore(TmEventProxy item, bool notify)
         {
             // The same rule guards single removals; a false return leaves the item in place.
-            if (!item.IsAcked)
+            if (!item.IsLocalAcked)
                 return false;
 
             lock (_itemsSynchronizer)
@@ -335,7 +335,7 @@ namespace AppBaseNs.TmServices
                 for (int i = _unackedList.Count - 1; i >= 0; i--)
                 {
                     var item = _unackedList[i];
-                    if (item.IsAcked)
+                    if (item.IsLocalAcked)
                         continue;
                     digest |= item.Event.ImportanceAsFlag;
                     AddToList(ref tailList, item);
@@ -406,7 +406,7 @@ namespace AppBaseNs.TmServices
         private readonly SafeBoolean _needUpdateGlobalStates = new SafeBoolean(false);
 
         public TmEventHub(IInfrastructure infr, IOikDataApi api, ICommonServerService serverService, ExecutionContextType executionContextType = ExecutionContextType.ThreadPool)
-            : base(infr, executionContextType, UpdateInterval)
+            : base("EventHub", infr, executionContextType, UpdateInterval)
         {
             Api = api;
             _serverService = serverService;
@@ -554,7 +554,7 @@ namespace AppBaseNs.TmServices
 
         public IList<VarKeyPresentation> GetSetsAsVarKeys()
         {
-            return Sets.Select(eventSet => new VarKeyPresentation { Key = new VarKey(eventSet.Id), Name = eventSet.Name }).ToList();
+            return Sets.Select(eventSet => new VarKeyPresentation(new VarKey(eventSet.Id), eventSet.Name)).ToList();
         }
     }
 }

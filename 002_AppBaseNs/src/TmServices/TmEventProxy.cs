@@ -16,6 +16,14 @@ namespace AppBaseNs.TmServices
 			// entries never need acknowledging.
 			_isLocalAcked = (owner.NeedAckTypes & ev.Type) == 0;
 		}
+
+		/// <summary>
+		/// An event of a set of the event hub; it stays unacked until the set acknowledges it.
+		/// </summary>
+		public TmEventProxy(TmEventSet owner, TmEvent ev)
+		{
+			Event = ev;
+		}
 		
 		public int LocalNum { get; set; }
 		public TmEvent Event { get; }

@@ -41,7 +41,7 @@ namespace AppBaseNs.UiServices
                 {
                     // Sorting is included in the saved XML only when the instance was created with
                     // isSaveSort.
-                    var xml = _gridElement.SerializeToXmlString(_isSaveSort, "root", null);
+                    var xml = GridViewHelper.SerializeToXmlString(_gridElement, _isSaveSort);
                     var exText = "";
                     try
                     {
@@ -74,7 +74,7 @@ namespace AppBaseNs.UiServices
                     TryResolveUiItem();
                     if (_uiItem == null) return;
 
-                    _gridElement.LoadFromXml(_uiItem.Xml1, System.Xml.Linq.LoadOptions.None);
+                    GridViewHelper.LoadFromXml(_gridElement, _uiItem.Xml1, System.Xml.Linq.LoadOptions.None);
                 },
                 _ => TryResolveUiItem()
             );

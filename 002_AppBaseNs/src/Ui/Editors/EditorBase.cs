@@ -136,7 +136,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
         // DialogPlace; the window modal service is the final fallback.
         if (dialogService == null && !Infrastructure.IsModalMode)
         {
-            dialogService = data.GetRelevantDialogService(data.DialogPlace);
+            dialogService = CoreUtils.GetRelevantDialogService(data, data.DialogPlace);
         }
 
         dialogService ??= Infrastructure.WindowModalService;

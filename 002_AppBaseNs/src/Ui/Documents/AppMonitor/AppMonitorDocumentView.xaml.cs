@@ -102,7 +102,7 @@ internal partial class AppMonitorDocumentView : UserControl {
 
     #region --------------------  работа с подключением к БД  ---------------------
     private void CloseSqlConnectionSingleton() {
-        _sqlConnection?.Close();
+        _sqlConnection?.Dispose();
         _sqlConnection = null;
     }
 

@@ -326,6 +326,13 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
             Infr = Infrastructure.Instance;
         }
 
+        /// <summary>Starts the editor program with the TM server connection and the user's name.</summary>
+        public void RunEditor()
+        {
+            var loginInfo = Infr.LoginInfo;
+            ProcessUtil.Start(EditorFullPath, loginInfo.TmsConnectionString + " " + loginInfo.User);
+        }
+
         protected string GetPass()
         {
             if (Infrastructure.XzBytes == null)

@@ -79,8 +79,8 @@ internal class EditablePlan : EditableModel
             _data.PlanTma = (uint)dto.PlanTma;
             _data.FactTma = (uint)dto.FactTma;
             _data.PlanStepInMinutes = dto.PlanStep / 60;
-            _data.FaultMarginUpperInPercent = (dto.FaultMarginUpper * 100).ToInt(5);
-            _data.FaultMarginLowerInPercent = (dto.FaultMarginLower * 100).ToInt(5);
+            _data.FaultMarginUpperInPercent = ConvertUtils.ToInt(dto.FaultMarginUpper * 100, 5);
+            _data.FaultMarginLowerInPercent = ConvertUtils.ToInt(dto.FaultMarginLower * 100, 5);
             _data.Nom = dto.Nominal;
         }
         else
