@@ -23,12 +23,6 @@ namespace AppBaseNs.Interfaces
         public const int I_Error = 0;
     }
 
-    /// <summary>The category of a logged error (I: the infrastructure).</summary>
-    public enum LogCater { I }
-
-    /// <summary>The subject of a logged error within its category.</summary>
-    public enum LogSubj { I_Error }
-
     /// <summary>Topics of the diagnostic messages (JoLog.Write with a topic and a verbosity).</summary>
     public static class JoEventIdRichType
     {
@@ -85,9 +79,6 @@ namespace AppBaseNs.Interfaces
         public static void Write(LogEventLevel level, string message) => WriteCore(Log.Logger, level, null, message);
 
         public static void Write(LogEventLevel level, Exception exception, string message) => WriteCore(Log.Logger, level, exception, message);
-
-        public static void Write(LogEventLevel level, Exception exception, LogCater category, LogSubj subject, string message)
-            => WriteCore(Log.Logger, level, exception, $"[{category}.{subject}] {message}");
 
         public static void Write(LogEventLevel level, int topic, int verbosity, Func<string> message, Exception exception = null, bool always = false)
         {
