@@ -14,6 +14,18 @@ namespace AppBaseNs.Interfaces
     public enum DocumentOwnerType { None = 0, Unknown, Window, WorkspaceModal, Bar, OverlayContainer, TilesContainer, DocumentDecorator, SidePanelManager, SideScreen, ModalScreen, ShellPopupManager, OverviewContainer }
     public enum EditorMode { View, Edit, Add }
 
+    public static class DocumentOwnerTypeExtensions
+    {
+        /// <summary>The role a widget plays in the container that owns it; None outside the widget containers.</summary>
+        public static DocumentRole ToRole(this DocumentOwnerType ownerType) => ownerType switch
+        {
+            DocumentOwnerType.Bar => DocumentRole.BarItem,
+            DocumentOwnerType.OverlayContainer => DocumentRole.Overlay,
+            DocumentOwnerType.TilesContainer => DocumentRole.Tile,
+            _ => DocumentRole.None,
+        };
+    }
+
     public static class CoreDefaults
     {
         public const ResizeMode DialogResizeMode = ResizeMode.CanResize;

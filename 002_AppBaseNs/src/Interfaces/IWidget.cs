@@ -6,6 +6,7 @@ namespace AppBaseNs.Interfaces
     /// <summary>A light document placed on a bar, a canvas or a tile (ShellServices/LightDocument).</summary>
     public interface IWidget : IDocumentBase
     {
+        bool IsDesignMode { get; set; }
         EventHandlerCollection DesignRefreshEvent { get; }
         Task<IList<VarKeyPresentation>> GetDocIdChoicesAsync();
         Task<bool> TryChangeDocIdAsync(VarKey newId, object documentContext = null);

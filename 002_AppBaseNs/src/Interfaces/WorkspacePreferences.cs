@@ -21,6 +21,8 @@ namespace AppBaseNs.Interfaces
         public Sides Side { get; set; }
         public double BandWidth { get; set; }
 
+        /// <summary>Given to the holder's extra window, so a saved position (Manual) is kept on show.</summary>
+        public WindowStartupLocation WindowStartupLocation { get; set; } = WindowStartupLocation.CenterOwner;
         public WindowState WindowState { get; set; } = WindowState.Normal;
         public double Top { get; set; }
         public double Left { get; set; }
@@ -33,10 +35,18 @@ namespace AppBaseNs.Interfaces
     {
         public CustomWorkspacePreferences() { }
 
-        public CustomWorkspacePreferences(Sides side, double bandWidth)
+        public CustomWorkspacePreferences(bool isWindow, bool isAddNextToActive, int addWithIndex)
+        {
+            IsWindow = isWindow;
+            IsAddNextToActive = isAddNextToActive;
+            AddWithIndex = addWithIndex;
+        }
+
+        public CustomWorkspacePreferences(Sides side, double bandWidth, bool allowReplaceSplit = true)
         {
             Side = side;
             BandWidth = bandWidth;
+            AllowReplaceSplit = allowReplaceSplit;
         }
 
         public static CustomWorkspacePreferences ForTab(bool isAddNextToActive, int index) =>

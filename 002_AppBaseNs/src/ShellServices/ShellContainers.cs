@@ -130,6 +130,8 @@ namespace AppBaseNs.ShellServices
             }
             var internalHolder = (IWorkspaceHolderInternal)item;
             internalHolder.OwnerType = WorkspaceOwnerType.ShellWindows;
+            if (workspacePreferences != null)
+                internalHolder.WindowStartupLocation = workspacePreferences.WindowStartupLocation;
             _ = ActivateItemAsync(item);
             var controller = new MetroExtraWindowController(item);
             _windows.Add(item, controller);

@@ -83,7 +83,7 @@ namespace AppBaseNs.Windows
         private async void UnlockButton_OnClick(object sender, RoutedEventArgs e)
         {
             var infr = Infrastructure.Instance;
-            var model = infr.MakeDocumentByIoC<CheckPasswordViewModel>(null, null)
+            var model = infr.MakeDocumentByIoC<CheckPasswordViewModel>()
                 .Prepare(infr);
 
             if (!await infr.WindowModalService.ShowAsync(model, "Снятие блокировки рабочего места"))

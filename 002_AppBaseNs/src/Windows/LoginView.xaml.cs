@@ -19,6 +19,13 @@ namespace AppBaseNs.Windows
 
         public void ClearPassword() => PasswordBox.Clear();
 
+        /// <summary>Closes the server history drop-downs, e.g. after a history item was applied.</summary>
+        public void ClosePopups()
+        {
+            MainServerComboBox.IsDropDownOpen = false;
+            BackupServerComboBox.IsDropDownOpen = false;
+        }
+
         /// <summary>Focus on the password when a user is known, else on the first field.</summary>
         public void SetFocus()
         {

@@ -40,4 +40,7 @@ public static class WindowExtensions
         // correction.
         return new Rect(topLeftPoint.X, topLeftPoint.Y, window.ActualWidth, window.ActualHeight);
     }
+
+    /// <summary>The point shifted back by other's coordinates (x1 - x2, y1 - y2).</summary>
+    public static Point Subtract(this Point point, Point other) => new Point(point.X - other.X, point.Y - other.Y);
 }

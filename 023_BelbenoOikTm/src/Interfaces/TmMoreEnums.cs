@@ -28,7 +28,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     NeedsChange = Yes,
     NeedsChangeByAdmin = 2,
     Failed = -1,
-    Error = Failed,
+    Error = -2,
   }
 
   /// <summary>State of a PIN or biometric check of a login certificate; above Disabled means in use.</summary>

@@ -390,15 +390,15 @@ namespace AppBaseNs.UiBlocks.ExtraWindows
         /// Handles the owner being closed from the model side: closes the window with no guard and
         /// stops the window from deactivating the owner again.
         /// </summary>
-        private void OwnerDeactivated(object sender, DeactivationEventArgs e)
+        private Task OwnerDeactivated(object sender, DeactivationEventArgs e)
         {
             if (!e.WasClosed)
-                return;
+                return Task.CompletedTask;
 
             Owner.Deactivated -= OwnerDeactivated;
 
             if (_closingFromWindow)
-                return;
+                return Task.CompletedTask;
 
             _closingFromModel = true;
 
@@ -409,10 +409,11 @@ namespace AppBaseNs.UiBlocks.ExtraWindows
             // When closing is deferred, the flags must stay set until the later Closed event; the
             // deferred path depends on them there.
             if (IsClosedDeferred())
-                return;
+                return Task.CompletedTask;
 
             _actuallyClosing = false;
             _closingFromModel = false;
+            return Task.CompletedTask;
         }
 
         private bool InGentleRemovingFromParent() => _modelTags?.InGentleRemovingFromParent ?? false;

@@ -384,7 +384,7 @@ namespace AppBaseNs.UiBlocks.GridBarNs
 		private void RebuildView()
 		{
 			// The grid definitions can only be changed on the UI thread.
-			if (!UiDispatcher.CheckAccess())
+			if (!UiUtil.UiDispatcher.CheckAccess())
 				throw new BelbenoException("not UI-thread", default(bool?));
 
 			var grid = _view?.Grid;

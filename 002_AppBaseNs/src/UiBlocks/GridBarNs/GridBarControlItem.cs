@@ -25,7 +25,7 @@ namespace AppBaseNs.UiBlocks.GridBarNs {
         /// internal flag also updates the public one.
         /// </summary>
         internal static readonly DependencyProperty IsDesignModeInternalProperty = DependencyProperty.Register(
-            nameof(IsDesignModeInternal),
+            "IsDesignModeInternal",
             typeof(bool), typeof(GridBarControlItem),
             new PropertyMetadata(BooleanBoxes.FalseBox, OnIsDesignModeInternalChanged)
         );

@@ -35,17 +35,17 @@ namespace AppBaseNs.UiBlocks.MainWindow
 
         private static void Popup_PreviewGotKeyboardFocus(object sender, RoutedEventArgs e)
         {
-            LastMouseLeftButtonDownEventInfo.OnPopupGotFocus();
+            Bootstrapper.LastMouseLeftButtonDownEventInfo.OnPopupGotFocus();
         }
 
         private static void Popup_PreviewLostKeyboardFocus(object sender, RoutedEventArgs e)
         {
-            LastMouseLeftButtonDownEventInfo.OnPopupLostFocus();
+            Bootstrapper.LastMouseLeftButtonDownEventInfo.OnPopupLostFocus();
         }
 
         private static void ClassOnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            LastMouseLeftButtonDownEventInfo.Apply(e.Timestamp, e.OriginalSource);
+            Bootstrapper.LastMouseLeftButtonDownEventInfo.Apply(e.Timestamp, e.OriginalSource);
         }
 
         private IMainWindow _viewModel;

@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using Belbeno.Oik.Utils;
+using AppBaseNs.Interfaces;
 using System;
 
 namespace AppBaseNs.UiBlocks.Shell;

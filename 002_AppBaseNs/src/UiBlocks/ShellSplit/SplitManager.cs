@@ -3,6 +3,7 @@ using System.Windows;
 using Tin.Core;
 using AppBaseNs.Interfaces;
 using AppBaseNs.InfrastructureNs;
+using Caliburn.Micro;
 
 namespace AppBaseNs.UiBlocks.ShellSplit
 {
