@@ -3,20 +3,20 @@ using System;
 namespace AppBaseNs.UiBlocks.Shell
 {
     /// <summary>
-    /// How a tab header is narrowed when the tabs share too little space: each tab is capped at its
-    /// share (never below the room for a few letters), the icon goes first, then the close button.
+    /// How narrow the shell's tab headers may get: each tab is capped at the width it can have
+    /// (never below MinTabWidth); a narrow tab drops its icon, a narrower one its close button too.
     /// </summary>
-    public static class TabWidthCustomization
+    internal static class TabWidthCustomization
     {
-        private const double MinTabWidth = 24.0;
+        private const double MinTabWidth = 40.0;
         private const double IconMinWidth = 80.0;
-        private const double CloseButtonMinWidth = 50.0;
+        private const double CloseButtonMinWidth = 60.0;
 
         public static void GetRestrictions(double idealTabWidth, out double tabMaxWidth, out bool isIcon, out bool isCloseButton)
         {
             tabMaxWidth = Math.Max(idealTabWidth, MinTabWidth);
-            isIcon = idealTabWidth >= IconMinWidth;
-            isCloseButton = idealTabWidth >= CloseButtonMinWidth;
+            isIcon = tabMaxWidth >= IconMinWidth;
+            isCloseButton = tabMaxWidth >= CloseButtonMinWidth;
         }
     }
 }
