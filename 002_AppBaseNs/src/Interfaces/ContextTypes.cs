@@ -23,7 +23,7 @@ namespace AppBaseNs.Interfaces
     }
 
     /// <summary>Times the steps of a long operation for the log (ITechModelApi).</summary>
-    public class WatchContext
+    public partial class WatchContext
     {
         private readonly System.Diagnostics.Stopwatch _stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
