@@ -82,7 +82,8 @@ namespace AppBaseNs.DataServices
         ConductingEquipment = 2,
         AuxiliaryEquipment = 3,
         ProtectionEquipment = 4,
-        EquipmentContainer = 10
+        EquipmentContainer = 10,
+        AnalogGroupsContainer = 11
     }
 
     public enum CimSchemeLevel
