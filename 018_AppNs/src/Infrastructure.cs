@@ -12,7 +12,6 @@ using Belbeno.Oik.Modules.Events.Interfaces;
 using Belbeno.Oik.Utils;
 using Serilog;
 using Tin.Core.Commands;
-using Tin.Core.Logging;
 
 namespace AppNs {
     public interface IMyInfrastructure : IInfrastructure {

@@ -262,7 +262,7 @@ namespace Caliburn.Micro
             return new Parameter { Value = text };
         }
 
-        private static string GetDefaultEventName(DependencyObject target) => target switch
+        private static string GetDefaultEventName(DependencyObject target) => ConventionManager.GetElementConvention(target.GetType())?.EventName ?? target switch
         {
             ButtonBase => "Click",
             MenuItem => "Click",
