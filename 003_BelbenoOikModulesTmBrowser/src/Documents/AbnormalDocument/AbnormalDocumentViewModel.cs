@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
@@ -56,7 +57,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.AbnormalDocument
         
         public async void OpenScheme(TmTag tmTag)
         {
-            await _shell.OpenSchemeFromTmAddrInNewTab(tmTag.TmAddr);
+            await _shell.OpenScheme(DocumentOpenOptions.NewTab(), tmTag.TmAddr);
         }
     }
 }

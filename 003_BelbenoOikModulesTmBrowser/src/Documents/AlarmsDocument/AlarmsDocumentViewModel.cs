@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
@@ -57,7 +58,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.AlarmsDocument
         
         public async void OpenScheme(TmAlarm tmAlarm)
         {
-            await _shell.OpenSchemeFromTmAddrInNewTab(tmAlarm.TmAnalog.TmAddr);
+            await _shell.OpenScheme(DocumentOpenOptions.NewTab(), tmAlarm.TmAnalog.TmAddr);
         }
     }
 }

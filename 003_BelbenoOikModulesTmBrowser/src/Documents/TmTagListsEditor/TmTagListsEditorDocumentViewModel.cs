@@ -150,7 +150,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
             // requested list and the auto-update toggle received in CustomizeImpl, so both are
             // restored on return.
             _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), VarKeys.TmTagLists,
-                context: new TmTagListsContext
+                documentContext: new TmTagListsContext
                 {
                     Id = SelectedList?.Id ?? _initialListId,
                     IsAutoUpdateTagsValuesToggled = _isAutoUpdateOnReturn
@@ -217,7 +217,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
                     extraResult => isPublic = extraResult,
                     "Наименование списка",
                     "Общий доступ для всех пользователей",
-                    submitButtonContent: "Добавить список"))
+                    okButtonContent: "Добавить список"))
             {
                 return;
             }
@@ -356,7 +356,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
                 .TryPromptTmAddrOrListAsync(result => tmAddrList = result,
                     TmType.None,
                     "Введите ТМ-адрес телепараметра",
-                    submitButtonContent: "Добавить в список"))
+                    okButtonContent: "Добавить в список"))
             {
                 return;
             }

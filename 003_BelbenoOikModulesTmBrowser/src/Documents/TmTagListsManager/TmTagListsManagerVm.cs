@@ -95,7 +95,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsManager
 
       ItemOpenInNewTabCommand = RelayCommand.Create((Item item) =>
       {
-        _shell.OpenDocumentInNewTab(VarKeys.TmTagLists, context: new TmTagListsContext() { Id = item.Id });
+        _shell.OpenDocumentInNewTab(VarKeys.TmTagLists, documentContext: new TmTagListsContext() { Id = item.Id });
       });
       ItemRemoveCommand = RelayCommand.Create<Item>(async item =>
       {
@@ -106,7 +106,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsManager
       });
       ItemEditPropertiesCommand = RelayCommand.Create<Item>(async item =>
       {
-        if(!item.EditModal(askAboutCancel: true))
+        if(!item.EditModal(restoreOriginalDataWhenCancel: true))
           return;
         var dto = Infr.Mapper.Map<EditableTagList, TmTagListDto>(item);
         await _infr.DbService.UpdateTmTagListInfo(dto.Id, dto.Name, dto.IsPublic);

@@ -35,9 +35,9 @@ public class Item : ModelBase
       {
         switch (newValue)
         {
-          case TmStatus: NotifyOfPropertyChange(nameof(TmStatus)); break;
-          case TmAnalog: NotifyOfPropertyChange(nameof(TmAnalog)); break;
-          case TmAccum: NotifyOfPropertyChange(nameof(TmAccum)); break;
+          case TmStatus _: NotifyOfPropertyChange(nameof(TmStatus)); break;
+          case TmAnalog _: NotifyOfPropertyChange(nameof(TmAnalog)); break;
+          case TmAccum _: NotifyOfPropertyChange(nameof(TmAccum)); break;
         }
       });
 

@@ -121,7 +121,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 			{
 				if (addr.Type == TmaType.Analog)
 				{
-					TmAnalog = new TmAnalog(addr.Ch!.Value, addr.Rtu!.Value, addr.Point!.Value);
+					TmAnalog = new TmAnalog(addr.Ch, addr.Rtu, addr.Point);
 
 					// Tag properties and class data are loaded before the target is committed, so
 					// the point is described once the change is accepted.
