@@ -262,6 +262,7 @@ CREATE TABLE IF NOT EXISTS oik_switch_form_log_steps (
 
 -- Schemes: bindings, widgets, colours, tech objects, breaker switching
 CREATE TABLE IF NOT EXISTS oik_sch_bindings (
+    id uuid NOT NULL DEFAULT gen_random_uuid(),
     binding_type integer,
     tob_scheme integer,
     tob_type integer,
