@@ -5,17 +5,16 @@ using AppBaseNs.Interfaces;
 namespace AppBaseNs.InfrastructureNs;
 
 /// <summary>
-/// The base of the modules' start classes (exported as IInitialModule): the infrastructure comes
-/// by MEF import, OnImportsSatisfied runs once it is set; every step is empty until a module
-/// overrides it.
+/// Base of a module's startup class (exported as IInitialModule): the infrastructure comes by
+/// import; each phase does nothing unless the module overrides it.
 /// </summary>
 public abstract class InitialModuleBase : IInitialModule, IPartImportsSatisfiedNotification
 {
     [Import]
-    public IInfrastructure Infr { get; set; }
+    public IInfrastructure Infr { get; private set; }
 
     public virtual IEnumerable<ResourceDictionary> GlobalResourceDictionaries => [];
-    public virtual IEnumerable<Type> DefaultTools => [];
+    public virtual IEnumerable<Type>               DefaultTools               => [];
 
     public virtual IEnumerable<(Type TypeWithoutNs, object Instance)> GetInstancesForIoc() => [];
 
