@@ -20,3 +20,17 @@ public class TmServerTaskTests(TmServerFixture server)
         Tms.Disconnect(cid);
     }
 }
+
+[Collection("TmServer")]
+public class TmServerLicenceTests(TmServerFixture server)
+{
+    [Fact]
+    public void Client_IsNotLicensed_ByAServerThatHasNoLicence()
+    {
+        var cid = server.Connect("operator", "op", "Client");
+        Assert.True(Tms.IsConnected(cid), Tms.GetConnectionErrorText(cid));
+
+        Assert.False(Tms.IsClientLicensed(cid));
+        Tms.Disconnect(cid);
+    }
+}

@@ -42,8 +42,8 @@ namespace AppBaseNs.InfrastructureNs
         public void SetUserCredentials(string password) => Tms.SetUserCredentials(LoginInfo.User, password);
 
         /// <summary>
-        /// Connects in the order the results tell: server input, TM server, user info, SQL
-        /// redirector, database.
+        /// Connects in the order the results tell: server input, TM server, user info, the server's
+        /// licence for this client, SQL redirector, database.
         /// </summary>
         public async Task<(LoginResult Result, string Message)> TryConnect()
         {
@@ -61,6 +61,9 @@ namespace AppBaseNs.InfrastructureNs
                 _userInfo = Tms.GetUserInfo(TmCid, tmServer);
                 if (_userInfo == null)
                     return (LoginResult.NoUserInfo, null);
+
+                if (!Tms.IsClientLicensed(TmCid))
+                    return (LoginResult.Client10LicenseMissing, null);
 
                 if (!_infr.OikSqlApi.UseTmServerCredentials(TmCid, tmServer))
                     return (LoginResult.NoSqlRedirector, null);

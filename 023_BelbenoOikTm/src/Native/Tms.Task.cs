@@ -73,6 +73,23 @@ public static partial class Tms
     }
 
     /// <summary>
+    /// Whether the server's licence lets this client work on this platform; a refusal or a failure is a no.
+    /// </summary>
+    public static bool IsClientLicensed(int cid)
+    {
+        try
+        {
+            var platform = OperatingSystem.IsWindows() ? "windows" : "linux";
+            var result = NativeImpl.Call(cid, "cfs.licence", new JsonObject { ["action"] = "client", ["platform"] = platform });
+            return result["granted"]?.GetValue<bool>() == true;
+        }
+        catch (Exception)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>
     /// Whether the user of the connection must change the password.
     /// </summary>
     public static TmPasswordNeedsChangeResult CheckIfPasswordNeedsChange(int cid)
