@@ -41,4 +41,6 @@ global using Size = System.Windows.Size;
 global using Point = System.Windows.Point;
 global using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 global using ColorConverter = System.Windows.Media.ColorConverter;
+global using HorizontalAlignment = System.Windows.HorizontalAlignment;
+global using Clipboard = System.Windows.Clipboard;
 global using SerilogTimings;

@@ -18,4 +18,10 @@ public enum ChartWidgetSettingsMode
 
     [Display(Name = "Микросерии")]
     MicroSeries = 4,
+
+    [System.ComponentModel.Browsable(false)] Impulse = ImpulseArchiveInstant,
+    [System.ComponentModel.Browsable(false)] ImpulseAverage = ImpulseArchiveAverage,
+    [System.ComponentModel.Browsable(false)] ImpulseAvg = ImpulseArchiveAverage,
+    [System.ComponentModel.Browsable(false)] Archive = ImpulseArchiveInstant,
+    [System.ComponentModel.Browsable(false)] ArchiveAvg = ImpulseArchiveAverage,
 }

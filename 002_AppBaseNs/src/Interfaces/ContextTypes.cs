@@ -1,4 +1,5 @@
 using Belbeno.Oik.Utils;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.Interfaces
 {
@@ -131,5 +132,21 @@ namespace AppBaseNs.Interfaces
             public T Tool { get; set; }
             public bool ReadOnly { get; set; }
         }
+    }
+}
+
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>
+    /// What the frequency-control (ОПРЧ) chart is opened with and saves: its name, interval (null:
+    /// the chart's default), series addresses and names, and the check parameters.
+    /// </summary>
+    public class FrequencyControlContext
+    {
+        public string DisplayName { get; set; }
+        public ChartTimeSpan? ChartTimeSpan { get; set; }
+        public List<TmAddr> TmAddrList { get; set; }
+        public List<string> SpecialNames { get; set; }
+        public List<KeyValueParameter> ParamList { get; set; }
     }
 }

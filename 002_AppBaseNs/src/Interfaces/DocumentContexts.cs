@@ -30,7 +30,7 @@ namespace AppBaseNs.Interfaces
     /// <summary>
     /// A chart's state: its series (addresses, special names, visibility), source, data mode, time
     /// span or interval, live mode and what it shows. The shell opens a chart with it; the chart
-    /// saves its state in it.
+    /// saves its state in it. A mode left null (a context saved before it existed) keeps the chart's own.
     /// </summary>
     public class ChartContext
     {
@@ -38,19 +38,19 @@ namespace AppBaseNs.Interfaces
         public List<TmAddr> TmAddrList { get; set; }
         public List<string> SpecialNames { get; set; }
         public List<bool> VisiblilityList { get; set; }
-        public ChartSourceType ChartSourceType { get; set; }
-        public ChartDataMode DataMode { get; set; }
-        public ChartTimeSpan ChartTimeSpan { get; set; }
+        public ChartSourceType? ChartSourceType { get; set; }
+        public ChartDataMode? DataMode { get; set; }
+        public ChartTimeSpan? ChartTimeSpan { get; set; }
         public DateTime StartTime { get; set; }
         public DateTime EndTime { get; set; }
         public bool LiveMode { get; set; }
-        public bool MultiSeriesMode { get; set; }
-        public bool TechParamsVisible { get; set; }
-        public bool IsTableVisible { get; set; }
+        public bool? MultiSeriesMode { get; set; }
+        public bool? TechParamsVisible { get; set; }
+        public bool? IsTableVisible { get; set; }
         public bool IsMinMaxVisible { get; set; }
         public bool IsInstantValuesMode { get; set; }
-        public bool IsPointsVisible { get; set; }
-        public bool IsSeriesPanelVisible { get; set; }
+        public bool? IsPointsVisible { get; set; }
+        public bool? IsSeriesPanelVisible { get; set; }
     }
 
     /// <summary>What the map is opened with: the placemark or address to show, and whether it is in edit mode.</summary>

@@ -23,7 +23,7 @@ namespace AppBaseNs.Interfaces
     /// the clipboard and the widget keys carry. The text form is Tm's ("ТС #1:2:3" style with the
     /// kind's prefix, or plain "1:2:3"); the SQL form is the encoded integer.
     /// </summary>
-    public struct TmaStruct
+    public partial struct TmaStruct
     {
         public TmaStruct(TmaType type) : this(type, 0, 0, 0) { }
 

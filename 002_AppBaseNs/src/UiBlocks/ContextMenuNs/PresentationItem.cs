@@ -45,7 +45,7 @@ namespace AppBaseNs.UiBlocks.ContextMenuNs
     /// A menu item with a check box. A change from the menu goes through CoerceInputHook, which
     /// applies it and answers the state to show; in a radio group checking one unchecks the others.
     /// </summary>
-    public class CheckableItem : ItemBase
+    public partial class CheckableItem : ItemBase
     {
         private readonly RadioGroupItem _group;
         private bool _isChecked;
@@ -70,6 +70,7 @@ namespace AppBaseNs.UiBlocks.ContextMenuNs
                 var result = CoerceInputHook != null ? CoerceInputHook(value) : value;
                 SetIsChecked(result);
                 if (result) _group?.UncheckOthers(this);
+                _isCheckedChangedHook?.Invoke(result);
             }
         }
 

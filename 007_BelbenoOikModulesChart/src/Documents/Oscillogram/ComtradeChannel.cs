@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 {
@@ -29,5 +30,24 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 
     public static partial class ComtradeChannelExtensions
     {
+        /// <summary>
+        /// Sets the Y axis of an analog channel to its value range split into stepCount steps; a
+        /// flat signal gets one unit either side of its value.
+        /// </summary>
+        public static void CalculateYAxisBounds(this ComtradeChannel channel, int stepCount)
+        {
+            if (channel.DataSource == null || channel.DataSource.Count == 0)
+                return;
+            var min = channel.DataSource.Min(p => p.Value);
+            var max = channel.DataSource.Max(p => p.Value);
+            if (min == max)
+            {
+                min -= 1;
+                max += 1;
+            }
+            channel.YAxisMin = min;
+            channel.YAxisMax = max;
+            channel.Step = (max - min) / stepCount;
+        }
     }
 }

@@ -91,5 +91,8 @@ namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph
             
             return false;
         }
+
+        private static string DisplayName(this MemberInfo member) =>
+            member.GetCustomAttribute<System.ComponentModel.DataAnnotations.DisplayAttribute>()?.Name;
     }
 }

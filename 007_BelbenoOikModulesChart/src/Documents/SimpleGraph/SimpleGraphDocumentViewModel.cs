@@ -6,6 +6,7 @@ using AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.UiServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Chart.Interfaces;
+using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Services;
 using Belbeno.Oik.Utils;

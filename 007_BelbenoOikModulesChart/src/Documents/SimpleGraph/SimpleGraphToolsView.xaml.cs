@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using AppBaseNs.ShellServices;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph;
 
