@@ -14,7 +14,6 @@ using System.Windows.Shapes;
 using Grid = System.Windows.Controls.Grid;
 using System.Windows.Media.Imaging;
 using Stream = System.IO.Stream;
-using Belbeno.Oik.Modules.Documents.Documents.FrequencyControl;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph
 {

@@ -36,7 +36,6 @@ using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Tin.Core.Commands;
-using Belbeno.Oik.Modules.Documents.Documents.FrequencyControl;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph;
 
