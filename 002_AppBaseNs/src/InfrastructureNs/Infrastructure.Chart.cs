@@ -1,11 +1,7 @@
-using AppBaseNs.Interfaces;
-
 namespace AppBaseNs.InfrastructureNs
 {
     public abstract partial class Infrastructure
     {
-        public TmServerFeatures TmServerFeatures { get; } = new();
-
         public bool TryGetFolderPath(out string folderPath)
         {
             var dialog = new Microsoft.Win32.OpenFolderDialog();

@@ -3,8 +3,6 @@ namespace AppBaseNs.Interfaces
     /// <summary>The infrastructure members the chart module calls (written in Infrastructure.Chart.cs).</summary>
     public partial interface IInfrastructure
     {
-        TmServerFeatures TmServerFeatures { get; }
-
         string EnsureOscillogramsPath();
 
         /// <summary>Asks the user for a folder; false when the choice is cancelled.</summary>
