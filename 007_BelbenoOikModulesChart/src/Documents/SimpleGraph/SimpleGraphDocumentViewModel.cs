@@ -6,6 +6,7 @@ using AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.UiServices;
 using Caliburn.Micro;
 using Belbeno.Oik.Modules.Chart.Interfaces;
+using Belbeno.Oik.Modules.TmBrowser.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Services;
 using Belbeno.Oik.Utils;
@@ -35,7 +36,6 @@ using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Tin.Core.Commands;
-using Belbeno.Oik.Modules.Documents.Documents.FrequencyControl;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph;
 
