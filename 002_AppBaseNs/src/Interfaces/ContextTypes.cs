@@ -10,7 +10,7 @@ namespace AppBaseNs.Interfaces
     {
         public double CenterLatitude { get; set; }
         public double CenterLongitude { get; set; }
-        public double Zoom { get; set; }
+        public int Zoom { get; set; }
     }
 
     /// <summary>The result of a frequency-control check that the report tab shows (Shell.OpenReportInNewTab).</summary>

@@ -9,7 +9,7 @@ namespace AppBaseNs.ShellServices
     /// workspace XML (PersistentString). The editor edits a copy (GetNewDataObjectForEdit); the
     /// result replaces the instance or, for IMemberwiseUpdate objects, is merged into it.
     /// </summary>
-    public class ConfigurationProvider<T> : IConfigurationProvider where T : class, new()
+    public partial class ConfigurationProvider<T> : IConfigurationProvider where T : class, new()
     {
         public ConfigurationProvider(string key, Type dataObjectType, DataObjectEditMethod editMethod)
         {
@@ -59,12 +59,14 @@ namespace AppBaseNs.ShellServices
             }
             DataObject = JsonConvert.DeserializeObject<T>(persistentString) ?? new T();
             PersistentString = persistentString;
+            OnInstanceReplaced(persistentString);
         }
 
         public void ResetToDefaultDataObject()
         {
             DataObject = new T();
             PersistentString = null;
+            OnInstanceReplaced(null);
         }
 
         /// <summary>A copy of the current object for the editor.</summary>
@@ -75,6 +77,7 @@ namespace AppBaseNs.ShellServices
         {
             DataObject = (T)editResult;
             UpdatePersistentString();
+            OnInstanceReplaced(editResult);
         }
 
         public void UpdateInstanceAfterEdit(object editResult)
