@@ -8,8 +8,8 @@ namespace AppBaseNs.ShellServices
         private Action<IConfigurationProvider, T, object> _onReplaceInstance;
 
         /// <summary>
-        /// Called whenever the settings object is replaced (loaded from the workspace, reset, or
-        /// replaced after an edit), with the new object and what it came from.
+        /// Called when an edit replaces the settings object of a live widget, with the new object
+        /// and the edit result it came from (the object read at load is taken in OnInitialize).
         /// </summary>
         public ConfigurationProvider<T> SetOnReplaceInstance(Action<IConfigurationProvider, T, object> onReplaceInstance)
         {

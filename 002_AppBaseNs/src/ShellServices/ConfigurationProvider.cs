@@ -59,14 +59,12 @@ namespace AppBaseNs.ShellServices
             }
             DataObject = JsonConvert.DeserializeObject<T>(persistentString) ?? new T();
             PersistentString = persistentString;
-            OnInstanceReplaced(persistentString);
         }
 
         public void ResetToDefaultDataObject()
         {
             DataObject = new T();
             PersistentString = null;
-            OnInstanceReplaced(null);
         }
 
         /// <summary>A copy of the current object for the editor.</summary>
