@@ -138,7 +138,19 @@ namespace AppBaseNs.ShellServices
         public void ForceActivateContent() => Workspace?.ForceActivateContent();
 
         /// <summary>Closes this holder alone (the tab's close button and menu item).</summary>
-        public void TryCloseSingle() => TryClose();
+        /// <summary>The user closes this one page: a modified document offers to save (UserAction.CloseSinglePage).</summary>
+        public void TryCloseSingle()
+        {
+            _infr.UserAction = UserAction.CloseSinglePage;
+            try
+            {
+                TryClose();
+            }
+            finally
+            {
+                _infr.UserAction = UserAction.None;
+            }
+        }
 
         public bool IsSystemDocument() => Workspace?.GetCurrentDocument()?.IsSystemDocument == true;
     }

@@ -120,11 +120,14 @@ namespace AppBaseNs.UiBlocks.Shell
 
 		private void ShellView_Loaded(object sender, RoutedEventArgs e)
 		{
-
+			Infrastructure.OnDesignWidgetClick += Infrastructure_OnDesignWidgetClick;
+			Infrastructure.OnDesignCanvasClick += Infrastructure_OnDesignCanvasClick;
 		}
 
 		private void ShellView_Unloaded(object sender, RoutedEventArgs e)
 		{
+			Infrastructure.OnDesignWidgetClick -= Infrastructure_OnDesignWidgetClick;
+			Infrastructure.OnDesignCanvasClick -= Infrastructure_OnDesignCanvasClick;
 			// The work item is created only in OnModelLoadedHook1. After unload, header checks
 			// stay off until that hook runs again.
 			_checkTabHeadersWorkItem?.Dispose();

@@ -120,11 +120,12 @@ internal partial class AppMonitorDocumentView : UserControl {
                 ClientMinMessagesDebugLevel = _viewModel.ClientMinMessagesDebugLevel
             };
 
-            // The direct connection string must be set before Open to take effect.
+            // The direct connection string must be set before Open to take effect; its host is the
+            // OIK_DEV_SERVER_HOST setting (this machine by default).
             if (_isDevServerDirect)
                 sqlConnection.DirectConnectionString =
-        """
-        Host=10.0.0.84;
+        $"""
+        Host={Environment.GetEnvironmentVariable("OIK_DEV_SERVER_HOST") ?? "127.0.0.1"};
                   Port=5432;
                   Database=oikdb;
                   Username=postgres;
