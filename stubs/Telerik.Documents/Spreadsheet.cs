@@ -50,6 +50,15 @@ namespace Telerik.Windows.Documents.Spreadsheet.Utilities
 
         public static string ConvertCellIndexToName(int rowIndex, int columnIndex) => "$" + ConvertColumnIndexToName(columnIndex) + "$" + (rowIndex + 1).ToString(CultureInfo.InvariantCulture);
 
+        public static bool TryConvertCellNameToIndex(string cellName, out bool isRowAbsolute, out int rowIndex, out bool isColumnAbsolute, out int columnIndex)
+        {
+            var s = (cellName ?? "").Trim();
+            isColumnAbsolute = s.StartsWith("$");
+            var digit = s.IndexOfAny("0123456789".ToCharArray());
+            isRowAbsolute = digit > 0 && s[digit - 1] == '$';
+            return TryConvertCellNameToIndex(s, out rowIndex, out columnIndex);
+        }
+
         public static bool TryConvertCellNameToIndex(string cellName, out int rowIndex, out int columnIndex)
         {
             rowIndex = columnIndex = -1;
@@ -108,6 +117,14 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public CellValueType ValueType { get; }
         public string GetValueAsString(CellValueFormat format) => RawValue;
         public override string ToString() => RawValue;
+    }
+
+    /// <summary>An error value a cell shows (#NUM!, ...).</summary>
+    public class ErrorCellValue : CellValue
+    {
+        public ErrorCellValue(string errorText) : base(errorText, CellValueType.Error) { }
+
+        public static ErrorCellValue NumberErrorCellValue { get; } = new("#NUM!");
     }
 
     public class RangePropertyValue<T>
@@ -457,6 +474,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             _names.Add(n);
             return n;
         }
+
+        public ISpreadsheetName Add(string name, string refersTo, int rowIndex, int columnIndex, string comment = null, bool isSpreadsheetNameVisible = true) =>
+            Add(name, refersTo, new CellIndex(rowIndex, columnIndex), comment, isSpreadsheetNameVisible);
 
         public bool Remove(string name) => _names.RemoveAll(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase)) > 0;
 

@@ -41,7 +41,10 @@ namespace AppBaseNs.DataPresentation
         [System.ComponentModel.Description("Групповой")]
         Group = 2,
         [System.ComponentModel.Description("Личный")]
-        Personal = 3
+        Personal = 3,
+        // Names of another generation (020's scratch document items)
+        User = Personal,
+        Server = Collective,
     }
 
     public enum OpenDocumentByTagCaptionMode
@@ -140,7 +143,10 @@ namespace AppBaseNs.DataPresentation
         Stroke = 1,
 
         [Display(Name = "Цвет заливки")]
-        Fill = 2
+        Fill = 2,
+        // Names of another generation (the Excel dashboard, 020)
+        Foreground = Stroke,
+        Background = Fill,
     }
 
     public enum SettingsGridFontFamily

@@ -375,7 +375,8 @@ namespace AppBaseNs.DataServices
         /// The values are implicit, running from Record 0 to Tag 5 in declaration order. Inserting
         /// or reordering members changes the number of every member after that point.
         /// </summary>
-        Record, Comment, Template, Parameter, Enum, Tag
+        Record, Comment, Template, Parameter, Enum, Tag,
+        Param = Parameter,
     }
 
     /// <summary>
@@ -389,6 +390,13 @@ namespace AppBaseNs.DataServices
         Equipment = 1,
         [System.ComponentModel.Description("Подстанция")]
         Substation = 2,
+        // Template kinds the operative journals' template picker filters by (020)
+        [System.ComponentModel.Description("Входящий документ")]
+        IncomingDocument = 3,
+        [System.ComponentModel.Description("Исходящий документ")]
+        OutgoingDocument = 4,
+        [System.ComponentModel.Description("Протокол пользователя")]
+        UserProtocol = 5,
     }
 
     /// <summary>
@@ -409,6 +417,11 @@ namespace AppBaseNs.DataServices
         Enum = 5,
         [System.ComponentModel.Description("Оборудование")]
         EquipmentId = 6,
+        // Names of another generation (the operative journals, 020)
+        String = Text,
+        Enumerable = Enum,
+        Numeric = Number,
+        Eqipment = EquipmentId,
     }
 
     /// <summary>
@@ -487,6 +500,21 @@ namespace AppBaseNs.DataServices
         FromFrequencyContol = 9,      // из АЧР/ЧАПВ
         HasUserActionsCategories = 10, // Есть категории для UserActions
         FromOperJournal = 11,         // Из журнала ведения режима
+        // Names of another generation (the reports document, 020)
+        Events = FromEvents,
+        Alerts = FromAlerts,
+        Statuses = FromStatuses,
+        Analogs = FromAnalogs,
+        Placards = FromPlacards,
+        Switch = FromSwitchForm,
+        FrequencyControl = FromFrequencyContol,
+        StatusStatistic = HasSingleParameter,
+        AnalogDynamic = HasMultipleParameters,
+        UserActions2 = HasUserActionsCategories,
+        OperJournal = FromOperJournal,
+        TuStatistic = 12,
+        TuActions = 13,
+        UserActions = 14,
     }
 
     /// <summary>

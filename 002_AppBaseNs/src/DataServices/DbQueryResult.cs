@@ -84,7 +84,10 @@ namespace AppBaseNs.DataServices
     {
         Read   = 1,
         Update = 2,
-        Delete = 3
+        Delete = 3,
+        // Names of another generation (the Excel and Word dashboards, 020)
+        Edit = Update,
+        WordInspector = Update,
     }
 
     public enum DocumentValidationResult

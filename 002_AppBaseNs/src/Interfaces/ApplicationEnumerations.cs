@@ -26,6 +26,7 @@ namespace AppBaseNs.Interfaces
         OkClose = NormalHeader,
         Bar = ThinHeader,
         CloseOnly = ThinHeader,
+        DocumentUpdate = NormalHeader,
     }
 
     /// <summary>

@@ -19,7 +19,7 @@ namespace AppBaseNs.Interfaces
         public string DisplayName { get; set; }
         public string Interval { get; set; }
         public string MeasurementAnalysis { get; set; }
-        public List<KeyValueParameter> ParamList { get; set; }
+        public string ParamList { get; set; }
     }
 
     /// <summary>Times the steps of a long operation for the log (ITechModelApi).</summary>

@@ -120,6 +120,7 @@ namespace AppBaseNs.Interfaces
         DeferredUntilForeground = DelayInForeground,
         BeforeViewLoaded = 46,
         StartAfterDrawing = 47,
+        InstantStart = Immediate,
     }
 
     public enum PollingState { None, Started, Suspended, Resumed, Stopped }

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using Tin.Core;
 using AppBaseNs.DataPresentation;
 using Telerik.Windows.Controls;
-using Belbeno.Oik.Modules.Documents.Documents.DocumentUpdateInfo;
 
 namespace Belbeno.Oik.Modules.Documents.Interfaces {
     /* Начало DynVM-модели интерфейса "IDocumentUpdateInfo" */

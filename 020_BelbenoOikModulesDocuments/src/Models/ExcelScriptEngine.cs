@@ -407,7 +407,7 @@ public class ExcelScriptEngine
 
     // UI
 
-    void ShowToast(string content) => _infr.ToastService.Show(null, content, closeOnMouseDown: false);
+    void ShowToast(string content) => _infr.ToastService.Show(null, content);
     void ShowToastError(string content) => _infr.ToastService.ShowError(null, content);
     void Alert(string content, string okButtonContent = null) => _infr.WindowModalService.Alert(content, okButtonContent);
     bool Confirm(string content, string okButtonContent = null) => _infr.WindowModalService.Confirm(content, okButtonContent);

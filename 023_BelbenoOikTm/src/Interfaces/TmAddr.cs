@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Tm.Interfaces
   /// "#TT1:2:3" (analog), "#TI1:2:3" (accum), "1:2:3" when the type is unknown.
   /// TMA packs channel, RTU and point into one int: ch &lt;&lt; 24 | rtu &lt;&lt; 16 | point.
   /// </summary>
-  public class TmAddr : IEquatable<TmAddr>
+  public partial class TmAddr : IEquatable<TmAddr>
   {
     public const int MaxCh = 255;
     public const int MaxRtu = 255;

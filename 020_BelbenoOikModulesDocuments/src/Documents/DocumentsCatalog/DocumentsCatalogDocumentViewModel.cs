@@ -291,7 +291,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
     
     public async void AddDocumentFromFile()
     {
-        if (!_infr.TryGetOpenFileName(out string filename)) { return; }
+        if (!_infr.TryGetOpenFileName(null, null, null, out string filename)) { return; }
         if (!DocumentTypeInfo.TryFindDocTypeInfoByFileExtension(Path.GetExtension(filename), out var docType, out _))
         {
             ShowToastError("Неизвестный тип файла");

@@ -17,6 +17,7 @@ using AppBaseNs.ShellServices;
 using AppBaseNs.TmServices;
 using AppBaseNs.UiServices;
 using Belbeno.Oik.Modules.Documents.Data;
+using DataContext = Belbeno.Oik.Modules.Documents.Data.DataContext;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
@@ -532,7 +533,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
     public async void AddDocumentFromFile()
     {
-        if (!_infr.TryGetOpenFileName(out var filename))
+        if (!_infr.TryGetOpenFileName(null, null, null, out var filename))
             return;
 
         if (!DocumentTypeInfo.TryFindDocTypeInfoByFileExtension(Path.GetExtension(filename), out var docType, out var info))
@@ -793,7 +794,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
         try
         {
-            if (await helper.UploadContentFromFile(documentDto, fileName, mustBeAlert:true))
+            if (await helper.UploadContentFromFile(documentDto, fileName, validate: true))
                 ShowToast("Файл успешно записан в базу");
         }
         catch (Exception exc)
@@ -829,7 +830,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
     public async void OpenDocumentInNewTab(DocProxy document)
     {
-        await _shell.OpenDocumentInNewTab(document.Data.Id, document.Data.DocType, confirmIfNoAccess: false);
+        await _shell.OpenDocumentInNewTab(document.Data.Id, document.Data.DocType);
     }
 
     public async void OpenWithGlobalDocId(DocProxy document)

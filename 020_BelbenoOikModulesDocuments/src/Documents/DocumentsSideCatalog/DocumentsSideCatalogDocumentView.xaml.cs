@@ -266,7 +266,7 @@ public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocuments
 
     private void SetAutoTagsToDocument(DocumentEntity document)
     {
-        AddAutoTagToDocument(document, DocumentTag.CreateAuto(Belbeno.Oik.Utils.EnumExtensions.GetDescription(document.DocType)));
+        AddAutoTagToDocument(document, DocumentTag.CreateAuto(Belbeno.Oik.Tm.Utils.EnumExtensions.GetDescription(document.DocType)));
     }
 
     private void AddAutoTagToDocument(DocumentEntity document, DocumentTag tag)

@@ -112,7 +112,7 @@ partial class ExcelDashboardDocumentViewModel
 		DisplayName = DocumentName;
 		if (IsEditMode) DisplayName += " — редактирование";
 
-		await Execute.OnUIThreadAsync(() =>
+		await Execute.OnUIThreadAsync(async () =>
 		{
 			InvalidateTelemetryInfo();
 			InvalidateTelemetry();

@@ -10,6 +10,7 @@ using Caliburn.Micro;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
+using ContextMenuNs = AppBaseNs.UiBlocks.ContextMenuNs;
 using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Modules.Documents.Models;
@@ -372,7 +373,7 @@ public sealed partial class ExcelDashboardDocumentViewModel : Document, IExcelDa
 		{
 			ShowToast("Открывается редактор, вы можете продолжать работу с документом");
 
-			if (await DocumentHelper.Create(DocumentType.ExcelDashboard).UpdateContent(dto, takeBackup: true))
+			if (await DocumentHelper.Create(DocumentType.ExcelDashboard).UpdateContent(dto, validate: true))
 			{
 				bool isRefresh = !InDisposing;
 

@@ -649,6 +649,74 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
     }
 
     /// <summary>
+    /// Criterion «Непредоставление информации», run first on each series: it opens the series' entry
+    /// in resultAnalysis. A second is counted as not provided when its point is missing, lies outside
+    /// the allowed range (frequency Params[1]..Params[2], power Params[7]..Params[8]) or repeats the
+    /// previous value more times in a row than allowed (Params[5] frequency, Params[6] power). A total
+    /// of Params[9] seconds or more is a breach.
+    /// </summary>
+    private void AnalizeByCriteria1(Series series)
+    {
+      resultAnalysis.Add(series.Name + " (" + series.DisplayAddr + ")" + Environment.NewLine);
+      if (series.Points.IsNullOrEmpty())
+      {
+        series.AnalysisResult = "Нет данных";
+        resultAnalysis[resultAnalysis.Count - 1] += Environment.NewLine +
+                    "Критерий «Непредоставление информации»" + Environment.NewLine +
+                    series.AnalysisResult + Environment.NewLine;
+        return;
+      }
+      series.AnalysisResult = "Нарушений нет";
+
+      bool isFrequency = SeriesList.IndexOf(series) == 0;
+      double minValue = 0, maxValue = 0, minTotalSeconds = 0;
+      int maxRepeats = 0;
+      bool isParseOK = Params.Count > 9 &&
+        double.TryParse(Params[isFrequency ? 1 : 7].Value, out minValue) &&
+        double.TryParse(Params[isFrequency ? 2 : 8].Value, out maxValue) &&
+        int.TryParse(Params[isFrequency ? 5 : 6].Value, out maxRepeats) &&
+        double.TryParse(Params[9].Value, out minTotalSeconds);
+      if (!isParseOK)
+      {
+        ShowToastError("Один или несколько парметров указаны некорректно!");
+        return;
+      }
+
+      // Seconds of the requested range that have no reliable point.
+      double missingSeconds = (_requestDateEnd - _requestDateStart).TotalSeconds - series.Points.Count;
+      int outOfRangeCount = 0, repeatedCount = 0, repeats = 0;
+      for (int i = 0; i < series.Points.Count; i++)
+      {
+        var value = series.Points[i].Value;
+        if (value < minValue || value > maxValue)
+          outOfRangeCount++;
+        repeats = i > 0 && value == series.Points[i - 1].Value ? repeats + 1 : 0;
+        if (repeats > maxRepeats)
+          repeatedCount++;
+      }
+      double totalSeconds = Math.Max(0, missingSeconds) + outOfRangeCount + repeatedCount;
+
+      string result = "Критерий «Непредоставление информации»" + Environment.NewLine;
+      if (totalSeconds >= minTotalSeconds)
+      {
+        series.Criteria1 = "• Суммарное время непредоставления информации: " + totalSeconds.ToString("0") + " сек";
+        series.AnalysisResult = "Есть нарушение";
+        series.IsBreach = true;
+        result += "Обнаружено" + Environment.NewLine +
+            "Суммарное время непредоставления информации " + totalSeconds.ToString("0") + " сек" + Environment.NewLine +
+            "Отсутствие данных " + Math.Max(0, missingSeconds).ToString("0") + " сек" + Environment.NewLine +
+            "Выход за допустимые пределы " + outOfRangeCount + " сек" + Environment.NewLine +
+            "Повторяющиеся значения " + repeatedCount + " сек";
+      }
+      else
+      {
+        series.Criteria1 = string.Empty;
+        result += "Не обнаружено";
+      }
+      resultAnalysis[resultAnalysis.Count - 1] += Environment.NewLine + result + Environment.NewLine;
+    }
+
+    /// <summary>
     /// Oscillation criterion, applied to every series except the frequency. It scans ten period
     /// bands, from 5–8.1 up to 372–600 points, and stops at the first band in which any oscillation
     /// is found. It needs at least 2400 points after the outliers are dropped.

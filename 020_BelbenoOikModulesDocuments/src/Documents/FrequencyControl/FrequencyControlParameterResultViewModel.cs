@@ -74,7 +74,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         public void SaveToFile()
         {
             // A cancelled dialog leaves nothing written and shows no toast.
-            if (!_infr.TryGetSaveFileName("txt", "Текстовый документ|*.txt", out string filename))
+            if (!_infr.TryGetSaveFileName("txt", "Текстовый документ|*.txt", null, out string filename))
                 return;
 
             // Overwrites an existing file of that name.

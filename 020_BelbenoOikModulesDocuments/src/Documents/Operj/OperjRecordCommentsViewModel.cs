@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows.Input;
 using AppBaseNs;
+using Caliburn.Micro;
 using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;

@@ -74,5 +74,20 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj {
                 FindVisualChild<Control>(presenter)?.Focus();
             }), System.Windows.Threading.DispatcherPriority.Loaded);
         }
+
+        /// <summary>The first descendant of type T in the visual tree, depth first.</summary>
+        private static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject {
+            for (var i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++) {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found) {
+                    return found;
+                }
+                var descendant = FindVisualChild<T>(child);
+                if (descendant != null) {
+                    return descendant;
+                }
+            }
+            return null;
+        }
     }
 }

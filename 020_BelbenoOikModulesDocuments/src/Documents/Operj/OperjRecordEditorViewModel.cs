@@ -815,7 +815,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                     // An audit failure is reported as a warning only and does not undo the record
                     // that was already stored.
                     await OperjAudit.AddOrWarn(_dbService, OperjAuditEntity.Record, Record.Id, "record_create",
-                        afterData: recordDto, onWarning: ShowToastError);
+                        changeAfter: recordDto, warn: ShowToastError);
                 }
                 else
                 {
@@ -829,7 +829,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                     }
 
                     await OperjAudit.AddOrWarn(_dbService, OperjAuditEntity.Record, Record.Id, "record_update",
-                        beforeData: _initialRecordDto, afterData: recordDto, onWarning: ShowToastError);
+                        changeBefore: _initialRecordDto, changeAfter: recordDto, warn: ShowToastError);
                 }
 
                 // Copied back only after the database write succeeded, so a failed save leaves the

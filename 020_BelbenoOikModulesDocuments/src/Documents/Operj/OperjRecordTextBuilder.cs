@@ -103,7 +103,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                             ? "{" + parameter.Description + "}"
                             : GetDisplayValue(parameter),
                         Kind = parameter.IsOptional
-                            ? OperjPreviewSegmentKind.OptionalParameter
+                            ? OperjPreviewSegmentKind.ParameterOptional
                             : OperjPreviewSegmentKind.Parameter
                     });
                 }

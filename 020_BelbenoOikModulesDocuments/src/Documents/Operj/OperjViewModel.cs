@@ -449,9 +449,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                     OperjAuditEntity.Record,
                     record.Id,
                     "record_commit",
-                    after: new { CommittedItems = 1 },
-                    description: $"Запись от {record.CreatedTime:dd.MM.yyyy HH:mm:ss} зафиксирована",
-                    onError: ShowToastError);
+                    changeAfter: new { CommittedItems = 1 },
+                    comment: $"Запись от {record.CreatedTime:dd.MM.yyyy HH:mm:ss} зафиксирована",
+                    warn: ShowToastError);
 
                 await _infr.MqService.PublishOperjRecordCommitted(record.MapToDto());
                 UpdateTools();
@@ -502,9 +502,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                             OperjAuditEntity.Record,
                             record.Id,
                             "record_commit",
-                            after: new { CommittedItems = 1 },
-                            description: $"Запись от {record.CreatedTime:dd.MM.yyyy HH:mm:ss} зафиксирована (фиксация всех)",
-                            onError: ShowToastError);
+                            changeAfter: new { CommittedItems = 1 },
+                            comment: $"Запись от {record.CreatedTime:dd.MM.yyyy HH:mm:ss} зафиксирована (фиксация всех)",
+                            warn: ShowToastError);
 
                         await _infr.MqService.PublishOperjRecordCommitted(record.MapToDto());
                         count++;
@@ -616,9 +616,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                             OperjAuditEntity.Record,
                             record.Id,
                             "record_delete",
-                            before: record.MapToDto(),
-                            description: $"Запись от {record.CreatedTime:dd.MM.yyyy HH:mm:ss} удалена",
-                            onError: ShowToastError);
+                            changeBefore: record.MapToDto(),
+                            comment: $"Запись от {record.CreatedTime:dd.MM.yyyy HH:mm:ss} удалена",
+                            warn: ShowToastError);
 
                         // Removed locally only after the database deletes it, so the list matches
                         // the stored state.
@@ -705,10 +705,10 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                     OperjAuditEntity.Record,
                     record.Id,
                     "record_supersede",
-                    before: sourceBefore,
-                    after: sourceAfter,
-                    description: $"Запись заменена новой от {newRecordDto.CreatedTime:dd.MM.yyyy HH:mm:ss}",
-                    onError: ShowToastError);
+                    changeBefore: sourceBefore,
+                    changeAfter: sourceAfter,
+                    comment: $"Запись заменена новой от {newRecordDto.CreatedTime:dd.MM.yyyy HH:mm:ss}",
+                    warn: ShowToastError);
 
                 // Сразу открываем редактор новой записи
                 var editor = _infr.MakeDocumentByIoC<IOperjRecordEditor>().SetInput(newRecord);

@@ -420,7 +420,7 @@ public sealed class OperjEditorViewModel : Document, IOperjEditor
     private async Task EditTemplatePropertiesCore(OperjTemplate? template)
     {
         if (template is null) return;
-        var editor = new OperjTemplateEditorViewModel(template, isEditMode: true);
+        var editor = new OperjTemplateEditorViewModel(template, editProperties: true);
         if (!await GetRelevantModalService().ShowAsync(editor))
             return;
 

@@ -229,10 +229,10 @@ public class OperjParameterEditorViewModel : Document, IOperjParameterEditor
 					dbService: _dbService,
 					entity: OperjAuditEntity.Parameter,
 					entityId: _parameter.Id,
-					operation: "parameter_create",
-					data: dto,
-					defaultMessage: $"Параметр {{{_parameter.Code}}} создан",
-					showWarning: ShowToastWarn);
+					action: "parameter_create",
+					changeAfter: dto,
+					comment: $"Параметр {{{_parameter.Code}}} создан",
+					warn: ShowToastError);
 			}
 			else
 			{
@@ -240,11 +240,11 @@ public class OperjParameterEditorViewModel : Document, IOperjParameterEditor
 					dbService: _dbService,
 					entity: OperjAuditEntity.Parameter,
 					entityId: _parameter.Id,
-					operation: "parameter_update",
-					oldData: _initialParameterDto,
-					data: dto,
-					defaultMessage: $"Параметр {{{_parameter.Code}}} изменён",
-					showWarning: ShowToastWarn);
+					action: "parameter_update",
+					changeBefore: _initialParameterDto,
+					changeAfter: dto,
+					comment: $"Параметр {{{_parameter.Code}}} изменён",
+					warn: ShowToastError);
 			}
 
 			// Enum values are written after the parameter, so their ParameterId refers to a stored

@@ -235,7 +235,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
             DocumentName = reportDto.Name ?? Path.GetFileNameWithoutExtension(fileFullPath);
             DisplayName = DocumentName;
 
-            var reportSource = new UriReportSource { Uri = fileFullPath };
+            ReportSource reportSource = new UriReportSource { Uri = fileFullPath };
             // Specialties in SpecialtiesWithoutSqlConnectionString keep the template as stored;
             // all others get the OIK SQL connection string.
             if (!SpecialtiesWithoutSqlConnectionString.Contains(reportDto.Specialty))

@@ -397,8 +397,8 @@ public sealed class SwitchFormDocumentViewModel : Document, ISwitchFormDocument
         if (!await this.GetRelevantModalService().TryPromptStringsAsync(
                 value => names = value,
                 new[] {"Производит переключения", "Контролирует переключения"},
-                caption: "Начать переключения",
-                defaults: new[] {_infr.TmUserInfo.Name, string.Empty}))
+                okButtonContent: "Начать переключения",
+                defaultValues: new[] {_infr.TmUserInfo.Name, string.Empty}))
             return;
 
         // A dialog returning fewer values than asked for leaves the missing names null, not
@@ -503,7 +503,7 @@ public sealed class SwitchFormDocumentViewModel : Document, ISwitchFormDocument
             string password = string.Empty;
             if (!await this.GetRelevantModalService().TryPromptPasswordAsync(
                     value => password = value,
-                    caption: "Введите пароль для выполнения команды ТУ",
+                    content: "Введите пароль для выполнения команды ТУ",
                     okButtonContent: "Подать команду с паролем"))
                 return;
 

@@ -232,7 +232,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Word
 
             // The view is a WPF control and must be touched on the UI thread, even when this
             // continuation resumes elsewhere.
-            await Caliburn.Micro.Execute.OnUIThreadAsync(() => _view.ImportDocxContent(dto.Content));
+            await Caliburn.Micro.Execute.OnUIThreadAsync(async () => _view.ImportDocxContent(dto.Content));
 
             // Cleared only after the import, so HandleContentChanged ignores the change events the
             // import itself raises.
