@@ -113,7 +113,8 @@ namespace AppBaseNs.DataPresentation
         Alphabet = 0,
 
         [Display(Name = "По популярности")]
-        Popularity = 1
+        Popularity = 1,
+        Popular = Popularity,
     }
 
     public enum SettingsEventsArchiveDefaultStartTime

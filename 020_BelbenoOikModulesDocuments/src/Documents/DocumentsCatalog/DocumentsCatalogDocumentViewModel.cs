@@ -572,7 +572,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         };
         menu.AddRange(convertItems1);
         menu.Add(new SeparatorItem());
-        menu.Add(new CheckableItem(isRadioable: false)
+        menu.Add(new CheckableItem(false)
         {
             DisplayName = "Режим редактирования документов",
             IsChecked = IsEditMode,
