@@ -1051,7 +1051,7 @@ namespace Telerik.Windows.Controls.Map
     /// other items through ItemTemplate at the location the PropertyAccessor gives them.
     /// With a VirtualizationSource the layer asks it for the items of the visible area.
     /// </summary>
-    public class VisualizationLayer : ItemsControl, IDisposable
+    public partial class VisualizationLayer : ItemsControl, IDisposable
     {
         public static readonly DependencyProperty LocationProperty =
             DependencyProperty.RegisterAttached("Location", typeof(Location), typeof(VisualizationLayer), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsParentArrange));
@@ -1085,7 +1085,7 @@ namespace Telerik.Windows.Controls.Map
         public bool UseDefaultPropertyAccessor { get; set; } = true;
         public bool RenderWhileMotion { get; set; } = true;
         public bool UseBitmapCache { get; set; }
-        public Collection<ZoomLevelGrid> ZoomLevelGridList { get; } = new();
+        public List<ZoomLevelGrid> ZoomLevelGridList { get; } = new();
         public ObservableCollection<object> SelectedItems { get; } = new();
 
         public IMapItemsVirtualizationSource VirtualizationSource

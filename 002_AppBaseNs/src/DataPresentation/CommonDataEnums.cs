@@ -176,7 +176,9 @@ namespace AppBaseNs.DataPresentation
         Alphabet = 1,
 
         [Display(Name = "По количеству меток")]
-        PlacemarksCount = 2
+        PlacemarksCount = 2,
+
+        Name = Alphabet
 
     }
 

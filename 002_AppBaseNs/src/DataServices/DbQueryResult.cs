@@ -25,7 +25,8 @@ namespace AppBaseNs.DataServices
         /// <summary>
         /// Every bit except Select, which is 0b1110, the value 14. Read and Write share no bits.
         /// </summary>
-        Write = Insert | Update | Delete
+        Write = Insert | Update | Delete,
+        ConnectToOik = Write
     }
 
     public enum DbValidationResult

@@ -489,6 +489,7 @@ namespace AppBaseNs.InfrastructureNs
             InReLogin = true;
             try
             {
+                LogoutPhaseOfBeginEvent.Raise(this);
                 ServerServiceInternal.EnsureStopped();
                 if (TmCid != 0) Belbeno.Oik.Tm.Helpers.Tms.Disconnect(TmCid);
                 TmCid = 0;

@@ -44,11 +44,12 @@ namespace AppBaseNs.Interfaces
             return  result ? doc : default;
         }
 
-        /// <summary>Runs the action on each item with the item's position, counted from 0.</summary>
-        public static void ForEach<T>(this System.Collections.Generic.IEnumerable<T> items, System.Action<T, int> action)
+        /// <summary>Runs the action on each item with the item's position, counted from 0; gives the items back.</summary>
+        public static System.Collections.Generic.IEnumerable<T> ForEach<T>(this System.Collections.Generic.IEnumerable<T> items, System.Action<T, int> action)
         {
             var index = 0;
             foreach (var item in items) action(item, index++);
+            return items;
         }
     }
 }

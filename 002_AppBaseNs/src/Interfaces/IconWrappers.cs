@@ -18,6 +18,7 @@ namespace AppBaseNs.Interfaces
         FreeRole = 1 << 4,
         Widgets = Overlay + BarItem + Tile + FreeRole,
         All = -1,
+        Icon = Overlay,
     }
 
     /// <summary>
@@ -32,5 +33,7 @@ namespace AppBaseNs.Interfaces
         BarItem = 3,
         Tile = 4,
         FreeRole = 5,
+        View = Overlay,
+        Edit = Overlay,
     }
 }

@@ -8,7 +8,7 @@ namespace AppBaseNs.UiServices
     /// screen...): the infrastructure, its view, a view type chosen by the screen and the final
     /// dispose the owner calls when it closes.
     /// </summary>
-    public abstract class InnerScreen : SyncScreen, IInnerScreen, IViewLocatorAssistant
+    public abstract partial class InnerScreen : SyncScreen, IInnerScreen, IViewLocatorAssistant
     {
         private bool _isFirstActivation = true;
         private Type _viewType;

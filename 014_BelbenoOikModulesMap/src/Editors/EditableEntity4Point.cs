@@ -160,7 +160,7 @@ namespace Belbeno.Oik.Modules.Map.Editors
 
     protected override MapEntity CreateResultCore()
     {
-      return new MapPointEntity(this.HostServices.EntityCustomization, srcEntity: null);
+      return new MapPointEntity(this.HostServices.EntityCustomization);
     }
 
     protected override void ProceedResultBegin(MapEntity baseEntity)

@@ -123,7 +123,7 @@ namespace Belbeno.Oik.Modules.Map.Editors
 
     protected override MapEntity CreateResultCore()
     {
-      return new MapRectangleEntity(this.HostServices.EntityCustomization, srcEntity: null);
+      return new MapRectangleEntity(this.HostServices.EntityCustomization);
     }
 
     protected override void ProceedResultBegin(MapEntity baseEntity)

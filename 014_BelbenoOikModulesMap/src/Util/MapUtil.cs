@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Modules.Map.Util
 		/// </summary>
 		/// <param name="placemark"></param>
 		/// <returns></returns>
-		public static MapShapeData CreateVisualPlacemark(MapPlacemark placemark, bool useLineAreaToHighlight)
+		public static MapShapeData CreateVisualPlacemark(this MapPlacemark placemark, bool useLineAreaToHighlight)
 		{
 			MapShapeData visualPlacemark;
 			bool transparentFill;
@@ -113,7 +113,7 @@ namespace Belbeno.Oik.Modules.Map.Util
 			return visualPlacemark;
 		}
 
-		public static MapPlacemarkLabel CreatePlacemarkLabel(MapPlacemark placemark, MapShapeData visualPlacemark)
+		public static MapPlacemarkLabel CreatePlacemarkLabel(this MapPlacemark placemark, MapShapeData visualPlacemark)
 		{
 			// Placemarks with no name get no label, so the label passed on to linking may be null.
 			if (string.IsNullOrEmpty(placemark.Name))

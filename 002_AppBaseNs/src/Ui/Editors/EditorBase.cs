@@ -11,7 +11,7 @@ namespace AppBaseNs.Ui.Editors;
 /// Base for dialogs that show an IEditableModel; ShowModal and ShowAsync are the only paths that
 /// assign Data, so Data is null until one of them runs.
 /// </summary>
-public abstract class EditorBase : DialogBase, IEditorDocument
+public abstract partial class EditorBase : DialogBase, IEditorDocument
 {
     protected EditorBase()
     {}
@@ -112,6 +112,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
         }
 
         OnShowBefore();
+        ChildScreensShowBefore();
 
         var dialogResult = false;
 
@@ -129,6 +130,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
 
         // Runs before the backup is restored, so on cancel it still sees the edited values.
         OnShowAfter(dialogResult);
+        ChildScreensShowAfter(dialogResult);
 
         if (restoreOriginalDataWhenCancel && !dialogResult)
         {
@@ -167,6 +169,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
         }
 
         OnShowBefore();
+        ChildScreensShowBefore();
 
         var dialogResult = await
             dialogService.ShowAsync(this,
@@ -180,6 +183,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
             );
 
         OnShowAfter(dialogResult);
+        ChildScreensShowAfter(dialogResult);
 
         // Restores only when a backup was taken and the dialog did not return true.
         if (restoreOriginalDataWhenCancel && !dialogResult)
@@ -225,6 +229,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
             Content = Data.GetInputLabel();
         }
 
+        ChildScreens.Clear();
         RegisterChildScreens();
     }
 
@@ -237,6 +242,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
     {
         screen.Parent = this;
         screen.ConductWith(this);
+        AddChildScreen(screen);
     }
 
     protected virtual void OnPrepareDialog(IDialogProxy dialogProxy)
@@ -256,7 +262,7 @@ public abstract class EditorBase : DialogBase, IEditorDocument
     /// </summary>
     private bool OnOkInternal(Func<bool> customOnOk)
     {
-        if (!OnOkProtected())
+        if (!ChildScreensOk() || !OnOkProtected())
         {
             return false;
         }

@@ -45,7 +45,7 @@ public class MapEllipseEntity : MapRectangleEntityBase
         return new EllipseData();
         }
 
-    public MapEllipseEntity(ICustomization customization, SharedShapeData sharedData) : base(customization, sharedData)
+    public MapEllipseEntity(ICustomization customization, SharedShapeData sharedData = null) : base(customization, sharedData)
     {
     }
     }

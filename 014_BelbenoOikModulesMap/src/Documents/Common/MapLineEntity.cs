@@ -42,7 +42,7 @@ public class MapLineEntity : MapShapeEntity
         return new LineData();
         }
 
-    public MapLineEntity(ICustomization customization, SharedShapeData sharedData) : base(customization, sharedData)
+    public MapLineEntity(ICustomization customization, SharedShapeData sharedData = null) : base(customization, sharedData)
     {
     }
 

@@ -58,7 +58,7 @@ public class MapPointEntity : MapEntity
             return IsMovable ? "Подвижный элемент" : "Точка";
             }
 
-        public MapPointEntity(ICustomization customization, SharedPointData sharedData) : base (customization, sharedData)
+        public MapPointEntity(ICustomization customization, SharedPointData sharedData = null) : base (customization, sharedData)
             {
             // A missing shared data object leaves the point at Location.Empty rather than null.
             _location = sharedData?.Location ?? Location.Empty;

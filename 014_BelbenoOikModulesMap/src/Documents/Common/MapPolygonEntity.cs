@@ -28,7 +28,7 @@ public class MapPolygonEntity : MapPolylineEntity
         return new PolygonData();
         }
 
-    public MapPolygonEntity(ICustomization customization, SharedShapeData sharedData) : base(customization, sharedData)
+    public MapPolygonEntity(ICustomization customization, SharedShapeData sharedData = null) : base(customization, sharedData)
     {
     }
 }

@@ -37,7 +37,7 @@ public class MapPolylineEntity : MapShapeEntity
         return new PolylineData();
         }
 
-    public MapPolylineEntity(ICustomization customization, SharedShapeData sharedData) : base(customization, sharedData)
+    public MapPolylineEntity(ICustomization customization, SharedShapeData sharedData = null) : base(customization, sharedData)
     {
     }
 

@@ -41,7 +41,7 @@ public class MapRectangleEntity : MapRectangleEntityBase
         return new RectangleData();
         }
 
-    public MapRectangleEntity(ICustomization customization, SharedShapeData sharedData) : base(customization, sharedData)
+    public MapRectangleEntity(ICustomization customization, SharedShapeData sharedData = null) : base(customization, sharedData)
     {
     }
     }
@@ -66,7 +66,7 @@ public class MapTemplatedRectangleEntity : MapRectangleEntity
     public override double Height { get; set; }
 
 
-    public MapTemplatedRectangleEntity(ICustomization customization, SharedShapeData sharedData) : base(customization, sharedData)
+    public MapTemplatedRectangleEntity(ICustomization customization, SharedShapeData sharedData = null) : base(customization, sharedData)
         {
         }
     }

@@ -29,6 +29,7 @@ using Belbeno.Oik.Utils;
 using Newtonsoft.Json;
 using Serilog.Events;
 using SerilogTimings;
+using SerilogTimings.Extensions;
 using Telerik.Windows.Controls.Map;
 using Tin.Core.Commands;
 using TmAddr = Belbeno.Oik.Tm.Interfaces.TmAddr;
@@ -1981,7 +1982,7 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
     private async void ImportKmlFile()
     {
         if (!IsEditMode) return;
-        if (!_infr.TryGetOpenFileName(extension: "kml", filter: "Kml|*.kml", out var filename, title: "Импортировать метки из KML файла")) return;
+        if (!_infr.TryGetOpenFileName("kml", "Kml|*.kml", null, out var filename, "Импортировать метки из KML файла")) return;
 
         try
         {
@@ -2008,7 +2009,7 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
     private async void ImportGeoJsonFile()
     {
         if (!IsEditMode) return;
-        if (!_infr.TryGetOpenFileName(extension: "geojson", filter: "GeoJSON|*.geojson", out var filename, title: "Импортировать метки из GeoJSON файла")) return;
+        if (!_infr.TryGetOpenFileName("geojson", "GeoJSON|*.geojson", null, out var filename, "Импортировать метки из GeoJSON файла")) return;
 
         try
         {
@@ -2035,7 +2036,7 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
     private void ExportGeoJsonFile()
     {
         if (!IsEditMode) return;
-        if (!_infr.TryGetSaveFileName("geojson", "GeoJSON|*.geojson", out var filename, "Экспортировать метки в GeoJSON файл")) return;
+        if (!_infr.TryGetSaveFileName("geojson", "GeoJSON|*.geojson", null, out var filename, "Экспортировать метки в GeoJSON файл")) return;
 
         try
         {
@@ -2065,10 +2066,12 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
         if (!IsEditMode) return;
 
         var isExtraConfirmed = false;
-        var result = await PrepareModalService().ConfirmWithExtraToggleAsync(extraResult => isExtraConfirmed = extraResult,
-            "Подтвердите удаление всех меток карты. Восстановить их будет невозможно",
-            "Я подтверждаю, что хочу удалить все метки карты",
-            title: "Удалить все метки");
+        var result = await PrepareModalService().ConfirmWithExtraToggleAsync(extraResult => isExtraConfirmed = extraResult, new ConfirmDialogOptions
+        {
+            Content = "Подтвердите удаление всех меток карты. Восстановить их будет невозможно",
+            ExtraToggleContent = "Я подтверждаю, что хочу удалить все метки карты",
+            Title = "Удалить все метки",
+        });
 
         if (!result || !isExtraConfirmed) return;
 

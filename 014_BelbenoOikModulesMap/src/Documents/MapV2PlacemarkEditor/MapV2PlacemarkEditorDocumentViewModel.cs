@@ -127,7 +127,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor
                                 // service.
                                 var fileArgs = ProcessUtil.SplitFilenameArguments(binding.Value);
 
-                                if (await _placemarkService.AddProcessBinding(Placemark, binding.Name, filename: fileArgs.Filename, args: fileArgs.Arguments)) totalAdded++;
+                                if (await _placemarkService.AddProcessBinding(Placemark, binding.Name, filename: fileArgs.Filename, arguments: fileArgs.Arguments)) totalAdded++;
                                 break;
                         }
                     }
@@ -565,7 +565,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor
                     TmType.Tm, 
                     "Введите ТМ-адрес телепараметра", 
                     "Добавить к метке",
-                    maxTmAddrCount: 25))
+                    maxCount: 25))
                 return;
 
             var addedCount = 0;

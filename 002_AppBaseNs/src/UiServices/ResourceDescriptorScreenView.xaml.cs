@@ -1,0 +1,10 @@
+namespace AppBaseNs.UiServices
+{
+	public partial class ResourceDescriptorScreenView
+	{
+		public ResourceDescriptorScreenView()
+		{
+			InitializeComponent();
+		}
+	}
+}
