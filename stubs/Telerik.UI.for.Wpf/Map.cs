@@ -67,11 +67,14 @@ namespace Telerik.Windows.Controls.Map
         public Point GetPoint(RadMap map) => map.LocationToViewPoint(this);
 
         /// <summary>"latitude,longitude" in invariant culture.</summary>
-        public static Location Parse(string source)
+        public static Location Parse(string source) => Parse(source, CultureInfo.InvariantCulture);
+
+        /// <summary>"latitude,longitude" with numbers in the given culture.</summary>
+        public static Location Parse(string source, IFormatProvider provider)
         {
             var parts = source.Split(new[] { ',', ' ', ';' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length < 2) throw new FormatException($"'{source}' is not a location.");
-            return new Location(double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+            return new Location(double.Parse(parts[0], provider), double.Parse(parts[1], provider));
         }
 
         public bool Equals(Location other) => other is not null && _set == other._set && Latitude.Equals(other.Latitude) && Longitude.Equals(other.Longitude);
@@ -82,6 +85,9 @@ namespace Telerik.Windows.Controls.Map
 
         public override string ToString() => ToString(CultureInfo.InvariantCulture);
         public string ToString(IFormatProvider provider) => IsEmpty ? "" : string.Format(provider, "{0},{1}", Latitude, Longitude);
+
+        /// <summary>Reversed gives "longitude,latitude".</summary>
+        public string ToString(IFormatProvider provider, bool reversed) => !reversed ? ToString(provider) : IsEmpty ? "" : string.Format(provider, "{0},{1}", Longitude, Latitude);
     }
 
     public class LocationConverter : TypeConverter
@@ -102,15 +108,23 @@ namespace Telerik.Windows.Controls.Map
         }
 
         /// <summary>Locations as "lat,lon lat,lon ...".</summary>
-        public static LocationCollection Parse(string source)
+        public static LocationCollection Parse(string source) => Parse(source, false);
+
+        /// <summary>Locations as "lat,lon lat,lon ..." (reversed: "lon,lat lon,lat ...").</summary>
+        public static LocationCollection Parse(string source, bool reversed)
         {
             var result = new LocationCollection();
             foreach (var pair in source.Split(new[] { ' ', ';', '\n', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries))
-                result.Add(Location.Parse(pair));
+            {
+                var l = Location.Parse(pair);
+                result.Add(reversed ? new Location(l.Longitude, l.Latitude) : l);
+            }
             return result;
         }
 
         public override string ToString() => string.Join(" ", this.Select(l => l.ToString()));
+
+        public string ToString(IFormatProvider provider, bool reversed) => string.Join(" ", this.Select(l => l.ToString(provider, reversed)));
     }
 
     public class LocationCollectionConverter : TypeConverter
@@ -200,7 +214,8 @@ namespace Telerik.Windows.Controls.Map
         public override int GetHashCode() => HashCode.Combine(_set, Min, Max);
         public static bool operator ==(ZoomRange a, ZoomRange b) => a.Equals(b);
         public static bool operator !=(ZoomRange a, ZoomRange b) => !a.Equals(b);
-        public override string ToString() => IsEmpty ? "" : string.Format(CultureInfo.InvariantCulture, "{0},{1}", Min, Max);
+        public override string ToString() => ToString(CultureInfo.InvariantCulture);
+        public string ToString(IFormatProvider provider) => IsEmpty ? "" : string.Format(provider, "{0},{1}", Min, Max);
     }
 
     public class ZoomRangeConverter : TypeConverter
@@ -387,10 +402,18 @@ namespace Telerik.Windows.Controls.Map
 
         public object GetValue(string propertyName) => _values.TryGetValue(propertyName, out var v) ? v : PropertySet?.DefaultValue(propertyName);
         public void SetValue(string propertyName, object value) => _values[propertyName] = value;
+
+        /// <summary>With checkProperty, a name the property set does not register is refused.</summary>
+        public void SetValue(string propertyName, object value, bool checkProperty)
+        {
+            if (checkProperty && PropertySet?.Names.Contains(propertyName) != true)
+                throw new ArgumentException($"'{propertyName}' is not a registered property.", nameof(propertyName));
+            SetValue(propertyName, value);
+        }
     }
 
     /// <summary>A shape given in geographic coordinates; a layer draws it as a path.</summary>
-    public abstract class MapShapeData : INotifyPropertyChanged
+    public abstract class MapShapeData : ExtendedDataProvider, INotifyPropertyChanged
     {
         MapShapeFill _fill, _highlight, _selected;
         int _zIndex;
@@ -411,7 +434,7 @@ namespace Telerik.Windows.Controls.Map
         public LocationRect GeoBounds => LocationRect.FromLocations(Locations);
 
         /// <summary>The north-west corner of the shape; setting it moves the whole shape there.</summary>
-        public virtual Location Location
+        public override Location Location
         {
             get => GeoBounds.Northwest;
             set

@@ -40,8 +40,8 @@ namespace Belbeno.Oik.Modules.Map.Editors
     public ICommand RemoveAtomCommand { get; private set; }
     public ICommand EditAtomCommand { get; private set; }
 
-    public EditableTma LongitudeTma { get; } = new EditableTma(TmaType.Analog, isEditable: true);
-    public EditableTma LatitudeTma { get; } = new EditableTma(TmaType.Analog, isEditable: true);
+    public EditableTma LongitudeTma { get; } = new EditableTma(TmaType.Analog, isNullInputAllowed: true);
+    public EditableTma LatitudeTma { get; } = new EditableTma(TmaType.Analog, isNullInputAllowed: true);
 
     private bool _isMovable;
     public bool IsMovable
@@ -87,7 +87,7 @@ namespace Belbeno.Oik.Modules.Map.Editors
 
       this.EditAtomCommand = RelayCommand.Create<EditableAtom>(async atom =>
       {
-        var result = await atom.EditAsync(with2Buttons: true);
+        var result = await atom.EditAsync(restoreOriginalDataWhenCancel: true);
       });
     }
 

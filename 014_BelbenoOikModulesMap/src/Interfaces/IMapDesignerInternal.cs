@@ -41,7 +41,7 @@ internal interface IMapDesignerInternal: IMapDesigner
     /// <summary>
     /// Asynchronous; the callback is passed in alongside the tag.
     /// </summary>
-    Task EnsureDataForTmTagAsync(TmTag tmTag, System.Action callback);
+    Task EnsureDataForTmTagAsync(TmTag tmTag, System.Action callback = null);
 
     // Положение начала координат карты
     Location? InitialCenter { get; set; }

@@ -1,3 +1,4 @@
+using AppBaseNs.Interfaces;
 using AppBaseNs.IO;
 using AppBaseNs.Resources;
 using Caliburn.Micro;

@@ -744,8 +744,9 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
             {
                 _primaryState.Time = DateTime.Now;
                 _primaryState.GeoRect = locRect2;
-                _primaryState.ZoomLevel = zoomLevel;
+                _primaryState.ZoomLevel = (int)zoomLevel;
             }
+            return Task.CompletedTask;
         });
 
         // Compares with 500 ms despite the name; _primaryState.Time is reset on every change, so
@@ -760,7 +761,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
                 _secondaryState.Time = DateTime.Now;
                 _secondaryState.GeoRect = _primaryState.GeoRect;
                 _secondaryState.ZoomLevel = _primaryState.ZoomLevel;
-                await Execute.OnUIThreadAsync(() => OnMapStateChanged(_secondaryState));
+                await Execute.OnUIThreadAsync(() => { OnMapStateChanged(_secondaryState); return Task.CompletedTask; });
             }
         }
     }

@@ -49,7 +49,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
 
             this.VisualizationLayerElement.MapShapeVisualizationCreated += VisualizationLayerElement_MapShapeVisualizationCreated;
             this.VisualizationLayerElement.MapShapeVisualizationRemoved += VisualizationLayerElement_MapShapeVisualizationRemoved;
-            this.VisualizationLayerElement.Items.CollectionChanged += Items_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)this.VisualizationLayerElement.Items).CollectionChanged += Items_CollectionChanged;
 
             // The coordinate readout is shown only under the debug flag.
             this.Info1Element.Visibility = DebugUtils.IsJohnDebug ? Visibility.Visible : Visibility.Collapsed;

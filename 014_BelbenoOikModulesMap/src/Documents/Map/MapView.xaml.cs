@@ -32,7 +32,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
             // is removed, so removed shapes hold no handlers.
             VisualizationLayerElement.MapShapeVisualizationCreated += VisualizationLayerElement_MapShapeVisualizationCreated;
             VisualizationLayerElement.MapShapeVisualizationRemoved += VisualizationLayerElement_MapShapeVisualizationRemoved;
-            VisualizationLayerElement.Items.CollectionChanged += Items_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)VisualizationLayerElement.Items).CollectionChanged += Items_CollectionChanged;
             // The coordinate text is shown only when the debug flag is set.
             Info1Element.Visibility = DebugUtils.IsJohnDebug ? Visibility.Visible : Visibility.Collapsed;
         }

@@ -91,7 +91,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 			_api = api;
 			((IHaveDisplayName)this).DisplayName = "Карта (устаревш.)";
 			_pollHelper = new PollHelper(this);
-			this.EntityCustomization = new MapEntity.CustomizationImpl(isParentDesign: false);
+			this.EntityCustomization = new MapEntity.CustomizationImpl(isDesignMode: false);
 		}
 
 		protected override void OnBaseCreated()
@@ -197,7 +197,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 
 			if (context != null)
 			{
-				zoom = context.Zoom;
+				zoom = (int)context.Zoom;
 				if (!double.IsNaN(context.CenterLatitude) && !double.IsInfinity(context.CenterLatitude))
 					lat = context.CenterLatitude;
 				if (!double.IsNaN(context.CenterLongitude) && !double.IsInfinity(context.CenterLongitude))
@@ -239,7 +239,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 				_mapSourceDto2 = _mapSourceDto;
 				// The tile source's own zoom limit is fixed at 18, independent of the map's
 				// MaxZoomLevel.
-				MapSource ms = new MapSource(_mapSourceDto.SourceId, _mapSourceDto.TileUrlFormat, MaxZoomLevel: 18);
+				MapSource ms = new MapSource(_mapSourceDto.SourceId, _mapSourceDto.TileUrlFormat, maxZoomLevel: 18);
 				MapProvider provider = new MapProvider();
 				provider.AddSource(ms);
 				_view.SetMapProvider(provider);
@@ -247,7 +247,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 			}
 			else if (_mapSourceDto2.SourceId != _mapSourceDto.SourceId)
 				throw new NotImplementedException();
-			_pollHelper.Activate(thread: false);
+			_pollHelper.Activate(waitStart: false);
 		}
 
 		/// <summary>
@@ -255,7 +255,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 		/// </summary>
 		protected override void OnPollingDeactivated(bool isLast)
 		{
-			_pollHelper.Deactivate(isLast, dispose: false);
+			_pollHelper.Deactivate(isLast, waitStop: false);
 			if (_entities == null)
 				return;
 			if (!isLast)
@@ -412,7 +412,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 			private List<TmAnalog> _tmAnalogs;
 
 			public PollHelper(MapViewModel owner)
-				: base(owner, owner.Infrastructure, "MapPoll", period: 1000)
+				: base(owner, owner.Infrastructure, "MapPoll", 1000)
 			{
 			}
 

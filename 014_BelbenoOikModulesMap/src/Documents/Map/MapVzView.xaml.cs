@@ -20,7 +20,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 			VisualizationLayerElement.UseDefaultPropertyAccessor = false;
 			VisualizationLayerElement.MapShapeVisualizationCreated += VisualizationLayerElement_MapShapeVisualizationCreated;
 			VisualizationLayerElement.MapShapeVisualizationRemoved += VisualizationLayerElement_MapShapeVisualizationRemoved;
-			VisualizationLayerElement.Items.CollectionChanged += Items_CollectionChanged;
+			((System.Collections.Specialized.INotifyCollectionChanged)VisualizationLayerElement.Items).CollectionChanged += Items_CollectionChanged;
 		}
 
 		public void OnModelLoaded(IMapVzDocument viewModel)

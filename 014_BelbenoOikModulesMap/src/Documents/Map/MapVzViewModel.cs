@@ -129,7 +129,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
                 //  загрузить первоначальный список объектов - непосредственно после первоначального отображения карты
                 LoadEntitiesAsync();
             }
-            _pollHelper.Activate();
+            _pollHelper.Activate(false);
         }
 
         protected override void OnPollingDeactivated(bool isLast)
