@@ -8,7 +8,7 @@ using Caliburn.Micro;
 
 namespace Tin.Core
 {
-    public class ModelBase : PropertyChangedBase
+    public partial class ModelBase : PropertyChangedBase
     {
         protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {

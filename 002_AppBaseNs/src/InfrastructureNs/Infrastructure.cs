@@ -346,6 +346,7 @@ namespace AppBaseNs.InfrastructureNs
             _loginInfo = loginInfo;
             TmCid = tmCid;
             TmUserInfo = userInfo;
+            TmServerFeatures = TmServerFeatures.Read(tmCid);
             OikDataApi.SetCid(tmCid);
             OikDataApi.SetCreateOikSqlConnection(CreateOikSqlConnection);
             ((ICommonServerService)ServerServiceInternal).SetTmCid(tmCid);

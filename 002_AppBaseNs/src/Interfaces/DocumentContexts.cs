@@ -62,7 +62,7 @@ namespace AppBaseNs.Interfaces
     }
 
     /// <summary>The events archive opened with a filter, run at once or only filled in.</summary>
-    public class EventsFilterDocumentContext
+    public partial class EventsFilterDocumentContext
     {
         public TmEventFilter Filter { get; set; }
         public bool ExecuteQuery { get; set; }

@@ -9,7 +9,7 @@ namespace AppBaseNs.ShellServices
     /// workspace XML (PersistentString). The editor edits a copy (GetNewDataObjectForEdit); the
     /// result replaces the instance or, for IMemberwiseUpdate objects, is merged into it.
     /// </summary>
-    public class ConfigurationProvider<T> : IConfigurationProvider where T : class, new()
+    public partial class ConfigurationProvider<T> : IConfigurationProvider where T : class, new()
     {
         public ConfigurationProvider(string key, Type dataObjectType, DataObjectEditMethod editMethod)
         {
@@ -75,6 +75,7 @@ namespace AppBaseNs.ShellServices
         {
             DataObject = (T)editResult;
             UpdatePersistentString();
+            _onReplaceInstance?.Invoke(this, DataObject, editResult);
         }
 
         public void UpdateInstanceAfterEdit(object editResult)

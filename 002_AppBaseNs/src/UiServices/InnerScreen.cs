@@ -75,7 +75,7 @@ namespace AppBaseNs.UiServices
     /// A lighter inner screen without activation: a view-aware model with the infrastructure, its
     /// view and a view type chosen by the screen (the workspace bar, the grid tools, sparklines).
     /// </summary>
-    public abstract class InnerScreenLight : ViewAware, IViewLocatorAssistant
+    public abstract partial class InnerScreenLight : ViewAware, IViewLocatorAssistant
     {
         private Type _viewType;
 

@@ -201,7 +201,7 @@ namespace Belbeno.Oik.Modules.Events.Dialogs
                 {
                     // Unit ids with no matching subnode are ignored. The rtuNode variable is
                     // reused across lookups.
-                    if (channel.TryGetSubNode(rtuId, ref rtuNode))
+                    if (channel.TryGetSubNode(rtuId, out rtuNode))
                     {
                         rtuNode.IsChecked = true;
                     }

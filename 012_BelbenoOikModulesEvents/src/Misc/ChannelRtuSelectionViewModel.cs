@@ -279,7 +279,7 @@ namespace Belbeno.Oik.Modules.Events.Misc
 
                 foreach (var rtuId in rtuIds)
 				{
-                    if (channel.TryGetSubNode(rtuId, ref rtu))
+                    if (channel.TryGetSubNode(rtuId, out rtu))
                         rtu!.IsChecked = true;
                 }
             }

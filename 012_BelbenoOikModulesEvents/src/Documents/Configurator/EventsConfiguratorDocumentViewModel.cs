@@ -193,7 +193,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.Configurator
             if (HasConflictingIds())
             {
                 // Нельзя сохранить
-                Infr.ToastService.ShowError(this, "Найдены повторяющиеся номера мониторов событий, сохранение невозможно", isBackground: true);
+                Infr.ToastService.ShowError(this, "Найдены повторяющиеся номера мониторов событий, сохранение невозможно", stayLonger: true);
                 return;
             }
             var dto = new TmEventBrokerDto();
@@ -219,7 +219,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.Configurator
             }
             catch (Exception e)
             {
-                Infr.ToastService.ShowError(this, e.Message, isBackground: true);
+                Infr.ToastService.ShowError(this, e.Message, stayLonger: true);
             }
         }
 

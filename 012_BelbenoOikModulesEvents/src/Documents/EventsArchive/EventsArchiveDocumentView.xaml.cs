@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static AppBaseNs.JoFeature;
 using AppBaseNs.TmServices;
 using Belbeno.Oik.Modules.Events.Interfaces;
 using Belbeno.Oik.Modules.Events.Misc;

@@ -247,9 +247,9 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 
 			TmEventFilter f = null;
 			TmaStruct tma = default;
-			if (newId.TryAsTma(ref tma))
+			if (newId.TryAsTma(out tma))
 			{
-				f = TmEventFilterHelper.CreateDefaultFilterWithTmAddr(new TmAddr(tma.Type, tma.Ch, tma.Rtu, tma.Point));
+				f = TmEventFilterHelper.CreateDefaultFilterWithTmAddr(new TmAddr((TmType)(int)tma.Type, tma.Ch, tma.Rtu, tma.Point));
 			}
 			else
 			{

@@ -210,7 +210,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
             DateTime? endBlockTime = default;
             var dialogService = GetRelevantModalService();
             if (!await dialogService.TryPromptDateTimeAsync(r => endBlockTime = r, 
-                question: "Укажите время окончания блокировки", accept: "Заблокировать")) return;
+                content: "Укажите время окончания блокировки", okButtonContent: "Заблокировать")) return;
             if (endBlockTime == null)
             {
                 ShowToastError("Ошибка установки времени блокировки");
@@ -251,7 +251,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
                     var dialogService = GetRelevantModalService();
                     // Cancelling the reason prompt aborts the block; an empty reason is accepted.
                     if (!await dialogService.TryPromptAsync(r => comment = r,
-                        question: "Укажите причину блокировки (можно оставить поле пустым)"))
+                        content: "Укажите причину блокировки (можно оставить поле пустым)"))
                     {
                         return;
                     }

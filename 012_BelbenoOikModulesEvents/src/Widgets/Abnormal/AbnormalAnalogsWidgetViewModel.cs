@@ -94,14 +94,13 @@ namespace Belbeno.Oik.Modules.Events.Widgets.Abnormal
 
 		protected override void ExecuteCoreMain(object parameter)
 		{
-			_shell.OpenDocumentInNewTab(
+			_shell.OpenDocumentInNewOrExistingTab(
                 VarKeys.TmAnalogLookup,
                 null,
 				new TmAnalogLookupContext
                 {
 					Filter = AbnormalFilter
-				},
-				shouldShowReuseSearch: true);
+				});
 		}
 
 

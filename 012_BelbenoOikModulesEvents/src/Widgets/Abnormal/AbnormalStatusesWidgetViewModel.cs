@@ -94,14 +94,13 @@ namespace Belbeno.Oik.Modules.Events.Widgets.Abnormal
 
         protected override void ExecuteCoreMain(object parameter)
 		{
-			_shell.OpenDocumentInNewTab(
+			_shell.OpenDocumentInNewOrExistingTab(
                 VarKeys.TmStatusLookup,
                 null,
                 new TmStatusLookupContext
 				{
 					Filter = AbnormalFilter
-				},
-                shouldShowReuseSearch: true);
+				});
 		}
 
 

@@ -58,7 +58,7 @@ public class EventsBarsWidgetViewModel
         // Timers are taken once here; the blink handler is added and removed on them across
         // activations.
         _appTimers = Infrastructure.AppTimers;
-        OverrideCommandTargets();
+        OverrideCommandTargets(null);
         Width = 40;
         Height = 40;
         // Importance 3 down to 0; the view lays out these four in this order.
@@ -99,7 +99,7 @@ public class EventsBarsWidgetViewModel
     {
         MonitorId = null;
         _digestProvider = null;
-        OverrideCommandTargets();
+        OverrideCommandTargets(null);
     }
 
     private void KeyDataPrepare()

@@ -73,7 +73,7 @@ public abstract class EventsLatestBaseWidgetViewModel
     {
         MonitorId = null;
         _eventMonitor = null;
-        OverrideCommandTargets();
+        OverrideCommandTargets(null);
     }
 
     private void KeyDataPrepare()

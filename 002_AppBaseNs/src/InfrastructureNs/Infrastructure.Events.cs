@@ -1,0 +1,9 @@
+using AppBaseNs.Interfaces;
+
+namespace AppBaseNs.InfrastructureNs
+{
+    public abstract partial class Infrastructure
+    {
+        public TmServerFeatures TmServerFeatures { get; private set; } = TmServerFeatures.None;
+    }
+}
