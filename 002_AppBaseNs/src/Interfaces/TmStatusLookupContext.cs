@@ -2,7 +2,7 @@ using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.Interfaces
 {
-    /// <summary>What the status lookup document opens with and saves: its filter.</summary>
+    /// <summary>What a TmStatusLookup document is opened with and saves: its filter.</summary>
     public class TmStatusLookupContext
     {
         public TmStatusFilter Filter { get; set; }
