@@ -11,7 +11,7 @@ namespace AppBaseNs.Interfaces
     {
         public double CenterLatitude { get; set; }
         public double CenterLongitude { get; set; }
-        public double Zoom { get; set; }
+        public int Zoom { get; set; }
     }
 
     /// <summary>The result of a frequency-control check that the report tab shows (Shell.OpenReportInNewTab).</summary>
@@ -24,7 +24,7 @@ namespace AppBaseNs.Interfaces
     }
 
     /// <summary>Times the steps of a long operation for the log (ITechModelApi).</summary>
-    public class WatchContext
+    public partial class WatchContext
     {
         private readonly System.Diagnostics.Stopwatch _stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
