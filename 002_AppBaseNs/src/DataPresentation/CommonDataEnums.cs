@@ -267,6 +267,11 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "СТО Газпром")]
         Gazprom = 9,
         Raldeza = 10,
+        [System.ComponentModel.Browsable(false)] Square = SquareRedGreen,
+        [System.ComponentModel.Browsable(false)] Rus = SquareGreenRed,
+        [System.ComponentModel.Browsable(false)] Oil = SquareTransparentRed,
+        [System.ComponentModel.Browsable(false)] Vacuum = CircleTransparentRed,
+        [System.ComponentModel.Browsable(false)] Gas = DiamondTransparentRed,
     }
 
     public enum SettingsSchemeDisconnectorStyle
@@ -376,7 +381,10 @@ namespace AppBaseNs.DataPresentation
         DotLine = 2,
 
         [Display(Name = "Штрихпунктирная линия")]
-        DashDotLine = 3
+        DashDotLine = 3,
+        [System.ComponentModel.Browsable(false)] Dash = DashLine,
+        [System.ComponentModel.Browsable(false)] Dot = DotLine,
+        [System.ComponentModel.Browsable(false)] DashDot = DashDotLine
     }
     public enum SettingsSchemeMarkOperLockStatus
     {
@@ -387,6 +395,7 @@ namespace AppBaseNs.DataPresentation
         On = 1,
         [System.ComponentModel.Browsable(false)] WhenOn = On,
         [System.ComponentModel.Browsable(false)] NormalOff = Off,
+        [System.ComponentModel.Browsable(false)] AlwaysVisible = On,
     }
 
     /// <summary>
@@ -411,7 +420,8 @@ namespace AppBaseNs.DataPresentation
         Default = 0,
 
         [Display(Name = "С контуром цвета шины")]
-        WithBorder = 1
+        WithBorder = 1,
+        [System.ComponentModel.Browsable(false)] False = Default
     }
 
     /// <summary>
@@ -464,7 +474,10 @@ namespace AppBaseNs.DataPresentation
         RedGreen = 2,
 
         [Display(Name = "Вентиль (зеленый - красный)")]
-        GreenRed = 3
+        GreenRed = 3,
+        [System.ComponentModel.Browsable(false)] SchemeValveStyle2 = BlackGreen,
+        [System.ComponentModel.Browsable(false)] SchemeValveStyle3 = RedGreen,
+        [System.ComponentModel.Browsable(false)] SchemeValveStyle4 = GreenRed
     }
 
     /// <summary>

@@ -69,7 +69,29 @@ namespace AppBaseNs.DataServices
         [System.ComponentModel.Description("Осн. интегральное измерение")]
         MainTmAccum = 26,
         [System.ComponentModel.Description("Документ - левая кнопка (в уникальной вкладке)")]
-        DocumentForClickUniqueTab = 27
+        DocumentForClickUniqueTab = 27,
+        // Names of another generation used by the scheme module (021), as aliases of the current kinds
+        Main = MainTmStatus,
+        Sd = TmOperLock,
+        SdSnapshot = TmGroundOperLock,
+        SdscCollect = TmEmergencyDelock,
+        AnalogString = MainTmAnalog,
+        Main2 = MainTmAccum,
+        OpenCimLink = Hyperlink,
+        DocumentForClick = DocumentForClickThisTab,
+        PamDocumentForClick = DocumentForClickNewTab,
+        RastrDocumentForClick = DocumentForClickOverview,
+        IdsDocumentForClick = DocumentForClickUniqueTab,
+        ScriptForClick = CalcScriptForClick,
+        RtpValue = TechParam,
+        Telemeasurement = TmMeasurement,
+        TmAccum = TmDamageLocation,
+        TlEkaRARE = TechParam,
+        TlEkaOldSara = DocumentTech,
+        Protection = TmTechParam,
+        RelayProtection = TmRelayProtection,
+        RelayProtectionRssPart = DocumentRelayProtection,
+        Regime = TmRegime
     }
 
     /// <summary>
@@ -89,7 +111,8 @@ namespace AppBaseNs.DataServices
     {
         None = 0,
         Substation = 1,
-        SubstationPart = 2
+        SubstationPart = 2,
+        Level3 = 3
     }
 
     public enum CimTmRole

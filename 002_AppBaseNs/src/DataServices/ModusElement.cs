@@ -72,5 +72,24 @@ namespace AppBaseNs.DataServices
         ShuntingReactor = 397,
         ShortCircuiter = 398,
         Switch2Value = 399,
+
+        // Kinds the scheme module's element factory (021) knows whose numbers the sources do not
+        // give: they stand at 1000 and up, past every known number, so no number read from a
+        // scheme is taken for one of them.
+        Arc = 1000,
+        BitmapFile,
+        Pixmap,
+        Fastening,
+        PipeLine,
+        CommunicationLine,
+        DoublePoleSwitch,
+        DispatcherRelation,
+        Blinker,
+        Handle,
+        Button,
+        FuseSwitch,
+        PipeValve,
+        UnionPipe,
+        Substation,
     }
 }

@@ -26,6 +26,8 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
         Regime,
 
         [Description("ПЗ")]
-        PortableGround
+        PortableGround,
+
+        All
     }
 }

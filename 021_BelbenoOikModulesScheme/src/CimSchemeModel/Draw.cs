@@ -210,7 +210,8 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
             /// <summary>
             /// Поток вправо.
             /// </summary>
-            Right = 4
+            Right = 4,
+            Inactive = None
         }
         #endregion
 

@@ -81,7 +81,13 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
                 canvas.DrawRect(_textBox, bg);
             }
 
-            canvas.DrawText(Text, _textBox.Left, _textBox.Top - paint.FontMetrics.Ascent, paint);
+            var baseline = _textBox.Top - paint.FontMetrics.Ascent;
+            canvas.DrawText(Text, _textBox.Left, baseline, paint);
+            // SkiaSharp 2 paints no underline or strike-out itself: both are drawn as lines.
+            if (Style.HasFlag(Draw.TextStyles.Underline))
+                canvas.DrawLine(_textBox.Left, baseline + (paint.FontMetrics.UnderlinePosition ?? 1), _textBox.Right, baseline + (paint.FontMetrics.UnderlinePosition ?? 1), paint);
+            if (Style.HasFlag(Draw.TextStyles.StrikeOut))
+                canvas.DrawLine(_textBox.Left, baseline + (paint.FontMetrics.StrikeoutPosition ?? paint.FontMetrics.XHeight / -2), _textBox.Right, baseline + (paint.FontMetrics.StrikeoutPosition ?? paint.FontMetrics.XHeight / -2), paint);
             canvas.Restore();
         }
 
@@ -92,9 +98,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
                 IsAntialias = true,
                 Color = Color,
                 TextSize = Util.FontPtToPx(FontSize),
-                Typeface = FontUtil.GetTypeface(Style.HasFlag(Draw.TextStyles.Bold), Style.HasFlag(Draw.TextStyles.Italic)),
-                UnderlineText = Style.HasFlag(Draw.TextStyles.Underline),
-                StrikeThruText = Style.HasFlag(Draw.TextStyles.StrikeOut)
+                Typeface = FontUtil.GetTypeface(Style.HasFlag(Draw.TextStyles.Bold), Style.HasFlag(Draw.TextStyles.Italic))
             };
         }
 

@@ -51,8 +51,8 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 				Type = type,
 				TypeId = type?.Id ?? 0,
 				Position = position,
-				Scale = scale,
-				Tob = element.TobOrPseudo
+				Scale = scale
+				// A CIM element is keyed by its Guid and carries no Tob, so the placard names none.
 			};
 			return new ElementPlacard(element, placard, LoadPicture(type), true);
 		}

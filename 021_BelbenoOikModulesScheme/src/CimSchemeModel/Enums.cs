@@ -87,7 +87,8 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
         LogDebug,
         WriteToFile,
         ReadFromFile,
-        DeleteFile
+        DeleteFile,
+        Update
     }
 
     /// <summary>

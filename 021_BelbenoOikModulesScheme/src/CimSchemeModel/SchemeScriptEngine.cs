@@ -1,3 +1,4 @@
+using System.IO;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Jint;

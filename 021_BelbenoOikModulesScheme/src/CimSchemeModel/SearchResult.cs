@@ -18,7 +18,7 @@ public class SearchResult
     public SearchResult(Element element, string text, float relevance)
     {
         Element = element;
-        DisplayName = element.TobOrPseudo.GetDisplayName();
+        DisplayName = element.DisplayName;
         Text = text;
         Relevance = relevance;
     }

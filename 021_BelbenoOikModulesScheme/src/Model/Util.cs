@@ -22,7 +22,7 @@ namespace Belbeno.Oik.Modules.Scheme.Model
             return new SKColor(c.R, c.G, c.B, c.A);
         }
 
-        public static SKColor GetSkColor(string rgbString)
+        public static SKColor GetSkColor(this string rgbString)
         {
             // On a parse failure the result of TryParse is ignored and the default colour is
             // returned.
@@ -124,7 +124,7 @@ namespace Belbeno.Oik.Modules.Scheme.Model
             return new SKRect(x1, y1, x2, y2);
         }
 
-        public static SKRect RectInCenter(float widthRadius, float heightRadius)
+        public static SKRect RectInCenter(this float widthRadius, float heightRadius)
         {
             return new SKRect(-widthRadius, -heightRadius, widthRadius, heightRadius);
         }
@@ -156,7 +156,7 @@ namespace Belbeno.Oik.Modules.Scheme.Model
         /// <summary>
         /// Converts points to pixels at 96 pixels per inch, so 12 pt gives 16 px.
         /// </summary>
-        public static float FontPtToPx(float px) => px * 4 / 3f;
+        public static float FontPtToPx(this float px) => px * 4 / 3f;
         public static (float x, float y) GetCursorPosition(this MouseEventArgs e, object sender)
         {
             // A sender that is not an IInputElement is passed as null.

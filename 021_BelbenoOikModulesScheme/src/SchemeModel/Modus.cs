@@ -401,6 +401,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             Center,
             Right,
             AbsRight,
+            OutLeft = AbsLeft,
         }
 
         public enum SubscriptPosition : byte

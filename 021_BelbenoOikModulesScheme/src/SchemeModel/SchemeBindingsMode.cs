@@ -23,6 +23,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 		[Description("РЕЖ")]
 		Regime = 5,
 		[Description("ПЗ")]
-		PortableGround = 6
+		PortableGround = 6,
+		All = 7
 	}
 }

@@ -67,14 +67,14 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                     if (!await
                             _owner.PrepareModalService()
                                 .ConfirmWithExtraToggleAsync(extraResult => alsoBlockManually = extraResult,
-                                    message: message,
-                                    extraToggleText: "Блокировка приема от телемеханики",
-                                    extraToggleInitialValue: status.IsManuallyBlocked,
+                                    content: message,
+                                    extraToggleContent: "Блокировка приема от телемеханики",
+                                    extraToggleDefaultValue: status.IsManuallyBlocked,
                                     okButtonContent: "Переключить состояние"))
                         return;
                 }
                 else if (
-                    !await _owner.PrepareModalService().ConfirmAsync(message: message,
+                    !await _owner.PrepareModalService().ConfirmAsync(content: message,
                         okButtonContent: "Переключить состояние"))
                     return;
             }
@@ -211,9 +211,9 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                 if (!await _owner.PrepareModalService()
                         .TryPromptFloatWithExtraToggleAsync(result => { value = result; },
                             result => { alsoBlockManually = result; },
-                            message: "Введите новое значение " + analog.Name,
-                            extraToggleText: "Блокировка приема от телемеханики",
-                            extraToggleInitialValue: analog.IsManuallyBlocked,
+                            content: "Введите новое значение " + analog.Name,
+                            extraToggleContent: "Блокировка приема от телемеханики",
+                            extraToggleDefaultValue: analog.IsManuallyBlocked,
                             okButtonContent: "Установить значение",
                             defaultValue: defaultValue,
                             precision: (int) analog.Precision,
@@ -221,7 +221,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                         )) return;
             }
             else if (!await _owner.PrepareModalService().TryPromptFloatAsync(result => { value = result; },
-                         message: "Введите новое значение " + analog.Name,
+                         content: "Введите новое значение " + analog.Name,
                          okButtonContent: "Установить значение",
                          defaultValue: defaultValue,
                          precision: (int) analog.Precision,
@@ -244,7 +244,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
             float defaultValue = analog.IsInit ? analog.Value : 0;
             if (!await _owner.PrepareModalService()
                     .TryPromptFloatAsync(result => { value = result; },
-                        message: "Введите значение " + analog.Name,
+                        content: "Введите значение " + analog.Name,
                         okButtonContent: "Установить значение",
                         defaultValue: defaultValue,
                         precision: (int) analog.Precision,
@@ -256,7 +256,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
             DateTime? time = null;
             if (!await _owner.PrepareModalService()
                     .TryPromptDateTimeAsync(result => { time = result; },
-                        message: "Укажите время занесения значения",
+                        content: "Укажите время занесения значения",
                         okButtonContent: "Установить значение",
                         defaultValue: DateTime.Now
                     ) || time == null) return;
@@ -286,7 +286,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
             DateTime? time = null;
             if (!await _owner.PrepareModalService()
                     .TryPromptDateTimeAsync(result => { time = result; },
-                        message: "Укажите время занесения состояния",
+                        content: "Укажите время занесения состояния",
                         okButtonContent: "Установить состояние",
                         defaultValue: DateTime.Now
                     ) || time == null) return;
@@ -400,7 +400,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
             int code = int.MinValue;
             float currentValue = analog.IsInit ? analog.Value : 0;
             if (!await _owner.PrepareModalService().TryPromptIntAsync(result => { code = result; },
-                    message: "Введите новое значение регулирования " + analog.Name,
+                    content: "Введите новое значение регулирования " + analog.Name,
                     okButtonContent: "Подать команду регулирования",
                     defaultValue: (int) currentValue,
                     unit: analog.Unit
@@ -453,7 +453,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
             float value = float.MinValue;
             float defaultValue = analog.IsInit ? analog.Value : 0;
             if (!await _owner.PrepareModalService().TryPromptFloatAsync(result => { value = result; },
-                    message: "Введите новое значение регулирования " + analog.Name,
+                    content: "Введите новое значение регулирования " + analog.Name,
                     okButtonContent: "Подать команду регулирования",
                     defaultValue: defaultValue,
                     precision: (int) analog.Precision,

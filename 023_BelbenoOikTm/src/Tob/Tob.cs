@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     /// Технологический объект: элемент схемы (схема, тип, объект), привязанный к модели CIM.
     /// Топологическое состояние появляется с первым полученным статусом (IsInit).
     /// </summary>
-    public class Tob : INotifyPropertyChanged
+    public partial class Tob : INotifyPropertyChanged
     {
         private string _name;
         private TmTopologyState _topologyState;

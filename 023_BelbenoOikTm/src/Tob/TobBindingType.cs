@@ -184,5 +184,22 @@ namespace Belbeno.Oik.Tm.Interfaces
         VideoVlc = 187,
         VtagStatus = 188,
         VtagValueId = 189,
+        // Names of another generation used by the scheme module (021), as aliases of the current kinds
+        Measurement = TmMeasurement,
+        DamageLocation = TmDamageLocation,
+        HighVoltageRelay = TechParam,
+        LowVoltageRelay = DocumentTech,
+        EquipmentState = TmTechParam,
+        AutoResublyStatus = TmRelayProtection,
+        RelayTripStatus = DocumentRelayProtection,
+        AutomaticsRegime = TmRegime,
+        SchemeHyperlink = Hyperlink,
+        parent = DocumentForClickThisTab,
+        worksheet = DocumentForClickNewTab,
+        procedure = DocumentForClickOverview,
+        SchemeForClick = DocumentForClickUniqueTab,
+        process = ProcessForClick,
+        SchemeScriptNew = CalcScriptForClick,
+        tuType = TechParam,
     }
 }

@@ -108,7 +108,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
 
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {
@@ -161,7 +161,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
 
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
             DrawBottomConnectWhenOn(paint);
         }
         else if (deviceStatus.IsIntermediate)
@@ -211,7 +211,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
 
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {
@@ -394,7 +394,7 @@ public class Disconnector : Element, IXyElement, IDeviceElement, IDependableOnTo
 
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {

@@ -52,7 +52,7 @@ public class DoublePoleSwitch : Element, IXyElement, IDeviceElement, IDependable
 
         if (deviceStatus.IsUnreliable)
         {
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsIntermediate)
         {

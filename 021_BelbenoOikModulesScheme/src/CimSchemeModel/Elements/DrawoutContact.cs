@@ -62,7 +62,7 @@ public class DrawoutContact : Element, IXyElement, IDeviceElement, IDependableOn
         if (deviceStatus.IsUnreliable)
         {
             DrawLastHalfContacts(8, paint);
-            DrawUnreliableMark(canvas, deviceStatus);
+            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
         }
         else if (deviceStatus.IsMalfunction)
         {

@@ -1,6 +1,6 @@
 using SkiaSharp;
 
-namespace Belbeno.Oik.Modules.Scheme.Models.Elements
+namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements
 {
     /// <summary>
     /// A 16x16 footprint that matches the radius-8 circle centred on the origin.

@@ -1,6 +1,6 @@
 using SkiaSharp;
 
-namespace Belbeno.Oik.Modules.Scheme.Models.Elements
+namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel.Elements
 {
     /// <summary>
     /// Drawn relative to (X1,Y1), with the canvas origin at the first point; Width and Height are 0
