@@ -8,14 +8,8 @@ using Belbeno.Oik.Utils;
 namespace Belbeno.Oik.Modules.Documents;
 
 // The saved contexts (SerializableContextType) of this module's documents: what each document
-// writes in CreateSerializationDocumentContext and reads back in CustomizeImpl.
-
-/// <summary>Catalogue (700): the tags of the filter, by name.</summary>
-public class DocumentCatalogContext
-{
-    public List<string> FilterAutoTags { get; set; }
-    public List<string> FilterCustomTags { get; set; }
-}
+// writes in CreateSerializationDocumentContext and reads back in CustomizeImpl (the catalogue's and the frequency
+// control's are in the app base, as the tiles and the chart open them too).
 
 /// <summary>Manager (699): the document type and the custom tags of the filter.</summary>
 public class DocumentsManagerContext
@@ -36,12 +30,3 @@ public class WordDashboardContext
     public bool IsEditMode { get; set; }
 }
 
-/// <summary>Frequency control (708): the interval, the series' addresses and the parameters.</summary>
-public class FrequencyControlContext
-{
-    public string DisplayName { get; set; }
-    public ChartTimeSpan? ChartTimeSpan { get; set; }
-    public List<TmAddr> TmAddrList { get; set; }
-    public List<string> SpecialNames { get; set; }
-    public List<KeyValueParameter> ParamList { get; set; }
-}
