@@ -211,6 +211,20 @@ CREATE TABLE IF NOT EXISTS oik_doc_scheme (
     extra_info json,
     original_filename text
 );
+-- The legacy scheme store the documents catalogue and manager convert schemes from: each scheme's
+-- XSDE text and catalogue; catalogues with negative ids are sub-catalogues documenting a scheme
+CREATE TABLE IF NOT EXISTS rbase_scheme (
+    scheme_id integer PRIMARY KEY,
+    name text,
+    cat_id integer,
+    xsde text
+);
+CREATE TABLE IF NOT EXISTS rbase_catalog (
+    cat_id integer PRIMARY KEY,
+    name text,
+    parent_cat_id integer,
+    documented_scheme_name text
+);
 CREATE TABLE IF NOT EXISTS oik_doc_report (
     id uuid PRIMARY KEY,
     content bytea,

@@ -15,7 +15,7 @@ namespace AppBaseNs.DataServices
     {
         #region Document
 
-        public async Task<IReadOnlyCollection<(Guid, string)>> GetAllDocumentsInfoByType(DocumentType docType)
+        public async Task<IReadOnlyCollection<(Guid documentId, string name)>> GetAllDocumentsInfoByType(DocumentType docType)
         {
             using (var sql = _infr.CreateOikSqlConnection())
             {

@@ -958,7 +958,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
     // ParentTob is only used when the IsModel flag is set on the scheme, otherwise it's just serialization of all bindings / child tobs
     private async Task AddDeprecatedModusMainTmBinding(Tob tob, TmAddr tmAddr, TobBindingType bindingType)
     {
-        await _infr.DbService.AddTmBinding(tob, tmAddr, bindingType);
+        await _infr.DbService.AddTmBinding(tob, tmAddr, bindingType, 0);
     }
 
     private async Task AddDeprecatedModusParentBinding(Tob tob, Tob parentTob)
@@ -980,7 +980,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         // toward hasAnyBindings.
         if (docId == Guid.Empty) { return false; }
         
-        await _infr.DbService.AddNameValueBinding(tob, TobBindingType.ActiveZone, activeZone, docId.ToString());
+        await _infr.DbService.AddNameValueBinding(tob, TobBindingType.ActiveZone, activeZone, docId.ToString(), 0);
         return true;
     }
     #endregion

@@ -1121,10 +1121,10 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
             {
                 // Kept outside the loop so the error toast can name the scheme that was being
                 // converted when the exception was thrown.
-                schemeName = schemes[i].Name;
+                schemeName = schemes[i].name;
                 SetIsBusy($"Конвертируется \"{schemeName}\" ({i + 1} из {schemes.Count})");
 
-                await ConvertSchemeFromRbase(schemes[i].Id, schemes[i].Name, schemes[i].CatalogId);
+                await ConvertSchemeFromRbase(schemes[i].schemeId, schemes[i].name, schemes[i].catId);
             }
 
             ShowToast("Схемы успешно обработаны");
@@ -1241,10 +1241,10 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
             var schemes = (await _dbService.GetAllDocumentsInfoByType(DocumentType.Scheme)).ToList();
             for (var i = 0; i < schemes.Count; ++i)
             {
-                schemeName = schemes[i].Name;
+                schemeName = schemes[i].name;
                 SetIsBusy($"Конвертируется схема \"{schemeName}\" ({i + 1} из {schemes.Count})");
 
-                await ReconvertScheme(schemes[i].Id, schemeName);
+                await ReconvertScheme(schemes[i].documentId, schemeName);
             }
 
             ShowToast("Схемы успешно обработаны");
@@ -1297,10 +1297,10 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
             var schemes = (await _dbService.GetAllDocumentsInfoByType(DocumentType.Scheme)).ToList();
             for (var i = 0; i < schemes.Count; ++i)
             {
-                schemeName = schemes[i].Name;
+                schemeName = schemes[i].name;
                 SetIsBusy($"Конвертируются привязки на схеме \"{schemeName}\" ({i + 1} из {schemes.Count})");
 
-                await ConvertDeprecatedModusBindings(schemes[i].Id, schemeName);
+                await ConvertDeprecatedModusBindings(schemes[i].documentId, schemeName);
             }
 
             ShowToast("Привязки успешно обработаны");
@@ -1380,7 +1380,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
     private async Task AddDeprecatedModusMainTmBinding(Tob tob, TmAddr tmAddr, TobBindingType bindingType)
     {
-        await _infr.DbService.AddTmBinding(tob, tmAddr, bindingType);
+        await _infr.DbService.AddTmBinding(tob, tmAddr, bindingType, 0);
     }
     
     private async Task AddDeprecatedModusParentBinding(Tob tob, Tob parentTob)
