@@ -12,6 +12,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
         /// </summary>
         public DateAndTimeWidgetView()
         {
+            InitializeComponent();
         }
     }
 }

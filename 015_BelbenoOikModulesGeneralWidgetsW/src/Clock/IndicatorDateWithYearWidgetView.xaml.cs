@@ -13,6 +13,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
         /// </summary>
         public IndicatorDateWithYearWidgetView()
         {
+            InitializeComponent();
         }
     }
 }

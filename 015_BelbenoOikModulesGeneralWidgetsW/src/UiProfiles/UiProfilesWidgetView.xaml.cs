@@ -14,6 +14,7 @@ public partial class UiProfilesWidgetView : UserControl
 	/// </summary>
 	public UiProfilesWidgetView()
 	{
+		InitializeComponent();
 	}
 
 	#endregion

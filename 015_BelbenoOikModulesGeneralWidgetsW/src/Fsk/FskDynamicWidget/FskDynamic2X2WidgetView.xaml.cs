@@ -9,6 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskDynamicWidget
         /// </summary>
         public FskDynamic2X2WidgetView()
         {
+            InitializeComponent();
         }
     }
 }

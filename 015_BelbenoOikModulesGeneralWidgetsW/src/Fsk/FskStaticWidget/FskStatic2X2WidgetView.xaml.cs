@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskStaticWidget
 {
     public partial class FskStatic2X2WidgetView : UserControl
     {
+        public FskStatic2X2WidgetView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenBookmark
 {
     public partial class OpenBookmarkWidgetView : UserControl
     {
+        public OpenBookmarkWidgetView()
+        {
+            InitializeComponent();
+        }
     }
 }

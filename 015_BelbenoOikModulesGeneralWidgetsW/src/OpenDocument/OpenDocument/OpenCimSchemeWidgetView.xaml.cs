@@ -12,6 +12,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument
         /// </summary>
         public OpenCimSchemeWidgetView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -10,5 +10,6 @@ public partial class OpenEventsArchiveWidgetView
     /// </summary>
     public OpenEventsArchiveWidgetView()
     {
+        InitializeComponent();
     }
 }

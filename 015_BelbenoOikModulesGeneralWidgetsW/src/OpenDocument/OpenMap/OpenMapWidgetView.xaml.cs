@@ -10,5 +10,6 @@ public partial class OpenMapWidgetView
     /// </summary>
     public OpenMapWidgetView()
     {
+        InitializeComponent();
     }
 }

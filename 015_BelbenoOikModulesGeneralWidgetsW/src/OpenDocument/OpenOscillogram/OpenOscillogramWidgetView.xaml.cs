@@ -10,5 +10,6 @@ public partial class OpenOscillogramWidgetView
     /// </summary>
     public OpenOscillogramWidgetView()
     {
+        InitializeComponent();
     }
 }

@@ -10,5 +10,6 @@ public partial class OpenPlacardsWidgetView
     /// </summary>
     public OpenPlacardsWidgetView()
     {
+        InitializeComponent();
     }
 }

@@ -10,5 +10,6 @@ public partial class OpenTmAnalogLookupWidgetView
     /// </summary>
     public OpenTmAnalogLookupWidgetView()
     {
+        InitializeComponent();
     }
 }

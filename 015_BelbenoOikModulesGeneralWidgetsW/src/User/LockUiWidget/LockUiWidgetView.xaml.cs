@@ -14,6 +14,7 @@ public partial class LockUiWidgetView : UserControl
 	/// </summary>
 	public LockUiWidgetView()
 	{
+		InitializeComponent();
 	}
 
 	#endregion

@@ -14,6 +14,7 @@ public partial class UserCategory2X1WidgetView : UserControl
 	/// </summary>
 	public UserCategory2X1WidgetView()
 	{
+		InitializeComponent();
 	}
 
 	#endregion

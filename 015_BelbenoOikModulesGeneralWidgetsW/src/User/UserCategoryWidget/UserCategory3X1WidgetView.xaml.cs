@@ -14,6 +14,7 @@ public partial class UserCategory3X1WidgetView : UserControl
 	/// </summary>
 	public UserCategory3X1WidgetView()
 	{
+		InitializeComponent();
 	}
 
 	#endregion

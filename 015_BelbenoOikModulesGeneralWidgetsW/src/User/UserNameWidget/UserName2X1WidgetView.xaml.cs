@@ -14,6 +14,7 @@ public partial class UserName2X1WidgetView : UserControl
 	/// </summary>
 	public UserName2X1WidgetView()
 	{
+		InitializeComponent();
 	}
 
 	#endregion

@@ -14,6 +14,7 @@ public partial class UserName3X1WidgetView : UserControl
 	/// </summary>
 	public UserName3X1WidgetView()
 	{
+		InitializeComponent();
 	}
 
 	#endregion
