@@ -5,4 +5,8 @@ using System.Windows.Controls;
 
 public partial class TagsWithBlockedEventsView : UserControl
 {
+    public TagsWithBlockedEventsView()
+    {
+        InitializeComponent();
+    }
 }

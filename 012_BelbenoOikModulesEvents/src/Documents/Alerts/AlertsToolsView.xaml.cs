@@ -8,4 +8,8 @@ using AppBaseNs.ShellServices;
 /// </summary>
 internal partial class AlertsToolsView : UserControl
 {
+    public AlertsToolsView()
+    {
+        InitializeComponent();
+    }
 }

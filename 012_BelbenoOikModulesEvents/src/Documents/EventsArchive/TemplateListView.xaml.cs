@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 {
     public partial class TemplateListView : UserControl
     {
+        public TemplateListView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.Events.Widgets.Abnormal
 {
 	public partial class AbnormalAnalogsWidgetView : UserControl
 	{
+		public AbnormalAnalogsWidgetView()
+		{
+			InitializeComponent();
+		}
 	}
 }

@@ -8,6 +8,8 @@ namespace Belbeno.Oik.Modules.Events.Widgets.AlertsBars
 		/// Bound to AlertsBarsWidgetViewModel through the ViewType attribute.
 		/// </summary>
 		public AlertsBarsWidgetView()
-		{ }
+		{
+			InitializeComponent();
+		}
 	}
 }

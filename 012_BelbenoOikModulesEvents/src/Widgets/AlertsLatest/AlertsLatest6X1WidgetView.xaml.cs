@@ -3,4 +3,8 @@ namespace Belbeno.Oik.Modules.Events.Widgets.AlertsLatest;
 
 public partial class AlertsLatest6X1WidgetView : UserControl
 {
+    public AlertsLatest6X1WidgetView()
+    {
+        InitializeComponent();
+    }
 }

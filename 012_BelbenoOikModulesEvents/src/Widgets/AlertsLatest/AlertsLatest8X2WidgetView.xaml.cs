@@ -3,4 +3,8 @@ namespace Belbeno.Oik.Modules.Events.Widgets.AlertsLatest;
 
 public partial class AlertsLatest8X2WidgetView : UserControl
 {
+    public AlertsLatest8X2WidgetView()
+    {
+        InitializeComponent();
+    }
 }

@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.Events.Widgets.AlertsSingleBar;
 
 public partial class AlertsSingleBarWidgetView : UserControl
 {
+    public AlertsSingleBarWidgetView()
+    {
+        InitializeComponent();
+    }
 }

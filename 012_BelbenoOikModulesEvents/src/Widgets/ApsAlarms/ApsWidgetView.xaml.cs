@@ -3,4 +3,8 @@ namespace Belbeno.Oik.Modules.Events.Widgets.ApsAlarms;
 
 public partial class ApsWidgetView : UserControl
 {
+    public ApsWidgetView()
+    {
+        InitializeComponent();
+    }
 }

@@ -9,5 +9,6 @@ public partial class EventsBarsWidgetView : UserControl
     /// </summary>
     public EventsBarsWidgetView()
     {
+        InitializeComponent();
     }
 }
