@@ -7,5 +7,6 @@ public partial class CheckNodeTreeView : UserControl
 {
     public CheckNodeTreeView()
     {
+        InitializeComponent();
     }
 }
