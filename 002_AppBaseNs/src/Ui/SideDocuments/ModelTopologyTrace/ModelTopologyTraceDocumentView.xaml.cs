@@ -8,6 +8,7 @@ namespace AppBaseNs.Ui.SideDocuments.ModelTopologyTrace
         /// </summary>
         public ModelTopologyTraceDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

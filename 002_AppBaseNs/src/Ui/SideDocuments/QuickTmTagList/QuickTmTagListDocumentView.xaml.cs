@@ -8,6 +8,7 @@ namespace AppBaseNs.Ui.SideDocuments.QuickTmTagList
         /// </summary>
         public QuickTmTagListDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

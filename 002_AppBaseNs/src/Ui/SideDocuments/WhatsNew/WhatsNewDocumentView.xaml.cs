@@ -8,6 +8,7 @@ namespace AppBaseNs.Ui.SideDocuments.WhatsNew
         /// </summary>
         public WhatsNewDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

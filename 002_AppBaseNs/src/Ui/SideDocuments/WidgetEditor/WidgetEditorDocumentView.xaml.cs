@@ -8,6 +8,7 @@ namespace AppBaseNs.Ui.SideDocuments.WidgetEditor
         /// </summary>
         public WidgetEditorDocumentView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -9,6 +9,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.EventTags
         /// </summary>
         public ReferenceEventTagsView()
         {
+            InitializeComponent();
         }
     }
 }

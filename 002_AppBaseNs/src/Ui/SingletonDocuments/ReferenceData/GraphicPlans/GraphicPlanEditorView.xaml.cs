@@ -9,6 +9,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.GraphicPlans
         /// </summary>
         public GraphicPlanEditorView()
         {
+            InitializeComponent();
         }
     }
 }

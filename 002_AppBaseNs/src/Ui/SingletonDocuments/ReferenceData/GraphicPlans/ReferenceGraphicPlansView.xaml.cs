@@ -9,6 +9,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.GraphicPlans
         /// </summary>
         public ReferenceGraphicPlansView()
         {
+            InitializeComponent();
         }
     }
 }
