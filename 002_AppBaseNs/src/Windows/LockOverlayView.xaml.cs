@@ -4,4 +4,8 @@ namespace AppBaseNs.Windows;
 
 public partial class LockOverlayView : UserControl
 {
+    public LockOverlayView()
+    {
+        InitializeComponent();
+    }
 }

@@ -9,5 +9,6 @@ public partial class WindowMenuButtonView : UserControl
 	/// </summary>
 	public WindowMenuButtonView()
 	{
+		InitializeComponent();
 	}
 }

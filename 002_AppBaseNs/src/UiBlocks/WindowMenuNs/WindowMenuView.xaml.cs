@@ -9,5 +9,6 @@ public partial class WindowMenuView : UserControl
 	/// </summary>
 	public WindowMenuView()
 	{
+		InitializeComponent();
 	}
 }
