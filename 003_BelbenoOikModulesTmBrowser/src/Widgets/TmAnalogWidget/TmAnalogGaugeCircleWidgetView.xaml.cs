@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 public partial class TmAnalogGaugeCircleWidgetView : UserControl
 {
+    public TmAnalogGaugeCircleWidgetView()
+    {
+        InitializeComponent();
+    }
 }

@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 public partial class TmAnalogGaugeCompassWidgetView : UserControl
 {
+    public TmAnalogGaugeCompassWidgetView()
+    {
+        InitializeComponent();
+    }
 }

@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 public partial class TmAnalogGaugeLinearVert1X2WidgetView : UserControl
 {
+    public TmAnalogGaugeLinearVert1X2WidgetView()
+    {
+        InitializeComponent();
+    }
 }

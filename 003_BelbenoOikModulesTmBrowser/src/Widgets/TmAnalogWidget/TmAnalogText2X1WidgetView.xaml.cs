@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 public partial class TmAnalogText2X1WidgetView : UserControl
 {
+    public TmAnalogText2X1WidgetView()
+    {
+        InitializeComponent();
+    }
 }

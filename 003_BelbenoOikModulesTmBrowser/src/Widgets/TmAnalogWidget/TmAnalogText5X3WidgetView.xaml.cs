@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 public partial class TmAnalogText5X3WidgetView : UserControl
 {
+    public TmAnalogText5X3WidgetView()
+    {
+        InitializeComponent();
+    }
 }

@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 public partial class TmAnalogText7X4WidgetView : UserControl
 {
+    public TmAnalogText7X4WidgetView()
+    {
+        InitializeComponent();
+    }
 }

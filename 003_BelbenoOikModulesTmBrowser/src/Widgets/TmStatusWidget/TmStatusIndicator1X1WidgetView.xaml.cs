@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
 {
     public partial class TmStatusIndicator1X1WidgetView : UserControl
     {
+        public TmStatusIndicator1X1WidgetView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
 {
     public partial class TmStatusText2X1WidgetView : UserControl
     {
+        public TmStatusText2X1WidgetView()
+        {
+            InitializeComponent();
+        }
     }
 }

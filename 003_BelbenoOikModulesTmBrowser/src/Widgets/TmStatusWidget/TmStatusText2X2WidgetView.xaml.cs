@@ -6,5 +6,10 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
 	/// Interaction logic for TmStatusText2X2WidgetView.xaml
 	/// </summary>
 	public partial class TmStatusText2X2WidgetView : UserControl
-	{}
+	{
+		public TmStatusText2X2WidgetView()
+		{
+			InitializeComponent();
+		}
+	}
 }

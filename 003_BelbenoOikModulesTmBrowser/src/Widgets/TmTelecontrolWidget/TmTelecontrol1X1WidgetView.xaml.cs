@@ -8,12 +8,9 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmTelecontrolWidget
     /// </summary>
     public partial class TmTelecontrol1X1WidgetView : UserControl
     {
-        /// <summary>
-        /// The constructor does not call InitializeComponent, so nothing from the XAML is loaded
-        /// here.
-        /// </summary>
         public TmTelecontrol1X1WidgetView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -8,12 +8,9 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmTelecontrolWidget
     /// </summary>
     public partial class TmTelecontrol2X1WidgetView : UserControl
     {
-        /// <summary>
-        /// The constructor does not call InitializeComponent, so nothing from the XAML is loaded
-        /// here.
-        /// </summary>
         public TmTelecontrol2X1WidgetView()
         {
+            InitializeComponent();
         }
     }
 }
