@@ -7,10 +7,11 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmAnalogLookup
     /// <summary>
     /// View shown in the workspace bar for the lookup tools.
     /// </summary>
-    internal class TmAnalogLookupToolsView : UserControl
+    internal partial class TmAnalogLookupToolsView : UserControl
     {
         public TmAnalogLookupToolsView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -10,5 +10,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmStatusLookup;
 /// </summary>
 internal partial class TmStatusLookupToolsView : UserControl
 {
-
+    public TmStatusLookupToolsView()
+    {
+        InitializeComponent();
+    }
 }

@@ -10,5 +10,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor;
 /// </summary>
 internal partial class TmTagListsEditorToolsView : UserControl
 {
-
+    public TmTagListsEditorToolsView()
+    {
+        InitializeComponent();
+    }
 }

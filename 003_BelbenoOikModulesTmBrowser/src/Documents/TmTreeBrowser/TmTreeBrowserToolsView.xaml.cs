@@ -12,9 +12,10 @@ internal sealed class TmTreeBrowserTools : AppBaseNs.ShellServices.CustomTools<T
     }
 }
 
-internal class TmTreeBrowserToolsView : UserControl
+internal partial class TmTreeBrowserToolsView : UserControl
 {
     public TmTreeBrowserToolsView()
     {
+        InitializeComponent();
     }
 }
