@@ -4,4 +4,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Editors.TagCollectionEditor;
 
 public partial class TagCollectionEditorView : UserControl
 {
+    public TagCollectionEditorView()
+    {
+        InitializeComponent();
+    }
 }
