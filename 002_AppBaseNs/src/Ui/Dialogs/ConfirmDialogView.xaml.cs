@@ -7,5 +7,6 @@ public partial class ConfirmDialogView : UserControl
 {
     public ConfirmDialogView()
     {
+        InitializeComponent();
     }
 }

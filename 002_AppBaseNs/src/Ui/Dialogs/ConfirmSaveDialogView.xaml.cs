@@ -7,5 +7,6 @@ public partial class ConfirmSaveDialogView : UserControl
 {
     public ConfirmSaveDialogView()
     {
+        InitializeComponent();
     }
 }
