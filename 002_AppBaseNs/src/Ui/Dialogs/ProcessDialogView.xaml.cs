@@ -7,6 +7,7 @@ namespace AppBaseNs.Ui.Dialogs
     {
         public ProcessDialogView()
         {
+            InitializeComponent();
         }
     }
 }

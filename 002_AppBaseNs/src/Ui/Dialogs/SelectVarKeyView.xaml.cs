@@ -7,5 +7,6 @@ public partial class SelectVarKeyView : UserControl
 {
     public SelectVarKeyView()
     {
+        InitializeComponent();
     }
 }

@@ -4,4 +4,8 @@ namespace AppBaseNs.Ui.Editors;
 
 public partial class BookmarkEditorView : UserControl
 {
+    public BookmarkEditorView()
+    {
+        InitializeComponent();
+    }
 }

@@ -3,20 +3,36 @@ using System.Windows.Controls;
 namespace AppBaseNs.Ui.Widgets;
 
 /// <summary>
-/// Empty marker types named by ButtonBase's ViewType attributes.
+/// The views named by ButtonBase's ViewType attributes; the button widget is the command.
 /// </summary>
-public class View4Button : UserControl
+public partial class View4Button : UserControl
 {
+    public View4Button()
+    {
+        InitializeComponent();
+    }
 }
 
-public class View4MenuButton : UserControl
+public partial class View4MenuButton : UserControl
 {
+    public View4MenuButton()
+    {
+        InitializeComponent();
+    }
 }
 
-public class View4MenuItem : UserControl
+public partial class View4MenuItem : UserControl
 {
+    public View4MenuItem()
+    {
+        InitializeComponent();
+    }
 }
 
-public class View4ShellButton : UserControl
+public partial class View4ShellButton : UserControl
 {
+    public View4ShellButton()
+    {
+        InitializeComponent();
+    }
 }

@@ -2,4 +2,8 @@ namespace AppBaseNs.Ui.Documents.StartPage;
 
 public partial class StartPageDocumentView
 {
+    public StartPageDocumentView()
+    {
+        InitializeComponent();
+    }
 }
