@@ -58,6 +58,20 @@ namespace AppBaseNs.InfrastructureNs
         /// <summary>Global set-up before composition: encodings, native library, conventions, styles.</summary>
         protected virtual void ConfigureRuntime()
         {
+            // A model that names its view (OverrideViewType, or a [ViewType] for the view context)
+            // gets that view instead of the one named like the model; a view it has is reused.
+            var locateForModel = ViewLocator.LocateForModel;
+            ViewLocator.LocateForModel = (model, displayLocation, context) =>
+            {
+                var assistant = model as IViewLocatorAssistant;
+                var viewContext = context == null || context == View.DefaultContext ? assistant?.ViewContext : context;
+                var viewType = assistant is { Enabled: true } ? assistant.ViewType : null;
+                viewType ??= model?.GetType().GetCustomAttributes<ViewTypeAttribute>(true)
+                                  .FirstOrDefault(attribute => attribute.IdentityTest(viewContext))?.ViewType;
+                if (viewType == null || model is IViewAware aware && aware.GetView(context ?? View.DefaultContext) is UIElement and not Window)
+                    return locateForModel(model, displayLocation, context);
+                return ViewLocator.GetOrCreateViewType(viewType);
+            };
         }
 
         /// <summary>The assemblies whose parts are composed.</summary>

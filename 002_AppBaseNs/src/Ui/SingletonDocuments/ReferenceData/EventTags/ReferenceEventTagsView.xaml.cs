@@ -5,10 +5,11 @@ namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.EventTags
     public partial class ReferenceEventTagsView : UserControl
     {
         /// <summary>
-        /// Code-behind stays empty; the view is bound to the tag list by its XAML.
+        /// The view is bound to the tag list by its XAML.
         /// </summary>
         public ReferenceEventTagsView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -5,10 +5,11 @@ namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.GraphicPlans
     public partial class GraphicPlanEditorView : UserControl
     {
         /// <summary>
-        /// Code-behind stays empty; the view is bound to the editor by its XAML.
+        /// The view is bound to the editor by its XAML.
         /// </summary>
         public GraphicPlanEditorView()
         {
+            InitializeComponent();
         }
     }
 }

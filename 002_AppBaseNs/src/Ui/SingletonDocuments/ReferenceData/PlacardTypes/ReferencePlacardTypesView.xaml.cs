@@ -7,4 +7,8 @@ namespace AppBaseNs.Ui.SingletonDocuments.ReferenceData.PlacardTypes;
 /// </summary>
 public partial class ReferencePlacardTypesView : UserControl
 {
+    public ReferencePlacardTypesView()
+    {
+        InitializeComponent();
+    }
 }
