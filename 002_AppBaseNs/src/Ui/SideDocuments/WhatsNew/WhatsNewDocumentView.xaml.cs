@@ -9,5 +9,12 @@ namespace AppBaseNs.Ui.SideDocuments.WhatsNew
         public WhatsNewDocumentView()
         {
         }
+
+        /// <summary>The release notes open in the system browser.</summary>
+        private void Hyperlink_OnRequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
+        {
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
+            e.Handled = true;
+        }
     }
 }
