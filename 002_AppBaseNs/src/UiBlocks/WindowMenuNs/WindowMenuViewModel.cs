@@ -19,6 +19,7 @@ internal enum OpenButtonState
 /// adds). The menu opens only while the window has a workspace without a local modal dialog; a
 /// modal dialog appearing closes it. The menu button follows RequiredMenuButtonState.
 /// </summary>
+[ViewType(typeof(WindowMenuView))]
 internal abstract class WindowMenuViewModel : PropertyChangedBase
 {
     protected WindowMenuViewModel()
