@@ -6,6 +6,6 @@ namespace AppBaseNs.ShellServices;
 /// <summary>
 /// Backs the add-tab button, with no code-behind logic of its own.
 /// </summary>
-public class AddTabButtonView : UserControl
+public partial class AddTabButtonView : UserControl
 {
 }

@@ -6,6 +6,6 @@ namespace AppBaseNs.ShellServices;
 /// <summary>
 /// Backs the plus button, with no code-behind logic of its own.
 /// </summary>
-public class PlusButtonView : UserControl
+public partial class PlusButtonView : UserControl
 {
 }
