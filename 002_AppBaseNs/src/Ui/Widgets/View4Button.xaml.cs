@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace AppBaseNs.Ui.Widgets;
 
 /// <summary>
-/// The views named by ButtonBase's ViewType attributes.
+/// The views named by ButtonBase's ViewType attributes; the button widget is the command.
 /// </summary>
 public partial class View4Button : UserControl
 {
