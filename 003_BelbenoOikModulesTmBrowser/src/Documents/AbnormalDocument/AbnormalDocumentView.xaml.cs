@@ -8,8 +8,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.AbnormalDocument
     public partial class AbnormalDocumentView : UserControl
     {
         /// <summary>
-        /// The Update button and AbnormalStatuses grid bind by name to the matching view model
-        /// members.
+        /// The Update button and AbnormalStatuses grid bind explicitly in XAML to the matching view
+        /// model members.
         /// </summary>
         public AbnormalDocumentView()
         {

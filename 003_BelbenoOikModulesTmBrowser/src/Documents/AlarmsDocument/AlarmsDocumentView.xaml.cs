@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.AlarmsDocument
     public partial class AlarmsDocumentView : UserControl
     {
         /// <summary>
-        /// The Update button and PresentAlarms grid bind by name to the view model.
+        /// The Update button and PresentAlarms grid bind explicitly in XAML to the view model.
         /// </summary>
         public AlarmsDocumentView()
         {

@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.ApsDocument
     public partial class ApsDocumentView : UserControl
     {
         /// <summary>
-        /// Controls named Update and PresentAps/UnackedAps are matched by name to the view model
+        /// Controls named Update and PresentAps/UnackedAps are bound explicitly in XAML to the view model
         /// members.
         /// </summary>
         public ApsDocumentView()

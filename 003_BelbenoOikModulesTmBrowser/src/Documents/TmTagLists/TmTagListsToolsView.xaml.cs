@@ -15,7 +15,7 @@ internal partial class TmTagListsToolsView
 }
 
 /// <summary>
-/// Tool panel that this document exports to the workspace bar; its content is empty for now.
+/// Tool panel that this document exports to the workspace bar: list choice and the list-wide actions.
 /// </summary>
 internal sealed class TmTagListsTools : CustomTools<TmTagListsDocumentViewModel, TmTagListsToolsView>
 {
