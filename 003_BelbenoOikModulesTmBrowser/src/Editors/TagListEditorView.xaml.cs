@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Editors;
 public partial class TagListEditorView : UserControl
 {
     /// <summary>
-    /// InitializeComponent loads the XAML, which creates the TextBox.
+    /// InitializeComponent loads the XAML: the name box, the public-access box and OK/Cancel.
     /// </summary>
     public TagListEditorView()
     {

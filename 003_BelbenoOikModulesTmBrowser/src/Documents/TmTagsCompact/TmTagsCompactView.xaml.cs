@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagsCompact;
 public partial class TmTagsCompactView : UserControl
 {
   /// <summary>
-  /// Markup has no content; the view stays empty.
+  /// Markup hosts the view model's TmTagsScreen.
   /// </summary>
   public TmTagsCompactView()
     {
