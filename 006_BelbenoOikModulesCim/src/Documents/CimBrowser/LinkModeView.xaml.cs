@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser
     // Interaction logic for LinkModeView.xaml
     public partial class LinkModeView : UserControl
     {
+        public LinkModeView()
+        {
+            InitializeComponent();
+        }
     }
 }

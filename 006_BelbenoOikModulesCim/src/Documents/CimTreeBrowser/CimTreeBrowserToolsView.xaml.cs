@@ -7,11 +7,9 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimTreeBrowser
     /// </summary>
     internal partial class CimTreeBrowserToolsView : UserControl
     {
-        /// <summary>
-        /// InitializeComponent is not called, so the markup content is not loaded.
-        /// </summary>
         public CimTreeBrowserToolsView()
         {
+            InitializeComponent();
         }
     }
 }
