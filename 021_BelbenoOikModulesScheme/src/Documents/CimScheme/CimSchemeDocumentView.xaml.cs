@@ -9,6 +9,7 @@ using SkiaSharp.Views.WPF;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Input.Touch;
+using TouchEventArgs = Telerik.Windows.Input.Touch.TouchEventArgs;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme;
 

@@ -28,6 +28,7 @@ using SerilogTimings.Extensions;
 using SkiaSharp.Views.Desktop;
 using Telerik.Windows.Input.Touch;
 using Tin.Core.Commands;
+using DocumentType = AppBaseNs.DataServices.DocumentType;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 {
@@ -4702,18 +4703,22 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 
         IWidgetsScreen IHaveWidgetsScreen.WidgetsScreen => WidgetsScreen;
 
-        float IWidgetsScreenOwner.DocumentScale => Scale;
+        double IWidgetsScreenOwner.DocumentScale => Scale;
 
-        Point IWidgetsScreenOwner.ScreenPointOfTopLeftOfDocument => new Point(X, Y);
+        Point IWidgetsScreenOwner.DocumentOffset => new Point(X, Y);
+
+        double IWidgetsScreenOwner.CanvasWidth => _view?.GetCanvasWidth() ?? 0;
+
+        double IWidgetsScreenOwner.CanvasHeight => _view?.GetCanvasHeight() ?? 0;
 
         /// <summary>
         /// The widgets scope value is fixed at 8 for this document type.
         /// </summary>
-        int IWidgetsScreenOwner.SchemeScope => 8;
+        private int SchemeScope => 8;
 
-        string IWidgetsScreenOwner.SchemeId => DocumentId.ToString();
+        private string SchemeId => DocumentId.ToString();
 
-        VarKey IWidgetsScreenOwner.DocFactoryId => FactoryId;
+        private VarKey DocFactoryId => FactoryId;
 
         private async Task ReloadWidgets()
         {

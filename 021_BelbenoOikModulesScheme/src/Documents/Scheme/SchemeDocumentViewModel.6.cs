@@ -32,7 +32,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         /// subscribes to scene events. In view mode, telemetry info may be deferred until after the
         /// document is shown.
         /// </summary>
-        public override async Task InitializeNewDocument(VarKey newId, object documentContext)
+        protected override async Task LoadContentAsync(VarKey newId, object documentContext)
         {
             // Rendering library problems fail the document up front with a specific message. Any
             // other status continues.

@@ -1,4 +1,5 @@
 using System;
+using Action = System.Action;
 using System.ComponentModel.Composition;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;

@@ -5,6 +5,9 @@ using Telerik.Windows.Controls.SyntaxEditor.UI;
 using Telerik.Windows.SyntaxEditor.Core.Tagging;
 using Telerik.Windows.SyntaxEditor.Core.Text;
 using System.Windows.Controls;
+using System.Windows.Media;
+using AppBaseNs.DataPresentation;
+using Belbeno.Oik.Modules.Scheme.Interfaces;
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 
 /// <summary>

@@ -1,5 +1,11 @@
 using System.Windows;
 using System.ComponentModel.Composition;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using Belbeno.Oik.Modules.Scheme.Interfaces;
+using Belbeno.Oik.Modules.Scheme.SchemeModel;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 

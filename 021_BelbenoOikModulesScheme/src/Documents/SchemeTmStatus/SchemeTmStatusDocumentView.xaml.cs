@@ -11,7 +11,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTmStatus
     /// <summary>
     /// Interaction logic for SchemeTmStatusDocumentView.xaml
     /// </summary>
-    public partial class SchemeTmStatusDocumentView : UserControl, ISchemeTmStatusView
+    public partial class SchemeTmStatusDocumentView : UserControl
     {
         /// <summary>
         /// Assigned only in OnModelLoaded, and the video event handlers dereference it.

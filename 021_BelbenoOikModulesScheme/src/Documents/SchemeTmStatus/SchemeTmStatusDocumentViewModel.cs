@@ -34,7 +34,7 @@ public sealed class SchemeTmStatusDocumentViewModel : Document, ISchemeTmStatusD
     private readonly IUserService _userService;
 
     private ISchemeSvgDocument _owner;
-    private ISchemeTmStatusView _view;
+    private SchemeTmStatusDocumentView _view;
 
     private TmStatus _tmStatus;
     private Tob _tob;
@@ -471,8 +471,8 @@ public sealed class SchemeTmStatusDocumentViewModel : Document, ISchemeTmStatusD
 
     protected override void OnViewLoaded(object view)
     {
-        // The view must implement ISchemeTmStatusView, because it is used below without a check.
-        _view = view as ISchemeTmStatusView;
+        // The view must be a SchemeTmStatusDocumentView, because it is used below without a check.
+        _view = view as SchemeTmStatusDocumentView;
         _view.OnModelLoaded(this);
         base.OnViewLoaded(view);
     }

@@ -8,7 +8,7 @@ using Unosquare.FFME.Common;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeVideo
 {
-    public partial class SchemeVideoDocumentView : UserControl, ISchemeVideoView
+    public partial class SchemeVideoDocumentView : UserControl
     {
         private ISchemeVideoDocument _viewModel;
 

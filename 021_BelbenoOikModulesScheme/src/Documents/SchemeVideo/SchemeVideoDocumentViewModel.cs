@@ -13,7 +13,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeVideo
     public sealed class SchemeVideoDocumentViewModel : Document, ISchemeVideoDocument
     {
         private ISchemeSvgDocument _owner;
-        private ISchemeVideoView _view;
+        private SchemeVideoDocumentView _view;
         private Uri _uri;
         private bool _isVideoLoading;
         private string _videoErrorMessage;
@@ -103,8 +103,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeVideo
         protected override void OnViewLoaded(object view)
         {
             // This throws NullReferenceException when the view does not implement
-            // ISchemeVideoView, because _view is used unchecked.
-            _view = view as ISchemeVideoView;
+            // SchemeVideoDocumentView, because _view is used unchecked.
+            _view = view as SchemeVideoDocumentView;
             _view.OnModelLoaded(this);
             base.OnViewLoaded(view);
         }
