@@ -522,6 +522,7 @@ namespace AppBaseNs.DataServices
         Gap,
         [System.ComponentModel.Description("Генератор")]
         Generator,
+        [System.ComponentModel.Browsable(false)] GroundPermit = Ground,
     }
 
     /// <summary>

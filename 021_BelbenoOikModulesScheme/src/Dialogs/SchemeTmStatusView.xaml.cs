@@ -5,6 +5,7 @@ using Serilog;
 using Unosquare.FFME;
 using Unosquare.FFME.Common;
 using static Belbeno.Oik.Utils.StringExtensions;
+using Belbeno.Oik.Utils;
 
 namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {
@@ -69,7 +70,7 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
 
         private void RegisterVideoLogging()
         {
-            MediaElement.FFmpegMessageLogged += (_, e) =>
+            Unosquare.FFME.MediaElement.FFmpegMessageLogged += (_, e) =>
             {
                 // This FFmpeg message is dropped before logging; all other FFmpeg messages go to
                 // the debug log.

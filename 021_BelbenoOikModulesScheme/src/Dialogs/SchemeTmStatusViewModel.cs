@@ -16,6 +16,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Services;
 using TmAnalog = Belbeno.Oik.Tm.Interfaces.TmAnalog;
 using TmTag = Belbeno.Oik.Tm.Interfaces.TmTag;
+using Action = System.Action;
 
 namespace Belbeno.Oik.Modules.Scheme.Dialogs
 {

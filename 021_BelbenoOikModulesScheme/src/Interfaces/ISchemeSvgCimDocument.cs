@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.Scheme.Interfaces;
 /// <summary>
 /// Members shared by classic and CIM diagram documents.
 /// </summary>
-public interface ISchemeSvgCimDocument : IDocument
+public interface ISchemeSvgCimDocument : ISchemeSvgDocument
 {
     Guid DocumentId { get; }
     public string DocumentName { get; }

@@ -7,6 +7,8 @@ namespace Belbeno.Oik.Modules.Scheme.Interfaces
         Add,
 
         /// <summary> Изменение существующей привязки </summary>
-        Update
+        Update,
+
+        New = Add
     }
 }

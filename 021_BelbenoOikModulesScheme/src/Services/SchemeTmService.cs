@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
 {
     [Export(typeof(SchemeTmService))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    public class SchemeTmService
+    public partial class SchemeTmService
     {
         readonly IInfrastructure _infr;
         readonly IOikDataApi _api;
@@ -20,7 +20,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
         readonly IUserService _userService;
         readonly IMqService _mqService;
 
-        ISchemeSvgCimDocument _owner;
+        ISchemeSvgDocument _owner;
 
         [ImportingConstructor]
         public SchemeTmService(
@@ -39,7 +39,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
         /// rights, toasts and dialogs, and the export is NonShared, so each document gets its own
         /// instance.
         /// </summary>
-        public SchemeTmService SetOwner(ISchemeSvgCimDocument owner)
+        public SchemeTmService SetOwner(ISchemeSvgDocument owner)
         {
             _owner = owner;
             return this;
@@ -527,7 +527,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
         public async Task OpenAnalog(TmAnalog tmAnalog)
         {
             if (tmAnalog == null) return;
-            var doc = _infr.MakeDocumentByIoC<ISchemeTmAnalog>().SetOwner(_owner).SetInput(tmAnalog);
+            var doc = _infr.MakeDocumentByIoC<ISchemeTmAnalog>().SetOwner((ISchemeSvgCimDocument)_owner).SetInput(tmAnalog);
             await doc.Prepare();
             await _owner.PrepareModalService().ShowAsync(doc);
         }        
@@ -535,7 +535,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
         public async Task OpenAccum(TmAccum tmAccum)
         {
             if (tmAccum == null) return;
-            var doc = _infr.MakeDocumentByIoC<ISchemeTmAccum>().SetOwner(_owner).SetInput(tmAccum);
+            var doc = _infr.MakeDocumentByIoC<ISchemeTmAccum>().SetOwner((ISchemeSvgCimDocument)_owner).SetInput(tmAccum);
             await doc.Prepare();
             await _owner.PrepareModalService().ShowAsync(doc);
         }

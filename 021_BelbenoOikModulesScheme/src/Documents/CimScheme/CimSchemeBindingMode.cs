@@ -33,11 +33,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
             set
             {
                 // Returning early on an unchanged value avoids a second notification under
-                // yo.IsChecked.
+                // IsChecked.
                 if (_isChecked == value)
                     return;
                 Set(ref _isChecked, value, nameof(IsChecked));
-                OnPropertyChanged(yo.IsChecked);
+                NotifyOfPropertyChange(nameof(IsChecked));
             }
         }
         /// <summary>

@@ -52,7 +52,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                 if (mode == value)
                     return;
                 mode = value;
-                OnPropertyChanged(yo.Mode);
+                OnPropertyChanged(nameof(Mode));
             }
         }
 

@@ -43,7 +43,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 Set(ref _isChecked, value);
                 // Set already raises the change notification, so this raises IsChecked a second
                 // time.
-                OnPropertyChanged(nameof(IsChecked));
+                NotifyOfPropertyChange(nameof(IsChecked));
             }
         }
 

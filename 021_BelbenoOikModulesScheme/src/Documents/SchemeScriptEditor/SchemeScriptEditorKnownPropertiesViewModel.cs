@@ -6,6 +6,7 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
 using Belbeno.Oik.Modules.Scheme.SchemeModel;
+using Belbeno.Oik.Modules.Scheme.Model;
 
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;

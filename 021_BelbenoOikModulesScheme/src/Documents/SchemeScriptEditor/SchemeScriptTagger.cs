@@ -4,6 +4,7 @@ using Telerik.Windows.Controls.SyntaxEditor.Palettes;
 using Telerik.Windows.Controls.SyntaxEditor.UI;
 using Telerik.Windows.SyntaxEditor.Core.Tagging;
 using Telerik.Windows.SyntaxEditor.Core.Text;
+using Belbeno.Oik.Modules.Scheme.SchemeModel;
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 
 public class SchemeScriptTagger : WordTaggerBase

@@ -71,7 +71,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTmStatus
 
         private void RegisterVideoLogging()
         {
-            MediaElement.FFmpegMessageLogged += (_, e) =>
+            Unosquare.FFME.MediaElement.FFmpegMessageLogged += (_, e) =>
             {
                 // This FFmpeg notice is dropped so it does not fill the debug log.
                 if (e.Message.ContainsIgnoreCase("Using non-standard frame rate"))
