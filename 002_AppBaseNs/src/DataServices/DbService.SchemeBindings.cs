@@ -103,21 +103,6 @@ namespace AppBaseNs.DataServices
             return await sql.DbConnection.ExecuteAsync(query, new { tob.Scheme, tob.Type, tob.Object });
         }
 
-        /// <summary>The journal of the element's binding changes, newest first (as the placards' one).</summary>
-        public async Task<IReadOnlyCollection<UserActionEquipmentLogDto>> GetBindingsLogForElement(Tob tob)
-        {
-            if (tob == null)
-                return Array.Empty<UserActionEquipmentLogDto>();
-            using var sql = _infr.CreateOikSqlConnection();
-            await sql.OpenAsync();
-            const string query = @"SELECT @EquipmentId::uuid AS equipment_id, time, user_name, text
-                                   FROM oik_user_actions_log
-                                   WHERE category = @Category AND extra_id = @EquipmentId
-                                   ORDER BY time DESC";
-            return (await sql.DbConnection.QueryAsync<UserActionEquipmentLogDto>(query,
-                new { EquipmentId = tob.CimGuid, Category = (int)TmUserActionCategory.Binding })).ToList();
-        }
-
         private async Task<Guid?> FindSchemeBinding(Tob tob, TobBindingType type, string condition, object extra)
         {
             using var sql = _infr.CreateOikSqlConnection();

@@ -21,7 +21,7 @@ namespace AppBaseNs.UiServices
 	/// document's pan and zoom. In design mode widgets are moved and dropped in; leaving it with save
 	/// keeps the new places, without save puts back the places held when design mode began.
 	/// </summary>
-	public class WidgetsScreen : ModelBase, IWidgetsScreen
+	public partial class WidgetsScreen : ModelBase, IWidgetsScreen
 	{
 		private bool _isDesignMode;
 		private List<(WidgetProxy item, Corner corner, double x, double y, WidgetLinkType linkType, double anchorX, double anchorY)> _designSnapshot;

@@ -25,7 +25,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel;
 /// Holds a parsed scheme: its elements in paint order, shared telemetry tags indexed by address,
 /// style colours and view toggles, and it paints, exports and searches them.
 /// </summary>
-public class Scene
+public partial class Scene
 {
   public const float BoundMargin = 50f;
   private Element _elementToHighlight;

@@ -224,8 +224,8 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
         public async Task Prepare()
         {
             var tmAddr = TmAccum!.TmAddr.GetTuple();
-            var ch = tmAddr.Ch;
-            var rtu = tmAddr.Rtu;
+            var ch = tmAddr.Item1;
+            var rtu = tmAddr.Item2;
 
             TmChannelName = await _api.GetChannelName(ch);
             TmRtuName = await _api.GetRtuName(ch, rtu);

@@ -22,7 +22,7 @@ using SkiaSharp;
 
 namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 {
-    public class Scene
+    public partial class Scene
     {
         private SchemeScriptEngine _scriptEngine;
         public const float BoundMargin = 50;

@@ -750,8 +750,8 @@ public class SchemeBindingsService
     public async Task<bool> AddScriptBinding(Tob tob, string name, string functionName, string[] arguments, int orderIx,
         TobBindingType bindingType = TobBindingType.ExternalJScriptMagicBrackets)
     {
-        // Function name and argument array are stored as one value, joined by CalcScriptUtil.
-        var bindingId = await AddNameValueBinding(tob, bindingType, name, CalcScriptUtil.JoinFunctionNameArguments(functionName, arguments), orderIx);
+        // Function name and argument array are stored as one value, joined by CalcScriptExtensions.
+        var bindingId = await AddNameValueBinding(tob, bindingType, name, CalcScriptExtensions.JoinFunctionNameArguments(functionName, arguments), orderIx);
         if (bindingId == Guid.Empty)
             return false;
 
@@ -789,7 +789,7 @@ public class SchemeBindingsService
 
         try
         {
-            if (await _dbService.UpdateNameValueBinding(binding, newName!, CalcScriptUtil.JoinFunctionNameArguments(newFunctionName!, newArguments!)))
+            if (await _dbService.UpdateNameValueBinding(binding, newName!, CalcScriptExtensions.JoinFunctionNameArguments(newFunctionName!, newArguments!)))
             {
                 await _mqService.PublishBindingEdited(binding, changesText);
                 return true;

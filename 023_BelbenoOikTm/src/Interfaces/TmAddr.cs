@@ -101,7 +101,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     /// <summary>TMA with the type in the upper 32 bits.</summary>
     public long ToFullTma() => ((long)(int)Type << 32) | (uint)ToTma();
 
-    public (int Ch, int Rtu, int Point) GetTuple() => (Ch, Rtu, Point);
+    public (int, int, int) GetTuple() => (Ch, Rtu, Point);
 
     public (short, short, short) GetTupleShort() => ((short)Ch, (short)Rtu, unchecked((short)Point));
 

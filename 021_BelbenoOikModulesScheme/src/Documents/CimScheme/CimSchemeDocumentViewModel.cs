@@ -127,7 +127,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _documentId = value;
-                OnPropertyChanged(nameof(DocumentIdForModel));
+                OnPropertyChanged("DocumentIdForModel");
                 OnPropertyChanged(nameof(DocumentId));
             }
         }
@@ -2435,7 +2435,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
         {
             // The toggle callback runs from the coercion hook, and the requested state is always
             // accepted.
-            ExtraContextMenu.Add(new CheckableItem
+            ExtraContextMenu.Add(new CheckableItem(false)
             {
                 DisplayName = name,
                 CoerceInputHook = (isChecked) =>
@@ -2703,7 +2703,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
             if (!string.IsNullOrEmpty(elementName) || pageId.HasValue)
             {
                 if (!await _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), docId,
-                    context: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
+                    documentContext: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
                 {
                     ShowToastError("Ошибка: документ не найден в базе");
                 }
@@ -2728,7 +2728,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
             if (!string.IsNullOrEmpty(elementName) || pageId.HasValue)
             {
                 if (!await _shell.OpenDocumentInNewTab(docId,
-                    context: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
+                    documentContext: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
                 {
                     ShowToastError("Ошибка: документ не найден в базе");
                 }
@@ -2755,7 +2755,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                 if (!await _shell.OpenDocumentInOverview(
                     PrepareModalService(),
                     docId,
-                    context: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
+                    documentContext: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
                 {
                     ShowToastError("Ошибка: документ не найден в базе");
                 }
@@ -2779,7 +2779,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                 return;
             }
 
-            if (!await _shell.OpenDocumentWithGlobalDocId(docId, context: new SchemeContext {ElementNameToHighlight = elementName}))
+            if (!await _shell.OpenDocumentWithGlobalDocId(docId, documentContext: new SchemeContext {ElementNameToHighlight = elementName}))
             {
                 ShowToastError("Ошибка: документ не найден в базе");
             }
@@ -2963,7 +2963,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 
         private void HighlightTopologyTrace()
         {
-            var results = _infr.ModelTopologyTraces;
+            var results = _infr.Shell.ModelTopologyTraces;
             if (results.IsNullOrEmpty())
             {
                 _scene?.ClearTopologyTraceElementsToHighlight();
@@ -3284,7 +3284,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _x = value;
-                OnPropertyChanged(nameof(OptionalBindingXY));
+                OnPropertyChanged("OptionalBindingXY");
                 OnXChanged();
                 OnPropertyChanged(nameof(X));
             }
@@ -3301,7 +3301,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _y = value;
-                OnPropertyChanged(nameof(OptionalBindingXY));
+                OnPropertyChanged("OptionalBindingXY");
                 OnYChanged();
                 OnPropertyChanged(nameof(Y));
             }
@@ -3318,7 +3318,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _scale = value;
-                OnPropertyChanged(nameof(OptionalBindingScale));
+                OnPropertyChanged("OptionalBindingScale");
                 OnScaleChanged();
                 OnPropertyChanged(nameof(Scale));
             }
@@ -4691,7 +4691,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _widgetsScreen = value;
-                OnPropertyChanged(nameof(OptionalBindingWidgetsScreen));
+                OnPropertyChanged("OptionalBindingWidgetsScreen");
                 OnPropertyChanged(nameof(WidgetsScreen));
             }
         }

@@ -75,7 +75,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
     private void HighlightTopologyTrace()
     {
-      var traces = _infr.ModelTopologyTraces;
+      var traces = _infr.Shell.ModelTopologyTraces;
       if (!traces.IsNullOrEmpty())
         _scene?.SetTopologyTraceElementsToHighlight(traces.SelectMany(trace => trace.Equipment).Select(eq => eq.Id).ToList());
       else

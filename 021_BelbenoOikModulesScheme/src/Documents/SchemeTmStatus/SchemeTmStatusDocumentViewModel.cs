@@ -482,8 +482,8 @@ public sealed class SchemeTmStatusDocumentViewModel : Document, ISchemeTmStatusD
         // TmStatus must have been set through SetInput, because its address supplies the channel
         // and RTU numbers.
         var tmAddrTuple = TmStatus.TmAddr.GetTuple();
-        var ch = tmAddrTuple.Ch;
-        var rtu = tmAddrTuple.Rtu;
+        var ch = tmAddrTuple.Item1;
+        var rtu = tmAddrTuple.Item2;
         TmChannelName = await _api.GetChannelName(ch);
         TmRtuName = await _api.GetRtuName(ch, rtu);
     }
