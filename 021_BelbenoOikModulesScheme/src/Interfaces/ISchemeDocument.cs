@@ -34,5 +34,12 @@ namespace Belbeno.Oik.Modules.Scheme.Interfaces
         /// Returns false when the element cannot be focused.
         /// </summary>
         bool TryFocusOnElement(Element element);
+        void ToggleTm();
+        void EnterEditMode();
+        void ExitEditMode();
+        void SaveSchemeToFile();
+        void SaveSchemeVisibleFragmentToFile();
+        void OpenNewSchemeFromSideCatalog(VarKey key);
+        Task UpdateBindingsAndReOpenEditor(TmTechObject tmTechObject);
     }
 }
