@@ -1,6 +1,7 @@
 using Svg.Skia;
 using Svg.Skia.TypefaceProviders;
 using SkiaSharp;
+using Belbeno.Oik.Modules.Scheme.Model;
 
 namespace Belbeno.Oik.Modules.Scheme.SvgModel 
 {
@@ -13,7 +14,7 @@ namespace Belbeno.Oik.Modules.Scheme.SvgModel
             bool bold = fontWeight == SKFontStyleWeight.Bold;
             bool italic = fontStyle == SKFontStyleSlant.Italic;
 
-            return SvgFontUtil.GetTypeface(bold, italic);
+            return FontUtil.GetTypeface(bold, italic);
         }
     }
 }
