@@ -101,7 +101,11 @@ namespace AppBaseNs.DataPresentation
         [Display(Name = "Нижний левый угол")]
         BottomLeft = 3,
         [Display(Name = "Нижний правый угол")]
-        BottomRight = 4
+        BottomRight = 4,
+        [System.ComponentModel.Browsable(false)] LeftTop = TopLeft,
+        [System.ComponentModel.Browsable(false)] RightTop = TopRight,
+        [System.ComponentModel.Browsable(false)] LeftBottom = BottomLeft,
+        [System.ComponentModel.Browsable(false)] RightBottom = BottomRight
     }
 
     public enum SettingsDocumentsTagsOrder

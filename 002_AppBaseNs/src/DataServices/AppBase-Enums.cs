@@ -653,6 +653,8 @@ namespace AppBaseNs.DataServices
         None = 0,
         Substation = 1, // Параметры соответствуют принадлежности схемы СТАНЦИИ
         PowerGrid = 2, // Параметры соответствуют принадлежности схемы ЭНЕРГОСИСТЕМЕ
+        // Name of another generation (the scheme document, 021)
+        DSP = Substation,
     }
 
     // TmTopologyState and TobBindingType: Belbeno.Oik.Tm.Interfaces holds them (the same numbers, more names).

@@ -84,7 +84,9 @@ namespace AppBaseNs.DataServices
     {
         Read   = 1,
         Update = 2,
-        Delete = 3
+        Delete = 3,
+        // Name of another generation (the scheme document, 021): editing and deleting a scheme
+        EditDeleteScheme = Update
     }
 
     public enum DocumentValidationResult

@@ -313,7 +313,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             if (LastSelectedElement == null)
                 return;
 
-            await _schemeTmService.UpdateAnalogTechProperties(LastSelectedElement.MainTmAnalog);
+            await _schemeTmService.UpdateAnalogTechParameters(LastSelectedElement.MainTmAnalog);
             LastSelectedElement = null;
         }
 
@@ -324,18 +324,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             if (LastSelectedElement == null)
                 return;
 
-            // The address and its type are captured before the await, because the selection is
-            // cleared after the alarm pages open.
-            var addr = LastSelectedElement.MainTmAddr;
-            var type = addr.Type;
-
-            await _shell.OpenAlarmPages(p =>
-            {
-                // The filter is applied only to pages whose tag has the same telemetry type as the
-                // address; pages with no tag or another type keep their filter.
-                if (p.Tag != null && p.Tag.TmType == type)
-                    p.Filter = addr;
-            });
+            // The measurement's alarms open as in the CIM scheme (the shell has no alarm pages to filter).
+            await _tmAnalogService.OpenAlarms(LastSelectedElement.MainTmAnalog, UpdateTelemetryInfo);
             LastSelectedElement = null;
         }
 
@@ -775,7 +765,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
 				bof = value;
 				// The friendly name is notified as well because it depends on the scheme id.
-				NotifyOfPropertyChange(() => DocumentFriendlyName);
+				NotifyOfPropertyChange("DocumentFriendlyName");
 				NotifyOfPropertyChange(() => SchemeId);
 			}
 		}

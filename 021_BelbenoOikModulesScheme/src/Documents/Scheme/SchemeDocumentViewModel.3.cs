@@ -71,7 +71,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 bom = value;
                 // ResizeAndX is notified before OnXChanged, so bindings that depend on it are
                 // refreshed before the canvas is invalidated.
-                NotifyOfPropertyChange(() => ResizeAndX);
+                NotifyOfPropertyChange("ResizeAndX");
                 OnXChanged();
                 NotifyOfPropertyChange(() => X);
             }
@@ -89,7 +89,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
                 bon = value;
                 // Y also raises ResizeAndX. There is no separate Y-dependent combined property.
-                NotifyOfPropertyChange(() => ResizeAndX);
+                NotifyOfPropertyChange("ResizeAndX");
                 OnYChanged();
                 NotifyOfPropertyChange(() => Y);
             }
@@ -108,7 +108,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 boo = value;
                 // ResizeAndScale is refreshed before the scene is told the new scale and before
                 // the canvas repaints.
-                NotifyOfPropertyChange(() => ResizeAndScale);
+                NotifyOfPropertyChange("ResizeAndScale");
                 OnScaleChanged();
                 NotifyOfPropertyChange(() => Scale);
             }

@@ -304,7 +304,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
       if (settings is SchemeContext context)
       {
         TryFocusOnTmAddr(context.TmAddrToHighlight);
-        TryFocusOnElement(context.ElementToHighlight);
+        TryFocusOnElement(context.ElementToHighlight ?? 0);
         TryFocusOnElement(context.ElementNameToHighlight);
       }
     }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Belbeno.Oik.Utils;
+using AppBaseNs.DataPresentation;
 using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
@@ -31,7 +32,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 return false; // техдокумента нет в базе
 
             // The found document id is stored as the binding value.
-            await _infr.DbService.AddNameValueBinding(tob, TobBindingType.ActiveZone, activeZone, viewDocumentId.ToString(), line: 0);
+            await _infr.DbService.AddNameValueBinding(tob, TobBindingType.ActiveZone, activeZone, viewDocumentId.ToString(), orderIx: 0);
             return true;
         }
 
@@ -521,7 +522,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         private void RefreshPannedPlacard()
         {
-            _pannedPlacard.PrepareBound(false);
+            _pannedPlacard.PrepareBound();
             InvalidateCanvas();
         }
 

@@ -32,7 +32,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         /// subscribes to scene events. In view mode, telemetry info may be deferred until after the
         /// document is shown.
         /// </summary>
-        protected override async Task LoadContentAsync(VarKey newId, object documentContext)
+        private async Task HandleCanChangeDocIdAsync(VarKey newId, object documentContext)
         {
             // Rendering library problems fail the document up front with a specific message. Any
             // other status continues.
@@ -58,10 +58,10 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             // highlighted.
             if (documentContext is SchemeContext schemeContext)
             {
-                PageId = schemeContext.PageId;
+                PageId = schemeContext.PageId ?? 0;
                 IsEditMode = schemeContext.IsEditMode;
                 _tmAddrToHighlight = schemeContext.TmAddrToHighlight;
-                _elementToHighlight = schemeContext.ElementToHighlight;
+                _elementToHighlight = schemeContext.ElementToHighlight ?? 0;
                 _elementNameToHighlight = schemeContext.ElementNameToHighlight;
             }
             else
@@ -79,7 +79,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             {
                 // pageList is filled by the Scene constructor and later becomes the Pages
                 // collection. Only parser errors are logged and rewrapped here.
-                scene = new Scene(SchemeId, doc.JsonContent, PageId, out pageList, SchemeSettings, Logger);
+                scene = new Scene(SchemeId, doc.JsonContent, PageId, ref pageList, SchemeSettings, Logger);
             }
             catch (SchemeParserException ex)
             {
@@ -165,14 +165,14 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             // Edit mode listens only for tob changes, because live telemetry is not loaded there.
             if (IsEditMode)
             {
-                _scene.TobChanged += SceneTobChanged;
+                _scene.TobChanged.AddHandler(SceneTobChanged);
             }
             else
             {
-                _scene.TmStatusChanged += SceneTmStatusChanged;
-                _scene.TmAnalogChanged += SceneTmAnalogChanged;
-                _scene.TmAccumChanged += SceneTmAccumChanged;
-                _scene.TobChanged += SceneTobChanged;
+                _scene.TmStatusChanged.AddHandler(SceneTmStatusChanged);
+                _scene.TmAnalogChanged.AddHandler(SceneTmAnalogChanged);
+                _scene.TmAccumChanged.AddHandler(SceneTmAccumChanged);
+                _scene.TobChanged.AddHandler(SceneTobChanged);
             }
 
             DocumentName = doc.Name ?? _scene.Title;
@@ -219,7 +219,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             // ном, кА".
             var ustr = LastSelectedElement?.Bindings.FirstOrDefault(b =>
                 b.BindingType == TobBindingType.TelemetryParam && b.Name == "Iо ном, кА")?.Value;
-            if (!StringUtil.TryParseFloat(ustr, out var nominalCurrent))
+            var nominalCurrent = 0f;
+            if (!StringUtil.TryParseFloat(ustr, ref nominalCurrent))
             {
                 await PrepareModalService().AlertAsync(
                     "Операция невозможна, не задан номинальный ток отключения выключателя");

@@ -3,6 +3,8 @@ using AppBaseNs.DataServices;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
 using Belbeno.Oik.Modules.Scheme.Interfaces;
+using Belbeno.Oik.Modules.Scheme.Services;
+using Caliburn.Micro;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
 using Serilog;
@@ -21,7 +23,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
       if (PageId == pageId)
         return;
 
-      _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), VarKeys.Scheme, schemeId: new VarKey(DocumentId), context: new SchemeContext { PageId = pageId, IsEditMode = IsEditMode });
+      _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), DocumentId, DocumentType.Scheme, documentContext: new SchemeContext { PageId = pageId, IsEditMode = IsEditMode });
     }
 
     private async Task OpenDocumentInThisTab(string documentId, int? pageId, string elementName)
@@ -113,7 +115,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         return;
       }
 
-      var success = await _shell.OpenDocumentWithGlobalDocId(documentGuid, DocumentType.Undefined, context: new SchemeContext
+      var success = await _shell.OpenDocumentWithGlobalDocId(documentGuid, DocumentType.Undefined, documentContext: new SchemeContext
       {
         PageId = pageId.HasValue ? pageId.Value - 1 : 0,
         ElementNameToHighlight = elementName
@@ -297,12 +299,12 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         ShowToastError("Недостаточно прав");
         return;
       }
-      _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), VarKeys.Scheme, schemeId: new VarKey(DocumentId), context: new SchemeContext { PageId = PageId, IsEditMode = true });
+      _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), DocumentId, DocumentType.Scheme, documentContext: new SchemeContext { PageId = PageId, IsEditMode = true });
     }
 
     public void ExitEditMode()
     {
-      _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), VarKeys.Scheme, schemeId: new VarKey(DocumentId), context: new SchemeContext { PageId = PageId, IsEditMode = false });
+      _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), DocumentId, DocumentType.Scheme, documentContext: new SchemeContext { PageId = PageId, IsEditMode = false });
     }
 
     private void HandleOnPollingActivatedInEditMode(bool isFirst)
@@ -638,7 +640,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         await _mqService.PublishBindingRemovedBeforeAddedFromModus(SchemeId, DocumentName);
 
       var backup = await _infr.DbService.GetSchemeIdAndJson(DocumentId);
-      var schemeJson = Newtonsoft.Json.JsonConvert.DeserializeObject<JsonScheme>(backup.Json);
+      var schemeJson = Newtonsoft.Json.JsonConvert.DeserializeObject<JsonScheme>(backup.Item2);
       var foundBindings = false;
       foreach (var page in schemeJson.Pages)
       {
