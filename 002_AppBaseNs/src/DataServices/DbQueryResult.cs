@@ -25,7 +25,8 @@ namespace AppBaseNs.DataServices
         /// <summary>
         /// Every bit except Select, which is 0b1110, the value 14. Read and Write share no bits.
         /// </summary>
-        Write = Insert | Update | Delete
+        Write = Insert | Update | Delete,
+        ConnectToOik = Write
     }
 
     public enum DbValidationResult
@@ -85,8 +86,11 @@ namespace AppBaseNs.DataServices
         Read   = 1,
         Update = 2,
         Delete = 3,
+        // Names of another generation (the Excel and Word dashboards, 020)
+        Edit = Update,
+        WordInspector = Update,
         // Name of another generation (the scheme document, 021): editing and deleting a scheme
-        EditDeleteScheme = Update
+        EditDeleteScheme = Update,
     }
 
     public enum DocumentValidationResult

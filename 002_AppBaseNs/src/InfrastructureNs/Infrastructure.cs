@@ -346,6 +346,7 @@ namespace AppBaseNs.InfrastructureNs
             _loginInfo = loginInfo;
             TmCid = tmCid;
             TmUserInfo = userInfo;
+            TmServerFeatures = TmServerFeatures.Read(tmCid);
             OikDataApi.SetCid(tmCid);
             OikDataApi.SetCreateOikSqlConnection(CreateOikSqlConnection);
             ((ICommonServerService)ServerServiceInternal).SetTmCid(tmCid);
@@ -489,6 +490,7 @@ namespace AppBaseNs.InfrastructureNs
             InReLogin = true;
             try
             {
+                LogoutPhaseOfBeginEvent.Raise(this);
                 ServerServiceInternal.EnsureStopped();
                 if (TmCid != 0) Belbeno.Oik.Tm.Helpers.Tms.Disconnect(TmCid);
                 TmCid = 0;

@@ -1,4 +1,5 @@
 using Belbeno.Oik.Utils;
+using Belbeno.Oik.Tm.Interfaces;
 
 namespace AppBaseNs.Interfaces
 {
@@ -10,7 +11,7 @@ namespace AppBaseNs.Interfaces
     {
         public double CenterLatitude { get; set; }
         public double CenterLongitude { get; set; }
-        public double Zoom { get; set; }
+        public int Zoom { get; set; }
     }
 
     /// <summary>The result of a frequency-control check that the report tab shows (Shell.OpenReportInNewTab).</summary>
@@ -19,11 +20,11 @@ namespace AppBaseNs.Interfaces
         public string DisplayName { get; set; }
         public string Interval { get; set; }
         public string MeasurementAnalysis { get; set; }
-        public List<KeyValueParameter> ParamList { get; set; }
+        public string ParamList { get; set; }
     }
 
     /// <summary>Times the steps of a long operation for the log (ITechModelApi).</summary>
-    public class WatchContext
+    public partial class WatchContext
     {
         private readonly System.Diagnostics.Stopwatch _stopwatch = System.Diagnostics.Stopwatch.StartNew();
 
@@ -131,5 +132,21 @@ namespace AppBaseNs.Interfaces
             public T Tool { get; set; }
             public bool ReadOnly { get; set; }
         }
+    }
+}
+
+namespace AppBaseNs.Interfaces
+{
+    /// <summary>
+    /// What the frequency-control (ОПРЧ) chart is opened with and saves: its name, interval (null:
+    /// the chart's default), series addresses and names, and the check parameters.
+    /// </summary>
+    public class FrequencyControlContext
+    {
+        public string DisplayName { get; set; }
+        public ChartTimeSpan? ChartTimeSpan { get; set; }
+        public List<TmAddr> TmAddrList { get; set; }
+        public List<string> SpecialNames { get; set; }
+        public List<KeyValueParameter> ParamList { get; set; }
     }
 }

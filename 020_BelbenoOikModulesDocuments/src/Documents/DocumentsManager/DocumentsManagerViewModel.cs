@@ -17,6 +17,7 @@ using AppBaseNs.ShellServices;
 using AppBaseNs.TmServices;
 using AppBaseNs.UiServices;
 using Belbeno.Oik.Modules.Documents.Data;
+using DataContext = Belbeno.Oik.Modules.Documents.Data.DataContext;
 using Belbeno.Oik.Modules.Documents.Interfaces;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Utils;
@@ -532,7 +533,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
     public async void AddDocumentFromFile()
     {
-        if (!_infr.TryGetOpenFileName(out var filename))
+        if (!_infr.TryGetOpenFileName(null, null, null, out var filename))
             return;
 
         if (!DocumentTypeInfo.TryFindDocTypeInfoByFileExtension(Path.GetExtension(filename), out var docType, out var info))
@@ -793,7 +794,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
         try
         {
-            if (await helper.UploadContentFromFile(documentDto, fileName, mustBeAlert:true))
+            if (await helper.UploadContentFromFile(documentDto, fileName, validate: true))
                 ShowToast("Файл успешно записан в базу");
         }
         catch (Exception exc)
@@ -829,7 +830,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
     public async void OpenDocumentInNewTab(DocProxy document)
     {
-        await _shell.OpenDocumentInNewTab(document.Data.Id, document.Data.DocType, confirmIfNoAccess: false);
+        await _shell.OpenDocumentInNewTab(document.Data.Id, document.Data.DocType);
     }
 
     public async void OpenWithGlobalDocId(DocProxy document)
@@ -1120,10 +1121,10 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
             {
                 // Kept outside the loop so the error toast can name the scheme that was being
                 // converted when the exception was thrown.
-                schemeName = schemes[i].Name;
+                schemeName = schemes[i].name;
                 SetIsBusy($"Конвертируется \"{schemeName}\" ({i + 1} из {schemes.Count})");
 
-                await ConvertSchemeFromRbase(schemes[i].Id, schemes[i].Name, schemes[i].CatalogId);
+                await ConvertSchemeFromRbase(schemes[i].schemeId, schemes[i].name, schemes[i].catId);
             }
 
             ShowToast("Схемы успешно обработаны");
@@ -1240,10 +1241,10 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
             var schemes = (await _dbService.GetAllDocumentsInfoByType(DocumentType.Scheme)).ToList();
             for (var i = 0; i < schemes.Count; ++i)
             {
-                schemeName = schemes[i].Name;
+                schemeName = schemes[i].name;
                 SetIsBusy($"Конвертируется схема \"{schemeName}\" ({i + 1} из {schemes.Count})");
 
-                await ReconvertScheme(schemes[i].Id, schemeName);
+                await ReconvertScheme(schemes[i].documentId, schemeName);
             }
 
             ShowToast("Схемы успешно обработаны");
@@ -1296,10 +1297,10 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
             var schemes = (await _dbService.GetAllDocumentsInfoByType(DocumentType.Scheme)).ToList();
             for (var i = 0; i < schemes.Count; ++i)
             {
-                schemeName = schemes[i].Name;
+                schemeName = schemes[i].name;
                 SetIsBusy($"Конвертируются привязки на схеме \"{schemeName}\" ({i + 1} из {schemes.Count})");
 
-                await ConvertDeprecatedModusBindings(schemes[i].Id, schemeName);
+                await ConvertDeprecatedModusBindings(schemes[i].documentId, schemeName);
             }
 
             ShowToast("Привязки успешно обработаны");
@@ -1379,7 +1380,7 @@ internal sealed class DocumentsManagerViewModel : Document, IDocumentsManager, I
 
     private async Task AddDeprecatedModusMainTmBinding(Tob tob, TmAddr tmAddr, TobBindingType bindingType)
     {
-        await _infr.DbService.AddTmBinding(tob, tmAddr, bindingType);
+        await _infr.DbService.AddTmBinding(tob, tmAddr, bindingType, 0);
     }
     
     private async Task AddDeprecatedModusParentBinding(Tob tob, Tob parentTob)
