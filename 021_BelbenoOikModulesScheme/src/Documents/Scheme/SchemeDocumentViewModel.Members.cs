@@ -244,6 +244,10 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             {
                 return;
             }
+            var element = LastSelectedElement;
+            await PrepareModalService().ShowAsync(_infr.MakeDocumentByIoC<ISchemePlacardsDocument>()
+                .SetOwner(this)
+                .SetInput(element, element.TobOrPseudo));
             LastSelectedElement = null;
         }
 
@@ -371,9 +375,20 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         private const float ScaleStep = 1.2f;
 
+        /// <summary>
+        /// A ground placard is put where the element's permitted ground stands (as the context
+        /// menu's "add ground" does for a permitted element).
+        /// </summary>
         private async Task AddPermittedGround()
         {
             CloseCanvasToolTip();
+            var element = LastSelectedElement;
+            if (element?.PermittedGround == null)
+                return;
+            if (await _schemePlacardsService.ValidateGroundPlacardForElement(element))
+                await _schemePlacardsService.AddPermittedGround(element.TobOrPseudo,
+                    element.PermittedGround.Placard.Position, element.PermittedGround.Placard.Scale);
+            LastSelectedElement = null;
         }
 
         private const int ToolTipTimeout = 1000;
@@ -509,8 +524,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             await ForceUpdateTelemetry(_scene);
         }
 
+        /// <summary>A scheme in the model names its objects as the model (oik_tob) does.</summary>
         private async Task UpdateModelInfo(Scene scene)
         {
+            if (!scene.IsInModel)
+                return;
+            var names = await _infr.DbService.GetSchemeTobNames(SchemeId);
+            foreach (var tob in scene.Tobs)
+                if (names.TryGetValue((tob.Type, tob.Object), out var name))
+                    tob.Name = name;
         }
 
         private async Task UpdateSchemeCustomizations(Scene scene)
