@@ -89,6 +89,8 @@ namespace AppBaseNs.DataServices
         // Names of another generation (the Excel and Word dashboards, 020)
         Edit = Update,
         WordInspector = Update,
+        // Name of another generation (the scheme document, 021): editing and deleting a scheme
+        EditDeleteScheme = Update,
     }
 
     public enum DocumentValidationResult

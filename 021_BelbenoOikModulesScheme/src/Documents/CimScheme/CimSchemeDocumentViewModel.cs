@@ -28,6 +28,7 @@ using SerilogTimings.Extensions;
 using SkiaSharp.Views.Desktop;
 using Telerik.Windows.Input.Touch;
 using Tin.Core.Commands;
+using DocumentType = AppBaseNs.DataServices.DocumentType;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 {
@@ -126,7 +127,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _documentId = value;
-                OnPropertyChanged(nameof(DocumentIdForModel));
+                OnPropertyChanged("DocumentIdForModel");
                 OnPropertyChanged(nameof(DocumentId));
             }
         }
@@ -2434,7 +2435,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
         {
             // The toggle callback runs from the coercion hook, and the requested state is always
             // accepted.
-            ExtraContextMenu.Add(new CheckableItem
+            ExtraContextMenu.Add(new CheckableItem(false)
             {
                 DisplayName = name,
                 CoerceInputHook = (isChecked) =>
@@ -2702,7 +2703,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
             if (!string.IsNullOrEmpty(elementName) || pageId.HasValue)
             {
                 if (!await _shell.OpenDocumentInThisTab(TryGetWorkspaceHolder(), docId,
-                    context: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
+                    documentContext: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
                 {
                     ShowToastError("Ошибка: документ не найден в базе");
                 }
@@ -2727,7 +2728,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
             if (!string.IsNullOrEmpty(elementName) || pageId.HasValue)
             {
                 if (!await _shell.OpenDocumentInNewTab(docId,
-                    context: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
+                    documentContext: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
                 {
                     ShowToastError("Ошибка: документ не найден в базе");
                 }
@@ -2754,7 +2755,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                 if (!await _shell.OpenDocumentInOverview(
                     PrepareModalService(),
                     docId,
-                    context: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
+                    documentContext: new SchemeContext { PageId = pageId.HasValue ? pageId.Value - 1 : 0, ElementNameToHighlight = elementName }))
                 {
                     ShowToastError("Ошибка: документ не найден в базе");
                 }
@@ -2778,7 +2779,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                 return;
             }
 
-            if (!await _shell.OpenDocumentWithGlobalDocId(docId, context: new SchemeContext {ElementNameToHighlight = elementName}))
+            if (!await _shell.OpenDocumentWithGlobalDocId(docId, documentContext: new SchemeContext {ElementNameToHighlight = elementName}))
             {
                 ShowToastError("Ошибка: документ не найден в базе");
             }
@@ -2962,7 +2963,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 
         private void HighlightTopologyTrace()
         {
-            var results = _infr.ModelTopologyTraces;
+            var results = _infr.Shell.ModelTopologyTraces;
             if (results.IsNullOrEmpty())
             {
                 _scene?.ClearTopologyTraceElementsToHighlight();
@@ -3283,7 +3284,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _x = value;
-                OnPropertyChanged(nameof(OptionalBindingXY));
+                OnPropertyChanged("OptionalBindingXY");
                 OnXChanged();
                 OnPropertyChanged(nameof(X));
             }
@@ -3300,7 +3301,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _y = value;
-                OnPropertyChanged(nameof(OptionalBindingXY));
+                OnPropertyChanged("OptionalBindingXY");
                 OnYChanged();
                 OnPropertyChanged(nameof(Y));
             }
@@ -3317,7 +3318,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _scale = value;
-                OnPropertyChanged(nameof(OptionalBindingScale));
+                OnPropertyChanged("OptionalBindingScale");
                 OnScaleChanged();
                 OnPropertyChanged(nameof(Scale));
             }
@@ -4690,7 +4691,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                     return;
                 }
                 _widgetsScreen = value;
-                OnPropertyChanged(nameof(OptionalBindingWidgetsScreen));
+                OnPropertyChanged("OptionalBindingWidgetsScreen");
                 OnPropertyChanged(nameof(WidgetsScreen));
             }
         }
@@ -4702,18 +4703,22 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 
         IWidgetsScreen IHaveWidgetsScreen.WidgetsScreen => WidgetsScreen;
 
-        float IWidgetsScreenOwner.DocumentScale => Scale;
+        double IWidgetsScreenOwner.DocumentScale => Scale;
 
-        Point IWidgetsScreenOwner.ScreenPointOfTopLeftOfDocument => new Point(X, Y);
+        Point IWidgetsScreenOwner.DocumentOffset => new Point(X, Y);
+
+        double IWidgetsScreenOwner.CanvasWidth => _view?.GetCanvasWidth() ?? 0;
+
+        double IWidgetsScreenOwner.CanvasHeight => _view?.GetCanvasHeight() ?? 0;
 
         /// <summary>
         /// The widgets scope value is fixed at 8 for this document type.
         /// </summary>
-        int IWidgetsScreenOwner.SchemeScope => 8;
+        private int SchemeScope => 8;
 
-        string IWidgetsScreenOwner.SchemeId => DocumentId.ToString();
+        private string SchemeId => DocumentId.ToString();
 
-        VarKey IWidgetsScreenOwner.DocFactoryId => FactoryId;
+        private VarKey DocFactoryId => FactoryId;
 
         private async Task ReloadWidgets()
         {

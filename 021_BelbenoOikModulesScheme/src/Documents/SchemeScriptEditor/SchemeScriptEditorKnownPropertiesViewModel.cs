@@ -1,5 +1,12 @@
 using System.Windows;
 using System.ComponentModel.Composition;
+using AppBaseNs.Interfaces;
+using AppBaseNs.ShellServices;
+using AppBaseNs.DataPresentation;
+using AppBaseNs.DataServices;
+using Belbeno.Oik.Modules.Scheme.Interfaces;
+using Belbeno.Oik.Modules.Scheme.SchemeModel;
+using Belbeno.Oik.Modules.Scheme.Model;
 
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
