@@ -170,6 +170,8 @@ namespace AppBaseNs.DataServices
             _infr = infr;
             _serverService = infr.ServerService;
             _userService = infr.UserService;
+            // As the services' DbService: snake_case columns (tm_status_addr) bind to TmStatusAddr-style properties.
+            Dapper.DefaultTypeMap.MatchNamesWithUnderscores = true;
         }
 
         /// <summary>
