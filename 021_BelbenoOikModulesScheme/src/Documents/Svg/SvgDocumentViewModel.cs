@@ -196,6 +196,28 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Svg
             return scale;
         }
 
+        public override void ApplyNormalDialogSize()
+        {
+            var picture = _svg?.Picture;
+            if (picture == null)
+            {
+                SetDefaultOverviewSize();
+                return;
+            }
+            // A picture smaller than the default overview shrinks the dialog to its size.
+            Width = Math.Min(picture.CullRect.Width, CoreVars.OverviewDefaultWidth);
+            Height = Math.Min(picture.CullRect.Height, CoreVars.OverviewDefaultHeight);
+        }
+
+        /// <summary>
+        /// The picture is fitted again to the resized dialog.
+        /// </summary>
+        public override void AfterApplyNormalDialogSize()
+        {
+            _isFitRequired = true;
+            _view?.InvalidateCanvas();
+        }
+
         protected override void ReleaseManagedResources()
         {
             _svg?.Dispose();
