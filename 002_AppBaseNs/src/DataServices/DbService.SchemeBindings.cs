@@ -9,14 +9,11 @@ namespace AppBaseNs.DataServices
 {
     /// <summary>
     /// Scheme object bindings (oik_sch_bindings), as the scheme module (021) reads and edits them.
-    /// The table has no key column: a binding's id is the md5 of its row (type, object, telemetry
-    /// address, name, value and parent), so the same row always gives the same id, and an edit
-    /// gives the edited row a new one.
+    /// A binding's id is the table's id column, the one every part edits and deletes a binding by.
     /// </summary>
     public partial class DbService
     {
-        private const string SchemeBindingIdSql =
-            "md5(concat_ws('|', binding_type, tob_scheme, tob_type, tob_object, tma, tma_type, name, value, parent_scheme, parent_type, parent_object))::uuid";
+        private const string SchemeBindingIdSql = "id";
 
         private const string SchemeBindingColumnsSql =
             "binding_type, tob_scheme, tob_type, tob_object, tma, tma_type, name, value, parent_scheme, parent_type, parent_object, coalesce(order_ix, 0) AS order_ix";
@@ -41,7 +38,7 @@ namespace AppBaseNs.DataServices
             var result = await GetSchemeBindings(schemeId);
             using var sql = _infr.CreateOikSqlConnection();
             await sql.OpenAsync();
-            const string query = @"SELECT md5(concat_ws('|', pb.binding_type, pb.tob_scheme, pb.tob_type, pb.tob_object, pb.tma, pb.tma_type, pb.name, pb.value, pb.parent_scheme, pb.parent_type, pb.parent_object))::uuid AS id,
+            const string query = @"SELECT pb.id AS id,
                                           pb.binding_type, b.tob_scheme, b.tob_type, b.tob_object, pb.tma, pb.tma_type, pb.name, pb.value,
                                           coalesce(b.order_ix, 0) AS order_ix
                                    FROM oik_sch_bindings b
