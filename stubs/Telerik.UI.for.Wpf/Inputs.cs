@@ -328,7 +328,7 @@ namespace Telerik.Windows.Controls
     public class RadDataPager : ContentControl
     {
         public static readonly DependencyProperty SourceProperty =
-            DependencyProperty.Register(nameof(Source), typeof(IEnumerable), typeof(RadDataPager), new PropertyMetadata(null, (d, _) => ((RadDataPager)d).Refresh()));
+            DependencyProperty.Register(nameof(Source), typeof(IEnumerable), typeof(RadDataPager), new PropertyMetadata(null, (d, e) => ((RadDataPager)d).OnSourceChanged(e)));
 
         public static readonly DependencyProperty PageSizeProperty =
             DependencyProperty.Register(nameof(PageSize), typeof(int), typeof(RadDataPager), new PropertyMetadata(0, (d, _) => ((RadDataPager)d).Refresh()));
@@ -389,6 +389,16 @@ namespace Telerik.Windows.Controls
         }
 
         public event EventHandler<EventArgs> PageIndexChanged;
+
+        // The page follows the source's changes (items added or removed, a view's filter refreshed).
+        void OnSourceChanged(DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is System.Collections.Specialized.INotifyCollectionChanged oldSource) oldSource.CollectionChanged -= OnSourceCollectionChanged;
+            if (e.NewValue is System.Collections.Specialized.INotifyCollectionChanged newSource) newSource.CollectionChanged += OnSourceCollectionChanged;
+            Refresh();
+        }
+
+        void OnSourceCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => Refresh();
 
         void Refresh()
         {
