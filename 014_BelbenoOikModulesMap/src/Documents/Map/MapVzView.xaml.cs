@@ -25,6 +25,8 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 
 		public void OnModelLoaded(IMapVzDocument viewModel)
 		{
+			// The document is the layer's source of items (it answers the layer's item requests).
+			VisualizationLayerElement.VirtualizationSource = viewModel as IMapItemsVirtualizationSource;
 		}
 
 		private void Items_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
