@@ -25,6 +25,11 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
         private ICommand _applyTemplateCommand;
         private ICommand _applyTemplateWithoutAddrCommand;
 
+        public EventsArchiveFilterDocumentView()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         ///     Передача вьюхе управления её моделью и базовой инфраструктурой приложения.
         /// </summary>

@@ -4,5 +4,9 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 {
     internal partial class EventsArchiveToolsView : UserControl
     {
+        public EventsArchiveToolsView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -5,5 +5,9 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
     /// </summary>
     internal partial class EventsMonitorToolsView
     {
+        public EventsMonitorToolsView()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -9,27 +9,28 @@ public partial class EventsLatest6X1WidgetView : UserControl
     /// </summary>
     public EventsLatest6X1WidgetView()
     {
+        InitializeComponent();
     }
 }
 
 /// <summary>
-/// One view class per tile size so each view model maps to its own view.
+/// One view class per tile size so each view model maps to its own view; all show the 6x1 markup.
 /// </summary>
-public class EventsLatest6X2WidgetView : UserControl
+public class EventsLatest6X2WidgetView : EventsLatest6X1WidgetView
 {
     public EventsLatest6X2WidgetView()
     {
     }
 }
 
-public class EventsLatest8X1WidgetView : UserControl
+public class EventsLatest8X1WidgetView : EventsLatest6X1WidgetView
 {
     public EventsLatest8X1WidgetView()
     {
     }
 }
 
-public class EventsLatest8X2WidgetView : UserControl
+public class EventsLatest8X2WidgetView : EventsLatest6X1WidgetView
 {
     public EventsLatest8X2WidgetView()
     {
