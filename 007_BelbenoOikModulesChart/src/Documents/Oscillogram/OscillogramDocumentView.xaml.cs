@@ -2,6 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Belbeno.Oik.Modules.Chart.Interfaces;
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.ChartView;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 {
@@ -37,6 +39,28 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
         }
         public void AddGraph(object dataset)
         {
+        }
+
+        /// <summary>
+        /// A channel's chart draws its points over the vertical bounds the model worked out for it.
+        /// </summary>
+        private void ChannelChart_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var chart = (RadCartesianChart)sender;
+            chart.Series.Clear();
+            if (!(e.NewValue is ComtradeChannel channel)) return;
+            if (chart.VerticalAxis is LinearAxis axis && channel.YAxisMax > channel.YAxisMin)
+            {
+                axis.Minimum = channel.YAxisMin;
+                axis.Maximum = channel.YAxisMax;
+                axis.MajorStep = channel.Step;
+            }
+            chart.Series.Add(new LineSeries
+            {
+                ItemsSource = channel.DataSource,
+                CategoryBinding = new PropertyNameDataPointBinding(nameof(PlotInfo.TimePoint)),
+                ValueBinding = new PropertyNameDataPointBinding(nameof(PlotInfo.Value)),
+            });
         }
 
         private void ItemsControl_MouseWheel(object sender, MouseWheelEventArgs e)

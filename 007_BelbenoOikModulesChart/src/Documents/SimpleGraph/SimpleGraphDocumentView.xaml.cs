@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 
@@ -27,7 +31,70 @@ namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph
         public SimpleGraphDocumentView()
         {
             InitializeComponent();
+            DataContextChanged += OnDataContextChanged;
         }
+
+        /// <summary>
+        /// The all-in-one chart draws every line series of the model's list; it is refilled when the
+        /// list is replaced or changes.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is SimpleGraphDocumentViewModel oldModel) oldModel.PropertyChanged -= OnModelPropertyChanged;
+            if (e.NewValue is SimpleGraphDocumentViewModel newModel) newModel.PropertyChanged += OnModelPropertyChanged;
+            WatchSeriesList();
+        }
+
+        private INotifyCollectionChanged _watchedSeriesList;
+
+        private void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(SimpleGraphDocumentViewModel.SeriesList)) WatchSeriesList();
+        }
+
+        private void WatchSeriesList()
+        {
+            if (_watchedSeriesList != null) _watchedSeriesList.CollectionChanged -= OnSeriesListChanged;
+            _watchedSeriesList = (DataContext as SimpleGraphDocumentViewModel)?.SeriesList;
+            if (_watchedSeriesList != null) _watchedSeriesList.CollectionChanged += OnSeriesListChanged;
+            OnSeriesListChanged(null, null);
+        }
+
+        private void OnSeriesListChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ChartMain.Series.Clear();
+            foreach (var series in (_watchedSeriesList as IEnumerable<Series>)?.Where(s => !s.IsStatus) ?? [])
+                AddLines(ChartMain, series);
+        }
+
+        /// <summary>
+        /// A chart of one series (multi-chart and status templates) draws that series' point lists.
+        /// </summary>
+        private void SeriesChart_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var chart = (RadCartesianChart)sender;
+            chart.Series.Clear();
+            if (e.NewValue is Series series) AddLines(chart, series);
+        }
+
+        private static void AddLines(RadCartesianChart chart, Series series)
+        {
+            var stroke = new SolidColorBrush(series.ColorSeries);
+            chart.Series.Add(Line(series.Points, stroke, "Main"));
+            chart.Series.Add(Line(series.PointsMax, stroke, "MinMax"));
+            chart.Series.Add(Line(series.PointsMin, stroke, "MinMax"));
+            chart.Series.Add(Line(series.PointsInvalid, System.Windows.Media.Brushes.Gray, "Invalid"));
+            chart.Series.Add(Line(series.PointsLive, stroke, "Live"));
+        }
+
+        private static LineSeries Line(IEnumerable points, System.Windows.Media.Brush stroke, string tag) => new()
+        {
+            ItemsSource = points,
+            CategoryBinding = new PropertyNameDataPointBinding(nameof(ChartPointW.Time)),
+            ValueBinding = new PropertyNameDataPointBinding(nameof(ChartPointW.Value)),
+            Stroke = stroke,
+            Tag = tag,
+        };
 
         private void OnTrackInfoUpdated(object sender, TrackBallInfoEventArgs e)
         {

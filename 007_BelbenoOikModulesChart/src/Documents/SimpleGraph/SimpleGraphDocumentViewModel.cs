@@ -1540,11 +1540,11 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     }
 
     /// <summary>
-    /// Переключает видимость панели серий
+    /// Переключает табличный вид
     /// </summary>
     public void ToggleTableMode()
     {
-        IsSeriesPanelVisible = !IsSeriesPanelVisible;
+        IsTableVisible = !IsTableVisible;
     }
 
     /// <summary>
