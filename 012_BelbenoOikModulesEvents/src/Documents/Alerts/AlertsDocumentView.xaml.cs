@@ -65,6 +65,10 @@ namespace Belbeno.Oik.Modules.Events.Documents.Alerts
         private void CellContextMenu_OnOpened (object sender, RoutedEventArgs e)
         {
             IsInCellContextMenu = true;
+            // The menu's items act on the row's (selected) alert; their actions go to this document's model.
+            var menu = (FrameworkElement)sender;
+            Caliburn.Micro.Action.SetTargetWithoutContext(menu, DataContext);
+            menu.DataContext = GridViewElement.SelectedItem;
         }
 
         private void CellContextMenu_OnClosed (object sender, RoutedEventArgs e)
