@@ -365,6 +365,62 @@ CREATE TABLE IF NOT EXISTS oik_placards_permitted_grounds (
     offset_y integer
 );
 
+-- IEC 61850 structure of the schemes (the scheme module's editors 113 and 114): substations (ids unique
+-- across schemes) with their voltage levels and bays, the logical node (LN) instance each scheme element
+-- is bound to (named LN class + number, e.g. XCBR1, unique in the database), the LN class an element
+-- type takes, the data attributes (DO/DA) of each LN class, and the telemetry address bound to a data
+-- attribute of an LN instance. Removing a substation, level, bay or LN instance removes what it holds.
+CREATE TABLE IF NOT EXISTS oik_iec61850_substation (
+    id text PRIMARY KEY,
+    scheme integer NOT NULL
+);
+CREATE TABLE IF NOT EXISTS oik_iec61850_voltage (
+    substation_id text NOT NULL REFERENCES oik_iec61850_substation ON DELETE CASCADE,
+    id text NOT NULL,
+    PRIMARY KEY (substation_id, id)
+);
+CREATE TABLE IF NOT EXISTS oik_iec61850_bay (
+    substation_id text NOT NULL,
+    voltage_id text NOT NULL,
+    id text NOT NULL,
+    PRIMARY KEY (substation_id, voltage_id, id),
+    FOREIGN KEY (substation_id, voltage_id) REFERENCES oik_iec61850_voltage ON DELETE CASCADE
+);
+CREATE TABLE IF NOT EXISTS oik_iec61850_ln_tob (
+    tob_type integer NOT NULL,
+    tob_subtype integer NOT NULL,
+    ln_name text NOT NULL,
+    PRIMARY KEY (tob_type, tob_subtype)
+);
+-- An element of an LN class the substation holds (YPTR) has no voltage level or bay
+CREATE TABLE IF NOT EXISTS oik_iec61850_sch_ln (
+    scheme integer NOT NULL,
+    type integer NOT NULL,
+    object integer NOT NULL,
+    substation_id text NOT NULL REFERENCES oik_iec61850_substation ON DELETE CASCADE,
+    voltage_id text,
+    bay_id text,
+    ln_instance text NOT NULL UNIQUE,
+    PRIMARY KEY (scheme, type, object),
+    FOREIGN KEY (substation_id, voltage_id, bay_id) REFERENCES oik_iec61850_bay ON DELETE CASCADE
+);
+CREATE TABLE IF NOT EXISTS oik_iec61850_ln_da (
+    ln text NOT NULL,
+    "do" text NOT NULL,
+    do_caption text,
+    da text NOT NULL,
+    da_caption text,
+    PRIMARY KEY (ln, "do", da)
+);
+CREATE TABLE IF NOT EXISTS oik_iec61850_ln_da_tma (
+    ln text NOT NULL REFERENCES oik_iec61850_sch_ln (ln_instance) ON DELETE CASCADE,
+    "do" text NOT NULL,
+    da text NOT NULL,
+    tma integer NOT NULL,
+    tm_type integer NOT NULL,
+    PRIMARY KEY (ln, "do", da)
+);
+
 -- Planned (forecast) charts
 CREATE TABLE IF NOT EXISTS oik_plan_charts (
     id uuid PRIMARY KEY,

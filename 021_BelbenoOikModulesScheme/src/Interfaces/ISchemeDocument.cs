@@ -19,6 +19,12 @@ namespace Belbeno.Oik.Modules.Scheme.Interfaces
         bool UsesParentBindings { get; }
         List<string> GetAllVoltageLevelsNames();
         /// <summary>
+        /// The elements picked one by one (Ctrl+click in edit mode) or by MultiSelectElementsById, as the
+        /// IEC 61850 tree editor binds them.
+        /// </summary>
+        List<Element> GetMultiSelectedElements();
+        void MultiSelectElementsById(List<int> ids);
+        /// <summary>
         /// Reloads the bindings of the Tob and then refreshes the open editor, so it runs in this
         /// order.
         /// </summary>

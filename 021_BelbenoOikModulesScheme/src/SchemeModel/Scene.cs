@@ -632,6 +632,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
                 element.PaintPlacards(canvas);
 
             _elementToHighlight?.PaintIsSelected(canvas);
+            _multiSelectedElements.ForEach(el => el.PaintIsSelected(canvas));
 
             placardsHighlighted.ForEach(el => el.PermittedGround.Paint(canvas));
             quickBindingElements.ForEach(el => el.PaintHasQuickBinding(canvas));

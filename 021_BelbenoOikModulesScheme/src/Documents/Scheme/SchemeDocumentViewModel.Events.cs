@@ -333,6 +333,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         return;
       }
 
+      if (LastSelectedElement != null && TryToggleMultiSelectedElement(LastSelectedElement))
+        return;
+
       if (LastSelectedElement == null)
         return;
       OpenBindingsEditorContextMenu(null);
