@@ -633,6 +633,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
             AddContextMenuSeparator();
             AddContextMenuItem("Окно привязок", OpenBindingsEditorCommand, true, 'c');
+            AddIec61850ContextMenuItems();
         }
 
         /// <summary>
