@@ -9,11 +9,9 @@ namespace AppBaseNs.Ui.SideDocuments.WindowList
 {
     public partial class WindowListView : UserControl
     {
-        /// <summary>
-        /// InitializeComponent is not called, so the XAML RadListBox is never created here.
-        /// </summary>
         public WindowListView()
         {
+            InitializeComponent();
         }
     }
 }
