@@ -8,6 +8,11 @@ namespace AppBaseNs.Ui.Dialogs.Overview
 	/// </summary>
 	public partial class DocumentOverviewView : UserControl
 	{
+		public DocumentOverviewView()
+		{
+			InitializeComponent();
+		}
+
         /// <summary>
         /// Ctrl or Shift with a double-click toggles whether the hosted content takes mouse input;
         /// a plain double-click passes through.
