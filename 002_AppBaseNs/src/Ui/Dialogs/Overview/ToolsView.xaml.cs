@@ -7,8 +7,5 @@ namespace AppBaseNs.Ui.Dialogs.Overview;
 /// </summary>
 internal partial class ToolsView : UserControl
 {
-    /// <summary>
-    /// Has no InitializeComponent call, so markup content is not loaded.
-    /// </summary>
-    public ToolsView() { }
+    public ToolsView() { InitializeComponent(); }
 }

@@ -4,5 +4,9 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
 {
     public partial class MainMenuDocumentView : UserControl
     {
+        public MainMenuDocumentView()
+        {
+            InitializeComponent();
+        }
     }
 }
