@@ -7,9 +7,6 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeBindingsEditor
     /// </summary>
     public partial class SchemeBindingsEditorDocumentView : UserControl
     {
-        /// <summary>
-        /// The constructor does no work of its own; the XAML declares no content.
-        /// </summary>
         public SchemeBindingsEditorDocumentView()
         {
             InitializeComponent();

@@ -251,6 +251,30 @@ public sealed class SchemeBindingsEditorDocumentViewModel : Document, ISchemeBin
             await AfterUpdated();
     }
 
+    /// <summary>The list's edit button: opens the editor that fits the binding's type.</summary>
+    public void UpdateBinding(TobBinding binding)
+    {
+        switch (binding?.BindingType)
+        {
+            case TobBindingType.TechInfo:
+                UpdateTechBinding(binding);
+                break;
+            case TobBindingType.Process or TobBindingType.ProcessArguments or TobBindingType.ProcessTemplated:
+                UpdateProcessBinding(binding);
+                break;
+            case TobBindingType.ExternalJScript or TobBindingType.ExternalJScriptMagicBrackets
+                or TobBindingType.JScript or TobBindingType.ExternalJScriptCustomHost:
+                UpdateScriptBinding(binding);
+                break;
+            case TobBindingType.MapPlacemark or TobBindingType.MapPlacemarkCircle or TobBindingType.MapPlacemarkVoronoy:
+                UpdateMapBinding(binding);
+                break;
+            case TobBindingType.VideoHls or TobBindingType.VideoRtsp or TobBindingType.VideoVlc:
+                UpdateVideoBinding(binding);
+                break;
+        }
+    }
+
     private async Task AfterAdded()
     {
         await ReloadBindings();
