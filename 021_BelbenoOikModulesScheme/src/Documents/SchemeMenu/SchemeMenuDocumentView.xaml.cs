@@ -15,8 +15,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeMenu
         /// </summary>
         private void OnListBoxSelectionChangedRevert(object sender, SelectionChangedEventArgs e)
         {
+            var item = this.SchemeMenuItems.SelectedItem as SchemeMenuItem;
             // Обнуляем SelectedIndex
             this.SchemeMenuItems.SelectedIndex = -1;
+            if (item != null)
+                (DataContext as SchemeMenuDocumentViewModel)?.SelectMenuItem(item);
         }
     }
 }
