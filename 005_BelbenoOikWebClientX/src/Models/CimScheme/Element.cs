@@ -13,7 +13,7 @@ using Belbeno.Oik.Web.ClientX.Models.Scheme;
 
 namespace Belbeno.Oik.Web.ClientX.Models.CimScheme;
 
-public abstract class Element
+public abstract class Element : Scheme.IPlacardHost
 {
     public const float BoundMargin = 2f;
 

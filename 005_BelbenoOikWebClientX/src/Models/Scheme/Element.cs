@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
     /// Базовый класс для всех объектов, которые могут находиться на схеме
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    public abstract class Element
+    public abstract class Element : IPlacardHost
     {
         public const float BoundMargin = 2.0f;
 

@@ -3,12 +3,18 @@ using SkiaSharp;
 
 namespace Belbeno.Oik.Web.ClientX.Models.Scheme;
 
+/// <summary>An element a placard is drawn around (the mnemonic and the CIM scheme's elements).</summary>
+public interface IPlacardHost
+{
+    SKRect Bound { get; }
+}
+
 /// <summary>
 /// A placard (or a permitted ground) as drawn on an element: the icon of its type in a square at
 /// its position around the element's bound (centre or one of the eight sides and corners), sized
 /// by its scale. Its bound is what the cursor hits.
 /// </summary>
-public class ElementPlacard
+public class ElementPlacard<TElement> where TElement : class, IPlacardHost
 {
     /// <summary>
     /// Side of the placard square at scale 1.
@@ -19,7 +25,7 @@ public class ElementPlacard
 
     public TmPlacard Placard { get; private set; }
 
-    public Element Element { get; private set; }
+    public TElement Element { get; private set; }
 
     private TmPlacardPosition _position;
     private float _scale;
@@ -33,12 +39,13 @@ public class ElementPlacard
     /// <summary>
     /// A placard whose type is unknown is not drawn (null).
     /// </summary>
-    public static ElementPlacard Create(Element element, TmPlacard placard)
+    protected static TPlacard New<TPlacard>(TElement element, TmPlacard placard)
+        where TPlacard : ElementPlacard<TElement>, new()
     {
         if (placard?.Type == null)
             return null;
 
-        var result = new ElementPlacard
+        var result = new TPlacard
         {
             Placard = placard, Type = placard.Type, Element = element,
             _position = placard.Position, _scale = placard.Scale
@@ -47,10 +54,11 @@ public class ElementPlacard
         return result;
     }
 
-    public static ElementPlacard CreatePermittedGround(Element element, TmPlacardType type,
+    protected static TPlacard NewPermittedGround<TPlacard>(TElement element, TmPlacardType type,
         TmPlacardPosition position, float scale)
+        where TPlacard : ElementPlacard<TElement>, new()
     {
-        var result = new ElementPlacard
+        var result = new TPlacard
         {
             Type = type, IsPermittedGround = true, Element = element, _position = position, _scale = scale
         };
@@ -160,4 +168,13 @@ public class ElementPlacard
             canvas.DrawText(Type.Name.Substring(0, 1), _bound.MidX, _bound.Bottom - _bound.Height * 0.22f, paint);
         }
     }
+}
+
+/// <summary>A placard on a mnemonic scheme element.</summary>
+public class ElementPlacard : ElementPlacard<Element>
+{
+    public static ElementPlacard Create(Element element, TmPlacard placard) => New<ElementPlacard>(element, placard);
+
+    public static ElementPlacard CreatePermittedGround(Element element, TmPlacardType type,
+        TmPlacardPosition position, float scale) => NewPermittedGround<ElementPlacard>(element, type, position, scale);
 }
