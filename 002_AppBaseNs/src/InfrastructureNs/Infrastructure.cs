@@ -334,6 +334,7 @@ namespace AppBaseNs.InfrastructureNs
         private async Task<bool> LoginAsync()
         {
             var login = MakeDocumentByIoC<LoginViewModel>();
+            login.IsInitialLogin = !InReLogin;
             return await _windowManager.ShowDialogAsync(login) == true;
         }
 
@@ -391,9 +392,7 @@ namespace AppBaseNs.InfrastructureNs
 
         public void OnMainWindowCreated(IMainWindow window) => MainWindow = window;
 
-        public void ReConfigureMainWindow(MainWindowSettings settings)
-        {
-        }
+        public void ReConfigureMainWindow(MainWindowSettings settings) => MainWindow?.ReConfigureMainWindow(settings);
 
         public void OnShellCreated(IShell shell) => Shell = shell;
 
@@ -401,6 +400,7 @@ namespace AppBaseNs.InfrastructureNs
         public void OnShellLoadedBegin(IShell shell)
         {
             Shell = shell;
+            ((WorkspaceSingletonManager)WorkspaceSingletonManager).Initialize();
             SidePanelManager.Initialize();
             ((PopupManager)PopupManager).Initialize();
             foreach (var (itemId, factory, side) in _sideItems)

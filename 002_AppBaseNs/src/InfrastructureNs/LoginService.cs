@@ -6,8 +6,9 @@ namespace AppBaseNs.InfrastructureNs
 {
     /// <summary>
     /// One login attempt cycle of the login window: the login settings last saved, the
-    /// connection to the TM server through the Tm library (with the data API's callback), the
-    /// user's info, the server's SQL redirector and a test connection to the OIK database. Ok
+    /// connection to the TM server through the Tm library (with the data API's callback), a test
+    /// connection to the archive server, the user's info, the server's SQL redirector and a test
+    /// connection to the OIK database. Ok
     /// hands the connection to the infrastructure; otherwise disposing disconnects it.
     /// </summary>
     internal sealed class LoginService : IDisposable
@@ -42,8 +43,8 @@ namespace AppBaseNs.InfrastructureNs
         public void SetUserCredentials(string password) => Tms.SetUserCredentials(LoginInfo.User, password);
 
         /// <summary>
-        /// Connects in the order the results tell: server input, TM server, user info, the server's
-        /// licence for this client, SQL redirector, database.
+        /// Connects in the order the results tell: server input, TM server, archive server (a test
+        /// connection), user info, the server's licence for this client, SQL redirector, database.
         /// </summary>
         public async Task<(LoginResult Result, string Message)> TryConnect()
         {
@@ -57,6 +58,13 @@ namespace AppBaseNs.InfrastructureNs
                 TmCid = await Task.Run(() => Tms.Connect(host, tmServer, ApplicationName, _infr.OikDataApi.TmCallback));
                 if (TmCid == 0 || !Tms.IsConnected(TmCid))
                     return (LoginResult.TmsConnectFailed, TmCid == 0 ? null : Tms.GetConnectionErrorText(TmCid));
+
+                var rbsCid = await Task.Run(() => Tms.Connect(LoginInfo.MainMachineRbs, LoginInfo.MainRbs, ApplicationName));
+                var isRbsConnected = rbsCid != 0 && Tms.IsConnected(rbsCid);
+                var rbsError = rbsCid == 0 || isRbsConnected ? null : Tms.GetConnectionErrorText(rbsCid);
+                if (rbsCid != 0) Tms.Disconnect(rbsCid);
+                if (!isRbsConnected)
+                    return (LoginResult.RbsConnectFailed, rbsError);
 
                 _userInfo = Tms.GetUserInfo(TmCid, tmServer);
                 if (_userInfo == null)

@@ -6,6 +6,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Interfaces
     // (WidgetAttribute.DocumentType); one per widget and size.
     public interface IAnalogClock1X1Widget : IWidget { }
     public interface IAnalogClock2X2Widget : IWidget { }
+    public interface IConnectivityWidget : IWidget { }
     public interface IDate3X1Widget : IWidget { }
     public interface IDate5X3Widget : IWidget { }
     public interface IDateAndTime2X1Widget : IWidget { }
@@ -23,7 +24,9 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Interfaces
     public interface IIndicatorTimeWithSeconds3X1Widget : IWidget { }
     public interface IIndicatorTimeWithSeconds6X2Widget : IWidget { }
     public interface ILockUiWidget : IWidget { }
+    public interface ILogoutWidget : IWidget { }
     public interface IOpenBookmarkWidget : IWidget { }
+    public interface IOpenChartWidget : IWidget { }
     public interface IOpenCimSchemeWidget : IWidget { }
     public interface IOpenDocumentByTagWidget : IWidget { }
     public interface IOpenDocumentCatalogWidget : IWidget { }
@@ -35,6 +38,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Interfaces
     public interface IOpenTmAnalogLookupWidget : IWidget { }
     public interface IOpenTmStatusLookupWidget : IWidget { }
     public interface IOpenTmTagListWidget : IWidget { }
+    public interface IOpenTmTreeBrowserWidget : IWidget { }
     public interface IServerName2X1Widget : IWidget { }
     public interface IServerName3X1Widget : IWidget { }
     public interface IStartProcessWidget : IWidget { }
