@@ -4,6 +4,7 @@ using System.Net.Http.Json;
 using System.Text;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Native.Interfaces;
+using Belbeno.Oik.Tm.Utils;
 using Newtonsoft.Json.Linq;
 using TmServer;
 using Xunit;
@@ -237,6 +238,30 @@ public class WebApiMoreJobsTests : IClassFixture<WebApiHost>
         // the planned day: the hours of tomorrow, each with the value in force
         Assert.Equal(Enumerable.Repeat(30f, 24), tomorrow["retro"]!.Select(r => (float)r["v"]));
         Assert.Equal(DateTime.Today.AddDays(1).AddHours(23), (DateTime)tomorrow["retro"]!.Last()["t"]);
+    }
+
+    [Fact]
+    public async Task ModelTopology_StatesOfTheObjects_AsTheClientReadsThem()
+    {
+        // the service's codes in oik_cim_topology: 1 voltage, 2 ground, 0 none
+        var scheme = Random.Shared.Next(100_000, 2_000_000);
+        var ids = new[] { 1, 2, 3 }.Select(obj => GuidUtil.EncodeCimEquipment(scheme, obj)).ToArray();
+        await WebApiHost.Sql("INSERT INTO oik_cim_topology (id, status) SELECT * FROM UNNEST(@ids, @codes)",
+            ("ids", ids), ("codes", new[] { 1, 2, 0 }));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var topology = await WebApiHost.GetJson(client, $"/api/model/topology?tobs={scheme}:4:1,{scheme}:4:2,{scheme}:4:3,{scheme}:4:4");
+
+            // the client reads each number as the topology status bits
+            Assert.Equal([CimTopologyStatus.VoltageOn, CimTopologyStatus.GroundOn, CimTopologyStatus.None, CimTopologyStatus.None],
+                topology["topo"]!.Select(t => (CimTopologyStatus)(byte)(int)t));
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_cim_topology WHERE id = ANY(@ids)", ("ids", ids));
+        }
     }
 
     [Fact]

@@ -10,16 +10,17 @@ namespace Belbeno.Oik.Tm.Interfaces
         None = Unknown,
         IsNotVoltaged = 1,
         NotVoltaged = IsNotVoltaged,
-        /// <summary>Код 0 в oik_cim_topology.</summary>
-        Closed = IsNotVoltaged,
         IsVoltaged = 2,
         Voltage = IsVoltaged,
-        /// <summary>Код 1 в oik_cim_topology.</summary>
-        OpenBkY = IsVoltaged,
         IsGrounded = 4,
         Grounded = IsGrounded,
         Ground = IsGrounded,
-        /// <summary>Код 2 в oik_cim_topology.</summary>
-        OpenSgbkP = IsGrounded,
+        /// <summary>
+        /// Коды oik_cim_topology, как веб-клиент читает их (биты CimTopologyStatus): 0 без напряжения,
+        /// 1 под напряжением, 2 заземлён.
+        /// </summary>
+        Closed = 0,
+        OpenBkY = 1,
+        OpenSgbkP = 2,
     }
 }
