@@ -28,19 +28,59 @@ public class ReportGeneratorTests(TmServerFixture server)
         Assert.True(await api.SetAnalog(1, 2, 4, value));
 
         ResetTemplates();
-        Directory.CreateDirectory(ReportsPath);
-        foreach (var old in Directory.GetFiles(ReportsPath, "Host_1d__*"))
-            File.Delete(old);
         Write(Path.Combine(TemplatesPath, "Host_1d.xlsx"),
         [
-            ("B1", "GetTmStatus(1;2;3)"),
-            ("B2", "GetTmAnalog(1;2;4)"),
+            ("B1", "gettmstatus(1;2;3)"),
+            ("B2", "Ток фазы: GetTmAnalog(1;2;4), А"),
             ("B3", $"GetTmAnalogFromRetro(1;2;4;{Date(DateTime.Now.AddMinutes(2))})"),
             ("B4", "TM(#TT1:2:4 * 2)"),
             ("B5", "GetTmValue(1;2;4)"),
             ("A7", $"GetEventsArchive({Date(DateTime.Now.AddMinutes(-10))};{Date(DateTime.Now.AddMinutes(10))})"),
-        ]);
+            ("G1", $"GetTmAnalogRetro(1;2;4;{Date(DateTime.Now.AddMinutes(-2))};{Date(DateTime.Now.AddMinutes(2))};60)"),
+        ], [("C2", "GetTmAnalog(1,2,4)*10")]);
+        await RunGenerator("Host_1d__*.xlsx");
 
+        var sheet = LatestReport("Host_1d");
+        Assert.Equal(1d, sheet.Cells["B1"].Value);
+        Assert.Equal(value, (double)sheet.Cells["B2"].Value, 3);
+        Assert.Equal(value, (double)sheet.Cells["B3"].Value, 3);
+        Assert.Equal(value * 2, (double)sheet.Cells["B4"].Value, 3);
+        Assert.Equal(value * 10, (double)sheet.Cells["C2"].Value, 2);
+        Assert.Equal("н/д", sheet.Cells["B5"].Value);
+        Assert.Equal(["Дата-время", "Наименование", "Состояние", "Тип", "Оператор"],
+            Enumerable.Range(1, 5).Select(c => sheet.Cells[7, c].Value as string));
+        var set = Enumerable.Range(8, 100).TakeWhile(r => sheet.Cells[r, 1].Value != null)
+            .Last(r => sheet.Cells[r, 2].Value as string == "Ia");
+        Assert.EndsWith(" А", (string)sheet.Cells[set, 3].Value);
+        Assert.Equal("Ручной ввод ТИ", sheet.Cells[set, 4].Value);
+        Assert.Equal("operator", sheet.Cells[set, 5].Value);
+        // one row a step of 60 s up to the end: the last holds the value now
+        var last = Enumerable.Range(1, 10).Last(r => sheet.Cells[r, 7].Value != null);
+        Assert.Equal(value, (double)sheet.Cells[last, 8].Value, 3);
+        Assert.Equal(0, sheet.Comments.Count);
+    }
+
+    [Fact]
+    public async Task Generator_RendersAReportTemplate_ToPdf()
+    {
+        ResetTemplates();
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "013_BelbenoOikReportGenerator", "samples", "Sample_1m.trdx"),
+            Path.Combine(TemplatesPath, "Trdx_1d.trdx"));
+
+        await RunGenerator("Trdx_1d__*.pdf");
+
+        var pdf = Directory.GetFiles(ReportsPath, "Trdx_1d__*.pdf").Single();
+        Assert.Equal(1, PdfSharpCore.Pdf.IO.PdfReader.Open(pdf, PdfSharpCore.Pdf.IO.PdfDocumentOpenMode.Import).PageCount);
+    }
+
+    /// <summary>
+    /// The generator as its start line runs it, until it has written a report of the pattern; the server's stop ends it.
+    /// </summary>
+    private async Task RunGenerator(string reportPattern)
+    {
+        Directory.CreateDirectory(ReportsPath);
+        foreach (var old in Directory.GetFiles(ReportsPath, reportPattern))
+            File.Delete(old);
         var start = new ProcessStartInfo("dotnet")
         {
             ArgumentList = { Path.Combine(AppContext.BaseDirectory, "Belbeno.Oik.ReportGenerator.dll"), "--host", ".", "--server", "TMS" },
@@ -53,7 +93,7 @@ public class ReportGeneratorTests(TmServerFixture server)
         process.BeginErrorReadLine();
         try
         {
-            for (var i = 0; i < 300 && Directory.GetFiles(ReportsPath, "Host_1d__*.xlsx").Length == 0; i++)
+            for (var i = 0; i < 300 && Directory.GetFiles(ReportsPath, reportPattern).Length == 0; i++)
                 await Task.Delay(100);
             Assert.True(server.Server.StopTask("ReportGenerator") > 0);
             using var exit = new CancellationTokenSource(TimeSpan.FromSeconds(20));
@@ -64,21 +104,6 @@ public class ReportGeneratorTests(TmServerFixture server)
             if (!process.HasExited)
                 process.Kill(true);
         }
-
-        var sheet = LatestReport("Host_1d");
-        Assert.Equal(1d, sheet.Cells["B1"].Value);
-        Assert.Equal(value, (double)sheet.Cells["B2"].Value, 3);
-        Assert.Equal(value, (double)sheet.Cells["B3"].Value, 3);
-        Assert.Equal(value * 2, (double)sheet.Cells["B4"].Value, 3);
-        Assert.Equal("н/д", sheet.Cells["B5"].Value);
-        Assert.Equal(["Дата-время", "Наименование", "Состояние", "Тип", "Оператор"],
-            Enumerable.Range(1, 5).Select(c => sheet.Cells[7, c].Value as string));
-        var set = Enumerable.Range(8, 100).TakeWhile(r => sheet.Cells[r, 1].Value != null)
-            .Last(r => sheet.Cells[r, 2].Value as string == "Ia");
-        Assert.EndsWith(" А", (string)sheet.Cells[set, 3].Value);
-        Assert.Equal("Ручной ввод ТИ", sheet.Cells[set, 4].Value);
-        Assert.Equal("operator", sheet.Cells[set, 5].Value);
-        Assert.Equal(0, sheet.Comments.Count);
     }
 
     [Fact]

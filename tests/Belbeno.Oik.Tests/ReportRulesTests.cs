@@ -2,7 +2,6 @@ using Xunit;
 using Belbeno.Oik.ReportGenerator;
 using Belbeno.Oik.ReportGenerator.Engines;
 using Belbeno.Oik.ReportGenerator.Util;
-using Belbeno.Oik.Tm.Api;
 using Microsoft.Extensions.Hosting.Internal;
 using Microsoft.Extensions.Logging.Abstractions;
 using static Belbeno.Oik.Tests.ReportTemplates;
@@ -10,7 +9,7 @@ using static Belbeno.Oik.Tests.ReportTemplates;
 namespace Belbeno.Oik.Tests;
 
 /// <summary>
-/// The report generator's rules: templated dates, the schedule of a period, the cell directives and TM expressions.
+/// The report generator's rules: templated dates, the schedule of a period, the error of a TM expression.
 /// </summary>
 [Collection("TmServer")]
 public class ReportRulesTests(TmServerFixture server) : IDisposable
@@ -19,8 +18,6 @@ public class ReportRulesTests(TmServerFixture server) : IDisposable
         : ExcelEngine(tmService, templatePath, period, shift)
     {
         public int NextTimeout() => CalcTimeout();
-
-        public Task Generate() => GenerateReport();
     }
 
     private readonly string _dir = Directory.CreateTempSubdirectory("report-rules-").FullName;
@@ -142,57 +139,12 @@ public class ReportRulesTests(TmServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task Directives_AreFoundInTheCommentText_AndABadOneMarksItsCell()
-    {
-        var api = new TmsApi();
-        api.SetCid(server.Connect("operator", "op"));
-        var value = (float)Math.Round(100 + Random.Shared.NextDouble() * 100, 1);
-        Assert.True(await api.SetStatus(1, 2, 3, 1));
-        Assert.True(await api.SetAnalog(1, 2, 4, value));
-        var from = Date(DateTime.Now.AddMinutes(-2));
-        var to = Date(DateTime.Now.AddMinutes(2));
-
-        Write(Path.Combine(_dir, "Directives_1d.xlsx"),
-        [
-            ("B1", "gettmstatus(1;2;3)"),
-            ("B2", "Ток фазы: GetTmAnalog(1;2;4), А"),
-            ("B3", "GetTmStatus(1;2)"),
-            ("B4", "GetTmAnalogFromRetro(1;2;4;вчера)"),
-            ("B5", $"GetTmAnalogRetro(1;2;4;{from};{to};;5)"),
-            ("A10", $"GetTmAnalogRetro(1;2;4;{from};{to};60)"),
-        ], [("C1", "GetTmStatus(1,2,3)+1"), ("C2", "GetTmAnalog(1,2,4)*10")]);
-        Directory.CreateDirectory(ReportsPath);
-        await WithTmService(tmService => Engine("Directives_1d", tmService: tmService).Generate());
-
-        var sheet = LatestReport("Directives_1d");
-        Assert.Equal(1d, sheet.Cells["B1"].Value);
-        Assert.Equal(value, (double)sheet.Cells["B2"].Value, 3);
-        Assert.Equal(2d, sheet.Cells["C1"].Value);
-        Assert.Equal(value * 10, (double)sheet.Cells["C2"].Value, 2);
-        foreach (var bad in new[] { "B3", "B4", "B5" })
-            Assert.Equal("н/д", sheet.Cells[bad].Value);
-
-        // a time column and a value column, one row per step of 60 s up to the end: the last holds the value now
-        var rows = Enumerable.Range(10, 10).TakeWhile(r => sheet.Cells[r, 1].Value != null).ToList();
-        Assert.NotEmpty(rows);
-        Assert.True(DateUtil.TryParseTemplatedDateTime(to, out var end));
-        Assert.Equal(end, DateTime.FromOADate((double)sheet.Cells[rows[^1], 1].Value));
-        Assert.Equal(value, (double)sheet.Cells[rows[^1], 2].Value, 3);
-        Assert.Equal(0, sheet.Comments.Count);
-    }
-
-    [Fact]
-    public async Task Expressions_GiveANumber_OrTheServersErrorText()
+    public async Task Expression_OfAMissingObject_IsTheServersErrorText()
     {
         await WithTmService(async tmService =>
         {
-            var engine = Engine("Expressions_1d", tmService: tmService);
-            var analog = await engine.GetTmAnalog(1, 2, 4);
-
-            Assert.Equal(analog * 2 + 1, await engine.GetExpressionResult("#TT1:2:4 * 2 + 1"), 3);
-            Assert.Equal(1.5f, await engine.GetExpressionResult("(1 + 2) / 2"));
-            Assert.Contains("Нет объекта", (await Assert.ThrowsAnyAsync<Exception>(() => engine.GetExpressionResult("#TT9:9:9 + 1"))).Message);
-            Assert.Contains("Ошибка выражения", (await Assert.ThrowsAnyAsync<Exception>(() => engine.GetExpressionResult("1 +"))).Message);
+            var error = await Assert.ThrowsAnyAsync<Exception>(() => Engine("Expressions_1d", tmService: tmService).GetExpressionResult("#TT9:9:9 + 1"));
+            Assert.Contains("Нет объекта", error.Message);
         });
     }
 }

@@ -1,6 +1,7 @@
 using Xunit;
 using Belbeno.Oik.Tm.Api;
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Tm.Native.Interfaces;
 using Npgsql;
 
 namespace Belbeno.Oik.Tests;
@@ -75,13 +76,15 @@ public class TmDataApiSqlTests(TmServerFixture server)
         api.TmAlertsChanged += (_, e) => changes.Add(e);
         var active = Guid.NewGuid().ToByteArray();
         var done = Guid.NewGuid().ToByteArray();
-        const string insert = "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) VALUES (@id, 1, @active, false, @time, 'Ia', 0, @tma)";
-        await Execute(insert, ("id", active), ("active", true), ("time", DateTime.Now), ("tma", new TmAddr(1, 2, 4).ToTma()));
-        await Execute(insert, ("id", done), ("active", false), ("time", DateTime.Now), ("tma", new TmAddr(1, 2, 4).ToTma()));
+        const string insert = "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) VALUES (@id, 1, @active, false, @time, 'Ia', @type, @tma)";
+        var type = unchecked((short)TmNativeDefs.TmDataTypes.Analog);
+        await Execute(insert, ("id", active), ("active", true), ("time", DateTime.Now), ("type", type), ("tma", new TmAddr(1, 2, 4).ToTma()));
+        await Execute(insert, ("id", done), ("active", false), ("time", DateTime.Now), ("type", type), ("tma", new TmAddr(1, 2, 4).ToTma()));
 
         var alerts = await api.GetAlerts();
         var alert = alerts.Single(a => a.Id.SequenceEqual(done));
         Assert.True(alert.CanRemove);
+        Assert.Equal(new TmAddr(TmType.Analog, 1, 2, 4), alert.TmAddr);
         Assert.False(await api.RemoveAlert(active));
         Assert.Empty(changes);
         Assert.True(await api.RemoveAlert(alert));

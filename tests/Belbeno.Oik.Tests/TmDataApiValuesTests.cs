@@ -159,4 +159,74 @@ public class TmDataApiValuesTests(TmServerFixture server)
         await api.DeleteTmTagNamedSet("set1", TmType.Analog);
         Assert.Empty(await api.GetTmAnalogNamedSetAllValues("set1"));
     }
+
+    [Fact]
+    public async Task Accums_AreReadInTheTree_AndByAddress()
+    {
+        var api = Api("viewer", "v");
+
+        var tree = Assert.Single(await api.GetTmTreeAccums(1, 2));
+        var accum = new TmAccum(1, 2, 5);
+        await api.UpdateTagPropertiesAndClassData(accum);
+        await api.UpdateAccums([accum]);
+
+        Assert.Equal("Энергия", tree.Name);
+        Assert.Equal(1250f, tree.Value);
+        Assert.Equal("1250.000 кВт·ч", accum.ValueWithUnitString);
+    }
+
+    [Fact]
+    public async Task TechObjects_AreReadWithTheirProperties_AndTheTagsBoundToThem()
+    {
+        var api = Api("viewer", "v");
+        Assert.True(TmTechObject.TryParse("1:4:7", out var cell));
+        var missing = new TmTechObject(1, 4, 8);
+        var binding = new TmTechObjectBinding(TmTechObjectBindingMode.TechnicalParam, new TmStatus(1, 2, 3), cell);
+
+        await api.UpdateTechObjects([cell, missing]);
+        await api.UpdateTagsPropertiesAndClassData([binding.TmTag]);
+
+        Assert.Equal("Ячейка В-1", cell.Name);
+        Assert.Equal("10 кВ", cell.Properties["Напряжение"]);
+        Assert.False(missing.IsInit);
+        Assert.Equal("Выключатель В-1", binding.TmTag.Name);
+    }
+
+    [Fact]
+    public async Task Flag_IsSetAndCleared_ByAUserWithTheRight()
+    {
+        var admin = Api("admin", "adm");
+        var viewer = Api("viewer", "v");
+        var analog = new TmAnalog(1, 2, 4);
+        var read = new TmAnalog(1, 2, 4);
+
+        await admin.SetTagFlags(analog, TmFlags.ManuallyBlocked);
+        await viewer.UpdateAnalog(read);
+        Assert.True(read.IsManuallyBlocked);
+
+        await viewer.ClearTagFlags(analog, TmFlags.ManuallyBlocked);
+        await viewer.UpdateAnalog(read);
+        Assert.True(read.IsManuallyBlocked);
+
+        await admin.ClearTagFlags(analog, TmFlags.ManuallyBlocked);
+        await viewer.UpdateAnalog(read);
+        Assert.False(read.IsManuallyBlocked);
+    }
+
+    [Fact]
+    public async Task Teleregulation_StepsOrSetsTheValue()
+    {
+        var api = Api("operator", "op");
+        var analog = new TmAnalog(1, 2, 6);
+        await api.UpdateAnalog(analog);
+        var read = new TmAnalog(1, 2, 6);
+
+        Assert.Equal(TmTelecontrolResult.ControlSuccess, await api.TeleregulateByStepUp(analog, PreferApi.No));
+        await api.UpdateAnalog(read);
+        Assert.Equal(analog.Value + 1, read.Value);
+
+        Assert.Equal(TmTelecontrolResult.ControlSuccess, await api.TeleregulateByValue(analog, 5, PreferApi.No));
+        await api.UpdateAnalog(read);
+        Assert.Equal(5f, read.Value);
+    }
 }

@@ -25,8 +25,11 @@ public sealed class TmServerFixture : IDisposable
               { "rtu": 2, "name": "КП 2",
                 "statuses": [ { "point": 3, "name": "Выключатель В-1", "value": 0, "telecontrol": true } ],
                 "analogs": [ { "point": 4, "name": "Ia", "value": 10.5, "unit": "А",
-                               "alarms": [ { "id": 1, "name": "Перегрузка", "kind": "max", "threshold": 1000, "importance": 3 } ] } ] } ] }
-          ]
+                               "alarms": [ { "id": 1, "name": "Перегрузка", "kind": "max", "threshold": 1000, "importance": 3 } ] },
+                             { "point": 6, "name": "Положение РПН", "value": 9, "telecontrol": true, "step": 1 } ],
+                "accums": [ { "point": 5, "name": "Энергия", "value": 1250, "unit": "кВт·ч" } ] } ] }
+          ],
+          "techObjects": [ { "scheme": 1, "type": 4, "object": 7, "name": "Ячейка В-1", "properties": { "Напряжение": "10 кВ" } } ]
         }
         """;
 

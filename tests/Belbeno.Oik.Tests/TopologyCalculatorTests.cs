@@ -97,12 +97,12 @@ public class TopologyCalculatorTests(TmServerFixture server)
 
         model.Placard(breaker, 2);
         model.Execute();
-        Tms.MqttPublish(service.User, MqttKnownTopic.ITopoPlacardAdded, "{}");
+        Tms.MqttPublish(service.User, MqttKnownTopic.PlacardAdded, "{}");
         Assert.Equal(None, service.WaitForChange(line)[line]);
 
         var permittedOnBreaker = model.PermittedGround(breaker, 0);
         model.Execute();
-        Tms.MqttPublish(service.User, MqttKnownTopic.ITopoPortableGroundPermitted, "{}");
+        Tms.MqttPublish(service.User, MqttKnownTopic.PortableGroundPermitted, "{}");
         for (var i = 0; i < 50 && service.GetStatus(permittedOnBreaker) == 0; i++) Thread.Sleep(100);
         Assert.Equal(1, service.GetStatus(permittedOnBreaker));
     }
@@ -118,7 +118,6 @@ public class TopologyCalculatorTests(TmServerFixture server)
     [InlineData(TraceType.ToClosestSource, 3, 5)]
     public void TraceTypes_RecordTheSourcesAndRoutes(TraceType traceType, int routeLength, int affected)
     {
-        var shipped = File.ReadAllText(Config.DebugConfigPath);
         using var model = new TopologyModel(server.Server);
         var source = model.Add(110, itemType: 16);
         var line1 = model.Add(108);
@@ -129,30 +128,22 @@ public class TopologyCalculatorTests(TmServerFixture server)
         model.Node(line1, line2);
         model.Node(line2, breaker, target);
         model.Save();
-        try
-        {
-            File.WriteAllText(Config.DebugConfigPath,
-                shipped.Replace("knxTopologyTraceType=\"2\"", $"knxTopologyTraceType=\"{(int)traceType}\""));
-            using var service = new TopologyService(server.Server);
-            Assert.Equal(V, service.EquipmentStatus(target)[0]);
 
-            var traces = service.Request<MqttTopologyTraceResponseDto>(MqttKnownTopic.ITopoTraceRequest,
-                new MqttTopologyTraceRequestDto { EquipmentId = target, Type = TmTopologyTraceType.VoltageSource }).Traces;
-            Assert.Equal(routeLength == 0 ? 0 : 1, traces.Count);
-            if (routeLength > 0)
-            {
-                Assert.Equal(routeLength, traces[0].EquipmentIds.Count);
-                Assert.Equal(target, traces[0].EquipmentIds[0]);
-                Assert.Equal(source, traces[0].EquipmentIds[^1]);
-            }
+        using var service = new TopologyService(server.Server, traceType);
+        Assert.Equal(V, service.EquipmentStatus(target)[0]);
 
-            var sources = service.Request<MqttTopologyVoltageSourcesResponseDto>(MqttKnownTopic.ITopoGetVoltageSources, null).Sources;
-            Assert.Equal(affected, sources.Single(s => s.EquipmentId == source).AffectedEquipmentCount);
-        }
-        finally
+        var traces = service.Request<MqttTopologyTraceResponseDto>(MqttKnownTopic.ClientReqTopologyEquipmentTraces,
+            new MqttTopologyTraceRequestDto { EquipmentId = target, Type = TmTopologyTraceType.VoltageSource }).Traces;
+        Assert.Equal(routeLength == 0 ? 0 : 1, traces.Count);
+        if (routeLength > 0)
         {
-            File.WriteAllText(Config.DebugConfigPath, shipped);
+            Assert.Equal(routeLength, traces[0].EquipmentIds.Count);
+            Assert.Equal(target, traces[0].EquipmentIds[0]);
+            Assert.Equal(source, traces[0].EquipmentIds[^1]);
         }
+
+        var sources = service.Request<MqttTopologyVoltageSourcesResponseDto>(MqttKnownTopic.ClientReqTopologyVoltageSources, null).Sources;
+        Assert.Equal(affected, sources.Single(s => s.EquipmentId == source).AffectedEquipmentCount);
     }
 
     /// <summary>A source, then the breaker (bound to the status if one is given), then a line.</summary>

@@ -41,7 +41,7 @@ public class TopologyRpcTests(TmServerFixture server)
             service.EquipmentStatus(source, breaker, line, groundSwitch, Guid.NewGuid()));
 
         var terminals = service.Request<MqttTopologyEquipmentTerminalsStatusResponseDto>(
-            MqttKnownTopic.ITopoGetEquipmentTerminalsStatusRequest,
+            MqttKnownTopic.ClientReqTopologyEquipmentTerminalsStates,
             new MqttTopologyEquipmentTerminalsStatusRequestDto { EquipmentId = line }).Statuses;
         Assert.Equal([VG, VG], terminals);
 
@@ -51,7 +51,7 @@ public class TopologyRpcTests(TmServerFixture server)
         var section = Assert.Single(Trace(service, line, TmTopologyTraceType.AdjacentSection));
         Assert.Equal(new[] { source, breaker, line, groundSwitch, open }.Order(), section.Order());
 
-        var voltageSources = service.Request<MqttTopologyVoltageSourcesResponseDto>(MqttKnownTopic.ITopoGetVoltageSources, null).Sources;
+        var voltageSources = service.Request<MqttTopologyVoltageSourcesResponseDto>(MqttKnownTopic.ClientReqTopologyVoltageSources, null).Sources;
         var fixedSource = voltageSources.Single(s => s.EquipmentId == source);
         Assert.False(fixedSource.IsSourcePortable);
         Assert.Equal(5, fixedSource.AffectedEquipmentCount);
@@ -59,19 +59,19 @@ public class TopologyRpcTests(TmServerFixture server)
         Assert.True(portable.IsSourcePortable);
         Assert.Equal(2, portable.AffectedEquipmentCount);
 
-        var groundSources = service.Request<MqttTopologyGroundSourcesResponseDto>(MqttKnownTopic.ITopoGetGroundSources, null).Sources;
+        var groundSources = service.Request<MqttTopologyGroundSourcesResponseDto>(MqttKnownTopic.ClientReqTopologyGroundSources, null).Sources;
         var ground = groundSources.Single(s => s.EquipmentId == groundSwitch);
         Assert.False(ground.IsSourcePortable);
         Assert.Equal(5, ground.AffectedEquipmentCount);
 
         // a new placement reloads the model and publishes the whole topology again
         Tms.MqttPublish(service.User, MqttKnownTopic.ITopoPlacementRequest, "{}");
-        service.WaitFor((uint)MqttKnownTopic.ITopoChangedAll);
+        service.WaitFor((uint)MqttKnownTopic.TopologyAllRelatedDataChanged);
         Assert.Equal([VG], service.EquipmentStatus(line));
     }
 
     private static List<List<Guid>> Trace(TopologyService service, Guid equipment, TmTopologyTraceType type) =>
-        service.Request<MqttTopologyTraceResponseDto>(MqttKnownTopic.ITopoTraceRequest,
+        service.Request<MqttTopologyTraceResponseDto>(MqttKnownTopic.ClientReqTopologyEquipmentTraces,
                 new MqttTopologyTraceRequestDto { EquipmentId = equipment, Type = type })
             .Traces.Select(t => t.EquipmentIds).ToList();
 }

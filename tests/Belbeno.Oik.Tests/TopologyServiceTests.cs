@@ -1,6 +1,7 @@
 using Xunit;
 using System.Collections.Concurrent;
-using System.Reflection;
+using System.Diagnostics;
+using System.Text;
 using System.Text.Json;
 using Belbeno.Oik.Tm.Api;
 using Belbeno.Oik.Tm.Dto;
@@ -9,13 +10,14 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Native.Interfaces;
 using Belbeno.Oik.Tm.Native.Utils;
 using Belbeno.Oik.Tm.Utils;
+using Belbeno.Oik.Topology.Services;
 using Npgsql;
 using TmServer;
 
 namespace Belbeno.Oik.Tests;
 
 /// <summary>
-/// The topology service as its Main starts it, against the TM server stand-in and the local database:
+/// The topology service as its start line runs it, against the TM server stand-in and the local database:
 /// the model in, a status change, the published topology out.
 /// </summary>
 [Collection("TmServer")]
@@ -193,16 +195,18 @@ public sealed class TopologyModel : IDisposable
 }
 
 /// <summary>
-/// The service started by its Main in a thread, with a user's connection that follows the published
-/// topology and sends requests; Dispose stops the service by the server's stop event.
+/// The service started as its README starts it, a process with the TM arguments and a config of its own, and a
+/// user's connection that follows the published topology and sends requests under the client's topic names;
+/// Dispose stops the service by the server's stop event.
 /// </summary>
 public sealed class TopologyService : IDisposable
 {
     private readonly TmServerHost _server;
     private readonly TmNativeCallback _callback;
     private readonly BlockingCollection<MqttMessage> _messages = new();
-    private readonly Thread _thread;
-    private Exception _failure;
+    private readonly Process _process;
+    private readonly StringBuilder _output = new();
+    private readonly string _config = Path.GetTempFileName();
     private uint _subscriptionId = 9000;
 
     public int User { get; }
@@ -217,43 +221,36 @@ public sealed class TopologyService : IDisposable
         return db;
     }
 
-    /// <summary>Starts the service and waits for its first whole-topology publication.</summary>
-    public TopologyService(TmServerHost server)
+    /// <summary>Starts the service with the trace type in its config and waits for its first whole-topology publication.</summary>
+    public TopologyService(TmServerHost server, TraceType traceType = TraceType.ToClosestSource)
     {
         _server = server;
         server.Store.SqlUser = Environment.GetEnvironmentVariable("OIK_DB_USER") ?? "oik";
         server.Store.SqlPassword = Environment.GetEnvironmentVariable("OIK_DB_PASSWORD") ?? "oik";
 
-        // the user's connection first: the service sets the process's credentials when it starts
         _callback = OnCallback;
         Tms.SetUserCredentials("operator", "op");
         User = Tms.Connect(".", "TMS", "Tests", _callback);
-        Tms.MqttSubscribe(User, MqttKnownTopic.ITopoChangedAll);
-        Tms.MqttSubscribe(User, MqttKnownTopic.ITopoChangedSome);
+        Tms.MqttSubscribe(User, MqttKnownTopic.TopologyAllRelatedDataChanged);
+        Tms.MqttSubscribe(User, MqttKnownTopic.TopologyChangeSome);
 
-        ForgetStopEvent();
-        _thread = new Thread(() =>
+        File.WriteAllText(_config, $"<config><topology knxTopologySqlHost=\"127.0.0.1\" " +
+            $"knxTopologySqlPort=\"{Environment.GetEnvironmentVariable("PGPORT") ?? "5432"}\" knxTopologyTraceType=\"{(int)traceType}\" /></config>");
+        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
         {
-            try
-            {
-                Belbeno.Oik.Topology.Program.Main([]);
-            }
-            catch (Exception e)
-            {
-                _failure = e;
-            }
-        }) { IsBackground = true };
-        _thread.Start();
-        WaitFor((uint)MqttKnownTopic.ITopoChangedAll);
+            WorkingDirectory = AppContext.BaseDirectory,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        foreach (var arg in new[] { "Belbeno.Oik.Topology.dll", "--host", ".", "--server", "TMS", "--config", _config })
+            start.ArgumentList.Add(arg);
+        _process = Process.Start(start)!;
+        _process.OutputDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+        _process.ErrorDataReceived += (_, e) => { lock (_output) _output.AppendLine(e.Data); };
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+        WaitFor((uint)MqttKnownTopic.TopologyAllRelatedDataChanged);
     }
-
-    /// <summary>
-    /// Each start is a new task process to the server: the native layer's stand-in keeps one stop
-    /// event per process, and once signalled it stays set, so the next registration (of this service
-    /// or of another task in the tests) is given a fresh one.
-    /// </summary>
-    private static void ForgetStopEvent() =>
-        typeof(Tms).GetField("_stopEventHandle", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, IntPtr.Zero);
 
     private void OnCallback(int size, nint buf, nint param)
     {
@@ -264,15 +261,14 @@ public sealed class TopologyService : IDisposable
     public MqttMessage WaitFor(uint subscriptionId, int timeout = 20000)
     {
         var until = DateTime.Now.AddMilliseconds(timeout);
-        while (DateTime.Now < until && _failure == null)
+        while (DateTime.Now < until && !_process.HasExited)
         {
             if (_messages.TryTake(out var message, 200) && message.SubscriptionId == subscriptionId)
             {
                 return message;
             }
         }
-        Assert.Null(_failure);
-        throw new TimeoutException($"No message {subscriptionId}");
+        lock (_output) throw new TimeoutException($"No message {subscriptionId}: {_output}");
     }
 
     /// <summary>The next published change that names the element.</summary>
@@ -280,7 +276,7 @@ public sealed class TopologyService : IDisposable
     {
         while (true)
         {
-            var message = WaitFor((uint)MqttKnownTopic.ITopoChangedSome);
+            var message = WaitFor((uint)MqttKnownTopic.TopologyChangeSome);
             var items = JsonSerializer.Deserialize<MqttTopologyChangeSomeDto>(message.Payload.GetRawOrDecompressedString()).Items;
             if (items.ContainsKey(element))
             {
@@ -302,7 +298,7 @@ public sealed class TopologyService : IDisposable
     }
 
     public List<CimTopologyStatus> EquipmentStatus(params Guid[] equipment) =>
-        Request<MqttTopologyEquipmentStatusResponseDto>(MqttKnownTopic.ITopoGetEquipmentStatusRequest,
+        Request<MqttTopologyEquipmentStatusResponseDto>(MqttKnownTopic.ClientReqTopologyEquipmentStates,
             new MqttTopologyEquipmentStatusRequestDto { EquipmentIds = [.. equipment] }).Statuses;
 
     public void SetStatus(TmAddr addr, int value)
@@ -320,10 +316,10 @@ public sealed class TopologyService : IDisposable
     public void Dispose()
     {
         _server.StopTask("Topology");
-        var stopped = _thread.Join(15000);
-        ForgetStopEvent();
+        var stopped = _process.WaitForExit(15000);
+        if (!stopped) _process.Kill();
         Tms.Disconnect(User);
-        Assert.True(stopped);
-        Assert.Null(_failure);
+        File.Delete(_config);
+        lock (_output) Assert.True(stopped, _output.ToString());
     }
 }

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text;
+using Belbeno.Oik.Tm.Native.Interfaces;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -37,6 +38,8 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
     [Fact]
     public async Task TmTree_ListsChannelsRtusAndTags()
     {
+        var value = (float)Math.Round(Random.Shared.NextDouble() * 100, 1);
+        Assert.True(await TmDataApiValuesTests.Api("operator", "op").SetAnalog(1, 2, 4, value));
         var client = await _host.SignIn("operator", "op");
 
         var channels = await WebApiHost.GetJson(client, "/api/tm-tree");
@@ -48,6 +51,7 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         Assert.Equal("КП 2", (string)rtus["rtu"]![0]!["n"]);
         Assert.Equal("Выключатель В-1", (string)statuses["s"]![0]!["n"]);
         Assert.Equal("Ia", (string)analogs["a"]![0]!["n"]);
+        Assert.Equal(value, (float)analogs["a"]![0]!["v"]);
     }
 
     [Fact]
@@ -73,6 +77,8 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
             ("id", id), ("name", "Список оператора"), ("tags", tags));
         try
         {
+            var value = (float)Math.Round(Random.Shared.NextDouble() * 100, 1);
+            Assert.True(await TmDataApiValuesTests.Api("operator", "op").SetAnalog(1, 2, 4, value));
             var client = await _host.SignIn("operator", "op");
 
             var lists = await WebApiHost.GetJson(client, "/api/tm/lists");
@@ -81,6 +87,7 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
             Assert.Contains(lists["l"]!, l => (string)l["name"] == "Список оператора");
             Assert.Equal("Выключатель В-1", (string)list["s"]![0]!["n"]);
             Assert.Equal("Ia", (string)list["a"]![0]!["n"]);
+            Assert.Equal(value, (float)list["a"]![0]!["v"]);
         }
         finally
         {
@@ -94,8 +101,8 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         var alertId = Guid.NewGuid().ToByteArray();
         await WebApiHost.Sql(
             "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
-            "VALUES (@id, 2, false, false, now(), @name, 2, @tma)",
-            ("id", alertId), ("name", "Тревога теста"), ("tma", (int)new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4).ToInteger()));
+            "VALUES (@id, 2, false, false, now(), @name, @type, @tma)",
+            ("id", alertId), ("name", "Тревога теста"), ("type", unchecked((short)TmNativeDefs.TmDataTypes.Analog)), ("tma", (int)new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4).ToInteger()));
         try
         {
             var client = await _host.SignIn("operator", "op");
@@ -106,6 +113,7 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
             var after = await WebApiHost.GetJson(client, "/api/alerts");
 
             Assert.Equal(Convert.ToBase64String(alertId), (string)alert["id"]);
+            Assert.Equal(new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4).ToString(), (string)alert["tm"]);
             Assert.Equal(HttpStatusCode.OK, removed.StatusCode);
             Assert.DoesNotContain(after["al"]!, a => (string)a["n"] == "Тревога теста");
         }
@@ -118,11 +126,20 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
     [Fact]
     public async Task Ack_OfAStatus_IsDone()
     {
+        var api = TmDataApiValuesTests.Api("operator", "op");
+        var status = new Tm.Interfaces.TmStatus(1, 2, 3);
+        await api.UpdateStatus(status);
+        Assert.True(await api.SetStatus(1, 2, 3, status.IsOn ? 0 : 1));
+        await api.UpdateStatus(status);
+        Assert.True(status.IsUnacked);
         var client = await _host.SignIn("operator", "op");
+        var data = new Web.Shared.EndpointModels.Commands.AckData { Request = new() { Statuses = "1:2:3" } };
 
-        var response = await client.PostAsJsonAsync("/api/actions/ack", new { s = new[] { "1:2:3" } });
+        var response = await client.PostAsync(data.RequestUri, new StringContent(data.GetRequestContent(), Encoding.UTF8, "application/json"));
+        await api.UpdateStatus(status);
 
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.False(status.IsUnacked);
     }
 
     [Fact]
@@ -397,14 +414,20 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
     [Fact]
     public async Task ImpulseArchive_SlicesOfAnAnalog()
     {
+        var value = (float)Math.Round(Random.Shared.NextDouble() * 100, 1);
+        Assert.True(await TmDataApiValuesTests.Api("operator", "op").SetAnalog(1, 2, 4, value));
         var client = await _host.SignIn("operator", "op");
-        var end = DateTime.Now;
-        var start = end.AddMinutes(-10);
+        var start = DateTime.Now.AddMinutes(-10);
+        var end = start.AddMinutes(11);
 
         var slices = await WebApiHost.GetJson(client,
             $"/api/impulse-archive/slices?analog=1:2:4&startTime={start:s}&endTime={end:s}&step=60");
 
-        Assert.NotEmpty(slices["retro"]!);
+        // a slice a step up to the end; the last is the value set now
+        var times = slices["retro"]!.Select(r => (DateTime)r["t"]!).ToList();
+        Assert.All(times.Skip(1).Zip(times), t => Assert.Equal(TimeSpan.FromMinutes(1), t.First - t.Second));
+        Assert.Equal(end.ToString("s"), times[^1].ToString("s"));
+        Assert.Equal(value, (float)slices["retro"]!.Last()["v"]);
     }
 
     [Fact]

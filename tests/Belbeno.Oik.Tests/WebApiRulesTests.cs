@@ -4,6 +4,7 @@ using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using Belbeno.Oik.Web.Infrastructure.Util;
 using Belbeno.Oik.Web.Shared.Models;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -64,15 +65,6 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
     // Permissions and security settings
 
     [Fact]
-    public async Task Commands_WithoutTheRight_Are403()
-    {
-        var viewer = await _host.SignIn("viewer", "v");
-
-        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(viewer)).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Ack(viewer)).StatusCode);
-    }
-
-    [Fact]
     public async Task BlockingEvents_NeedsTheFlagsRight_AckAllTheAckRight()
     {
         var client = await _host.SignIn("operator", "op");
@@ -84,37 +76,22 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
         Assert.Equal(HttpStatusCode.OK, ackAll.StatusCode);
     }
 
-    [Fact]
-    public async Task Commands_WhenNotAllowed_Are403EvenWithTheRight()
+    /// <summary>
+    /// A command needs the user's right and the host's settings: commands allowed, telecontrol allowed, and no anonymous user.
+    /// </summary>
+    [Theory]
+    [InlineData("viewer", "v", "Security:AllowCommands", "true", HttpStatusCode.Forbidden, HttpStatusCode.Forbidden)]
+    [InlineData("operator", "op", "Security:AllowCommands", "false", HttpStatusCode.Forbidden, HttpStatusCode.Forbidden)]
+    [InlineData("operator", "op", "Security:AllowTelecontrol", "false", HttpStatusCode.Forbidden, HttpStatusCode.OK)]
+    [InlineData("", "", "Security:AllowAnonymous", "true", HttpStatusCode.Forbidden, HttpStatusCode.Forbidden)]
+    public async Task Commands_AreGatedByTheRightAndTheSettings(string user, string password, string setting, string value,
+        HttpStatusCode telecontrol, HttpStatusCode ack)
     {
-        using var host = new WebApiHost { Settings = { ["Security:AllowCommands"] = "false" } };
-        var client = await host.SignIn("operator", "op");
+        using var host = new WebApiHost { Settings = { [setting] = value } };
+        var client = await host.SignIn(user, password);
 
-        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(client)).StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Ack(client)).StatusCode);
-    }
-
-    [Fact]
-    public async Task Telecontrol_WhenNotAllowed_Is403_OtherCommandsPass()
-    {
-        using var host = new WebApiHost { Settings = { ["Security:AllowTelecontrol"] = "false" } };
-        var client = await host.SignIn("operator", "op");
-
-        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(client)).StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await Ack(client)).StatusCode);
-    }
-
-    [Fact]
-    public async Task AnonymousAccess_HasEveryPermissionButNoCommands()
-    {
-        using var host = new WebApiHost { Settings = { ["Security:AllowAnonymous"] = "true" } };
-        var client = await host.SignIn("", "");
-
-        var user = await WebApiHost.GetJson(client, "/api/user");
-
-        Assert.False((bool)user["isLoggedIn"]);
-        Assert.Equal(ulong.MaxValue, (ulong)user["p"]);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Telecontrol(client)).StatusCode);
+        Assert.Equal(telecontrol, (await Telecontrol(client)).StatusCode);
+        Assert.Equal(ack, (await Ack(client)).StatusCode);
     }
 
     [Fact]
@@ -123,10 +100,12 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
         using var host = new WebApiHost { Settings = { ["Security:AllowAnonymous"] = "true" } };
         var client = host.CreateClient();
 
+        var user = await WebApiHost.GetJson(client, "/api/user");
         var channels = await WebApiHost.GetJson(client, "/api/tm-tree");
 
+        Assert.False((bool)user["isLoggedIn"]);
+        Assert.Equal(ulong.MaxValue, (ulong)user["p"]);
         Assert.Equal("ПС Тестовая", (string)channels["ch"]![0]!["n"]);
-        Assert.Equal(HttpStatusCode.Forbidden, (await Ack(client)).StatusCode);
     }
 
     [Fact]
@@ -142,7 +121,8 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
     [Fact]
     public void Documents_AreReadByOwnerGroupOrRight()
     {
-        var service = new UserService(null!, null!);
+        using var scope = _host.Services.CreateScope();
+        var service = scope.ServiceProvider.GetRequiredService<UserService>();
         var plain = new UserInfo(true, 5, 7, "u", "", UserPermissions.None);
         var group = new UserInfo(true, 5, 7, "u", "", UserPermissions.ReadGroupDocuments);
         var collective = new UserInfo(true, 5, 7, "u", "", UserPermissions.ReadCollectiveDocuments);
