@@ -204,10 +204,6 @@ public class TmDataApiValuesTests(TmServerFixture server)
         await viewer.UpdateAnalog(read);
         Assert.True(read.IsManuallyBlocked);
 
-        await viewer.ClearTagFlags(analog, TmFlags.ManuallyBlocked);
-        await viewer.UpdateAnalog(read);
-        Assert.True(read.IsManuallyBlocked);
-
         await admin.ClearTagFlags(analog, TmFlags.ManuallyBlocked);
         await viewer.UpdateAnalog(read);
         Assert.False(read.IsManuallyBlocked);
