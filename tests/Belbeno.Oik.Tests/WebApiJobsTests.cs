@@ -138,24 +138,39 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         try
         {
             var client = await _host.SignIn("operator", "op");
+            const string url = "/api/events/archive?start=2001-02-03T00:00:00&end=2001-02-04T00:00:00";
 
+            var before = (await WebApiHost.GetJson(client, url))["ev"]!.Single(e => (string)e["n"] == "Событие теста");
             var note = await client.PostAsJsonAsync("/api/events/notes", new
             {
-                elix = new { r = BitConverter.ToUInt64(elix, 0), m = BitConverter.ToUInt64(elix, 8) },
+                elix = new { r = (ulong)before["elix"]!["r"], m = (ulong)before["elix"]!["m"] },
                 comm = "Проверено"
             });
-            var archive = await WebApiHost.GetJson(client,
-                "/api/events/archive?start=2001-02-03T00:00:00&end=2001-02-04T00:00:00");
+            var after = (await WebApiHost.GetJson(client, url))["ev"]!.Single(e => (string)e["n"] == "Событие теста");
 
             Assert.Equal(HttpStatusCode.OK, note.StatusCode);
-            Assert.Contains(archive["ev"]!, e => e.ToString().Contains("Событие теста"));
-            Assert.Equal("Проверено", await WebApiHost.SqlScalar("SELECT note_comment FROM oik_event_log_notes WHERE elix = @elix", ("elix", elix)));
+            Assert.Null((string)before["nc"]);
+            Assert.Equal("Проверено", (string)after["nc"]);
         }
         finally
         {
             await WebApiHost.Sql("DELETE FROM oik_event_log_notes WHERE elix = @elix", ("elix", elix));
             await WebApiHost.Sql("DELETE FROM oik_event_log_elix WHERE elix = @elix", ("elix", elix));
         }
+    }
+
+    [Fact]
+    public async Task LatestEvents_EndWithTheServersLastEvent()
+    {
+        var client = await _host.SignIn("operator", "op");
+        var value = (int)(await WebApiHost.GetJson(client, "/api/tm/values?s=1:2:3"))["s"]![0]!["s"]!;
+        await client.PostAsJsonAsync("/api/actions/telecontrol", new { s = "1:2:3", cmd = value == 1 ? "Off" : "On" });
+
+        var elix = await WebApiHost.GetJson(client, "/api/events/elix");
+        var latest = await WebApiHost.GetJson(client, "/api/events/latest?quantity=2");
+
+        Assert.Equal(2, latest["ev"]!.Count());
+        Assert.Equal((ulong)elix["elix"]!["r"], (ulong)latest["ev"]![1]!["elix"]!["r"]);
     }
 
     [Fact]
@@ -309,6 +324,44 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
     }
 
     [Fact]
+    public async Task GridSettings_AreTheUsersSavedLayout()
+    {
+        await WebApiHost.Sql("INSERT INTO oik_uiitem (ownerid, id, xml1) VALUES (1, 'ArchEventsGridSettings', @xml::xml) " +
+                             "ON CONFLICT (ownerid, id) DO UPDATE SET xml1 = EXCLUDED.xml1",
+            ("xml", "<Grid><Column UniqueName=\"NoteComment\" DisplayIndex=\"2\" Width=\"Auto\" IsVisible=\"true\" /></Grid>"));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var grid = await WebApiHost.GetJson(client, "/api/settings/grid");
+
+            Assert.Empty(grid["al"]!);
+            Assert.Equal("NoteComment", (string)grid["ev"]![0]!["un"]);
+            Assert.True((bool)grid["ev"]![0]!["v"]);
+            Assert.Equal(2, (int)grid["ev"]![0]!["ix"]);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_uiitem WHERE ownerid = 1 AND id = 'ArchEventsGridSettings'");
+        }
+    }
+
+    [Fact]
+    public async Task AppConfig_TopPanelWithLogoutAndTheWidgetsSubjects()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var config = System.Text.Json.JsonSerializer.Deserialize<Web.Shared.EndpointModels.Settings.AppConfigResponse>(
+            await client.GetStringAsync("/api/settings/app-config"))!;
+
+        var widgets = config.TopPanels.SelectMany(p => p.LeftWidgets.Concat(p.CenterWidgets).Concat(p.RightWidgets))
+            .Select(Web.Shared.Models.WidgetConfig.CreateFromDto).ToList();
+        Assert.Contains(widgets, w => w.Type == Web.Shared.Models.WidgetType.Logout);
+        Assert.Equal("1:2:1;1:2:2", widgets.Single(w => w.Type == Web.Shared.Models.WidgetType.TelecontrolKey).Data);
+        Assert.Equal("1:1:2", widgets.Single(w => w.Type == Web.Shared.Models.WidgetType.TmAnalog).Data);
+    }
+
+    [Fact]
     public async Task Placard_IsHungMovedEditedAndTakenDown()
     {
         var typeId = 910000 + Random.Shared.Next(1000);
@@ -373,7 +426,7 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         var schemeId = 600000 + Random.Shared.Next(1000);
         await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", schemeDoc), ("name", "Схема теста"));
         await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id) VALUES (@id, @sch)", ("id", schemeDoc), ("sch", schemeId));
-        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 88, @name, 1)", ("id", cimDoc), ("name", "CIM теста"));
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 8, @name, 1)", ("id", cimDoc), ("name", "CIM теста"));
         await WebApiHost.Sql("INSERT INTO oik_doc_cim_scheme (id, content) VALUES (@id, @content)", ("id", cimDoc), ("content", Encoding.UTF8.GetBytes("{\"e\":[]}")));
         try
         {

@@ -55,6 +55,17 @@ public class LoginService(IHttpClientFactory httpClientFactory,
 
     public async Task Logout()
     {
+        // The server ends the token's session, so the old token is refused from now on.
+        using var request = new HttpRequestMessage(HttpMethod.Post, "/api/user/logout");
+        request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", await tokenService.GetToken());
+        try
+        {
+            await httpClientFactory.CreateClient().SendAsync(request);
+        }
+        catch (HttpRequestException)
+        {
+            // An unreachable server still lets the user sign out here.
+        }
         await tokenService.ClearToken();
         authStateProvider.NotifyStateChanged();
     }

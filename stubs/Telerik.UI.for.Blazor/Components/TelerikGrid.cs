@@ -361,7 +361,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
                 if (c.TextAlign.HasValue) b.AddAttribute(47, "style", "text-align:" + c.TextAlign.Value.ToString().ToLowerInvariant());
                 if (c.Class != null) b.AddAttribute(48, "class", c.Class);
                 if (c.Template != null) b.AddContent(49, c.Template(item));
-                else b.AddContent(50, FilterUtil.Format(MemberAccess.Get(item, c.Field)));
+                else if (!string.IsNullOrEmpty(c.Field)) b.AddContent(50, FilterUtil.Format(MemberAccess.Get(item, c.Field)));
                 b.CloseElement();
             }
             b.CloseElement();

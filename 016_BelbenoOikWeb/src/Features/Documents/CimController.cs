@@ -23,7 +23,7 @@ public class CimController : ControllerBase
     [ProducesResponseType(404)]
     public async Task<ActionResult> GetCimScheme([FromRoute] QueryDocumentContent.Request request)
     {
-        request.DocType = DocumentType.CimSchemePreview;
+        request.DocType = DocumentType.CimScheme;
         return new FileContentResult(await _mediator.Send(request), "application/json");
     }
 

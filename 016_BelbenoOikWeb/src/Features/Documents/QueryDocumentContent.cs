@@ -16,7 +16,7 @@ namespace Belbeno.Oik.Web.Features.Documents
 		{
 			public Guid Id { get; init; }
 
-			/// <summary>Set by the route: CimScheme (any version) or ExcelDashboard.</summary>
+			/// <summary>Set by the route: CimScheme or ExcelDashboard.</summary>
 			public DocumentType DocType { get; set; }
 		}
 

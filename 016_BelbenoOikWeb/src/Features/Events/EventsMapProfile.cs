@@ -10,7 +10,7 @@ public class EventsMapProfile : Profile
     {
         // Each query has its own Dto subclass, so each needs its own map.
         CreateMap<TmEventElix, QueryElix.Response.Dto>();
-        CreateMap<TmEvent, QueryLatest.Response.Dto>();
-        CreateMap<TmEvent, QueryArchive.Response.Dto>();
+        CreateMap<TmEvent, QueryLatest.Response.Dto>().ForMember(d => d.Id, o => o.Ignore());
+        CreateMap<TmEvent, QueryArchive.Response.Dto>().ForMember(d => d.Id, o => o.Ignore());
     }
 }

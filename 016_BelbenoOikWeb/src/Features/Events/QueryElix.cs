@@ -24,10 +24,11 @@ public class QueryElix
         public class Dto
         {
             /// <summary>
-            /// R and M are copied by name from TmEventElix through EventsMapProfile.
+            /// R (the log's sequence number) and M (the time) are copied by name from TmEventElix
+            /// through EventsMapProfile.
             /// </summary>
-            public uint R { get; init; }
-            public uint M { get; init; }
+            public ulong R { get; init; }
+            public ulong M { get; init; }
         }
     }
 

@@ -12,8 +12,8 @@ using FluentValidation;
 namespace Belbeno.Oik.Web.Features.Events;
 
 /// <summary>
-/// Latest events, obtained by stepping the current index back by Quantity and reading forward from
-/// there.
+/// Latest events, obtained by stepping the current index (the elix's R) back by Quantity and reading
+/// forward from there.
 /// </summary>
 public class QueryLatest
 {
@@ -67,7 +67,7 @@ public class QueryLatest
             
             var events = (await infr
                 .OikDataApi
-                .GetCurrentEvents(new TmEventElix(elix.R, elix.M - (ulong)request.Quantity.Value)))
+                .GetCurrentEvents(new TmEventElix(elix.R - Math.Min(elix.R, (ulong)request.Quantity.Value), elix.M)))
                 .Item1;
 
             return new Response

@@ -10,6 +10,15 @@ namespace Belbeno.Oik.Web.Features.Events;
 /// </summary>
 public class SharedEventDto
 {
+    [JsonProperty("elix")]
+    public QueryElix.Response.Dto Elix { get; init; }
+
+    /// <summary>
+    /// The user action's id; a TM event has none.
+    /// </summary>
+    [JsonProperty("id")]
+    public Guid? Id { get; init; }
+
     /// <summary>
     /// Importance is sent as a plain integer.
     /// </summary>
@@ -33,4 +42,13 @@ public class SharedEventDto
 
     [JsonProperty("tm")]
     public string TmAddrString { get; init; }
+
+    [JsonProperty("nc")]
+    public string NoteComment { get; init; }
+
+    [JsonProperty("nt")]
+    public DateTime? NoteTime { get; init; }
+
+    [JsonProperty("ntg")]
+    public Guid? NoteTagId { get; init; }
 }

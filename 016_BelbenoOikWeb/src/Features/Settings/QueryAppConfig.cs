@@ -53,6 +53,8 @@ public class QueryAppConfig
             public CustomIconDto CustomIcon { get; set; }
             [JsonProperty("u")]
             public string Uri { get; set; }
+            [JsonProperty("d")]
+            public string Data { get; set; }
         }
 
         public class CustomIconDto

@@ -1,11 +1,15 @@
+using System.Xml.Linq;
+using Dapper;
+using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Newtonsoft.Json;
 
 namespace Belbeno.Oik.Web.Features.Settings;
 
 /// <summary>
-/// The columns of the alerts and events-archive grids. The database keeps no grid layout for the
-/// web client, so none is set and the client keeps its default columns.
+/// The columns of the alerts and events-archive grids as the user saved them (oik_uiitem, where the
+/// desktop client keeps its grid layouts); a grid without a saved layout keeps the client's default
+/// columns.
 /// </summary>
 public class QueryGridSettings
 {
@@ -33,7 +37,38 @@ public class QueryGridSettings
 
     public class Handler : IRequestHandler<Request, Response>
     {
-        public Task<Response> Handle(Request request, CancellationToken cancellationToken)
-            => Task.FromResult(new Response());
+        private readonly IUserService _userService;
+
+        public Handler(IUserService userService)
+        {
+            _userService = userService;
+        }
+
+        public async Task<Response> Handle(Request request, CancellationToken cancellationToken)
+        {
+            var user = _userService.GetCurrentUserInfo();
+            using var sql = _userService.GetCurrentUserInfrastructure(false).CreateOikSqlConnection();
+            await sql.OpenAsync(cancellationToken);
+            var items = (await sql.DbConnection.QueryAsync<(string Id, string Xml)>(
+                    "SELECT id, xml1::text FROM oik_uiitem WHERE ownerid = @UserId AND id IN ('AlertsGridSettings', 'ArchEventsGridSettings')",
+                    new { UserId = user.Id }))
+                .ToDictionary(i => i.Id, i => i.Xml);
+            return new Response
+            {
+                Alerts = Columns(items.GetValueOrDefault("AlertsGridSettings")),
+                EventsArchive = Columns(items.GetValueOrDefault("ArchEventsGridSettings")),
+            };
+        }
+
+        /// <summary>The columns of a saved layout: &lt;Grid&gt;&lt;Column UniqueName DisplayIndex IsVisible/&gt;...</summary>
+        private static List<Response.Dto> Columns(string xml) =>
+            string.IsNullOrEmpty(xml)
+                ? new()
+                : XElement.Parse(xml).Elements("Column").Select(c => new Response.Dto
+                {
+                    UniqueName = (string)c.Attribute("UniqueName"),
+                    IsVisible = (bool?)c.Attribute("IsVisible") ?? true,
+                    DisplayIndex = (int?)c.Attribute("DisplayIndex") ?? 0,
+                }).ToList();
     }
 }

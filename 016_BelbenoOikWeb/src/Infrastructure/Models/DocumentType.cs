@@ -13,8 +13,7 @@ namespace Belbeno.Oik.Web.Infrastructure.Models
         WebDashboard = 5,
         Pdf = 6,
         WordDashboard = 7,
-        CimSchemeDeprecated = 8,
+        CimScheme = 8,
         SwitchForm = 9,
-        CimSchemePreview = 88,
     }
 }
