@@ -87,7 +87,7 @@ public class DocFactoryService<TBase> : IDocFactoryService<TBase>
         public bool IsEmptyClass { get; set; }
         public IOverlaysDef OverlaysDef => _overlaysDef;
         public CustomDef CustomDef { get; set; }
-        public IShowDocConf ShowDocConf => this;
+        public IShowDocConf ShowDocConf => SingletonService == null ? null : this;
         public int OverlaysVersion { get; private set; }
 
         // IShowDocConf: a document shown through a singleton service (a singleton tab, the split panel)
