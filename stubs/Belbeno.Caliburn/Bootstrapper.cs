@@ -1,6 +1,6 @@
 // Stand-in for Caliburn.Micro's WPF BootstrapperBase and WindowManager (in the maker's
 // Belbeno.Caliburn): starts the runtime (platform provider, assemblies, IoC hooks) and shows the
-// root view model in a window.
+// root view model in a window, asking the model before the window closes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,7 +39,14 @@ namespace Caliburn.Micro
         protected virtual async Task<Window> CreateWindowAsync(object rootModel, bool isDialog, object context, IDictionary<string, object> settings)
         {
             var view = ViewLocator.LocateForModel(rootModel, null, context);
-            var window = view as Window ?? new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight };
+            var window = view as Window;
+            if (window == null)
+            {
+                // The wrapper is marked generated, so the model's view (OnViewLoaded, OnViewAttached)
+                // is the one located; the window stays the view that TryClose closes.
+                window = new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight };
+                View.SetIsGenerated(window, true);
+            }
             ViewModelBinder.Bind(rootModel, window, context);
 
             if (rootModel is IHaveDisplayName haveDisplayName && window.ReadLocalValue(Window.TitleProperty) == DependencyProperty.UnsetValue)
@@ -61,6 +68,26 @@ namespace Caliburn.Micro
             if (rootModel is IActivate activate)
             {
                 await activate.ActivateAsync();
+            }
+
+            if (rootModel is IGuardClose guard)
+            {
+                // The model is asked first; when it answers later the close waits and runs again.
+                var actuallyClosing = false;
+                window.Closing += async (s, e) =>
+                {
+                    if (e.Cancel || actuallyClosing) return;
+                    var canClose = guard.CanCloseAsync();
+                    if (canClose.IsCompleted)
+                    {
+                        e.Cancel = !canClose.Result;
+                        return;
+                    }
+                    e.Cancel = true;
+                    if (!await canClose) return;
+                    actuallyClosing = true;
+                    window.Close();
+                };
             }
 
             if (rootModel is IDeactivate deactivate)

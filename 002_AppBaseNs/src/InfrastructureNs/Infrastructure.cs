@@ -430,6 +430,8 @@ namespace AppBaseNs.InfrastructureNs
             TmEventBrokerInternal?.StopAsync();
             ServerServiceInternal?.EnsureStopped();
             _appTimers.Stop();
+            // The main window is closed (App.xaml's ShutdownMode is OnExplicitShutdown).
+            Application.Current.Shutdown();
         }
 
         /// <summary>Stores the environment for the next start, then closes the tabs, windows and bars.</summary>

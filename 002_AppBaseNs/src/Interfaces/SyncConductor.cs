@@ -23,7 +23,8 @@ namespace AppBaseNs.Interfaces
             return Task.CompletedTask;
         }
 
-        protected virtual void OnActivate() { }
+        /// <summary>Activates the active item, as the conductor does (overrides call the base).</summary>
+        protected virtual void OnActivate() => _ = base.OnActivateAsync(default);
 
         protected override Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
@@ -31,7 +32,8 @@ namespace AppBaseNs.Interfaces
             return Task.CompletedTask;
         }
 
-        protected virtual void OnDeactivate(bool close) { }
+        /// <summary>Deactivates (on close, closes) the active item, as the conductor does.</summary>
+        protected virtual void OnDeactivate(bool close) => _ = base.OnDeactivateAsync(close, default);
 
         public override Task<bool> CanCloseAsync(CancellationToken cancellationToken = default)
         {
