@@ -360,6 +360,12 @@ namespace AppBaseNs.InfrastructureNs
             await DataContext.LoadData();
             await TmEventBrokerInternal.StartAsync();
             ProceedDbBasedConfiguration();
+            // The message bus and the alarm sound start once; a later login keeps them.
+            if (!IsLoginAfterDone)
+            {
+                await MqService.Start();
+                await SoundService.Activate();
+            }
             IsLoginAfterDone = true;
         }
 
