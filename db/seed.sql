@@ -6,3 +6,10 @@ SET search_path = oik, public;
 INSERT INTO oik_map_v2 (center_latitude, center_longitude, zoom)
 SELECT 60.55231, 56.82331, 12
 WHERE NOT EXISTS (SELECT 1 FROM oik_map_v2);
+
+-- The desktop client's shared environment (userid -1), which it loads at a user's first start until
+-- the user's own is saved: a top bar with the button that opens the main menu (its loader reads the
+-- button's contract and attributes).
+INSERT INTO oik_user (userid, autoinfo, xmlcontent)
+SELECT -1, 'default', '<environment><bars><bar Dock="Top" WidthInCells="1"><items><item Col="0" Row="0" TestColSpan="3" ContractType="AppBaseNs.Interfaces.IOpenPopupItemButton, Belbeno.Oik.AppBase" TargetPopupItemId="MainMenu" DisplayName="Главное меню" /></items></bar></bars></environment>'
+WHERE NOT EXISTS (SELECT 1 FROM oik_user WHERE userid = -1);

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using AppBaseNs.Interfaces;
+using AppBaseNs.IO;
 using AppBaseNs.ShellServices;
 using Caliburn.Micro;
 using Tin.Core;
@@ -198,6 +199,32 @@ public abstract class ButtonBase : LightDocument, IButton
             default:
                 base.FillDataByLoaderOnRootAttribute(attribute);
                 break;
+        }
+    }
+
+    protected override Serializer CreateSerializer(DocumentRole role) => new ButtonSerializer(this, role);
+
+    /// <summary>
+    /// Writes back the root attributes the loader read, so a saved button (a bar of the saved
+    /// environment) loads again the same.
+    /// </summary>
+    protected virtual void WriteLoaderAttributes(System.Xml.XmlWriter writer)
+    {
+        writer.WriteAttributeStringIf(nameof(DisplayName), DisplayName);
+        writer.WriteAttributeStringIf(nameof(Glyph), StorageGlyphCodeText);
+        writer.WriteAttributeStringIf("Icon", StorageImageId?.SerializeToString());
+    }
+
+    /// <summary>A button made by a factory takes its look from the factory; one made by its contract, from these attributes.</summary>
+    private sealed class ButtonSerializer : Serializer
+    {
+        public ButtonSerializer(ButtonBase button, DocumentRole role) : base(button, role) { }
+
+        protected override void WriteRootAttributes()
+        {
+            base.WriteRootAttributes();
+            if (VarKey.IsNull(Doc.FactoryId))
+                ((ButtonBase)Doc).WriteLoaderAttributes(Writer);
         }
     }
 }

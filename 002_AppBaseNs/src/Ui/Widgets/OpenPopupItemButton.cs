@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Xml.Linq;
 using AppBaseNs.Interfaces;
+using AppBaseNs.IO;
 
 namespace AppBaseNs.Ui.Widgets {
 	[PartCreationPolicy(CreationPolicy.NonShared)]
@@ -40,6 +41,11 @@ namespace AppBaseNs.Ui.Widgets {
 					base.FillDataByLoaderOnRootAttribute(attribute);
 				break;
 			}
+		}
+
+		protected override void WriteLoaderAttributes(System.Xml.XmlWriter writer) {
+			base.WriteLoaderAttributes(writer);
+			writer.WriteAttributeStringIf(nameof(TargetPopupItemId), TargetPopupItemId);
 		}
 	}
 }

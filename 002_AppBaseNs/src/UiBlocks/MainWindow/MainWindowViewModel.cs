@@ -236,6 +236,9 @@ namespace AppBaseNs.UiBlocks.MainWindow
         protected override void OnActivate()
         {
             base.OnActivate();
+            // The counterpart of SuspendTitleBar in OnDeactivate: the connection indicator follows
+            // the server.
+            InitializeTitleBar();
         }
 
         protected override void OnDeactivate(bool close)

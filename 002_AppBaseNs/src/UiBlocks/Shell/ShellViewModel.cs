@@ -6,6 +6,7 @@ using Tin.Core;
 using AppBaseNs.Interfaces;
 using AppBaseNs.InfrastructureNs;
 using AppBaseNs.TmServices;
+using AppBaseNs.UiBlocks.WindowMenuNs;
 
 namespace AppBaseNs.UiBlocks.Shell
 {
@@ -16,6 +17,20 @@ namespace AppBaseNs.UiBlocks.Shell
 	[ViewType(typeof(ShellView))]
 	internal class ShellViewModel : AppBaseNs.ShellServices.Shell
 	{
+		/// <summary>The plus button: opens and closes the widget list of the current page.</summary>
+		public AppBaseNs.ShellServices.PlusButton PlusButton { get; private set; }
+
+		/// <summary>
+		/// The main window's page menu with its button (as an extra window has), and the plus button.
+		/// </summary>
+		protected override void OnCreated()
+		{
+			var windowMenu = new MainWindowMenuViewModel(this);
+			QuickMenuContent = windowMenu;
+			QuickMenuButton = new WindowMenuButtonViewModel(windowMenu);
+			PlusButton = new AppBaseNs.ShellServices.PlusButton(Infr, this);
+		}
+
 		/// <summary>
 		/// During shutdown the close is granted at once, with no job check, confirmation or saving
 		/// of user data.
