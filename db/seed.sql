@@ -11,5 +11,5 @@ WHERE NOT EXISTS (SELECT 1 FROM oik_map_v2);
 -- the user's own is saved: a top bar with the button that opens the main menu (its loader reads the
 -- button's contract and attributes).
 INSERT INTO oik_user (userid, autoinfo, xmlcontent)
-SELECT -1, 'default', '<environment><bars><bar Dock="Top" WidthInCells="1"><items><item Col="0" Row="0" TestColSpan="3" ContractType="AppBaseNs.Interfaces.IOpenPopupItemButton, Belbeno.Oik.AppBase" TargetPopupItemId="MainMenu" DisplayName="Главное меню" /></items></bar></bars></environment>'
+SELECT -1, 'default', '<environment><bars><bar Dock="Top" WidthInCells="1"><items><item Col="0" Row="0" ColSpan="3" ContractType="AppBaseNs.Interfaces.IOpenPopupItemButton, Belbeno.Oik.AppBase" TargetPopupItemId="MainMenu" DisplayName="Главное меню" /></items></bar></bars></environment>'
 WHERE NOT EXISTS (SELECT 1 FROM oik_user WHERE userid = -1);

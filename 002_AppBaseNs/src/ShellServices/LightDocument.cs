@@ -1206,11 +1206,13 @@ namespace AppBaseNs.ShellServices
 					ContextResourcesIndex = ConvertUtils.Parse(attribute.Value, -1);
 					break;
 
-				// test
+				// test; a bar item's spans are saved as ColSpan and RowSpan
+				case "ColSpan":
 				case "TestColSpan":
 					ColSpan = ConvertUtils.Parse(attribute.Value, 1);
 					break;
 
+				case "RowSpan":
 				case "TestRowSpan":
 					RowSpan = ConvertUtils.Parse(attribute.Value, 1);
 					break;
@@ -1361,8 +1363,7 @@ namespace AppBaseNs.ShellServices
 				// BarItem
 				if (Role == DocumentRole.BarItem)
 				{
-					// Spans are saved as ColSpan/RowSpan, but the loader reads only
-					// TestColSpan/TestRowSpan, so saved spans do not round-trip.
+					// Spans are saved as ColSpan/RowSpan, which the loader reads back.
 					Writer.WriteAttributeStringIf("Margin", $"{Doc.Margin}");
 					Writer.WriteAttributeStringIf("ColSpan", $"{Doc.ColSpan}");
 					Writer.WriteAttributeStringIf("RowSpan", $"{Doc.RowSpan}");
