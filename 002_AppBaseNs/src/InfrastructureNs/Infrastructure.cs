@@ -361,6 +361,12 @@ namespace AppBaseNs.InfrastructureNs
             await DataContext.LoadData();
             await TmEventBrokerInternal.StartAsync();
             ProceedDbBasedConfiguration();
+            // The message bus and the alarm sound start once; a later login keeps them.
+            if (!IsLoginAfterDone)
+            {
+                await MqService.Start();
+                await SoundService.Activate();
+            }
             IsLoginAfterDone = true;
         }
 
@@ -430,6 +436,8 @@ namespace AppBaseNs.InfrastructureNs
             TmEventBrokerInternal?.StopAsync();
             ServerServiceInternal?.EnsureStopped();
             _appTimers.Stop();
+            // The main window is closed (App.xaml's ShutdownMode is OnExplicitShutdown).
+            Application.Current.Shutdown();
         }
 
         /// <summary>Stores the environment for the next start, then closes the tabs, windows and bars.</summary>
