@@ -86,7 +86,6 @@ namespace Belbeno.Oik.Webadmin.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            // The title key used here is the settings entry, not a monitors one.
             EventBus.Publish(new SetTitleEvent(L.NavPanel__Monitors));
             await Update();
         }

@@ -1,3 +1,4 @@
+using System.Drawing;
 using Dapper;
 using Belbeno.Oik.Tm;
 using Belbeno.Oik.Webadmin.Interfaces;
@@ -30,7 +31,26 @@ public class DbService : IDbService
         // null, so callers always get an object.
         return res == null
             ? new RbsComplexSettings()
-            : JsonConvert.DeserializeObject<RbsComplexSettings>(res) ?? new RbsComplexSettings();
+            : JsonConvert.DeserializeObject<RbsComplexSettings>(res, ReadSettings) ?? new RbsComplexSettings();
+    }
+
+    private static readonly JsonSerializerSettings ReadSettings = new() { Converters = { new ColorReader() } };
+
+    /// <summary>
+    /// Reads a colour as stored ("160, 160, 160", a name or #hex). An RGB value that matches a system colour
+    /// stays that RGB value, so that it is saved back as it was read (not as "ButtonShadow").
+    /// </summary>
+    private sealed class ColorReader : JsonConverter<Color>
+    {
+        public override bool CanWrite => false;
+
+        public override void WriteJson(JsonWriter writer, Color value, JsonSerializer serializer) => throw new NotSupportedException();
+
+        public override Color ReadJson(JsonReader reader, Type objectType, Color existingValue, bool hasExistingValue, JsonSerializer serializer)
+        {
+            var color = (Color)new ColorConverter().ConvertFromInvariantString((string)reader.Value ?? string.Empty)!;
+            return color.IsSystemColor ? Color.FromArgb(color.ToArgb()) : color;
+        }
     }
 
     public async Task SetComplexSettings(string pipeName, RbsComplexSettings newSetting)

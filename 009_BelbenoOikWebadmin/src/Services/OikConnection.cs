@@ -170,15 +170,14 @@ public class OikConnection : IOikConnection
     }
 
     /// <summary>
-    /// Saves the user base into the backups folder. The stand-in keeps the file unencrypted: the password only
-    /// has to be given.
+    /// Saves the user base into the backups folder, with the password that restores it.
     /// </summary>
     public async Task<bool> BackupSecurity(string password)
     {
         if (string.IsNullOrEmpty(password)) return false;
         var before = ExecutionLog.Count;
         await CfsApi.SaveServerBackup(Path.Combine(BackupsPath, ComputerInfo?.SoftwareKeyID ?? string.Empty), "msec",
-            string.Empty, false, OnBackupRestoreCallback, IntPtr.Zero);
+            string.Empty, false, OnBackupRestoreCallback, IntPtr.Zero, password);
         return ExecutionLog.Skip(before).All(line => !line.StartsWith("E"));
     }
 
@@ -319,7 +318,7 @@ public class OikConnection : IOikConnection
                 Signature = new BroadcastServerSignature { Signature = s.Signature, Unique = s.Unique },
             })).ToList());
 
-    public Task<IEnumerable<string>> GetOsUsernames() => Task.FromResult<IEnumerable<string>>(new[] { Environment.UserName });
+    public async Task<IEnumerable<string>> GetOsUsernames() => await CfsApi.GetOsUsernames();
 
     public async Task<(bool CanBeSwapped, string ErrorMessage)> ReserveRoleSwapAvailable(string pipeName) =>
         await GetReserveType() == ReserveType.NoReserve
@@ -349,12 +348,9 @@ public class OikConnection : IOikConnection
     }
 
     /// <summary>
-    /// The TM servers' extended user data: user id, nickname and key id are kept.
+    /// The TM servers' extended user data (its fields and rights), as the server describes it.
     /// </summary>
-    public ExtendedRightsDescriptor GetSecurityExtendedRightsDescriptor() => new()
-    {
-        DoUserId = 1, DoUserNick = 1, DoKeyId = 1,
-    };
+    public ExtendedRightsDescriptor GetSecurityExtendedRightsDescriptor() => CfsApi.GetExtendedRightsDescriptor();
 
     public void Dispose() => DoLogoutAsync().GetAwaiter().GetResult();
 

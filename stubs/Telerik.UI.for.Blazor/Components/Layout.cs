@@ -396,6 +396,9 @@ public class TelerikContextMenu<TItem> : TelerikComponentBase
     [Parameter] public string TextField { get; set; } = "Text";
     [Parameter] public string ItemsField { get; set; } = "Items";
     [Parameter] public EventCallback<TItem> OnClick { get; set; }
+    // the names some callers use for the same two
+    [Parameter] public string ChildrenField { get => ItemsField; set => ItemsField = value; }
+    [Parameter] public EventCallback<TItem> OnItemClick { get; set; }
 
     private const string IconField = "Icon", DisabledField = "Disabled", SeparatorField = "Separator";
 
@@ -416,6 +419,7 @@ public class TelerikContextMenu<TItem> : TelerikComponentBase
         }
         _open = false;
         await OnClick.InvokeAsync(item);
+        await OnItemClick.InvokeAsync(item);
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)

@@ -107,6 +107,8 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
     [Parameter] public RenderFragment TreeListColumns { get; set; }
     [Parameter] public RenderFragment TreeListToolBarTemplate { get; set; }
     [Parameter] public string ItemsField { get; set; } = "Items";
+    /// <summary>The same as ItemsField (the name some callers use).</summary>
+    [Parameter] public string ChildrenField { get => ItemsField; set => ItemsField = value; }
     [Parameter] public string IdField { get; set; } = "Id";
     [Parameter] public string ParentIdField { get; set; }
     [Parameter] public bool Pageable { get; set; }

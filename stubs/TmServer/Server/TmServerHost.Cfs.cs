@@ -316,6 +316,10 @@ public sealed partial class TmServerHost
                 }
                 case "cfs.users":
                     return new JsonObject { ["users"] = new JsonArray(Store.Users.Select(u => (JsonNode)u.Name).ToArray()) };
+                case "cfs.osusers":
+                    return new JsonObject { ["users"] = Store.OsUsers.DeepClone() };
+                case "cfs.extendedrights":
+                    return Store.ExtendedRights.DeepClone().AsObject();
                 case "cfs.secdescriptors":
                     return SecurityDescriptors((string)r["prog"]);
                 case "cfs.sec":
@@ -351,14 +355,14 @@ public sealed partial class TmServerHost
                     return new JsonObject();
                 case "cfs.backup":
                     RequireMs(MsDirectoryAccess, "архивирование");
-                    return Backup((uint?)r["type"] ?? 0, (string)r["prog"], (string)r["server"], (bool?)r["retro"] ?? false);
+                    return Backup((uint?)r["type"] ?? 0, (string)r["prog"], (string)r["server"], (bool?)r["retro"] ?? false, (string)r["password"]);
                 case "cfs.restore":
                     RequireMs(MsWriteConfig, "восстановление конфигурации");
                     Restore(Convert.FromBase64String((string)r["content"]!), security: false);
                     return new JsonObject();
                 case "cfs.restoresecurity":
                     RequireMs(MsEditSecurity, "восстановление базы пользователей");
-                    Restore(Convert.FromBase64String((string)r["content"]!), security: true);
+                    Restore(Convert.FromBase64String((string)r["content"]!), security: true, (string)r["description"]);
                     return new JsonObject();
                 case "delta.components":
                     return new JsonObject
@@ -528,9 +532,10 @@ public sealed partial class TmServerHost
         }
 
         /// <summary>
-        /// Packs the server's files (and its users for a full backup) into a zip.
+        /// Packs the server's files (and its users for a full backup) into a zip; a user base given a password
+        /// keeps it (hashed) and is restored with it only.
         /// </summary>
-        private JsonObject Backup(uint type, string prog, string server, bool withRetro)
+        private JsonObject Backup(uint type, string prog, string server, bool withRetro, string password = null)
         {
             using var memory = new MemoryStream();
             using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
@@ -549,6 +554,9 @@ public sealed partial class TmServerHost
                     using var writer = new StreamWriter(zip.CreateEntry($"msec.{Store.ComputerName}.pkf").Open(), Encoding.UTF8);
                     writer.Write(users.ToJsonString());
                 }
+                if (prog == "msec" && !string.IsNullOrEmpty(password))
+                    using (var writer = new StreamWriter(zip.CreateEntry("msec.password").Open()))
+                        writer.Write(PasswordHash(password));
             }
             var stamp = DateTime.Now.ToString("yyyyMMdd_HHmmss");
             var name = prog == "msec" ? $"msec.{Store.ComputerName}.{stamp}.pkf"
@@ -558,11 +566,16 @@ public sealed partial class TmServerHost
             return new JsonObject { ["name"] = name, ["content"] = Convert.ToBase64String(memory.ToArray()) };
         }
 
-        private void Restore(byte[] content, bool security)
+        private static string PasswordHash(string password) =>
+            Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(password ?? "")));
+
+        private void Restore(byte[] content, bool security, string password = null)
         {
             using var zip = new ZipArchive(new MemoryStream(content), ZipArchiveMode.Read);
             if (security)
             {
+                if (zip.GetEntry("msec.password") is { } kept && new StreamReader(kept.Open()).ReadToEnd() != PasswordHash(password))
+                    throw new UnauthorizedAccessException("Неверный пароль архива");
                 var entry = zip.Entries.FirstOrDefault(e => e.Name.StartsWith("msec.") && e.Name.EndsWith(".pkf"))
                             ?? throw new InvalidOperationException("В архиве нет базы пользователей");
                 using var reader = new StreamReader(entry.Open(), Encoding.UTF8);

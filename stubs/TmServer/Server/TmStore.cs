@@ -118,6 +118,9 @@ public sealed class TmStore
     public readonly Dictionary<string, JsonArray> Classes = [];
     public JsonArray Retros = [];
     public JsonArray TechObjects = [];
+    // the operating system's users and the extended user data the TM servers keep (fields, rights by byte)
+    public JsonArray OsUsers = [];
+    public JsonObject ExtendedRights = new();
     public string ComtradePath = "";
 
     public static TmStore Load(string seedPath)
@@ -188,6 +191,8 @@ public sealed class TmStore
             store.Classes[type] = seed[type + "Classes"]?.DeepClone() as JsonArray ?? [];
         store.Retros = seed["retros"]?.DeepClone() as JsonArray ?? [];
         store.TechObjects = seed["techObjects"]?.DeepClone() as JsonArray ?? [];
+        store.OsUsers = seed["osUsers"]?.DeepClone() as JsonArray ?? [];
+        store.ExtendedRights = seed["extendedRights"]?.DeepClone() as JsonObject ?? new();
         store.ComtradePath = (string)seed["comtradePath"] ?? "";
         if (store.ComtradePath.Length > 0 && !Path.IsPathRooted(store.ComtradePath))
             store.ComtradePath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(seedPath))!, store.ComtradePath);

@@ -1,3 +1,4 @@
+using Belbeno.Oik.Tm.Native.Interfaces;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Resources.Localization;
@@ -235,8 +236,16 @@ public class LicenseKeyUpload : OikComponent
             {
                 case State.Added:
                     var path = Path.Combine(_tempPath, name);
-                    await OikConn.CfsApi.PutLicenseKeyFile(path);
-                    // The temp file is removed only after PutLicenseKeyFile has returned.
+                    try
+                    {
+                        await OikConn.CfsApi.PutLicenseKeyFile(path);
+                    }
+                    catch (TmNativeException e)
+                    {
+                        // The server refuses the key: its reason is shown and the other changes go on.
+                        await PopupService.AlertAsync(new AlertDialogModel(e.Message, "OK"));
+                    }
+                    // The temp file is removed once PutLicenseKeyFile has returned or been refused.
                     File.Delete(path);
                     break;
                 case State.Deleted:

@@ -46,20 +46,20 @@ public class TmsMonitorRtuHeader : ComponentBase
 
             content.OpenComponent<RtuTabItem>(6);
             content.AddComponentParameter(7, "Title", L.Tm__Types_Status);
-            content.AddComponentParameter(8, "IsActive", SelectedTmType == TmType.RetroStatus);
-            content.AddComponentParameter(9, "Clicked", EventCallback.Factory.Create(this, () => ToggleSelectedTmType(TmType.RetroStatus)));
+            content.AddComponentParameter(8, "IsActive", SelectedTmType == TmType.Status);
+            content.AddComponentParameter(9, "Clicked", EventCallback.Factory.Create(this, () => ToggleSelectedTmType(TmType.Status)));
             content.CloseComponent();
 
             content.OpenComponent<RtuTabItem>(11);
             content.AddComponentParameter(12, "Title", L.Tm__Types_Analog);
-            content.AddComponentParameter(13, "IsActive", SelectedTmType == TmType.RetroAnalog);
-            content.AddComponentParameter(14, "Clicked", EventCallback.Factory.Create(this, () => ToggleSelectedTmType(TmType.RetroAnalog)));
+            content.AddComponentParameter(13, "IsActive", SelectedTmType == TmType.Analog);
+            content.AddComponentParameter(14, "Clicked", EventCallback.Factory.Create(this, () => ToggleSelectedTmType(TmType.Analog)));
             content.CloseComponent();
 
             content.OpenComponent<RtuTabItem>(16);
             content.AddComponentParameter(17, "Title", L.Tm__Types_Accum);
-            content.AddComponentParameter(18, "IsActive", SelectedTmType == TmType.RetroAccum);
-            content.AddComponentParameter(19, "Clicked", EventCallback.Factory.Create(this, () => ToggleSelectedTmType(TmType.RetroAccum)));
+            content.AddComponentParameter(18, "IsActive", SelectedTmType == TmType.Accum);
+            content.AddComponentParameter(19, "Clicked", EventCallback.Factory.Create(this, () => ToggleSelectedTmType(TmType.Accum)));
             content.CloseComponent();
 
             content.CloseElement();

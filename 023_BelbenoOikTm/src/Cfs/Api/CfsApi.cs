@@ -407,6 +407,17 @@ public class CfsApi
     }
 
     /// <summary>
+    /// The extended user data the TM servers keep (which fields, and the rights by byte).
+    /// </summary>
+    public ExtendedRightsDescriptor GetExtendedRightsDescriptor() => Call("cfs.extendedrights").Deserialize<ExtendedRightsDescriptor>();
+
+    /// <summary>
+    /// The user names of the server's operating system.
+    /// </summary>
+    public async Task<IReadOnlyCollection<string>> GetOsUsernames() =>
+        (await CallAsync("cfs.osusers"))["users"]!.AsArray().Select(u => (string)u).ToList();
+
+    /// <summary>
     /// Marks the TM server's configuration as edited by this user; the other users editing it.
     /// </summary>
     public async Task<List<string>> GrabTmsConfig(string pipeName) =>
@@ -445,8 +456,22 @@ public class CfsApi
     /// </summary>
     public async Task<TmLicenseInfo> GetLicenseInfo()
     {
-        await CallAsync("cfs.licence", new JsonObject { ["action"] = "info" });
-        return new TmLicenseInfo();
+        var r = await CallAsync("cfs.licence", new JsonObject { ["action"] = "info" });
+        var info = new TmLicenseInfo();
+        foreach (var i in r["items"]?.AsArray() ?? [])
+        {
+            LicenseDataItem item = i!["value"] switch
+            {
+                JsonObject v => new LicenseDataMaxVersionItem { Major = (int)v["major"]!, Minor = (int)v["minor"]! },
+                JsonValue v when v.TryGetValue(out bool b) => new LicenseDataItem<bool> { Value = b },
+                var v => new LicenseDataItem<string> { Value = v?.ToString() },
+            };
+            item.Code = (string)i["code"];
+            item.ServerName = (string)i["serverName"];
+            item.Deprecated = (bool?)i["deprecated"] ?? false;
+            info.LicenseDataItems.Add(item);
+        }
+        return info;
     }
 
     // ---- master service tree ----
@@ -504,11 +529,12 @@ public class CfsApi
 
     /// <summary>
     /// Saves the backup of one server of the master service (prog "pcsrv" / "rbsrv", its pipe name; with
-    /// retro or not), or of the user base (prog "msec"), into the local directory; reports as SaveMachineConfigEx.
+    /// retro or not), or of the user base (prog "msec", kept by the server with the password that restores it),
+    /// into the local directory; reports as SaveMachineConfigEx.
     /// </summary>
     public Task SaveServerBackup(string localDirectory, string progName, string pipeName, bool withRetro,
-        TmNativeCallback callback, IntPtr callbackParam) =>
-        Backup(localDirectory, new JsonObject { ["prog"] = progName, ["server"] = pipeName, ["retro"] = withRetro },
+        TmNativeCallback callback, IntPtr callbackParam, string password = null) =>
+        Backup(localDirectory, new JsonObject { ["prog"] = progName, ["server"] = pipeName, ["retro"] = withRetro, ["password"] = password },
             callback, callbackParam);
 
     private Task Backup(string localDirectory, JsonObject args, TmNativeCallback callback, IntPtr callbackParam)
