@@ -1,21 +1,24 @@
-using System.Security.Claims;
+using System.Drawing;
+using Bunit;
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Tm.Native.Interfaces;
+using Belbeno.Oik.Webadmin.Components.TmsMonitor;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
+using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Services;
 using Belbeno.Oik.Webadmin.Utils;
 using Microsoft.AspNetCore.Components.Authorization;
-using Microsoft.AspNetCore.Components.Server.ProtectedBrowserStorage;
-using Microsoft.AspNetCore.DataProtection;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using Xunit;
 
 namespace Belbeno.Oik.Tests;
 
 /// <summary>
-/// The web admin's jobs through its own services as its start registers them, against the TM server stand-in.
+/// The web admin's jobs through the services and components its Program registers, against the TM server stand-in.
 /// </summary>
 [Collection("TmServer")]
 public class WebadminTests(TmServerFixture server)
@@ -29,24 +32,17 @@ public class WebadminTests(TmServerFixture server)
             ValueTask.FromResult<TValue>(default!);
     }
 
-    /// <summary>One user's circuit: the services the start registers for it.</summary>
-    private static AsyncServiceScope Circuit()
+    /// <summary>The web admin as its Program builds it (the TM stand-in's port from TMSERVER_PORT), no browser.</summary>
+    private sealed class WebadminHost : WebApplicationFactory<Belbeno.Oik.Webadmin.App>
     {
-        var services = new ServiceCollection();
-        services.AddLogging();
-        services.AddDataProtection();
-        services.AddScoped<IJSRuntime, NoBrowser>();
-        services.AddScoped<ProtectedLocalStorage>();
-        services.AddScoped<ProtectedSessionStorage>();
-        services.AddScoped<IEventBus, EventBus>();
-        services.AddScoped<IPopupService, PopupService>();
-        services.AddScoped<IOikConnection, OikConnection>();
-        services.AddScoped<IUserContext, UserContext>();
-        services.AddScoped<IDbService, DbService>();
-        services.AddScoped<OikAuthenticationService>();
-        services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<OikAuthenticationService>());
-        return services.BuildServiceProvider().CreateAsyncScope();
+        protected override void ConfigureWebHost(IWebHostBuilder builder) =>
+            builder.ConfigureServices(services => services.AddScoped<IJSRuntime, NoBrowser>());
     }
+
+    private static readonly Lazy<WebadminHost> Host = new(() => new WebadminHost());
+
+    /// <summary>One user's circuit: the scoped services of the program.</summary>
+    private static AsyncServiceScope Circuit() => Host.Value.Services.CreateAsyncScope();
 
     [Fact]
     public async Task SignIn_GivesTheUsersRoles_AndAWrongPasswordIsRefused()
@@ -255,6 +251,121 @@ public class WebadminTests(TmServerFixture server)
         finally
         {
             File.Delete(key);
+        }
+    }
+
+    [Fact]
+    public async Task Monitors_AnalogTabListsTheRtusAnalogsWithLiveValues()
+    {
+        await using var circuit = Circuit();
+        await circuit.ServiceProvider.GetRequiredService<IOikConnection>().DoLoginAsync("127.0.0.1", "admin", "adm");
+        var reader = new Belbeno.Oik.Tm.Api.TmsApi();
+        reader.SetCid(server.Connect("viewer", "v"));
+        var value = ((int)await reader.GetAnalog(1, 2, 4)).ToString();
+        await using var browser = new BunitContext();
+        browser.JSInterop.Mode = JSRuntimeMode.Loose;
+        browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+
+        var monitor = browser.Render<TmsMonitor>(p => p.Add(m => m.PipeName, "TMS"));
+        // the structure tree opened down to the RTU, then the RTU's analog tab (the grid refreshes every second)
+        void Click(string selector, Func<AngleSharp.Dom.IElement, bool> which) =>
+            monitor.WaitForAssertion(() => monitor.FindAll(selector).First(which).Click(), TimeSpan.FromSeconds(10));
+        Click("tr .k-treelist-toggle", t => t.ParentElement!.TextContent.Contains(L.TmsTreeItems__StructureTreeCategoryTitle));
+        Click("tr .k-treelist-toggle", t => t.ParentElement!.TextContent.Contains("ПС Тестовая"));
+        Click("tr", r => r.TextContent.Contains("КП 2"));
+        Click("div.cursor-pointer", t => t.TextContent == L.Tm__Types_Analog);
+        monitor.WaitForAssertion(() => Assert.Contains(monitor.FindAll("tr"), r => r.TextContent.Contains("Ia") && r.TextContent.Contains(value)),
+            TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Monitors_TraceAndRetroOfATag_AndTheTmEventLog()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        var traces = new List<TmsTraceMessage>();
+        circuit.ServiceProvider.GetRequiredService<IEventBus>().Subscribe<TmsTraceMessageEvent>(e => { lock (traces) traces.AddRange(e.Messages); });
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        await connection.AddTmsConnection("TMS");
+        var tms = connection.GetTmsConnection("TMS");
+        await tms.StartTrace(1, 2, 3, TmType.Status, TmTraceTypes.TelSend | TmTraceTypes.TelReceive);
+        var start = DateTime.Now.AddSeconds(-1);
+
+        var writer = server.Connect("operator", "op");
+        try
+        {
+            var api = new Belbeno.Oik.Tm.Api.TmsApi();
+            api.SetCid(writer);
+            var before = await api.GetStatus(1, 2, 3);
+            await api.SetStatus(1, 2, 3, 1 - before);
+            for (var i = 0; i < 50 && traces.Count == 0; i++) await Task.Delay(100);
+            lock (traces) Assert.NotEmpty(traces);
+            Assert.NotEmpty(await tms.TmsApi.GetStatusRetroEx(new TmStatus(1, 2, 3), new TmStatusRetroFilter(start, DateTime.Now.AddSeconds(1))));
+            var events = await tms.TmsApi.GetEventsArchive(new TmEventFilter(start, DateTime.Now.AddSeconds(1)));
+            Assert.Contains(events, e => e.Text.Contains("Выключатель В-1"));
+            await api.SetStatus(1, 2, 3, before);
+        }
+        finally
+        {
+            await tms.StopTrace(1, 2, 3, TmType.Status);
+            Belbeno.Oik.Tm.Helpers.Tms.Disconnect(writer);
+        }
+    }
+
+    [Fact]
+    public async Task Files_TabIsGatedByTheDirectoryAccessRole()
+    {
+        foreach (var (user, password, shown) in new[] { ("admin", "adm", true), ("operator", "op", false) })
+        {
+            await using var circuit = Circuit();
+            await circuit.ServiceProvider.GetRequiredService<IOikConnection>().DoLoginAsync("127.0.0.1", user, password);
+            await using var browser = new BunitContext();
+            browser.JSInterop.Mode = JSRuntimeMode.Loose;
+            browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+            browser.Services.AddSingleton(circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>());
+            browser.Services.AddSingleton(circuit.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Authorization.IAuthorizationService>());
+            browser.Services.AddSingleton(circuit.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Authorization.IAuthorizationPolicyProvider>());
+            var page = browser.Render<CascadingAuthenticationState>(p => p.AddChildContent<Belbeno.Oik.Webadmin.Pages.Files>());
+            page.WaitForAssertion(() => Assert.Equal(shown, page.FindAll(".k-tabstrip-content *").Count > 0), TimeSpan.FromSeconds(10));
+        }
+    }
+
+    [Fact]
+    public async Task ServersTree_TracesTheLogOfAServer()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        var tms = connection.TmServers.Single(s => s.Comment == "(ТМ сервер)");
+        await connection.CfsApi.RegisterTmServerTracer(new TraceDto { Name = tms.Name, ProcessId = tms.ProcessId, ThreadId = tms.ThreadId });
+        Belbeno.Oik.Tm.Helpers.Tms.Disconnect(server.Connect("viewer", "v", "Трассируемый"));
+        Assert.Contains(await connection.CfsApi.TraceTmServerLogRecords(), r => r.Message.Contains("Трассируемый"));
+    }
+
+    [Fact]
+    public async Task Delta_MonitorTracesTheChangesOfAComponent()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        var traces = new List<DeltaTraceMessage>();
+        circuit.ServiceProvider.GetRequiredService<IEventBus>().Subscribe<DeltaTraceMessageEvent>(e => { lock (traces) traces.AddRange(e.Messages); });
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        await connection.AddDeltaConnection("TMS");
+        var delta = connection.GetDeltaConnection("TMS");
+        await delta.StartTraceComponent(Assert.Single(await delta.DeltaApi.GetComponents()), DeltaTraceTypes.Logical);
+        var writer = server.Connect("operator", "op");
+        try
+        {
+            var api = new Belbeno.Oik.Tm.Api.TmsApi();
+            api.SetCid(writer);
+            await api.SetAnalog(1, 2, 4, await api.GetAnalog(1, 2, 4) + 1);
+            for (var i = 0; i < 50 && traces.Count == 0; i++) await Task.Delay(100);
+            lock (traces) Assert.Contains(traces, m => m.Message.Contains("Канал 1 КП 2"));
+            await delta.StopTrace();
+        }
+        finally
+        {
+            Belbeno.Oik.Tm.Helpers.Tms.Disconnect(writer);
         }
     }
 }
