@@ -36,8 +36,6 @@ namespace Telerik.Windows.Controls
             set => SetValue(PathGeometryProperty, value);
         }
 
-        public Style PathStyle { get; set; }
-
         protected override void OnContentChanged(object oldContent, object newContent)
         {
             base.OnContentChanged(oldContent, newContent);
@@ -50,7 +48,7 @@ namespace Telerik.Windows.Controls
         {
             if (PathGeometry == null) return;
             var panel = new StackPanel { Orientation = Orientation.Horizontal };
-            panel.Children.Add(new System.Windows.Shapes.Path { Data = PathGeometry, Fill = Foreground, Stretch = Stretch.Uniform, Width = 16, Height = 16, Style = PathStyle });
+            panel.Children.Add(new System.Windows.Shapes.Path { Data = PathGeometry, Fill = Foreground, Stretch = Stretch.Uniform, Width = 16, Height = 16 });
             if (_userContent != null) panel.Children.Add(new ContentPresenter { Content = _userContent, Margin = new Thickness(4, 0, 0, 0) });
             _composing = true;
             Content = panel;

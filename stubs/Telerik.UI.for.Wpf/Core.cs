@@ -23,10 +23,7 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty ThemeProperty =
             DependencyProperty.RegisterAttached("Theme", typeof(string), typeof(StyleManager), new PropertyMetadata(null));
 
-        public static string GetTheme(DependencyObject element) => (string)element.GetValue(ThemeProperty);
         public static void SetTheme(DependencyObject element, string value) => element.SetValue(ThemeProperty, value);
-
-        public static object ApplicationTheme { get; set; }
     }
 
     /// <summary>The Material theme's shared values: font sizes, corner radius and colours.</summary>
@@ -40,8 +37,6 @@ namespace Telerik.Windows.Controls
         public CornerRadius CornerRadius { get; set; } = new(4);
         public Color MarkerColor { get; set; } = Color.FromRgb(0x00, 0x00, 0x00);
         public Color DividerColor { get; set; } = Color.FromArgb(0x1F, 0x00, 0x00, 0x00);
-        public Color AccentNormalColor { get; set; } = Color.FromRgb(0x3F, 0x51, 0xB5);
-        public Color MainColor { get; set; } = Color.FromRgb(0xFF, 0xFF, 0xFF);
     }
 
     /// <summary>Gives the texts of the controls; an application replaces Manager with its own subclass to translate them.</summary>

@@ -134,8 +134,6 @@ namespace Telerik.Windows.Documents.Commands.Descriptors
     {
         public ICommand ZoomInCommand { get; init; }
         public ICommand ZoomOutCommand { get; init; }
-        public ICommand PageUpCommand { get; init; }
-        public ICommand PageDownCommand { get; init; }
         public ICommand PrintCommand { get; init; }
     }
 
@@ -294,17 +292,9 @@ namespace Telerik.Windows.Controls
 
     public enum PrintMode { Native, HtmlPreview }
 
-    /// <summary>The commands the ribbon binds to (the editing commands of the text box).</summary>
+    /// <summary>The commands the ribbon takes as its data context (its buttons run the text box's editing commands).</summary>
     public class RichTextBoxCommands
     {
-        public ICommand ToggleBoldCommand => EditingCommands.ToggleBold;
-        public ICommand ToggleItalicCommand => EditingCommands.ToggleItalic;
-        public ICommand ToggleUnderlineCommand => EditingCommands.ToggleUnderline;
-        public ICommand UndoCommand => ApplicationCommands.Undo;
-        public ICommand RedoCommand => ApplicationCommands.Redo;
-        public ICommand CopyCommand => ApplicationCommands.Copy;
-        public ICommand CutCommand => ApplicationCommands.Cut;
-        public ICommand PasteCommand => ApplicationCommands.Paste;
     }
 
     /// <summary>A rich text editor showing a RadDocument.</summary>
@@ -413,8 +403,6 @@ namespace Telerik.Windows.Controls
             {
                 ZoomInCommand = new Relay(() => Zoom(1.25)),
                 ZoomOutCommand = new Relay(() => Zoom(0.8)),
-                PageUpCommand = new Relay(() => _scroll.PageUp()),
-                PageDownCommand = new Relay(() => _scroll.PageDown()),
                 PrintCommand = new Relay(Print),
             };
         }

@@ -34,8 +34,6 @@ namespace Telerik.Windows.Controls
         public double Value { get; set; }
         public GridViewLengthUnitType UnitType { get; set; }
         public bool IsAuto => UnitType == GridViewLengthUnitType.Auto;
-        public bool IsStar => UnitType == GridViewLengthUnitType.Star;
-        public bool IsAbsolute => UnitType == GridViewLengthUnitType.Pixel;
 
         public static GridViewLength Auto => new(1, GridViewLengthUnitType.Auto);
 
@@ -70,9 +68,6 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty CellTemplateProperty =
             DependencyProperty.Register(nameof(CellTemplate), typeof(DataTemplate), typeof(GridViewColumn), new PropertyMetadata(null, (d, _) => ((GridViewColumn)d).NotifyPropertyChanged(nameof(CellTemplate))));
 
-        public static readonly DependencyProperty CellEditTemplateProperty =
-            DependencyProperty.Register(nameof(CellEditTemplate), typeof(DataTemplate), typeof(GridViewColumn));
-
         public static readonly DependencyProperty UniqueNameProperty =
             DependencyProperty.Register(nameof(UniqueName), typeof(string), typeof(GridViewColumn));
 
@@ -80,12 +75,6 @@ namespace Telerik.Windows.Controls
         {
             get => (DataTemplate)GetValue(CellTemplateProperty);
             set => SetValue(CellTemplateProperty, value);
-        }
-
-        public DataTemplate CellEditTemplate
-        {
-            get => (DataTemplate)GetValue(CellEditTemplateProperty);
-            set => SetValue(CellEditTemplateProperty, value);
         }
 
         public string UniqueName
@@ -111,9 +100,6 @@ namespace Telerik.Windows.Controls
             get => Visibility == Visibility.Visible;
             set => Visibility = value ? Visibility.Visible : Visibility.Collapsed;
         }
-
-        public bool IsFilterable { get; set; } = true;
-        public bool IsGroupable { get; set; } = true;
 
         public RadGridView DataControl => DataGridOwner as RadGridView;
 
@@ -145,7 +131,7 @@ namespace Telerik.Windows.Controls
             => new ContentPresenter { ContentTemplate = CellTemplate, Content = dataItem };
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
-            => new ContentPresenter { ContentTemplate = CellEditTemplate ?? CellTemplate, Content = dataItem };
+            => new ContentPresenter { ContentTemplate = CellTemplate, Content = dataItem };
     }
 
     /// <summary>A column bound to a member of the row's item through DataMemberBinding.</summary>
@@ -156,8 +142,6 @@ namespace Telerik.Windows.Controls
     public class GridViewBoundColumnBase : GridViewColumn
     {
         public BindingBase DataMemberBinding { get; set; }
-
-        public string DataFormatString { get; set; }
 
         public Type DataType { get; set; }
 
@@ -183,7 +167,7 @@ namespace Telerik.Windows.Controls
 
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
-            if (CellEditTemplate != null || CellTemplate != null || DataMemberBinding == null) return base.GenerateEditingElement(cell, dataItem);
+            if (CellTemplate != null || DataMemberBinding == null) return base.GenerateEditingElement(cell, dataItem);
             var box = new TextBox();
             box.SetBinding(TextBox.TextProperty, Format(DataMemberBinding, BindingMode.TwoWay));
             return box;
@@ -207,7 +191,7 @@ namespace Telerik.Windows.Controls
                 Path = b.Path,
                 Converter = b.Converter,
                 ConverterParameter = b.ConverterParameter,
-                StringFormat = b.StringFormat ?? DataFormatString,
+                StringFormat = b.StringFormat,
                 Mode = IsReadOnly && mode == BindingMode.TwoWay ? BindingMode.OneWay : (b.Mode == BindingMode.Default ? mode : b.Mode),
                 UpdateSourceTrigger = UpdateSourceTrigger.LostFocus,
             };
@@ -302,9 +286,6 @@ namespace Telerik.Windows.Controls
         public new IList<GridViewCellInfo> SelectedCells => base.SelectedCells.Select(c => new GridViewCellInfo(c.Item, c.Column as GridViewColumn)).ToList();
 
         public bool ShowGroupPanel { get; set; }
-        public bool ShowColumnFooters { get; set; }
-        public bool IsFilteringAllowed { get; set; } = true;
-        public bool RowIndicatorVisibility { get; set; }
 
         public new event EventHandler<GridViewSelectedCellsChangedEventArgs> SelectedCellsChanged;
         public new event EventHandler<SelectionChangeEventArgs> SelectionChanged;
@@ -464,7 +445,6 @@ namespace Telerik.Windows.Controls.GridView
 
     public class GridViewRow : DataGridRow
     {
-        public RadGridView GridViewDataControl => ItemsControl.ItemsControlFromItemContainer(this) as RadGridView;
     }
 
     public class GridViewCell : DataGridCell
@@ -480,14 +460,7 @@ namespace Telerik.Windows.Controls.GridView
         }
 
         public GridViewColumn GridViewColumn => Column as GridViewColumn;
-        public GridViewRow ParentRow => FindParent<GridViewRow>(this);
         public object Value => GridViewColumn?.GetValueForItem(DataContext);
-
-        static T FindParent<T>(DependencyObject d) where T : DependencyObject
-        {
-            while (d != null && d is not T) d = System.Windows.Media.VisualTreeHelper.GetParent(d);
-            return (T)d;
-        }
     }
 
     /// <summary>The cells of a GridViewRow: GridViewCell containers.</summary>

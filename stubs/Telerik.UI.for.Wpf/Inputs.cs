@@ -66,8 +66,6 @@ namespace Telerik.Windows.Controls
             set => SetValue(PasswordProperty, value);
         }
 
-        public System.Security.SecureString SecurePassword => _box.SecurePassword;
-
         public void Clear() => _box.Clear();
 
         public object WatermarkContent { get; set; }
@@ -93,8 +91,8 @@ namespace Telerik.Windows.Controls
         {
             var up = new RepeatButton { Content = "▴", Padding = new Thickness(2, 0, 2, 0), FontSize = 8 };
             var down = new RepeatButton { Content = "▾", Padding = new Thickness(2, 0, 2, 0), FontSize = 8 };
-            up.Click += (_, _) => Value = (Value ?? 0) + SmallChange;
-            down.Click += (_, _) => Value = (Value ?? 0) - SmallChange;
+            up.Click += (_, _) => Value = (Value ?? 0) + 1;
+            down.Click += (_, _) => Value = (Value ?? 0) - 1;
             var buttons = new UniformGrid { Rows = 2 };
             buttons.Children.Add(up);
             buttons.Children.Add(down);
@@ -126,10 +124,7 @@ namespace Telerik.Windows.Controls
             set => SetValue(MaximumProperty, value);
         }
 
-        public double SmallChange { get; set; } = 1;
-        public int NumberDecimalDigits { get; set; } = 0;
         public bool IsInteger { get; set; }
-        public string CustomUnit { get; set; }
 
         public event RadRangeBaseValueChangedEventHandler ValueChanged;
 
@@ -149,13 +144,13 @@ namespace Telerik.Windows.Controls
 
         void Commit()
         {
-            var s = (_text.Text ?? "").Replace(CustomUnit ?? "\0", "").Trim();
+            var s = (_text.Text ?? "").Trim();
             if (s.Length == 0) Value = null;
             else if (double.TryParse(s, NumberStyles.Float, CultureInfo.CurrentCulture, out var v)) Value = v;
             ShowText();
         }
 
-        void ShowText() => _text.Text = Value is { } v ? v.ToString("F" + (IsInteger ? 0 : NumberDecimalDigits), CultureInfo.CurrentCulture) + (CustomUnit is null ? "" : " " + CustomUnit) : "";
+        void ShowText() => _text.Text = Value is { } v ? v.ToString("F0", CultureInfo.CurrentCulture) : "";
 
         void OnValueChanged(double? oldValue, double? newValue)
         {
@@ -219,10 +214,6 @@ namespace Telerik.Windows.Controls
 
         CultureInfo _culture;
 
-        public DateTime? DisplayDate { get; set; }
-        public DateTime SelectableDateStart { get => _date.DisplayDateStart ?? DateTime.MinValue; set => _date.DisplayDateStart = value; }
-        public DateTime SelectableDateEnd { get => _date.DisplayDateEnd ?? DateTime.MaxValue; set => _date.DisplayDateEnd = value; }
-        public InputMode InputMode { get; set; } = InputMode.DateTimePicker;
 
         public event RoutedEventHandler DropDownClosed;
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
@@ -233,7 +224,7 @@ namespace Telerik.Windows.Controls
             var old = SelectedValue;
             DateTime? value = _date.SelectedDate;
             var culture = Culture ?? CultureInfo.CurrentCulture;
-            if (value.HasValue && InputMode != InputMode.DatePicker && DateTime.TryParseExact(_time.Text, culture.DateTimeFormat.ShortTimePattern, culture, DateTimeStyles.None, out var t)) value = value.Value.Date + t.TimeOfDay;
+            if (value.HasValue && DateTime.TryParseExact(_time.Text, culture.DateTimeFormat.ShortTimePattern, culture, DateTimeStyles.None, out var t)) value = value.Value.Date + t.TimeOfDay;
             SelectedValue = value;
             if (old != value)
                 SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(Selector.SelectionChangedEvent, old is null ? Array.Empty<object>() : new object[] { old }, value is null ? Array.Empty<object>() : new object[] { value }));
@@ -246,12 +237,9 @@ namespace Telerik.Windows.Controls
             var culture = Culture ?? CultureInfo.CurrentCulture;
             _date.Language = System.Windows.Markup.XmlLanguage.GetLanguage(culture.IetfLanguageTag);
             _time.Text = SelectedValue?.ToString(culture.DateTimeFormat.ShortTimePattern, culture) ?? "";
-            _time.Visibility = InputMode == InputMode.DatePicker ? Visibility.Collapsed : Visibility.Visible;
             _showing = false;
         }
     }
-
-    public enum InputMode { DatePicker, TimePicker, DateTimePicker }
 
     /// <summary>A colour picker: a swatch button opening a palette of colours.</summary>
     public class RadColorPicker : ContentControl
@@ -381,15 +369,6 @@ namespace Telerik.Windows.Controls
         public int ItemCount => Source?.Cast<object>().Count() ?? 0;
         public int PageCount => PageSize <= 0 ? 1 : Math.Max(1, (ItemCount + PageSize - 1) / PageSize);
 
-        public bool MoveToPage(int pageIndex)
-        {
-            if (pageIndex < 0 || pageIndex >= PageCount) return false;
-            PageIndex = pageIndex;
-            return true;
-        }
-
-        public event EventHandler<EventArgs> PageIndexChanged;
-
         // The page follows the source's changes (items added or removed, a view's filter refreshed).
         void OnSourceChanged(DependencyPropertyChangedEventArgs e)
         {
@@ -405,7 +384,6 @@ namespace Telerik.Windows.Controls
             var items = Source?.Cast<object>() ?? Enumerable.Empty<object>();
             PagedSource = PageSize <= 0 ? items.ToList() : items.Skip(PageIndex * PageSize).Take(PageSize).ToList();
             _label.Text = $"{PageIndex + 1} / {PageCount}";
-            PageIndexChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -21,14 +21,10 @@ namespace Telerik.Windows.Controls
     {
         public double X { get; set; } = 0.5;
         public double Y { get; set; } = 0.5;
-        public HotSpotUnit XUnits { get; set; } = HotSpotUnit.Fraction;
-        public HotSpotUnit YUnits { get; set; } = HotSpotUnit.Fraction;
         public string ElementName { get; set; }
 
-        internal Point Offset(Size size) => new(XUnits == HotSpotUnit.Pixels ? X : X * size.Width, YUnits == HotSpotUnit.Pixels ? Y : Y * size.Height);
+        internal Point Offset(Size size) => new(X * size.Width, Y * size.Height);
     }
-
-    public enum HotSpotUnit { Fraction, Pixels, InsetPixels }
 
 }
 
@@ -300,10 +296,8 @@ namespace Telerik.Windows.Controls.Map
     public interface IMapSource
     {
         string UniqueId { get; }
-        bool IsTileCachingEnabled { get; set; }
         double Opacity { get; set; }
         void Initialize();
-        bool IsLevelSupported(int level);
     }
 
     /// <summary>A tile set: GetTile gives the address of tile (x, y) at a zoom level.</summary>
@@ -322,7 +316,6 @@ namespace Telerik.Windows.Controls.Map
         public int TileWidth { get; }
         public int TileHeight { get; }
         public virtual string UniqueId { get; set; } = Guid.NewGuid().ToString();
-        public bool IsTileCachingEnabled { get; set; }
         public double Opacity { get; set; } = 1;
 
         public event EventHandler InitializeCompleted;
@@ -330,8 +323,6 @@ namespace Telerik.Windows.Controls.Map
         public virtual void Initialize() => RaiseInitializeCompleted();
 
         protected void RaiseInitializeCompleted() => InitializeCompleted?.Invoke(this, EventArgs.Empty);
-
-        public bool IsLevelSupported(int level) => level >= MinZoomLevel && level <= MaxZoomLevel;
 
         /// <summary>Headers sent with every tile request.</summary>
         public System.Net.WebHeaderCollection WebHeaders { get; } = new();
@@ -354,19 +345,15 @@ namespace Telerik.Windows.Controls.Map
         internal abstract IEnumerable<IMapSource> Sources { get; }
     }
 
-    /// <summary>A provider drawing tiles from its MapSources (the current one is the first, or the one SetMapSource chose).</summary>
+    /// <summary>A provider drawing tiles from its MapSources (the current one is the first).</summary>
     public class TiledProvider : MapProviderBase
     {
-        string _current;
-
         /// <summary>The provider's sources by UniqueId.</summary>
         public Dictionary<string, IMapSource> MapSources { get; } = new();
 
         internal override IEnumerable<IMapSource> Sources => MapSources.Values;
 
-        public IMapSource CurrentSource => _current != null && MapSources.TryGetValue(_current, out var s) ? s : MapSources.Values.FirstOrDefault();
-
-        public void SetMapSource(string uniqueId) => _current = uniqueId;
+        public IMapSource CurrentSource => MapSources.Values.FirstOrDefault();
     }
 
     // ---- shapes
@@ -376,7 +363,6 @@ namespace Telerik.Windows.Controls.Map
         public Brush Fill { get; set; }
         public Brush Stroke { get; set; }
         public double StrokeThickness { get; set; } = 1;
-        public DoubleCollection StrokeDashArray { get; set; }
     }
 
     /// <summary>Named values attached to a shape; a value not set reads as the one registered.</summary>
@@ -415,13 +401,12 @@ namespace Telerik.Windows.Controls.Map
     /// <summary>A shape given in geographic coordinates; a layer draws it as a path.</summary>
     public abstract class MapShapeData : ExtendedDataProvider, INotifyPropertyChanged
     {
-        MapShapeFill _fill, _highlight, _selected;
+        MapShapeFill _fill, _highlight;
         int _zIndex;
         bool _highlighted;
 
         public MapShapeFill ShapeFill { get => _fill; set { _fill = value; Changed(nameof(ShapeFill)); } }
         public MapShapeFill HighlightFill { get => _highlight; set { _highlight = value; Changed(nameof(HighlightFill)); } }
-        public MapShapeFill SelectedFill { get => _selected; set { _selected = value; Changed(nameof(SelectedFill)); } }
         public int ZIndex { get => _zIndex; set { _zIndex = value; Changed(nameof(ZIndex)); } }
         public ZoomRange ZoomRange { get; set; }
         public ExtendedData ExtendedData { get; set; } = new();
@@ -486,12 +471,10 @@ namespace Telerik.Windows.Controls.Map
         public override Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
         public double Width { get => _width; set { _width = value; Changed(nameof(Width)); } }
         public double Height { get => _height; set { _height = value; Changed(nameof(Height)); } }
-        public double RadiusX { get; set; }
-        public double RadiusY { get; set; }
 
         public override IEnumerable<Location> Locations => new[] { Location, new Location(Location.Latitude - Height, Location.Longitude + Width) };
 
-        internal override Geometry ToGeometry(Func<Location, Point> toView) => new RectangleGeometry(new Rect(toView(Location), toView(new Location(Location.Latitude - Height, Location.Longitude + Width))), RadiusX, RadiusY);
+        internal override Geometry ToGeometry(Func<Location, Point> toView) => new RectangleGeometry(new Rect(toView(Location), toView(new Location(Location.Latitude - Height, Location.Longitude + Width))));
     }
 
     public class LineData : MapShapeData
@@ -555,7 +538,6 @@ namespace Telerik.Windows.Controls.Map
     {
         public Location StartPoint { get; set; }
         public bool IsClosed { get; set; }
-        public bool IsFilled { get; set; } = true;
         public List<LineSegmentData> Segments { get; } = new();
     }
 
@@ -578,7 +560,7 @@ namespace Telerik.Windows.Controls.Map
             using (var c = g.Open())
                 foreach (var f in Data?.Figures ?? new List<PathFigureData>())
                 {
-                    c.BeginFigure(toView(f.StartPoint), f.IsFilled && f.IsClosed, f.IsClosed);
+                    c.BeginFigure(toView(f.StartPoint), f.IsClosed, f.IsClosed);
                     c.PolyLineTo(f.Segments.Select(s => toView(s.Point)).ToList(), true, true);
                 }
             return g;
@@ -685,7 +667,7 @@ namespace Telerik.Windows.Controls.Map
     {
         public System.Collections.IEnumerable Source { get; set; }
         public string GeospatialPropertyName { get; set; }
-        public double PointSize { get; set; } = 0.0001;
+        const double PointSize = 0.0001;
 
         public event EventHandler<PreviewReadShapeDataCompletedEventArgs> PreviewReadShapeDataCompleted;
 
@@ -777,8 +759,6 @@ namespace Telerik.Windows.Controls.Map
         public ZoomLevelGrid() { }
         public ZoomLevelGrid(double minZoom) => MinZoom = minZoom;
         public double MinZoom { get; set; }
-        public int CellWidth { get; set; } = 256;
-        public int CellHeight { get; set; } = 256;
     }
 
     // ---- the map
@@ -837,15 +817,6 @@ namespace Telerik.Windows.Controls.Map
 
         public double MinZoomLevel { get; set; } = 1;
         public double MaxZoomLevel { get; set; } = 20;
-        public bool IsMouseWheelZoomEnabled { get; set; } = true;
-        public bool IsPanEnabled { get; set; } = true;
-        public bool UseSpringAnimations { get; set; }
-        public Visibility NavigationVisibility { get; set; }
-        public Visibility ZoomBarVisibility { get; set; }
-        public Visibility ScaleVisibility { get; set; }
-        public Visibility CommandBarVisibility { get; set; }
-        public Visibility MiniMapExpanderVisibility { get; set; }
-        public Visibility MouseLocationIndicatorVisibility { get; set; }
 
         ISpatialReference Projection => Provider?.SpatialReference ?? new MercatorProjection();
         double WorldSize => TileSize * Math.Pow(2, ZoomLevel);
@@ -853,7 +824,6 @@ namespace Telerik.Windows.Controls.Map
         public event MapMouseRoutedEventHandler MapMouseClick { add => AddHandler(MapMouseClickEvent, value); remove => RemoveHandler(MapMouseClickEvent, value); }
         public event MapMouseRoutedEventHandler MapMouseDoubleClick { add => AddHandler(MapMouseDoubleClickEvent, value); remove => RemoveHandler(MapMouseDoubleClickEvent, value); }
         public event RoutedEventHandler CenterChanged { add => AddHandler(CenterChangedEvent, value); remove => RemoveHandler(CenterChangedEvent, value); }
-        public event RoutedEventHandler ZoomChanged { add => AddHandler(ZoomChangedEvent, value); remove => RemoveHandler(ZoomChangedEvent, value); }
         public event RoutedEventHandler PanningFinished { add => AddHandler(PanningFinishedEvent, value); remove => RemoveHandler(PanningFinishedEvent, value); }
 
         /// <summary>Raised when Center, ZoomLevel or the size changed, so layers place their items again.</summary>
@@ -971,7 +941,6 @@ namespace Telerik.Windows.Controls.Map
                 RaiseEvent(new MapMouseRoutedEventArgs(MapMouseDoubleClickEvent, this, ViewPointToLocation(e.GetPosition(this))));
                 return;
             }
-            if (!IsPanEnabled) return;
             _dragStart = e.GetPosition(this);
             _dragCenter = Projection.GeographicToLogical(Center);
             _dragged = false;
@@ -1002,7 +971,7 @@ namespace Telerik.Windows.Controls.Map
         protected override void OnMouseWheel(MouseWheelEventArgs e)
         {
             base.OnMouseWheel(e);
-            if (!IsMouseWheelZoomEnabled || e.Handled) return;
+            if (e.Handled) return;
             var p = e.GetPosition(this);
             var anchor = ViewPointToLocation(p);
             ZoomLevel = Math.Round(ZoomLevel) + Math.Sign(e.Delta);
@@ -1090,7 +1059,6 @@ namespace Telerik.Windows.Controls.Map
         public static HotSpot GetHotSpot(DependencyObject d) => (HotSpot)d.GetValue(HotSpotProperty);
         public static void SetHotSpot(DependencyObject d, HotSpot value) => d.SetValue(HotSpotProperty, value);
         public static ZoomRange GetZoomRange(DependencyObject d) => (ZoomRange)d.GetValue(ZoomRangeProperty);
-        public static void SetZoomRange(DependencyObject d, ZoomRange value) => d.SetValue(ZoomRangeProperty, value);
 
         RadMap _map;
         IMapItemsVirtualizationSource _virtualizationSource;
@@ -1106,8 +1074,6 @@ namespace Telerik.Windows.Controls.Map
 
         public IMapPropertyAccessor PropertyAccessor { get; set; } = new DefaultPropertyAccessor();
         public bool UseDefaultPropertyAccessor { get; set; } = true;
-        public bool RenderWhileMotion { get; set; } = true;
-        public bool UseBitmapCache { get; set; }
         public List<ZoomLevelGrid> ZoomLevelGridList { get; } = new();
         public ObservableCollection<object> SelectedItems { get; } = new();
 
@@ -1264,7 +1230,6 @@ namespace Telerik.Windows.Controls.Map
             path.Fill = fill?.Fill;
             path.Stroke = fill?.Stroke ?? Brushes.Black;
             path.StrokeThickness = fill?.StrokeThickness ?? 1;
-            path.StrokeDashArray = fill?.StrokeDashArray ?? new DoubleCollection();
         }
 
         void UpdateShape(MapItemContainer container)

@@ -36,8 +36,6 @@ namespace Telerik.Windows.DragDrop
     {
         public static void AddDropHandler(DependencyObject element, DragEventHandler handler) => AddHandler(element, UIElement.DropEvent, handler, false);
         public static void AddDropHandler(DependencyObject element, DragEventHandler handler, bool handledEventsToo) => AddHandler(element, UIElement.DropEvent, handler, handledEventsToo);
-        public static void AddDragOverHandler(DependencyObject element, DragEventHandler handler) => AddHandler(element, UIElement.DragOverEvent, handler, false);
-        public static void AddDragEnterHandler(DependencyObject element, DragEventHandler handler) => AddHandler(element, UIElement.DragEnterEvent, handler, false);
 
         static void AddHandler(DependencyObject element, RoutedEvent routedEvent, DragEventHandler handler, bool handledEventsToo)
         {
@@ -54,22 +52,14 @@ namespace Telerik.Windows.DragDrop.Behaviors
     public class DragDropState
     {
         public IEnumerable DraggedItems { get; set; }
-        public object DestinationItemsSource { get; set; }
-        public object SourceItemsSource { get; set; }
-        public int InsertIndex { get; set; }
         public DragDropKeyStates KeyStates { get; set; }
-        public bool IsSameControl { get; set; }
     }
 
 
-    /// <summary>Decides what a list box may drag and drop; derived behaviours override the checks.</summary>
+    /// <summary>Decides what a list box may drag; derived behaviours override the check.</summary>
     public class ListBoxDragDropBehavior
     {
-        public bool AllowReorder { get; set; } = true;
-
         public virtual bool CanStartDrag(DragDropState state) => state?.DraggedItems?.Cast<object>().Any() == true;
-
-        public virtual bool CanDrop(DragDropState state) => AllowReorder || !state.IsSameControl;
     }
 }
 
@@ -247,14 +237,12 @@ namespace Telerik.Windows.Controls.Animation
         public static AnimationSelector GetAnimationSelector(DependencyObject d) => (AnimationSelector)d.GetValue(AnimationSelectorProperty);
         public static void SetAnimationSelector(DependencyObject d, AnimationSelector value) => d.SetValue(AnimationSelectorProperty, value);
 
-        public static bool IsGlobalAnimationEnabled { get; set; } = true;
-
         public static bool Play(FrameworkElement target, string animationName) => Play(target, animationName, null);
 
         /// <summary>Plays the named animation; with no such animation the callback runs at once and false is returned.</summary>
         public static bool Play(FrameworkElement target, string animationName, Action completeCallback)
         {
-            if (target == null || !IsGlobalAnimationEnabled || GetAnimationSelector(target)?.Animations.GetValueOrDefault(animationName) is not { } animation)
+            if (target == null || GetAnimationSelector(target)?.Animations.GetValueOrDefault(animationName) is not { } animation)
             {
                 completeCallback?.Invoke();
                 return false;
@@ -406,8 +394,6 @@ namespace Telerik.Windows.Persistence.Services
 
         public string Name { get; }
         public Type PropertyType { get; }
-        public bool? TreatAsUI { get; set; }
-        public bool AllowCrossVersion { get; set; }
     }
 
     /// <summary>Saves and restores properties of an object that the persistence framework cannot read by itself.</summary>

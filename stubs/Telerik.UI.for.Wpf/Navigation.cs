@@ -107,7 +107,7 @@ namespace Telerik.Windows.Controls
             set => SetValue(SelectedItemProperty, value);
         }
 
-        public string PathSeparator { get; set; } = "\\";
+        const string PathSeparator = "\\";
 
         void Select(object value)
         {

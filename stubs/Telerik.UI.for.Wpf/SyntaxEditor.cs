@@ -147,9 +147,6 @@ namespace Telerik.Windows.SyntaxEditor.Core.Tagging
         protected Telerik.Windows.Controls.RadSyntaxEditor Editor { get; }
         protected TextDocument Document => Editor?.Document;
         public abstract IEnumerable<TagSpan<T>> GetTags(NormalizedSnapshotSpanCollection spans);
-
-        /// <summary>Asks the editor to colour the text again.</summary>
-        protected void CallOnTagsChanged(Span span) => Editor?.RefreshHighlighting();
     }
 }
 
@@ -254,7 +251,6 @@ namespace Telerik.Windows.Controls.SyntaxEditor.UI
         readonly List<(ClassificationType type, TextFormatDefinition format)> _items = new();
 
         public void AddFirst(ClassificationType classificationType, TextFormatDefinition definition) => _items.Insert(0, (classificationType, definition));
-        public void AddLast(ClassificationType classificationType, TextFormatDefinition definition) => _items.Add((classificationType, definition));
         public TextFormatDefinition GetTextFormatDefinition(ClassificationType type) => _items.FirstOrDefault(i => ReferenceEquals(i.type, type) || i.type.Name == type.Name).format;
     }
 

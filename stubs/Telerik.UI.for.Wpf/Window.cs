@@ -15,7 +15,6 @@ namespace Telerik.Windows.Controls
     public class WindowClosedEventArgs : EventArgs
     {
         public bool? DialogResult { get; set; }
-        public string PromptResult { get; set; }
     }
 
     public class RadWindow : Window
