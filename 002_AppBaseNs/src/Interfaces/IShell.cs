@@ -503,6 +503,12 @@ namespace AppBaseNs.Interfaces
             ChartSourceType chartSourceType);
         #endregion
 
+        /// <summary>
+        /// Brings up the alarm pages (the open ones, or a new one in a tab when none is open); prepare
+        /// runs on each page first, e.g. to set its filter.
+        /// </summary>
+        Task OpenAlarmPages(Action<IAlarmPage> prepare);
+
 
         #region Открытие отчётов
         Task OpenReportInNewTab(TmAddr tmAddr);

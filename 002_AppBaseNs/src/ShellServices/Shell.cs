@@ -1887,6 +1887,28 @@ internal class Shell : SyncScreen, IShell, IShellInternal, IPartImportsSatisfied
         });
     }
 
+    public Task OpenAlarmPages(Action<IAlarmPage> prepare)
+    {
+        var isOpen = false;
+        IterateRegularDocuments<IAlarmPage>((holder, workspace, context, page) => {
+            prepare(page);
+            // The first open page is brought to the front.
+            if (!isOpen) {
+                FocusedWorkspaceHolder = holder;
+                workspace.ActivateExistedDocument(context.DocumentWithLocation);
+                isOpen = true;
+            }
+        });
+
+        if (!isOpen) {
+            var page = _infr.MakeDocumentByIoC<IAlarmPage>();
+            prepare(page);
+            ShowDocumentH(null, page);
+        }
+
+        return Task.CompletedTask;
+    }
+
     public async Task OpenReportInNewTab(List<TmEvent> events, string reportName = null, string tabName = null)
     {
         if (events.IsNullOrEmpty()) {

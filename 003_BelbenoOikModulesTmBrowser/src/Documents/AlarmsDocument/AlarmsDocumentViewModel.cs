@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Linq;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.ShellServices;
@@ -13,14 +14,30 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.AlarmsDocument
     /// </summary>
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [Export(typeof(IAlarmsDocument))]
-    public sealed class AlarmsDocumentViewModel : Document, IAlarmsDocument
+    [Export(typeof(IAlarmPage))]
+    public sealed class AlarmsDocumentViewModel : Document, IAlarmsDocument, IAlarmPage
     {
         private readonly IShell _shell;
         private readonly IOikDataApi _api;
+        private TmAddr _filter;
         
         public override PollingStartApproach PollingStartApproach => PollingStartApproach.OnActivate;
 
         public IObservableCollection<TmAlarm> PresentAlarms { get; }
+
+        /// <summary>Limit alarms are set on analogs.</summary>
+        public AlarmPageTag Tag { get; } = new AlarmPageTag(TmType.Analog);
+
+        /// <summary>Set, the list holds only the alarms of this analog; it is read again at once.</summary>
+        public TmAddr Filter
+        {
+            get => _filter;
+            set
+            {
+                _filter = value;
+                Update();
+            }
+        }
 
         [ImportingConstructor]
         public AlarmsDocumentViewModel(
@@ -45,7 +62,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.AlarmsDocument
         public async void Update()
         {
             PresentAlarms.Clear();
-            PresentAlarms.AddRange(await _api.GetPresentAlarms() ?? new TmAlarm[0]);
+            PresentAlarms.AddRange((await _api.GetPresentAlarms() ?? new TmAlarm[0])
+                .Where(a => _filter == null || a.TmAnalog?.TmAddr == _filter));
         }
 
         /// <summary>

@@ -324,8 +324,18 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             if (LastSelectedElement == null)
                 return;
 
-            // The measurement's alarms open as in the CIM scheme (the shell has no alarm pages to filter).
-            await _tmAnalogService.OpenAlarms(LastSelectedElement.MainTmAnalog, UpdateTelemetryInfo);
+            // The address and its type are captured before the await, because the selection is
+            // cleared after the alarm pages open.
+            var addr = LastSelectedElement.MainTmAddr;
+            var type = addr.Type;
+
+            await _shell.OpenAlarmPages(p =>
+            {
+                // The filter is applied only to pages whose tag has the same telemetry type as the
+                // address; pages with no tag or another type keep their filter.
+                if (p.Tag != null && p.Tag.TmType == type)
+                    p.Filter = addr;
+            });
             LastSelectedElement = null;
         }
 
