@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Belbeno.Oik.Modules.Events.Widgets.EventsBars;
@@ -11,4 +12,7 @@ public partial class EventsBarsWidgetView : UserControl
     {
         InitializeComponent();
     }
+
+    /// <summary>Whether the tile reads right to left; the bars' item style follows it.</summary>
+    public bool IsFlowDirectionRtl => FlowDirection == FlowDirection.RightToLeft;
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Input;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.TmServices;
@@ -33,6 +35,7 @@ public class EventsBarsWidgetViewModel
     private readonly IAppTimers _appTimers;
     private IEventsDigestProvider _digestProvider;
     private string _monitorId;
+    private bool _isPressed;
 
     public BindableCollection<Bar> Bars { get; }
     public string MonitorId
@@ -173,6 +176,30 @@ public class EventsBarsWidgetViewModel
 
         Infrastructure.ShowDocumentForLiveEventMonitor(MonitorId, true, null);
     }
+
+    /// <summary>
+    /// The view sends both the press and the release here: a left press followed by its release on
+    /// the tile runs the tile's command, as a button's click would.
+    /// </summary>
+    public void Click(object source, MouseButtonEventArgs e)
+    {
+        if (e.ChangedButton != MouseButton.Left)
+            return;
+        if (e.ButtonState == MouseButtonState.Pressed)
+        {
+            _isPressed = true;
+            return;
+        }
+        if (!_isPressed)
+            return;
+        _isPressed = false;
+        ICommand command = this;
+        if (command.CanExecute(null))
+            command.Execute(null);
+    }
+
+    public void MouseWheel(object view, MouseWheelEventArgs e, int delta)
+        => WidgetsLogicDefaults.ScrollContainer(view as DependencyObject, e, delta);
 
     public override IList<VarKeyPresentation> GetDocIdChoices()
     {

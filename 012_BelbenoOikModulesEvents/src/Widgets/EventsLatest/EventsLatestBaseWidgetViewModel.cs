@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Windows;
+using System.Windows.Input;
 using AppBaseNs.DataPresentation;
 using AppBaseNs.Interfaces;
 using AppBaseNs.TmServices;
@@ -37,6 +39,13 @@ public abstract class EventsLatestBaseWidgetViewModel
     }
 
     public BindableCollection<TmEvent> Events { get; } = new();
+
+    /// <summary>The view sends the wheel turns over the tile here.</summary>
+    public ICommand MouseWheelCommand { get; } = new Tin.Core.Commands.RelayCommand(p =>
+    {
+        var e = (MouseWheelEventArgs)p;
+        WidgetsLogicDefaults.ScrollContainer(e.Source as DependencyObject, e, e.Delta);
+    });
 
     public override DocIdUsageFlags DocIdUsageFlags => DocIdUsageFlags.SelectableAppDefaultsAvailable;
     public override KeyInputMethod DocIdInputMethod => KeyInputMethod.LiveEventMonitorChoice;
