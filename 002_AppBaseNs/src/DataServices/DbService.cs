@@ -698,38 +698,35 @@ namespace AppBaseNs.DataServices
 
         #region The data context's collections (DataContext)
 
+        /// <summary>Checks that the user may do the action, then runs the statement with its parameters.</summary>
+        private void DbExecute(DbValidationAction action, string statement, object param)
+        {
+            ValidateAndThrow(action);
+            using var sql = _infr.CreateOikSqlConnection();
+            sql.Open();
+            sql.DbConnection.Execute(statement, param);
+        }
+
         // Event tags
 
         public void DbInsertEventTag(TmEventTag tag)
         {
-            ValidateAndThrow(DbValidationAction.Insert);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("INSERT INTO oik_event_log_tags (id, name, order_ix) VALUES (@Id, @Name, @OrderIx)", tag);
+            DbExecute(DbValidationAction.Insert, "INSERT INTO oik_event_log_tags (id, name, order_ix) VALUES (@Id, @Name, @OrderIx)", tag);
         }
 
         public void DbUpdateEventTagName(Guid id, string name)
         {
-            ValidateAndThrow(DbValidationAction.Update);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("UPDATE oik_event_log_tags SET name = @Name WHERE id = @Id", new { Id = id, Name = name });
+            DbExecute(DbValidationAction.Update, "UPDATE oik_event_log_tags SET name = @Name WHERE id = @Id", new { Id = id, Name = name });
         }
 
         public void DbDeleteEventTag(Guid id)
         {
-            ValidateAndThrow(DbValidationAction.Delete);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("DELETE FROM oik_event_log_tags WHERE id = @Id", new { Id = id });
+            DbExecute(DbValidationAction.Delete, "DELETE FROM oik_event_log_tags WHERE id = @Id", new { Id = id });
         }
 
         public void DbUpdateEventTagsOrder(IEnumerable<TmEventTag> tags)
         {
-            ValidateAndThrow(DbValidationAction.Update);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("UPDATE oik_event_log_tags SET order_ix = @OrderIx WHERE id = @Id", tags);
+            DbExecute(DbValidationAction.Update, "UPDATE oik_event_log_tags SET order_ix = @OrderIx WHERE id = @Id", tags);
         }
 
         // The user's saved UI settings (grid layouts), by a string id
@@ -744,20 +741,14 @@ namespace AppBaseNs.DataServices
 
         public void DbSaveUiItem(DbUiItemDto dto)
         {
-            ValidateAndThrow(DbValidationAction.InsertOrUpdate);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute(@"INSERT INTO oik_uiitem (ownerid, id, xml1) VALUES (@OwnerId, @Id, @Xml1::xml)
+            DbExecute(DbValidationAction.InsertOrUpdate, @"INSERT INTO oik_uiitem (ownerid, id, xml1) VALUES (@OwnerId, @Id, @Xml1::xml)
                                        ON CONFLICT (ownerid, id) DO UPDATE SET xml1 = EXCLUDED.xml1",
                 new { OwnerId = _userService.GetUserId(), dto.Id, dto.Xml1 });
         }
 
         public void DbDeleteUiItem(string id)
         {
-            ValidateAndThrow(DbValidationAction.Delete);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("DELETE FROM oik_uiitem WHERE ownerid = @OwnerId AND id = @Id",
+            DbExecute(DbValidationAction.Delete, "DELETE FROM oik_uiitem WHERE ownerid = @OwnerId AND id = @Id",
                 new { OwnerId = _userService.GetUserId(), Id = id });
         }
 
@@ -779,54 +770,36 @@ namespace AppBaseNs.DataServices
 
         public void DbInsertPage(PageDto dto)
         {
-            ValidateAndThrow(DbValidationAction.Insert);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute(@"INSERT INTO oik_page (id, name, ownerid, orderix, ispublic, contentinfo, xmlcontent)
+            DbExecute(DbValidationAction.Insert, @"INSERT INTO oik_page (id, name, ownerid, orderix, ispublic, contentinfo, xmlcontent)
                                        VALUES (@Id, @Name, @OwnerId, @OrderIx, @IsPublic, @ContentInfo, @XmlContent::xml)", dto);
         }
 
         public void DbUpdatePageContent(Guid id, string contentInfo, string xmlContent)
         {
-            ValidateAndThrow(DbValidationAction.Update);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("UPDATE oik_page SET contentinfo = @ContentInfo, xmlcontent = @XmlContent::xml WHERE id = @Id",
+            DbExecute(DbValidationAction.Update, "UPDATE oik_page SET contentinfo = @ContentInfo, xmlcontent = @XmlContent::xml WHERE id = @Id",
                 new { Id = id, ContentInfo = contentInfo, XmlContent = xmlContent });
         }
 
         public void DbUpdatePageEditableData(PageDto dto)
         {
-            ValidateAndThrow(DbValidationAction.Update);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("UPDATE oik_page SET name = @Name, orderix = @OrderIx, ispublic = @IsPublic WHERE id = @Id", dto);
+            DbExecute(DbValidationAction.Update, "UPDATE oik_page SET name = @Name, orderix = @OrderIx, ispublic = @IsPublic WHERE id = @Id", dto);
         }
 
         public void DbUpdatePageOrderIx(Guid id, int orderIx)
         {
-            ValidateAndThrow(DbValidationAction.Update);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("UPDATE oik_page SET orderix = @OrderIx WHERE id = @Id", new { Id = id, OrderIx = orderIx });
+            DbExecute(DbValidationAction.Update, "UPDATE oik_page SET orderix = @OrderIx WHERE id = @Id", new { Id = id, OrderIx = orderIx });
         }
 
         public void DbUpdateForeignPageOrderIx(Guid id, int orderIx)
         {
-            ValidateAndThrow(DbValidationAction.InsertOrUpdate);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute(@"INSERT INTO oik_page_order (userid, page_id, orderix) VALUES (@UserId, @Id, @OrderIx)
+            DbExecute(DbValidationAction.InsertOrUpdate, @"INSERT INTO oik_page_order (userid, page_id, orderix) VALUES (@UserId, @Id, @OrderIx)
                                        ON CONFLICT (userid, page_id) DO UPDATE SET orderix = EXCLUDED.orderix",
                 new { UserId = _userService.GetUserId(), Id = id, OrderIx = orderIx });
         }
 
         public void DbDeletePage(Guid id)
         {
-            ValidateAndThrow(DbValidationAction.Delete);
-            using var sql = _infr.CreateOikSqlConnection();
-            sql.Open();
-            sql.DbConnection.Execute("DELETE FROM oik_page_order WHERE page_id = @Id; DELETE FROM oik_page WHERE id = @Id", new { Id = id });
+            DbExecute(DbValidationAction.Delete, "DELETE FROM oik_page_order WHERE page_id = @Id; DELETE FROM oik_page WHERE id = @Id", new { Id = id });
         }
 
         // The CIM model the tree browsers and the dialogs show (oik_cim_*)

@@ -150,126 +150,24 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             switch (Position)
             {
                 case Modus.SubscriptPosition.Left:
-                    {
-                        right = -Margin;
-                        left = right - width;
-
-                        switch (Alignment)
-                        {
-                            case Modus.SubscriptAlignment.AbsLeft:
-                                bottom = -Margin;
-                                top = bottom - height;
-                                break;
-                            case Modus.SubscriptAlignment.Left:
-                                top = 0;
-                                bottom = top + height;
-                                break;
-                            case Modus.SubscriptAlignment.Center:
-                                // Centres vertically on the element. For a 20-pixel element and
-                                // 10-pixel text, top is 5.
-                                top = (Element.Bound.Height / 2f) - (height / 2f);
-                                bottom = top + height;
-                                break;
-                            case Modus.SubscriptAlignment.Right:
-                                bottom = Element.Bound.Height;
-                                top = bottom - height;
-                                break;
-                            case Modus.SubscriptAlignment.AbsRight:
-                                top = Element.Bound.Height + Margin;
-                                bottom = top + height;
-                                break;
-                        }
-                    }
+                    right = -Margin;
+                    left = right - width;
+                    (top, bottom) = AlongSide(Element.Bound.Height, height);
                     break;
                 case Modus.SubscriptPosition.Top:
-                    {
-                        bottom = -Margin;
-                        top = bottom - height;
-
-                        switch (Alignment)
-                        {
-                            case Modus.SubscriptAlignment.AbsLeft:
-                                right = -Margin;
-                                left = right - width;
-                                break;
-                            case Modus.SubscriptAlignment.Left:
-                                left = 0;
-                                right = left + width;
-                                break;
-                            case Modus.SubscriptAlignment.Center:
-                                left = (Element.Bound.Width / 2f) - (width / 2f);
-                                right = left + width;
-                                break;
-                            case Modus.SubscriptAlignment.Right:
-                                right = Element.Bound.Width;
-                                left = right - width;
-                                break;
-                            case Modus.SubscriptAlignment.AbsRight:
-                                left = Element.Bound.Width + Margin;
-                                right = left + width;
-                                break;
-                        }
-                    }
+                    bottom = -Margin;
+                    top = bottom - height;
+                    (left, right) = AlongSide(Element.Bound.Width, width);
                     break;
                 case Modus.SubscriptPosition.Right:
-                    {
-                        left = Element.Bound.Width + Margin;
-                        right = left + width;
-
-                        switch (Alignment)
-                        {
-                            case Modus.SubscriptAlignment.AbsLeft:
-                                bottom = -Margin;
-                                top = bottom - height;
-                                break;
-                            case Modus.SubscriptAlignment.Left:
-                                top = 0;
-                                bottom = top + height;
-                                break;
-                            case Modus.SubscriptAlignment.Center:
-                                top = (Element.Bound.Height / 2f) - (height / 2f);
-                                bottom = top + height;
-                                break;
-                            case Modus.SubscriptAlignment.Right:
-                                bottom = Element.Bound.Height;
-                                top = bottom - height;
-                                break;
-                            case Modus.SubscriptAlignment.AbsRight:
-                                top = Element.Bound.Height + Margin;
-                                bottom = top + height;
-                                break;
-                        }
-                    }
+                    left = Element.Bound.Width + Margin;
+                    right = left + width;
+                    (top, bottom) = AlongSide(Element.Bound.Height, height);
                     break;
                 case Modus.SubscriptPosition.Bottom:
-                    {
-                        top = Element.Bound.Height + Margin;
-                        bottom = top + height;
-
-                        switch (Alignment)
-                        {
-                            case Modus.SubscriptAlignment.AbsLeft:
-                                right = -Margin;
-                                left = right - width;
-                                break;
-                            case Modus.SubscriptAlignment.Left:
-                                left = 0;
-                                right = left + width;
-                                break;
-                            case Modus.SubscriptAlignment.Center:
-                                left = (Element.Bound.Width / 2f) - (width / 2f);
-                                right = left + width;
-                                break;
-                            case Modus.SubscriptAlignment.Right:
-                                right = Element.Bound.Width;
-                                left = right - width;
-                                break;
-                            case Modus.SubscriptAlignment.AbsRight:
-                                left = Element.Bound.Width + Margin;
-                                right = left + width;
-                                break;
-                        }
-                    }
+                    top = Element.Bound.Height + Margin;
+                    bottom = top + height;
+                    (left, right) = AlongSide(Element.Bound.Width, width);
                     break;
                 case Modus.SubscriptPosition.Center:
                     {
@@ -287,6 +185,21 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
 
             _bound = new SKRect(left, top - VerticalPadding, right, bottom + VerticalPadding);
         }
+
+        /// <summary>
+        /// Where a caption of the given size goes along a side of the given length: Left/Right align
+        /// it to the side's ends, Center centres it (for a 20-pixel side and 10-pixel text, at 5),
+        /// AbsLeft/AbsRight put it past the ends, Margin away.
+        /// </summary>
+        private (float Start, float End) AlongSide(float side, float size) => Alignment switch
+        {
+            Modus.SubscriptAlignment.AbsLeft => (-Margin - size, -Margin),
+            Modus.SubscriptAlignment.Left => (0, size),
+            Modus.SubscriptAlignment.Center => ((side / 2f) - (size / 2f), (side / 2f) - (size / 2f) + size),
+            Modus.SubscriptAlignment.Right => (side - size, side),
+            Modus.SubscriptAlignment.AbsRight => (side + Margin, side + Margin + size),
+            _ => (0f, 0f),
+        };
 
         /// <summary>
         /// Draws nothing when Bound is empty, when Color is SKColor.Empty, or when Text is blank.

@@ -106,40 +106,13 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             // bindings for the same address share one object and one update.
             var schemeTmTagList = new SchemeTmTagList { Id = id, Name = name };
             foreach (var tmAddr in statuses.Select(t => t.TmAddr))
-            {
-                var tma = tmAddr.ToTma();
-                if (!IndexedTmStatuses.TryGetValue(tma, out var tmTag))
-                {
-                    tmTag = new TmStatus(tmAddr);
-                    IndexedTmStatuses.Add(tma, tmTag);
-                }
-
-                schemeTmTagList.TmStatuses.Add(tmTag);
-            }
+                schemeTmTagList.TmStatuses.Add(Indexed(IndexedTmStatuses, tmAddr, () => new TmStatus(tmAddr)));
 
             foreach (var tmAddr in analogs.Select(t => t.TmAddr))
-            {
-                var tma = tmAddr.ToTma();
-                if (!IndexedTmAnalogs.TryGetValue(tma, out var tmTag))
-                {
-                    tmTag = new TmAnalog(tmAddr);
-                    IndexedTmAnalogs.Add(tma, tmTag);
-                }
-
-                schemeTmTagList.TmAnalogs.Add(tmTag);
-            }
+                schemeTmTagList.TmAnalogs.Add(Indexed(IndexedTmAnalogs, tmAddr, () => new TmAnalog(tmAddr)));
 
             foreach (var tmAddr in accums.Select(t => t.TmAddr))
-            {
-                var tma = tmAddr.ToTma();
-                if (!IndexedTmAccums.TryGetValue(tma, out var tmTag))
-                {
-                    tmTag = new TmAccum(tmAddr);
-                    IndexedTmAccums.Add(tma, tmTag);
-                }
-
-                schemeTmTagList.TmAccums.Add(tmTag);
-            }
+                schemeTmTagList.TmAccums.Add(Indexed(IndexedTmAccums, tmAddr, () => new TmAccum(tmAddr)));
 
             TmTagLists.Add(schemeTmTagList);
             element.AddBinding(binding);
@@ -154,16 +127,8 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             if (!(binding.TmTag is TmStatus tmStatus))
                 return;
 
-            var tma = tmStatus.TmAddr.ToTma();
-            if (IndexedTmStatuses.TryGetValue(tma, out var foundTmStatus))
-            {
-                binding.TmTag = foundTmStatus;
-            }
-            else
-            {
-                foundTmStatus = tmStatus;
-                IndexedTmStatuses.Add(tma, foundTmStatus);
-            }
+            var foundTmStatus = Indexed(IndexedTmStatuses, tmStatus.TmAddr, () => tmStatus);
+            binding.TmTag = foundTmStatus;
 
             // Only these binding types subscribe the element to change events; only a TU object
             // binding also makes the status the element's main status, so a later TU binding
@@ -181,21 +146,28 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             }
         }
 
+        /// <summary>
+        /// The scene's one tag at an address: the indexed one, or the one create gives, indexed now.
+        /// </summary>
+        private static T Indexed<T>(Dictionary<int, T> index, TmAddr tmAddr, Func<T> create)
+        {
+            var tma = tmAddr.ToTma();
+            if (!index.TryGetValue(tma, out var tmTag))
+            {
+                tmTag = create();
+                index.Add(tma, tmTag);
+            }
+
+            return tmTag;
+        }
+
         private void HandleTmAnalogBinding(Element element, TobBinding binding)
         {
             if (!(binding.TmTag is TmAnalog tmAnalog))
                 return;
 
-            var tma = tmAnalog.TmAddr.ToTma();
-            if (IndexedTmAnalogs.TryGetValue(tma, out var foundTmAnalog))
-            {
-                binding.TmTag = foundTmAnalog;
-            }
-            else
-            {
-                foundTmAnalog = tmAnalog;
-                IndexedTmAnalogs.Add(tma, foundTmAnalog);
-            }
+            var foundTmAnalog = Indexed(IndexedTmAnalogs, tmAnalog.TmAddr, () => tmAnalog);
+            binding.TmTag = foundTmAnalog;
 
             if (binding.BindingType == TobBindingType.MainTmAnalog)
             {
@@ -209,16 +181,8 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
             if (!(binding.TmTag is TmAccum tmAccum))
                 return;
 
-            var tma = tmAccum.TmAddr.ToTma();
-            if (IndexedTmAccums.TryGetValue(tma, out var foundTmAccum))
-            {
-                binding.TmTag = foundTmAccum;
-            }
-            else
-            {
-                foundTmAccum = tmAccum;
-                IndexedTmAccums.Add(tma, foundTmAccum);
-            }
+            var foundTmAccum = Indexed(IndexedTmAccums, tmAccum.TmAddr, () => tmAccum);
+            binding.TmTag = foundTmAccum;
 
             if (binding.BindingType == TobBindingType.MainTmAccum)
             {

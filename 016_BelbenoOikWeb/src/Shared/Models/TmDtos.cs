@@ -22,7 +22,8 @@ public class TmRtuDto
     [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
 }
 
-public class TmStatusDto
+/// <summary>What every point carries: its address, name, flags, change time and the value as shown.</summary>
+public abstract class TmTagDto
 {
     [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
 
@@ -31,55 +32,32 @@ public class TmStatusDto
 
     [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
 
+    [JsonPropertyName("f")] public int Flags { get; set; }
+
+    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
+
+    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
+}
+
+public class TmStatusDto : TmTagDto
+{
     [JsonPropertyName("s")] public int Status { get; set; }
 
-    [JsonPropertyName("f")] public int Flags { get; set; }
-
     [JsonPropertyName("s2")] public int S2Flags { get; set; }
-
-    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
-
-    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
 }
 
-public class TmAnalogDto
+public class TmAnalogDto : TmTagDto
 {
-    [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
-
-    /// <summary>The point number alone, as the TM tree's lists give it (their channel and RTU are the request's).</summary>
-    [JsonPropertyName("id")] public int TmAddrPoint { get; set; }
-
-    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
-
     [JsonPropertyName("v")] public float Value { get; set; }
 
     [JsonPropertyName("u")] public string Unit { get; set; } = string.Empty;
-
-    [JsonPropertyName("f")] public int Flags { get; set; }
-
-    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
-
-    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
 }
 
-public class TmAccumDto
+public class TmAccumDto : TmTagDto
 {
-    [JsonPropertyName("tma")] public string TmAddr { get; set; } = string.Empty;
-
-    /// <summary>The point number alone, as the TM tree's lists give it (their channel and RTU are the request's).</summary>
-    [JsonPropertyName("id")] public int TmAddrPoint { get; set; }
-
-    [JsonPropertyName("n")] public string Name { get; set; } = string.Empty;
-
     [JsonPropertyName("v")] public float Value { get; set; }
 
     [JsonPropertyName("u")] public string Unit { get; set; } = string.Empty;
-
-    [JsonPropertyName("f")] public int Flags { get; set; }
-
-    [JsonPropertyName("t"), JsonConverter(typeof(UnixDateTimeConverter))] public DateTime? ChangeTime { get; set; }
-
-    [JsonPropertyName("dispV")] public string ValueToDisplay { get; set; } = string.Empty;
 }
 
 /// <summary>
