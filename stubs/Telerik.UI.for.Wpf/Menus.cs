@@ -24,16 +24,6 @@ namespace Telerik.Windows.Controls
             EventManager.RegisterRoutedEvent("RadMenuItemClick", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadMenuItem));
     }
 
-    public class RadMenuSeparatorItem : RadMenuItem
-    {
-        public RadMenuSeparatorItem()
-        {
-            IsEnabled = false;
-            Focusable = false;
-            Header = new Separator();
-        }
-    }
-
     public class RadContextMenu : ContextMenu
     {
         public static readonly DependencyProperty ContextMenuProperty =

@@ -191,18 +191,6 @@ namespace Telerik.Windows.Controls.Animation
         public virtual void Stop(FrameworkElement target) { }
     }
 
-    public class FadeAnimation : RadAnimation
-    {
-        public override void Play(FrameworkElement target, Action completed)
-        {
-            var a = new System.Windows.Media.Animation.DoubleAnimation(Direction == AnimationDirection.In ? 0 : 1, Direction == AnimationDirection.In ? 1 : 0, TimeSpan.FromMilliseconds(300)) { SpeedRatio = SpeedRatio };
-            a.Completed += (_, _) => completed?.Invoke();
-            target.BeginAnimation(UIElement.OpacityProperty, a);
-        }
-
-        public override void Stop(FrameworkElement target) => target.BeginAnimation(UIElement.OpacityProperty, null);
-    }
-
     public class SlideAnimation : RadAnimation
     {
         public SlideMode SlideMode { get; set; }

@@ -113,7 +113,6 @@ namespace Telerik.Windows.SyntaxEditor.Core.Tagging
         public static readonly ClassificationType PreprocessorKeyword = new("PreprocessorKeyword");
         public static readonly ClassificationType Comment = new("Comment");
         public static readonly ClassificationType StringLiteral = new("StringLiteral");
-        public static readonly ClassificationType Identifier = new("Identifier");
     }
 
     public class ClassificationTag : ITag
