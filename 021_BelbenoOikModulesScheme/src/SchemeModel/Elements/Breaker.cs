@@ -92,7 +92,14 @@ public class Breaker : Element, IXyElement, IDeviceElement, IDependableOnTopolog
         }
     }
 
-    private void PaintSquare(SKCanvas canvas, DeviceStatus deviceStatus, SKColor bgColorOff, SKColor bgColorOn)
+    private void PaintSquare(SKCanvas canvas, DeviceStatus deviceStatus, SKColor bgColorOff, SKColor bgColorOn) =>
+        PaintShape(canvas, deviceStatus, bgColorOff, bgColorOn, (c, p) => Draw.DrawSquareInCenter(c, 6, p));
+
+    private void PaintCircle(SKCanvas canvas, DeviceStatus deviceStatus, SKColor bgColorOff, SKColor bgColorOn) =>
+        PaintShape(canvas, deviceStatus, bgColorOff, bgColorOn, (c, p) => c.DrawCircle(0, 0, 6, p));
+
+    /// <summary>A square or circle breaker: the shape filled by state, its outline and the two leads.</summary>
+    private void PaintShape(SKCanvas canvas, DeviceStatus deviceStatus, SKColor bgColorOff, SKColor bgColorOn, Action<SKCanvas, SKPaint> drawShape)
     {
         using var paint = new SKPaint();
         // Unreliable takes precedence over malfunction, and both replace the state fill.
@@ -111,57 +118,21 @@ public class Breaker : Element, IXyElement, IDeviceElement, IDependableOnTopolog
             {
                 paint.Color = bgColorOn;
                 paint.Style = SKPaintStyle.Fill;
-                Draw.DrawSquareInCenter(canvas, 6, paint);
+                drawShape(canvas, paint);
             }
         }
         else if (bgColorOff != SKColor.Empty)
         {
             paint.Color = bgColorOff;
             paint.Style = SKPaintStyle.Fill;
-            Draw.DrawSquareInCenter(canvas, 6, paint);
+            drawShape(canvas, paint);
         }
 
         // The outline is drawn after the fill so it stays visible on top.
         paint.Color = Color;
         paint.Style = SKPaintStyle.Stroke;
         UpdatePaintWeight(paint);
-        Draw.DrawSquareInCenter(canvas, 6, paint);
-        canvas.DrawLine(0, -8, 0, -6, paint);
-        canvas.DrawLine(0, 8, 0, 6, paint);
-        DrawDeviceMarks(canvas, deviceStatus, 6, 6, 6, -6);
-    }
-
-    private void PaintCircle(SKCanvas canvas, DeviceStatus deviceStatus, SKColor bgColorOff, SKColor bgColorOn)
-    {
-        using var paint = new SKPaint();
-        if (deviceStatus.IsUnreliable)
-        {
-            DrawUnreliableMark(canvas, deviceStatus, 0, 0, 6);
-        }
-        else if (deviceStatus.IsMalfunction)
-        {
-            DrawFailureMark(canvas, -6, 6, 6, -6);
-        }
-        else if (deviceStatus.IsOn)
-        {
-            if (bgColorOn != SKColor.Empty)
-            {
-                paint.Color = bgColorOn;
-                paint.Style = SKPaintStyle.Fill;
-                canvas.DrawCircle(0, 0, 6, paint);
-            }
-        }
-        else if (bgColorOff != SKColor.Empty)
-        {
-            paint.Color = bgColorOff;
-            paint.Style = SKPaintStyle.Fill;
-            canvas.DrawCircle(0, 0, 6, paint);
-        }
-
-        paint.Color = Color;
-        paint.Style = SKPaintStyle.Stroke;
-        UpdatePaintWeight(paint);
-        canvas.DrawCircle(0, 0, 6, paint);
+        drawShape(canvas, paint);
         canvas.DrawLine(0, -8, 0, -6, paint);
         canvas.DrawLine(0, 8, 0, 6, paint);
         DrawDeviceMarks(canvas, deviceStatus, 6, 6, 6, -6);
