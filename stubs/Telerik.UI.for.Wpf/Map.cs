@@ -448,33 +448,29 @@ namespace Telerik.Windows.Controls.Map
         protected void Changed(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
     }
 
-    public class EllipseData : MapShapeData
+    /// <summary>A shape in a box: Location is its top-left corner, Width and Height are in degrees.</summary>
+    public abstract class BoxShapeData : MapShapeData
     {
         Location _location;
         double _width, _height;
 
-        /// <summary>The top-left corner; Width and Height are in degrees.</summary>
         public override Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
         public double Width { get => _width; set { _width = value; Changed(nameof(Width)); } }
         public double Height { get => _height; set { _height = value; Changed(nameof(Height)); } }
 
         public override IEnumerable<Location> Locations => new[] { Location, new Location(Location.Latitude - Height, Location.Longitude + Width) };
 
-        internal override Geometry ToGeometry(Func<Location, Point> toView) => new EllipseGeometry(new Rect(toView(Location), toView(new Location(Location.Latitude - Height, Location.Longitude + Width))));
+        private protected Rect ViewRect(Func<Location, Point> toView) => new(toView(Location), toView(new Location(Location.Latitude - Height, Location.Longitude + Width)));
     }
 
-    public class RectangleData : MapShapeData
+    public class EllipseData : BoxShapeData
     {
-        Location _location;
-        double _width, _height;
+        internal override Geometry ToGeometry(Func<Location, Point> toView) => new EllipseGeometry(ViewRect(toView));
+    }
 
-        public override Location Location { get => _location; set { _location = value; Changed(nameof(Location)); } }
-        public double Width { get => _width; set { _width = value; Changed(nameof(Width)); } }
-        public double Height { get => _height; set { _height = value; Changed(nameof(Height)); } }
-
-        public override IEnumerable<Location> Locations => new[] { Location, new Location(Location.Latitude - Height, Location.Longitude + Width) };
-
-        internal override Geometry ToGeometry(Func<Location, Point> toView) => new RectangleGeometry(new Rect(toView(Location), toView(new Location(Location.Latitude - Height, Location.Longitude + Width))));
+    public class RectangleData : BoxShapeData
+    {
+        internal override Geometry ToGeometry(Func<Location, Point> toView) => new RectangleGeometry(ViewRect(toView));
     }
 
     public class LineData : MapShapeData
