@@ -14,6 +14,7 @@ public sealed class TmServerFixture : IDisposable
         {
           "serverName": "TMS",
           "taskRights": ["set", "ack", "flags"],
+          "features": [14],
           "sql": { "user": "oik", "password": "oik", "port": 5432 },
           "users": [
             { "id": 1, "name": "operator", "password": "op", "rights": ["set", "ack", "telecontrol"] },
@@ -23,7 +24,9 @@ public sealed class TmServerFixture : IDisposable
           "channels": [
             { "ch": 1, "name": "ПС Тестовая", "rtus": [
               { "rtu": 2, "name": "КП 2",
-                "statuses": [ { "point": 3, "name": "Выключатель В-1", "value": 0, "telecontrol": true } ],
+                "statuses": [ { "point": 3, "name": "Выключатель В-1", "value": 0, "telecontrol": true,
+                                "conditions": [ { "ch": 1, "rtu": 2, "point": 5, "value": 0 } ] },
+                              { "point": 5, "name": "Заземляющий нож ЗН-1", "value": 0 } ],
                 "analogs": [ { "point": 4, "name": "Ia", "value": 10.5, "unit": "А",
                                "alarms": [ { "id": 1, "name": "Перегрузка", "kind": "max", "threshold": 1000, "importance": 3 } ] } ] } ] }
           ]

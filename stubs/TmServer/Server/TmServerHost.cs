@@ -118,6 +118,7 @@ public sealed partial class TmServerHost : IDisposable
         private readonly Dictionary<string, uint> _subscriptions = [];
         private readonly List<(int Ch, int Rtu, int Point)> _relay = [];
         private readonly Dictionary<(string, int, int, int), int> _traces = [];
+        private bool _scriptOverridden;
 
         public string Application { get; private set; } = "";
         public bool IsLoggedIn { get; private set; }
@@ -195,6 +196,18 @@ public sealed partial class TmServerHost : IDisposable
                 throw new UnauthorizedAccessException($"Нет прав: {what}");
         }
 
+        /// <summary>
+        /// Refuses a telecontrol whose conditions are not met, unless this connection overrode them for it.
+        /// </summary>
+        private void RequireConditions(TmPoint p)
+        {
+            var overridden = _scriptOverridden;
+            _scriptOverridden = false;
+            var unmet = Store.CheckConditions(p).Where(c => !c.Met).Select(c => c.Text).ToList();
+            if (unmet.Count > 0 && !overridden)
+                throw new InvalidOperationException($"Не выполнены условия ТУ: {string.Join("; ", unmet)}");
+        }
+
         private TmPoint Point(JsonObject r, string type = null)
         {
             type ??= (string)r["type"] ?? "status";
@@ -252,7 +265,8 @@ public sealed partial class TmServerHost : IDisposable
                 case "time":
                     return new JsonObject { ["utc"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
                 case "feature":
-                    return new JsonObject { ["value"] = 1 };
+                    // on when the seed lists it
+                    return new JsonObject { ["value"] = Store.Features.Contains((uint)r["feature"]!) ? 1 : 0 };
                 case "computerinfo":
                     return new JsonObject
                     {
@@ -299,8 +313,6 @@ public sealed partial class TmServerHost : IDisposable
                         throw new KeyNotFoundException($"Нет конфигурации {key}");
                     return new JsonObject { ["content"] = content };
                 }
-                case "licence":
-                    throw new UnauthorizedAccessException("Лицензия отсутствует");
                 case "tree":
                     return Tree(r);
                 case "points":
@@ -340,6 +352,7 @@ public sealed partial class TmServerHost : IDisposable
                     var p = Point(r, "status");
                     Require(TmStore.RightTelecontrol, "телеуправление");
                     if (!p.Telecontrol) throw new InvalidOperationException($"У объекта {p.Name} нет телеуправления");
+                    RequireConditions(p);
                     Store.AddEvent("control", p, $"ТУ {p.Name}", (double)r["value"]! != 0 ? "ВКЛ" : "ОТКЛ", UserName);
                     if (Store.Apply(p, (double)r["value"]!, p.Flags, DateTime.UtcNow, "status", UserName)) changed.Add(p);
                     return new JsonObject();
@@ -491,6 +504,7 @@ public sealed partial class TmServerHost : IDisposable
                     var p = Point(r, "analog");
                     Require(TmStore.RightTelecontrol, "телерегулирование");
                     if (!p.Telecontrol) throw new InvalidOperationException($"У объекта {p.Name} нет телерегулирования");
+                    RequireConditions(p);
                     var value = (string)r["command"] switch
                     {
                         "up" => p.Value + p.Step,
@@ -570,11 +584,16 @@ public sealed partial class TmServerHost : IDisposable
                     return new JsonObject();
                 }
                 case "checkscript":
-                    // the stand-in's points have no telecontrol scripts: nothing to check, the condition holds
-                    Point(r);
-                    return new JsonObject { ["met"] = true, ["conditions"] = new JsonArray() };
+                {
+                    // the point's conditions, each met or not by the current values; none: met
+                    var conditions = new JsonArray();
+                    foreach (var (text, met) in Store.CheckConditions(Point(r)))
+                        conditions.Add(new JsonObject { ["text"] = text, ["met"] = met });
+                    return new JsonObject { ["met"] = conditions.All(c => (bool)c!["met"]!), ["conditions"] = conditions };
+                }
                 case "overridescript":
-                    // the stand-in's points have no telecontrol scripts: every telecontrol passes them
+                    // the next telecontrol of this connection passes its conditions
+                    _scriptOverridden = true;
                     return new JsonObject();
                 case "expression":
                     return new JsonObject { ["value"] = Store.Evaluate((string)r["expression"] ?? "") };

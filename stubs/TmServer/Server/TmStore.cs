@@ -25,6 +25,7 @@ public sealed class TmPoint
     public JsonObject TechParams;
     public double Step = 1;
     public readonly List<TmAlarmDef> Alarms = [];
+    public readonly List<(string Type, int Ch, int Rtu, int Point, double Value)> Conditions = [];
 
     public JsonObject ToJson() => new()
     {
@@ -107,6 +108,7 @@ public sealed class TmStore
     public string RbServerName = "RBS";
     public string ComputerName = Environment.MachineName;
     public uint TaskRights;
+    public readonly HashSet<uint> Features = [];
     public string SqlUser = "", SqlPassword = "";
     public int SqlPort = 5432;
     public readonly Dictionary<int, string> Channels = [];
@@ -127,6 +129,7 @@ public sealed class TmStore
         store.ServerName = (string)seed["serverName"] ?? store.ServerName;
         store.RbServerName = (string)seed["rbServerName"] ?? store.RbServerName;
         store.TaskRights = ParseRights(seed["taskRights"]);
+        foreach (var f in seed["features"]?.AsArray() ?? []) store.Features.Add((uint)f!);
         if (seed["sql"] is JsonObject sql)
         {
             store.SqlUser = (string)sql["user"] ?? "";
@@ -175,6 +178,8 @@ public sealed class TmStore
                                 Threshold = (double)a["threshold"]!, Importance = (int?)a["importance"] ?? 0,
                             });
                         }
+                        foreach (var k in p["conditions"]?.AsArray() ?? [])
+                            point.Conditions.Add(((string)k!["type"] ?? "status", (int)k["ch"]!, (int)k["rtu"]!, (int)k["point"]!, (double)k["value"]!));
                         point.History.Add((point.Time, point.Value, point.Flags));
                         store.Points[(type, ch, rtu, point.Point)] = point;
                     }
@@ -214,6 +219,17 @@ public sealed class TmStore
 
     public TmPoint Find(string type, int ch, int rtu, int point) =>
         Points.TryGetValue((type, ch, rtu, point), out var p) ? p : null;
+
+    /// <summary>
+    /// The telecontrol conditions of a point (other points and the values they must have), each with
+    /// whether the current value meets it.
+    /// </summary>
+    public List<(string Text, bool Met)> CheckConditions(TmPoint point) =>
+        point.Conditions.Select(c => Find(c.Type, c.Ch, c.Rtu, c.Point) is { } other
+                ? ($"{other.Name} = {(other.Type == "status" ? (c.Value != 0 ? "ВКЛ" : "ОТКЛ") : c.Value.ToString(CultureInfo.InvariantCulture))}",
+                    other.Value == c.Value)
+                : ($"Нет объекта {c.Type} #{c.Ch}:{c.Rtu}:{c.Point}", false))
+            .ToList();
 
     /// <summary>
     /// Records one event of a change, with the next log position.
