@@ -39,12 +39,8 @@ namespace Gemstone.COMTRADE
     {
         public AnalogChannel(int version = 1999, bool targetFloatingPoint = false)
         {
-            Version = version;
-            TargetFloatingPoint = targetFloatingPoint;
         }
 
-        public int Version { get; }
-        public bool TargetFloatingPoint { get; }
         public string Units { get; set; }
         public double Multiplier { get; set; } = 1.0;
         public double Adder { get; set; }
@@ -59,9 +55,10 @@ namespace Gemstone.COMTRADE
 
     public class DigitalChannel : ChannelBase
     {
-        public DigitalChannel(int version = 1999) => Version = version;
+        public DigitalChannel(int version = 1999)
+        {
+        }
 
-        public int Version { get; }
         public bool NormalState { get; set; }
     }
 
@@ -77,8 +74,6 @@ namespace Gemstone.COMTRADE
         public Timestamp StartTime { get; set; }
         public Timestamp TriggerTime { get; set; }
         public double TimeFactor { get; set; } = 1.0;
-        public int TotalAnalogChannels => AnalogChannels.Length;
-        public int TotalDigitalChannels => DigitalChannels.Length;
         public int DigitalWords => (DigitalChannels.Length + 15) / 16;
     }
 
@@ -95,7 +90,6 @@ namespace Gemstone.COMTRADE
         public long Timestamp => _records[_position].timestamp;
         /// <summary>Analog values scaled with each channel's multiplier and adder.</summary>
         public double[] Values { get; private set; }
-        public double[] PrimaryValues { get; private set; }
         public double[] SecondaryValues { get; private set; }
 
         public void OpenFiles()
@@ -162,7 +156,6 @@ namespace Gemstone.COMTRADE
             var rec = _records[_position];
             var channels = Schema.AnalogChannels;
             Values = new double[channels.Length];
-            PrimaryValues = new double[channels.Length];
             SecondaryValues = new double[channels.Length];
             for (var i = 0; i < channels.Length; i++)
             {
@@ -171,7 +164,6 @@ namespace Gemstone.COMTRADE
                 Values[i] = value;
                 var primaryPerSecondary = c.SecondaryRatio == 0 ? 1.0 : c.PrimaryRatio / c.SecondaryRatio;
                 var isPrimary = char.ToUpperInvariant(c.ScalingIdentifier) == 'P';
-                PrimaryValues[i] = isPrimary ? value : value * primaryPerSecondary;
                 SecondaryValues[i] = isPrimary ? value / primaryPerSecondary : value;
             }
             return true;

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GeoJSON.Net
 {
-    public enum GeoJSONObjectType { Point, MultiPoint, LineString, MultiLineString, Polygon, MultiPolygon, GeometryCollection, Feature, FeatureCollection }
+    public enum GeoJSONObjectType { Point, LineString, Polygon, GeometryCollection, Feature, FeatureCollection }
 }
 
 namespace GeoJSON.Net.Geometry

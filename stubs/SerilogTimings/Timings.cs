@@ -23,8 +23,6 @@ namespace SerilogTimings
             _args = args ?? Array.Empty<object>();
         }
 
-        public TimeSpan Elapsed => _stopwatch.Elapsed;
-
         public void Dispose()
         {
             if (_completed) return;
@@ -53,7 +51,7 @@ namespace SerilogTimings.Extensions
 {
     public static class LoggerOperationExtensions
     {
-        public static LevelledOperation OperationAt(this ILogger logger, LogEventLevel completion, LogEventLevel? abandonment = null)
+        public static LevelledOperation OperationAt(this ILogger logger, LogEventLevel completion)
             => new LevelledOperation(logger, completion);
     }
 }

@@ -9,14 +9,12 @@ namespace SharpKml.Base
 {
     public sealed class Vector
     {
-        public Vector(double latitude, double longitude, double? altitude = null)
+        public Vector(double latitude, double longitude)
         {
             Latitude = latitude;
             Longitude = longitude;
-            Altitude = altitude;
         }
 
-        public double? Altitude { get; }
         public double Latitude { get; }
         public double Longitude { get; }
     }
@@ -28,21 +26,12 @@ namespace SharpKml.Dom
     {
         readonly List<Element> _children = new();
 
-        public Element Parent { get; private set; }
         public IEnumerable<Element> Children => _children;
 
-        internal void AddChild(Element child)
-        {
-            child.Parent = this;
-            _children.Add(child);
-        }
+        internal void AddChild(Element child) => _children.Add(child);
     }
 
-    public class Kml : Element { }
     public class Feature : Element { public string Name { get; set; } public ExtendedData ExtendedData { get; set; } }
-    public class Container : Feature { }
-    public class Document : Container { }
-    public class Folder : Container { }
 
     public class Placemark : Feature { public Geometry Geometry { get; set; } }
 
@@ -50,28 +39,19 @@ namespace SharpKml.Dom
 
     public class Point : Geometry { public Vector Coordinate { get; set; } }
 
-    public class CoordinateCollection : List<Vector>
-    {
-        public CoordinateCollection() { }
-        public CoordinateCollection(IEnumerable<Vector> points) : base(points) { }
-    }
+    public class CoordinateCollection : List<Vector> { }
 
     public class LineString : Geometry { public CoordinateCollection Coordinates { get; set; } = new(); }
     public class LinearRing : Geometry { public CoordinateCollection Coordinates { get; set; } = new(); }
     public class OuterBoundary : Element { public LinearRing LinearRing { get; set; } }
-    public class InnerBoundary : Element { public LinearRing LinearRing { get; set; } }
 
-    public class Polygon : Geometry
-    {
-        public OuterBoundary OuterBoundary { get; set; }
-        public List<InnerBoundary> InnerBoundary { get; } = new();
-    }
+    public class Polygon : Geometry { public OuterBoundary OuterBoundary { get; set; } }
 
     public class MultipleGeometry : Geometry { public List<Geometry> Geometry { get; } = new(); }
 
     public class Data : Element { public string Name { get; set; } public string Value { get; set; } }
     public class SimpleData : Element { public string Name { get; set; } public string Text { get; set; } }
-    public class SchemaData : Element { public string SchemaUrl { get; set; } public List<SimpleData> SimpleData { get; } = new(); }
+    public class SchemaData : Element { public List<SimpleData> SimpleData { get; } = new(); }
 
     public class ExtendedData : Element
     {
@@ -90,8 +70,6 @@ namespace SharpKml.Engine
 
         public static KmlFile Load(TextReader reader) => new(Read(XDocument.Load(reader).Root));
 
-        public static KmlFile Load(Stream stream) => Load(new StreamReader(stream));
-
         static string Text(XElement e, string name) => e.Elements().FirstOrDefault(x => x.Name.LocalName == name)?.Value?.Trim();
 
         static XElement Child(XElement e, string name) => e.Elements().FirstOrDefault(x => x.Name.LocalName == name);
@@ -105,7 +83,7 @@ namespace SharpKml.Engine
                 var p = tuple.Split(',');
                 if (p.Length < 2) continue;
                 double D(string s) => double.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
-                list.Add(new Vector(D(p[1]), D(p[0]), p.Length > 2 ? D(p[2]) : null));
+                list.Add(new Vector(D(p[1]), D(p[0])));
             }
             return list;
         }
@@ -122,9 +100,6 @@ namespace SharpKml.Engine
                     var outer = Child(e, "outerBoundaryIs");
                     if (outer != null && Child(outer, "LinearRing") is { } ring)
                         polygon.OuterBoundary = new OuterBoundary { LinearRing = new LinearRing { Coordinates = Coords(ring) } };
-                    foreach (var inner in e.Elements().Where(x => x.Name.LocalName == "innerBoundaryIs"))
-                        if (Child(inner, "LinearRing") is { } r)
-                            polygon.InnerBoundary.Add(new InnerBoundary { LinearRing = new LinearRing { Coordinates = Coords(r) } });
                     return polygon;
                 case "MultiGeometry":
                     var multi = new MultipleGeometry();
@@ -142,7 +117,7 @@ namespace SharpKml.Engine
                 data.Data.Add(new Data { Name = (string)d.Attribute("name"), Value = Text(d, "value") });
             foreach (var s in e.Elements().Where(x => x.Name.LocalName == "SchemaData"))
             {
-                var schemaData = new SchemaData { SchemaUrl = (string)s.Attribute("schemaUrl") };
+                var schemaData = new SchemaData();
                 foreach (var sd in s.Elements().Where(x => x.Name.LocalName == "SimpleData"))
                     schemaData.SimpleData.Add(new SimpleData { Name = (string)sd.Attribute("name"), Text = sd.Value });
                 data.SchemaData.Add(schemaData);
@@ -152,26 +127,14 @@ namespace SharpKml.Engine
 
         static Element Read(XElement e)
         {
-            Element element = e.Name.LocalName switch
+            if (e.Name.LocalName == "Placemark")
             {
-                "kml" => new Kml(),
-                "Document" => new Document(),
-                "Folder" => new Folder(),
-                "Placemark" => new Placemark(),
-                _ => null,
-            };
-            if (element is Feature feature)
-            {
-                feature.Name = Text(e, "name");
-                if (Child(e, "ExtendedData") is { } ext) feature.ExtendedData = ReadExtendedData(ext);
-            }
-            if (element is Placemark placemark)
-            {
+                var placemark = new Placemark { Name = Text(e, "name") };
+                if (Child(e, "ExtendedData") is { } ext) placemark.ExtendedData = ReadExtendedData(ext);
                 placemark.Geometry = e.Elements().Select(ReadGeometry).FirstOrDefault(g => g != null);
-                if (placemark.Geometry != null) placemark.AddChild(placemark.Geometry);
                 return placemark;
             }
-            element ??= new Element();
+            var element = new Element();
             foreach (var child in e.Elements().Where(x => x.Name.LocalName is "Document" or "Folder" or "Placemark"))
                 element.AddChild(Read(child));
             return element;

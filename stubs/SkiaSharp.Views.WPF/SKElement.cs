@@ -13,18 +13,14 @@ namespace SkiaSharp.Views.Desktop
 {
     public class SKPaintSurfaceEventArgs : EventArgs
     {
-        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info) : this(surface, info, info) { }
-
-        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info, SKImageInfo rawInfo)
+        public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
         {
             Surface = surface;
             Info = info;
-            RawInfo = rawInfo;
         }
 
         public SKSurface Surface { get; }
         public SKImageInfo Info { get; }
-        public SKImageInfo RawInfo { get; }
     }
 }
 
@@ -38,9 +34,6 @@ namespace SkiaSharp.Views.WPF
         bool _ignorePixelScaling;
 
         public SKElement() => RenderOptions.SetBitmapScalingMode(this, BitmapScalingMode.NearestNeighbor);
-
-        /// <summary>The size of the drawing surface in pixels.</summary>
-        public SKSize CanvasSize { get; private set; }
 
         /// <summary>When set, the surface has the element's size in device-independent units rather than in pixels.</summary>
         public bool IgnorePixelScaling
@@ -69,7 +62,6 @@ namespace SkiaSharp.Views.WPF
             var scaleY = _ignorePixelScaling ? 1.0 : dpi.DpiScaleY;
             var width = (int)Math.Ceiling(ActualWidth * scaleX);
             var height = (int)Math.Ceiling(ActualHeight * scaleY);
-            CanvasSize = new SKSize(width, height);
             if (width <= 0 || height <= 0)
                 return;
 
@@ -80,7 +72,7 @@ namespace SkiaSharp.Views.WPF
             _bitmap.Lock();
             using (var surface = SKSurface.Create(info, _bitmap.BackBuffer, _bitmap.BackBufferStride))
             {
-                OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info, info));
+                OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
                 surface.Canvas.Flush();
             }
             _bitmap.AddDirtyRect(new Int32Rect(0, 0, width, height));

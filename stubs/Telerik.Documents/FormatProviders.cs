@@ -146,18 +146,14 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders.Pdf
 {
     using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 
-    public enum ExportWhat { ActiveSheet, EntireWorkbook, Selection }
+    public enum ExportWhat { ActiveSheet }
 
+    /// <summary>What to print; the spreadsheet prints the sheet as shown.</summary>
     public class PrintWhatSettings
     {
         public PrintWhatSettings(ExportWhat exportWhat, bool ignorePrintArea)
         {
-            ExportWhat = exportWhat;
-            IgnorePrintArea = ignorePrintArea;
         }
-
-        public ExportWhat ExportWhat { get; }
-        public bool IgnorePrintArea { get; }
     }
 
     /// <summary>Writes the worksheets as PDF pages: each sheet's used cells as a grid of texts with their fills and fonts.</summary>

@@ -16,8 +16,6 @@ namespace Telerik.Documents.Common.Model
     {
         public ThemableColor(Color color) => LocalValue = color;
         public Color LocalValue { get; }
-        public bool IsAutomatic { get; init; }
-        public Color GetActualValue(object theme = null) => LocalValue;
         public bool Equals(ThemableColor other) => other != null && other.LocalValue == LocalValue;
         public override bool Equals(object obj) => obj is ThemableColor c && Equals(c);
         public override int GetHashCode() => LocalValue.GetHashCode();
@@ -30,8 +28,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model.Protection
     public class WorksheetProtectionOptions
     {
         public static WorksheetProtectionOptions Default { get; } = new();
-        public bool AllowFormatCells { get; init; }
-        public bool AllowInsertRows { get; init; }
     }
 }
 
@@ -94,14 +90,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
     {
         string RawValue { get; }
         CellValueType ValueType { get; }
-        string GetValueAsString(CellValueFormat format);
-    }
-
-    public class CellValueFormat
-    {
-        public static CellValueFormat GeneralFormat { get; } = new("General");
-        public CellValueFormat(string formatString) => FormatString = formatString;
-        public string FormatString { get; }
     }
 
     public class CellValue : ICellValue
@@ -115,7 +103,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public static CellValue Empty { get; } = new("", CellValueType.Empty);
         public string RawValue { get; }
         public CellValueType ValueType { get; }
-        public string GetValueAsString(CellValueFormat format) => RawValue;
         public override string ToString() => RawValue;
     }
 
@@ -278,7 +265,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public RangePropertyValue<bool> GetIsItalic() => new(false, First?.IsItalic ?? false);
         public void SetForeColor(ThemableColor value) => Set(d => d.ForeColor = value);
         public void ClearForeColor() => SetForeColor(null);
-        public RangePropertyValue<ThemableColor> GetForeColor() => new(false, First?.ForeColor ?? new ThemableColor(Colors.Black) { IsAutomatic = true });
+        public RangePropertyValue<ThemableColor> GetForeColor() => new(false, First?.ForeColor ?? new ThemableColor(Colors.Black));
         public void SetFill(IFill value) => Set(d => d.Fill = value);
         public void ClearFill() => SetFill(null);
         public RangePropertyValue<IFill> GetFill() => new(false, First?.Fill ?? PatternFill.Default);

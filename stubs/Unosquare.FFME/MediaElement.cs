@@ -1,12 +1,12 @@
 // Stand-in for Unosquare.FFME (ffme.win): the MediaElement the scheme video views use, playing the
-// stream through WPF's own media element (the FFmpeg options are taken and kept, WPF's engine does not use them).
+// stream through WPF's own media element (the FFmpeg options are taken; WPF's engine does not use them).
 using System.Windows;
 using System.Windows.Controls;
 using Unosquare.FFME.Common;
 
 namespace Unosquare.FFME.Common
 {
-    public enum MediaPlaybackState { Manual, Play, Close, Pause, Stop }
+    public enum MediaPlaybackState { Manual, Play }
 
     public sealed class GlobalOptions
     {
@@ -23,14 +23,9 @@ namespace Unosquare.FFME.Common
 
     public class MediaInitializingEventArgs : EventArgs
     {
-        internal MediaInitializingEventArgs(ContainerConfiguration configuration, string url)
-        {
-            Configuration = configuration;
-            Url = url;
-        }
+        internal MediaInitializingEventArgs(ContainerConfiguration configuration) => Configuration = configuration;
 
         public ContainerConfiguration Configuration { get; }
-        public string Url { get; }
     }
 
     public class MediaOpenedEventArgs : EventArgs { }
@@ -68,7 +63,10 @@ namespace Unosquare.FFME
                 Log($"Media failed: {e.ErrorException?.Message}");
                 MediaFailed?.Invoke(this, new MediaFailedEventArgs(e.ErrorException));
             };
-            Unloaded += (_, _) => Apply(UnloadedBehavior);
+            Unloaded += (_, _) =>
+            {
+                if (UnloadedBehavior == MediaPlaybackState.Play) _player.Play();
+            };
         }
 
         /// <summary>Raised with the messages of the media engine (none come from this engine).</summary>
@@ -84,36 +82,14 @@ namespace Unosquare.FFME
 
         public int NaturalVideoWidth => _player.NaturalVideoWidth;
         public int NaturalVideoHeight => _player.NaturalVideoHeight;
-        public Uri Source => _player.Source;
-
-        public ContainerConfiguration Configuration { get; private set; } = new();
 
         public Task<bool> Open(Uri uri)
         {
             if (_disposed) return Task.FromResult(false);
-            Configuration = new ContainerConfiguration();
-            MediaInitializing?.Invoke(this, new MediaInitializingEventArgs(Configuration, uri?.ToString()));
+            MediaInitializing?.Invoke(this, new MediaInitializingEventArgs(new ContainerConfiguration()));
             Log($"Opening {uri}");
             _player.Source = uri;
             if (LoadedBehavior == MediaPlaybackState.Play) _player.Play();
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> Play()
-        {
-            _player.Play();
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> Pause()
-        {
-            _player.Pause();
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> Stop()
-        {
-            _player.Stop();
             return Task.FromResult(true);
         }
 
@@ -124,17 +100,6 @@ namespace Unosquare.FFME
             _player.Close();
             _player.Source = null;
             return Task.FromResult(true);
-        }
-
-        void Apply(MediaPlaybackState state)
-        {
-            switch (state)
-            {
-                case MediaPlaybackState.Play: _player.Play(); break;
-                case MediaPlaybackState.Pause: _player.Pause(); break;
-                case MediaPlaybackState.Stop: _player.Stop(); break;
-                case MediaPlaybackState.Close: Close(); break;
-            }
         }
 
         void Log(string message) => MessageLogged?.Invoke(this, new MediaLogMessageEventArgs(message));
