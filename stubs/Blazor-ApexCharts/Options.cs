@@ -19,8 +19,8 @@ public class ApexChartOptions<TItem> where TItem : class
 public enum Mode { light, dark }
 public enum Align { Left, Center, Right }
 public enum XAxisType { Category, Datetime, Numeric }
-public enum SeriesType { Line, Area, Bar }
-public enum TooltipPosition { TopLeft, TopRight, BottomLeft, BottomRight }
+public enum SeriesType { Line, Bar }
+public enum TooltipPosition { BottomLeft }
 
 public class Theme { public Mode? Mode { get; set; } }
 

@@ -7,8 +7,6 @@ namespace Gemstone.COMTRADE
 {
     public class Timestamp
     {
-        public Timestamp() { }
-
         /// <summary>Parses "dd/MM/yyyy,HH:mm:ss.ffffff" (the comma may also be a space).</summary>
         public Timestamp(string value)
         {
@@ -86,8 +84,6 @@ namespace Gemstone.COMTRADE
         public string FileName { get; set; }
         public Schema Schema { get; set; }
 
-        public long SampleNumber => _records[_position].sample;
-        public long Timestamp => _records[_position].timestamp;
         /// <summary>Analog values scaled with each channel's multiplier and adder.</summary>
         public double[] Values { get; private set; }
         public double[] SecondaryValues { get; private set; }

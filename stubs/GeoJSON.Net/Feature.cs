@@ -30,8 +30,6 @@ namespace GeoJSON.Net.Feature
 
     public class FeatureCollection
     {
-        public FeatureCollection() : this(new List<Feature>()) { }
-
         [JsonConstructor]
         public FeatureCollection(List<Feature> features) => Features = features ?? new List<Feature>();
 

@@ -131,8 +131,6 @@ namespace Microsoft.Xaml.Behaviors
 
         public EventTrigger() { }
 
-        public EventTrigger(string eventName) { EventName = eventName; }
-
         public string EventName { get; set; } = "Loaded";
 
         protected override void OnAttached()

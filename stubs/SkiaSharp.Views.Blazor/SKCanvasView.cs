@@ -31,7 +31,6 @@ public class SKCanvasView : ComponentBase, IAsyncDisposable
 
     [Parameter] public Action<SKPaintSurfaceEventArgs> OnPaintSurface { get; set; }
     [Parameter] public bool IgnorePixelScaling { get; set; }
-    [Parameter] public bool EnableRenderLoop { get; set; }
     [Parameter(CaptureUnmatchedValues = true)] public IDictionary<string, object> AdditionalAttributes { get; set; }
 
     public void Invalidate()

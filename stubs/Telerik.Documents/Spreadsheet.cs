@@ -84,7 +84,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public int Height { get; set; }
     }
 
-    public enum CellValueType { Empty, Number, Boolean, Text, Formula, Error, RichText }
+    public enum CellValueType { Empty, Number, Boolean, Text, Formula, Error }
 
     public interface ICellValue
     {
@@ -128,7 +128,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public interface IFill { }
 
-    public enum PatternType { None, Solid, Gray75Percent, Gray50Percent, Gray25Percent }
+    public enum PatternType { None, Solid }
 
     public class PatternFill : IFill, IEquatable<PatternFill>
     {
@@ -153,7 +153,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public override int GetHashCode() => HashCode.Combine(PatternType, PatternColor, BackgroundColor);
     }
 
-    public enum CellBorderStyle { None, Thin, Medium, Thick, Dashed, Dotted, Double }
+    public enum CellBorderStyle { None, Thin, Double }
 
     public class CellBorder
     {
@@ -229,7 +229,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             ToIndex = to;
         }
 
-        public Worksheet Worksheet => _sheet;
         public CellIndex FromIndex { get; }
         public CellIndex ToIndex { get; }
 
@@ -300,14 +299,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public class ColumnWidth
     {
-        public ColumnWidth(double value, bool isCustom)
-        {
-            Value = value;
-            IsCustom = isCustom;
-        }
+        public ColumnWidth(double value, bool isCustom) => Value = value;
 
         public double Value { get; }
-        public bool IsCustom { get; }
     }
 
     public class ColumnSelection
@@ -407,7 +401,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
         public int Count => _sheets.Count;
         public Worksheet this[int index] => _sheets[index];
-        public Worksheet this[string name] => _sheets.FirstOrDefault(s => s.Name == name);
 
         public Worksheet Add()
         {

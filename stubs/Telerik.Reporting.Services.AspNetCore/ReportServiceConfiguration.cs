@@ -4,8 +4,6 @@ namespace Telerik.Reporting.Services;
 
 public enum OperationOrigin
 {
-    ResolveReportParameters,
-    GenerateReportDocument,
     CreateReportInstance,
 }
 

@@ -33,7 +33,6 @@ namespace Telerik.Reporting
 {
     public class Parameter
     {
-        public Parameter() { }
         public Parameter(string name, object value)
         {
             Name = name;
@@ -79,26 +78,16 @@ namespace Telerik.Reporting
 
     public class ReportItem : ReportItemBase { }
 
-    public class TextBox : ReportItem
-    {
-        public string Value { get; set; }
-    }
-
     /// <summary>An item that shows rows of a data source (table, list, graph, crosstab).</summary>
     public class DataItem : ReportItem
     {
         public object DataSource { get; set; }
     }
 
-    public class Table : DataItem { }
-    public class Graph : DataItem { }
-
     public class SubReport : ReportItem
     {
         public ReportSource ReportSource { get; set; }
     }
-
-    public class ReportSection : ReportItemBase { }
 
     public class SqlDataSourceParameter
     {
@@ -120,16 +109,12 @@ namespace Telerik.Reporting
     public class AvailableValues
     {
         public object DataSource { get; set; }
-        public string ValueMember { get; set; }
-        public string DisplayMember { get; set; }
     }
 
     public class ReportParameter
     {
         public string Name { get; set; }
-        public string Text { get; set; }
         public object Value { get; set; }
-        public bool Visible { get; set; }
         public AvailableValues AvailableValues { get; } = new();
     }
 
@@ -153,12 +138,6 @@ namespace Telerik.Reporting.XmlSerialization
             return Deserialize(reader);
         }
 
-        public object Deserialize(Stream stream)
-        {
-            using var reader = XmlReader.Create(stream);
-            return Deserialize(reader);
-        }
-
         public object Deserialize(XmlReader reader)
         {
             var root = XDocument.Load(reader).Root ?? throw new XmlException("The report definition is empty.");
@@ -169,13 +148,9 @@ namespace Telerik.Reporting.XmlSerialization
             report.DataSource = Source((string)root.Attribute("DataSource")) ?? (sources.Count == 1 ? sources[0] : null);
             foreach (var p in root.Descendants().Where(e => e.Name.LocalName == "ReportParameter"))
             {
-                var parameter = new ReportParameter { Name = (string)p.Attribute("Name"), Text = (string)p.Attribute("Text"), Value = (string)p.Attribute("Value") ?? p.Elements().FirstOrDefault(x => x.Name.LocalName == "Value")?.Value, Visible = (string)p.Attribute("Visible") == "True" };
+                var parameter = new ReportParameter { Name = (string)p.Attribute("Name"), Value = (string)p.Attribute("Value") ?? p.Elements().FirstOrDefault(x => x.Name.LocalName == "Value")?.Value };
                 if (p.Elements().FirstOrDefault(x => x.Name.LocalName == "AvailableValues") is { } av)
-                {
                     parameter.AvailableValues.DataSource = Source((string)av.Attribute("DataSource"));
-                    parameter.AvailableValues.ValueMember = (string)av.Attribute("ValueMember");
-                    parameter.AvailableValues.DisplayMember = (string)av.Attribute("DisplayMember");
-                }
                 report.ReportParameters.Add(parameter);
             }
             if (root.Elements().FirstOrDefault(e => e.Name.LocalName == "Items") is { } items)
@@ -207,10 +182,7 @@ namespace Telerik.Reporting.XmlSerialization
             ReportItemBase item = e.Name.LocalName switch
             {
                 "SubReport" => new SubReport { ReportSource = ReadReportSource(e) },
-                "Table" or "Crosstab" or "List" => new Table { DataSource = source((string)e.Attribute("DataSource")) },
-                "Graph" => new Graph { DataSource = source((string)e.Attribute("DataSource")) },
-                "TextBox" => new TextBox { Value = (string)e.Attribute("Value") },
-                var n when n.EndsWith("Section", StringComparison.Ordinal) => new ReportSection(),
+                "Table" or "Crosstab" or "List" or "Graph" => new DataItem { DataSource = source((string)e.Attribute("DataSource")) },
                 _ => new ReportItem(),
             };
             item.Name = (string)e.Attribute("Name");

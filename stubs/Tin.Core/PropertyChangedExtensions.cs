@@ -3,7 +3,6 @@
 // Caliburn's bases instead of ModelBase.
 using System;
 using System.Collections.Generic;
-using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using Caliburn.Micro;
 
@@ -24,10 +23,5 @@ namespace Tin.Core
             owner.NotifyOfPropertyChange(propertyName);
             return true;
         }
-
-        /// <summary>As above, with the property named by an expression (() => Name).</summary>
-        public static bool SetPropertyValue<TValue>(this INotifyPropertyChangedEx owner, ref TValue field, TValue value,
-            Expression<Func<TValue>> property) =>
-            owner.SetPropertyValue(ref field, value, property.GetMemberInfo().Name);
     }
 }

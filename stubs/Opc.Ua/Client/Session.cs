@@ -11,19 +11,14 @@ public class Session : IDisposable
     private readonly int _timeoutMs;
     private readonly List<Subscription> _subscriptions = [];
 
-    public ConfiguredEndpoint Endpoint { get; }
-    public string SessionName { get; }
     public bool Connected => _channel.Connected;
     public bool DeleteSubscriptionsOnClose { get; set; } = true;
     public NamespaceTable NamespaceUris { get; private set; }
     public ITypeTable TypeTree { get; } = new TypeTable();
     public Subscription DefaultSubscription { get; } = new();
-    public IEnumerable<Subscription> Subscriptions => _subscriptions;
 
-    private Session(ConfiguredEndpoint endpoint, string sessionName, UaChannel channel)
+    private Session(ConfiguredEndpoint endpoint, UaChannel channel)
     {
-        Endpoint = endpoint;
-        SessionName = sessionName;
         _channel = channel;
         _timeoutMs = endpoint.Configuration.OperationTimeout;
         _channel.Pushed = OnPushed;
@@ -40,7 +35,7 @@ public class Session : IDisposable
             var channel = new UaChannel(endpoint.Description.EndpointUrl, endpoint.Configuration.OperationTimeout);
             try
             {
-                var session = new Session(endpoint, sessionName, channel);
+                var session = new Session(endpoint, channel);
                 var result = session.Call("createsession", new JsonObject
                 {
                     ["name"] = sessionName,

@@ -10,13 +10,10 @@ public enum ApplicationType
 {
     Server = 0,
     Client = 1,
-    ClientAndServer = 2,
-    DiscoveryServer = 3,
 }
 
 public class CertificateIdentifier
 {
-    public string SubjectName { get; set; }
 }
 
 public class SecurityConfiguration
@@ -30,12 +27,6 @@ public class CertificateValidationEventArgs : EventArgs
     public ServiceResult Error { get; }
     public X509Certificate2 Certificate { get; }
     public bool Accept { get; set; }
-
-    public CertificateValidationEventArgs(ServiceResult error, X509Certificate2 certificate)
-    {
-        Error = error;
-        Certificate = certificate;
-    }
 }
 
 public delegate void CertificateValidationEventHandler(CertificateValidator sender, CertificateValidationEventArgs e);
@@ -77,7 +68,6 @@ public class ConfiguredEndpoint
 {
     public EndpointDescription Description { get; }
     public EndpointConfiguration Configuration { get; }
-    public Uri EndpointUrl => new(Description.EndpointUrl);
 
     /// <summary>collection: the endpoint list it belongs to (none here).</summary>
     public ConfiguredEndpoint(object collection, EndpointDescription description, EndpointConfiguration configuration)

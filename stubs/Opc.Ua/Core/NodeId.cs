@@ -79,7 +79,6 @@ public class NamespaceTable
     public NamespaceTable(IEnumerable<string> uris) => _uris = uris.ToList();
 
     public int Count => _uris.Count;
-    public string GetString(uint index) => index < _uris.Count ? _uris[(int)index] : null;
 }
 
 public class QualifiedName
@@ -108,7 +107,6 @@ public class QualifiedName
 public static class ObjectIds
 {
     public static readonly NodeId RootFolder = new(84u);
-    public static readonly NodeId ObjectsFolder = new(85u);
 }
 
 public static class Attributes

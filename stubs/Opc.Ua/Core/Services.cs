@@ -105,7 +105,6 @@ public class BrowsePathResultCollection : List<BrowsePathResult>
 public enum MonitoringMode
 {
     Disabled = 0,
-    Sampling = 1,
     Reporting = 2,
 }
 

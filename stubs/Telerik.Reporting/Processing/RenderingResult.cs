@@ -10,8 +10,6 @@ public class RenderingResult
 
     public string Extension { get; init; }
 
-    public string MimeType { get; init; }
-
     public Exception[] Errors { get; init; } = [];
 
     public bool HasErrors => Errors.Length > 0;

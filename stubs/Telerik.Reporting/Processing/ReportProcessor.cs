@@ -36,9 +36,9 @@ public class ReportProcessor
             var name = string.IsNullOrEmpty(report.Name) ? "Report" : report.Name;
             return (format ?? "PDF").ToUpperInvariant() switch
             {
-                "CSV" => new RenderingResult { DocumentBytes = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(ToCsv(table))).ToArray(), DocumentName = name, Extension = "csv", MimeType = "text/csv" },
-                "HTML" or "MHTML" => new RenderingResult { DocumentBytes = Encoding.UTF8.GetBytes(ToHtml(report, table)), DocumentName = name, Extension = "html", MimeType = "text/html" },
-                _ => new RenderingResult { DocumentBytes = PdfText.WriteTable(report.Title ?? report.Name ?? "", table, Cell), DocumentName = name, Extension = "pdf", MimeType = "application/pdf" },
+                "CSV" => new RenderingResult { DocumentBytes = Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(ToCsv(table))).ToArray(), DocumentName = name, Extension = "csv" },
+                "HTML" or "MHTML" => new RenderingResult { DocumentBytes = Encoding.UTF8.GetBytes(ToHtml(report, table)), DocumentName = name, Extension = "html" },
+                _ => new RenderingResult { DocumentBytes = PdfText.WriteTable(report.Title ?? report.Name ?? "", table, Cell), DocumentName = name, Extension = "pdf" },
             };
         }
         catch (Exception ex)
@@ -82,7 +82,7 @@ public class ReportProcessor
             return new RenderingResult { Errors = errors.ToArray() };
         }
 
-        return new RenderingResult { DocumentBytes = PdfText.Write(lines), DocumentName = name, Extension = "pdf", MimeType = "application/pdf", Errors = errors.ToArray() };
+        return new RenderingResult { DocumentBytes = PdfText.Write(lines), DocumentName = name, Extension = "pdf", Errors = errors.ToArray() };
     }
 
     /// <summary>Runs the report's data source (or its first table's) with the source's parameter values.</summary>
