@@ -17,9 +17,9 @@ public class ApexChartOptions<TItem> where TItem : class
 }
 
 public enum Mode { light, dark }
-public enum Align { Left, Center, Right }
-public enum XAxisType { Category, Datetime, Numeric }
-public enum SeriesType { Line, Bar }
+public enum Align { Left }
+public enum XAxisType { Datetime }
+public enum SeriesType { Line }
 public enum TooltipPosition { BottomLeft }
 
 public class Theme { public Mode? Mode { get; set; } }

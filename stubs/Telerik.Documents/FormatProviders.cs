@@ -32,13 +32,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.FormatProviders
             using var s = new MemoryStream(input);
             return Import(s);
         }
-
-        public byte[] Export(Workbook workbook)
-        {
-            using var s = new MemoryStream();
-            Export(workbook, s);
-            return s.ToArray();
-        }
     }
 }
 

@@ -116,13 +116,8 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public class RangePropertyValue<T>
     {
-        public RangePropertyValue(bool isIndeterminate, T value)
-        {
-            IsIndeterminate = isIndeterminate;
-            Value = value;
-        }
+        public RangePropertyValue(T value) => Value = value;
 
-        public bool IsIndeterminate { get; }
         public T Value { get; }
     }
 
@@ -153,7 +148,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public override int GetHashCode() => HashCode.Combine(PatternType, PatternColor, BackgroundColor);
     }
 
-    public enum CellBorderStyle { None, Thin, Double }
+    public enum CellBorderStyle { None, Thin }
 
     public class CellBorder
     {
@@ -169,22 +164,14 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public ThemableColor Color { get; }
     }
 
+    /// <summary>An outline border: the same border on every side (kept as its left one).</summary>
     public class CellBorders
     {
-        public CellBorders(CellBorder left, CellBorder top, CellBorder right, CellBorder bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
+        CellBorders(CellBorder border) => Left = border;
 
         public CellBorder Left { get; }
-        public CellBorder Top { get; }
-        public CellBorder Right { get; }
-        public CellBorder Bottom { get; }
 
-        public static CellBorders CreateOutline(CellBorder border) => new(border, border, border, border);
+        public static CellBorders CreateOutline(CellBorder border) => new(border);
     }
 
     public enum ClearType { All, Contents, Formats }
@@ -254,20 +241,20 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public void SetValue(ICellValue value) => Set(d => d.Value = value as CellValue ?? new CellValue(value?.RawValue, value?.ValueType ?? CellValueType.Empty));
         public void SetValueAsText(string value) => Set(d => d.Value = new CellValue(value, CellValueType.Text));
         public void ClearValue() => Set(d => d.Value = CellValue.Empty);
-        public RangePropertyValue<ICellValue> GetValue() => new(false, First?.Value ?? CellValue.Empty);
+        public RangePropertyValue<ICellValue> GetValue() => new(First?.Value ?? CellValue.Empty);
 
         public void SetIsBold(bool value) => Set(d => d.IsBold = value);
         public void ClearIsBold() => SetIsBold(false);
-        public RangePropertyValue<bool> GetIsBold() => new(false, First?.IsBold ?? false);
+        public RangePropertyValue<bool> GetIsBold() => new(First?.IsBold ?? false);
         public void SetIsItalic(bool value) => Set(d => d.IsItalic = value);
         public void ClearIsItalic() => SetIsItalic(false);
-        public RangePropertyValue<bool> GetIsItalic() => new(false, First?.IsItalic ?? false);
+        public RangePropertyValue<bool> GetIsItalic() => new(First?.IsItalic ?? false);
         public void SetForeColor(ThemableColor value) => Set(d => d.ForeColor = value);
         public void ClearForeColor() => SetForeColor(null);
-        public RangePropertyValue<ThemableColor> GetForeColor() => new(false, First?.ForeColor ?? new ThemableColor(Colors.Black));
+        public RangePropertyValue<ThemableColor> GetForeColor() => new(First?.ForeColor ?? new ThemableColor(Colors.Black));
         public void SetFill(IFill value) => Set(d => d.Fill = value);
         public void ClearFill() => SetFill(null);
-        public RangePropertyValue<IFill> GetFill() => new(false, First?.Fill ?? PatternFill.Default);
+        public RangePropertyValue<IFill> GetFill() => new(First?.Fill ?? PatternFill.Default);
         public void SetBorders(CellBorders value) => Set(d => d.Borders = value);
         public void ClearBorders() => SetBorders(null);
         public CellBorders GetBorders() => First?.Borders ?? CellBorders.CreateOutline(CellBorder.Default);
@@ -334,9 +321,10 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public class Notes
     {
-        public bool AreHidden { get; private set; }
-        public void HideAll() => AreHidden = true;
-        public void ShowAll() => AreHidden = false;
+        /// <summary>The sheet shows no notes: there is nothing to hide.</summary>
+        public void HideAll()
+        {
+        }
     }
 
     public abstract class Sheet
@@ -417,8 +405,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             return sheet;
         }
 
-        public bool Remove(Worksheet sheet) => _sheets.Remove(sheet);
-
         public IEnumerator<Worksheet> GetEnumerator() => _sheets.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -444,8 +430,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
     {
         readonly List<ISpreadsheetName> _names = new();
 
-        public int Count => _names.Count;
-
         public ISpreadsheetName Add(string name, string refersTo, CellIndex relativeIndex = default, string comment = null, bool isVisible = true)
         {
             if (_names.Any(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase)))
@@ -459,8 +443,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             Add(name, refersTo, new CellIndex(rowIndex, columnIndex), comment, isSpreadsheetNameVisible);
 
         public bool Remove(string name) => _names.RemoveAll(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase)) > 0;
-
-        public bool Contains(string name) => _names.Any(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public IEnumerator<ISpreadsheetName> GetEnumerator() => _names.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -77,8 +77,6 @@ public class NamespaceTable
     private readonly List<string> _uris;
 
     public NamespaceTable(IEnumerable<string> uris) => _uris = uris.ToList();
-
-    public int Count => _uris.Count;
 }
 
 public class QualifiedName

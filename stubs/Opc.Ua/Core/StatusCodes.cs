@@ -73,6 +73,4 @@ public class ServiceResultException : Exception
 
     public ServiceResultException(StatusCode code, string message = null)
         : base(message == null ? code.ToString() : $"{code}: {message}") => StatusCode = code;
-
-    public ServiceResult Result => new(StatusCode, Message);
 }
