@@ -414,7 +414,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         string Name { get; }
         string RefersTo { get; }
         string Comment { get; }
-        bool IsVisible { get; }
     }
 
     internal sealed class SpreadsheetName : ISpreadsheetName
@@ -422,7 +421,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public string Name { get; init; }
         public string RefersTo { get; init; }
         public string Comment { get; init; }
-        public bool IsVisible { get; init; } = true;
     }
 
     /// <summary>The workbook's defined names ("name" → "='Sheet'!$A$1").</summary>
@@ -434,7 +432,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         {
             if (_names.Any(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase)))
                 throw new InvalidOperationException($"The name '{name}' already exists.");
-            var n = new SpreadsheetName { Name = name, RefersTo = refersTo, Comment = comment, IsVisible = isVisible };
+            var n = new SpreadsheetName { Name = name, RefersTo = refersTo, Comment = comment };
             _names.Add(n);
             return n;
         }
