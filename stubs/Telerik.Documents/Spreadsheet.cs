@@ -16,8 +16,6 @@ namespace Telerik.Documents.Common.Model
     {
         public ThemableColor(Color color) => LocalValue = color;
         public Color LocalValue { get; }
-        public bool IsAutomatic { get; init; }
-        public Color GetActualValue(object theme = null) => LocalValue;
         public bool Equals(ThemableColor other) => other != null && other.LocalValue == LocalValue;
         public override bool Equals(object obj) => obj is ThemableColor c && Equals(c);
         public override int GetHashCode() => LocalValue.GetHashCode();
@@ -30,8 +28,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model.Protection
     public class WorksheetProtectionOptions
     {
         public static WorksheetProtectionOptions Default { get; } = new();
-        public bool AllowFormatCells { get; init; }
-        public bool AllowInsertRows { get; init; }
     }
 }
 
@@ -88,20 +84,12 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public int Height { get; set; }
     }
 
-    public enum CellValueType { Empty, Number, Boolean, Text, Formula, Error, RichText }
+    public enum CellValueType { Empty, Number, Boolean, Text, Formula, Error }
 
     public interface ICellValue
     {
         string RawValue { get; }
         CellValueType ValueType { get; }
-        string GetValueAsString(CellValueFormat format);
-    }
-
-    public class CellValueFormat
-    {
-        public static CellValueFormat GeneralFormat { get; } = new("General");
-        public CellValueFormat(string formatString) => FormatString = formatString;
-        public string FormatString { get; }
     }
 
     public class CellValue : ICellValue
@@ -115,7 +103,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public static CellValue Empty { get; } = new("", CellValueType.Empty);
         public string RawValue { get; }
         public CellValueType ValueType { get; }
-        public string GetValueAsString(CellValueFormat format) => RawValue;
         public override string ToString() => RawValue;
     }
 
@@ -129,19 +116,14 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public class RangePropertyValue<T>
     {
-        public RangePropertyValue(bool isIndeterminate, T value)
-        {
-            IsIndeterminate = isIndeterminate;
-            Value = value;
-        }
+        public RangePropertyValue(T value) => Value = value;
 
-        public bool IsIndeterminate { get; }
         public T Value { get; }
     }
 
     public interface IFill { }
 
-    public enum PatternType { None, Solid, Gray75Percent, Gray50Percent, Gray25Percent }
+    public enum PatternType { None, Solid }
 
     public class PatternFill : IFill, IEquatable<PatternFill>
     {
@@ -166,7 +148,7 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public override int GetHashCode() => HashCode.Combine(PatternType, PatternColor, BackgroundColor);
     }
 
-    public enum CellBorderStyle { None, Thin, Medium, Thick, Dashed, Dotted, Double }
+    public enum CellBorderStyle { None, Thin }
 
     public class CellBorder
     {
@@ -182,22 +164,14 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public ThemableColor Color { get; }
     }
 
+    /// <summary>An outline border: the same border on every side (kept as its left one).</summary>
     public class CellBorders
     {
-        public CellBorders(CellBorder left, CellBorder top, CellBorder right, CellBorder bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
+        CellBorders(CellBorder border) => Left = border;
 
         public CellBorder Left { get; }
-        public CellBorder Top { get; }
-        public CellBorder Right { get; }
-        public CellBorder Bottom { get; }
 
-        public static CellBorders CreateOutline(CellBorder border) => new(border, border, border, border);
+        public static CellBorders CreateOutline(CellBorder border) => new(border);
     }
 
     public enum ClearType { All, Contents, Formats }
@@ -242,7 +216,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             ToIndex = to;
         }
 
-        public Worksheet Worksheet => _sheet;
         public CellIndex FromIndex { get; }
         public CellIndex ToIndex { get; }
 
@@ -268,20 +241,20 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public void SetValue(ICellValue value) => Set(d => d.Value = value as CellValue ?? new CellValue(value?.RawValue, value?.ValueType ?? CellValueType.Empty));
         public void SetValueAsText(string value) => Set(d => d.Value = new CellValue(value, CellValueType.Text));
         public void ClearValue() => Set(d => d.Value = CellValue.Empty);
-        public RangePropertyValue<ICellValue> GetValue() => new(false, First?.Value ?? CellValue.Empty);
+        public RangePropertyValue<ICellValue> GetValue() => new(First?.Value ?? CellValue.Empty);
 
         public void SetIsBold(bool value) => Set(d => d.IsBold = value);
         public void ClearIsBold() => SetIsBold(false);
-        public RangePropertyValue<bool> GetIsBold() => new(false, First?.IsBold ?? false);
+        public RangePropertyValue<bool> GetIsBold() => new(First?.IsBold ?? false);
         public void SetIsItalic(bool value) => Set(d => d.IsItalic = value);
         public void ClearIsItalic() => SetIsItalic(false);
-        public RangePropertyValue<bool> GetIsItalic() => new(false, First?.IsItalic ?? false);
+        public RangePropertyValue<bool> GetIsItalic() => new(First?.IsItalic ?? false);
         public void SetForeColor(ThemableColor value) => Set(d => d.ForeColor = value);
         public void ClearForeColor() => SetForeColor(null);
-        public RangePropertyValue<ThemableColor> GetForeColor() => new(false, First?.ForeColor ?? new ThemableColor(Colors.Black) { IsAutomatic = true });
+        public RangePropertyValue<ThemableColor> GetForeColor() => new(First?.ForeColor ?? new ThemableColor(Colors.Black));
         public void SetFill(IFill value) => Set(d => d.Fill = value);
         public void ClearFill() => SetFill(null);
-        public RangePropertyValue<IFill> GetFill() => new(false, First?.Fill ?? PatternFill.Default);
+        public RangePropertyValue<IFill> GetFill() => new(First?.Fill ?? PatternFill.Default);
         public void SetBorders(CellBorders value) => Set(d => d.Borders = value);
         public void ClearBorders() => SetBorders(null);
         public CellBorders GetBorders() => First?.Borders ?? CellBorders.CreateOutline(CellBorder.Default);
@@ -313,14 +286,9 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public class ColumnWidth
     {
-        public ColumnWidth(double value, bool isCustom)
-        {
-            Value = value;
-            IsCustom = isCustom;
-        }
+        public ColumnWidth(double value, bool isCustom) => Value = value;
 
         public double Value { get; }
-        public bool IsCustom { get; }
     }
 
     public class ColumnSelection
@@ -353,9 +321,10 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
     public class Notes
     {
-        public bool AreHidden { get; private set; }
-        public void HideAll() => AreHidden = true;
-        public void ShowAll() => AreHidden = false;
+        /// <summary>The sheet shows no notes: there is nothing to hide.</summary>
+        public void HideAll()
+        {
+        }
     }
 
     public abstract class Sheet
@@ -420,7 +389,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
 
         public int Count => _sheets.Count;
         public Worksheet this[int index] => _sheets[index];
-        public Worksheet this[string name] => _sheets.FirstOrDefault(s => s.Name == name);
 
         public Worksheet Add()
         {
@@ -437,8 +405,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             return sheet;
         }
 
-        public bool Remove(Worksheet sheet) => _sheets.Remove(sheet);
-
         public IEnumerator<Worksheet> GetEnumerator() => _sheets.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -448,7 +414,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         string Name { get; }
         string RefersTo { get; }
         string Comment { get; }
-        bool IsVisible { get; }
     }
 
     internal sealed class SpreadsheetName : ISpreadsheetName
@@ -456,7 +421,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public string Name { get; init; }
         public string RefersTo { get; init; }
         public string Comment { get; init; }
-        public bool IsVisible { get; init; } = true;
     }
 
     /// <summary>The workbook's defined names ("name" → "='Sheet'!$A$1").</summary>
@@ -464,13 +428,11 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
     {
         readonly List<ISpreadsheetName> _names = new();
 
-        public int Count => _names.Count;
-
         public ISpreadsheetName Add(string name, string refersTo, CellIndex relativeIndex = default, string comment = null, bool isVisible = true)
         {
             if (_names.Any(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase)))
                 throw new InvalidOperationException($"The name '{name}' already exists.");
-            var n = new SpreadsheetName { Name = name, RefersTo = refersTo, Comment = comment, IsVisible = isVisible };
+            var n = new SpreadsheetName { Name = name, RefersTo = refersTo, Comment = comment };
             _names.Add(n);
             return n;
         }
@@ -479,8 +441,6 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
             Add(name, refersTo, new CellIndex(rowIndex, columnIndex), comment, isSpreadsheetNameVisible);
 
         public bool Remove(string name) => _names.RemoveAll(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase)) > 0;
-
-        public bool Contains(string name) => _names.Any(n => string.Equals(n.Name, name, StringComparison.OrdinalIgnoreCase));
 
         public IEnumerator<ISpreadsheetName> GetEnumerator() => _names.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
