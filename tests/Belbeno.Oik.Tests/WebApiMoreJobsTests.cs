@@ -109,7 +109,7 @@ public class WebApiMoreJobsTests : IClassFixture<WebApiHost>
     /// <summary>A command on a point of its own; then the point's value and flags.</summary>
     [Theory]
     [InlineData("teleregulate", "analog", 10, """{"a":"{0}","cmd":3,"value":55.5}""", 55.5, 0u)]
-    [InlineData("switch-status-manually", "status", 11, """{"s":"{0}"}""", 1, TmStore.FlagManuallySet)]
+    [InlineData("switch-status-manually", "status", 11, """{"s":"{0}"}""", 0, TmStore.FlagManuallySet)]
     [InlineData("set-analog-manually", "analog", 12, """{"a":"{0}","v":42.5}""", 42.5, TmStore.FlagManuallySet)]
     [InlineData("switch-status-manually-blocked", "status", 13, """{"s":"{0}"}""", 0, 0x08u)]
     [InlineData("switch-analog-manually-blocked", "analog", 14, """{"a":"{0}"}""", 0, 0x08u)]
@@ -120,7 +120,8 @@ public class WebApiMoreJobsTests : IClassFixture<WebApiHost>
     [InlineData("set-analogs", "analog", 19, """{"a":["{0}"],"v":[7.5]}""", 7.5, 0u)]
     public async Task Command_SetsTheValueOrFlags(string route, string type, int point, string body, double value, uint flags)
     {
-        var tag = Point(type, point, telecontrol: route == "teleregulate");
+        // The manual switch starts from an "on" status: it sets the opposite of the current value.
+        var tag = Point(type, point, route == "switch-status-manually" ? 1 : 0, telecontrol: route == "teleregulate");
         var client = await _host.SignIn("admin", "adm");
 
         var response = await client.PostAsync("/api/actions/" + route,

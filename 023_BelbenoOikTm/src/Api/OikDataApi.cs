@@ -637,10 +637,13 @@ public partial class OikDataApi : IOikDataApi
         => _tmsApi.SetAnalog(ch, rtu, point, value);
 
     /// <summary>
-    /// Sets the opposite status by hand (flag "manually set"), and blocks it by hand if asked.
+    /// Sets the opposite of the status's current value by hand (flag "manually set"), and blocks it by hand if asked.
     /// </summary>
-    public Task<bool> SwitchStatusManually(TmStatus status, bool alsoBlockManually = false, PreferApi prefer = PreferApi.Auto)
-        => SetManually(status, status.IsOn ? 0 : 1, alsoBlockManually, null);
+    public async Task<bool> SwitchStatusManually(TmStatus status, bool alsoBlockManually = false, PreferApi prefer = PreferApi.Auto)
+    {
+        await UpdateStatus(status);
+        return await SetManually(status, status.IsOn ? 0 : 1, alsoBlockManually, null);
+    }
 
     public Task<bool> SetAnalogManually(TmAnalog analog, float value, bool alsoBlockManually = false, PreferApi prefer = PreferApi.Auto)
         => SetManually(analog, value, alsoBlockManually, null);
