@@ -44,7 +44,6 @@ internal sealed class TmServerConnection : IDisposable
     private bool _refused;
 
     public int Cid { get; }
-    public string Host { get; }
     public string Server { get; }
     public string Application { get; }
     public string User { get; }
@@ -56,11 +55,10 @@ internal sealed class TmServerConnection : IDisposable
     public bool IsConnected { get; private set; }
     public string ErrorText { get; private set; } = string.Empty;
 
-    private TmServerConnection(string host, string server, string application, string user, string password,
+    private TmServerConnection(string server, string application, string user, string password,
         TmNativeCallback callback, IntPtr callbackParameter)
     {
         Cid = Interlocked.Increment(ref _lastCid);
-        Host = host;
         Server = server;
         Application = application;
         User = user ?? string.Empty;
@@ -69,10 +67,10 @@ internal sealed class TmServerConnection : IDisposable
         CallbackParameter = callbackParameter;
     }
 
-    public static TmServerConnection Open(string host, string server, string application, string user,
+    public static TmServerConnection Open(string server, string application, string user,
         string password, TmNativeCallback callback, IntPtr callbackParameter)
     {
-        var connection = new TmServerConnection(host, server, application, user, password, callback, callbackParameter);
+        var connection = new TmServerConnection(server, application, user, password, callback, callbackParameter);
         Connections[connection.Cid] = connection;
         connection.TryConnect();
         new Thread(connection.KeepConnected) { IsBackground = true, Name = $"tmc-keep-{connection.Cid}" }.Start();

@@ -26,7 +26,7 @@ public class TmNative
 
     public int TmcConnect(string host, string server, string application, string user, string password,
         TmNativeCallback callback, IntPtr callbackParameter)
-        => TmServerConnection.Open(host, server, application, user, password, callback, callbackParameter).Cid;
+        => TmServerConnection.Open(server, application, user, password, callback, callbackParameter).Cid;
 
     public void TmcDisconnect(int cid) => TmServerConnection.Find(cid)?.Dispose();
 
