@@ -30,7 +30,6 @@ namespace Caliburn.Micro
             "TargetWithoutContext", typeof(object), typeof(Action), new PropertyMetadata(null));
 
         public static object GetTarget(DependencyObject d) => d.GetValue(TargetProperty);
-        public static void SetTarget(DependencyObject d, object target) => d.SetValue(TargetProperty, target);
         public static object GetTargetWithoutContext(DependencyObject d) => d.GetValue(TargetWithoutContextProperty);
         public static void SetTargetWithoutContext(DependencyObject d, object target) => d.SetValue(TargetWithoutContextProperty, target);
 
@@ -119,7 +118,6 @@ namespace Caliburn.Micro
         public ActionMessage Message { get; set; }
         public FrameworkElement Source { get; set; }
         public object EventArgs { get; set; }
-        public object Target { get; set; }
         public DependencyObject View { get; set; }
         public MethodInfo Method { get; set; }
     }
@@ -145,7 +143,6 @@ namespace Caliburn.Micro
                 Message = this,
                 Source = source,
                 EventArgs = eventArgs,
-                Target = target,
                 View = source,
                 Method = method,
             };
@@ -279,8 +276,6 @@ namespace Caliburn.Micro
     [MarkupExtensionReturnType(typeof(ICommand))]
     public class MessageExtension : MarkupExtension
     {
-        public MessageExtension() { }
-
         public MessageExtension(string message) { Message = message; }
 
         // The XAML reader splits a message's parameter list at its commas into positional arguments.
@@ -316,7 +311,7 @@ namespace Caliburn.Micro
                 var message = (ActionMessage)Parser.InterpretMessageText(_root, _text);
                 var target = Action.FindTarget(_root, message.MethodName, message.Parameters.Count, out var method);
                 if (target == null) return;
-                var context = new ActionExecutionContext { Message = message, Source = _root, EventArgs = parameter, Target = target, View = _root, Method = method };
+                var context = new ActionExecutionContext { Message = message, Source = _root, EventArgs = parameter, View = _root, Method = method };
                 var values = MessageBinder.DetermineParameters(context, method.GetParameters());
                 method.Invoke(target, values);
             }

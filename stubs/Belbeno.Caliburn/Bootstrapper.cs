@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Threading;
 
 namespace Caliburn.Micro
 {
@@ -101,15 +100,7 @@ namespace Caliburn.Micro
 
     public abstract class BootstrapperBase
     {
-        private readonly bool _useApplication;
         private bool _isInitialized;
-
-        protected BootstrapperBase(bool useApplication = true)
-        {
-            _useApplication = useApplication;
-        }
-
-        protected Application Application { get; set; }
 
         public void Initialize()
         {
@@ -119,15 +110,11 @@ namespace Caliburn.Micro
             PlatformProvider.Current = new XamlPlatformProvider();
             StartRuntime();
 
-            if (_useApplication)
+            var application = Application.Current;
+            if (application != null)
             {
-                Application = Application.Current;
-                if (Application != null)
-                {
-                    Application.Startup += OnStartup;
-                    Application.Exit += OnExit;
-                    Application.DispatcherUnhandledException += OnUnhandledException;
-                }
+                application.Startup += OnStartup;
+                application.Exit += OnExit;
             }
         }
 
@@ -155,16 +142,5 @@ namespace Caliburn.Micro
         protected virtual void OnStartup(object sender, StartupEventArgs e) { }
 
         protected virtual void OnExit(object sender, EventArgs e) { }
-
-        protected virtual void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e) { }
-
-        protected async Task DisplayRootViewForAsync(Type viewModelType, IDictionary<string, object> settings = null)
-        {
-            var windowManager = IoC.Get<IWindowManager>();
-            await windowManager.ShowWindowAsync(IoC.GetInstance(viewModelType, null), null, settings);
-        }
-
-        protected Task DisplayRootViewForAsync<TViewModel>(IDictionary<string, object> settings = null) =>
-            DisplayRootViewForAsync(typeof(TViewModel), settings);
     }
 }

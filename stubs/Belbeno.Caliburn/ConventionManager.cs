@@ -6,12 +6,9 @@ using System.Windows;
 
 namespace Caliburn.Micro
 {
-    /// <summary>What a control type binds by convention and which event a message on it attaches to.</summary>
+    /// <summary>Which event a message on a control type attaches to by convention.</summary>
     public class ElementConvention
     {
-        public Type ElementType { get; set; }
-        public string ParameterProperty { get; set; }
-        public DependencyProperty BindableProperty { get; set; }
         public string EventName { get; set; }
     }
 
@@ -21,7 +18,7 @@ namespace Caliburn.Micro
 
         public static ElementConvention AddElementConvention<T>(DependencyProperty bindableProperty, string parameterProperty, string eventName)
         {
-            var convention = new ElementConvention { ElementType = typeof(T), BindableProperty = bindableProperty, ParameterProperty = parameterProperty, EventName = eventName };
+            var convention = new ElementConvention { EventName = eventName };
             ElementConventions[typeof(T)] = convention;
             return convention;
         }

@@ -43,7 +43,6 @@ namespace Caliburn.Micro
         public static void SetContext(DependencyObject d, object value) => d.SetValue(ContextProperty, value);
         public static bool GetIsGenerated(DependencyObject d) => (bool)d.GetValue(IsGeneratedProperty);
         public static void SetIsGenerated(DependencyObject d, bool value) => d.SetValue(IsGeneratedProperty, value);
-        public static bool? GetApplyConventions(DependencyObject d) => (bool?)d.GetValue(ApplyConventionsProperty);
         public static void SetApplyConventions(DependencyObject d, bool? value) => d.SetValue(ApplyConventionsProperty, value);
 
         /// <summary>Runs the handler when the element is loaded (at once if it already is).</summary>
@@ -170,12 +169,6 @@ namespace Caliburn.Micro
     public static class ViewModelBinder
     {
         public static bool ApplyConventionsByDefault = true;
-
-        public static readonly DependencyProperty ConventionsAppliedProperty = DependencyProperty.RegisterAttached(
-            "_ConventionsApplied", typeof(bool), typeof(ViewModelBinder), null);
-
-        public static bool ShouldApplyConventions(FrameworkElement view) =>
-            View.GetApplyConventions(view) ?? ApplyConventionsByDefault;
 
         public static Action<object, DependencyObject, object> Bind = (viewModel, view, context) =>
         {
