@@ -83,6 +83,8 @@ namespace AppBaseNs.InfrastructureNs
 
         protected override void Configure()
         {
+            // TryClose also closes the RadWindow views (AppBaseNs.Windows.MyXamlPlatformProvider).
+            PlatformProvider.Current = new AppBaseNs.Windows.MyXamlPlatformProvider();
             ConfigureRuntime();
 
             var catalog = new AggregateCatalog(AssemblySource.Instance.Select(assembly => new AssemblyCatalog(assembly)));
