@@ -1,0 +1,157 @@
+using Belbeno.Oik.Web.ClientX;
+using Belbeno.Oik.Web.ClientX.Interfaces;
+using Belbeno.Oik.Web.ClientX.Models;
+using Belbeno.Oik.Web.ClientX.Services;
+using Belbeno.Oik.Web.Shared.Models;
+using Blazored.LocalStorage;
+using BlazorPro.BlazorSize;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.Extensions.Options;
+using Telerik.Blazor.Services;
+
+namespace Belbeno.Oik.Tests;
+
+/// <summary>
+/// The web client (005) in bUnit: its services registered as its Program.cs registers them, served from the
+/// web API (016) host at <paramref name="baseAddress"/> (its HTTP clients and its hub go there, as in the
+/// browser), with the browser's local storage, window size and the rest of its scripts played by bUnit.
+/// </summary>
+public sealed class WebClientContext : BunitContext
+{
+    private readonly Dictionary<string, string> _localStorage = new();
+
+    public WebClientContext(Uri baseAddress, string token = null)
+    {
+        if (token != null) _localStorage["belbeno-oik-web-token"] = token;
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        JSInterop.AddInvocationHandler(new StorageRead(_localStorage));
+        JSInterop.AddInvocationHandler(new StorageWrite(_localStorage));
+        JSInterop.SetupModule("./_content/BlazorPro.BlazorSize/blazorsize.js")
+            .Setup<BrowserWindowSize>("getSize").SetResult(new BrowserWindowSize { Width = 1280, Height = 900 });
+        Services.AddSingleton<NavigationManager>(new HostNavigationManager(baseAddress));
+        // bUnit's placeholders give way to the client's own authorization.
+        Services.RemoveAll<Microsoft.AspNetCore.Authorization.IAuthorizationService>();
+        Services.RemoveAll<Microsoft.AspNetCore.Authorization.IAuthorizationPolicyProvider>();
+        Services.RemoveAll<AuthenticationStateProvider>();
+
+        // Program.cs, with the settings of the client's wwwroot/appsettings.json.
+        Services.AddHttpClient(Constants.HttpClientName_Api, c => c.BaseAddress = baseAddress);
+        Services.AddHttpClient(Options.DefaultName, c => c.BaseAddress = baseAddress);
+        Services.AddSingleton(new SecurityConfig { AllowCommands = true, AllowTelecontrol = true });
+        Services.AddBlazoredLocalStorage();
+        Services.AddAuthorizationCore(options =>
+        {
+            options.AddPolicy("Events", policy => policy.RequireAssertion(c => HasPermission(c.User, UserPermissions.Events)));
+            options.AddPolicy("Retro", policy => policy.RequireAssertion(c => HasPermission(c.User, UserPermissions.Retro)));
+        });
+        Services.AddScoped<OikAuthenticationStateProvider>();
+        Services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<OikAuthenticationStateProvider>());
+        Services.AddTelerikBlazor();
+        Services.AddSingleton<ITelerikStringLocalizer, TelerikBelbenoLocalizer>();
+        Services.AddResizeListener();
+        Services.AddSingleton<AppInfo>();
+        Services.AddScoped<IEventBus, EventBus>();
+        Services.AddScoped<IJsInterop, JsInterop>();
+        Services.AddScoped<ITokenService, TokenService>();
+        Services.AddScoped<ILoginService, LoginService>();
+        Services.AddScoped<IOikHttpApi, OikHttpApi>();
+        Services.AddScoped<IMqttClient, MqttClient>();
+        Services.AddScoped<IServerService, ServerService>();
+        Services.AddScoped<ISoundService, SoundService>();
+        Services.AddScoped<IAppTimers, AppTimers>();
+        Services.AddScoped<IAlertsBroker, AlertsBroker>();
+        Services.AddScoped<IClipboardService, ClipboardService>();
+        Services.AddScoped<IInfrastructure, Infrastructure>();
+        Services.AddScoped<INavService, NavService>();
+        Services.AddScoped<ITmService, TmService>();
+        Services.AddScoped<IPlacardsService, PlacardsService>();
+    }
+
+    /// <summary>The token the client keeps in the browser's local storage (null when signed out).</summary>
+    public string Token => _localStorage.GetValueOrDefault("belbeno-oik-web-token");
+
+    /// <summary>The whole client (App: the sign-in form or the router) at the address.</summary>
+    public IRenderedComponent<App> Open(string uri)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(uri);
+        return Render<App>();
+    }
+
+    private static bool HasPermission(System.Security.Claims.ClaimsPrincipal user, UserPermissions permission) =>
+        ulong.TryParse(user.FindFirst("permissions")?.Value, out var bits) && ((UserPermissions)bits).HasFlag(permission);
+
+    /// <summary>The address bar: the page's address under the host the client was served from.</summary>
+    private sealed class HostNavigationManager : NavigationManager
+    {
+        public HostNavigationManager(Uri baseAddress) => Initialize(baseAddress.ToString(), baseAddress.ToString());
+
+        protected override void NavigateToCore(string uri, NavigationOptions options)
+        {
+            Uri = ToAbsoluteUri(uri).ToString();
+            NotifyLocationChanged(false);
+        }
+    }
+
+    private sealed class StorageRead(Dictionary<string, string> store)
+        : JSRuntimeInvocationHandlerBase<string>(new InvocationMatcher(i => i.Identifier == "localStorage.getItem"), false)
+    {
+        protected override Task<string> HandleAsync(JSRuntimeInvocation invocation) =>
+            Task.FromResult(store.GetValueOrDefault((string)invocation.Arguments[0]));
+    }
+
+    private sealed class StorageWrite(Dictionary<string, string> store)
+        : JSRuntimeInvocationHandlerBase<Microsoft.JSInterop.Infrastructure.IJSVoidResult>(new InvocationMatcher(i => i.Identifier is "localStorage.setItem" or "localStorage.removeItem"), false)
+    {
+        protected override Task<Microsoft.JSInterop.Infrastructure.IJSVoidResult> HandleAsync(JSRuntimeInvocation invocation)
+        {
+            if (invocation.Identifier == "localStorage.setItem") store[(string)invocation.Arguments[0]] = (string)invocation.Arguments[1];
+            else store.Remove((string)invocation.Arguments[0]);
+            return Task.FromResult<Microsoft.JSInterop.Infrastructure.IJSVoidResult>(null);
+        }
+    }
+}
+
+/// <summary>
+/// The web API (016) as its Program wires it (see <see cref="WebApiHost"/>), listening on a free loopback port:
+/// the client's hub connection opens its own HTTP connection, which an in-memory server cannot take.
+/// </summary>
+public sealed class WebClientHost : IDisposable
+{
+    private readonly Lazy<Uri> _address;
+
+    public WebClientHost()
+    {
+        _address = new Lazy<Uri>(() =>
+        {
+            _api.UseKestrel(o => o.Listen(System.Net.IPAddress.Loopback, 0));
+            _api.StartServer();
+            var addresses = _api.Services.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>().Features
+                .Get<Microsoft.AspNetCore.Hosting.Server.Features.IServerAddressesFeature>()!.Addresses;
+            return new Uri(addresses.First() + "/");
+        });
+    }
+
+    private readonly WebApiHost _api = new();
+
+    /// <summary>The host, listening.</summary>
+    public WebApiHost Api => Address != null ? _api : null;
+
+    /// <summary>Started on first use, once the TM server stand-in of the collection runs.</summary>
+    public Uri Address => _address.Value;
+
+    /// <summary>A client served from the host, signed in as the user (its token in local storage) or signed out.</summary>
+    public async Task<WebClientContext> Client(string user = null, string password = null)
+    {
+        var address = Address;
+        if (user == null) return new WebClientContext(address);
+        var response = await Api.Login(user, password);
+        var token = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync())["token"]!.ToString();
+        return new WebClientContext(address, token);
+    }
+
+    public void Dispose() => _api.Dispose();
+}
