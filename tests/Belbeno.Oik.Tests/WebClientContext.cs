@@ -81,6 +81,10 @@ public sealed class WebClientContext : BunitContext
         return Render<App>();
     }
 
+    /// <summary>Follows a link of the page, as the browser's click on it does.</summary>
+    public Task Follow(AngleSharp.Dom.IElement link) =>
+        Renderer.Dispatcher.InvokeAsync(() => Services.GetRequiredService<NavigationManager>().NavigateTo(link.GetAttribute("href")!));
+
     private static bool HasPermission(System.Security.Claims.ClaimsPrincipal user, UserPermissions permission) =>
         ulong.TryParse(user.FindFirst("permissions")?.Value, out var bits) && ((UserPermissions)bits).HasFlag(permission);
 
