@@ -32,6 +32,8 @@ public sealed class WebClientContext : BunitContext
         JSInterop.AddInvocationHandler(new StorageWrite(_localStorage));
         JSInterop.SetupModule("./_content/BlazorPro.BlazorSize/blazorsize.js")
             .Setup<BrowserWindowSize>("getSize").SetResult(new BrowserWindowSize { Width = 1280, Height = 900 });
+        // The grids' script measures their rows.
+        JSInterop.Setup<decimal>("GetGridRowAvgHeight", _ => true).SetResult(24m);
         Services.AddSingleton<NavigationManager>(new HostNavigationManager(baseAddress));
         // bUnit's placeholders give way to the client's own authorization.
         Services.RemoveAll<Microsoft.AspNetCore.Authorization.IAuthorizationService>();

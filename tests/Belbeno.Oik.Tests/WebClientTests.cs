@@ -1,6 +1,7 @@
 using Belbeno.Oik.Web.ClientX.Components;
 using Belbeno.Oik.Web.ClientX.Interfaces;
 using Belbeno.Oik.Web.ClientX.Shared;
+using System.Net.Http.Json;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
@@ -109,6 +110,163 @@ public class WebClientTests : IClassFixture<WebClientHost>
         app.WaitForAssertion(() => Assert.Contains(L.Command_Issued, app.Markup), Wait);
         Assert.Equal(1 - before, StatusValue());
     }
+
+    [Fact]
+    public async Task AlertsMonitor_ListsTheAlerts_AndItsImportanceFilterHidesOnes()
+    {
+        var high = Guid.NewGuid().ToByteArray();
+        var low = Guid.NewGuid().ToByteArray();
+        // tm_type holds the native codes (0x8000 status, 0x8001 analog) as a smallint.
+        await InsertAlert(high, 3, "Тревога важная", unchecked((short)0x8001), new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4));
+        await InsertAlert(low, 0, "Тревога неважная", unchecked((short)0x8000), new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open("/alerts");
+            app.WaitForAssertion(() =>
+            {
+                Assert.Contains(app.FindAll("tbody tr"), r => r.TextContent.Contains("Тревога важная"));
+                Assert.Contains(app.FindAll("tbody tr"), r => r.TextContent.Contains("Тревога неважная"));
+            }, Wait);
+
+            await app.FindAll("button").Single(b => b.GetAttribute("title") == L.AlertsMonitor__Filter_Title_LevelD).ClickAsync(new());
+
+            app.WaitForAssertion(() => Assert.DoesNotContain(app.FindAll("tbody tr"), r => r.TextContent.Contains("Тревога важная")), Wait);
+            Assert.Contains(app.FindAll("tbody tr"), r => r.TextContent.Contains("Тревога неважная"));
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_alerts WHERE alert_id = @a OR alert_id = @b", ("a", high), ("b", low));
+        }
+    }
+
+    [Fact]
+    public async Task EventsArchive_ShowsTheEventsOfTheDayWithTheirNotes()
+    {
+        var elix = new byte[16];
+        Random.Shared.NextBytes(elix);
+        await WebApiHost.Sql(
+            "INSERT INTO oik_event_log_elix (elix, update_time, rec_type, rec_type_name, rec_state, rec_text, name, tma_str) " +
+            "VALUES (@elix, @time, 1, @typeName, 0, @text, @text, '1:2:3')",
+            ("elix", elix), ("time", DateTime.Now.AddMinutes(-1)), ("typeName", "Изменение состояния"), ("text", "Событие клиента"));
+        await WebApiHost.Sql("INSERT INTO oik_event_log_notes (elix, note_comment, note_time) VALUES (@elix, @comment, now())",
+            ("elix", elix), ("comment", "Заметка клиента"));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open("/events-archive");
+            app.WaitForAssertion(() => app.FindAll("button").Single(b => b.GetAttribute("title") == L.EventsArchive_Refresh), Wait);
+
+            await app.FindAll("button").Single(b => b.GetAttribute("title") == L.EventsArchive_Refresh).ClickAsync(new());
+
+            app.WaitForAssertion(() =>
+            {
+                var row = app.FindAll("tbody tr").Single(r => r.TextContent.Contains("Событие клиента"));
+                Assert.Contains("Заметка клиента", row.TextContent);
+            }, Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_event_log_notes WHERE elix = @elix", ("elix", elix));
+            await WebApiHost.Sql("DELETE FROM oik_event_log_elix WHERE elix = @elix", ("elix", elix));
+        }
+    }
+
+    [Theory]
+    [InlineData(6, "oik_doc_pdf", "%PDF-1.4 клиент")]
+    [InlineData(3, "oik_doc_report", "<Report Name=\"Тест\" Title=\"Отчёт клиента\"><DataSources><SqlDataSource Name=\"ds\" " +
+                                     "ProviderName=\"Npgsql\" ConnectionString=\"localOik\" SelectCommand=\"SELECT 4242 AS answer\" /></DataSources></Report>")]
+    [InlineData(4, "oik_doc_excel_dashboard", "PK книга")]
+    public async Task Documents_TheCatalogueOpensEachDocumentsPage(int docType, string table, string content)
+    {
+        var id = Guid.NewGuid();
+        var bytes = System.Text.Encoding.UTF8.GetBytes(content);
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, @type, @name, 1)", ("id", id), ("type", docType), ("name", $"Документ клиента {docType}"));
+        await WebApiHost.Sql($"INSERT INTO {table} (id, content) VALUES (@id, @content)", ("id", id), ("content", bytes));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open("/documents");
+            app.WaitForAssertion(() => Assert.Contains(app.FindAll("a"), a => a.TextContent.Contains($"Документ клиента {docType}")), Wait);
+
+            await client.Follow(app.FindAll("a").First(a => a.TextContent.Contains($"Документ клиента {docType}")));
+
+            app.WaitForAssertion(() =>
+            {
+                switch (docType)
+                {
+                    case 6: // the PDF viewer with the document's bytes
+                        Assert.EndsWith(Convert.ToBase64String(bytes), app.Find(".k-pdf-viewer a[download]").GetAttribute("href"));
+                        break;
+                    case 3: // the report rendered with its data
+                        Assert.Contains("<td>4242</td>", app.Find(".trv-report-page").InnerHtml);
+                        break;
+                    case 4: // the spreadsheet's host, then the script given the workbook (after that render)
+                        app.Find("#spreadsheet");
+                        break;
+                }
+            }, Wait);
+            if (docType == 4)
+            {
+                for (var i = 0; i < 100 && client.JSInterop.Invocations["InitSpreadsheet"].Count == 0; i++) await Task.Delay(100);
+                Assert.Equal(bytes, (byte[])client.JSInterop.Invocations["InitSpreadsheet"][0].Arguments[1]);
+            }
+        }
+        finally
+        {
+            await WebApiHost.Sql($"DELETE FROM {table} WHERE id = @id", ("id", id));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", id));
+        }
+    }
+
+    [Theory]
+    [InlineData("/tm-status-lookup", "Tm tag flag tm ctrl present", "Выключатель В-1")]
+    [InlineData("/tm-analog-lookup", "Tm lookup no tm class", "Ia")]
+    [InlineData("/tm-tag-list/{list}", null, "Выключатель В-1")]
+    [InlineData("/chart/2-1-2-4", null, "Ia")]
+    [InlineData("/placards", null, "Плакат клиента")]
+    [InlineData("/about", null, "{version}")]
+    [InlineData("/whats-new", null, "Что нового")]
+    public async Task Pages_ShowTheirData(string uri, string filter, string expected)
+    {
+        var list = Guid.NewGuid();
+        var tags = "{\"Statuses\":[" + new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3).ToInteger() + "]}";
+        await WebApiHost.Sql("INSERT INTO oik_tmtag_list (id, name, ownerid, ispublic, tags) VALUES (@id, @name, 1, false, @tags::json)",
+            ("id", list), ("name", "Список клиента"), ("tags", tags));
+        var placardObject = 820000 + Random.Shared.Next(1000);
+        var api = await _host.Api.SignIn("operator", "op");
+        await api.PostAsJsonAsync("/api/placards/add",
+            new { typId = 1, idx = 1, comm = "Плакат клиента", sch = 1, typ = 1, obj = placardObject, sc = 1.0, pos = 0, eq = "В-1" });
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open(uri.Replace("{list}", list.ToString()));
+            if (filter != null)
+            {
+                app.WaitForAssertion(() => app.FindAll("label").Single(l => l.TextContent.Trim() == filter), Wait);
+                app.FindAll("label").Single(l => l.TextContent.Trim() == filter).QuerySelector("input")!.Change(true);
+                await app.FindAll("button").Single(b => b.TextContent.StartsWith("Button apply")).ClickAsync(new());
+            }
+
+            expected = expected.Replace("{version}", typeof(Web.ClientX.App).Assembly.GetName().Version!.ToString());
+            app.WaitForAssertion(() => Assert.Contains(expected, app.Find("main").TextContent), Wait);
+            if (uri.StartsWith("/tm-tag-list"))
+            {
+                var caption = StatusValue() == 1 ? Tm.Interfaces.TmStatus.DefaultCaptionOn : Tm.Interfaces.TmStatus.DefaultCaptionOff;
+                Assert.Contains(caption, app.FindAll("tbody tr").Single(r => r.TextContent.Contains("Выключатель В-1")).TextContent);
+            }
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_tmtag_list WHERE id = @id", ("id", list));
+            await WebApiHost.Sql("DELETE FROM oik_placards_active WHERE tob_object = @obj", ("obj", placardObject));
+        }
+    }
+
+    private static Task InsertAlert(byte[] id, int importance, string name, short tmType, Tm.Interfaces.TmAddr addr) =>
+        WebApiHost.Sql("INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
+                       "VALUES (@id, @importance, true, false, now(), @name, @type, @tma)",
+            ("id", id), ("importance", (short)importance), ("name", name), ("type", tmType), ("tma", (int)addr.ToInteger()));
 
     private int StatusValue()
     {
