@@ -263,6 +263,48 @@ public class WebClientTests : IClassFixture<WebClientHost>
         }
     }
 
+    [Fact]
+    public async Task Scheme_IsDrawnWithTheLiveValueOfItsBoard()
+    {
+        var doc = Guid.NewGuid();
+        var schemeId = 610000 + Random.Shared.Next(1000);
+        // One board (Modus element 45) lit green when its status is on, magenta when off.
+        const string scheme = "{\"Version\":\"1\",\"Pages\":[{\"Title\":\"Схема клиента\",\"BgCol\":\"FFFFFF\",\"SizeX\":200,\"SizeY\":100," +
+                              "\"Types\":[{\"Id\":45,\"I\":[{\"Id\":7,\"X1\":0,\"Y1\":0,\"X2\":200,\"Y2\":100,\"OnBgCol\":\"00FF00\",\"OffBgCol\":\"FF00FF\"}]}]}]}";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", doc), ("name", "Схема клиента"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", doc), ("sch", schemeId), ("json", scheme));
+        await WebApiHost.Sql("INSERT INTO oik_sch_bindings (binding_type, tob_scheme, tob_type, tob_object, tma, tma_type) VALUES (4, @sch, 0, 7, @tma, 1)",
+            ("sch", schemeId), ("tma", new Web.ClientX.Models.Tm.TmAddr(Web.ClientX.Models.Tm.TmType.Status, 1, 2, 3).ToTma()));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open($"/scheme/{doc}");
+            app.WaitForAssertion(() => Assert.NotEmpty(app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()), Wait);
+            var canvas = app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()[0];
+            // The browser's size report, which paints the canvas (the scheme at its default place: origin, scale 1).
+            await app.InvokeAsync(() => canvas.Instance.OnSizeChanged(400, 300, 1));
+
+            app.WaitForAssertion(() => Assert.Equal(StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta, Pixel(canvas.Find("img"), 100, 50)), Wait);
+            var api = await _host.Api.SignIn("operator", "op");
+            await api.PostAsJsonAsync("/api/actions/telecontrol", new { s = "1:2:3", cmd = StatusValue() == 1 ? "Off" : "On" });
+            app.WaitForAssertion(() => Assert.Equal(StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta, Pixel(canvas.Find("img"), 100, 50)), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_sch_bindings WHERE tob_scheme = @sch", ("sch", schemeId));
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", doc));
+        }
+    }
+
+    /// <summary>The pixel of the painted canvas image at the point.</summary>
+    private static SkiaSharp.SKColor Pixel(AngleSharp.Dom.IElement image, int x, int y)
+    {
+        var png = Convert.FromBase64String(image.GetAttribute("src")!.Split(',')[1]);
+        using var bitmap = SkiaSharp.SKBitmap.Decode(png);
+        return bitmap.GetPixel(x, y);
+    }
+
     private static Task InsertAlert(byte[] id, int importance, string name, short tmType, Tm.Interfaces.TmAddr addr) =>
         WebApiHost.Sql("INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
                        "VALUES (@id, @importance, true, false, now(), @name, @type, @tma)",
