@@ -264,37 +264,57 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Fact]
-    public async Task Scheme_IsDrawnWithTheLiveValueOfItsBoard()
+    public async Task SchemeAndCimScheme_AreDrawnWithTheLiveValueOfTheirBoards()
     {
-        var doc = Guid.NewGuid();
+        var schemeDoc = Guid.NewGuid();
+        var cimDoc = Guid.NewGuid();
         var schemeId = 610000 + Random.Shared.Next(1000);
-        // One board (Modus element 45) lit green when its status is on, magenta when off.
+        // A board (Modus element 45; CIM node Board) lit green while its status is on, magenta while off.
         const string scheme = "{\"Version\":\"1\",\"Pages\":[{\"Title\":\"Схема клиента\",\"BgCol\":\"FFFFFF\",\"SizeX\":200,\"SizeY\":100," +
                               "\"Types\":[{\"Id\":45,\"I\":[{\"Id\":7,\"X1\":0,\"Y1\":0,\"X2\":200,\"Y2\":100,\"OnBgCol\":\"00FF00\",\"OffBgCol\":\"FF00FF\"}]}]}]}";
-        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", doc), ("name", "Схема клиента"));
-        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", doc), ("sch", schemeId), ("json", scheme));
+        const string cim = "<root SchemeStyleKey=\"Builtin1\" Sheet=\"200;100\"><nodes><n Key=\"7\" NodeClassId=\"Board\" Loc=\"0 0\" Width=\"200\" " +
+                           "Height=\"100\" OnBgColor=\"#00FF00\" OffBgColor=\"#FF00FF\"><bindings><i type=\"MainTmStatus\" tma=\"1:2:3\" /></bindings></n></nodes></root>";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", schemeDoc), ("name", "Схема клиента"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", schemeDoc), ("sch", schemeId), ("json", scheme));
         await WebApiHost.Sql("INSERT INTO oik_sch_bindings (binding_type, tob_scheme, tob_type, tob_object, tma, tma_type) VALUES (4, @sch, 0, 7, @tma, 1)",
             ("sch", schemeId), ("tma", new Web.ClientX.Models.Tm.TmAddr(Web.ClientX.Models.Tm.TmType.Status, 1, 2, 3).ToTma()));
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 88, @name, 1)", ("id", cimDoc), ("name", "CIM клиента"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_cim_scheme (id, content) VALUES (@id, @content)", ("id", cimDoc), ("content", System.Text.Encoding.UTF8.GetBytes(cim)));
         try
         {
-            await using var client = await _host.Client("operator", "op");
-            var app = client.Open($"/scheme/{doc}");
-            app.WaitForAssertion(() => Assert.NotEmpty(app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()), Wait);
-            var canvas = app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()[0];
-            // The browser's size report, which paints the canvas (the scheme at its default place: origin, scale 1).
-            await app.InvokeAsync(() => canvas.Instance.OnSizeChanged(400, 300, 1));
+            // The scheme stays at its default place (origin, scale 1); the CIM scheme fits the window.
+            await using var schemeClient = await _host.Client("operator", "op");
+            var schemeCanvas = await PaintedCanvas(schemeClient, $"/scheme/{schemeDoc}");
+            await using var cimClient = await _host.Client("operator", "op");
+            var cimCanvas = await PaintedCanvas(cimClient, $"/cim/{cimDoc}");
 
-            app.WaitForAssertion(() => Assert.Equal(StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta, Pixel(canvas.Find("img"), 100, 50)), Wait);
-            var api = await _host.Api.SignIn("operator", "op");
-            await api.PostAsJsonAsync("/api/actions/telecontrol", new { s = "1:2:3", cmd = StatusValue() == 1 ? "Off" : "On" });
-            app.WaitForAssertion(() => Assert.Equal(StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta, Pixel(canvas.Find("img"), 100, 50)), Wait);
+            for (var flip = 0; flip < 2; flip++)
+            {
+                if (flip > 0)
+                    await (await _host.Api.SignIn("operator", "op")).PostAsJsonAsync("/api/actions/telecontrol", new { s = "1:2:3", cmd = StatusValue() == 1 ? "Off" : "On" });
+                schemeCanvas.WaitForAssertion(() => Assert.Equal(BoardColor(), Pixel(schemeCanvas.Find("img"), 100, 50)), Wait);
+                cimCanvas.WaitForAssertion(() => Assert.Equal(BoardColor(), Pixel(cimCanvas.Find("img"), 200, 150)), Wait);
+            }
         }
         finally
         {
             await WebApiHost.Sql("DELETE FROM oik_sch_bindings WHERE tob_scheme = @sch", ("sch", schemeId));
-            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", doc));
-            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", schemeDoc));
+            await WebApiHost.Sql("DELETE FROM oik_doc_cim_scheme WHERE id = @id", ("id", cimDoc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @a OR id = @b", ("a", schemeDoc), ("b", cimDoc));
         }
+    }
+
+    private SkiaSharp.SKColor BoardColor() => StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta;
+
+    /// <summary>The page's canvas once the browser has reported its size (400 x 300), which paints it.</summary>
+    private static async Task<IRenderedComponent<SkiaSharp.Views.Blazor.SKCanvasView>> PaintedCanvas(WebClientContext client, string uri)
+    {
+        var app = client.Open(uri);
+        app.WaitForAssertion(() => Assert.NotEmpty(app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()), Wait);
+        var canvas = app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()[0];
+        await app.InvokeAsync(() => canvas.Instance.OnSizeChanged(400, 300, 1));
+        return canvas;
     }
 
     /// <summary>The pixel of the painted canvas image at the point.</summary>
