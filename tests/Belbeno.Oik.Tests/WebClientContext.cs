@@ -17,8 +17,8 @@ namespace Belbeno.Oik.Tests;
 
 /// <summary>
 /// The web client (005) in bUnit: its services registered as its Program.cs registers them, served from the
-/// web API (016) host at <paramref name="baseAddress"/> (its HTTP clients and its hub go there, as in the
-/// browser), with the browser's local storage, window size and the rest of its scripts played by bUnit.
+/// web API (016) host at the base address (its HTTP clients and its hub go there, as in the browser), with the
+/// browser's local storage, window size and the rest of its scripts played by bUnit.
 /// </summary>
 public sealed class WebClientContext : BunitContext
 {
@@ -127,6 +127,7 @@ public sealed class WebClientContext : BunitContext
 /// </summary>
 public sealed class WebClientHost : IDisposable
 {
+    private readonly WebApiHost _api = new();
     private readonly Lazy<Uri> _address;
 
     public WebClientHost()
@@ -140,8 +141,6 @@ public sealed class WebClientHost : IDisposable
             return new Uri(addresses.First() + "/");
         });
     }
-
-    private readonly WebApiHost _api = new();
 
     /// <summary>The host, listening.</summary>
     public WebApiHost Api => Address != null ? _api : null;

@@ -220,14 +220,14 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Theory]
-    [InlineData("/tm-status-lookup", "Tm tag flag tm ctrl present", "Выключатель В-1")]
-    [InlineData("/tm-analog-lookup", "Tm lookup no tm class", "Ia")]
-    [InlineData("/tm-tag-list/{list}", null, "Выключатель В-1")]
-    [InlineData("/chart/2-1-2-4", null, "Ia")]
-    [InlineData("/placards", null, "Плакат клиента")]
-    [InlineData("/about", null, "{version}")]
-    [InlineData("/whats-new", null, "Что нового")]
-    public async Task Pages_ShowTheirData(string uri, string filter, string expected)
+    [InlineData("/tm-status-lookup", nameof(L.TmTag_Flag_TmCtrlPresent), nameof(L.Button_ApplyStatusesFilter), "Выключатель В-1")]
+    [InlineData("/tm-analog-lookup", nameof(L.TmLookup_NoTmClass), nameof(L.Button_ApplyAnalogsFilter), "Ia")]
+    [InlineData("/tm-tag-list/{list}", null, null, "Выключатель В-1")]
+    [InlineData("/chart/2-1-2-4", null, null, "Ia")]
+    [InlineData("/placards", null, null, "Плакат клиента")]
+    [InlineData("/about", null, null, "{version}")]
+    [InlineData("/whats-new", null, null, "Что нового")]
+    public async Task Pages_ShowTheirData(string uri, string filter, string apply, string expected)
     {
         var list = Guid.NewGuid();
         var tags = "{\"Statuses\":[" + new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3).ToInteger() + "]}";
@@ -243,9 +243,10 @@ public class WebClientTests : IClassFixture<WebClientHost>
             var app = client.Open(uri.Replace("{list}", list.ToString()));
             if (filter != null)
             {
-                app.WaitForAssertion(() => app.FindAll("label").Single(l => l.TextContent.Trim() == filter), Wait);
-                app.FindAll("label").Single(l => l.TextContent.Trim() == filter).QuerySelector("input")!.Change(true);
-                await app.FindAll("button").Single(b => b.TextContent.StartsWith("Button apply")).ClickAsync(new());
+                var label = L.ResourceManager.GetString(filter);
+                app.WaitForAssertion(() => app.FindAll("label").Single(l => l.TextContent.Trim() == label), Wait);
+                app.FindAll("label").Single(l => l.TextContent.Trim() == label).QuerySelector("input")!.Change(true);
+                await app.FindAll("button").Single(b => b.TextContent == L.ResourceManager.GetString(apply)).ClickAsync(new());
             }
 
             expected = expected.Replace("{version}", typeof(Web.ClientX.App).Assembly.GetName().Version!.ToString());
