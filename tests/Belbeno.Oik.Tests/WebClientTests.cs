@@ -141,7 +141,7 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Fact]
-    public async Task EventsArchive_ShowsTheEventsOfTheDayWithTheirNotes()
+    public async Task EventsArchive_ShowsTheEventsOfTheDay_AndTheNoteOfOne()
     {
         var elix = new byte[16];
         Random.Shared.NextBytes(elix);
@@ -159,11 +159,12 @@ public class WebClientTests : IClassFixture<WebClientHost>
 
             await app.FindAll("button").Single(b => b.GetAttribute("title") == L.EventsArchive_Refresh).ClickAsync(new());
 
-            app.WaitForAssertion(() =>
-            {
-                var row = app.FindAll("tbody tr").Single(r => r.TextContent.Contains("Событие клиента"));
-                Assert.Contains("Заметка клиента", row.TextContent);
-            }, Wait);
+            app.WaitForAssertion(() => app.FindAll("tbody tr").Single(r => r.TextContent.Contains("Событие клиента")), Wait);
+            // The row's notes editor shows its note.
+            await app.FindAll("tbody tr").Single(r => r.TextContent.Contains("Событие клиента"))
+                .QuerySelectorAll("button").Single(b => b.GetAttribute("title") == L.EventsArchive__Notes_OpenEditor).ClickAsync(new());
+
+            app.WaitForAssertion(() => Assert.Contains(app.FindAll("input"), i => i.GetAttribute("value") == "Заметка клиента"), Wait);
         }
         finally
         {
