@@ -178,6 +178,7 @@ public class WebClientTests : IClassFixture<WebClientHost>
     [InlineData(3, "oik_doc_report", "<Report Name=\"Тест\" Title=\"Отчёт клиента\"><DataSources><SqlDataSource Name=\"ds\" " +
                                      "ProviderName=\"Npgsql\" ConnectionString=\"localOik\" SelectCommand=\"SELECT 4242 AS answer\" /></DataSources></Report>")]
     [InlineData(4, "oik_doc_excel_dashboard", "PK книга")]
+    [InlineData(2, "oik_doc_svg", "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"200\" height=\"100\"><rect width=\"200\" height=\"100\" fill=\"#00FF00\"/></svg>")]
     public async Task Documents_TheCatalogueOpensEachDocumentsPage(int docType, string table, string content)
     {
         var id = Guid.NewGuid();
@@ -205,12 +206,20 @@ public class WebClientTests : IClassFixture<WebClientHost>
                     case 4: // the spreadsheet's host, then the script given the workbook (after that render)
                         app.Find("#spreadsheet");
                         break;
+                    case 2: // the SVG's canvas, then its drawing (fitted to the window)
+                        Assert.NotEmpty(app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>());
+                        break;
                 }
             }, Wait);
             if (docType == 4)
             {
                 for (var i = 0; i < 100 && client.JSInterop.Invocations["InitSpreadsheet"].Count == 0; i++) await Task.Delay(100);
                 Assert.Equal(bytes, (byte[])client.JSInterop.Invocations["InitSpreadsheet"][0].Arguments[1]);
+            }
+            if (docType == 2)
+            {
+                var canvas = await PaintCanvas(app);
+                canvas.WaitForAssertion(() => Assert.Equal(SkiaSharp.SKColors.Lime, Pixel(canvas.Find("img"), 200, 150)), Wait);
             }
         }
         finally
@@ -286,9 +295,9 @@ public class WebClientTests : IClassFixture<WebClientHost>
         {
             // The scheme stays at its default place (origin, scale 1); the CIM scheme fits the window.
             await using var schemeClient = await _host.Client("operator", "op");
-            var schemeCanvas = await PaintedCanvas(schemeClient, $"/scheme/{schemeDoc}");
+            var schemeCanvas = await PaintCanvas(schemeClient.Open($"/scheme/{schemeDoc}"));
             await using var cimClient = await _host.Client("operator", "op");
-            var cimCanvas = await PaintedCanvas(cimClient, $"/cim/{cimDoc}");
+            var cimCanvas = await PaintCanvas(cimClient.Open($"/cim/{cimDoc}"));
 
             for (var flip = 0; flip < 2; flip++)
             {
@@ -310,9 +319,8 @@ public class WebClientTests : IClassFixture<WebClientHost>
     private SkiaSharp.SKColor BoardColor() => StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta;
 
     /// <summary>The page's canvas once the browser has reported its size (400 x 300), which paints it.</summary>
-    private static async Task<IRenderedComponent<SkiaSharp.Views.Blazor.SKCanvasView>> PaintedCanvas(WebClientContext client, string uri)
+    private static async Task<IRenderedComponent<SkiaSharp.Views.Blazor.SKCanvasView>> PaintCanvas(IRenderedComponent<Web.ClientX.App> app)
     {
-        var app = client.Open(uri);
         app.WaitForAssertion(() => Assert.NotEmpty(app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()), Wait);
         var canvas = app.FindComponents<SkiaSharp.Views.Blazor.SKCanvasView>()[0];
         await app.InvokeAsync(() => canvas.Instance.OnSizeChanged(400, 300, 1));
