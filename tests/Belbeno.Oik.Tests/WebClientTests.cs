@@ -87,7 +87,7 @@ public class WebClientTests : IClassFixture<WebClientHost>
                 s.AddAttribute(2, "ChildContent", (RenderFragment)(d =>
                 {
                     d.OpenComponent<SchemeTmStatusDialog>(0);
-                    d.AddAttribute(1, "TmStatus", statuses.Single());
+                    d.AddAttribute(1, "TmStatus", statuses.Single(s => s.Name == "Выключатель В-1"));
                     d.CloseComponent();
                 }));
                 s.CloseComponent();
