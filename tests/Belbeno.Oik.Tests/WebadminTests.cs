@@ -5,6 +5,7 @@ using Belbeno.Oik.Tm.Native.Interfaces;
 using Belbeno.Oik.Webadmin.Components.TmsMonitor;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
+using Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
 using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Services;
 using Belbeno.Oik.Webadmin.Utils;
@@ -112,6 +113,44 @@ public class WebadminTests(TmServerFixture server)
         finally
         {
             File.Delete(local);
+        }
+    }
+
+    [Fact]
+    public async Task CalcConfig_ScriptAddedAndSavedIsListedAfterReload()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        var auth = (OikAuthenticationService)circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>();
+        await auth.GetAuthenticationStateAsync();
+        var name = $"script{Guid.NewGuid():N}"[..16];
+        // the user's answer to the page's name prompt
+        circuit.ServiceProvider.GetRequiredService<IEventBus>().Subscribe<PromptDialogModel>(m => { m.Value = name; m.IsConfirmed = true; });
+        var calcCfg = Path.Combine(Path.GetTempPath(), $"webadmin-{Guid.NewGuid():N}-calc.cfg");
+        var hadCfg = (await connection.CfsApi.GetFile(calcCfg, "TM_SERVER/TMS/calc.cfg")).Item1;
+        await using var browser = new BunitContext();
+        browser.JSInterop.Mode = JSRuntimeMode.Loose;
+        browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+        IRenderedComponent<CalcConfig> Open() =>
+            browser.Render<CalcConfig>(p => p.Add(c => c.PipeName, "TMS").AddCascadingValue("AuthService", auth));
+        try
+        {
+            var page = Open();
+            page.WaitForAssertion(() => page.Find(".if-tree tbody tr button").Click(), TimeSpan.FromSeconds(10));
+            page.WaitForAssertion(() => page.FindAll(".k-context-menu .k-link").Single(li => li.TextContent == L.CalcConfig__ContextMenu_AddScript).Click());
+            page.WaitForAssertion(() => Assert.Contains(name, page.Find(".if-tree").TextContent));
+            page.Find(".group > button").Click();
+            page.WaitForAssertion(() => Assert.True(page.Find(".group > button").HasAttribute("disabled")), TimeSpan.FromSeconds(10));
+
+            var reloaded = Open();
+            reloaded.WaitForAssertion(() => Assert.Contains(name, reloaded.Find(".if-tree").TextContent), TimeSpan.FromSeconds(10));
+        }
+        finally
+        {
+            if (hadCfg) await connection.CfsApi.PutFile(calcCfg, "TM_SERVER/TMS/calc.cfg");
+            else await connection.CfsApi.DeleteFile("TM_SERVER/TMS/calc.cfg");
+            File.Delete(calcCfg);
         }
     }
 

@@ -1,4 +1,5 @@
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Tm.Native.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Shared;
@@ -55,11 +56,20 @@ public partial class LicenseProperties : OikComponent
     /// </summary>
     private async Task OnSave()
     {
-        await OikConn.CfsApi.SetLicenseKeyCom(new TmLicenseKey(_selectedType, _port));
+        try
+        {
+            await OikConn.CfsApi.SetLicenseKeyCom(new TmLicenseKey(_selectedType, _port));
+        }
+        catch (TmNativeException e)
+        {
+            // The server refuses the key: its reason is shown, the flag stays set, the Save button
+            // stays enabled and leaving the panel still prompts.
+            await PopupService.AlertAsync(new AlertDialogModel(e.Message, "OK"));
+            return;
+        }
         await OikConn.ReloadInfo(false, false, true).ConfigureAwait(false);
 
-        // Cleared only after both calls succeed; if either throws, the flag stays set, the Save
-        // button stays enabled and leaving the panel still prompts.
+        // Cleared only after both calls succeed.
         _saveNeeded = false;
         // The ConfigureAwait(false) above may resume off the renderer's context, so the re-render
         // is routed through InvokeAsync.
