@@ -62,14 +62,14 @@ public partial class LicenseProperties : OikComponent
         }
         catch (TmNativeException e)
         {
-            // The server refuses the key: its reason is shown, the flag stays set, the Save button
-            // stays enabled and leaving the panel still prompts.
+            // The server refuses the key: its reason is shown and the page goes on.
             await PopupService.AlertAsync(new AlertDialogModel(e.Message, "OK"));
             return;
         }
         await OikConn.ReloadInfo(false, false, true).ConfigureAwait(false);
 
-        // Cleared only after both calls succeed.
+        // Cleared only after both calls succeed; if either throws, the flag stays set, the Save
+        // button stays enabled and leaving the panel still prompts.
         _saveNeeded = false;
         // The ConfigureAwait(false) above may resume off the renderer's context, so the re-render
         // is routed through InvokeAsync.
