@@ -14,7 +14,6 @@ public enum DrawerMode { Overlay, Push }
 public enum AnimationType { None, Fade, PushUp, PushDown, PushLeft, PushRight, RevealVertical, SlideUp, SlideIn, SlideDown, SlideRight, SlideLeft, ZoomIn, ZoomOut }
 public enum TreeViewCheckBoxMode { None, Single, Multiple }
 public enum MapLayersType { Shape, Bubble, Tile, Marker }
-public enum UploadOperationType { Upload, Remove }
 public enum AdaptiveMode { None, Auto }
 
 public static class ThemeConstants

@@ -153,21 +153,6 @@ public class TelerikButton : TelerikComponentBase
     }
 }
 
-public class TelerikButtonGroup : TelerikComponentBase
-{
-    [Parameter] public RenderFragment ChildContent { get; set; }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        b.OpenElement(0, "div");
-        b.AddMultipleAttributes(1, OtherAttributes);
-        b.AddAttribute(2, "class", Css("k-button-group"));
-        b.AddAttribute(3, "role", "group");
-        b.AddContent(4, ChildContent);
-        b.CloseElement();
-    }
-}
-
 public class TelerikLoader : TelerikComponentBase
 {
     protected override void BuildRenderTree(RenderTreeBuilder b)

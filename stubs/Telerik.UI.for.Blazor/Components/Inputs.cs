@@ -1,6 +1,6 @@
-// Stand-in for Telerik UI for Blazor: the input components (check box, switch, text box, text area, numeric
-// text box, date-time picker, drop-down list, combo box) as plain HTML inputs that bind their value both ways
-// (Value/ValueChanged) and fire OnChange.
+// Stand-in for Telerik UI for Blazor: the input components (check box, text box, numeric text box, date-time
+// picker, drop-down list) as plain HTML inputs that bind their value both ways (Value/ValueChanged) and fire
+// OnChange.
 using System.Globalization;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
@@ -77,24 +77,6 @@ public class TelerikCheckBox<TValue> : TelerikInputBase<TValue>
     }
 }
 
-public class TelerikSwitch<TValue> : TelerikInputBase<TValue>
-{
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        b.OpenElement(0, "label");
-        b.AddAttribute(1, "class", Css("k-switch" + (Value is true ? " k-switch-on" : " k-switch-off")));
-        b.OpenElement(2, "input");
-        b.AddAttribute(3, "type", "checkbox");
-        b.AddAttribute(4, "role", "switch");
-        b.AddAttribute(5, "id", Id);
-        b.AddAttribute(6, "checked", Value is true);
-        b.AddAttribute(7, "disabled", !Enabled);
-        b.AddAttribute(8, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(Convert(e.Value is true ? "true" : "false"))));
-        b.CloseElement();
-        b.CloseElement();
-    }
-}
-
 public class TelerikTextBox : TelerikInputBase<string>
 {
     [Parameter] public bool Password { get; set; }
@@ -106,22 +88,6 @@ public class TelerikTextBox : TelerikInputBase<string>
         OpenInput(b, "input", "k-textbox k-input");
         b.AddAttribute(10, "type", Password ? "password" : "text");
         b.AddAttribute(11, "autocomplete", AutoComplete);
-        b.AddAttribute(12, "value", Value);
-        b.AddAttribute(13, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(e.Value as string)));
-        b.AddElementReferenceCapture(14, e => Element = e);
-        b.CloseElement();
-    }
-}
-
-public class TelerikTextArea : TelerikInputBase<string>
-{
-    [Parameter] public string AutoComplete { get; set; }
-    [Parameter] public object AutoSize { get; set; }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        OpenInput(b, "textarea", "k-textarea k-input");
-        b.AddAttribute(10, "autocomplete", AutoComplete);
         b.AddAttribute(12, "value", Value);
         b.AddAttribute(13, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => SetValue(e.Value as string)));
         b.AddElementReferenceCapture(14, e => Element = e);
@@ -272,40 +238,6 @@ public class TelerikDropDownList<TItem, TValue> : TelerikListInputBase<TItem, TV
             int.TryParse(e.Value as string, out var i) && i >= 0 ? SetValue(ValueAt(i)) : SetValue(default)));
         b.AddElementReferenceCapture(11, e => Element = e);
         RenderOptions(b, 12);
-        b.CloseElement();
-    }
-}
-
-public class TelerikComboBox<TItem, TValue> : TelerikListInputBase<TItem, TValue>
-{
-    private readonly string _listId = "k-combo-" + Guid.NewGuid().ToString("N");
-
-    [Parameter] public bool AllowCustom { get; set; }
-
-    private async Task Typed(string text)
-    {
-        var match = (Data ?? []).FirstOrDefault(i => string.Equals(ItemText(i), text, StringComparison.CurrentCultureIgnoreCase));
-        if (match != null) await SetValue(ItemValue(match) is TValue v ? v : default);
-        else if (AllowCustom) await SetValue(Convert(text));
-    }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        var current = (Data ?? []).FirstOrDefault(i => Equals(ItemValue(i), Value));
-        OpenInput(b, "input", "k-combobox k-input");
-        b.AddAttribute(10, "list", _listId);
-        b.AddAttribute(11, "value", current != null ? ItemText(current) : FilterUtil.Format(Value));
-        b.AddAttribute(12, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Typed(e.Value as string)));
-        b.AddElementReferenceCapture(13, e => Element = e);
-        b.CloseElement();
-        b.OpenElement(14, "datalist");
-        b.AddAttribute(15, "id", _listId);
-        foreach (var item in Data ?? [])
-        {
-            b.OpenElement(16, "option");
-            b.AddAttribute(17, "value", ItemText(item));
-            b.CloseElement();
-        }
         b.CloseElement();
     }
 }

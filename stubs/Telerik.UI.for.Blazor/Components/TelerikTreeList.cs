@@ -1,8 +1,7 @@
-// Stand-in for Telerik UI for Blazor: TelerikTreeList<TItem> and its columns, toolbar search box and command
-// buttons. The tree list draws its hierarchy (children through ItemsField, or flat data through IdField and
-// ParentIdField) as table rows, expands and collapses them, searches, selects, and fires OnRowClick,
-// OnRowDoubleClick and OnStateInit; its state (expanded items, search filter) is read and set through
-// GetState/SetStateAsync.
+// Stand-in for Telerik UI for Blazor: TelerikTreeList<TItem> and its columns. The tree list draws its hierarchy
+// (children through ItemsField) as table rows, expands and collapses them, filters by the search filter of its
+// state, selects, and fires OnRowClick, OnRowDoubleClick and OnStateInit; its state (expanded items, search
+// filter) is read and set through GetState/SetStateAsync.
 using System.Collections;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -18,11 +17,6 @@ public class TreeListRowClickEventArgs : EventArgs
     public bool ShouldRender { get; set; }
 }
 
-public class TreeListCommandEventArgs : EventArgs
-{
-    public object Item { get; set; }
-}
-
 public class TreeListState<TItem>
 {
     public ICollection<TItem> ExpandedItems { get; set; } = new List<TItem>();
@@ -32,12 +26,6 @@ public class TreeListState<TItem>
 public class TreeListStateEventArgs<TItem> : EventArgs
 {
     public TreeListState<TItem> TreeListState { get; set; }
-}
-
-public interface ITreeListHost
-{
-    void Search(string text);
-    string SearchText { get; }
 }
 
 public class TreeListColumn : TelerikComponentBase, IDisposable
@@ -58,54 +46,16 @@ public class TreeListColumn : TelerikComponentBase, IDisposable
     protected override void BuildRenderTree(RenderTreeBuilder builder) { }
 }
 
-public class TreeListSearchBox : TelerikComponentBase
-{
-    [CascadingParameter] private ITreeListHost Host { get; set; }
-    [Parameter] public string Placeholder { get; set; }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        b.OpenElement(0, "input");
-        b.AddAttribute(1, "type", "search");
-        b.AddAttribute(2, "class", Css("k-searchbox k-input"));
-        b.AddAttribute(3, "style", Style());
-        b.AddAttribute(4, "placeholder", Placeholder);
-        b.AddAttribute(5, "value", Host?.SearchText);
-        b.AddAttribute(6, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Host?.Search(e.Value as string)));
-        b.CloseElement();
-    }
-}
-
-public class TreeListCommandButton : TelerikComponentBase
-{
-    [Parameter] public object Icon { get; set; }
-    [Parameter] public RenderFragment ChildContent { get; set; }
-    [Parameter] public EventCallback<TreeListCommandEventArgs> OnClick { get; set; }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        b.OpenElement(0, "button");
-        b.AddAttribute(1, "type", "button");
-        b.AddAttribute(2, "class", Css("k-button"));
-        b.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClick.InvokeAsync(new TreeListCommandEventArgs())));
-        IconRenderer.Render(b, Icon);
-        b.AddContent(5, ChildContent);
-        b.CloseElement();
-    }
-}
-
-public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeListHost
+public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
 {
     private readonly List<TreeListColumn> _columns = new();
     private List<TItem> _expanded = new();
     private List<TItem> _selected = new();
     private IFilterDescriptor _searchFilter;
-    private string _searchText;
     private int _page = 1;
 
     [Parameter] public IEnumerable<TItem> Data { get; set; }
     [Parameter] public RenderFragment TreeListColumns { get; set; }
-    [Parameter] public RenderFragment TreeListToolBarTemplate { get; set; }
     [Parameter] public string ItemsField { get; set; } = "Items";
     /// <summary>The same as ItemsField (the name some callers use).</summary>
     [Parameter] public string ChildrenField { get => ItemsField; set => ItemsField = value; }
@@ -123,24 +73,6 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
 
     public void AddColumn(object column) { if (column is TreeListColumn c && !_columns.Contains(c)) _columns.Add(c); }
     public void RemoveColumn(object column) { if (column is TreeListColumn c) _columns.Remove(c); }
-
-    public string SearchText => _searchText;
-
-    /// <summary>Searches every column field (text contains, any case), as the toolbar search box does.</summary>
-    public void Search(string text)
-    {
-        _searchText = text;
-        if (string.IsNullOrEmpty(text)) _searchFilter = null;
-        else
-        {
-            var c = new CompositeFilterDescriptor { LogicalOperator = FilterCompositionLogicalOperator.Or };
-            foreach (var f in _columns.Where(x => x.Field != null).Select(x => x.Field).Distinct())
-                c.FilterDescriptors.Add(new FilterDescriptor(f, FilterOperator.Contains, text) { MemberType = typeof(string) });
-            _searchFilter = c;
-        }
-        _page = 1;
-        StateHasChanged();
-    }
 
     protected override async Task OnInitializedAsync()
     {
@@ -174,7 +106,6 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
     {
         _expanded = state.ExpandedItems?.ToList() ?? new List<TItem>();
         _searchFilter = state.SearchFilter;
-        if (_searchFilter == null) _searchText = null;
         _page = 1;
     }
 
@@ -247,17 +178,6 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
         b.AddComponentParameter(7, "IsFixed", true);
         b.AddComponentParameter(8, "ChildContent", TreeListColumns);
         b.CloseComponent();
-        if (TreeListToolBarTemplate != null)
-        {
-            b.OpenElement(9, "div");
-            b.AddAttribute(10, "class", "k-toolbar k-grid-toolbar");
-            b.OpenComponent<CascadingValue<ITreeListHost>>(11);
-            b.AddComponentParameter(12, "Value", this);
-            b.AddComponentParameter(13, "IsFixed", true);
-            b.AddComponentParameter(14, "ChildContent", TreeListToolBarTemplate);
-            b.CloseComponent();
-            b.CloseElement();
-        }
         b.OpenComponent<DeferredContent>(15);
         b.AddComponentParameter(16, "ChildContent", (RenderFragment)RenderTable);
         b.CloseComponent();
