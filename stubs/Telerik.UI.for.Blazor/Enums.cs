@@ -18,6 +18,6 @@ public enum AdaptiveMode { None, Auto }
 
 public static class ThemeConstants
 {
-    public static class Grid { public static class Size { public const string Small = "sm"; public const string Medium = "md"; public const string Large = "lg"; } }
-    public static class GridView { public static class Size { public const string Small = "sm"; public const string Medium = "md"; public const string Large = "lg"; } }
+    public static class Grid { public static class Size { public const string Small = "sm"; } }
+    public static class GridView { public static class Size { public const string Small = "sm"; } }
 }

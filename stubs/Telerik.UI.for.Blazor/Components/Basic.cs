@@ -75,7 +75,7 @@ public class DialogFactory
 internal static class IconRenderer
 {
     /// <summary>Draws an icon given as ISvgIcon, FontIcon or CSS class string.</summary>
-    public static void Render(RenderTreeBuilder b, object icon, string size = null, string extraClass = null)
+    public static void Render(RenderTreeBuilder b, object icon, string extraClass = null)
     {
         b.OpenRegion(0);
         switch (icon)
@@ -85,8 +85,8 @@ internal static class IconRenderer
                 b.AddAttribute(1, "class", ("k-icon k-svg-icon k-svg-i-" + svg.Name + " " + extraClass).Trim());
                 b.OpenElement(2, "svg");
                 b.AddAttribute(3, "viewBox", svg.ViewBox ?? "0 0 24 24");
-                b.AddAttribute(4, "width", size == "lg" ? "1.5em" : "1em");
-                b.AddAttribute(5, "height", size == "lg" ? "1.5em" : "1em");
+                b.AddAttribute(4, "width", "1em");
+                b.AddAttribute(5, "height", "1em");
                 b.AddAttribute(6, "fill", "currentColor");
                 b.AddMarkupContent(7, svg.Content);
                 b.CloseElement();
@@ -94,7 +94,7 @@ internal static class IconRenderer
                 break;
             case FontIcon font:
                 b.OpenElement(10, "span");
-                b.AddAttribute(11, "class", ("k-icon k-font-icon k-i-" + font.ToCssName() + (size != null ? " k-icon-" + size : "") + " " + extraClass).Trim());
+                b.AddAttribute(11, "class", ("k-icon k-font-icon k-i-" + font.ToCssName() + " " + extraClass).Trim());
                 b.AddAttribute(12, "aria-hidden", "true");
                 b.AddContent(13, font.ToGlyph());
                 b.CloseElement();
@@ -112,20 +112,18 @@ internal static class IconRenderer
 public class TelerikFontIcon : TelerikComponentBase
 {
     [Parameter] public FontIcon? Icon { get; set; }
-    [Parameter] public string Size { get; set; }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
-        if (Icon.HasValue) IconRenderer.Render(b, Icon.Value, Size, Css(null));
+        if (Icon.HasValue) IconRenderer.Render(b, Icon.Value, Css(null));
     }
 }
 
 public class TelerikSvgIcon : TelerikComponentBase
 {
     [Parameter] public ISvgIcon Icon { get; set; }
-    [Parameter] public string Size { get; set; }
 
-    protected override void BuildRenderTree(RenderTreeBuilder b) => IconRenderer.Render(b, Icon, Size, Css(null));
+    protected override void BuildRenderTree(RenderTreeBuilder b) => IconRenderer.Render(b, Icon, Css(null));
 }
 
 public class TelerikButton : TelerikComponentBase

@@ -20,7 +20,6 @@ public class GridRowRenderEventArgs : EventArgs
 public class GridRowClickEventArgs : EventArgs
 {
     public object Item { get; set; }
-    public EventArgs EventArgs { get; set; }
 }
 
 public class GridState<TItem>
@@ -35,7 +34,6 @@ public class GridState<TItem>
 public class GridStateEventArgs<TItem> : EventArgs
 {
     public GridState<TItem> GridState { get; set; }
-    public string PropertyName { get; set; }
 }
 
 public class FilterMenuTemplateContext

@@ -20,7 +20,6 @@ public abstract class TelerikInputBase<TValue> : TelerikComponentBase
     [Parameter] public Expression<Func<TValue>> ValueExpression { get; set; }
     [Parameter] public EventCallback<object> OnChange { get; set; }
     [Parameter] public bool Enabled { get; set; } = true;
-    [Parameter] public string Size { get; set; }
     [Parameter] public string Placeholder { get; set; }
     [Parameter] public string Title { get; set; }
     [Parameter] public string Name { get; set; }
@@ -54,7 +53,7 @@ public abstract class TelerikInputBase<TValue> : TelerikComponentBase
     {
         b.OpenElement(0, tag);
         b.AddMultipleAttributes(1, OtherAttributes);
-        b.AddAttribute(2, "class", Css(css + (Size != null ? " k-input-" + Size : "")));
+        b.AddAttribute(2, "class", Css(css));
         b.AddAttribute(3, "style", Style());
         b.AddAttribute(4, "id", Id);
         b.AddAttribute(5, "name", Name);
@@ -97,9 +96,6 @@ public class TelerikTextBox : TelerikInputBase<string>
 
 public class TelerikNumericTextBox<TValue> : TelerikInputBase<TValue>
 {
-    [Parameter] public TValue Min { get; set; }
-    [Parameter] public TValue Max { get; set; }
-    [Parameter] public int? Decimals { get; set; }
     [Parameter] public string Format { get; set; }
 
     private static string Inv(object v) => v == null ? null : System.Convert.ToString(v, CultureInfo.InvariantCulture);
@@ -109,13 +105,6 @@ public class TelerikNumericTextBox<TValue> : TelerikInputBase<TValue>
         TValue v;
         try { v = Convert(text); }
         catch (Exception ex) when (ex is FormatException or OverflowException or InvalidCastException) { return; }
-        if (v is IComparable c)
-        {
-            if (Min != null && !Equals(Min, default(TValue)) && c.CompareTo(Min) < 0) v = Min;
-            if (Max != null && !Equals(Max, default(TValue)) && ((IComparable)v).CompareTo(Max) > 0) v = Max;
-        }
-        if (Decimals.HasValue && v is double d) v = (TValue)(object)Math.Round(d, Decimals.Value);
-        if (Decimals.HasValue && v is decimal m) v = (TValue)(object)Math.Round(m, Decimals.Value);
         await SetValue(v);
     }
 
@@ -124,9 +113,7 @@ public class TelerikNumericTextBox<TValue> : TelerikInputBase<TValue>
         OpenInput(b, "input", "k-numerictextbox k-input");
         b.AddAttribute(10, "type", "number");
         b.AddAttribute(11, "value", Inv(Value));
-        b.AddAttribute(12, "min", Equals(Min, default(TValue)) ? null : Inv(Min));
-        b.AddAttribute(13, "max", Equals(Max, default(TValue)) ? null : Inv(Max));
-        b.AddAttribute(14, "step", Decimals is > 0 ? Math.Pow(10, -Decimals.Value).ToString(CultureInfo.InvariantCulture) : "any");
+        b.AddAttribute(14, "step", "any");
         b.AddAttribute(15, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Changed(e.Value as string)));
         b.AddElementReferenceCapture(16, e => Element = e);
         b.CloseElement();

@@ -10,11 +10,7 @@ using Telerik.DataSource;
 
 namespace Telerik.Blazor.Components;
 
-public class SplitterResizeEventArgs : EventArgs
-{
-    public int Index { get; set; }
-    public string NewSize { get; set; }
-}
+public class SplitterResizeEventArgs : EventArgs { }
 
 public class SplitterPaneState
 {
@@ -101,7 +97,7 @@ public class TelerikSplitter : TelerikComponentBase
         var cur = p.CurrentSize != null && p.CurrentSize.EndsWith('%') && double.TryParse(p.CurrentSize.TrimEnd('%'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : 50;
         p.CurrentSize = Math.Clamp(cur + deltaPercent, 5, 95).ToString("0.#", System.Globalization.CultureInfo.InvariantCulture) + "%";
         p.Refresh();
-        await OnResize.InvokeAsync(new SplitterResizeEventArgs { Index = index, NewSize = p.CurrentSize });
+        await OnResize.InvokeAsync(new SplitterResizeEventArgs());
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)

@@ -1,7 +1,7 @@
 // Stand-in for Telerik UI for Blazor: TelerikGrid<TItem> and GridColumn. The grid draws its data (Data, or what
 // OnRead returns) as an HTML table with its visible columns (Field, Title, Width, Template), sorts by a header
 // click, filters through a menu or a filter row (FilterMenuTemplate, check-box lists), groups by its group
-// descriptors, pages, selects rows, and fires OnRowClick, OnRowContextMenu, OnRowRender and OnStateChanged.
+// descriptors, pages, selects rows, and fires OnRowContextMenu, OnRowRender and OnStateChanged (StateChanged).
 using System.ComponentModel;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -61,7 +61,6 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
     [Parameter] public bool Groupable { get; set; }
     [Parameter] public bool Resizable { get; set; }
     [Parameter] public bool Reorderable { get; set; }
-    [Parameter] public bool Navigable { get; set; }
     [Parameter] public string Size { get; set; }
     [Parameter] public decimal? RowHeight { get; set; }
     [Parameter] public GridFilterMode FilterMode { get; set; }
@@ -69,10 +68,11 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
     [Parameter] public IEnumerable<TItem> SelectedItems { get; set; }
     [Parameter] public EventCallback<IEnumerable<TItem>> SelectedItemsChanged { get; set; }
     [Parameter] public EventCallback<GridReadEventArgs> OnRead { get; set; }
-    [Parameter] public EventCallback<GridRowClickEventArgs> OnRowClick { get; set; }
     [Parameter] public EventCallback<GridRowClickEventArgs> OnRowContextMenu { get; set; }
     [Parameter] public Action<GridRowRenderEventArgs> OnRowRender { get; set; }
     [Parameter] public EventCallback<GridStateEventArgs<TItem>> OnStateChanged { get; set; }
+    /// <summary>Told when OnStateChanged is (the name some callers use, with no arguments).</summary>
+    [Parameter] public EventCallback StateChanged { get; set; }
 
     public void AddColumn(object column) { if (column is GridColumn c && !_columns.Contains(c)) _columns.Add(c); }
     public void RemoveColumn(object column) { if (column is GridColumn c) _columns.Remove(c); }
@@ -146,11 +146,12 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         _rowFilterText.Clear();
     }
 
-    private async Task StateChangedByUser(string property)
+    private async Task StateChangedByUser()
     {
         if (OnRead.HasDelegate) await Read();
         if (OnStateChanged.HasDelegate)
-            await OnStateChanged.InvokeAsync(new GridStateEventArgs<TItem> { GridState = GetState(), PropertyName = property });
+            await OnStateChanged.InvokeAsync(new GridStateEventArgs<TItem> { GridState = GetState() });
+        await StateChanged.InvokeAsync();
     }
 
     private (List<TItem> Items, int Total) View()
@@ -166,7 +167,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         _sorts.Clear();
         if (cur == null) _sorts.Add(new SortDescriptor { Member = c.Field, SortDirection = ListSortDirection.Ascending });
         else if (cur.SortDirection == ListSortDirection.Ascending) _sorts.Add(new SortDescriptor { Member = c.Field, SortDirection = ListSortDirection.Descending });
-        await StateChangedByUser("SortDescriptors");
+        await StateChangedByUser();
     }
 
     private CompositeFilterDescriptor Menu(GridColumn c)
@@ -202,7 +203,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         }
         _page = 1;
         _openMenu = null;
-        await StateChangedByUser("FilterDescriptors");
+        await StateChangedByUser();
     }
 
     private async Task ClearFilter(GridColumn c)
@@ -211,7 +212,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
         _menus.Remove(c);
         _rowFilterText.Remove(c);
         _openMenu = null;
-        await StateChangedByUser("FilterDescriptors");
+        await StateChangedByUser();
     }
 
     private async Task RowFilter(GridColumn c, string text)
@@ -240,7 +241,6 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
             else _selected = new List<TItem> { item };
             await SelectedItemsChanged.InvokeAsync(_selected.ToList());
         }
-        await OnRowClick.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e });
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
@@ -352,7 +352,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
             if (OnRowContextMenu.HasDelegate)
             {
                 b.AddAttribute(44, "oncontextmenu", EventCallback.Factory.Create<MouseEventArgs>(this,
-                    e => OnRowContextMenu.InvokeAsync(new GridRowClickEventArgs { Item = item, EventArgs = e })));
+                    e => OnRowContextMenu.InvokeAsync(new GridRowClickEventArgs { Item = item })));
                 b.AddEventPreventDefaultAttribute(45, "oncontextmenu", true);
             }
             foreach (var c in cols)
@@ -397,7 +397,7 @@ public class TelerikGrid<TItem> : TelerikComponentBase, IColumnHost
     private async Task GoTo(int page)
     {
         _page = Math.Max(1, page);
-        await StateChangedByUser("Page");
+        await StateChangedByUser();
     }
 
     private void RenderFilterMenu(RenderTreeBuilder b, GridColumn c)

@@ -13,7 +13,6 @@ namespace Telerik.Blazor.Components;
 public class TreeListRowClickEventArgs : EventArgs
 {
     public object Item { get; set; }
-    public EventArgs EventArgs { get; set; }
     public bool ShouldRender { get; set; }
 }
 
@@ -36,10 +35,7 @@ public class TreeListColumn : TelerikComponentBase, IDisposable
     [Parameter] public string Title { get; set; }
     [Parameter] public bool Expandable { get; set; }
     [Parameter] public bool Editable { get; set; } = true;
-    [Parameter] public bool? Visible { get; set; }
     [Parameter] public RenderFragment<object> Template { get; set; }
-
-    internal bool IsVisible => Visible ?? true;
 
     protected override void OnInitialized() => Host?.AddColumn(this);
     public void Dispose() => Host?.RemoveColumn(this);
@@ -59,8 +55,6 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
     [Parameter] public string ItemsField { get; set; } = "Items";
     /// <summary>The same as ItemsField (the name some callers use).</summary>
     [Parameter] public string ChildrenField { get => ItemsField; set => ItemsField = value; }
-    [Parameter] public string IdField { get; set; } = "Id";
-    [Parameter] public string ParentIdField { get; set; }
     [Parameter] public bool Pageable { get; set; }
 
     private const int PageSize = 10;
@@ -111,25 +105,8 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
 
     public void Rebind() => InvokeAsync(StateHasChanged);
 
-    private bool Flat => ParentIdField != null;
-
-    private IEnumerable<TItem> Roots()
-    {
-        var data = Data ?? Enumerable.Empty<TItem>();
-        if (!Flat) return data;
-        var ids = new HashSet<object>(data.Select(i => MemberAccess.Get(i, IdField)).Where(i => i != null));
-        return data.Where(i => MemberAccess.Get(i, ParentIdField) is not { } p || !ids.Contains(p));
-    }
-
-    private IEnumerable<TItem> Children(TItem item)
-    {
-        if (Flat)
-        {
-            var id = MemberAccess.Get(item, IdField);
-            return id == null ? [] : (Data ?? []).Where(i => Equals(MemberAccess.Get(i, ParentIdField), id));
-        }
-        return MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.OfType<TItem>() : [];
-    }
+    private IEnumerable<TItem> Children(TItem item) =>
+        MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.OfType<TItem>() : [];
 
     private bool Matches(TItem item, int depth = 0) =>
         _searchFilter == null || _searchFilter.Matches(item) || (depth < 64 && Children(item).Any(ch => Matches(ch, depth + 1)));
@@ -163,7 +140,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
             else _selected = new List<TItem> { item };
             await SelectedItemsChanged.InvokeAsync(_selected.ToList());
         }
-        await OnRowClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item, EventArgs = e });
+        await OnRowClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item });
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
@@ -186,9 +163,9 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
 
     private void RenderTable(RenderTreeBuilder b)
     {
-        var cols = _columns.Where(c => c.IsVisible).ToList();
+        var cols = _columns.ToList();
         var rows = new List<(TItem Item, int Level, bool HasChildren, bool Expanded)>();
-        Collect(Roots(), 0, rows);
+        Collect(Data ?? [], 0, rows);
         var total = rows.Count;
         if (Pageable) rows = rows.Skip((_page - 1) * PageSize).Take(PageSize).ToList();
 
@@ -217,7 +194,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
             b.AddAttribute(12, "class", "k-master-row" + (_selected.Contains(item) ? " k-selected" : ""));
             b.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RowClicked(item, e)));
             b.AddAttribute(14, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this,
-                e => OnRowDoubleClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item, EventArgs = e })));
+                e => OnRowDoubleClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item })));
             foreach (var c in cols)
             {
                 b.OpenElement(15, "td");
