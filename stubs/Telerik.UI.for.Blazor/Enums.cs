@@ -14,11 +14,10 @@ public enum DrawerMode { Overlay, Push }
 public enum AnimationType { None, Fade, PushUp, PushDown, PushLeft, PushRight, RevealVertical, SlideUp, SlideIn, SlideDown, SlideRight, SlideLeft, ZoomIn, ZoomOut }
 public enum TreeViewCheckBoxMode { None, Single, Multiple }
 public enum MapLayersType { Shape, Bubble, Tile, Marker }
-public enum UploadOperationType { Upload, Remove }
 public enum AdaptiveMode { None, Auto }
 
 public static class ThemeConstants
 {
-    public static class Grid { public static class Size { public const string Small = "sm"; public const string Medium = "md"; public const string Large = "lg"; } }
-    public static class GridView { public static class Size { public const string Small = "sm"; public const string Medium = "md"; public const string Large = "lg"; } }
+    public static class Grid { public static class Size { public const string Small = "sm"; } }
+    public static class GridView { public static class Size { public const string Small = "sm"; } }
 }

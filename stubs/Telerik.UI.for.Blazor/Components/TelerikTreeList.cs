@@ -1,8 +1,7 @@
-// Stand-in for Telerik UI for Blazor: TelerikTreeList<TItem> and its columns, toolbar search box and command
-// buttons. The tree list draws its hierarchy (children through ItemsField, or flat data through IdField and
-// ParentIdField) as table rows, expands and collapses them, searches, selects, and fires OnRowClick,
-// OnRowDoubleClick and OnStateInit; its state (expanded items, search filter) is read and set through
-// GetState/SetStateAsync.
+// Stand-in for Telerik UI for Blazor: TelerikTreeList<TItem> and its columns. The tree list draws its hierarchy
+// (children through ItemsField) as table rows, expands and collapses them, filters by the search filter of its
+// state, selects, and fires OnRowClick, OnRowDoubleClick and OnStateInit; its state (expanded items, search
+// filter) is read and set through GetState/SetStateAsync.
 using System.Collections;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -14,13 +13,7 @@ namespace Telerik.Blazor.Components;
 public class TreeListRowClickEventArgs : EventArgs
 {
     public object Item { get; set; }
-    public EventArgs EventArgs { get; set; }
     public bool ShouldRender { get; set; }
-}
-
-public class TreeListCommandEventArgs : EventArgs
-{
-    public object Item { get; set; }
 }
 
 public class TreeListState<TItem>
@@ -34,12 +27,6 @@ public class TreeListStateEventArgs<TItem> : EventArgs
     public TreeListState<TItem> TreeListState { get; set; }
 }
 
-public interface ITreeListHost
-{
-    void Search(string text);
-    string SearchText { get; }
-}
-
 public class TreeListColumn : TelerikComponentBase, IDisposable
 {
     [CascadingParameter] private IColumnHost Host { get; set; }
@@ -48,69 +35,26 @@ public class TreeListColumn : TelerikComponentBase, IDisposable
     [Parameter] public string Title { get; set; }
     [Parameter] public bool Expandable { get; set; }
     [Parameter] public bool Editable { get; set; } = true;
-    [Parameter] public bool? Visible { get; set; }
     [Parameter] public RenderFragment<object> Template { get; set; }
-
-    internal bool IsVisible => Visible ?? true;
 
     protected override void OnInitialized() => Host?.AddColumn(this);
     public void Dispose() => Host?.RemoveColumn(this);
     protected override void BuildRenderTree(RenderTreeBuilder builder) { }
 }
 
-public class TreeListSearchBox : TelerikComponentBase
-{
-    [CascadingParameter] private ITreeListHost Host { get; set; }
-    [Parameter] public string Placeholder { get; set; }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        b.OpenElement(0, "input");
-        b.AddAttribute(1, "type", "search");
-        b.AddAttribute(2, "class", Css("k-searchbox k-input"));
-        b.AddAttribute(3, "style", Style());
-        b.AddAttribute(4, "placeholder", Placeholder);
-        b.AddAttribute(5, "value", Host?.SearchText);
-        b.AddAttribute(6, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => Host?.Search(e.Value as string)));
-        b.CloseElement();
-    }
-}
-
-public class TreeListCommandButton : TelerikComponentBase
-{
-    [Parameter] public object Icon { get; set; }
-    [Parameter] public RenderFragment ChildContent { get; set; }
-    [Parameter] public EventCallback<TreeListCommandEventArgs> OnClick { get; set; }
-
-    protected override void BuildRenderTree(RenderTreeBuilder b)
-    {
-        b.OpenElement(0, "button");
-        b.AddAttribute(1, "type", "button");
-        b.AddAttribute(2, "class", Css("k-button"));
-        b.AddAttribute(4, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OnClick.InvokeAsync(new TreeListCommandEventArgs())));
-        IconRenderer.Render(b, Icon);
-        b.AddContent(5, ChildContent);
-        b.CloseElement();
-    }
-}
-
-public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeListHost
+public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost
 {
     private readonly List<TreeListColumn> _columns = new();
     private List<TItem> _expanded = new();
     private List<TItem> _selected = new();
     private IFilterDescriptor _searchFilter;
-    private string _searchText;
     private int _page = 1;
 
     [Parameter] public IEnumerable<TItem> Data { get; set; }
     [Parameter] public RenderFragment TreeListColumns { get; set; }
-    [Parameter] public RenderFragment TreeListToolBarTemplate { get; set; }
     [Parameter] public string ItemsField { get; set; } = "Items";
     /// <summary>The same as ItemsField (the name some callers use).</summary>
     [Parameter] public string ChildrenField { get => ItemsField; set => ItemsField = value; }
-    [Parameter] public string IdField { get; set; } = "Id";
-    [Parameter] public string ParentIdField { get; set; }
     [Parameter] public bool Pageable { get; set; }
 
     private const int PageSize = 10;
@@ -123,24 +67,6 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
 
     public void AddColumn(object column) { if (column is TreeListColumn c && !_columns.Contains(c)) _columns.Add(c); }
     public void RemoveColumn(object column) { if (column is TreeListColumn c) _columns.Remove(c); }
-
-    public string SearchText => _searchText;
-
-    /// <summary>Searches every column field (text contains, any case), as the toolbar search box does.</summary>
-    public void Search(string text)
-    {
-        _searchText = text;
-        if (string.IsNullOrEmpty(text)) _searchFilter = null;
-        else
-        {
-            var c = new CompositeFilterDescriptor { LogicalOperator = FilterCompositionLogicalOperator.Or };
-            foreach (var f in _columns.Where(x => x.Field != null).Select(x => x.Field).Distinct())
-                c.FilterDescriptors.Add(new FilterDescriptor(f, FilterOperator.Contains, text) { MemberType = typeof(string) });
-            _searchFilter = c;
-        }
-        _page = 1;
-        StateHasChanged();
-    }
 
     protected override async Task OnInitializedAsync()
     {
@@ -174,31 +100,13 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
     {
         _expanded = state.ExpandedItems?.ToList() ?? new List<TItem>();
         _searchFilter = state.SearchFilter;
-        if (_searchFilter == null) _searchText = null;
         _page = 1;
     }
 
     public void Rebind() => InvokeAsync(StateHasChanged);
 
-    private bool Flat => ParentIdField != null;
-
-    private IEnumerable<TItem> Roots()
-    {
-        var data = Data ?? Enumerable.Empty<TItem>();
-        if (!Flat) return data;
-        var ids = new HashSet<object>(data.Select(i => MemberAccess.Get(i, IdField)).Where(i => i != null));
-        return data.Where(i => MemberAccess.Get(i, ParentIdField) is not { } p || !ids.Contains(p));
-    }
-
-    private IEnumerable<TItem> Children(TItem item)
-    {
-        if (Flat)
-        {
-            var id = MemberAccess.Get(item, IdField);
-            return id == null ? [] : (Data ?? []).Where(i => Equals(MemberAccess.Get(i, ParentIdField), id));
-        }
-        return MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.OfType<TItem>() : [];
-    }
+    private IEnumerable<TItem> Children(TItem item) =>
+        MemberAccess.Get(item, ItemsField) is IEnumerable e ? e.OfType<TItem>() : [];
 
     private bool Matches(TItem item, int depth = 0) =>
         _searchFilter == null || _searchFilter.Matches(item) || (depth < 64 && Children(item).Any(ch => Matches(ch, depth + 1)));
@@ -232,7 +140,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
             else _selected = new List<TItem> { item };
             await SelectedItemsChanged.InvokeAsync(_selected.ToList());
         }
-        await OnRowClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item, EventArgs = e });
+        await OnRowClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item });
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder b)
@@ -247,17 +155,6 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
         b.AddComponentParameter(7, "IsFixed", true);
         b.AddComponentParameter(8, "ChildContent", TreeListColumns);
         b.CloseComponent();
-        if (TreeListToolBarTemplate != null)
-        {
-            b.OpenElement(9, "div");
-            b.AddAttribute(10, "class", "k-toolbar k-grid-toolbar");
-            b.OpenComponent<CascadingValue<ITreeListHost>>(11);
-            b.AddComponentParameter(12, "Value", this);
-            b.AddComponentParameter(13, "IsFixed", true);
-            b.AddComponentParameter(14, "ChildContent", TreeListToolBarTemplate);
-            b.CloseComponent();
-            b.CloseElement();
-        }
         b.OpenComponent<DeferredContent>(15);
         b.AddComponentParameter(16, "ChildContent", (RenderFragment)RenderTable);
         b.CloseComponent();
@@ -266,9 +163,9 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
 
     private void RenderTable(RenderTreeBuilder b)
     {
-        var cols = _columns.Where(c => c.IsVisible).ToList();
+        var cols = _columns.ToList();
         var rows = new List<(TItem Item, int Level, bool HasChildren, bool Expanded)>();
-        Collect(Roots(), 0, rows);
+        Collect(Data ?? [], 0, rows);
         var total = rows.Count;
         if (Pageable) rows = rows.Skip((_page - 1) * PageSize).Take(PageSize).ToList();
 
@@ -297,7 +194,7 @@ public class TelerikTreeList<TItem> : TelerikComponentBase, IColumnHost, ITreeLi
             b.AddAttribute(12, "class", "k-master-row" + (_selected.Contains(item) ? " k-selected" : ""));
             b.AddAttribute(13, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, e => RowClicked(item, e)));
             b.AddAttribute(14, "ondblclick", EventCallback.Factory.Create<MouseEventArgs>(this,
-                e => OnRowDoubleClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item, EventArgs = e })));
+                e => OnRowDoubleClick.InvokeAsync(new TreeListRowClickEventArgs { Item = item })));
             foreach (var c in cols)
             {
                 b.OpenElement(15, "td");

@@ -1,4 +1,5 @@
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Tm.Native.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
 using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Shared;
@@ -55,7 +56,16 @@ public partial class LicenseProperties : OikComponent
     /// </summary>
     private async Task OnSave()
     {
-        await OikConn.CfsApi.SetLicenseKeyCom(new TmLicenseKey(_selectedType, _port));
+        try
+        {
+            await OikConn.CfsApi.SetLicenseKeyCom(new TmLicenseKey(_selectedType, _port));
+        }
+        catch (TmNativeException e)
+        {
+            // The server refuses the key: its reason is shown and the page goes on.
+            await PopupService.AlertAsync(new AlertDialogModel(e.Message, "OK"));
+            return;
+        }
         await OikConn.ReloadInfo(false, false, true).ConfigureAwait(false);
 
         // Cleared only after both calls succeed; if either throws, the flag stays set, the Save
