@@ -151,6 +151,12 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsManager
 
     private bool _isKeepCollectionEditor = true;
 
+    /// <summary>The view's "вернуться": the canvas workspace the panel sits in goes back a page.</summary>
+    public async Task GoBack()
+    {
+      if (ModelUtility.FindAncestor<IWorkspace>(Parent) is ICanvasWorkspace workspace) await workspace.GoBack();
+    }
+
     #region Text
 
     public override string GetFullDisplayName() { return "Настройка пользовательских списков"; }
