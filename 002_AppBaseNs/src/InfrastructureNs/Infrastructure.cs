@@ -45,7 +45,7 @@ namespace AppBaseNs.InfrastructureNs
         private IWindowManager _windowManager;
         private bool _isAppLoaded;
         private readonly List<(string ItemId, IDocFactory Factory, SideDocumentAttribute Attribute)> _sideItems = [];
-        private readonly List<(string ItemId, IDocFactory Factory, PopupDocumentAttribute Attribute)> _popupItems = [];
+        private readonly List<(string ItemId, IDocFactoryDef<IDocument> Factory, PopupDocumentAttribute Attribute)> _popupItems = [];
         private const string WidgetEditorItemId = "WidgetEditor";
 
         protected Infrastructure()
@@ -316,7 +316,7 @@ namespace AppBaseNs.InfrastructureNs
                             _sideItems.Add((factoryId.AsString(), def.AsFactory(), side));
                             break;
                         case PopupDocumentAttribute popup:
-                            _popupItems.Add((factoryId.AsString(), def.AsFactory(), popup));
+                            _popupItems.Add((factoryId.AsString(), def, popup));
                             break;
                     }
                 }
@@ -416,7 +416,12 @@ namespace AppBaseNs.InfrastructureNs
             }
             foreach (var (itemId, factory, popup) in _popupItems)
             {
-                PopupManager.AddItem(itemId, factory, popup.SideItemFlags, factory.FactoryName, popup.DisposeOnHide);
+                // The quick tag list and the topology trace show the shell's own documents, which its calls fill.
+                IDocument own = itemId == FactoryIds.QuickTmTagList ? ((Shell)shell).QuickTmTagList
+                              : itemId == FactoryIds.ModelTopologyTrace ? ((Shell)shell).ModelTopologyTraceDocument : null;
+                if (own != null)
+                    factory.SetConf(conf => conf.SetCreator(() => own));
+                PopupManager.AddItem(itemId, factory.AsFactory(), popup.SideItemFlags, factory.AsFactory().FactoryName, popup.DisposeOnHide);
             }
             OnShellLoadedHook1();
         }
