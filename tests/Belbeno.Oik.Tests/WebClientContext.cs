@@ -1,17 +1,11 @@
 using Belbeno.Oik.Web.ClientX;
-using Belbeno.Oik.Web.ClientX.Interfaces;
-using Belbeno.Oik.Web.ClientX.Models;
-using Belbeno.Oik.Web.ClientX.Services;
 using Belbeno.Oik.Web.Shared.Models;
-using Blazored.LocalStorage;
 using BlazorPro.BlazorSize;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using Microsoft.Extensions.Options;
-using Telerik.Blazor.Services;
 
 namespace Belbeno.Oik.Tests;
 
@@ -40,37 +34,8 @@ public sealed class WebClientContext : BunitContext
         Services.RemoveAll<Microsoft.AspNetCore.Authorization.IAuthorizationPolicyProvider>();
         Services.RemoveAll<AuthenticationStateProvider>();
 
-        // Program.cs, with the settings of the client's wwwroot/appsettings.json.
-        Services.AddHttpClient(Constants.HttpClientName_Api, c => c.BaseAddress = baseAddress);
-        Services.AddHttpClient(Options.DefaultName, c => c.BaseAddress = baseAddress);
-        Services.AddSingleton(new SecurityConfig { AllowCommands = true, AllowTelecontrol = true });
-        Services.AddBlazoredLocalStorage();
-        Services.AddAuthorizationCore(options =>
-        {
-            options.AddPolicy("Events", policy => policy.RequireAssertion(c => HasPermission(c.User, UserPermissions.Events)));
-            options.AddPolicy("Retro", policy => policy.RequireAssertion(c => HasPermission(c.User, UserPermissions.Retro)));
-        });
-        Services.AddScoped<OikAuthenticationStateProvider>();
-        Services.AddScoped<AuthenticationStateProvider>(sp => sp.GetRequiredService<OikAuthenticationStateProvider>());
-        Services.AddTelerikBlazor();
-        Services.AddSingleton<ITelerikStringLocalizer, TelerikBelbenoLocalizer>();
-        Services.AddResizeListener();
-        Services.AddSingleton<AppInfo>();
-        Services.AddScoped<IEventBus, EventBus>();
-        Services.AddScoped<IJsInterop, JsInterop>();
-        Services.AddScoped<ITokenService, TokenService>();
-        Services.AddScoped<ILoginService, LoginService>();
-        Services.AddScoped<IOikHttpApi, OikHttpApi>();
-        Services.AddScoped<IMqttClient, MqttClient>();
-        Services.AddScoped<IServerService, ServerService>();
-        Services.AddScoped<ISoundService, SoundService>();
-        Services.AddScoped<IAppTimers, AppTimers>();
-        Services.AddScoped<IAlertsBroker, AlertsBroker>();
-        Services.AddScoped<IClipboardService, ClipboardService>();
-        Services.AddScoped<IInfrastructure, Infrastructure>();
-        Services.AddScoped<INavService, NavService>();
-        Services.AddScoped<ITmService, TmService>();
-        Services.AddScoped<IPlacardsService, PlacardsService>();
+        // Program.cs's services, with the settings of the client's wwwroot/appsettings.json.
+        Services.AddClientServices(baseAddress, new SecurityConfig { AllowCommands = true, AllowTelecontrol = true });
     }
 
     /// <summary>The token the client keeps in the browser's local storage (null when signed out).</summary>
@@ -86,9 +51,6 @@ public sealed class WebClientContext : BunitContext
     /// <summary>Follows a link of the page, as the browser's click on it does.</summary>
     public Task Follow(AngleSharp.Dom.IElement link) =>
         Renderer.Dispatcher.InvokeAsync(() => Services.GetRequiredService<NavigationManager>().NavigateTo(link.GetAttribute("href")!));
-
-    private static bool HasPermission(System.Security.Claims.ClaimsPrincipal user, UserPermissions permission) =>
-        ulong.TryParse(user.FindFirst("permissions")?.Value, out var bits) && ((UserPermissions)bits).HasFlag(permission);
 
     /// <summary>The address bar: the page's address under the host the client was served from.</summary>
     private sealed class HostNavigationManager : NavigationManager
