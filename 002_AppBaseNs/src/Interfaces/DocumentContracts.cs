@@ -31,6 +31,8 @@ namespace AppBaseNs.Interfaces
 
     public interface IExtraWindowListDocument : IDocument { }
 
+    public interface IWorkspaceSettingsDocument : IDocument { }
+
     public interface IModelTopologyTraceDocument : IDocument { }
 
     public interface IGraphicPlanListDocument : IDocument { }

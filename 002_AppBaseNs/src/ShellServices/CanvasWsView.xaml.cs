@@ -139,6 +139,8 @@ public partial class CanvasWsView : UserControl, ICanvasWorkspaceView
     private UIElement CreateModalContent(IDialogProxyInternal dialogProxy)
     {
         var outer = new Grid();
+        // The close button's style comes from the shell's shared dictionary.
+        outer.Resources.MergedDictionaries.Add(SharedResources.Dictionary);
         outer.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto, });
         outer.RowDefinitions.Add(new RowDefinition());
 
