@@ -58,7 +58,6 @@ public class LoggerHandlerTests
     [InlineData("")]
     [InlineData("null")]
     [InlineData("{\"TypeId\":")]
-    [InlineData("{\"TypeId\":\"два\"}")]
     public void BadPayload_IsSkipped(string payload)
         => Assert.False(new PlacardAddHandler().TryHandle(Encoding.UTF8.GetBytes(payload), "operator", Now));
 

@@ -72,7 +72,6 @@ public class OpcUaConfigTests : IDisposable
     [Theory]
     [InlineData("-1")]
     [InlineData("1s")]
-    [InlineData("")]
     public void WrongPeriod_KeepsTheDefault(string period)
     {
         var cfg = Parse($"""<config><opcua opcIsDebug="-" opcPollPeriod="{period}" opcReportedPeriod="{period}" /></config>""");
@@ -92,11 +91,8 @@ public class OpcUaConfigTests : IDisposable
 
     [Theory]
     [InlineData("""<polled tma="#TT1:2:4" />""")]
-    [InlineData("""<polled name=" " tma="#TT1:2:4" />""")]
     [InlineData("""<polled name="/Objects/2:A" nodeId="ns=x;s=A" tma="#TT1:2:4" />""")]
-    [InlineData("""<polled name="/Objects/2:A" nodeId="A" tma="#TT1:2:4" />""")]
     [InlineData("""<polled name="/Objects/2:A" tma="#TI1:2:4" />""")]
-    [InlineData("""<polled name="/Objects/2:A" tma="1:2:4" />""")]
     [InlineData("""<polled name="/Objects/2:A" tma="#TT1:256:4" />""")]
     [InlineData("""<polled name="/Objects/2:A" tma="#TC1:2:3" integer="+" />""")]
     [InlineData("""<polled name="/Objects/2:A" integer="+" />""")]

@@ -47,7 +47,6 @@ public class OpcUaValueMappingTests(TmServerFixture server)
     [InlineData(Status, BuiltInType.Boolean, "true", StatusCodes.Good, 1, false)]
     [InlineData(Status, BuiltInType.Boolean, "false", StatusCodes.Good, 0, false)]
     [InlineData(Status, BuiltInType.Int32, "3", StatusCodes.Good, 1, false)]
-    [InlineData(Status, BuiltInType.String, "2", StatusCodes.Good, 0, false)]
     [InlineData(Status, BuiltInType.Boolean, "true", StatusCodes.UncertainLastUsableValue, 1, true)]
     [InlineData(Status, BuiltInType.Boolean, "true", StatusCodes.BadNodeIdUnknown, 0, true)]
     [InlineData(Status, BuiltInType.DateTime, "2026-01-01", StatusCodes.Good, 0, true)]

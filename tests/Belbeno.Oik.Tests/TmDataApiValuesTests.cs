@@ -77,9 +77,10 @@ public class TmDataApiValuesTests(TmServerFixture server)
         Assert.False(await viewer.SwitchStatusManually(status));
         Assert.Equal(status.Status, await viewer.GetStatus(1, 2, 3));
 
-        // the analog has no teleregulation even for a user with the right
-        var analog = new TmAnalog(1, 2, 4);
-        Assert.Equal(TmTelecontrolResult.Failure, await Api("operator", "op").TeleregulateByStepUp(analog, PreferApi.No));
+        // teleregulation is offered only on an analog the server gives it to
+        TmAnalog[] analogs = [new(1, 2, 4), new(1, 2, 6)];
+        await viewer.UpdateTagsPropertiesAndClassData(analogs);
+        Assert.Equal((false, TmTeleregulation.Value), (analogs[0].HasTeleregulation, analogs[1].Teleregulation));
     }
 
     [Fact]
@@ -103,23 +104,24 @@ public class TmDataApiValuesTests(TmServerFixture server)
     }
 
     [Fact]
-    public async Task Setpoint_IsPresentWhileTheValueIsAbove_WithAnAlarmEvent()
+    public async Task Setpoint_IsReadWithItsStateAndAnalog_AndKeepsOnlyTheThresholdTheServerTook()
     {
         var api = Api("operator", "op");
-        var analog = new TmAnalog(1, 2, 4);
-        var alarm = (TmAlarmValue)Assert.Single(await api.GetAnalogAlarms(analog));
-        Assert.Equal(1000f, alarm.CompareValue);
+        var alarm = (TmAlarmValue)Assert.Single(await api.GetAnalogAlarms(new TmAnalog(1, 2, 4)));
+        Assert.Equal((1000f, "Больше", false, "Неактивна"), (alarm.CompareValue, alarm.ThresholdName, alarm.IsActive, alarm.StateName));
         var elix = await api.GetCurrentEventsElix();
 
         Assert.True(await api.SetAnalog(1, 2, 4, 1500f));
-        Assert.True(await api.HasPresentAlarms());
+        var present = (TmAlarmValue)Assert.Single(await api.GetPresentAlarms());
+        Assert.Equal((new TmAddr(TmType.Analog, 1, 2, 4), true, "Активна"), (present.TmAnalog.TmAddr, present.IsActive, present.StateName));
         var ev = (await api.GetCurrentEvents(elix)).events.Single(e => e.Type == TmEventTypes.Alarm);
         Assert.Equal("Перегрузка", ev.Text);
         Assert.Equal(TmEvent.ImportanceCritical, ev.Importance);
 
         Assert.False(await Api("viewer", "v").SetAlarmValue(alarm, 2000f));
+        Assert.Equal(1000f, alarm.CompareValue);
         Assert.True(await api.SetAlarmValue(alarm, 2000f));
-        Assert.False(await api.HasPresentAlarms());
+        Assert.Equal(2000f, alarm.CompareValue);
         Assert.True(await api.SetAlarmValue(alarm, 1000f));
         Assert.True(await api.SetAnalog(1, 2, 4, 10.5f));
     }

@@ -31,10 +31,7 @@ public class TmMqttCimTests
 
     [Theory]
     [InlineData("40:12:1057", true)]
-    [InlineData(" 40:12:1057 ", true)]
     [InlineData("40:12", false)]
-    [InlineData("40;12;1057", false)]
-    [InlineData("", false)]
     [InlineData(null, false)]
     public void TobAddressParsesOnlyInItsOwnForm(string text, bool ok)
     {

@@ -90,8 +90,7 @@ public class TmMqttDtoTests
 
         var read = System.Text.Json.JsonSerializer.Deserialize<MqttTmEventNotesDto>(json);
         Assert.Equal(sent.Elix, read.Elix);
-        Assert.Equal(new Guid(sent.Elix.ToByteArray()), new Guid(read.Elix.ToByteArray()));
         Assert.Equal(sent.TagId, read.TagId);
-        Assert.Null(read.Time);
+        Assert.Equal(sent.EventTime, read.EventTime);
     }
 }

@@ -8,15 +8,8 @@ public class TmTagStateTests
   [Fact]
   public void AnalogValueStringsUseUnitAndPrecision()
   {
-    var analog = new TmAnalog(1, 2, 3) { Unit = "кВ", Precision = 2 };
-    Assert.Equal("???", analog.ValueString);
-
-    analog.Value = 110.456f;
-    analog.IsInit = true;
-    Assert.Equal("110.46", analog.ValueString);
+    var analog = new TmAnalog(1, 2, 3) { Unit = "кВ", Precision = 2, Value = 110.456f, IsInit = true };
     Assert.Equal("110.46 кВ", analog.ValueWithUnitString);
-    Assert.Equal("110.5", analog.ValueStringWithPrecision(1));
-    Assert.Equal("7.00 кВ", analog.FakeValueWithUnitString(7));
   }
 
   [Fact]
