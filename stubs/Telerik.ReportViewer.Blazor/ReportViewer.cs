@@ -1,12 +1,11 @@
 // Stand-in for Telerik.ReportViewer.Blazor: ReportViewer asks the report REST service at ServiceUrl for the
 // report (register a client, create a report instance with the parameters, render an HTML5Interactive document,
-// read its info and pages) and shows its pages one at a time with page navigation and the given scale.
+// read its info and its page: the service renders a report as one HTML page) and shows that page at the given scale.
 using System.Globalization;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 
 namespace Telerik.ReportViewer.Blazor;
@@ -14,9 +13,6 @@ namespace Telerik.ReportViewer.Blazor;
 public class ReportViewer : ComponentBase
 {
     private string _loadedKey;
-    private string _documentUrl;
-    private int _pageCount;
-    private int _page = 1;
     private string _pageContent;
     private string _error;
     private bool _loading;
@@ -67,16 +63,16 @@ public class ReportViewer : ComponentBase
                 new { report = ReportSource.Report, parameterValues = ReportSource.Parameters }), "instanceId");
             var documentId = await Read(await http.PostAsJsonAsync($"{baseUrl}/clients/{clientId}/instances/{instanceId}/documents",
                 new { format = "HTML5Interactive", deviceInfo = new { }, useCache = true }), "documentId");
-            _documentUrl = $"{baseUrl}/clients/{clientId}/instances/{instanceId}/documents/{documentId}";
+            var documentUrl = $"{baseUrl}/clients/{clientId}/instances/{instanceId}/documents/{documentId}";
             for (var tries = 0; ; tries++)
             {
-                using var info = JsonDocument.Parse(await http.GetStringAsync(_documentUrl + "/info"));
+                using var info = JsonDocument.Parse(await http.GetStringAsync(documentUrl + "/info"));
                 var ready = !info.RootElement.TryGetProperty("documentReady", out var r) || r.GetBoolean();
-                _pageCount = info.RootElement.TryGetProperty("pageCount", out var pc) ? pc.GetInt32() : 1;
                 if (ready || tries > 60) break;
                 await Task.Delay(500);
             }
-            await ShowPage(1);
+            using var page = JsonDocument.Parse(await http.GetStringAsync(documentUrl + "/pages/1"));
+            _pageContent = page.RootElement.TryGetProperty("pageContent", out var c) ? c.GetString() : null;
         }
         catch (Exception ex) when (ex is HttpRequestException or JsonException or InvalidOperationException)
         {
@@ -94,39 +90,12 @@ public class ReportViewer : ComponentBase
         }
     }
 
-    private async Task ShowPage(int page)
-    {
-        if (_documentUrl == null || page < 1 || page > Math.Max(1, _pageCount)) return;
-        using var http = Client();
-        using var doc = JsonDocument.Parse(await http.GetStringAsync($"{_documentUrl}/pages/{page}"));
-        _pageContent = doc.RootElement.TryGetProperty("pageContent", out var c) ? c.GetString() : null;
-        _page = page;
-    }
-
     protected override void BuildRenderTree(RenderTreeBuilder b)
     {
         b.OpenElement(0, "div");
         b.AddAttribute(1, "id", ViewerId);
         b.AddAttribute(2, "class", "trv-report-viewer");
         b.AddAttribute(3, "style", "display:flex;flex-direction:column;height:100%");
-        b.OpenElement(4, "div");
-        b.AddAttribute(5, "class", "trv-nav k-toolbar");
-        b.OpenElement(6, "button");
-        b.AddAttribute(7, "type", "button");
-        b.AddAttribute(8, "class", "k-button");
-        b.AddAttribute(9, "disabled", _page <= 1);
-        b.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ShowPage(_page - 1)));
-        b.AddContent(11, "\u2039");
-        b.CloseElement();
-        b.AddContent(12, $" {_page} / {Math.Max(1, _pageCount)} ");
-        b.OpenElement(13, "button");
-        b.AddAttribute(14, "type", "button");
-        b.AddAttribute(15, "class", "k-button");
-        b.AddAttribute(16, "disabled", _page >= _pageCount);
-        b.AddAttribute(17, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ShowPage(_page + 1)));
-        b.AddContent(18, "\u203A");
-        b.CloseElement();
-        b.CloseElement();
         b.OpenElement(19, "div");
         b.AddAttribute(20, "class", "trv-pages-area");
         b.AddAttribute(21, "style", "flex:1 1 0;overflow:auto");

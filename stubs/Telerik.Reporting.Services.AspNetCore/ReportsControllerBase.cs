@@ -72,7 +72,7 @@ public abstract class ReportsControllerBase : ControllerBase
     public IActionResult GetDocumentInfo(string clientId, string instanceId, string documentId)
         => _configuration.Storage.GetBytes($"{_configuration.HostAppId}-{documentId}") == null
             ? NotFound()
-            : Ok(new { documentReady = true, pageCount = 1 });
+            : Ok(new { documentReady = true });
 
     [HttpGet("clients/{clientId}/instances/{instanceId}/documents/{documentId}/pages/{page:int}")]
     public IActionResult GetPage(string clientId, string instanceId, string documentId, int page)

@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for WPF: drag and drop (Telerik.Windows.DragDrop), touch gestures
-// (Telerik.Windows.Input.Touch), named animations (Telerik.Windows.Controls.Animation), desktop alerts
+// (Telerik.Windows.Input.Touch), animations (Telerik.Windows.Controls.Animation), desktop alerts
 // and the persistence interfaces (Telerik.Windows.Persistence.Services).
 using System.Collections;
 using System.Windows;
@@ -188,7 +188,6 @@ namespace Telerik.Windows.Controls.Animation
 
         /// <summary>Runs the animation on the element and calls completed at its end.</summary>
         public abstract void Play(FrameworkElement target, Action completed);
-        public virtual void Stop(FrameworkElement target) { }
     }
 
     public class SlideAnimation : RadAnimation
@@ -205,50 +204,24 @@ namespace Telerik.Windows.Controls.Animation
             a.Completed += (_, _) => completed?.Invoke();
             transform.BeginAnimation(TranslateTransform.YProperty, a);
         }
-
-        public override void Stop(FrameworkElement target) => (target.RenderTransform as TranslateTransform)?.BeginAnimation(TranslateTransform.YProperty, null);
     }
 
-    /// <summary>Named animations for an element (set through AnimationManager.AnimationSelector).</summary>
-    public class AnimationSelector
-    {
-        public Dictionary<string, RadAnimation> Animations { get; } = new();
-    }
-
+    /// <summary>
+    /// Named animations of an element: none are set here, so an element shows and hides at once and
+    /// Play calls its callback at once.
+    /// </summary>
     public static class AnimationManager
     {
-        public static readonly DependencyProperty AnimationSelectorProperty =
-            DependencyProperty.RegisterAttached("AnimationSelector", typeof(AnimationSelector), typeof(AnimationManager));
-
-        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<FrameworkElement, HashSet<string>> Running = new();
-
-        public static AnimationSelector GetAnimationSelector(DependencyObject d) => (AnimationSelector)d.GetValue(AnimationSelectorProperty);
-        public static void SetAnimationSelector(DependencyObject d, AnimationSelector value) => d.SetValue(AnimationSelectorProperty, value);
-
         public static bool Play(FrameworkElement target, string animationName) => Play(target, animationName, null);
 
-        /// <summary>Plays the named animation; with no such animation the callback runs at once and false is returned.</summary>
+        /// <summary>No animation plays: the callback runs at once and false is returned.</summary>
         public static bool Play(FrameworkElement target, string animationName, Action completeCallback)
         {
-            if (target == null || GetAnimationSelector(target)?.Animations.GetValueOrDefault(animationName) is not { } animation)
-            {
-                completeCallback?.Invoke();
-                return false;
-            }
-            var running = Running.GetOrCreateValue(target);
-            running.Add(animationName);
-            animation.Play(target, () =>
-            {
-                if (running.Remove(animationName)) completeCallback?.Invoke();
-            });
-            return true;
+            completeCallback?.Invoke();
+            return false;
         }
 
-        public static void StopIfRunning(FrameworkElement target, string animationName)
-        {
-            if (target == null || !Running.TryGetValue(target, out var running) || !running.Remove(animationName)) return;
-            GetAnimationSelector(target)?.Animations.GetValueOrDefault(animationName)?.Stop(target);
-        }
+        public static void StopIfRunning(FrameworkElement target, string animationName) { }
     }
 }
 

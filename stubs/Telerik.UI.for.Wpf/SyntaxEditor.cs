@@ -362,8 +362,6 @@ namespace Telerik.Windows.Controls
             _taggers.Remove(tagger);
             _editor.RefreshHighlighting();
         }
-
-        public bool IsTaggerRegistered<T>(ITagger<T> tagger) where T : ITag => _taggers.Contains(tagger);
     }
 
     /// <summary>A code editor: the text of Document, coloured by the classification tags of the registered taggers.</summary>

@@ -108,7 +108,6 @@ namespace Telerik.Windows.Controls.Navigation
         public static readonly DependencyProperty ShowInTaskbarProperty =
             DependencyProperty.RegisterAttached("ShowInTaskbar", typeof(bool), typeof(RadWindowInteropHelper), new PropertyMetadata(false, (d, e) => { if (d is Window w) w.ShowInTaskbar = (bool)e.NewValue; }));
 
-        public static bool GetShowInTaskbar(DependencyObject obj) => (bool)obj.GetValue(ShowInTaskbarProperty);
         public static void SetShowInTaskbar(DependencyObject obj, bool value) => obj.SetValue(ShowInTaskbarProperty, value);
     }
 }

@@ -87,8 +87,8 @@ public class TmFilterTests
   [Fact]
   public void StatusFilterMatchesS2State()
   {
-    var filter = TmStatusFilter.Create().AddS2Status((int)TmS2Flags.Break);
-    Assert.Equal((int)TmS2Flags.Break, filter.GetS2Status());
+    var filter = TmStatusFilter.Create().AddS2Status(0);
+    Assert.Equal(0, filter.GetS2Status());
     Assert.True(filter.IsConform(new TmStatus(1, 1, 1) { S2Flags = TmS2Flags.Break }, null, DateTime.Now));
     Assert.False(filter.IsConform(new TmStatus(1, 1, 1), null, DateTime.Now));
   }

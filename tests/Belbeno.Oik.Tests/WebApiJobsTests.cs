@@ -52,6 +52,7 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         Assert.Equal("Выключатель В-1", (string)statuses["s"]![0]!["n"]);
         Assert.Equal("Ia", (string)analogs["a"]![0]!["n"]);
         Assert.Equal(value, (float)analogs["a"]![0]!["v"]);
+        Assert.Equal("А", (string)analogs["a"]![0]!["u"]);
     }
 
     [Fact]
@@ -65,6 +66,22 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
         var ia = analogs["a"]!.Single(a => (string)a["n"] == "Ia");
         Assert.Equal("А", (string)ia["u"]);
         Assert.Equal("Ia", (string)info["a"]![0]!["n"]);
+    }
+
+    /// <summary>The state codes are the desktop lookup's: 1 off, 2 on.</summary>
+    [Theory]
+    [InlineData(0, 1)]
+    [InlineData(1, 2)]
+    public async Task StatusLookup_ByState_FindsTheStatusInItsStateOnly(int status, int code)
+    {
+        Assert.True(await TmDataApiValuesTests.Api("operator", "op").SetStatus(1, 2, 3, status));
+        var client = await _host.SignIn("operator", "op");
+
+        var found = await WebApiHost.GetJson(client, $"/api/tm/lookup/status?s2={code}");
+        var other = await WebApiHost.GetJson(client, $"/api/tm/lookup/status?s2={3 - code}");
+
+        Assert.Contains(found["s"]!, s => (string)s["n"] == "Выключатель В-1");
+        Assert.DoesNotContain(other["s"]!, s => (string)s["n"] == "Выключатель В-1");
     }
 
     [Fact]

@@ -87,7 +87,10 @@ namespace Belbeno.Oik.Tm.Interfaces
 
     public override bool IsEmpty => base.IsEmpty && _s2Status == null;
 
-    /// <summary>Previous (S2) state to look for; null takes any.</summary>
+    /// <summary>
+    /// The status's two-bit state to look for, coded as the lookups list it: 1 off, 2 on, 0 break,
+    /// 3 malfunction; null takes any.
+    /// </summary>
     public TmStatusFilter AddS2Status(int? s2Status)
     {
       _s2Status = s2Status;
@@ -99,7 +102,7 @@ namespace Belbeno.Oik.Tm.Interfaces
     public bool IsConform(TmStatus status, DateTime? updateTime, DateTime now)
     {
       if (!base.IsConform(status, updateTime, now)) return false;
-      return _s2Status == null || (int)status.S2Flags == _s2Status.Value;
+      return _s2Status == null || (status.IsBreak ? 0 : status.IsMalfunction ? 3 : status.IsOn ? 2 : 1) == _s2Status.Value;
     }
   }
 

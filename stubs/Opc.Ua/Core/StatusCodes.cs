@@ -8,20 +8,17 @@ namespace Opc.Ua;
 public static class StatusCodes
 {
     public const uint Good = 0x00000000;
-    public const uint Uncertain = 0x40000000;
     public const uint Bad = 0x80000000;
     public const uint BadUnexpectedError = 0x80010000;
     public const uint BadCommunicationError = 0x80050000;
     public const uint BadTimeout = 0x800A0000;
     public const uint BadCertificateUntrusted = 0x801A0000;
-    public const uint BadUserAccessDenied = 0x801F0000;
     public const uint BadIdentityTokenRejected = 0x80210000;
     public const uint BadNodeIdUnknown = 0x80340000;
     public const uint BadAttributeIdInvalid = 0x80350000;
     public const uint BadNoMatch = 0x806F0000;
     public const uint BadConfigurationError = 0x80890000;
     public const uint BadNotConnected = 0x808A0000;
-    public const uint BadWaitingForInitialData = 0x80320000;
     public const uint UncertainLastUsableValue = 0x40900000;
     public const uint UncertainSensorNotAccurate = 0x40930000;
 }

@@ -73,12 +73,12 @@ public class TmStatus : TmTag
     {
     }
 
-    /// <summary>The two-bit state of a status with its S2 flags, as the lookups filter by it.</summary>
+    /// <summary>The two-bit state of a status with its S2 flags, coded as the lookups filter by it.</summary>
     public enum StatusS2
     {
-        Off = 0,
-        IsOn = 1,
-        Break = 2,
+        Break = 0,
+        Off = 1,
+        IsOn = 2,
         Malfunction = 3,
     }
 

@@ -56,6 +56,10 @@ public class QueryAnalogs
             public string Name { get; init; }
             [JsonProperty("v")]
             public float Value { get; init; }
+            [JsonProperty("u")]
+            public string Unit { get; init; }
+            [JsonProperty("pr")]
+            public int Precision { get; init; }
             /// <summary>
             /// A zero-valued Flags is left out of the JSON, so the browser must read a missing "f"
             /// as no flags.

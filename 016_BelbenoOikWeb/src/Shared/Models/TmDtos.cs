@@ -73,7 +73,7 @@ public class SharedTmStatusDto : TmStatusDto
 }
 
 /// <summary>
-/// An analog with its values and its properties (lookups, tag lists).
+/// An analog with its values and its properties (lookups, tag lists, the TM tree).
 /// </summary>
 public class SharedTmAnalogDto : TmAnalogDto
 {

@@ -29,5 +29,5 @@ public class TmAnalogsResponse : EndpointResponse
 
     [JsonPropertyName("rtuN")] public string RtuName { get; set; } = string.Empty;
 
-    [JsonPropertyName("a")] public List<TmAnalogDto> Analogs { get; set; } = new();
+    [JsonPropertyName("a")] public List<SharedTmAnalogDto> Analogs { get; set; } = new();
 }
