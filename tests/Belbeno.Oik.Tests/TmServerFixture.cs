@@ -29,9 +29,12 @@ public sealed class TmServerFixture : IDisposable
                               { "point": 5, "name": "Заземляющий нож ЗН-1", "value": 0 } ],
                 "analogs": [ { "point": 4, "name": "Ia", "value": 10.5, "unit": "А",
                                "alarms": [ { "id": 1, "name": "Перегрузка", "kind": "max", "threshold": 1000, "importance": 3 } ] },
-                             { "point": 6, "name": "Положение РПН", "value": 9, "telecontrol": true, "step": 1 } ],
+                             { "point": 6, "name": "Положение РПН", "value": 9, "telecontrol": true, "step": 1,
+                               "conditions": [ { "ch": 1, "rtu": 2, "point": 5, "value": 0 } ] } ],
                 "accums": [ { "point": 5, "name": "Энергия", "value": 1250, "unit": "кВт·ч" } ] } ] }
           ],
+          "statusClasses": [ { "id": 1, "name": "Выключатели" } ],
+          "analogClasses": [ { "id": 1, "name": "Токи" } ],
           "techObjects": [ { "scheme": 1, "type": 4, "object": 7, "name": "Ячейка В-1", "properties": { "Напряжение": "10 кВ" } } ]
         }
         """;

@@ -56,6 +56,69 @@ public class WebApiMoreJobsTests : IClassFixture<WebApiHost>
         Assert.Equal([found], statuses["s"]!.Select(s => (string)s["n"]));
     }
 
+    /// <summary>
+    /// A query answered from the test seed, or from the analog 8:1:21 of its own: 7 now, 5 since a day ago.
+    /// </summary>
+    [Theory]
+    [InlineData("/api/tm/classes/status", "cl[*].n", "Выключатели")]
+    [InlineData("/api/tm/classes/analog", "cl[*].n", "Токи")]
+    [InlineData("/api/tm/alarms?n=1:2:4", "alrm[*].n", "Перегрузка")]
+    [InlineData("/api/actions/regulate-script?a=1:2:6", "cond[*].t", "Заземляющий нож ЗН-1 = ОТКЛ")]
+    [InlineData("/api/tm/values-from-retro?a=8:1:21&t={t}", "a[*].v", "5")]
+    [InlineData("/api/tm/lookup/analog?cto=2&ctm=600", "a[*].n", "Тест 21")]
+    public async Task Query_AnswersWhatTheServerHolds(string url, string path, string expected)
+    {
+        Point("analog", 21, value: 7);
+        lock (_server.Server.Store.Lock)
+        {
+            var analog = _server.Server.Store.Find("analog", Channel, Rtu, 21);
+            analog.Time = DateTime.UtcNow.AddDays(-1);
+            analog.History.Clear();
+            analog.History.Add((analog.Time, 5, 0));
+        }
+        var client = await _host.SignIn("operator", "op");
+
+        var answer = await WebApiHost.GetJson(client, url.Replace("{t}", DateTime.Now.AddHours(-12).ToString("s")));
+
+        Assert.Equal(expected, string.Join(";", answer.SelectTokens(path)));
+    }
+
+    [Fact]
+    public async Task RemoveAlerts_DropsTheOffAndAcknowledgedOnes()
+    {
+        var ids = new[] { Guid.NewGuid().ToByteArray(), Guid.NewGuid().ToByteArray() };
+        const string insert = "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
+                              "VALUES (@id, 1, @active, false, now(), @name, @type, @tma)";
+        foreach (var (id, active) in ids.Zip(new[] { false, true }))
+            await WebApiHost.Sql(insert, ("id", id), ("active", active), ("name", active ? "Действующая тревога" : "Снятая тревога"),
+                ("type", unchecked((short)TmNativeDefs.TmDataTypes.Status)), ("tma", new TmAddr(TmType.Status, 1, 2, 3).ToTma()));
+        try
+        {
+            var client = await _host.SignIn("operator", "op");
+
+            var removed = await client.PostAsJsonAsync("/api/actions/remove-alerts", new { ids });
+            var names = (await WebApiHost.GetJson(client, "/api/alerts"))["al"]!.Select(a => (string)a["n"]).ToList();
+
+            Assert.Equal(HttpStatusCode.OK, removed.StatusCode);
+            Assert.DoesNotContain("Снятая тревога", names);
+            Assert.Contains("Действующая тревога", names);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_alerts WHERE alert_id = ANY(@ids)", ("ids", ids));
+        }
+    }
+
+    [Fact]
+    public async Task TelecontrolPassword_IsGivenToTheServer()
+    {
+        var client = await _host.SignIn("operator", "op");
+
+        var response = await client.PostAsJsonAsync("/api/actions/telecontrol-password", new { p = "op" });
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+    }
+
     [Fact]
     public async Task AlertsDigest_ByImportance_AndAckAll()
     {

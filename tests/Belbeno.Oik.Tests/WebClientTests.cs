@@ -237,8 +237,14 @@ public class WebClientTests : IClassFixture<WebClientHost>
     [InlineData("/placards", null, null, "Плакат клиента")]
     [InlineData("/about", null, null, "{version}")]
     [InlineData("/whats-new", null, null, "Что нового")]
+    [InlineData("/sa/alerts", null, null, "Тревога клиента")]
+    [InlineData("/maps/{map}", null, null, "openstreetmap.org/10/619/320")]
     public async Task Pages_ShowTheirData(string uri, string filter, string apply, string expected)
     {
+        var alert = Guid.NewGuid().ToByteArray();
+        await InsertAlert(alert, 2, "Тревога клиента", unchecked((short)0x8000), new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3));
+        var map = 710000 + Random.Shared.Next(1000);
+        await WebApiHost.Sql("INSERT INTO oik_map (mapid, centerlatitude, centerlongitude, zoom) VALUES (@id, 55.75, 37.62, 10)", ("id", map));
         var list = Guid.NewGuid();
         var tags = "{\"Statuses\":[" + new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3).ToInteger() + "]}";
         await WebApiHost.Sql("INSERT INTO oik_tmtag_list (id, name, ownerid, ispublic, tags) VALUES (@id, @name, 1, false, @tags::json)",
@@ -250,7 +256,7 @@ public class WebClientTests : IClassFixture<WebClientHost>
         try
         {
             await using var client = await _host.Client("operator", "op");
-            var app = client.Open(uri.Replace("{list}", list.ToString()));
+            var app = client.Open(uri.Replace("{list}", list.ToString()).Replace("{map}", map.ToString()));
             if (filter != null)
             {
                 var label = L.ResourceManager.GetString(filter);
@@ -260,7 +266,7 @@ public class WebClientTests : IClassFixture<WebClientHost>
             }
 
             expected = expected.Replace("{version}", typeof(Web.ClientX.App).Assembly.GetName().Version!.ToString());
-            app.WaitForAssertion(() => Assert.Contains(expected, app.Find("main").TextContent), Wait);
+            app.WaitForAssertion(() => Assert.Contains(expected, app.Find("main").InnerHtml), Wait);
             if (uri.StartsWith("/tm-tag-list"))
             {
                 var caption = StatusValue() == 1 ? Tm.Interfaces.TmStatus.DefaultCaptionOn : Tm.Interfaces.TmStatus.DefaultCaptionOff;
@@ -271,6 +277,8 @@ public class WebClientTests : IClassFixture<WebClientHost>
         {
             await WebApiHost.Sql("DELETE FROM oik_tmtag_list WHERE id = @id", ("id", list));
             await WebApiHost.Sql("DELETE FROM oik_placards_active WHERE tob_object = @obj", ("obj", placardObject));
+            await WebApiHost.Sql("DELETE FROM oik_alerts WHERE alert_id = @id", ("id", alert));
+            await WebApiHost.Sql("DELETE FROM oik_map WHERE mapid = @id", ("id", map));
         }
     }
 

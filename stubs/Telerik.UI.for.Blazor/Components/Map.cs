@@ -28,6 +28,10 @@ public class TelerikMap : TelerikComponentBase
 
     protected override void OnParametersSet() => _zoom = Math.Round(Zoom ?? 3);
 
+    // layers (and their styles) that registered after the map was drawn in the same pass
+    private int _drawnLayers = -1;
+    protected override void OnAfterRender(bool firstRender) { if (_drawnLayers != _layers.Count) StateHasChanged(); }
+
     private static (double X, double Y) Project(double lat, double lng, double zoom)
     {
         var scale = Tile * Math.Pow(2, zoom);
@@ -58,6 +62,7 @@ public class TelerikMap : TelerikComponentBase
 
     private void RenderMap(RenderTreeBuilder b)
     {
+        _drawnLayers = _layers.Count;
         var center = Center is { Length: >= 2 } ? Center : new double[] { 0, 0 };
         var (cx, cy) = Project(center[0], center[1], _zoom);
         double ox = cx - ViewW / 2.0, oy = cy - ViewH / 2.0;
