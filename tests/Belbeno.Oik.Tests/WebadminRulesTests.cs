@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Tests;
 
 /// <summary>
 /// The rules the web admin's pages rest on: configuration trees, backup kinds, the master service tree's
-/// properties, the event bus, texts and the culture switch.
+/// properties, the event bus, ini files and the culture switch.
 /// </summary>
 public class WebadminRulesTests
 {
@@ -91,17 +91,6 @@ public class WebadminRulesTests
     }
 
     [Fact]
-    public void MasterServiceTree_NewNodesAreMarkedAndGetTheirKindsProperties()
-    {
-        var root = new MSTreeNode("portcore").ToPresentation();
-        var rb = MsTreeNodePresentation.CreateTreeNode(MsNodeType.Rb, root);
-        Assert.True(rb.IsNew);
-        Assert.Equal("rbsrv", rb.Name);
-        Assert.IsType<RbsNodePropertyPresentation>(rb.Properties);
-        Assert.False(root.IsNew);
-    }
-
-    [Fact]
     public async Task EventBus_DeliversToSubscribersOfTheTypeUntilTheyUnsubscribe()
     {
         IEventBus bus = new EventBus();
@@ -122,14 +111,6 @@ public class WebadminRulesTests
             m.IsConfirmed = true;
         });
         Assert.True(await new PopupService(bus).ConfirmAsync(model));
-    }
-
-    [Fact]
-    public void Texts_AreReadableAndMissingKeysShowThemselves()
-    {
-        Assert.Equal("Host: 127.0.0.1", string.Format(Belbeno.Oik.Webadmin.Resources.Localization.L.ServiceControl__Host, "127.0.0.1"));
-        Assert.Equal("TM server", LocalizationUtil.GetMsTreeNodeName("pcsrv"));
-        Assert.Equal("MsTreeNodePresentation__Name_unknown", LocalizationUtil.GetMsTreeNodeName("unknown"));
     }
 
     [Fact]

@@ -2,6 +2,8 @@ using System.Drawing;
 using Bunit;
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Tm.Native.Interfaces;
+using Belbeno.Oik.Webadmin.Components;
+using Belbeno.Oik.Webadmin.Components.LicenseProperties;
 using Belbeno.Oik.Webadmin.Components.TmsMonitor;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
@@ -9,7 +11,9 @@ using Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
 using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Services;
 using Belbeno.Oik.Webadmin.Utils;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
@@ -44,6 +48,28 @@ public class WebadminTests(TmServerFixture server)
 
     /// <summary>One user's circuit: the scoped services of the program.</summary>
     private static AsyncServiceScope Circuit() => Host.Value.Services.CreateAsyncScope();
+
+    /// <summary>The browser's side of a circuit: its components render over the circuit's services.</summary>
+    private static BunitContext Browser(AsyncServiceScope circuit)
+    {
+        var browser = new BunitContext();
+        browser.JSInterop.Mode = JSRuntimeMode.Loose;
+        browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+        return browser;
+    }
+
+    /// <summary>The security page's users list of a signed-in circuit, once it has read the users.</summary>
+    private static async Task<IRenderedComponent<UsersList>> OpenUsers(AsyncServiceScope circuit, BunitContext browser)
+    {
+        var auth = (OikAuthenticationService)circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>();
+        await auth.GetAuthenticationStateAsync();
+        var users = browser.Render<UsersList>(p => p.AddCascadingValue("AuthService", auth));
+        users.WaitForAssertion(() => Assert.Contains("viewer", users.Find(".if-tree").TextContent), TimeSpan.FromSeconds(10));
+        return users;
+    }
+
+    private static void Click(IRenderedComponent<UsersList> users, string selector, string text) =>
+        users.WaitForAssertion(() => users.FindAll(selector).First(e => e.TextContent.Contains(text)).Click(), TimeSpan.FromSeconds(10));
 
     [Fact]
     public async Task SignIn_GivesTheUsersRoles_AndAWrongPasswordIsRefused()
@@ -155,16 +181,31 @@ public class WebadminTests(TmServerFixture server)
     }
 
     [Fact]
-    public async Task Journals_ShowTheSignInsOfTheSecurityLog()
+    public async Task Journals_ListTheRecordsTheTestCaused()
     {
         await using var circuit = Circuit();
         var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
         await connection.DoLoginAsync("127.0.0.1", "viewer", "nope");
         await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
-
-        var log = await connection.CfsApi.GetSecurityLog(50, SLogReadDirection.Backward, int.MaxValue, null, null);
-        Assert.Contains(log, r => r.Body.Contains("Отказ во входе пользователя viewer"));
-        Assert.Contains(await connection.CfsApi.GetTmServersLog(100, null, null), r => r.Message.Contains("<Oik-Webadmin>"));
+        var mark = $"journal{Guid.NewGuid():N}"[..16];
+        Belbeno.Oik.Tm.Helpers.Tms.Disconnect(server.Connect("viewer", "v", mark));
+        var local = Path.Combine(Path.GetTempPath(), $"{mark}.cfg");
+        await File.WriteAllTextAsync(local, "[]");
+        await connection.CfsApi.PutFile(local, $"TM_SERVER/TMS/{mark}.cfg");
+        await using var browser = Browser(circuit);
+        try
+        {
+            static void Lists<T>(IRenderedComponent<T> log, string text) where T : IComponent =>
+                log.WaitForAssertion(() => Assert.Contains(log.FindAll("tr"), r => r.TextContent.Contains(text)), TimeSpan.FromSeconds(10));
+            Lists(browser.Render<MasterServiceLog>(), $"Подключение {mark} (viewer)");
+            Lists(browser.Render<AuditLog>(p => p.Add(l => l.LogType, AuditLog.AuditTypes.Admin)), $"Записан файл TM_SERVER/TMS/{mark}.cfg");
+            Lists(browser.Render<AuditLog>(p => p.Add(l => l.LogType, AuditLog.AuditTypes.Security)), "Отказ во входе пользователя viewer");
+        }
+        finally
+        {
+            await connection.CfsApi.DeleteFile($"TM_SERVER/TMS/{mark}.cfg");
+            File.Delete(local);
+        }
     }
 
     [Fact]
@@ -257,8 +298,8 @@ public class WebadminTests(TmServerFixture server)
         Assert.NotEmpty(editSecurity.Description["ru"]);
 
         var objectName = descriptor.NamePrefix;
-        var old = await adminConnection.CfsApi.SecGetAccessMask("viewer", objectName);
-        await adminConnection.CfsApi.SecSetAccessMask("viewer", objectName, (uint)(MS_AccessRights.ReadConfig | MS_AccessRights.EditSecurity));
+        var old = await adminConnection.CfsApi.SecGetAccessMask("*viewer", objectName);
+        await adminConnection.CfsApi.SecSetAccessMask("*viewer", objectName, (uint)(MS_AccessRights.ReadConfig | MS_AccessRights.EditSecurity));
         try
         {
             await using var viewer = Circuit();
@@ -270,7 +311,81 @@ public class WebadminTests(TmServerFixture server)
         }
         finally
         {
-            await adminConnection.CfsApi.SecSetAccessMask("viewer", objectName, old);
+            await adminConnection.CfsApi.SecSetAccessMask("*viewer", objectName, old);
+        }
+    }
+
+    [Fact]
+    public async Task Security_OwnUsersAreListedAsOikUsers()
+    {
+        await using var circuit = Circuit();
+        await circuit.ServiceProvider.GetRequiredService<IOikConnection>().DoLoginAsync("127.0.0.1", "admin", "adm");
+        await using var browser = Browser(circuit);
+        var users = await OpenUsers(circuit, browser);
+        // a category's users follow it in the tree
+        var rows = users.FindAll(".if-tree tbody tr").Select(r => r.TextContent.Trim()).ToList();
+        int Category(string name) => rows.FindIndex(r => r.EndsWith(name));
+        Assert.Equal(["operator (operator)", "viewer (viewer)", "admin (admin)"],
+            rows[(Category(L.UsersList__UserCategory_OikUsers) + 1)..Category(L.UsersList__UserCategory_OsUsers)]);
+    }
+
+    [Fact]
+    public async Task Security_AUsersPolicyIsSavedAndReadBack()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        await using var browser = Browser(circuit);
+        var before = await connection.CfsApi.SecGetUserPolicy("*operator");
+        try
+        {
+            // the operator's policy row "must change password", its box ticked and saved
+            static AngleSharp.Dom.IElement MustChange(IRenderedComponent<UsersList> users) =>
+                users.FindAll("tr").Last(r => r.TextContent.Contains(nameof(UserPolicyPresentation.MustChangePassword))).QuerySelector("input")!;
+            var users = await OpenUsers(circuit, browser);
+            var save = () => users.FindAll("div.group").First(d => d.TextContent.Trim() == L.Button__Save).QuerySelector("button")!;
+            Click(users, ".if-tree tbody tr", "operator");
+            users.WaitForAssertion(() => MustChange(users).Click());
+            save().Click();
+            users.WaitForAssertion(() => Assert.True(save().HasAttribute("disabled")));
+
+            var reloaded = await OpenUsers(circuit, browser);
+            Click(reloaded, ".if-tree tbody tr", "operator");
+            reloaded.WaitForAssertion(() => Assert.True(MustChange(reloaded).HasAttribute("checked")));
+        }
+        finally
+        {
+            await connection.CfsApi.SecSetUserPolicy("*operator", before);
+        }
+    }
+
+    [Fact]
+    public async Task Security_APasswordSetIsTheUsersNewOne()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        var bus = circuit.ServiceProvider.GetRequiredService<IEventBus>();
+        // the admin's answer to the password dialog, and the toasts the page shows
+        bus.Subscribe<SetPasswordDialogModel>(m => { m.Value = "v-new"; m.IsConfirmed = true; });
+        var toasts = new List<string>();
+        bus.Subscribe<ToastEvent>(t => { lock (toasts) toasts.Add(t.Text); });
+        await using var browser = Browser(circuit);
+        var users = await OpenUsers(circuit, browser);
+        try
+        {
+            Click(users, ".if-tree tbody tr", "viewer");
+            Click(users, "button", L.Button__ChangePassword);
+            users.WaitForAssertion(() => { lock (toasts) Assert.Equal(string.Format(L.UsersList__Message_PasswordSet, "viewer"), Assert.Single(toasts)); });
+
+            await using var viewer = Circuit();
+            var viewerConnection = viewer.ServiceProvider.GetRequiredService<IOikConnection>();
+            Assert.Equal(-1, (await viewerConnection.DoLoginAsync("127.0.0.1", "viewer", "v")).ResultCode);
+            Assert.Equal(0, (await viewerConnection.DoLoginAsync("127.0.0.1", "viewer", "v-new")).ResultCode);
+        }
+        finally
+        {
+            await connection.CfsApi.SecChangeUserPassword("*viewer", "v");
         }
     }
 
@@ -278,19 +393,18 @@ public class WebadminTests(TmServerFixture server)
     public async Task Licence_KeyUploadIsRefused()
     {
         await using var circuit = Circuit();
-        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
-        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
-        var key = Path.Combine(Path.GetTempPath(), $"webadmin-{Guid.NewGuid():N}.key");
-        await File.WriteAllTextAsync(key, "key");
-        try
-        {
-            await Assert.ThrowsAnyAsync<Belbeno.Oik.Tm.Native.Interfaces.TmNativeException>(() => connection.CfsApi.PutLicenseKeyFile(key));
-            Assert.Empty(await connection.CfsApi.GetInstalledLicenseKeyFiles());
-        }
-        finally
-        {
-            File.Delete(key);
-        }
+        await circuit.ServiceProvider.GetRequiredService<IOikConnection>().DoLoginAsync("127.0.0.1", "admin", "adm");
+        var alerts = new List<string>();
+        circuit.ServiceProvider.GetRequiredService<IEventBus>().Subscribe<AlertDialogModel>(m => { lock (alerts) alerts.Add(m.Content); });
+        await using var browser = Browser(circuit);
+        var keys = browser.Render<LicenseKeyUpload>();
+
+        keys.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText("key", "webadmin.id"));
+        keys.WaitForAssertion(() => Assert.Contains("webadmin.id", keys.Markup));
+        keys.FindAll("button").First(b => b.TextContent.Contains(L.Button__Ok)).Click();
+        // the server's refusal is shown and no key is installed
+        keys.WaitForAssertion(() => { lock (alerts) Assert.Equal("Лицензия отсутствует", Assert.Single(alerts)); }, TimeSpan.FromSeconds(10));
+        keys.WaitForAssertion(() => Assert.DoesNotContain("webadmin.id", keys.Markup));
     }
 
     [Fact]
@@ -391,7 +505,10 @@ public class WebadminTests(TmServerFixture server)
         await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
         await connection.AddDeltaConnection("TMS");
         var delta = connection.GetDeltaConnection("TMS");
-        await delta.StartTraceComponent(Assert.Single(await delta.DeltaApi.GetComponents()), DeltaTraceTypes.Logical);
+        var component = Assert.Single(await delta.DeltaApi.GetComponents());
+        // only a registered tracer traces a component
+        await Assert.ThrowsAnyAsync<TmNativeException>(() => delta.DeltaApi.TraceComponent(component, DeltaTraceTypes.Logical));
+        await delta.StartTraceComponent(component, DeltaTraceTypes.Logical);
         var writer = server.Connect("operator", "op");
         try
         {

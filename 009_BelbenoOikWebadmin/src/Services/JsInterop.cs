@@ -98,9 +98,8 @@ public class JsInterop : IJsInterop
 
     public async Task ClickElement(ElementReference element)
     {
-        // Calls the element's native click method with the element as this, so no helper script is
-        // needed.
-        await _js.InvokeVoidAsync("HTMLElement.prototype.click.call", element);
+        // Calls the element's native click method through the ClickElement function of interop.js.
+        await _js.InvokeVoidAsync("ClickElement", element);
     }
     
     public async Task<Models.BrowserDimensions> GetBrowserDimensions()

@@ -162,7 +162,7 @@ public class OikConnection : IOikConnection
     {
         BackupRestoreJobs.Add(Task.Run(async () =>
         {
-            ExecutionLog.Add(string.Format(L.BackupRestore__Log_BackupDeploymentStarted, Path.GetFileName(filePath)));
+            ExecutionLog.Add(L.BackupRestore__Log_BackupDeploymentStarted);
             var (success, error) = await CfsApi.RestoreMachineConfig(filePath);
             ExecutionLog.Add(success ? L.BackupRestore__Log_Success : error);
             BackupRestoreProgress = 100;

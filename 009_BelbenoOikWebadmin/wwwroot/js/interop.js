@@ -44,6 +44,7 @@ window.IsOutOfBounds = id => {
   const e = byId(id);
   return !!e && e.getBoundingClientRect().bottom > window.innerHeight;
 };
+window.ClickElement = e => e?.click();
 window.Blur = () => document.activeElement?.blur();
 function digitsOnly(e) { if (e.key.length === 1 && !/[0-9]/.test(e.key)) e.preventDefault(); }
 window.PreventNonNumericInput = (id, remove) => {

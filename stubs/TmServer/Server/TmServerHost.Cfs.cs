@@ -22,6 +22,9 @@ public sealed partial class TmServerHost
 
     private CfsState _cfs;
 
+    /// <summary>A user's name as the configuration service lists it and takes it back: its kind, then its name.</summary>
+    public static string CfsName(TmUser user) => user.Kind + user.Name;
+
     /// <summary>
     /// The configuration service's data; used under the store's lock.
     /// </summary>
@@ -112,7 +115,7 @@ public sealed partial class TmServerHost
         public uint MsMask(TmUser user)
         {
             if (user == null) return 0xFF;
-            if (Masks.TryGetValue((user.Name, MsObject), out var mask)) return mask;
+            if (Masks.TryGetValue((CfsName(user), MsObject), out var mask)) return mask;
             return (user.Rights & TmStore.RightAdmin) != 0 ? 0xFFu : MsReadConfig | MsServersAccess | MsTrace;
         }
 
@@ -168,8 +171,16 @@ public sealed partial class TmServerHost
         }
 
         private TmUser FindUser(JsonObject r) =>
-            Store.Users.FirstOrDefault(u => u.Name == (string)r["user"])
+            Store.Users.FirstOrDefault(u => CfsName(u) == (string)r["user"])
             ?? throw new KeyNotFoundException($"Нет пользователя {r["user"]}");
+
+        /// <summary>Adds a user of that name unless there is one, of the kind its first character gives.</summary>
+        private void AddUserIfNew(string name)
+        {
+            if (Store.Users.Any(u => CfsName(u) == name)) return;
+            var kind = name is ['*' or '.', ..] ? name[..1] : "";
+            Store.Users.Add(new TmUser { Id = Store.Users.Select(u => u.Id).DefaultIfEmpty().Max() + 1, Name = name[kind.Length..], Kind = kind, Rights = 0x01 });
+        }
 
         private JsonObject HandleCfs(string op, JsonObject r)
         {
@@ -315,7 +326,7 @@ public sealed partial class TmServerHost
                     return new JsonObject { ["records"] = new JsonArray(records.Select(x => x.DeepClone()).ToArray()) };
                 }
                 case "cfs.users":
-                    return new JsonObject { ["users"] = new JsonArray(Store.Users.Select(u => (JsonNode)u.Name).ToArray()) };
+                    return new JsonObject { ["users"] = new JsonArray(Store.Users.Select(u => (JsonNode)CfsName(u)).ToArray()) };
                 case "cfs.osusers":
                     return new JsonObject { ["users"] = Store.OsUsers.DeepClone() };
                 case "cfs.extendedrights":
@@ -451,7 +462,8 @@ public sealed partial class TmServerHost
         {
             var action = (string)r["action"];
             // no user name: the user of the connection
-            if (string.IsNullOrEmpty((string)r["user"]) && _user != null) r["user"] = _user.Name;
+            if (string.IsNullOrEmpty((string)r["user"]) && _user != null) r["user"] = CfsName(_user);
+            var name = (string)r["user"];
             if (action.StartsWith("get"))
             {
                 var user = FindUser(r);
@@ -459,7 +471,7 @@ public sealed partial class TmServerHost
                 {
                     "getpolicy" => new JsonObject
                     {
-                        ["policy"] = Cfs.Policies.TryGetValue(user.Name, out var p) ? p.DeepClone()
+                        ["policy"] = Cfs.Policies.TryGetValue(name, out var p) ? p.DeepClone()
                             : new JsonObject
                             {
                                 ["PasswordSet"] = user.Password.Length > 0, ["MustChangePassword"] = user.MustChangePassword,
@@ -470,11 +482,11 @@ public sealed partial class TmServerHost
                     "getmask" => new JsonObject
                     {
                         ["mask"] = (string)r["object"] == MsObject ? Cfs.MsMask(user)
-                            : Cfs.Masks.TryGetValue((user.Name, (string)r["object"]), out var m) ? m : user.Rights,
+                            : Cfs.Masks.TryGetValue((name, (string)r["object"]), out var m) ? m : user.Rights,
                     },
                     "getextended" => new JsonObject
                     {
-                        ["data"] = Cfs.Extended.TryGetValue(((string)r["object"], user.Name), out var d) ? d.DeepClone()
+                        ["data"] = Cfs.Extended.TryGetValue(((string)r["object"], name), out var d) ? d.DeepClone()
                             : new JsonObject
                             {
                                 ["UserId"] = user.Id, ["GroupId"] = 0, ["UserNickname"] = user.Name, ["UserPassword"] = "",
@@ -485,8 +497,7 @@ public sealed partial class TmServerHost
                 };
             }
 
-            var name = (string)r["user"];
-            if (!(action == "password" && name == _user?.Name)) RequireMs(MsEditSecurity, "изменение безопасности");
+            if (!(action == "password" && _user != null && name == CfsName(_user))) RequireMs(MsEditSecurity, "изменение безопасности");
             switch (action)
             {
                 case "delete":
@@ -509,15 +520,15 @@ public sealed partial class TmServerHost
                 }
                 case "setpolicy":
                 {
-                    if (Store.Users.All(u => u.Name != name))
-                        Store.Users.Add(new TmUser { Id = Store.Users.Select(u => u.Id).DefaultIfEmpty().Max() + 1, Name = name, Rights = 0x01 });
+                    AddUserIfNew(name);
                     Cfs.Policies[name] = r["policy"]!.AsObject().DeepClone().AsObject();
                     FindUser(r).MustChangePassword = (bool?)r["policy"]!["MustChangePassword"] ?? false;
                     Cfs.Log(Cfs.SecurityLog, "Аудит успехов", "Пользователи", UserName, $"Изменена политика пользователя {name}");
                     break;
                 }
                 case "setmask":
-                    FindUser(r);
+                    // a zero mask on the master service is how the web admin adds a user
+                    AddUserIfNew(name);
                     Cfs.Masks[(name, (string)r["object"])] = (uint)r["mask"]!;
                     Cfs.Log(Cfs.SecurityLog, "Аудит успехов", "Права", UserName, $"Права {name} на {r["object"]}: 0x{(uint)r["mask"]!:X}");
                     break;
@@ -549,7 +560,7 @@ public sealed partial class TmServerHost
                 {
                     var users = new JsonArray(Store.Users.Select(u => (JsonNode)new JsonObject
                     {
-                        ["id"] = u.Id, ["name"] = u.Name, ["password"] = u.Password, ["rights"] = u.Rights, ["group"] = u.Group,
+                        ["id"] = u.Id, ["name"] = u.Name, ["password"] = u.Password, ["rights"] = u.Rights, ["group"] = u.Group, ["kind"] = u.Kind,
                     }).ToArray());
                     using var writer = new StreamWriter(zip.CreateEntry($"msec.{Store.ComputerName}.pkf").Open(), Encoding.UTF8);
                     writer.Write(users.ToJsonString());
@@ -585,7 +596,7 @@ public sealed partial class TmServerHost
                     Store.Users.Add(new TmUser
                     {
                         Id = (int)u!["id"]!, Name = (string)u["name"], Password = (string)u["password"] ?? "",
-                        Rights = (uint)u["rights"]!, Group = (string)u["group"] ?? "",
+                        Rights = (uint)u["rights"]!, Group = (string)u["group"] ?? "", Kind = (string)u["kind"] ?? "*",
                     });
                 Cfs.Log(Cfs.SecurityLog, "Аудит успехов", "Архив", UserName, "Восстановлена база пользователей");
                 return;

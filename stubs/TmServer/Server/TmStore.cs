@@ -58,6 +58,8 @@ public sealed class TmUser
     public uint Rights;
     public bool MustChangePassword;
     public string Group = "";
+    /// <summary>How the configuration service lists the user: "*" own users, "." certificate users, "" OS users.</summary>
+    public string Kind = "*";
 }
 
 public sealed class TmEventRecord
