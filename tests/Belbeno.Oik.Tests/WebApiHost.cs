@@ -64,6 +64,17 @@ public sealed class WebApiHost : WebApplicationFactory<Belbeno.Oik.Web.Features.
         await command.ExecuteNonQueryAsync();
     }
 
+    /// <summary>An alert of the tag at the address (a status or an analog), raised now.</summary>
+    public static Task InsertAlert(byte[] id, int importance, string name, Belbeno.Oik.Tm.Interfaces.TmAddr addr,
+        bool active = true, bool unack = false) =>
+        Sql("INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
+            "VALUES (@id, @importance, @active, @unack, now(), @name, @type, @tma)",
+            ("id", id), ("importance", (short)importance), ("active", active), ("unack", unack), ("name", name),
+            ("type", unchecked((short)(addr.Type == Belbeno.Oik.Tm.Interfaces.TmType.Analog
+                ? Belbeno.Oik.Tm.Native.Interfaces.TmNativeDefs.TmDataTypes.Analog
+                : Belbeno.Oik.Tm.Native.Interfaces.TmNativeDefs.TmDataTypes.Status))),
+            ("tma", addr.ToTma()));
+
     /// <summary>The first column of the first row of a query with its values as parameters.</summary>
     public static async Task<object> SqlScalar(string sql, params (string name, object value)[] parameters)
     {

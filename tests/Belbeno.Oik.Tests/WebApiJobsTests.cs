@@ -116,10 +116,7 @@ public class WebApiJobsTests : IClassFixture<WebApiHost>
     public async Task Alert_OffAndAcknowledged_IsListedThenRemoved()
     {
         var alertId = Guid.NewGuid().ToByteArray();
-        await WebApiHost.Sql(
-            "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
-            "VALUES (@id, 2, false, false, now(), @name, @type, @tma)",
-            ("id", alertId), ("name", "Тревога теста"), ("type", unchecked((short)TmNativeDefs.TmDataTypes.Analog)), ("tma", (int)new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4).ToInteger()));
+        await WebApiHost.InsertAlert(alertId, 2, "Тревога теста", new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4), active: false);
         try
         {
             var client = await _host.SignIn("operator", "op");

@@ -87,11 +87,8 @@ public class WebApiMoreJobsTests : IClassFixture<WebApiHost>
     public async Task RemoveAlerts_DropsTheOffAndAcknowledgedOnes()
     {
         var ids = new[] { Guid.NewGuid().ToByteArray(), Guid.NewGuid().ToByteArray() };
-        const string insert = "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
-                              "VALUES (@id, 1, @active, false, now(), @name, @type, @tma)";
-        foreach (var (id, active) in ids.Zip(new[] { false, true }))
-            await WebApiHost.Sql(insert, ("id", id), ("active", active), ("name", active ? "Действующая тревога" : "Снятая тревога"),
-                ("type", unchecked((short)TmNativeDefs.TmDataTypes.Status)), ("tma", new TmAddr(TmType.Status, 1, 2, 3).ToTma()));
+        await WebApiHost.InsertAlert(ids[0], 1, "Снятая тревога", new TmAddr(TmType.Status, 1, 2, 3), active: false);
+        await WebApiHost.InsertAlert(ids[1], 1, "Действующая тревога", new TmAddr(TmType.Status, 1, 2, 3));
         try
         {
             var client = await _host.SignIn("operator", "op");
@@ -124,13 +121,9 @@ public class WebApiMoreJobsTests : IClassFixture<WebApiHost>
     {
         var tag = Point("status", 3, value: 1, flags: TmStore.FlagUnacked);
         var ids = new[] { Guid.NewGuid().ToByteArray(), Guid.NewGuid().ToByteArray() };
-        var tma = new TmAddr(TmType.Status, Channel, Rtu, 3).ToTma();
-        const string insert = "INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
-                              "VALUES (@id, @imp, @active, true, now(), @name, @type, @tma)";
-        await WebApiHost.Sql(insert, ("id", ids[0]), ("imp", (short)3), ("active", true), ("name", "Авария теста"),
-            ("type", unchecked((short)TmNativeDefs.TmDataTypes.Status)), ("tma", tma));
-        await WebApiHost.Sql(insert, ("id", ids[1]), ("imp", (short)1), ("active", false), ("name", "Предупреждение теста"),
-            ("type", unchecked((short)TmNativeDefs.TmDataTypes.Status)), ("tma", tma));
+        var addr = new TmAddr(TmType.Status, Channel, Rtu, 3);
+        await WebApiHost.InsertAlert(ids[0], 3, "Авария теста", addr, unack: true);
+        await WebApiHost.InsertAlert(ids[1], 1, "Предупреждение теста", addr, active: false, unack: true);
         try
         {
             var client = await _host.SignIn("operator", "op");

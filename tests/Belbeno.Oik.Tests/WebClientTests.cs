@@ -117,8 +117,8 @@ public class WebClientTests : IClassFixture<WebClientHost>
         var high = Guid.NewGuid().ToByteArray();
         var low = Guid.NewGuid().ToByteArray();
         // tm_type holds the native codes (0x8000 status, 0x8001 analog) as a smallint.
-        await InsertAlert(high, 3, "Тревога важная", unchecked((short)0x8001), new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4));
-        await InsertAlert(low, 0, "Тревога неважная", unchecked((short)0x8000), new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3));
+        await WebApiHost.InsertAlert(high, 3, "Тревога важная", new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Analog, 1, 2, 4));
+        await WebApiHost.InsertAlert(low, 0, "Тревога неважная", new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3));
         try
         {
             await using var client = await _host.Client("operator", "op");
@@ -242,7 +242,7 @@ public class WebClientTests : IClassFixture<WebClientHost>
     public async Task Pages_ShowTheirData(string uri, string filter, string apply, string expected)
     {
         var alert = Guid.NewGuid().ToByteArray();
-        await InsertAlert(alert, 2, "Тревога клиента", unchecked((short)0x8000), new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3));
+        await WebApiHost.InsertAlert(alert, 2, "Тревога клиента", new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3));
         var map = 710000 + Random.Shared.Next(1000);
         await WebApiHost.Sql("INSERT INTO oik_map (mapid, centerlatitude, centerlongitude, zoom) VALUES (@id, 55.75, 37.62, 10)", ("id", map));
         var list = Guid.NewGuid();
@@ -342,11 +342,6 @@ public class WebClientTests : IClassFixture<WebClientHost>
         using var bitmap = SkiaSharp.SKBitmap.Decode(png);
         return bitmap.GetPixel(x, y);
     }
-
-    private static Task InsertAlert(byte[] id, int importance, string name, short tmType, Tm.Interfaces.TmAddr addr) =>
-        WebApiHost.Sql("INSERT INTO oik_alerts (alert_id, importance, active, unack, on_time, name, tm_type, tma) " +
-                       "VALUES (@id, @importance, true, false, now(), @name, @type, @tma)",
-            ("id", id), ("importance", (short)importance), ("name", name), ("type", tmType), ("tma", (int)addr.ToInteger()));
 
     private int StatusValue()
     {

@@ -155,9 +155,7 @@ public class WebadminTests(TmServerFixture server)
         circuit.ServiceProvider.GetRequiredService<IEventBus>().Subscribe<PromptDialogModel>(m => { m.Value = name; m.IsConfirmed = true; });
         var calcCfg = Path.Combine(Path.GetTempPath(), $"webadmin-{Guid.NewGuid():N}-calc.cfg");
         var hadCfg = (await connection.CfsApi.GetFile(calcCfg, "TM_SERVER/TMS/calc.cfg")).Item1;
-        await using var browser = new BunitContext();
-        browser.JSInterop.Mode = JSRuntimeMode.Loose;
-        browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+        await using var browser = Browser(circuit);
         IRenderedComponent<CalcConfig> Open() =>
             browser.Render<CalcConfig>(p => p.Add(c => c.PipeName, "TMS").AddCascadingValue("AuthService", auth));
         try
@@ -415,9 +413,7 @@ public class WebadminTests(TmServerFixture server)
         var reader = new Belbeno.Oik.Tm.Api.TmsApi();
         reader.SetCid(server.Connect("viewer", "v"));
         var value = ((int)await reader.GetAnalog(1, 2, 4)).ToString();
-        await using var browser = new BunitContext();
-        browser.JSInterop.Mode = JSRuntimeMode.Loose;
-        browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+        await using var browser = Browser(circuit);
 
         var monitor = browser.Render<TmsMonitor>(p => p.Add(m => m.PipeName, "TMS"));
         // the structure tree opened down to the RTU, then the RTU's analog tab (the grid refreshes every second)
@@ -472,9 +468,7 @@ public class WebadminTests(TmServerFixture server)
         {
             await using var circuit = Circuit();
             await circuit.ServiceProvider.GetRequiredService<IOikConnection>().DoLoginAsync("127.0.0.1", user, password);
-            await using var browser = new BunitContext();
-            browser.JSInterop.Mode = JSRuntimeMode.Loose;
-            browser.Services.AddFallbackServiceProvider(circuit.ServiceProvider);
+            await using var browser = Browser(circuit);
             browser.Services.AddSingleton(circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>());
             browser.Services.AddSingleton(circuit.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Authorization.IAuthorizationService>());
             browser.Services.AddSingleton(circuit.ServiceProvider.GetRequiredService<Microsoft.AspNetCore.Authorization.IAuthorizationPolicyProvider>());
