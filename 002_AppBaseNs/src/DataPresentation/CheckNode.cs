@@ -167,14 +167,15 @@ public class CheckNode : ModelBase
             return;
         }
 
-        foreach (var node in nodes)
+        var nodeList = nodes.ToList();
+        foreach (var node in nodeList)
         {
             node._parentNode = this;
         }
 
-        // The sequence is enumerated twice, so a lazy source could yield different nodes for the
-        // parent assignment and for the add.
-        SubNodes.AddRange(nodes);
+        // The sequence is enumerated once, so the same nodes receive the parent assignment and
+        // are added.
+        SubNodes.AddRange(nodeList);
     }
 
     #endregion
