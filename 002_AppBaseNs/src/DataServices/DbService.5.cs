@@ -264,6 +264,7 @@ namespace AppBaseNs.DataServices
             OperjAuditEntity? entity = null,
             System.Guid? entityId = null)
         {
+            ValidateAndThrow(DbValidationAction.Select);
             using var sql = _infr.CreateOikSqlConnection();
             await sql.OpenAsync();
 
