@@ -45,7 +45,7 @@ namespace AppBaseNs.DataServices
             using var transaction = sql.DbConnection.BeginTransaction();
             try
             {
-                const string checkQuery = "SELECT status FROM oik_operj_records WHERE id = @Id";
+                const string checkQuery = "SELECT status FROM oik_operj_records WHERE id = @Id FOR UPDATE";
                 var oldStatus = await sql.DbConnection.QueryFirstOrDefaultAsync<int?>(checkQuery, new { Id = oldId }, transaction);
 
                 // A missing record reads as null and fails this test just as a draft or already
