@@ -254,8 +254,8 @@ namespace AppBaseNs.DataServices
             JsonSerializerSettings serSettings = null;
             // This looks for "Sets" between characters 1 and 8 of the JSON, so it only matches
             // near the start of the text. When found, TemporaryContractResolver is used for
-            // deserialising. IndexOf throws if the string is shorter than 9 characters.
-            if (tmp.IndexOf(@"Sets", 1, 8) != -1)
+            // deserialising. The search range is limited to the length of the string.
+            if (tmp.IndexOf(@"Sets", 1, Math.Min(8, tmp.Length - 1)) != -1)
             {
                 serSettings = new JsonSerializerSettings { ContractResolver = new TemporaryContractResolver() };
             }
