@@ -119,6 +119,12 @@ namespace AppBaseNs.IO
                 };
             }
 
+            if (string.IsNullOrEmpty(rootElementName))
+            {
+                writerSettings = writerSettings.Clone();
+                writerSettings.ConformanceLevel = ConformanceLevel.Fragment;
+            }
+
             Writer = XmlWriter.Create(sb, writerSettings);
 
             try
@@ -200,7 +206,10 @@ namespace AppBaseNs.IO
         {
             // Attributes have to be written before any child element. XmlWriter cannot add an
             // attribute once content has started.
-            WriteRootAttributes();
+            if (Writer.WriteState != WriteState.Start)
+            {
+                WriteRootAttributes();
+            }
 
             WriteTopElements();
 
