@@ -242,7 +242,11 @@ namespace AppBaseNs.InfrastructureNs {
 
 			marshal(() => {
 				foreach (var item in items) {
-					item.Handler(item.State);
+					try {
+						item.Handler(item.State);
+					} catch (Exception ex) {
+						JoLog.Write(LogEventLevel.Error, ex, LogCater.I, LogSubj.I_Error, "ExecuteWorkItem");
+					}
 				}
 			});
 		}
