@@ -148,10 +148,10 @@ public class LoginInfo : ILoginInfo
             var tmsSplit = tmsRbs[0].TrimStart('\\').Split('\\');
             var rbsSplit = tmsRbs[1].TrimStart('\\').Split('\\');
 
-            machineTms = rbsSplit.ElementAtOrDefault(0)?.Trim() ?? ".";
-            tms = rbsSplit.ElementAtOrDefault(1)?.Trim() ?? "TMS";
-            var machineRbs = tmsSplit.ElementAtOrDefault(0)?.Trim() ?? ".";
-            var rbs = tmsSplit.ElementAtOrDefault(1)?.Trim() ?? "RBS";
+            machineTms = tmsSplit.ElementAtOrDefault(0)?.Trim() ?? ".";
+            tms = tmsSplit.ElementAtOrDefault(1)?.Trim() ?? "TMS";
+            var machineRbs = rbsSplit.ElementAtOrDefault(0)?.Trim() ?? ".";
+            var rbs = rbsSplit.ElementAtOrDefault(1)?.Trim() ?? "RBS";
 
             return (machineTms, tms, machineRbs, rbs);
         }

@@ -129,10 +129,10 @@ public class LoginInfo : ILoginInfo
         {
             var atomTms = atoms[0].TrimStart('\\').Split('\\');
             var atomRbs = atoms[1].TrimStart('\\').Split('\\');
-            return (atomRbs.ElementAtOrDefault(0)?.Trim() ?? ".",
-                atomRbs.ElementAtOrDefault(1)?.Trim() ?? "TMS",
-                atomTms.ElementAtOrDefault(0)?.Trim() ?? ".",
-                atomTms.ElementAtOrDefault(1)?.Trim() ?? "RBS");
+            return (atomTms.ElementAtOrDefault(0)?.Trim() ?? ".",
+                atomTms.ElementAtOrDefault(1)?.Trim() ?? "TMS",
+                atomRbs.ElementAtOrDefault(0)?.Trim() ?? ".",
+                atomRbs.ElementAtOrDefault(1)?.Trim() ?? "RBS");
         }
         else
         {
