@@ -135,7 +135,7 @@ public sealed class ArKeys : ResourceKey
     public static readonly ResourceKey ButtonWithIconTelerikStyle = new ArKeys(ArKeyID.ButtonWithIconTelerikStyle);
     public static readonly ResourceKey ButtonWithIconBelbenoStyle = new ArKeys(ArKeyID.ButtonWithIconBelbenoStyle);
     public static readonly ResourceKey ButtonWithIconTextStyle = new ArKeys(ArKeyID.ButtonWithIconTextStyle);
-    public static readonly ResourceKey ToggleButtonFlatIconTelerikStyle = new ArKeys(ArKeyID.ToggleButtonFlatIconBelbenoStyle);
+    public static readonly ResourceKey ToggleButtonFlatIconTelerikStyle = new ArKeys(ArKeyID.ToggleButtonFlatIconTelerikStyle);
     public static readonly ResourceKey ToggleButtonFlatIconBelbenoStyle = new ArKeys(ArKeyID.ToggleButtonFlatIconBelbenoStyle);
     public static readonly ResourceKey RepeatButtonIconTelerikStyle = new ArKeys(ArKeyID.RepeatButtonIconTelerikStyle);
     public static readonly ResourceKey RepeatButtonIconBelbenoStyle = new ArKeys(ArKeyID.RepeatButtonIconBelbenoStyle);
