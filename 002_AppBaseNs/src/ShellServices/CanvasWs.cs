@@ -909,17 +909,25 @@ namespace AppBaseNs.ShellServices
         bool _isNeedSaveOverlays;
 
         /// <summary>
-        /// Only overlays stored for every document of the type count. The first overlay that
-        /// differs decides the answer: new, relinked (old or new link stored) or modified.
+        /// Only overlays stored for every document of the type count. Any overlay that differs
+        /// in a stored way needs a save: new, relinked (old or new link stored) or modified.
         /// </summary>
         bool IsNeedOverlaysToSave()
         {
             if (_isNeedSaveOverlays) return true;
             foreach (var overlay in Overlays)
             {
-                if (!overlay.IsExists) return IsStorageSubject(overlay.LinkType);
-                if (overlay.LinkType != overlay.SavedLinkType) return IsStorageSubject(overlay.LinkType) || IsStorageSubject(overlay.SavedLinkType);
-                if (overlay.IsModified) return IsStorageSubject(overlay.LinkType);
+                if (!overlay.IsExists)
+                {
+                    if (IsStorageSubject(overlay.LinkType)) return true;
+                    continue;
+                }
+                if (overlay.LinkType != overlay.SavedLinkType)
+                {
+                    if (IsStorageSubject(overlay.LinkType) || IsStorageSubject(overlay.SavedLinkType)) return true;
+                    continue;
+                }
+                if (overlay.IsModified && IsStorageSubject(overlay.LinkType)) return true;
             }
 
             return false;
@@ -1224,9 +1232,9 @@ namespace AppBaseNs.ShellServices
             {
                 IsDesignMode = false;
 
-                // The snapshot is rebuilt off the UI thread. The current index is updated only if
+                // The snapshot is rebuilt on the UI thread. The current index is updated only if
                 // the rebuild succeeded and this navigation was not cancelled meanwhile.
-                var success = await Task.Run(() => ShowHistoryItem(item));
+                var success = ShowHistoryItem(item);
                 if (success && !localTask.IsCanceled)
                 {
                     lock (_historyItems)
@@ -1243,7 +1251,7 @@ namespace AppBaseNs.ShellServices
                 localTask.Finish();
                 // Clears the shared slot only when the task now stored there is finished or
                 // cancelled. A newer live navigation keeps its context.
-                if (_currentTask.IsDead) _currentTask = null;
+                if (_currentTask?.IsDead == true) _currentTask = null;
 
                 // Back and forward availability depends on the new index, so command states are
                 // requeried.
@@ -1677,7 +1685,7 @@ namespace AppBaseNs.ShellServices
                 ret.Add(toggleDesignMode);
             }
 
-            var tools = ws.Bed.CollectToolMenu();
+            var tools = ws.Bed?.CollectToolMenu();
             if (tools != null && tools.Count > 0)
             {
                 ret.Add(new SeparatorItem());
