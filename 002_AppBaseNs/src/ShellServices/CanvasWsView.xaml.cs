@@ -170,11 +170,11 @@ public partial class CanvasWsView : UserControl, ICanvasWorkspaceView
             label.SetBinding(ContentProperty, new Binding(nameof(dialogProxy.Document.FullDisplayName)));
 
         var contentControl = new ContentControl();
-        // Context is chosen as MemContext or the document's ViewContext, but only the document's
-        // ViewContext is passed to View.SetContext.
+        // Context is chosen as MemContext or the document's ViewContext, and the chosen one is
+        // passed to View.SetContext.
         object? context = dialogProxy.MemContext ?? dialogProxy.Document.ViewContext;
         if (context != null)
-            View.SetContext(contentControl, dialogProxy.Document.ViewContext);
+            View.SetContext(contentControl, context);
         View.SetModel(contentControl, dialogProxy.Document);
         outer.Children.Add(label);
         Grid.SetRow(contentControl, 1);
