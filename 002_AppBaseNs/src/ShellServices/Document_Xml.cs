@@ -164,6 +164,8 @@ namespace AppBaseNs.ShellServices
                     Doc.Width.ToString(CultureInfo.InvariantCulture));
                 Writer.WriteAttributeStringIf("Height",
                     Doc.Height.ToString(CultureInfo.InvariantCulture));
+                Writer.WriteAttributeStringIf("VA", Doc.VerticalAlignment.ToString());
+                Writer.WriteAttributeStringIf("HA", Doc.HorizontalAlignment.ToString());
             }
 
             protected virtual void WriteTopElements()
