@@ -805,7 +805,7 @@ namespace AppBaseNs.ShellServices
 
         /// <summary>
         /// Screens that use a DocId with an input method must obtain one before they are shown; a
-        /// declined input returns false. The wait blocks the calling thread.
+        /// declined input returns false. On the UI thread the wait keeps the dispatcher running.
         /// </summary>
         public virtual bool EnsureCooked(IGlobalModalService modalService = null)
         {
@@ -816,6 +816,12 @@ namespace AppBaseNs.ShellServices
                 && !HasDocId())
             {
                 var setTask = InputAndAcceptDocIdAsync(modalService);
+                if (UiUtil.UiDispatcher.CheckAccess() && !setTask.IsCompleted)
+                {
+                    var frame = new System.Windows.Threading.DispatcherFrame();
+                    setTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
+                    System.Windows.Threading.Dispatcher.PushFrame(frame);
+                }
                 setTask.Wait();
                 if (!setTask.Result)
                     return false;
