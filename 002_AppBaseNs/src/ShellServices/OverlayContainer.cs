@@ -101,8 +101,12 @@ namespace AppBaseNs.ShellServices
 
         public override void DeactivateItem(IOverlayDocument item, bool close)
         {
-            // The owner is notified before the base conductor deactivates or removes the item.
-            OnDeactivateItem(item, close);
+            // A close reaches the owner through the collection removal, once the close guard allowed it.
+            if (!close)
+            {
+                OnDeactivateItem(item, close);
+            }
+
             base.DeactivateItem(item, close);
         }
 
