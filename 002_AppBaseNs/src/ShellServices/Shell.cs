@@ -1307,9 +1307,8 @@ internal class Shell : SyncScreen, IShell, IShellInternal, IPartImportsSatisfied
         Action<T> proceedDoc = null
     ) where T : class, IDocument
     {
-        // proceedDoc is not passed on by this overload; only the overload that also takes iocType
-        // forwards it.
-        return ShowDocumentHCore(holder, docId, documentContext, (_, _) => _infr.MakeDocument<T>(factoryId, typeof(T), docId, documentContext), null,
+        // proceedDoc is passed on, as in the overload that also takes iocType.
+        return ShowDocumentHCore(holder, docId, documentContext, (_, _) => _infr.MakeDocument<T>(factoryId, typeof(T), docId, documentContext), proceedDoc,
             true);
     }
 
