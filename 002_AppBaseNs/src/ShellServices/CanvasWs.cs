@@ -146,9 +146,9 @@ namespace AppBaseNs.ShellServices
         }
 
         /// <summary>
-        /// Returns true when the id is empty.
+        /// Returns true when the id is assigned (not empty).
         /// </summary>
-        public bool HasIdentity() => WorkspaceId.Equals(Guid.Empty);
+        public bool HasIdentity() => !WorkspaceId.Equals(Guid.Empty);
 
         /// <summary>
         /// A null id matches any page. A given id matches only this page's WorkspaceId.

@@ -111,7 +111,7 @@ public string Description
 
 public bool HasIdentity()
 {
-    return WorkspaceId.Equals(Guid.Empty);
+    return !WorkspaceId.Equals(Guid.Empty);
 }
 
 /// <summary>
