@@ -147,10 +147,11 @@ namespace AppBaseNs.Threads
 			finally
 			{
 				// Task.Delay(-1) never finishes by itself, so this waits for the loop unless the
-				// caller's token is cancelled; on that cancellation the wait throws and the reset
-				// below is skipped.
+				// caller's token is cancelled; on that cancellation the reset below is skipped
+				// while the loop is still running.
 				await Task.WhenAny(_executingTask, Task.Delay(-1, cancellationToken));
-				ResetToInitial();
+				if (_executingTask == null || _executingTask.IsCompleted)
+					ResetToInitial();
 			}
 		}
 
@@ -342,8 +343,10 @@ namespace AppBaseNs.Threads
 		{
 			// Disposing the running task throws InvalidOperationException if it is not complete;
 			// only ObjectDisposedException is caught in Dispose.
+			_stoppingCts?.Cancel();
 			_stoppingCts?.Dispose();
-			_executingTask?.Dispose();
+			if (_executingTask != null && _executingTask.IsCompleted)
+				_executingTask.Dispose();
 			_currentLoopContext?.OnDispose();
 			_stoppingCts = null;
 			_executingTask = null;
