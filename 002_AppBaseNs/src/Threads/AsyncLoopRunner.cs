@@ -153,12 +153,17 @@ public abstract class AsyncLoopRunner : IDisposable
 		}
 		finally
 		{
-			// Дожидаемся завершения.
-			await _executingTask;
-
-			// Runs even when the awaited task faults, so the runner always returns to None and can
-			// be started again.
-			ResetToInitial();
+			try
+			{
+				// Дожидаемся завершения.
+				await _executingTask;
+			}
+			finally
+			{
+				// Runs even when the awaited task faults, so the runner always returns to None and can
+				// be started again.
+				ResetToInitial();
+			}
 
 			if (JoFeature.LoopLifecycleLog.IsEnabled)
 				JoLog.Write(LogEventLevel.Information, JoLogCategory.Running, Feature.LoopLifecycleLog, () => $"{Label}: StopAsync 100");
@@ -400,11 +405,13 @@ public abstract class AsyncLoopRunner : IDisposable
 
 	protected virtual void ReleaseManagedResources()
 	{
+		_stopCts?.Cancel();
 		_awakeCts?.Dispose();
 		_stopCts?.Dispose();
 		// Task.Dispose throws unless the task has completed; Dispose(bool) catches only
 		// ObjectDisposedException.
-		_executingTask?.Dispose();
+		if (_executingTask is { IsCompleted: true })
+			_executingTask.Dispose();
 
 		_awakeCts = null;
 		_stopCts = null;
