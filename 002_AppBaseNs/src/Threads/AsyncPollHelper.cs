@@ -185,9 +185,8 @@ public abstract class AsyncPollHelper<TOwner> : IPollHelper
 	private async Task RunLoopAsync(object executorIdentity, CancellationToken stopToken)
 	{
 		int countdown = MaxAttemptForOneTime;
-		// Never below 1 in one-time mode. The decrement below reaches 0 on the first pass when the
-		// value is 1, so with the default the loop returns before any job runs. A value of 2 gives
-		// exactly one pass.
+		// Never below 1 in one-time mode. Each pass spends one attempt, and the loop returns once
+		// all attempts are spent.
 		if (_isOneTime && countdown < 1)
 			countdown = 1;
 
@@ -199,7 +198,7 @@ public abstract class AsyncPollHelper<TOwner> : IPollHelper
 				{
 					countdown--;
 
-					if (countdown == 0)
+					if (countdown < 0)
 						return;
 				}
 
