@@ -291,8 +291,11 @@ namespace AppBaseNs.TmServices {
 
 		private void PlaySoundHandler(object state) {
 			string soundLocation = (string) state;
-			_soundPlayer.SoundLocation = soundLocation;
-			_soundPlayer.Play();
+			try {
+				_soundPlayer.SoundLocation = soundLocation;
+				_soundPlayer.Play();
+			} catch (Exception) {
+			}
 		}
 		#endregion Воспроизведение
 
