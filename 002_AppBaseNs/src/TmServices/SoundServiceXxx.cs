@@ -57,7 +57,7 @@ namespace AppBaseNs.TmServices
         public void ResolveAndApplyActualSound()
         {
             var isConnected = Infr.ServerService.IsConnected;
-            var unackedDigest = _eventSet?.GetUnackedDigest();
+            var unackedDigest = _eventSet?.GetUnackedDigest() ?? default(TmEventImportances);
             var newSoundId = -1;
 
             if (!isConnected)
