@@ -80,6 +80,7 @@ namespace AppBaseNs.TmServices
             }
             lock (_globalUnackedSynchronizer)
                 _globalUnacked.Clear();
+            ProceedUnackedItems();
         }
 
         /// <summary>
@@ -371,7 +372,7 @@ namespace AppBaseNs.TmServices
             UnackedTailListChanged?.Invoke(this, new EventArgs<IList<TmEventProxy>>(value));
         }
 
-        private bool IsConform(TmEvent ev) { return Filter == null || Filter.IsConform(ev); }
+        private bool IsConform(TmEvent ev) { return !IsFilterOn || Filter.IsConform(ev); }
 
         private static void AddToList(ref List<TmEventProxy> list, TmEventProxy item)
         {

@@ -145,6 +145,7 @@ namespace AppBaseNs.TmServices
 			{
 				_serverUnacked.Clear();
 			}
+			ProceedUnackedItems();
 		}
 
 
