@@ -803,12 +803,12 @@ namespace AppBaseNs.TmServices
 
 		private bool IsConform(TmEvent ev)
 		{
-			return Filter == null || Filter.IsConform(ev);
+			return !IsFilterOn || Filter.IsConform(ev);
 		}
 
 		private bool IsConform(TmUserAction ev)
 		{
-			return Filter == null || Filter.IsConform(ev);
+			return !IsFilterOn || Filter.IsConform(ev);
 		}
 
 		private static void AddToList(ref List<TmUnionEventProxy> list, TmUnionEventProxy item)
