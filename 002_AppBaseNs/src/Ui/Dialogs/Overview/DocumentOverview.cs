@@ -112,7 +112,7 @@ public class DocumentOverview : Document, IDocumentOverview
     /// Tools reads TargetDocument in its constructor, so this should only be called after Complete
     /// has created the target.
     /// </summary>
-    public override ICustomTools TryGetToolsForModalDialog() => new Tools(this);
+    public override ICustomTools TryGetToolsForModalDialog() => TargetDocument == null ? null : new Tools(this);
 
     #endregion
 
@@ -289,9 +289,12 @@ public class DocumentOverview : Document, IDocumentOverview
 
     protected override void OnDeactivate(bool close)
     {
-        // The target is torn down on every deactivation, not only on close, so a reactivated
-        // overlay has no target.
-        DisposeTargetDocument();
+        // The target is torn down only on close; otherwise it is just deactivated, so a reactivated
+        // overlay keeps its target.
+        if (close)
+            DisposeTargetDocument();
+        else
+            (TargetDocument as IDeactivate)?.Deactivate(false);
         base.OnDeactivate(close);
     }
 
