@@ -240,7 +240,8 @@ namespace AppBaseNs.Ui.Dialogs
                     }
                 }
                 // The dialog's own token is passed, so Cancel reaches the body through the API.
-                _executingTask = Execute(_processCts.Token);
+                if (_executingTask == null)
+                    _executingTask = Execute(_processCts.Token);
                 bool isCompleted = _executingTask.IsCompleted;
             }
             catch (Exception e)
