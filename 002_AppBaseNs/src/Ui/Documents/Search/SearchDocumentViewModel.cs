@@ -163,8 +163,8 @@ public class SearchDocumentViewModel : Document, ISearchDocument
         {
             var response = await _httpClient.GetStringAsync(Url);
 
-            // Returns null for a reply of "null" or an empty body, in which case the lines below
-            // dereference null.
+            // Returns null for a reply of "null" or an empty body, in which case nothing is added
+            // below.
             indexModel = JsonConvert.DeserializeObject<IndexModel>(response);
         }
         catch (HttpRequestException ex)
@@ -184,11 +184,11 @@ public class SearchDocumentViewModel : Document, ISearchDocument
 
         // AddRange runs after the await, back on the captured UI context, so the bound collections
         // change on the UI thread. A list missing from the reply is null here.
-        Schemes.AddRange(indexModel.Schemes);
-        Svgs.AddRange(indexModel.Svgs);
-        Reports.AddRange(indexModel.Reports);
-        ExcelDashboards.AddRange(indexModel.ExcelDashboards);
-        Placards.AddRange(indexModel.Placards);
+        Schemes.AddRange(indexModel?.Schemes ?? (IEnumerable<SchemeModel>)Array.Empty<SchemeModel>());
+        Svgs.AddRange(indexModel?.Svgs ?? (IEnumerable<SvgModel>)Array.Empty<SvgModel>());
+        Reports.AddRange(indexModel?.Reports ?? (IEnumerable<ReportModel>)Array.Empty<ReportModel>());
+        ExcelDashboards.AddRange(indexModel?.ExcelDashboards ?? (IEnumerable<ExcelDashboardModel>)Array.Empty<ExcelDashboardModel>());
+        Placards.AddRange(indexModel?.Placards ?? (IEnumerable<PlacardModel>)Array.Empty<PlacardModel>());
 
         IsBusy = false;
     }
