@@ -6,10 +6,11 @@ namespace AppBaseNs.Ui.SideDocuments.MainMenu
     public partial class MainMenuView : UserControl
     {
         /// <summary>
-        /// Has no InitializeComponent call, so the XAML content is never loaded into this control.
+        /// Calls InitializeComponent, so the XAML content is loaded into this control.
         /// </summary>
         public MainMenuView()
         {
+            InitializeComponent();
         }
     }
 }
