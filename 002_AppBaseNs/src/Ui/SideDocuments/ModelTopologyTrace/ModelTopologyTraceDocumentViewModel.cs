@@ -120,7 +120,12 @@ namespace AppBaseNs.Ui.SideDocuments.ModelTopologyTrace
                 Traces.Clear();
 
             if (traces.IsNullOrEmpty())
+            {
+                NotifyOfPropertyChange(() => HeaderTitle);
+                NotifyOfPropertyChange(() => FilteredTraces);
+                _infr.ModelTopologyTracesChanged.RaiseOnBackgroundThread();
                 return;
+            }
 
             // Equipment info is filled in one trace at a time before any trace is shown, so the
             // list never holds traces without details.
