@@ -54,6 +54,7 @@ public class WidgetEditorVm : Document, IPartImportsSatisfiedNotification, IWidg
         if (_targetWidget != null)
         {
             _dataModel = null;
+            _groups = null;
             _targetWidget = null;
         }
 
