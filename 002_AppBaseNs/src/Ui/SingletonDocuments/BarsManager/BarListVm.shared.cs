@@ -83,7 +83,7 @@ public class BarListVm : DialogBase
         var itemCountWillBeRemoved = 0;
         IterateItems(item =>
         {
-            _infr.Shell.TestUpdateBar(item.Dock, item.IsEnabled, item.WidthInCells, out var count);
+            _infr.Shell.TestUpdateBar(item.Dock, item.IsEnabled, Math.Min(item.WidthInCells, 10), out var count);
             itemCountWillBeRemoved += count;
         });
 

@@ -82,7 +82,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
             IterateItems(item =>
             {
                 int itemsRemoveCount;
-                _infr.Shell.TestUpdateBar(item.Dock, item.IsEnabled, item.WidthInCells, out itemsRemoveCount);
+                _infr.Shell.TestUpdateBar(item.Dock, item.IsEnabled, Math.Min(item.WidthInCells, 10), out itemsRemoveCount);
                 itemCountWillBeRemoved += itemsRemoveCount;
             });
 
