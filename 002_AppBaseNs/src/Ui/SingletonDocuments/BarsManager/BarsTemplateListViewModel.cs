@@ -140,7 +140,7 @@ public class BarsTemplateListViewModel : Document, IBarsTemplateList, IPartImpor
             }
         );
         TemplateBuildBarCommand = new RelayCommand(
-            p =>
+            async p =>
             {
                 var template = (Template)p;
                 var options = new ConfirmDialogOptions
@@ -155,9 +155,8 @@ public class BarsTemplateListViewModel : Document, IBarsTemplateList, IPartImpor
                 }
 
                 using var loader = new BarsLoader();
-                // The load task is not awaited, so the loader may be disposed while loading is
-                // still running and errors are not caught here.
-                loader.LoadFromXmlStringAsync(template.XmlContent);
+                // The load task is awaited, so the loader is disposed only after loading has finished.
+                await loader.LoadFromXmlStringAsync(template.XmlContent);
             },
             _ => true
         );
