@@ -12,11 +12,12 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
     public partial class BarListView : UserControl
     {
         /// <summary>
-        /// InitializeComponent is not called, so the XAML content, including GridView, is never
+        /// InitializeComponent is called, so the XAML content, including GridView, is
         /// built by this constructor.
         /// </summary>
         public BarListView()
         {
+            InitializeComponent();
         }
     }
 }
