@@ -83,11 +83,12 @@ public class BarsManagerDocumentViewModel : Document, IBarsManagerDocument, IPar
                 Indent = true,
                 IndentChars = " ",
             };
-            // The writer is created before the try block, so an invalid or locked path throws out
-            // of the command instead of showing the error toast.
-            using var xmlWriter = XmlWriter.Create(path!, writerSettings);
+            // The writer is created inside the try block, so an invalid or locked path shows the
+            // error toast as well.
+            XmlWriter? xmlWriter = null;
             try
             {
+                xmlWriter = XmlWriter.Create(path!, writerSettings);
                 new BarsSerializer().SerializeToXmlWriter(bars, xmlWriter);
                 ShowToast("Текущая настройка панелей сохранена в файл");
             }
@@ -97,9 +98,7 @@ public class BarsManagerDocumentViewModel : Document, IBarsManagerDocument, IPar
             }
             finally
             {
-                // Close is also reached by the using disposal; the second close has no further
-                // effect.
-                xmlWriter.Close();
+                xmlWriter?.Close();
             }
         });
         // Async lambda passed as a command handler, so it runs as fire-and-forget; the try/catch

@@ -104,24 +104,31 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
                 // a toast.
                 if (!Infr.TryGetSaveFileName("xml", "Xml|*.xml", "toolbars", out filepath)) return;
 
-                // The writer is created outside the try, so a bad path or a locked file throws out
-                // of the command instead of showing the error toast.
-                using (var writer = XmlWriter.Create(filepath, new XmlWriterSettings { Indent = true, IndentChars = " " }))
+                // A bad path or a locked file when creating the writer is reported with the error
+                // toast as well.
+                try
                 {
-                    try
+                    using (var writer = XmlWriter.Create(filepath, new XmlWriterSettings { Indent = true, IndentChars = " " }))
                     {
-                        var barsSerializer = new BarsSerializer();
-                        barsSerializer.SerializeToXmlWriter(bars, writer);
-                        ShowToast("Текущая настройка панелей сохранена в файл");
+                        try
+                        {
+                            var barsSerializer = new BarsSerializer();
+                            barsSerializer.SerializeToXmlWriter(bars, writer);
+                            ShowToast("Текущая настройка панелей сохранена в файл");
+                        }
+                        catch
+                        {
+                            ShowToastError("Системная ошибка сохранения панелей в файл");
+                        }
+                        finally
+                        {
+                            writer.Close();
+                        }
                     }
-                    catch
-                    {
-                        ShowToastError("Системная ошибка сохранения панелей в файл");
-                    }
-                    finally
-                    {
-                        writer.Close();
-                    }
+                }
+                catch
+                {
+                    ShowToastError("Системная ошибка сохранения панелей в файл");
                 }
 
             });
