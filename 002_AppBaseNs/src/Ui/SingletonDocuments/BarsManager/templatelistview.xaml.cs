@@ -159,7 +159,7 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
                 CurrentTemplate = CurrentTemplate ?? _templates.FirstOrDefault();
             });
 
-            TemplateBuildBarCommand = new RelayCommand(p =>
+            TemplateBuildBarCommand = new RelayCommand(async p =>
             {
                 var template = (Template)p;
 
@@ -174,9 +174,8 @@ namespace AppBaseNs.Ui.SingletonDocuments.BarsManager
 
                 using (var barsLoader = new BarsLoader())
                 {
-                    // The load is started but not awaited, so the loader is disposed as soon as
-                    // this call returns.
-                    barsLoader.LoadFromXmlStringAsync(template.XmlContent, LoadOptions.None);
+                    // The load is awaited, so the loader is disposed only after it completes.
+                    await barsLoader.LoadFromXmlStringAsync(template.XmlContent, LoadOptions.None);
                 }
             }, p => true);            
 
