@@ -272,7 +272,7 @@ namespace AppBaseNs.UiBlocks.ExtraWindows
             }
 
             if (cancel == true) {
-                _closeCompletionSource?.SetResult(false);
+                CompleteCloseAsCancelled();
                 return;
             }
 
@@ -304,7 +304,7 @@ namespace AppBaseNs.UiBlocks.ExtraWindows
                         }
                         else if (!canClose) {
                             localCancel = true;
-                            _closeCompletionSource?.SetResult(false);
+                            CompleteCloseAsCancelled();
                         }
 
                         shouldEnd = true;
@@ -313,7 +313,7 @@ namespace AppBaseNs.UiBlocks.ExtraWindows
             }
             catch (BelbenoCancelException) {
                 localCancel = true;
-                _closeCompletionSource?.SetResult(false);
+                CompleteCloseAsCancelled();
             }
             finally {
                 _inCanClose = false;
@@ -417,6 +417,13 @@ namespace AppBaseNs.UiBlocks.ExtraWindows
         }
 
         private bool InGentleRemovingFromParent() => _modelTags?.InGentleRemovingFromParent ?? false;
+
+        private void CompleteCloseAsCancelled()
+        {
+            var source = _closeCompletionSource;
+            _closeCompletionSource = null;
+            source?.SetResult(false);
+        }
 
         //---
 
