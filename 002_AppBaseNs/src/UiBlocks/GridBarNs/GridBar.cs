@@ -370,13 +370,13 @@ namespace AppBaseNs.UiBlocks.GridBarNs
 			{
 				if (_isHorizontal)
 				{
-					// Counts the items whose cross-axis extent would go past the current width.
-					if (it.YIndex + it.Document.RowSpan > WidthInCells)
+					// Counts the items whose cross-axis extent would go past the new width.
+					if (it.YIndex + it.Document.RowSpan > widthInCells)
 						itemCountWillBeRemoved++;
 				}
 				else
 				{
-					if (it.XIndex + it.Document.ColSpan > WidthInCells)
+					if (it.XIndex + it.Document.ColSpan > widthInCells)
 						itemCountWillBeRemoved++;
 				}
 			}
@@ -454,6 +454,13 @@ namespace AppBaseNs.UiBlocks.GridBarNs
 				{
 					RemoveItem(item, false);
 					item.Visible = false;
+
+					foreach (var kept in itemArray.TakeWhile(it => !ReferenceEquals(it, item)))
+					{
+						if (kept.Visible)
+							FillMap_SetValue(true, kept.YIndex, kept.XIndex, kept.Document.RowSpan, kept.Document.ColSpan);
+					}
+
 					continue;
 				}
 
