@@ -195,7 +195,7 @@ namespace AppBaseNs.UiBlocks.GridBarNs {
         public static readonly DependencyProperty UseCommand4EnabledProperty = DependencyProperty.Register(
             nameof(UseCommand4Enabled),
             typeof(bool), typeof(GridBarControlItem),
-            new UIPropertyMetadata(BooleanBoxes.FalseBox)
+            new UIPropertyMetadata(BooleanBoxes.FalseBox, (d, e) => ((GridBarControlItem)d).CoerceValue(IsEnabledProperty))
         );
         public bool UseCommand4Enabled {
             get { return (bool)GetValue(UseCommand4EnabledProperty);
