@@ -196,7 +196,7 @@ namespace AppBaseNs.UiBlocks.HotKeys
         public bool IsMatch( Key key, ModifierKeys modifiers )
         {
             // Modifiers must match exactly, so Ctrl+Shift+X does not match a Ctrl+X entry.
-            return key == Key && modifiers == Modifiers;
+            return KeysUtils.ToMasterKey( key ) == Key && modifiers == Modifiers;
         }
     }
 }
