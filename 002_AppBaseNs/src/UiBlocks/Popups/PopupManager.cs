@@ -298,6 +298,8 @@ namespace AppBaseNs.UiBlocks.Popups
 
 		public void HidePanel(Sides side)
 		{
+			if (!_isInitialized)
+				return;
 			// Hides only when nothing is open or the open item belongs to the given side.
 			if (_openedItem != null && _openedItem.Side != side)
 				return;
