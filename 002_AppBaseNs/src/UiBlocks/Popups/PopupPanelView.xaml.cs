@@ -13,6 +13,12 @@ public partial class PopupPanelView : UserControl
 	public PopupPanelView()
 	{
 		InitializeComponent();
+		AddHandler(PreviewMouseLeftButtonUpEvent, new MouseButtonEventHandler(PopupPanelView_OnMouseLeftButtonUp), true);
+		MouseEnter += (_, e) =>
+		{
+			if (e.LeftButton == MouseButtonState.Released)
+				CoreVars.Flag01 = false;
+		};
 	}
 
 	/// <summary>
@@ -31,7 +37,7 @@ public partial class PopupPanelView : UserControl
 		JoLog.Write(LogEventLevel.Information, 11, 10, () =>
 			$"PopupPanelView_OnMouseLeftButtonUp source={e.Source} orig_source={e.OriginalSource} sender={sender}");
 		// Cleared on button release; if the release happens outside the panel this handler does
-		// not run.
+		// not run, and the flag is cleared when the pointer re-enters with the button released.
 		CoreVars.Flag01 = false;
 	}
 
