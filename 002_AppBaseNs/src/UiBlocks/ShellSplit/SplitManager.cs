@@ -89,10 +89,11 @@ namespace AppBaseNs.UiBlocks.ShellSplit
 				{
 					// With close the holder is deactivated only after it agrees, but it is
 					// detached from the split either way.
-					WorkspaceHolder.CanClose(canClose => {
+					var closingHolder = WorkspaceHolder;
+					closingHolder.CanClose(canClose => {
 						if (!canClose)
 							return;
-						WorkspaceHolder.Deactivate(true);
+						closingHolder.Deactivate(true);
 					});
 				}
 				else
