@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using AppBaseNs.Interfaces;
@@ -70,7 +71,7 @@ namespace AppBaseNs.UiServices
 				}
 				
 				// Presses on buttons, text boxes and other controls are left to those controls.
-				if(start is Control and not UserControl and not ContentControl) return;
+				if(start is ButtonBase or (Control and not UserControl and not ContentControl)) return;
 
 				try
 				{
