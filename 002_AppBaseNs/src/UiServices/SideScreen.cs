@@ -632,11 +632,13 @@ namespace AppBaseNs.UiServices
             {
                 if (_memForRestoreItem != null)
                 {
+                    var restoreItem = _memForRestoreItem;
                     // The pop above must come first, because ShowPanelCore does nothing while any
                     // dialog is still stacked.
-                    ShowPanelCore(_memForRestoreItem);
+                    ShowPanelCore(restoreItem);
                     _memForRestoreItem = null;
-                    return;
+                    if (_openedItem == restoreItem)
+                        return;
                 }
 
                 // With nothing to restore, the panel is hidden and overlays return.
