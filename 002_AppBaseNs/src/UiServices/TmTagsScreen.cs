@@ -318,20 +318,27 @@ public class TmTagsScreen : InnerScreen
             return;
         }
 
-        if (IsStatusesChecked)
+        try
         {
-            var statuses = await _api.GetTmTreeStatuses(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Auto);
-            Statuses.AddRange(statuses ?? Array.Empty<TmStatus>());
+            if (IsStatusesChecked)
+            {
+                var statuses = await _api.GetTmTreeStatuses(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Auto);
+                Statuses.AddRange(statuses ?? Array.Empty<TmStatus>());
+            }
+            else if (IsAnalogsChecked)
+            {
+                var analogs = await _api.GetTmTreeAnalogs(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Auto);
+                Analogs.AddRange(analogs ?? Array.Empty<TmAnalog>());
+            }
+            else if (IsAccumsChecked)
+            {
+                var accums = await _api.GetTmTreeAccums(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Auto);
+                Accums.AddRange(accums ?? Array.Empty<TmAccum>());
+            }
         }
-        else if (IsAnalogsChecked)
+        catch (Exception ex)
         {
-            var analogs = await _api.GetTmTreeAnalogs(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Auto);
-            Analogs.AddRange(analogs ?? Array.Empty<TmAnalog>());
-        }
-        else if (IsAccumsChecked)
-        {
-            var accums = await _api.GetTmTreeAccums(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Auto);
-            Accums.AddRange(accums ?? Array.Empty<TmAccum>());
+            Infr.ToastService.Show(View, ex.Message, false);
         }
     }
 
