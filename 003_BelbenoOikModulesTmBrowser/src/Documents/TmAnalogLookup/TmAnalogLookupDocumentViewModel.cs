@@ -48,6 +48,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmAnalogLookup
         private TmAnalogFilter _filter;
         private TmAddr _highlightedTmAddr;
         private Boolean _isBusy;
+        private Int32 _updateVersion;
         
         [ImportingConstructor]
         public TmAnalogLookupDocumentViewModel
@@ -347,11 +348,15 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmAnalogLookup
             if (!IsFilterOn)
                 return;
 
+            var version = ++_updateVersion;
             IsBusy = true;
             TmAnalogs.Clear();
             // A null lookup result is treated as an empty list. The old rows are cleared before
             // the await, so the grid is empty while the lookup runs.
-            TmAnalogs.AddRange(await _api.LookupAnalogs(Filter) ?? Array.Empty<TmAnalog>());
+            var tmAnalogs = await _api.LookupAnalogs(Filter);
+            if (version != _updateVersion)
+                return;
+            TmAnalogs.AddRange(tmAnalogs ?? Array.Empty<TmAnalog>());
             // Column widths are recalculated on the UI thread after the new rows have been added.
             Execute.OnUIThread(() => _view.InvalidateGridViewColumnsWidth());
             IsBusy = false;
