@@ -69,6 +69,11 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
         }
         TmRtu? _selectedRtu;
 
+        /// <summary>
+        /// Bumped by each LoadTags call; a fetch whose number is no longer current adds nothing.
+        /// </summary>
+        int _loadTagsVersion;
+
         public bool IsStatusesChecked {
             get => _isStatusesChecked;
             set {
@@ -371,6 +376,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
         }
 
         async void LoadTags() {
+            var version = ++_loadTagsVersion;
             Stage = TmSideTreeBrowserStage.Tags;
             Statuses.Clear();
             Analogs.Clear();
@@ -382,17 +388,29 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
 
             if (IsStatusesChecked) {
                 // The unit's own ChannelId is used, not SelectedChannel's.
-                Statuses.AddRange(await _api.GetTmTreeStatuses(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Any) ?? [ ]);
+                var statuses = await _api.GetTmTreeStatuses(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Any);
+                if (version != _loadTagsVersion) {
+                    return;
+                }
+                Statuses.AddRange(statuses ?? [ ]);
                 return;
             }
 
             if (IsAnalogsChecked) {
-                Analogs.AddRange(await _api.GetTmTreeAnalogs(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Any) ?? [ ]);
+                var analogs = await _api.GetTmTreeAnalogs(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Any);
+                if (version != _loadTagsVersion) {
+                    return;
+                }
+                Analogs.AddRange(analogs ?? [ ]);
                 return;
             }
 
             if (IsAccumsChecked) {
-                Accums.AddRange(await _api.GetTmTreeAccums(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Any) ?? [ ]);
+                var accums = await _api.GetTmTreeAccums(SelectedRtu.ChannelId, SelectedRtu.RtuId, PreferApi.Any);
+                if (version != _loadTagsVersion) {
+                    return;
+                }
+                Accums.AddRange(accums ?? [ ]);
                 return;
             }
         }
