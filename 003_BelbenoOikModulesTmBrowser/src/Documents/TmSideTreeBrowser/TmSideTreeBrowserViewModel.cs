@@ -440,13 +440,15 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser
             Rtus.AddRange(await _api.GetTmTreeRtus(SelectedChannel.ChannelId) ?? []);
         }
 
+        private int _loadTagsVersion;
+
         /// <summary>
-        /// Only the list for the checked kind is filled, and the other two stay empty. Overlapping
-        /// calls can append results from more than one await, since each call clears the lists only
-        /// at its start.
+        /// Only the list for the checked kind is filled, and the other two stay empty. When calls
+        /// overlap, only the results of the latest call are appended.
         /// </summary>
         private async void LoadTags()
         {
+            var version = ++_loadTagsVersion;
             Stage = TmSideTreeBrowserStage.Tags;
             Statuses.Clear();
             Analogs.Clear();
@@ -458,15 +460,21 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser
             if (IsStatusesChecked)
             {
                 // The channel id is taken from the selected unit, not from the selected channel.
-                Statuses.AddRange(await _api.GetTmTreeStatuses(SelectedRtu.ChannelId, SelectedRtu.RtuId) ?? []);
+                var statuses = await _api.GetTmTreeStatuses(SelectedRtu.ChannelId, SelectedRtu.RtuId);
+                if (version != _loadTagsVersion) return;
+                Statuses.AddRange(statuses ?? []);
             }
             else if (IsAnalogsChecked)
             {
-                Analogs.AddRange(await _api.GetTmTreeAnalogs(SelectedRtu.ChannelId, SelectedRtu.RtuId) ?? []);
+                var analogs = await _api.GetTmTreeAnalogs(SelectedRtu.ChannelId, SelectedRtu.RtuId);
+                if (version != _loadTagsVersion) return;
+                Analogs.AddRange(analogs ?? []);
             }
             else if (IsAccumsChecked)
             {
-                Accums.AddRange(await _api.GetTmTreeAccums(SelectedRtu.ChannelId, SelectedRtu.RtuId) ?? []);
+                var accums = await _api.GetTmTreeAccums(SelectedRtu.ChannelId, SelectedRtu.RtuId);
+                if (version != _loadTagsVersion) return;
+                Accums.AddRange(accums ?? []);
             }
         }
 
