@@ -42,6 +42,7 @@ public sealed class TmStatusLookupDocumentViewModel : Document, ITmStatusLookupD
   private TmStatusFilter? _filter;
   private TmAddr? _highlighedTmAddr;
   private bool _isBusy;
+  private int _updateVersion;
 
   // ---------------
 
@@ -218,12 +219,16 @@ public sealed class TmStatusLookupDocumentViewModel : Document, ITmStatusLookupD
   {
     if (!IsFilterOn)
       return;
+    var version = ++_updateVersion;
     IsBusy = true;
     // Cleared before the await so stale rows are not shown next to the busy indicator while the
     // lookup runs.
     TmStatuses.Clear();
     // A null result from the lookup is treated as no matches rather than failing.
-    TmStatuses.AddRange(await _api.LookupStatuses(Filter) ?? Array.Empty<TmStatus>());
+    var statuses = await _api.LookupStatuses(Filter) ?? Array.Empty<TmStatus>();
+    if (version != _updateVersion)
+      return;
+    TmStatuses.AddRange(statuses);
     Execute.OnUIThread(() =>
     {
       // _view is set only in OnViewLoaded, so this needs the view to have loaded before polling
