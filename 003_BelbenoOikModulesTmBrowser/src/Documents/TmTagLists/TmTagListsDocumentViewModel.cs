@@ -244,13 +244,15 @@ public sealed class TmTagListsDocumentViewModel :
     }
 
     /// <summary>
-    /// Runs as async void, so exceptions from the database call are not observed by any caller and
-    /// IsBusy stays true after a failure.
+    /// Runs as async void, so a failure of the database call is shown as the error message and
+    /// IsBusy is reset.
     /// </summary>
     private async void LoadLists()
     {
         IsBusy = true;
-        var dtos = await _infr.DbService.GetOwnAndForeignTmTagLists();
+        var dtos = await LoadListDtosSafe();
+        if (dtos == null)
+            return;
         Lists.Clear();
 
         Lists.AddRange(dtos.Select(dto => dto.MapToEntity()));
@@ -260,6 +262,20 @@ public sealed class TmTagListsDocumentViewModel :
         IsBusy = false;
 
         SelectTheNeededList();
+    }
+
+    private async Task<IEnumerable<TmTagListDto>?> LoadListDtosSafe()
+    {
+        try
+        {
+            return await _infr.DbService.GetOwnAndForeignTmTagLists();
+        }
+        catch (Exception ex)
+        {
+            ErrorMessage = ex.Message;
+            IsBusy = false;
+            return null;
+        }
     }
 
     /// <summary>
@@ -288,8 +304,22 @@ public sealed class TmTagListsDocumentViewModel :
             return;
 
         DisplayName = SelectedList.Name;
-        await LoadListTags(SelectedList.Id);
+        var loading = LoadListTags(SelectedList.Id);
+        var version = _listTagsVersion;
+        try
+        {
+            await loading;
+        }
+        catch (Exception ex)
+        {
+            if (version != _listTagsVersion)
+                return;
+            ErrorMessage = ex.Message;
+            IsBusy = false;
+        }
     }
+
+    private int _listTagsVersion;
 
     /// <summary>
     /// The grids are cleared before loading and filled only once all metadata and value requests
@@ -297,6 +327,7 @@ public sealed class TmTagListsDocumentViewModel :
     /// </summary>
     private async Task LoadListTags(Guid listId)
     {
+        var version = ++_listTagsVersion;
         IsBusy = true;
 
         Statuses.Clear();
@@ -304,6 +335,8 @@ public sealed class TmTagListsDocumentViewModel :
         Accums.Clear();
 
         var (statusAddrsRaw, analogAddrsRaw, accumAddrsRaw) = await _infr.DbService.GetTmTagListTags(listId);
+        if (version != _listTagsVersion)
+            return;
 
         var statusAddrs = statusAddrsRaw;
         var analogAddrs = analogAddrsRaw;
@@ -323,6 +356,9 @@ public sealed class TmTagListsDocumentViewModel :
             _api.UpdateStatuses(statuses),
             _api.UpdateAnalogs(analogs),
             _api.UpdateAccums(accums));
+
+        if (version != _listTagsVersion)
+            return;
 
         Statuses.AddRange(statuses);
         Analogs.AddRange(analogs);
