@@ -55,6 +55,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists
         private const int UpdateInterval = 2000;
         private Guid? _serializedId;
         private TmAddr? _highlightedTmAddr;
+        private int _loadListTagsVersion;
 
         public IObservableCollection<TmTagList> Lists { get; } = new BindableCollection<TmTagList>();
         public IObservableCollection<TmStatus> Statuses { get; } = new BindableCollection<TmStatus>();
@@ -234,6 +235,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists
             // PollingStartApproach.WhenDocumentIsActive.
             if (IsAutoUpdateTagsValuesToggled)
             {
+                _updateService?.StopAsync();
                 _updateService = new UpdateService(this);
                 _updateService.StartAsync();
             }
@@ -249,15 +251,25 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists
         private async void LoadLists()
         {
             IsBusy = true;
-            var listsDto = await _infr.DbService.GetOwnAndForeignTmTagLists();
+            try
+            {
+                var listsDto = await _infr.DbService.GetOwnAndForeignTmTagLists();
 
-            Lists.Clear();
-            Lists.AddRange(_infr.Mapper.Map<List<TmTagList>>(listsDto));
+                Lists.Clear();
+                Lists.AddRange(_infr.Mapper.Map<List<TmTagList>>(listsDto));
 
-            // An empty string, not null, clears the message once lists exist.
-            ErrorMessage = Lists.Count == 0 ? "Пользовательские списки отсутствуют" : "";
-
-            IsBusy = false;
+                // An empty string, not null, clears the message once lists exist.
+                ErrorMessage = Lists.Count == 0 ? "Пользовательские списки отсутствуют" : "";
+            }
+            catch (Exception ex)
+            {
+                ErrorMessage = ex.Message;
+                return;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
             SelectTheNeededList();
         }
 
@@ -292,6 +304,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists
         /// </summary>
         private async Task LoadListTags(Guid listId)
         {
+            var version = ++_loadListTagsVersion;
             IsBusy = true;
             // Tables are cleared before the fetch so rows of the previous list never show under
             // the new list name.
@@ -322,6 +335,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists
                 _api.UpdateAnalogs(analogs),
                 _api.UpdateAccums(accums)
             );
+
+            if (version != _loadListTagsVersion) return;
 
             Statuses.AddRange(statuses);
             Analogs.AddRange(analogs);
