@@ -36,6 +36,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
         private TmTagList _selectedList;
         private TmAddr _highlightedTmAddr;
         private bool _isBusy;
+        private int _loadVersion;
 
         [ImportingConstructor]
         public TmTagListsEditorDocumentViewModel(IOikDataApi api, IInfrastructure infr, IShell shell,
@@ -273,7 +274,16 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
         /// </summary>
         public async void DeleteList(TmTagList list)
         {
-            IReadOnlyCollection<SchemeBindingDto> schemeBindings = await _infr.DbService.FindTmTagListBindings(list.Id);
+            IReadOnlyCollection<SchemeBindingDto> schemeBindings;
+            try
+            {
+                schemeBindings = await _infr.DbService.FindTmTagListBindings(list.Id);
+            }
+            catch (Exception ex)
+            {
+                ShowToastError(ex.Message);
+                return;
+            }
             if (schemeBindings.Count > 0)
             {
                 if (!await GetRelevantModalService()
@@ -316,6 +326,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
         private async Task LoadCurrentListTmTags()
         {
             IsBusy = true;
+            int loadVersion = ++_loadVersion;
             Statuses.IsNotifying = false;
             Analogs.IsNotifying = false;
             Accums.IsNotifying = false;
@@ -335,6 +346,12 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
                 _api.UpdateAnalogsPropertiesAndClassData(analogs.ToDictionary(t => t.TmAddr.ToTma()), PreferApi.None),
                 _api.UpdateAccumsPropertiesAndClassData(accums.ToDictionary(t => t.TmAddr.ToTma()), PreferApi.None)
             );
+
+            // A newer load has started meanwhile and will fill the collections itself.
+            if (loadVersion != _loadVersion)
+            {
+                return;
+            }
 
             Statuses.AddRange(statuses);
             Analogs.AddRange(analogs);
@@ -681,6 +698,10 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
 
             while (await _collectionChangedTimer.WaitForNextTickAsync())
             {
+                if (IsBusy)
+                {
+                    continue;
+                }
                 if (!_hasUnsavedChanges)
                 {
                     break;
@@ -689,7 +710,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
                 await SaveCurrentListTmTags();
             }
 
-            _collectionChangedTimer.Dispose();
+            _collectionChangedTimer?.Dispose();
             _collectionChangedTimer = null;
         }
 
