@@ -47,6 +47,7 @@ public sealed class TmTagListsEditorViewModel :
         {
             if (Equals(_selectedList, value))
                 return;
+            SavePendingTmTags(_selectedList);
             _selectedList = value;
             OnSelectedListChanged();
             OnPropertyChanged();
@@ -138,9 +139,16 @@ public sealed class TmTagListsEditorViewModel :
     private async void LoadLists()
     {
         IsBusy = true;
-        var listDtos = await _infr.DbService.GetOwnTmTagLists();
-        Lists.Clear();
-        Lists.AddRange(_infr.Mapper.Map<List<TmTagList>>(listDtos));
+        try
+        {
+            var listDtos = await _infr.DbService.GetOwnTmTagLists();
+            Lists.Clear();
+            Lists.AddRange(_infr.Mapper.Map<List<TmTagList>>(listDtos));
+        }
+        catch (Exception e)
+        {
+            ShowToastError(e.Message);
+        }
         IsBusy = false;
     }
 
@@ -218,21 +226,21 @@ public sealed class TmTagListsEditorViewModel :
     /// </summary>
     public async void DeleteList(TmTagList list)
     {
-        var schemeBindings = await _infr.DbService.FindTmTagListBindings(list.Id);
-        if (schemeBindings.Count > 0)
-        {
-            var confirmMessage = $"Подтвердите удаление списка \"{list.Name}\". Он участвует в привязках к схемам: {schemeBindings.Count}, они также будут удалены";
-            if (await DialogExtensions.ConfirmAsync(GetRelevantModalService(), confirmMessage, "Удалить список") is false)
-                return;
-        }
-        else
-        {
-            if (await DialogExtensions.ConfirmAsync(GetRelevantModalService(), $"Подтвердите удаление списка \"{list.Name}\"", "Удалить список") is false)
-                return;
-        }
-
         try
         {
+            var schemeBindings = await _infr.DbService.FindTmTagListBindings(list.Id);
+            if (schemeBindings.Count > 0)
+            {
+                var confirmMessage = $"Подтвердите удаление списка \"{list.Name}\". Он участвует в привязках к схемам: {schemeBindings.Count}, они также будут удалены";
+                if (await DialogExtensions.ConfirmAsync(GetRelevantModalService(), confirmMessage, "Удалить список") is false)
+                    return;
+            }
+            else
+            {
+                if (await DialogExtensions.ConfirmAsync(GetRelevantModalService(), $"Подтвердите удаление списка \"{list.Name}\"", "Удалить список") is false)
+                    return;
+            }
+
             await _infr.DbService.DeleteTmTagList(list.Id);
             foreach (var bindingId in schemeBindings)
                 await _infr.DbService.DeleteBinding(bindingId);
@@ -261,21 +269,28 @@ public sealed class TmTagListsEditorViewModel :
         Analogs.Clear();
         Accums.Clear();
 
-        var (statusAddrs, analogAddrs, accumAddrs) = await _infr.DbService.GetTmTagListTags(SelectedList.Id);
-        var statuses = statusAddrs.Select(addr => new TmStatus(addr)).ToList();
-        var analogs = analogAddrs.Select(addr => new TmAnalog(addr)).ToList();
-        var accums = accumAddrs.Select(addr => new TmAccum(addr)).ToList();
+        try
+        {
+            var (statusAddrs, analogAddrs, accumAddrs) = await _infr.DbService.GetTmTagListTags(SelectedList.Id);
+            var statuses = statusAddrs.Select(addr => new TmStatus(addr)).ToList();
+            var analogs = analogAddrs.Select(addr => new TmAnalog(addr)).ToList();
+            var accums = accumAddrs.Select(addr => new TmAccum(addr)).ToList();
 
-        // Names and class data for all three kinds of points are fetched in parallel before the
-        // items are added, so the lists never show points without those details. ToDictionary
-        // throws if a list has two points with the same address.
-        await Task.WhenAll(_api.UpdateStatusesPropertiesAndClassData(statuses.ToDictionary(t => t.TmAddr.ToTma())),
-            _api.UpdateAnalogsPropertiesAndClassData(analogs.ToDictionary(t => t.TmAddr.ToTma())),
-            _api.UpdateAccumsPropertiesAndClassData(accums.ToDictionary(t => t.TmAddr.ToTma())));
+            // Names and class data for all three kinds of points are fetched in parallel before the
+            // items are added, so the lists never show points without those details. ToDictionary
+            // throws if a list has two points with the same address.
+            await Task.WhenAll(_api.UpdateStatusesPropertiesAndClassData(statuses.ToDictionary(t => t.TmAddr.ToTma())),
+                _api.UpdateAnalogsPropertiesAndClassData(analogs.ToDictionary(t => t.TmAddr.ToTma())),
+                _api.UpdateAccumsPropertiesAndClassData(accums.ToDictionary(t => t.TmAddr.ToTma())));
 
-        Statuses.AddRange(statuses);
-        Analogs.AddRange(analogs);
-        Accums.AddRange(accums);
+            Statuses.AddRange(statuses);
+            Analogs.AddRange(analogs);
+            Accums.AddRange(accums);
+        }
+        catch (Exception e)
+        {
+            ShowToastError(e.Message);
+        }
 
         // Notifications must be turned back on before Refresh. Otherwise Refresh would be
         // suppressed and the bound views would keep their old contents.
@@ -534,16 +549,42 @@ public sealed class TmTagListsEditorViewModel :
         if (_collectionChangedTimer is not null)
             return;
 
-        _collectionChangedTimer = new PeriodicTimer(TimeSpan.FromMilliseconds(500));
+        var timer = new PeriodicTimer(TimeSpan.FromMilliseconds(500));
+        _collectionChangedTimer = timer;
         
-        // The loop runs only once. After the first tick it saves, disposes the timer and clears
-        // the field, so the next collection change starts a new debounce window.
-        while (await _collectionChangedTimer.WaitForNextTickAsync())
+        // The loop runs only once. After the first tick it disposes the timer, clears the field
+        // and saves, so the next collection change starts a new debounce window.
+        while (await timer.WaitForNextTickAsync())
         {
-            await SaveCurrentListTmTags();
-            _collectionChangedTimer.Dispose();
+            timer.Dispose();
+            if (_collectionChangedTimer != timer)
+                break;
             _collectionChangedTimer = null;
+            await SaveCurrentListTmTags();
             break;
+        }
+    }
+
+    private async void SavePendingTmTags(TmTagList list)
+    {
+        if (_collectionChangedTimer is null)
+            return;
+        _collectionChangedTimer.Dispose();
+        _collectionChangedTimer = null;
+        if (list is null)
+            return;
+
+        var statusAddrs = Statuses.Select(tm => tm.TmAddr).ToList();
+        var analogAddrs = Analogs.Select(tm => tm.TmAddr).ToList();
+        var accumAddrs = Accums.Select(tm => tm.TmAddr).ToList();
+        try
+        {
+            await _infr.DbService.UpdateTmTagListTags(list.Id, statusAddrs, analogAddrs, accumAddrs);
+            ShowToast("Изменения пользовательского списка сохранены");
+        }
+        catch (Exception e)
+        {
+            ShowToastError(e.Message);
         }
     }
 
