@@ -356,12 +356,15 @@ public sealed class TagCollectionEditorVm : DialogBase, ITagCollectionEditor
     }
   }
 
+  private int _loadTagsVersion;
+
   /// <summary>
-  /// async void and not reentrant-guarded: two quick switches can both miss the cache and both
-  /// reach Add with the same key.
+  /// async void: only the latest call fills SourceItems, and a key cached meanwhile by another call
+  /// is reused.
   /// </summary>
   public async void LoadTags()
   {
+    var version = ++_loadTagsVersion;
     SourceItems.Clear();
 
     if (SelectedRtu == null || SourceItemsType == TmType.None)
@@ -373,8 +376,12 @@ public sealed class TagCollectionEditorVm : DialogBase, ITagCollectionEditor
     if (!_sourceItemsCache.TryGetValue(cacheKey, out var items))
     {
       items = await PrepareSourceItems(cacheKey);
-      _sourceItemsCache.Add(cacheKey, items);
+      if (!_sourceItemsCache.TryAdd(cacheKey, items))
+        items = _sourceItemsCache[cacheKey];
     }
+
+    if (version != _loadTagsVersion)
+      return;
 
     if (items != null)
       SourceItems.AddRange(items);
