@@ -23,6 +23,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.ApsWidget
         private readonly IOikDataApi _api;
         private readonly IAppTimers _appTimers;
         private readonly Timer _updateTimer;
+        private volatile bool _isPolling;
         
         public override PollingStartApproach PollingStartApproach => PollingStartApproach.OnActivate;
 
@@ -71,12 +72,14 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.ApsWidget
         {
             // The blink handler and the poll timer are paired with their removal on deactivation.
             _appTimers.BlinkEvent.AddHandler(Blink);
+            _isPolling = true;
             _updateTimer.StartTimer(0);
         }
 
         protected override void OnPollingDeactivated(bool isLast)
         {
             _appTimers.BlinkEvent.RemoveHandler(Blink);
+            _isPolling = false;
             _updateTimer.StopTimer();
         }
 
@@ -87,7 +90,10 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.ApsWidget
         private async void UpdateTick(object state)
         {
             await Update();
-            _updateTimer.StartTimer(UpdateInterval);
+            if (_isPolling)
+            {
+                _updateTimer.StartTimer(UpdateInterval);
+            }
         }
 
         private async Task Update()
