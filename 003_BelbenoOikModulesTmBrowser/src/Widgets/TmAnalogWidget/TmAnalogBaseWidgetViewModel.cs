@@ -177,6 +177,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 		#region Update Impl
 		private async Task Update()
 		{
+			// Nothing is refreshed until a signal key has been bound.
+			if (TmAnalog is null) return;
 			await _api.UpdateAnalog(TmAnalog!);
 			// Tooltip is two lines: point name, then value with its unit.
 			ToolTip = $"{TmAnalog!.Name}{Environment.NewLine}{TmAnalog.ValueWithUnitString}";

@@ -338,8 +338,8 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
 
         protected virtual async Task Update()
         {
-            // This runs every second. TmStatus is assumed to be non-null here because the tooltip
-            // dereferences it.
+            // This runs every second. Nothing is refreshed until a signal key has been bound.
+            if (TmStatus is null) return;
             await _api.UpdateStatus(TmStatus);
             ToolTip = $"{TmStatus!.Name}{Environment.NewLine}{TmStatus.StatusCaption}";
         }
