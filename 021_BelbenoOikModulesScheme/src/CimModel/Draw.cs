@@ -91,16 +91,14 @@ namespace Belbeno.Oik.Modules.Scheme.CimModel
             {
                 if (isClosed)
                 {
-                    // The closed head subtracts the offsets, so its triangle lies on the side away
-                    // from (x2, y2).
                     path.MoveTo(x1, y1);
-                    path.LineTo(x1 - pointerSize * (float)Math.Cos(arrowAtan + arrowAngle), y1 - pointerSize * (float)Math.Sin(arrowAtan + arrowAngle));
-                    path.LineTo(x1 - pointerSize * (float)Math.Cos(arrowAtan - arrowAngle), y1 - pointerSize * (float)Math.Sin(arrowAtan - arrowAngle));
+                    path.LineTo(x1 + pointerSize * (float)Math.Cos(arrowAtan + arrowAngle), y1 + pointerSize * (float)Math.Sin(arrowAtan + arrowAngle));
+                    path.LineTo(x1 + pointerSize * (float)Math.Cos(arrowAtan - arrowAngle), y1 + pointerSize * (float)Math.Sin(arrowAtan - arrowAngle));
                     path.LineTo(x1, y1);
                 }
                 else
                 {
-                    // The open head adds the offsets, so the chevron opens toward (x2, y2), unlike
+                    // The open head adds the offsets, so the chevron opens toward (x2, y2), like
                     // the closed variant.
                     path.MoveTo(x1 + pointerSize * (float)Math.Cos(arrowAtan + arrowAngle), y1 + pointerSize * (float)Math.Sin(arrowAtan + arrowAngle));
                     path.LineTo(x1, y1);

@@ -482,10 +482,10 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
                 if (isClosed)
                 {
                     path.MoveTo(x1, y1);
-                    path.LineTo(x1 - pointerSize * (float)Math.Cos(angle + arrowPointerAngle),
-                        y1 - pointerSize * (float)Math.Sin(angle + arrowPointerAngle));
-                    path.LineTo(x1 - pointerSize * (float)Math.Cos(angle - arrowPointerAngle),
-                        y1 - pointerSize * (float)Math.Sin(angle - arrowPointerAngle));
+                    path.LineTo(x1 + pointerSize * (float)Math.Cos(angle + arrowPointerAngle),
+                        y1 + pointerSize * (float)Math.Sin(angle + arrowPointerAngle));
+                    path.LineTo(x1 + pointerSize * (float)Math.Cos(angle - arrowPointerAngle),
+                        y1 + pointerSize * (float)Math.Sin(angle - arrowPointerAngle));
                     path.LineTo(x1, y1);
                 }
                 else

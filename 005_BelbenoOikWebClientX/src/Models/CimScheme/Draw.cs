@@ -174,13 +174,13 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme
 
             using var path = new SKPath();
 
-            // The closed variant subtracts from (x1,y1), which puts the triangle beyond the start
-            // point rather than over the shaft, unlike the open variant below.
+            // The closed variant adds to (x1,y1), which puts the triangle over the shaft, like the
+            // open variant below.
             if (isClosed)
             {
                 path.MoveTo(x1, y1);
-                path.LineTo(x1 - pointerSize * (float)Math.Cos(rad + angle), y1 - pointerSize * (float)Math.Sin(rad + angle));
-                path.LineTo(x1 - pointerSize * (float)Math.Cos(rad - angle), y1 - pointerSize * (float)Math.Sin(rad - angle));
+                path.LineTo(x1 + pointerSize * (float)Math.Cos(rad + angle), y1 + pointerSize * (float)Math.Sin(rad + angle));
+                path.LineTo(x1 + pointerSize * (float)Math.Cos(rad - angle), y1 + pointerSize * (float)Math.Sin(rad - angle));
                 path.LineTo(x1, y1);
             }
             else
