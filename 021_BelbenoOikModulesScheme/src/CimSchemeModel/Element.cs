@@ -986,15 +986,13 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 						}
 						// Only the first macro that matches a line is applied; the rest are not
 						// tried for that line.
-						sb.Append(line.Replace(match.Groups[0].Value, content));
+						sb.AppendLine(line.Replace(match.Groups[0].Value, content));
 						break;
 					}
 				}
 				if (!hasMatch)
 				{
-					// Lines are appended without separators, so the script relies on explicit
-					// semicolons rather than line breaks between statements.
-					sb.Append(line);
+					sb.AppendLine(line);
 				}
 			}
 

@@ -897,13 +897,13 @@ public abstract class Element : Scheme.IPlacardHost
                             macroContent = macroContent.Replace(macro.Args[i], replacements[i].Value);
                         }
                     }
-                    rv.Append(line.Replace(match.Groups[0].Value, macroContent));
+                    rv.AppendLine(line.Replace(match.Groups[0].Value, macroContent));
                     break;
                 }
             }
             if (!isMacroFound)
             {
-                rv.Append(line);
+                rv.AppendLine(line);
             }
         }
 
