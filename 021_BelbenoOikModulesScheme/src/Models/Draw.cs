@@ -86,9 +86,8 @@ namespace Belbeno.Oik.Modules.Scheme.Models
         }
 
         /// <summary>
-        /// Puts the head at (x1,y1), pointing away from (x2,y2). The closed branch subtracts the
-        /// offsets like DrawArrow, so its wings lie on the far side of x1 from the line, while the
-        /// open branch adds them and the wings lie along the line.
+        /// Puts the head at (x1,y1), pointing away from (x2,y2). Both branches add the offsets, so
+        /// the wings lie along the line.
         /// </summary>
         public static void DrawReverseArrow(this SKCanvas canvas, float x1, float y1, float x2, float y2, float pointerSize, bool isClosed, SKPaint paint)
         {
@@ -99,8 +98,8 @@ namespace Belbeno.Oik.Modules.Scheme.Models
                 if (isClosed)
                 {
                     path.MoveTo(x1, y1);
-                    path.LineTo(x1 - pointerSize * (float)System.Math.Cos(angle + arrowAngle), y1 - pointerSize * (float)System.Math.Sin(angle + arrowAngle));
-                    path.LineTo(x1 - pointerSize * (float)System.Math.Cos(angle - arrowAngle), y1 - pointerSize * (float)System.Math.Sin(angle - arrowAngle));
+                    path.LineTo(x1 + pointerSize * (float)System.Math.Cos(angle + arrowAngle), y1 + pointerSize * (float)System.Math.Sin(angle + arrowAngle));
+                    path.LineTo(x1 + pointerSize * (float)System.Math.Cos(angle - arrowAngle), y1 + pointerSize * (float)System.Math.Sin(angle - arrowAngle));
                     path.LineTo(x1, y1);
                 }
                 else

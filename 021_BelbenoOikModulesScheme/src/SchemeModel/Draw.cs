@@ -101,8 +101,8 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 		}
 
 		/// <summary>
-		/// Draws the head at (x1, y1). The open V has its barbs leaning toward (x2, y2), while the
-		/// closed triangle has them extending away from it.
+		/// Draws the head at (x1, y1). The open V and the closed triangle both have their barbs
+		/// leaning toward (x2, y2).
 		/// </summary>
 		public static void DrawReverseArrow(this SKCanvas canvas, float x1, float y1, float x2, float y2, float pointerSize, bool isClosed, SKPaint paint)
 		{
@@ -112,8 +112,8 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 			if (isClosed)
 			{
 				p.MoveTo(x1, y1);
-				p.LineTo(x1 - pointerSize * (float)Math.Cos(angle + degrees), y1 - pointerSize * (float)Math.Sin(angle + degrees));
-				p.LineTo(x1 - pointerSize * (float)Math.Cos(angle - degrees), y1 - pointerSize * (float)Math.Sin(angle - degrees));
+				p.LineTo(x1 + pointerSize * (float)Math.Cos(angle + degrees), y1 + pointerSize * (float)Math.Sin(angle + degrees));
+				p.LineTo(x1 + pointerSize * (float)Math.Cos(angle - degrees), y1 + pointerSize * (float)Math.Sin(angle - degrees));
 				p.LineTo(x1, y1);
 			}
 			else

@@ -110,14 +110,13 @@ public static class Draw
         float arrowAngleRad = MathUtil.DegreeToRad(30f);
         var angle = (float)Math.Atan2(y2 - y1, x2 - x1);
         using var path = new SKPath();
-        // The closed head subtracts the offsets, so its triangle lies beyond x1 on the far side
-        // from x2, while the open V adds them and lies between x1 and x2; the two variants face
-        // opposite ways.
+        // Both variants add the offsets, so the closed triangle and the open V lie between x1
+        // and x2 and face the same way.
         if (isClosed)
         {
             path.MoveTo(x1, y1);
-            path.LineTo(x1 - pointerSize * (float)Math.Cos(angle + arrowAngleRad), y1 - pointerSize * (float)Math.Sin(angle + arrowAngleRad));
-            path.LineTo(x1 - pointerSize * (float)Math.Cos(angle - arrowAngleRad), y1 - pointerSize * (float)Math.Sin(angle - arrowAngleRad));
+            path.LineTo(x1 + pointerSize * (float)Math.Cos(angle + arrowAngleRad), y1 + pointerSize * (float)Math.Sin(angle + arrowAngleRad));
+            path.LineTo(x1 + pointerSize * (float)Math.Cos(angle - arrowAngleRad), y1 + pointerSize * (float)Math.Sin(angle - arrowAngleRad));
             path.LineTo(x1, y1);
         }
         else
