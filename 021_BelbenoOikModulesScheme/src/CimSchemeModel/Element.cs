@@ -1299,8 +1299,6 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 				throw new Exception("Неизвестное имя свойства");
 			}
 
-			// Colours can be written but not read; those names fall through to the default branch
-			// and throw.
 			switch (prop)
 			{
 				case SchemeScriptProp.Z:
@@ -1323,6 +1321,12 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 					return RotateAngle;
 				case SchemeScriptProp.Scale:
 					return Scale;
+				case SchemeScriptProp.Color:
+					return ColorDefault.ToString();
+				case SchemeScriptProp.BgColor:
+					return BgColor.ToString();
+				case SchemeScriptProp.BorderColor:
+					return BorderColor.ToString();
 				case SchemeScriptProp.Text:
 					// Text exists only on AnalogElement; other elements read it as null, while
 					// writing it throws.

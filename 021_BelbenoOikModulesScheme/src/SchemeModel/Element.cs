@@ -1318,9 +1318,8 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
         }
 
         /// <summary>
-        /// Color, BgColor and BorderColor can be set but are not read here, so asking for them
-        /// falls into the default branch and throws. Text returns null for elements that are not
-        /// AnalogElement.
+        /// Color, BgColor and BorderColor are read as colour strings. Text returns null for
+        /// elements that are not AnalogElement.
         /// </summary>
         public object GetProperty(string propertyName)
         {
@@ -1351,6 +1350,13 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
                     return RotateAngle;
                 case SchemeScriptProp.ScalePower:
                     return ScalePower;
+
+                case SchemeScriptProp.Color:
+                    return ColorDefault.ToString();
+                case SchemeScriptProp.BgColor:
+                    return BgColor.ToString();
+                case SchemeScriptProp.BorderColor:
+                    return BorderColor.ToString();
 
                 case SchemeScriptProp.Text:
                     return (this as AnalogElement)?.MainText;

@@ -1200,6 +1200,9 @@ public abstract class Element : Scheme.IPlacardHost
             case SchemeScriptProp.IsMirrored: return IsMirrored;
             case SchemeScriptProp.RotateAngle: return RotateAngle;
             case SchemeScriptProp.Scale: return Scale;
+            case SchemeScriptProp.Color: return ColorDefault.ToString();
+            case SchemeScriptProp.BgColor: return BgColor.ToString();
+            case SchemeScriptProp.BorderColor: return BorderColor.ToString();
             // Non-analog elements return null here instead of throwing.
             case SchemeScriptProp.Text:
                 return this is AnalogElement analogElement ? analogElement.MainText : null;
