@@ -75,7 +75,8 @@ public class Label : AnalogElement
             paint.IsAntialias = true;
             // MeasureText gives Top as a negative offset from the baseline, so drawing at -Top
             // puts the text top at y 0 of the box.
-            canvas.DrawText(_textBlob, 0, -_textBound.Top, paint);
+            if (_textBlob != null)
+                canvas.DrawText(_textBlob, 0, -_textBound.Top, paint);
         }
 
         DrawAnalogMarks(canvas, X2 - X1, Y2 - Y1);
