@@ -127,12 +127,12 @@ public class Text : AnalogElement
         // middle; any other value leaves it at the top.
         if (VerticalAlignment == Modus.ExtraVerticalAlignment.Bottom)
         {
-            dx -= height * MathUtil.Sin(RotateAngle);
+            dx += height * MathUtil.Sin(RotateAngle);
             dy -= height * MathUtil.Cos(RotateAngle);
         }
         else if (VerticalAlignment == Modus.ExtraVerticalAlignment.Center)
         {
-            dx -= height / 2 * MathUtil.Sin(RotateAngle);
+            dx += height / 2 * MathUtil.Sin(RotateAngle);
             dy -= height / 2 * MathUtil.Cos(RotateAngle);
         }
 

@@ -112,12 +112,12 @@ public class Text : AnalogElement
         // the horizontal shift above.
         if (VerticalAlignment == Modus.ExtraVerticalAlignment.Bottom)
         {
-            dxRotate -= h * MathUtil.Sin(RotateAngle);
+            dxRotate += h * MathUtil.Sin(RotateAngle);
             dyRotate -= h * MathUtil.Cos(RotateAngle);
         }
         else if (VerticalAlignment == Modus.ExtraVerticalAlignment.Center)
         {
-            dxRotate -= h / 2f * MathUtil.Sin(RotateAngle);
+            dxRotate += h / 2f * MathUtil.Sin(RotateAngle);
             dyRotate -= h / 2f * MathUtil.Cos(RotateAngle);
         }
 
