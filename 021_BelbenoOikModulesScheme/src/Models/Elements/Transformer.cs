@@ -169,7 +169,7 @@ namespace Belbeno.Oik.Modules.Scheme.Models.Elements
                         break;
 
                     case 5:
-                        width = (_windingRadius * 2 - 3f) * 2;
+                        width = (_windingRadius * 2 - 3f) * 3;
                         height = (_windingRadius * 2 - 3f) * 2;
                         break;
                 }

@@ -136,7 +136,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
                     break;
 
                 case 5:
-                    width = (_windingRadius * 2 - 3) * 2;
+                    width = (_windingRadius * 2 - 3) * 3;
                     height = (_windingRadius * 2 - 3) * 2;
 
                     break;

@@ -170,7 +170,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
                     }
                     break;
                 case 5:
-                    w = (_windingRadius * 2 - 3) * 2;
+                    w = (_windingRadius * 2 - 3) * 3;
                     h = (_windingRadius * 2 - 3) * 2;
                     break;
             }
