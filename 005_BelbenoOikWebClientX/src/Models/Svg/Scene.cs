@@ -840,6 +840,10 @@ namespace Belbeno.Oik.Web.ClientX.Models.Svg
             {
                 tmAnalog.PropertyChanged -= OnTmChanged;
             }
+
+            _cachedImage?.Dispose();
+            _cachedImage = null;
+            _svg?.Dispose();
         }
     }
 }
