@@ -27,6 +27,7 @@ public partial class AlertsMonitor : OikComponent, IDisposable
     private List<TmAlert>? _alerts;
     private int[] _alertsCountByImportance = new int[4];
     private PeriodicTimer? _checkupTimer;
+    private bool _disposed;
 
     private bool _canAck;
     private bool _canAckAll;
@@ -176,6 +177,11 @@ public partial class AlertsMonitor : OikComponent, IDisposable
         // The first load happens before subscribing, so the grid has data before any change event
         // can trigger a refresh.
         await Update();
+
+        if (_disposed)
+        {
+            return;
+        }
 
         // Bursts of change events are collapsed to at most one refresh per second; the one-minute
         // timer covers missed events.
@@ -517,9 +523,13 @@ public partial class AlertsMonitor : OikComponent, IDisposable
     /// </summary>
     public void Dispose()
     {
-        EventBus.Unsubscribe(_alertsChangedHandler);
+        _disposed = true;
+        if (_alertsChangedHandler != null)
+        {
+            EventBus.Unsubscribe(_alertsChangedHandler);
+        }
         _checkupTimer?.Dispose();
-        _alertsChangedHandler.Dispose();
+        _alertsChangedHandler?.Dispose();
         SaveContext();
     }
 }
