@@ -19,7 +19,7 @@ public class AnalogChart : ComponentBase, IDisposable
 
     private int _chartWidth = 360;
 
-    private SliceType lastSliceType = SliceType.Hour;
+    private SliceType? lastSliceType;
 
     [Parameter] public AnalogSeriesInfo SeriesInfo { get; set; } = null!;
     [Parameter] public bool IsGroup { get; set; }
@@ -207,8 +207,8 @@ public class AnalogChart : ComponentBase, IDisposable
 
     private void SetupChartToolTipProperties()
     {
-        // Tooltip options are rebuilt only when the slice type changes; lastSliceType starts as
-        // Hour, so an initial Hour selection keeps the default tooltip.
+        // Tooltip options are rebuilt only when the slice type changes; lastSliceType starts
+        // unset, so the first call always builds the tooltip.
         if (ChartPageOptions.SelectedSliceType == lastSliceType)
             return;
 
