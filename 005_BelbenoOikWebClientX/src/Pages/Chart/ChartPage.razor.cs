@@ -170,10 +170,11 @@ public partial class ChartPage : OikPage, IDisposable
     {
         // The timer replaces any earlier one. The caller disposes the old timer first, which ends
         // that loop because WaitForNextTickAsync then returns false.
-        _trackingTimer = new PeriodicTimer(TimeSpan.FromMilliseconds(2000));
+        var timer = new PeriodicTimer(TimeSpan.FromMilliseconds(2000));
+        _trackingTimer = timer;
         _isBusy = true;
         await Refresh();
-        while (await _trackingTimer.WaitForNextTickAsync())
+        while (await timer.WaitForNextTickAsync())
         {
             // Ticks are skipped while a refresh is in flight, so slow requests don't stack up
             // every 2 seconds.

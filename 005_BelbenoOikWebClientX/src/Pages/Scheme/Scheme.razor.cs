@@ -2467,8 +2467,9 @@ public class Scheme : OikPage, IDisposable
     /// </summary>
     private async void RunMainUpdateTimer()
     {
-        _mainUpdateTimer = new PeriodicTimer(_mainUpdateInterval);
-        while (await _mainUpdateTimer.WaitForNextTickAsync())
+        var timer = new PeriodicTimer(_mainUpdateInterval);
+        _mainUpdateTimer = timer;
+        while (await timer.WaitForNextTickAsync())
         {
             await UpdateTelemetry();
             InvokeScriptUpdate();
@@ -2478,8 +2479,9 @@ public class Scheme : OikPage, IDisposable
 
     private async void RunExtraUpdateTimer()
     {
-        _extraUpdateTimer = new PeriodicTimer(_extraUpdateInterval);
-        while (await _extraUpdateTimer.WaitForNextTickAsync())
+        var timer = new PeriodicTimer(_extraUpdateInterval);
+        _extraUpdateTimer = timer;
+        while (await timer.WaitForNextTickAsync())
         {
             await UpdateModelTopology();
             await UpdatePlacardsAndPermittedGrounds();
