@@ -16,6 +16,8 @@ public class ExcelDashboardPage : OikPage, IAsyncDisposable
 {
     private readonly string _spreadsheetId = "spreadsheet";
     private byte[]? _sheetSource;
+    private Guid _loadedDocId;
+    private bool _spreadsheetInitialised;
 
     [Parameter] public Guid DocId { get; set; }
 
@@ -51,8 +53,18 @@ public class ExcelDashboardPage : OikPage, IAsyncDisposable
         builder.CloseElement();
     }
 
-    protected override async Task OnInitializedAsync()
+    protected override async Task OnParametersSetAsync()
     {
+        if (DocId == _loadedDocId)
+            return;
+        _loadedDocId = DocId;
+        _sheetSource = null;
+        if (_spreadsheetInitialised)
+        {
+            _spreadsheetInitialised = false;
+            await JsInterop.DestroySpreadsheet(_spreadsheetId);
+        }
+
         SetTitleAndIcon(L.DocType_ExcelDashboard, PageIcon.ExcelDashboard);
 
         try
@@ -74,11 +86,11 @@ public class ExcelDashboardPage : OikPage, IAsyncDisposable
     {
         // Nothing to initialise until content exists; the host div is not rendered before then
         // either.
-        if (_sheetSource == null)
+        if (_sheetSource == null || _spreadsheetInitialised)
             return;
 
-        // Runs after every render, not only the first, so each rerender initialises the
-        // spreadsheet again with the same id and bytes.
+        // Runs once per loaded document, so rerenders keep the existing spreadsheet.
+        _spreadsheetInitialised = true;
         await JsInterop.InitSpreadsheet(_spreadsheetId, _sheetSource);
     }
 

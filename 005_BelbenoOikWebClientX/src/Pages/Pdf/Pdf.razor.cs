@@ -25,6 +25,7 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Pdf
         [Inject] private IInfrastructure Infrastructure { get; set; }
 
         private byte[] _pdfSource;
+        private Guid _loadedDocId;
 
 
         /// <inheritdoc />
@@ -86,8 +87,14 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Pdf
 
 
         /// <inheritdoc />
-        protected override async Task OnInitializedAsync()
+        protected override async Task OnParametersSetAsync()
         {
+            // The router reuses this component for another document, so load it again.
+            if (DocId == _loadedDocId)
+                return;
+            _loadedDocId = DocId;
+            _pdfSource = null;
+
             try
             {
                 // The name is fetched before the content, so the title and the shared context are
