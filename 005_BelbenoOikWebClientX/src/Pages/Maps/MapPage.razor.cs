@@ -106,10 +106,16 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Maps
 
 
         /// <summary>
-        /// Layers are declared in this order: marker, bubble, then tile.
+        /// Layers are declared in this order: tile, marker, then bubble.
         /// </summary>
         private void BuildLayerList(RenderTreeBuilder builder)
         {
+            builder.OpenComponent<MapLayer>(11);
+            builder.AddComponentParameter(12, "Type", (MapLayersType?)MapLayersType.Tile);
+            builder.AddComponentParameter(13, "UrlTemplate", UrlTemplate);
+            builder.AddComponentParameter(14, "Subdomains", Subdomains);
+            builder.CloseComponent();
+
             builder.OpenComponent<MapLayer>(0);
             builder.AddComponentParameter(1, "Type", (MapLayersType?)MapLayersType.Marker);
             builder.AddComponentParameter(2, "Data", _markers);
@@ -125,12 +131,6 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Maps
             builder.AddComponentParameter(8, "LocationField", "LatLng");
             builder.AddComponentParameter(9, "ValueField", "Value");
             builder.AddAttribute(10, "ChildContent", (RenderFragment)BuildBubbleSettings);
-            builder.CloseComponent();
-
-            builder.OpenComponent<MapLayer>(11);
-            builder.AddComponentParameter(12, "Type", (MapLayersType?)MapLayersType.Tile);
-            builder.AddComponentParameter(13, "UrlTemplate", UrlTemplate);
-            builder.AddComponentParameter(14, "Subdomains", Subdomains);
             builder.CloseComponent();
         }
 
@@ -160,7 +160,7 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Maps
 
 
         /// <inheritdoc />
-        protected override async Task OnInitializedAsync()
+        protected override async Task OnParametersSetAsync()
         {
             SetTitleAndIcon("Карта", PageIcon.Globe);
 
