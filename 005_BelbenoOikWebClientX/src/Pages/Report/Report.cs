@@ -34,6 +34,7 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Report
 
         private bool _isInit;
         private string _loadErrorMessage = string.Empty;
+        private Guid _loadedDocId;
         private string _token;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -91,6 +92,7 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Report
 
         protected override async Task OnInitializedAsync()
         {
+            _loadedDocId = DocId;
             // Runs before the lookup so a context meant for a different report cannot leak its
             // parameters into this one.
             ResetContextIfNewReport();
@@ -113,6 +115,14 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Report
                 // Set in finally so the page leaves the busy state on both success and failure.
                 _isInit = true;
             }
+        }
+
+        protected override async Task OnParametersSetAsync()
+        {
+            await base.OnParametersSetAsync();
+            // The router reuses this component for another report, so load it again.
+            if (DocId != _loadedDocId)
+                await OnInitializedAsync();
         }
 
         private void ResetContextIfNewReport()
