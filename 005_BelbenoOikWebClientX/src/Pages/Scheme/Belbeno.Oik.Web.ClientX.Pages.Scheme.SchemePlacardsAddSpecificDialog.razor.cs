@@ -57,10 +57,10 @@ public partial class SchemePlacardsAddSpecificDialog : ComponentBase
 
     private async Task OnInstall()
     {
-        // For an element with permitted ground, scale and position come from its preset placard
+        // For a ground placard on an element with permitted ground, scale and position come from its preset placard
         // instead of the user's config.
-        var selectedScale = Element!.IsGroundPermitted
-            ? Element.PermittedGround!.Placard!.Scale
+        var selectedScale = IsSimpleConfigNeeded
+            ? Element!.PermittedGround!.Placard!.Scale
             : _config.SelectedScales.FirstOrDefault()?.Scale;
         // A missing type or scale aborts without closing the dialog.
         if (_type == null || selectedScale == null)
@@ -75,8 +75,8 @@ public partial class SchemePlacardsAddSpecificDialog : ComponentBase
         }
 
         // Taken after validation succeeds, using the same permitted-ground rule as the scale.
-        var position = Element.IsGroundPermitted
-            ? Element.PermittedGround!.Placard!.Position
+        var position = IsSimpleConfigNeeded
+            ? Element!.PermittedGround!.Placard!.Position
             : _config.SelectedPosition;
         // A null comment is sent as an empty string.
         await PlacardsService.AddPlacard(Element!, _type, _config.Index, _config.Comment ?? "",
