@@ -70,7 +70,7 @@ public class TmTreeAccumsPage : OikPage
             {
                 ChannelId = ChannelId,
                 RtuId = RtuId,
-                CategoryId = "a",
+                CategoryId = "c",
             };
         }
         catch (Exception)
