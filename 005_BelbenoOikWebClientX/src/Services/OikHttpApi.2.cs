@@ -62,9 +62,9 @@ namespace Belbeno.Oik.Web.ClientX.Services
         }
 
         /// <summary>
-        /// Posts a JSON body and hands the raw response text to the endpoint data for parsing. The
-        /// status code is never checked, so an error body is passed on as if it were a normal
-        /// response.
+        /// Posts a JSON body and hands the raw response text to the endpoint data for parsing. A
+        /// non-success status code throws before the body is read, so an error body is never
+        /// parsed as a normal response.
         /// </summary>
         private async Task SendQuery<TRequest, TResponse>(
             EndpointData<TRequest, TResponse> data
@@ -88,6 +88,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
                 };
 
                 var response = await client.SendAsync(request);
+                response.EnsureSuccessStatusCode();
 
                 var responseContent = await response.Content.ReadAsStringAsync();
 
@@ -118,6 +119,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
                 };
 
                 var response = await client.SendAsync(request);
+                response.EnsureSuccessStatusCode();
 
                 var responseContent = await response.Content.ReadAsByteArrayAsync();
 
@@ -141,6 +143,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
             {
                 var request = new HttpRequestMessage(System.Net.Http.HttpMethod.Post, url);
                 var response = await client.SendAsync(request);
+                response.EnsureSuccessStatusCode();
                 var responseContent = await response.Content.ReadAsStringAsync();
 
                 data.SetResponseContent(responseContent);
@@ -149,7 +152,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
 
         /// <summary>
         /// Commands are fire-and-forget from the caller's view: the body is read, but nothing is
-        /// returned or stored, so server errors do not reach the caller.
+        /// returned or stored; a non-success status code throws to the caller.
         /// </summary>
         private async Task SendCommand<TRequest>(
             EndpointWithoutResponseData<TRequest> data
@@ -170,6 +173,8 @@ namespace Belbeno.Oik.Web.ClientX.Services
                 };
 
                 var response = await client.SendAsync(request);
+
+                response.EnsureSuccessStatusCode();
 
                 var responseContent = await response.Content.ReadAsStringAsync();
             }
