@@ -194,10 +194,13 @@ namespace Belbeno.Oik.Web.ClientX.Services
                 }
                 catch (HttpRequestException httpException)
                 {
-                    // Unlike SendCommand, a 401 here raises ServerProblemEvent rather than
-                    // AuthorizationProblemEvent, and a null status code (no response at all) is
-                    // only logged.
-                    if (httpException.StatusCode == System.Net.HttpStatusCode.Unauthorized || httpException.StatusCode == System.Net.HttpStatusCode.BadGateway)
+                    // As in SendCommand, a 401 raises AuthorizationProblemEvent, and a null status
+                    // code (no response at all) raises ServerProblemEvent.
+                    if (httpException.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                    {
+                        _eventBus.Publish(new AuthorizationProblemEvent());
+                    }
+                    else if (httpException.StatusCode == null || httpException.StatusCode == System.Net.HttpStatusCode.BadGateway)
                     {
                         _eventBus.Publish(new ServerProblemEvent());
                     }
