@@ -85,9 +85,10 @@ public class ServerService(
             return;
         }
 
-        _reconnectTimer = new (TimeSpan.FromSeconds(2));
+        var reconnectTimer = new PeriodicTimer(TimeSpan.FromSeconds(2));
+        _reconnectTimer = reconnectTimer;
 
-        while (await _reconnectTimer.WaitForNextTickAsync())
+        while (await reconnectTimer.WaitForNextTickAsync())
         {
             try
             {
