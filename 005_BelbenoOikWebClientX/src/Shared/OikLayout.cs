@@ -107,7 +107,7 @@ public class OikLayout : LayoutComponentBase, IAsyncDisposable
     {
         if (firstRender)
         {
-            // Subscribed once on first render; the handler is not detached in DisposeAsync.
+            // Subscribed once on first render; the handler is detached in DisposeAsync.
             Listener.OnResized += OnWindowResized;
         }
     }
@@ -139,6 +139,7 @@ public class OikLayout : LayoutComponentBase, IAsyncDisposable
 
     public virtual async ValueTask DisposeAsync()
     {
+        Listener.OnResized -= OnWindowResized;
         EventBus.Unsubscribe<ToastEvent>(ShowToast);
         await Infrastructure.DisposeAsync();
     }
