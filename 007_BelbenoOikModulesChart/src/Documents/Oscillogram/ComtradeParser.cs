@@ -407,8 +407,9 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
                     .ToList()
                 : [new SampleRate { Rate = 1000, EndSample = long.MaxValue }];
 
-            // Advances by the declared count even if fewer lines were actually read.
-            currentIndex += numberOfSampleRates;
+            // Advances by the declared count (one line for a zero count) even if fewer lines were
+            // actually read.
+            currentIndex += numberOfSampleRates != 0 ? numberOfSampleRates : 1;
             Schema.SampleRates = sampleRates.ToArray();
         }
 
