@@ -89,16 +89,24 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
         /// The catalog is loaded only on the first activation; later activations keep the existing
         /// catalog, and refreshing it goes through UpdateCatalogCommand.
         /// </summary>
-        protected override void OnPollingActivated(bool isFirst)
+        protected override async void OnPollingActivated(bool isFirst)
         {
             if (!isFirst)
                 return;
-            // Busy stays set until the catalog document calls OnCatalogLoaded; this method does
-            // not clear it.
+            // Busy stays set until the catalog document calls OnCatalogLoaded; this method
+            // clears it only when loading fails.
             IsBusy = true;
-            // Assumes OnInitialize found a catalog document; if the side screen returned none,
-            // this dereference throws.
-            _catalogDocument.LoadCatalog();
+            try
+            {
+                // Assumes OnInitialize found a catalog document; if the side screen returned none,
+                // this dereference throws.
+                await _catalogDocument.LoadCatalog();
+            }
+            catch (Exception e)
+            {
+                IsBusy = false;
+                ShowToastError(e.Message);
+            }
         }
 
         public Size Zoom

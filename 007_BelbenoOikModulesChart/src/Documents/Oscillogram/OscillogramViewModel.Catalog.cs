@@ -127,14 +127,22 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
 
         /// <summary>
         /// Only the first activation loads the catalog; IsBusy stays set until the catalog calls
-        /// OnCatalogLoaded, not until LoadCatalog's task ends.
+        /// OnCatalogLoaded, not until LoadCatalog's task ends, and is cleared when loading fails.
         /// </summary>
-        protected override void OnPollingActivated(bool isFirst)
+        protected override async void OnPollingActivated(bool isFirst)
         {
             if (isFirst)
             {
                 IsBusy = true;
-                _catalogDocument.LoadCatalog();
+                try
+                {
+                    await _catalogDocument.LoadCatalog();
+                }
+                catch (Exception e)
+                {
+                    IsBusy = false;
+                    ShowToastError(e.Message);
+                }
             }
         }
 
