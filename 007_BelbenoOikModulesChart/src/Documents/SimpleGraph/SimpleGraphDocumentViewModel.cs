@@ -1772,11 +1772,24 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             ShowToastError("Достигнуто максимальное количество серий");
         }
 
-        foreach (var tmAddr in tmAddrList)
+        while (_exeRequest)
         {
-            await AddSeries(tmAddr, isInBatch: true);
-            // The short pause between additions lets the UI process each insertion.
             await Task.Delay(100);
+        }
+
+        _exeRequest = true;
+        try
+        {
+            foreach (var tmAddr in tmAddrList)
+            {
+                await AddSeries(tmAddr, isInBatch: true);
+                // The short pause between additions lets the UI process each insertion.
+                await Task.Delay(100);
+            }
+        }
+        finally
+        {
+            _exeRequest = false;
         }
 
         // The rebuild runs once after the whole batch: clear, rebuild, then borders and zoom
@@ -1862,10 +1875,23 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             ShowToastError("Достигнуто максимальное количество серий");
         }
 
-        foreach (var tmAddr in tmAddrList)
+        while (_exeRequest)
         {
-            await AddSeries(tmAddr, isInBatch: true);
             await Task.Delay(100);
+        }
+
+        _exeRequest = true;
+        try
+        {
+            foreach (var tmAddr in tmAddrList)
+            {
+                await AddSeries(tmAddr, isInBatch: true);
+                await Task.Delay(100);
+            }
+        }
+        finally
+        {
+            _exeRequest = false;
         }
 
         ClearSeries();
@@ -2496,19 +2522,19 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     private async Task BuildChart()
     {
         IReadOnlyCollection<ITmAnalogRetro>? points;
+        // Only one build runs at a time. A second caller just marks the request, and the
+        // running build restarts or AfterRequest starts it again.
+        if (_exeRequest)
+        {
+            _newRequest = true;
+            return;
+        }
+
         try
         {
             if (_actualDateStart.CompareTo(_actualDateEnd) > 0)
             {
                 ShowToastError("Некорректно введен временной интервал!");
-                return;
-            }
-
-            // Only one build runs at a time. A second caller just marks the request, and the
-            // running build restarts or AfterRequest starts it again.
-            if (_exeRequest)
-            {
-                _newRequest = true;
                 return;
             }
 
@@ -3307,6 +3333,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
                 if (csvBuilder[i] != null)
                     File.WriteAllText(outputDirectory.FullName + "\\" + DisplayName + "." + SeriesList[i + 1].Name + "." + dir + ".csv", csvBuilder[i].ToString());
             }
+            File.Delete(newFile);
             ZipFile.CreateFromDirectory(outputDirectory.FullName, newFile);
             ShowToast("Файл успешно сохранён (" + newFile + ")");
         }
