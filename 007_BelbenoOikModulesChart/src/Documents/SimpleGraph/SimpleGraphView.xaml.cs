@@ -41,7 +41,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph
                 // plain timestamp.
                 if (time.Millisecond != 0)
                 {
-                    date.Text += "."+ time.Millisecond.ToString();
+                    date.Text += "."+ time.Millisecond.ToString("000");
                 }
                 this.value.Text = priceClose.ToString("0.0##");
                 bool minMaxExist = false;
