@@ -203,6 +203,7 @@ public class Chart12X8WidgetViewModel : LightDocument, IChart12X8Widget
     /// </summary>
     protected override async Task<bool> CanChangeDocIdAsync(VarKey newId, object documentContext)
     {
+        _hasLoadError = false;
         if (VarKey.IsNull(newId))
         {
             IsReady = false;
@@ -342,6 +343,7 @@ public class Chart12X8WidgetViewModel : LightDocument, IChart12X8Widget
     private ChartWidgetSettings _config;
     private bool _isReady;
     private string _errorMessage;
+    private bool _hasLoadError;
     private GridLength _rowHeight1;
     private GridLength _rowHeight2;
     private GridLength _rowHeight3;
@@ -464,10 +466,12 @@ public class Chart12X8WidgetViewModel : LightDocument, IChart12X8Widget
     private async Task Update()
     {
         // Вызывается поочерёдно из таймера и напрямую при обновлении конфигурации
-        if (!IsReady || Series.Count == 0 || Config == null)
+        // A tile left not ready by a failed data load keeps retrying on the next cycle.
+        if ((!IsReady && !_hasLoadError) || Series.Count == 0 || Config == null)
         {
             return;
         }
+        _hasLoadError = false;
 
         // Series are fetched one by one, so a cycle takes the sum of all request times.
         for (int i = 0; i < Series.Count; i++)
@@ -558,15 +562,17 @@ public class Chart12X8WidgetViewModel : LightDocument, IChart12X8Widget
             catch (Exception ex)
             {
                 Log.Error(ex, $"Ошибка загрузки данных для серии {series.SeriesName}");
-                // The error set here lasts only until the loop ends, because a later successful
-                // pass clears it and sets the tile ready again.
+                // The error set here stays until a later pass loads every series without failure,
+                // which clears it and sets the tile ready again.
                 ErrorMessage = $"Ошибка загрузки: {ex.Message}";
                 IsReady = false;
+                _hasLoadError = true;
             }
         }
         
         // Runs after every series is refreshed so the shared axis takes in the newest points.
         UpdateGlobalTimeAxis();
+        if (_hasLoadError) return;
         IsReady = true;
         ErrorMessage = null;
     }
