@@ -351,7 +351,14 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
             {
                 while (!stoppingToken.IsCancellationRequested)
                 {
-                    await _owner.Update();
+                    try
+                    {
+                        await _owner.Update();
+                    }
+                    catch (Exception)
+                    {
+                        // A failed refresh is skipped; the next tick tries again.
+                    }
                     // The delay takes the stopping token, so stopping cancels the wait instead of
                     // waiting out the full two seconds.
                     await Task.Delay(UpdateInterval, stoppingToken);

@@ -163,7 +163,14 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 				// with an OperationCanceledException.
 				while (!stoppingToken.IsCancellationRequested)
 				{
-					await _owner.Update();
+					try
+					{
+						await _owner.Update();
+					}
+					catch (Exception)
+					{
+						// A failed refresh is skipped; the next tick tries again.
+					}
 					await Task.Delay(UpdateInterval, stoppingToken);
 				}
 			}
