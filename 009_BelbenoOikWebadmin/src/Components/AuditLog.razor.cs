@@ -164,6 +164,8 @@ public class AuditLog : OikPage
         SecurityLogContext currentContext;
         var gotContext = UserContext.SecurityLogsContext.TryGetValue(key, out currentContext);
 
+        _contextLoaded = true;
+
         if (gotContext)
         {
             _currentContext = currentContext;
@@ -179,11 +181,13 @@ public class AuditLog : OikPage
 
 	protected override async Task OnAfterRenderAsync(bool firstRender)
 	{
-        // The saved state is applied only on the first render; applying it on every render would
-        // undo the changes the user has just made.
-        if (firstRender && _grid != null && _currentContext.GridState != null)
+        // The saved state is applied only once, on the first render after the context is loaded;
+        // applying it on every render would undo the changes the user has just made.
+        if (!_gridStateApplied && _contextLoaded && _grid != null)
         {
-            await _grid.SetStateAsync(_currentContext.GridState);
+            _gridStateApplied = true;
+            if (_currentContext.GridState != null)
+                await _grid.SetStateAsync(_currentContext.GridState);
         }
     }
 
@@ -223,6 +227,10 @@ public class AuditLog : OikPage
 	private IReadOnlyCollection<SLogRecord> _log;
 
 	private TelerikGrid<SLogRecord> _grid;
+
+	private bool _contextLoaded;
+
+	private bool _gridStateApplied;
 
 	/// <summary>
 	/// By default the 200 latest records are read with no time limits.
