@@ -397,15 +397,23 @@ public partial class BackupRestore : OikPage
     /// </summary>
     private async void RestoreSecurity(BackupFilePresentation file)
     {
-        switch (file.Type)
+        try
         {
-            case BackupFileType.UserBase:
-                await RestoreSecurityBackup(file);
-                break;
-            case BackupFileType.UndefinedCfim or BackupFileType.AutoBackup:
-                await RestoreSecurityAutobackup(file);
-                break;
-            default: PopupService.ShowToastError(L.BackupRestore__Error_WrongBackupFormat); break;
+            switch (file.Type)
+            {
+                case BackupFileType.UserBase:
+                    await RestoreSecurityBackup(file);
+                    break;
+                case BackupFileType.UndefinedCfim or BackupFileType.AutoBackup:
+                    await RestoreSecurityAutobackup(file);
+                    break;
+                default: PopupService.ShowToastError(L.BackupRestore__Error_WrongBackupFormat); break;
+            }
+        }
+        catch (Exception e)
+        {
+            Logger.LogError("Failed to restore backup:\n{message}", e.Message);
+            _executionLog.Add(e.Message);
         }
     }
 
