@@ -52,6 +52,8 @@ public class ButtonDelete : ComponentBase
 				_iconType = BelbenoSvgIcons.IconType.Hovered;
 			}));
 
+		builder.AddMultipleAttributes(16, AdditionalAttributes);
+
 		// Caller classes are added after the built-in ones here, rather than on a wrapper as in
 		// the other buttons.
 		builder.AddAttribute(6, "class", @"h-8 pt-2 rounded
