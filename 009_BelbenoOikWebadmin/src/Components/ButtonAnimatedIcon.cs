@@ -79,7 +79,7 @@ public class ButtonAnimatedIcon : ComponentBase
 
 	private string ExtraClasses =>
 		AdditionalAttributes?.TryGetValue("class", out var classes) == true
-			? classes.ToString() ?? string.Empty
+			? classes?.ToString() ?? string.Empty
 			: string.Empty;
 
 	/// <summary>

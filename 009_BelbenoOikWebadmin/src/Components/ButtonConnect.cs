@@ -91,7 +91,7 @@ public class ButtonConnect : ComponentBase
 
 	private string ExtraClasses =>
 		AdditionalAttributes?.TryGetValue("class", out var classes) == true
-			? classes.ToString() ?? string.Empty
+			? classes?.ToString() ?? string.Empty
 			: string.Empty;
 
 	/// <summary>

@@ -93,6 +93,6 @@ public class ButtonDelete : ComponentBase
 
 	private string ExtraClasses =>
 		AdditionalAttributes?.TryGetValue("class", out var classes) == true
-			? classes.ToString() ?? string.Empty
+			? classes?.ToString() ?? string.Empty
 			: string.Empty;
 }

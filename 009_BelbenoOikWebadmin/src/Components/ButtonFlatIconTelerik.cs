@@ -20,7 +20,7 @@ namespace Belbeno.Oik.Webadmin.Components
         /// Returns the caller's "class" so it can be appended. It is empty when absent or when its
         /// value turns into null.
         /// </summary>
-        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value.ToString() ?? string.Empty : string.Empty;
+        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value?.ToString() ?? string.Empty : string.Empty;
 
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)

@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Webadmin.Components
         /// This is empty when there is no "class" key or its value turns into null. For example,
         /// class="mr-1" yields "mr-1".
         /// </summary>
-        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value.ToString() ?? string.Empty : string.Empty;
+        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value?.ToString() ?? string.Empty : string.Empty;
 
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
