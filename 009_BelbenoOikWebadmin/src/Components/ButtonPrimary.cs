@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Webadmin.Components
         /// Returns the caller's "class" to append. It is empty when absent or when its value turns
         /// into null.
         /// </summary>
-        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value.ToString() ?? string.Empty : string.Empty;
+        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value?.ToString() ?? string.Empty : string.Empty;
 
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
