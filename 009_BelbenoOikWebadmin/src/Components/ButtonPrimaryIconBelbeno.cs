@@ -18,7 +18,7 @@ namespace Belbeno.Oik.Webadmin.Components
         /// <summary>
         /// This is empty when there is no "class" key or its value turns into null.
         /// </summary>
-        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value.ToString() ?? string.Empty : string.Empty;
+        private string ExtraClasses => (AdditionalAttributes?.TryGetValue("class", out var value) ?? false) ? value?.ToString() ?? string.Empty : string.Empty;
 
 
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
