@@ -533,7 +533,7 @@ namespace Belbeno.Oik.Webadmin.Components
 
             await File.WriteAllTextAsync(localFile, item.FileContent, System.Text.Encoding.GetEncoding("windows-1251"));
 
-            var (success, error) = await OikConn.CfsApi.PutFile(localFile, Path.Combine("TM_SERVER", PipeName, item.FileName), 20000);
+            var (success, error) = await OikConn.CfsApi.PutFile(localFile, Path.Combine("TM_SERVER", _lastPipeName, item.FileName), 20000);
             File.Delete(localFile);
 
             if (success)
@@ -573,7 +573,7 @@ namespace Belbeno.Oik.Webadmin.Components
             if (tmServers == null)
                 return;
 
-            var processesNeedForRestart = items.Select(x => PipeName + "#" + x.FileName);
+            var processesNeedForRestart = items.Select(x => _lastPipeName + "#" + x.FileName);
             foreach (var processName in processesNeedForRestart)
             {
                 // SingleOrDefault throws if more than one server name contains the same text, e.g.
@@ -685,12 +685,11 @@ namespace Belbeno.Oik.Webadmin.Components
 
             root.RemoveChild(node);
 
-            // Deleting the first script clears the selection but leaves _selectedItem and skips
-            // Rebind.
+            // Deleting the first script clears the selection and the edited item.
             if (selectedIndex == -1 || selectedIndex == 0)
             {
                 _selectedItems = new List<ICalcTreeItem>();
-                return;
+                _selectedItem = null;
             }
             else
             {

@@ -431,6 +431,7 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
       if (index is -1 or 0)
       {
         _selectedItems = [];
+        _selectedItem = null;
       }
       else
       {
