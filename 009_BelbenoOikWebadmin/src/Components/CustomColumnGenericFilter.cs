@@ -189,6 +189,7 @@ public class CustomColumnGenericFilter<TItem> : ComponentBase
             // The descriptors are kept by reference, so every handler below changes the grid's
             // filter state in place, with no copy to write back.
             _compositeDescriptor = Context.FilterDescriptor;
+            _compositionOperator = _compositeDescriptor.LogicalOperator;
             _firstDescriptor = firstFilterDescriptor;
             _secondDescriptor = secondFilterDescriptor;
         }
