@@ -51,7 +51,7 @@ public class DialogSelect : ComponentBase, IDisposable
         builder.AddComponentParameter(1, "OnKeyDown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
         builder.AddComponentParameter(2, "Title", _model.Content);
         builder.AddComponentParameter(3, "Visible", IsOpen);
-        builder.AddComponentParameter(4, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => IsOpen = value));
+        builder.AddComponentParameter(4, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => { if (!value) OnCancel(); IsOpen = value; }));
         builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
         {
             content.OpenComponent<PropertyGridSelector<string>>(6);
