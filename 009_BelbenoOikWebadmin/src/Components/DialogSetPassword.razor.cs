@@ -52,7 +52,7 @@ public class DialogSetPassword : OikComponent
         builder.AddComponentParameter(1, "OnKeyDown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
         builder.AddComponentParameter(2, "Title", L.Input__Password);
         builder.AddComponentParameter(3, "Visible", IsOpen);
-        builder.AddComponentParameter(4, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => IsOpen = value));
+        builder.AddComponentParameter(4, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => { if (!value && OnClose != null) OnCancel(); else IsOpen = value; }));
         builder.AddAttribute(5, "ChildContent", (RenderFragment)(content =>
         {
             content.OpenElement(6, "div");
