@@ -85,9 +85,9 @@ public partial class DynamicPropertyGrid : OikComponent
 
         bool stateChanged = false;
 
-        // Descriptors are added to the current state rather than replacing it, so each parameter
-        // set appends another group descriptor to those already present.
-        if (UserGroups)
+        // Descriptors are added to the current state rather than replacing it, and only when a
+        // descriptor for the same member is not already present.
+        if (UserGroups && !state.GroupDescriptors.Any(g => g.Member == nameof(IPropertyGridProperty.Group)))
         {
             state.GroupDescriptors.Add(new GroupDescriptor
             {
@@ -100,7 +100,7 @@ public partial class DynamicPropertyGrid : OikComponent
         }
 
         // Sorting by Order runs within each group when both flags are set.
-        if (UserSort)
+        if (UserSort && !state.SortDescriptors.Any(s => s.Member == nameof(IPropertyGridProperty.Order)))
         {
             state.SortDescriptors.Add(new SortDescriptor
             {
