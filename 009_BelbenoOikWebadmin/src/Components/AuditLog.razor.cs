@@ -212,7 +212,11 @@ public class AuditLog : OikPage
 					_filterData.MaxRecords, SLogReadDirection.Backward, int.MaxValue, _filterData.StartTime, _filterData.EndTime);
 			}
 		}
-        catch { }
+        catch
+        {
+            _log = Array.Empty<SLogRecord>();
+            PopupService.ShowToastError(L.Dialog__Error_LoadFailed);
+        }
     }
 
     private async Task OnGridStateChanged()

@@ -1,6 +1,7 @@
 using Belbeno.Oik.Tm.Interfaces;
 using Belbeno.Oik.Webadmin.Interfaces;
 using Belbeno.Oik.Webadmin.Models;
+using Belbeno.Oik.Webadmin.Resources.Localization;
 using Belbeno.Oik.Webadmin.Shared;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
@@ -31,12 +32,16 @@ namespace Belbeno.Oik.Webadmin.Components
     {
       // Clearing the log first makes the markup show the loader while a refresh is in flight.
       _mainLog = null;
-      // Any failure leaves the log null, so the loader keeps showing and the grid gets no data.
+      // Any failure leaves the log empty and shows an error, so the loader stops and the grid gets no data.
       try
       {
         _mainLog = await OikConn.CfsApi.GetTmServersLog(_filterData.MaxRecords, _filterData.StartTime, _filterData.EndTime);
       }
-      catch { }
+      catch
+      {
+        _mainLog = Array.Empty<TmServerLogRecord>();
+        PopupService.ShowToastError(L.Dialog__Error_LoadFailed);
+      }
     }
 
     protected override async Task OnInitializedAsync()
