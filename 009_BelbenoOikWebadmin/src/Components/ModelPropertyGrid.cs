@@ -113,11 +113,11 @@ public class ModelPropertyGrid : ComponentBase
     var authorizeAttributes = modelType.GetCustomAttributes<AuthorizeAttribute>().ToList();
     if (authorizeAttributes.Any())
     {
-      // Only attributes with Roles are checked, and the whole Roles text is passed to IsInRole as
-      // one role name, so "Admin,Editor" must match a role of exactly that name. An attribute with
+      // Only attributes with Roles are checked; each comma-separated role in Roles is tried and one
+      // match satisfies that attribute. An attribute with
       // no Roles allows access.
       return authorizeAttributes.Where(x => !string.IsNullOrEmpty(x.Roles)).All(_ =>
-        AuthService.AuthenticationState.User.IsInRole(_.Roles));
+        _.Roles!.Split(',').Any(r => AuthService.AuthenticationState.User.IsInRole(r.Trim())));
     }
 
     return true;
@@ -132,7 +132,7 @@ public class ModelPropertyGrid : ComponentBase
     if (authorizeAttributes.Any())
     {
       return authorizeAttributes.Where(x => !string.IsNullOrEmpty(x.Roles)).All(_ =>
-        AuthService.AuthenticationState.User.IsInRole(_.Roles));
+        _.Roles!.Split(',').Any(r => AuthService.AuthenticationState.User.IsInRole(r.Trim())));
     }
 
     return true;
@@ -288,8 +288,8 @@ public class ModelPropertyGrid : ComponentBase
         GroupName = groupName,
         Order = order,
         HasMenu = hasMenu,
-        MinimumValue = range == null ? float.MinValue : (float)range.Minimum,
-        MaximumValue = range == null ? float.MaxValue : (float)range.Maximum
+        MinimumValue = range == null ? float.MinValue : Convert.ToSingle(range.Minimum),
+        MaximumValue = range == null ? float.MaxValue : Convert.ToSingle(range.Maximum)
       },
       byte => new PropertyGridNumericPropertyOptions<byte>()
       {
@@ -299,8 +299,8 @@ public class ModelPropertyGrid : ComponentBase
         GroupName = groupName,
         Order = order,
         HasMenu = hasMenu,
-        MinimumValue = range == null ? (byte)0 : (byte)range.Minimum,
-        MaximumValue = range == null ? (byte)255 : (byte)range.Maximum
+        MinimumValue = range == null ? (byte)0 : Convert.ToByte(range.Minimum),
+        MaximumValue = range == null ? (byte)255 : Convert.ToByte(range.Maximum)
       },
       short => new PropertyGridNumericPropertyOptions<short>()
       {
@@ -310,8 +310,8 @@ public class ModelPropertyGrid : ComponentBase
         GroupName = groupName,
         Order = order,
         HasMenu = hasMenu,
-        MinimumValue = range == null ? short.MinValue : (short)range.Minimum,
-        MaximumValue = range == null ? short.MaxValue : (short)range.Maximum
+        MinimumValue = range == null ? short.MinValue : Convert.ToInt16(range.Minimum),
+        MaximumValue = range == null ? short.MaxValue : Convert.ToInt16(range.Maximum)
       },
       long => new PropertyGridNumericPropertyOptions<long>()
       {
@@ -321,8 +321,8 @@ public class ModelPropertyGrid : ComponentBase
         GroupName = groupName,
         Order = order,
         HasMenu = hasMenu,
-        MinimumValue = range == null ? long.MinValue : (long)range.Minimum,
-        MaximumValue = range == null ? long.MaxValue : (long)range.Maximum
+        MinimumValue = range == null ? long.MinValue : Convert.ToInt64(range.Minimum),
+        MaximumValue = range == null ? long.MaxValue : Convert.ToInt64(range.Maximum)
       },
       uint => new PropertyGridNumericPropertyOptions<uint>()
       {
@@ -332,8 +332,8 @@ public class ModelPropertyGrid : ComponentBase
         GroupName = groupName,
         Order = order,
         HasMenu = hasMenu,
-        MinimumValue = range == null ? uint.MinValue : (uint)range.Minimum,
-        MaximumValue = range == null ? uint.MaxValue : (uint)range.Maximum
+        MinimumValue = range == null ? uint.MinValue : Convert.ToUInt32(range.Minimum),
+        MaximumValue = range == null ? uint.MaxValue : Convert.ToUInt32(range.Maximum)
       },
       DateTime or Color or bool or Enum or ISelectorProperty => new PropertyGridPropertyOptions
       {
