@@ -54,11 +54,11 @@ public partial class PropertyGrid : ComponentBase
 				prop.ShortValue = (short?)new_value;
 				break;
 			case DateTime:
-				// A cleared date is stored as DateTime.MinValue so that the value stays a DateTime
-				// and later edits keep taking this branch. DateTimeValue turns MinValue back into
+				// A cleared date is stored as null, and later edits fall to the default branch,
+				// which stores the value as given. DateTimeValue turns MinValue back into
 				// null for the picker.
 				if (new_value is null)
-					prop.DateTimeValue = DateTime.MinValue;
+					prop.DateTimeValue = null;
 				else
 					prop.DateTimeValue = (DateTime?)new_value;
 				break;
@@ -159,10 +159,10 @@ public partial class PropertyGrid : ComponentBase
 						if (a.AttributeType == typeof(System.ComponentModel.ReadOnlyAttribute))
 						{
 							var argval = (bool?)a.ConstructorArguments[0].Value;
-							if (argval == true)
+							if (argval == true && PropsList.LastOrDefault()?.Name == p.Name)
 								PropsList.Last().Enabled = false;
 						}
-						if (a.AttributeType == typeof(XmlArrayAttribute))
+						if (a.AttributeType == typeof(XmlArrayAttribute) && PropsList.LastOrDefault()?.Name == p.Name)
 						{
 							PropsList.Last().MultilineString = true;
 						}
