@@ -69,6 +69,8 @@ public class PropertyGridColorPicker : ComponentBase
 
     private async Task HandleSelect(Color newValue)
     {
+        if (!Enabled)
+            return;
         await ValueChanged.InvokeAsync(newValue);
     }
 
