@@ -26,8 +26,8 @@ public class PropertyGridDateTimePicker : ComponentBase
     private DateTime _calendarStart = DateTime.Today;
     private bool _shouldOpenUpwards;
     /// <summary>
-    /// While false, incoming Value updates don't overwrite a date picked in the open popup; set
-    /// back to true after OK.
+    /// While false, incoming Value updates don't overwrite a date or time picked in the open popup;
+    /// set back to true after OK or Cancel.
     /// </summary>
     private bool _shouldSet = true;
 
@@ -54,6 +54,7 @@ public class PropertyGridDateTimePicker : ComponentBase
             return;
         
         _selectedDate = Value;
+        _selectedTime = Value?.TimeOfDay ?? default;
     }
 
     /// <summary>
@@ -73,7 +74,7 @@ public class PropertyGridDateTimePicker : ComponentBase
     {
         // Adding a TimeSpan to a null DateTime? gives null, so OK with no date selected reports
         // null whatever time is entered.
-        await ValueChanged.InvokeAsync(_selectedDate + _selectedTime);
+        await ValueChanged.InvokeAsync(_selectedDate?.Date + _selectedTime);
         _isDropdownOpen = false;
         _shouldSet = true;
     }
@@ -92,8 +93,9 @@ public class PropertyGridDateTimePicker : ComponentBase
     
     private void OnCancel()
     {
-        // Only the date is reverted; the entered time and _shouldSet keep their current values.
+        // Only the date is reverted; the entered time keeps its current value.
         _selectedDate = Value;
+        _shouldSet = true;
 
         _isDropdownOpen = false;
     }
@@ -172,7 +174,7 @@ public class PropertyGridDateTimePicker : ComponentBase
         builder.OpenComponent<DatepickerTimeInput>(36);
         builder.AddComponentParameter(37, "Label", L.DatepickerTimeInput__Time);
         builder.AddComponentParameter(38, "Time", _selectedTime);
-        builder.AddComponentParameter(39, "TimeChanged", EventCallback.Factory.Create<TimeSpan>(this, value => { _selectedTime = value; }));
+        builder.AddComponentParameter(39, "TimeChanged", EventCallback.Factory.Create<TimeSpan>(this, value => { _selectedTime = value; _shouldSet = false; }));
         builder.CloseComponent();
         builder.CloseElement();
 
