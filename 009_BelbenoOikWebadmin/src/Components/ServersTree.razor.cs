@@ -78,7 +78,7 @@ namespace Belbeno.Oik.Webadmin.Components
                 var bOk = await ReloadServersTree(_serversFlatData).ConfigureAwait(false);
                 // ReloadServersTree always returns true, so the tree list is rebound on every
                 // refresh that finds existing data.
-                if(bOk) ServersTreeListRef?.Rebind();
+                if(bOk) await InvokeAsync(() => ServersTreeListRef?.Rebind()).ConfigureAwait(false);
             }
             else
             {
