@@ -31,8 +31,8 @@ public class ButtonServiceControlLogout : ComponentBase
 		// The button must come before the tooltip, because peer-hover only reacts to an earlier
 		// sibling that has the "peer" class.
 		builder.OpenComponent<ButtonServiceControlIcon>(2);
-		builder.AddComponentParameter(3, "class", "peer");
-		builder.AddMultipleAttributes(4, AdditionalAttributes);
+		builder.AddMultipleAttributes(3, AdditionalAttributes);
+		builder.AddComponentParameter(4, "class", "peer");
 		builder.AddComponentParameter(5, "Icon", BelbenoSvgIcons.Logout);
 		builder.CloseComponent();
 
