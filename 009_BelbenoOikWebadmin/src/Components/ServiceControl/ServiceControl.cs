@@ -308,9 +308,9 @@ namespace Belbeno.Oik.Webadmin.Components.ServiceControl
                 return true;
             }
 
-            // Exactly one active reserve is treated as inconsistent: the start is aborted with a
+            // More than one active reserve is treated as inconsistent: the start is aborted with a
             // toast and the pipe names are logged.
-            if (activeReserveServers.Count < 2)
+            if (activeReserveServers.Count > 1)
             {
                 PopupService.ShowToastError(L.ServiceControl__Error_FailedToOverrideReserve);
                 Logger.LogError($"CanStartServer: Wrong numbers of reserve servers active.\nActive servers: {string.Join(", ", activeReserveServers.Select(x=>x.RemotePipeName))}");
