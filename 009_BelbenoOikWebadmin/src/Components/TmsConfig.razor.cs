@@ -291,7 +291,7 @@ public partial class TmsConfig
           rootNode.Children.Any(ch => ch.Name.Equals(newNodeTag)))
         continue;
 
-      if (tagData.NodeData.OneChildAllowed && rootNode.Children!.Any())
+      if (tagData.NodeData.OneChildAllowed && rootNode.Children?.Any() == true)
         continue;
 
       var newItem = new AddMenuItem
@@ -394,7 +394,16 @@ public partial class TmsConfig
     }
 
     // Сохраняем при необходимости
-    await SaveIfDirtyWithQuestion();
+    var newPipeName = PipeName;
+    PipeName = _lastPipeName;
+    try
+    {
+      await SaveIfDirtyWithQuestion();
+    }
+    finally
+    {
+      PipeName = newPipeName;
+    }
     _lastPipeName = PipeName;
 
     // После получения нового имени канала загружаем дерево заново
@@ -535,7 +544,7 @@ public partial class TmsConfig
 
       // This expects "#TC", "#TT", "#TI" or "#PU" followed by ch:rtu:point, for example
       // "#TC1:2:3". Any other shape turns off the address search, and only text matching is done.
-      var searchTag = _searchText[3..].Split(':');
+      var searchTag = _searchText[Math.Min(3, _searchText.Length)..].Split(':');
       if (searchTag.Length == 3)
       {
         int.TryParse(searchTag[0], out ch);
@@ -1302,7 +1311,7 @@ public partial class TmsConfig
   private IPropertyGridProperty GetFloatProperty(string propertyName, string valueString, TagData tagData,
     bool enabled)
   {
-    float? value = float.TryParse(valueString, out var floatVal) ? floatVal : null;
+    float? value = float.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out var floatVal) ? floatVal : null;
     var res = new PropertyGridPropertyNumeric<float?>();
     var option = new PropertyGridNumericPropertyOptions<float?>
       { Name = propertyName, DisplayName = tagData.DisplayName.ValueOrFirst(LangCode), Enabled = enabled, HasMenu = true };
@@ -1338,6 +1347,11 @@ public partial class TmsConfig
           new("TM_SERVER", null),
           new("TELEMETRY", null)
         };
+
+    _tmsTreeNodes = null;
+    _tmsOrigFlatList = null;
+    _hwTreeNodes = null;
+    _hwOrigFlatList = null;
 
     try
     {
@@ -1774,6 +1788,9 @@ public partial class TmsConfig
     if (tagData is null)
       return;
 
+    if (value is not null && property is PropertyGridPropertyMultiline)
+      value = $"{Separator}{value.Replace('\n', Separator)}";
+
     var siblings = propertyNode.Parent!.Children!;
     var nodeIndex = siblings.IndexOf(propertyNode);
     if (nodeIndex == -1)
@@ -1834,7 +1851,7 @@ public partial class TmsConfig
             break;
 
           case PropTypes.DecimalNumber:
-            if (float.TryParse(value, out var floatValue))
+            if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var floatValue))
             {
               newValue = (floatValue + increment).ToString(Consts.Fformat, CultureInfo.InvariantCulture);
             }
@@ -2011,9 +2028,8 @@ public partial class TmsConfig
           // Проверка на ограничения
           if (addedNodeTagData.NodeData.OneNodeOfTypeAllowed)
           {
-            // The one-of-type check looks at the clicked node's children even when pasteRoot has
-            // moved up to the parent.
-            if (node.Children?.Find(n => n.Name.Equals(pastedNode.Name)) is not null)
+            // The one-of-type check looks at the children of the node the paste attaches to.
+            if (pasteRoot.Children?.Find(n => n.Name.Equals(pastedNode.Name)) is not null)
               break;
           }
 

@@ -2194,6 +2194,9 @@ public partial class TmsConfig : OikPage
             new("TELEMETRY", null)
         };
 
+        _tmsTreeNodes = null;
+        _hwTreeNodes = null;
+
         try
         {
             _waitString = L.TmsConfig__LoadingTmTree;
@@ -2632,10 +2635,10 @@ public partial class TmsConfig : OikPage
                     parentTag.NodeData.Dependencies.Contains(pastedNode.Name) &&
                     _tagsDict.TryGetValue(pastedNode.Name, out var pastedNodeData))
                 {
-                    // This single-instance check looks at the originally clicked node's children,
-                    // even when the paste target is its parent.
+                    // This single-instance check looks at the children of the node the paste
+                    // attaches to.
                     if (pastedNodeData.NodeData.OneNodeOfTypeAllowed &&
-                        node.Children?.Find(n => n.Name.Equals(pastedNode.Name)) is not null)
+                        parent.Children?.Find(n => n.Name.Equals(pastedNode.Name)) is not null)
                     {
                         break;
                     }
@@ -2767,6 +2770,11 @@ public partial class TmsConfig : OikPage
             return;
         }
 
+        if (newValue is not null && property is PropertyGridPropertyMultiline)
+        {
+            newValue = Separator + newValue.Replace('\n', Separator);
+        }
+
         var nextCount = 1;
 
         var selectedNodeIndex = propertyNode.Parent!.Children!.IndexOf(propertyNode);
@@ -2845,7 +2853,7 @@ public partial class TmsConfig : OikPage
                         }
                         case PropTypes.DecimalNumber:
                         {
-                            if (float.TryParse(valueToAdd, out var floatVal))
+                            if (float.TryParse(valueToAdd, NumberStyles.Float, CultureInfo.InvariantCulture, out var floatVal))
                             {
                                 valueToAdd = (floatVal + nextCount).ToString(
                                     Consts.Fformat,
