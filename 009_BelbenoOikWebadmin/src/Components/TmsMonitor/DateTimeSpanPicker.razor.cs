@@ -280,6 +280,7 @@ public class DateTimeSpanPicker : ComponentBase
 		// With no end set, the end time defaults to the last second of the day, so a one-day range
 		// covers the whole day.
 		_selectedEndTime = EndDate?.TimeOfDay ?? new TimeSpan(23, 59, 59);
+		_isFirstSelected = false;
 		_isDropdownOpen = true;
 	}
 }
