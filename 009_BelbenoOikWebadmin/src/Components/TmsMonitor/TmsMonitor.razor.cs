@@ -318,6 +318,7 @@ public class TmsMonitor : OikComponent
 
         if (structureChannels == null)
         {
+            _loadingTree = false;
             return;
         }
 
@@ -605,7 +606,9 @@ public class TmsMonitor : OikComponent
         }
 
         // The one-position offset accounts for the "new list" entry at index 0.
-        itemTitle = _customLists.Children.ElementAt(result - 1).Title!;
+        itemTitle = _customLists.Children
+            .Where(x => _currentContext.UserLists.TryGetValue(x.Title!, out var lst) && lst.Contains(tagAddr) is false)
+            .ElementAt(result - 1).Title!;
 
         if (_currentContext.UserLists.TryGetValue(itemTitle, out List<string>? tagAddrList) is false)
         {
@@ -810,6 +813,7 @@ public class TmsMonitor : OikComponent
         {
             await OikConn.AddTmsConnection(PipeName);
             _tmsConn = OikConn.GetTmsConnection(PipeName);
+            await InvokeAsync(UpdateRoot);
         }
         else
         {
