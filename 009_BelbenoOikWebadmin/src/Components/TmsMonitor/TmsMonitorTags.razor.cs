@@ -81,7 +81,12 @@ public class TmsMonitorTags : ComponentBase
         builder.AddComponentParameter(15, "Pageable", true);
         builder.AddComponentParameter(16, "Resizable", true);
         builder.AddComponentParameter(17, "SelectionMode", GridSelectionMode.Single);
-        builder.AddComponentParameter(18, "SelectedItemsChanged", EventCallback.Factory.Create(this, OnGridSelectionChanged));
+        builder.AddComponentParameter(53, "SelectedItems", _selectedItems);
+        builder.AddComponentParameter(18, "SelectedItemsChanged", EventCallback.Factory.Create<IEnumerable<TmTag>>(this, async items =>
+        {
+            _selectedItems = items;
+            await OnGridSelectionChanged.InvokeAsync(items);
+        }));
         builder.AddComponentParameter(19, "OnRead", EventCallback.Factory.Create(this, OnGridDataRead));
         builder.AddAttribute(20, "GridColumns", (RenderFragment)(columns =>
         {
@@ -192,6 +197,7 @@ public class TmsMonitorTags : ComponentBase
     public void ClearSelection()
     {
         _selectedItems = Enumerable.Empty<TmTag>();
+        StateHasChanged();
     }
 
     /// <summary>
