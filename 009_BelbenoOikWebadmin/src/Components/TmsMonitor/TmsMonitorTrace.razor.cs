@@ -148,12 +148,17 @@ public class TmsMonitorTrace : OikComponent
     // one. The comparison is by reference, so passing the same options instance again does not
     // reset the trace.
     TmsTraceOptions? old = parameters.GetValueOrDefault<TmsTraceOptions>(nameof(Options));
+    Task stopping = Task.CompletedTask;
 
     if (old != this.Options)
     {
       _parameterChanged = true;
+      // The running trace is stopped with the connection and options it was started with.
+      stopping = StopTracer();
+      _isTracing = false;
     }
     await base.SetParametersAsync(parameters);
+    await stopping;
   }
 
   protected override async Task OnParametersSetAsync()
