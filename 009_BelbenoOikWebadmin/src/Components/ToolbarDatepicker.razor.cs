@@ -224,8 +224,8 @@ public class ToolbarDatepicker : ComponentBase
     /// </summary>
     private void OnCancel()
     {
-        _startDate = StartDate;
-        _endDate = EndDate;
+        _startDate = StartDate?.Date;
+        _endDate = EndDate?.Date;
         _isDropdownOpen = false;
         _isFirstSelected = false;
     }
