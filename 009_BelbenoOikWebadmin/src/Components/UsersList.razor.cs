@@ -439,9 +439,11 @@ public partial class UsersList : OikPage
     PopupService.ShowToast(string.Format(L.UsersList__Message_PasswordSet, _selectedUser.NoPrefixName));
 
     // Policy flags such as PasswordSet change after a password reset, so the data is re-read. The
-    // template list is rebuilt because ReadUserData replaces UserPolicy.
+    // template list and access rights are rebuilt because ReadUserData replaces UserPolicy and the
+    // security objects.
     await ReadUserData(_selectedUser);
     PrepareUserTemplates(_selectedUser);
+    PrepareAccessRights(_selectedUser);
   }
 
   private async void SaveClick()
