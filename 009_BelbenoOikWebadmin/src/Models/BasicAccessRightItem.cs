@@ -14,6 +14,6 @@ namespace Belbeno.Oik.Webadmin.Models
         /// Checked when any bit of Mask is in EffectiveMask. For example, Mask 0x4 with
         /// EffectiveMask 0x6 is checked. A null Mask gives false.
         /// </summary>
-        public bool IsChecked => (Mask & SecurityData.EffectiveMask) != 0;
+        public bool IsChecked => ((Mask & SecurityData.EffectiveMask) ?? 0) != 0;
     }
 }
