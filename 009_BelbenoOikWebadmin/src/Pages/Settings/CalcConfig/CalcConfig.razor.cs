@@ -80,7 +80,16 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
       if (_lastPipeName.Equals(PipeName))
         return;
 
-      await SaveIfDirtyWithQuestion();
+      var newPipeName = PipeName;
+      PipeName = _lastPipeName;
+      try
+      {
+        await SaveIfDirtyWithQuestion();
+      }
+      finally
+      {
+        PipeName = newPipeName;
+      }
 
       // This is assigned before LoadAll. The next parameter pass then sees the new pipe as current
       // and does not reload it a second time.
@@ -436,7 +445,7 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig;
       else
       {
         _selectedItems = [root.Children[index - 1]];
-        _selectedItem = root.Children[index - 1] as CalcTreeItem;
+        _selectedItem = root.Children[index - 1] is CalcTreeItem { FileContent: not null } previous ? previous : null;
       }
       _treeRef?.Rebind();
     }
