@@ -282,6 +282,12 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig
             (uint status, string _, ulong handle, uint processId) = await OikConn.CfsApi.StartTestTmcalc(PipeName, tempCalcFile, (uint)debugType);
             if (status != 0)
             {
+                await OikConn.CfsApi.DeleteFile(Path.Combine("TM_SERVER", PipeName, tempCalcFile));
+                if (stoppedProcess != null)
+                {
+                    await OikConn.CfsApi.PmonRestartProcess(stoppedProcess);
+                }
+
                 return;
             }
 
@@ -393,7 +399,7 @@ namespace Belbeno.Oik.Webadmin.Pages.Settings.CalcConfig
                 if (message != null)
                 {
                     // Records whose message starts with '#' are not shown.
-                    foreach (var textLog in message.Where(textLog => textLog.Message[0] != '#'))
+                    foreach (var textLog in message.Where(textLog => !textLog.Message.StartsWith('#')))
                     {
                         _traceLog.Add(textLog);
                     }
