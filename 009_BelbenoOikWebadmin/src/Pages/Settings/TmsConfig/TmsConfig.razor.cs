@@ -1154,7 +1154,9 @@ public partial class TmsConfig : OikPage
 
             // The prefix is always three characters, for example "#TC1:2:3" gives the parts 1, 2
             // and 3.
-            var vals = _searchText.Substring(3, _searchText.Length - 3).Split(':');
+            var vals = _searchText.Length >= 3
+                ? _searchText.Substring(3, _searchText.Length - 3).Split(':')
+                : Array.Empty<string>();
 
             if (vals.Length == 3)
             {
@@ -1498,7 +1500,6 @@ public partial class TmsConfig : OikPage
         string? resString = null;
 
         int intVal;
-        float floatVal;
 
         switch ((PropTypes)tagData.PropertyData.PropType)
         {
@@ -1534,10 +1535,9 @@ public partial class TmsConfig : OikPage
 
                 var floatValue = prop.Value;
 
-                if (floatValue is float)
+                if (floatValue is decimal decimalVal)
                 {
-                    floatVal = (float)floatValue;
-                    resString = floatVal.ToString(
+                    resString = decimalVal.ToString(
                         Consts.Fformat,
                         CultureInfo.InvariantCulture);
                 }
@@ -1822,7 +1822,7 @@ public partial class TmsConfig : OikPage
                     // its input masked.
                     var isPassword = PasswordRegex().IsMatch(name);
                     var strOptionsS = new PropertyGridStringPropertyOptions
-                    { Name = tag, DisplayName = name, Enabled = _tagsDict[tag].PropertyData.PropType != (int)PropTypes.None, IsPassword = isPassword, HasMenu = true };
+                    { Name = tag, DisplayName = name, Enabled = enabled, IsPassword = isPassword, HasMenu = true };
                     var stringProperty = new PropertyGridPropertyString(valueString, strOptionsS);
                     props.Add(stringProperty);
                     break;
@@ -2110,7 +2110,7 @@ public partial class TmsConfig : OikPage
     {
         decimal? value = null;
 
-        if (decimal.TryParse(valueString, out var number))
+        if (decimal.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
         {
             value = number;
         }
@@ -2120,9 +2120,9 @@ public partial class TmsConfig : OikPage
 
             if (match.Success)
             {
-                // As with integers, an empty or lone-dot group makes decimal.Parse throw. The
-                // earlier TryParse uses the current culture.
-                value = decimal.Parse(match.Groups[1].Value);
+                // As with integers, an empty or lone-dot group makes decimal.Parse throw. Both
+                // parses use the invariant culture the value is stored in.
+                value = decimal.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
             }
         }
 
@@ -3154,8 +3154,8 @@ public partial class TmsConfig : OikPage
                                   AuthService.AuthenticationState.User.IsInRole("WriteConfig");
 
     /// <summary>
-    /// Runs only when PipeName changes. The steps are, in order: release the lock on the previous
-    /// pipe, pick or create the per-pipe UI context, offer to save unsaved edits, then reload and
+    /// Runs only when PipeName changes. The steps are, in order: offer to save unsaved edits to the
+    /// previous pipe and release its lock, pick or create the per-pipe UI context, then reload and
     /// lock the new pipe. Offering to save must come before LoadAll, because LoadAll replaces the
     /// trees and clears _isDirty.
     /// </summary>
@@ -3166,7 +3166,11 @@ public partial class TmsConfig : OikPage
             return;
         }
 
+        var newPipeName = PipeName;
+        PipeName = _lastPipeName;
+        await SaveIfDirtyWithQuestion();
         await UnGrabConfig();
+        PipeName = newPipeName;
 
         // An empty pipe name keeps the old context and does not request restoring the splitter
         // state.
@@ -3185,8 +3189,6 @@ public partial class TmsConfig : OikPage
 
             _shouldGetContext = true;
         }
-
-        await SaveIfDirtyWithQuestion();
 
         _lastPipeName = PipeName!;
 
