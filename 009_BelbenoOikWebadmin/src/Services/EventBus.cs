@@ -79,8 +79,7 @@ public class EventBus : IEventBus
                     break;
 
                 case AsyncEventBusHandler<T> asyncHandler when consumer.Context == HandlerContext.Ui:
-                    // This completes as soon as the handler has been started, because the helper
-                    // returns a completed task without awaiting the handler's own task.
+                    // This completes when the handler's own task completes, as the helper returns it.
                     await InvokeAsyncHandlerOnUiContext(asyncHandler, message);
                     break;
             }
@@ -173,19 +172,20 @@ public class EventBus : IEventBus
         where T : EventBusMessage
     {
         ExecutionContext? current = ExecutionContext.Capture();
+        Task task;
         try
         {
             ExecutionContext.Restore(Context!);
-            // The handler's task is not awaited, so only its synchronous part runs under the
-            // captured context and its exceptions are dropped.
-            handler(message);
+            // Only the handler's synchronous part runs under the captured context; its task is
+            // returned so that callers can await it and observe its exceptions.
+            task = handler(message);
         }
         finally
         {
             ExecutionContext.Restore(current!);
         }
 
-        return Task.CompletedTask;
+        return task;
     }
 
     /// <summary>
