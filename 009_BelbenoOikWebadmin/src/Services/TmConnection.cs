@@ -95,6 +95,7 @@ public abstract class TmConnection : ITmConnection
             }
             else if (currentCount == 0)
             {
+                ReconnectCount = 0;
                 // Disconnected state is published on every tick while the count stays 0, not just
                 // once.
                 _eventBus.Publish(new TmsConnectionStateChanged(Cid, false));
@@ -178,7 +179,10 @@ public class TmsConnection : TmConnection, ITmsConnection
         {
             var userInfo = await Task.Run(() => Tms.GetUserInfo(tmCid, pipeName));
             if (userInfo == null)
+            {
+                Tms.Disconnect(tmCid);
                 return false;
+            }
             var api = new Tm.Api.TmsApi();
             api.SetCid(tmCid);
             Cid = tmCid;
@@ -190,6 +194,7 @@ public class TmsConnection : TmConnection, ITmsConnection
         }
         catch (TmNativeException)
         {
+            Tms.Disconnect(tmCid);
             return false;
         }
     }
@@ -263,10 +268,10 @@ public class TmsConnection : TmConnection, ITmsConnection
         if (!_traceBuf.Any())
             return Task.CompletedTask;
 
-        // Only the items present now are taken. Anything enqueued between this and Clear is
-        // dropped.
-        var items = _traceBuf.Take(_traceBuf.Count).ToList();
-        _traceBuf.Clear();
+        // Items are dequeued one by one. Anything enqueued afterwards waits for the next tick.
+        var items = new List<byte[]>();
+        while (_traceBuf.TryDequeue(out var item))
+            items.Add(item);
         var traceMessages = items.Select(ParseTraceDatagram);
 
         _eventBus.Publish(new TmsTraceMessageEvent(traceMessages));
@@ -370,8 +375,9 @@ public class DeltaConnection : TmConnection, IDeltaConnection
 
     private Task ParseTraceBuf()
     {
-        var items = _traceBuf.ToList();
-        _traceBuf.Clear();
+        var items = new List<byte[]>();
+        while (_traceBuf.TryDequeue(out var item))
+            items.Add(item);
         if (items.Count == 0) return Task.CompletedTask;
 
         var msgs = items
