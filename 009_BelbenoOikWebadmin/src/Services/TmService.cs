@@ -212,7 +212,13 @@ public class TmService(IOikConnection oikConn, IPopupService popupService) : ITm
 			return;
 		}
 
-		// Unlike the analog setters, this path checks no SetData permission before prompting.
+		if (!tmConn.UserInfo.HasAccess(TmUserPermissions.SetData))
+		{
+			popupService.ShowToastError(L.TmService__SetAnalog_Error_NotEnoughRights);
+
+			return;
+		}
+
 		var (isConfirmed, value) =
 			await popupService.PromptAsync(new PromptDialogModel(
 				string.Format(L.TmService__SetAnalog_InputNewValue, tmAccum.Name), L.TmService__SetValue,
