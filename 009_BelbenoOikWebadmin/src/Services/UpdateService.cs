@@ -1,3 +1,5 @@
+using System.Diagnostics;
+
 namespace Belbeno.Oik.Webadmin.Services;
 
 /// <summary>
@@ -29,11 +31,19 @@ public class UpdateService : IDisposable, IAsyncDisposable
 	{
 		try
 		{
-			// Cancellation makes WaitForNextTickAsync throw; the catch swallows it, and also any
-			// exception from the update function, which ends the loop.
+			// Cancellation makes WaitForNextTickAsync throw; the catch swallows it. An exception
+			// from the update function is traced and the loop goes on to the next tick.
 			while (_cts is {IsCancellationRequested: false})
 			{
-				await _updateFunc();
+				try
+				{
+					await _updateFunc();
+				}
+				catch (Exception ex) when (ex is not OperationCanceledException)
+				{
+					Trace.TraceError($"Periodic update failed: {ex}");
+				}
+
 				var timerResult = await _timer.WaitForNextTickAsync(_cts.Token);
 
 				if (!timerResult)
