@@ -37,5 +37,9 @@ public abstract class OikComponent : ComponentBase, IDisposable, IAsyncDisposabl
 
     protected virtual void Dispose(bool disposing) { }
 
-    protected virtual ValueTask DisposeAsyncCore() => ValueTask.CompletedTask;
+    protected virtual ValueTask DisposeAsyncCore()
+    {
+        Dispose(true);
+        return ValueTask.CompletedTask;
+    }
 }
