@@ -235,7 +235,7 @@ namespace Belbeno.Oik.OpcUaCli.Worker
         {
             if (m_session != null)
             {
-                if (!m_session.Connected)
+                if (m_session.Connected)
                     m_session.Close();
                 m_session.Dispose();
                 m_session = null;
@@ -540,6 +540,7 @@ namespace Belbeno.Oik.OpcUaCli.Worker
             {
                 int i;
                 BrowsePathCollection browsePaths = new BrowsePathCollection();
+                List<OpcUaCfgItem> browseItems = new List<OpcUaCfgItem>();
                 foreach (OpcUaCfgItem e in cfgItemList)
                 {
                     e.nodeId = e.nodeIdFixed;
@@ -550,6 +551,7 @@ namespace Belbeno.Oik.OpcUaCli.Worker
                         RelativePath relativePath = RelativePath.Parse(e.name, m_session.TypeTree);
                         browsePath.RelativePath = relativePath;
                         browsePaths.Add(browsePath);
+                        browseItems.Add(e);
                     }
                 }
                 if (browsePaths.Count <= 0)
@@ -559,6 +561,7 @@ namespace Belbeno.Oik.OpcUaCli.Worker
                                                        browsePaths,
                                                        out var results,
                                                        out var diagnosticInfos);
+                cfgItemList = browseItems;
 
                 for (i = 0; i < results.Count && i < browsePaths.Count; i++)
                 {
