@@ -322,7 +322,7 @@ public sealed class AlertsDocumentViewModel: DocumentEh, IAlertsDocument
                     var textKvit   = new TmAlertProxy(tmEventElix, tmEvent, AreMicroSeriesEnabled);
                     Items.Add(textKvit);
                     if (IsAutoScroll)
-                        _view.ScrollTo(textKvit);
+                        _view?.ScrollTo(textKvit);
                 }
             }
         }
