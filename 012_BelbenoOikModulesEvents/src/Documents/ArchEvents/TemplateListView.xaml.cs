@@ -3,10 +3,11 @@ using System.Windows.Controls;
 namespace Belbeno.Oik.Modules.Events.Documents.ArchEvents {
     public partial class TemplateListView: UserControl {
         /// <summary>
-        /// InitializeComponent is not called here, so the XAML content is not loaded through this
+        /// InitializeComponent is called here, so the XAML content is loaded through this
         /// constructor.
         /// </summary>
         public TemplateListView() {
+            InitializeComponent();
         }
     }
 }
