@@ -84,6 +84,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.ArchEvents {
                     if (!ret) return;
                     // After the owner overwrites the stored template, the whole list is reread so
                     // the item shows the new values.
+                    Flush();
                     this._owner.UpdateTemplate(template.Id);
                     PopulateItems();
                 },
