@@ -486,9 +486,8 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 				title += $" от {FilterStartTime:dd.MM.yyyy HH:mm} до {FilterEndTime:dd.MM.yyyy HH:mm}";
 			}
 
-			// Filter is dereferenced without a null check, so this path expects a filter to have
-			// been set first.
-			string advFilterInfo = Filter.GetAdvancedFilterString();
+			// Without a filter there is no advanced filter description to add.
+			string advFilterInfo = Filter?.GetAdvancedFilterString();
 			if (!String.IsNullOrEmpty(advFilterInfo))
 			{
 				// Both filter descriptions are truncated at 255 characters so that the report
@@ -509,7 +508,14 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 
 		public async void Update()
 		{
-			await UpdateAsync(Filter);
+			try
+			{
+				await UpdateAsync(Filter);
+			}
+			catch (Exception ex)
+			{
+				Logger.Error(ex, "Ошибка запроса архива событий");
+			}
 		}
 
 		public async void UpdateEventNotes(TmUnionEventProxy item)

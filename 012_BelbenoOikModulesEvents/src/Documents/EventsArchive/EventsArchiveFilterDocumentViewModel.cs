@@ -756,7 +756,14 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
             }
 
             var filter = ToFilter();
-            await _owner.UpdateAsync(filter);
+            try
+            {
+                await _owner.UpdateAsync(filter);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex, "Ошибка запроса архива событий");
+            }
         }
 
         #endregion
