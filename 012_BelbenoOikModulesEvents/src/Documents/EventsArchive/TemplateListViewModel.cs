@@ -102,6 +102,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
                     // reloaded to pick up the stored values.
                     _owner.UpdateTemplate(template.Id);
                     PublishTemplateEdited(template);
+                    Flush();
                     PopulateItems();
                 },
                 delegate(object p) { return p != null && !((Template) p).IsLocked; }
