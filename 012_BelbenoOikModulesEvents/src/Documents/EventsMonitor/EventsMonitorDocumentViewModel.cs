@@ -282,7 +282,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
                         {
                             if (!IsAutoScroll) return;
                             var last = Items.LastOrDefault();
-                            _view.ScrollTo(last);
+                            _view?.ScrollTo(last);
                             return;
                         }
 
@@ -307,7 +307,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
             if (IsAutoScroll)
             {
                 var last = Items.LastOrDefault();
-                _view.ScrollTo(last);
+                _view?.ScrollTo(last);
             }
         }
 

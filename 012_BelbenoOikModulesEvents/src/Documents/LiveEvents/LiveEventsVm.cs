@@ -341,10 +341,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.LiveEvents
                             if (IsAutoScroll)
                             {
                                 var lastEvent = Items.LastOrDefault();
-                                // _view is used without a null check here and in
-                                // OnSourceItemsAdded, so auto-scroll expects the view to be loaded
-                                // before items arrive.
-                                _view.ScrollTo(lastEvent);
+                                _view?.ScrollTo(lastEvent);
                             }
                         }
                         else
@@ -374,7 +371,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.LiveEvents
             if (IsAutoScroll)
             {
                 var lastEvent = Items.LastOrDefault();
-                _view.ScrollTo(lastEvent);
+                _view?.ScrollTo(lastEvent);
             }
         }
 
