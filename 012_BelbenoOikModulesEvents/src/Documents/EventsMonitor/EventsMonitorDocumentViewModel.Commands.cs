@@ -241,9 +241,8 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
                 return;
             }
 
-            // item.TmEvent is dereferenced without a null check, so this path expects a telemetry
-            // event, unlike the item.TmEvent?. uses elsewhere.
-            if (item.TmEvent.HasTmAddr && TmAddr.TryParse(item.TmEvent.TmAddrString, out var tmAddr))
+            // Items without a TmEvent have no tag to block and are skipped.
+            if (item.TmEvent?.HasTmAddr == true && TmAddr.TryParse(item.TmEvent.TmAddrString, out var tmAddr))
             {
                 var comment = string.Empty;
                 if (AskForTmTagEventsBlockReason)

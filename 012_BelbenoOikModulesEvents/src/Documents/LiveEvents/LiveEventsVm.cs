@@ -768,8 +768,8 @@ namespace Belbeno.Oik.Modules.Events.Documents.LiveEvents
                 ShowToastError("Ошибка, попробуйте повторить команду");
                 return;
             }
-            // item.TmEvent is read without a null check, so items passed here need a TmEvent.
-            if (item.TmEvent.HasTmAddr && TmAddr.TryParse(item.TmEvent.TmAddrString, out var tmTagAddr))
+            // Items without a TmEvent have no tag to block and are skipped.
+            if (item.TmEvent?.HasTmAddr == true && TmAddr.TryParse(item.TmEvent.TmAddrString, out var tmTagAddr))
             {
                 string comment = string.Empty;
                 // With the setting on, cancelling the reason prompt cancels the block; an empty
