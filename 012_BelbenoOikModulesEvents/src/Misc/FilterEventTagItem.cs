@@ -50,7 +50,7 @@ namespace Belbeno.Oik.Modules.Events.Misc
 		/// </summary>
 		public static bool IsAllTheSameOfCheck(IList<FilterEventTagItem> items)
 		{
-			return items == null || items.Count == 2 || items.All(i => i.IsChecked == items[0].IsChecked);
+			return items == null || items.Count == 1 || items.All(i => i.IsChecked == items[0].IsChecked);
 		}
 	}
 }
