@@ -164,6 +164,7 @@ public class AlertsSingleBarWidgetViewModel : OpenDocumentButton, IAlertsSingleB
 			{
 				Config = config;
 				UpdateConfigProperties();
+				this.UpdateAlertLevel(_eventBroker.GetAlertsDigest1());
 			});
 
 		Width = Height = 40;
