@@ -113,9 +113,13 @@ namespace Belbeno.Oik.Modules.Map.Documents.Common {
 		private void ProceedItemThread(object state) {
 			Exception error = null;
 			if (!_cancellationPending) {
-				EntityWithMetaData entityWithMetaData = (EntityWithMetaData) state;
-				string xml = entityWithMetaData.MetaItem.DataXml;
-				entityWithMetaData.Entity.LoadFromXmlStringAsync(xml, _owner.IsDataForEdit);
+				try {
+					EntityWithMetaData entityWithMetaData = (EntityWithMetaData) state;
+					string xml = entityWithMetaData.MetaItem.DataXml;
+					entityWithMetaData.Entity.LoadFromXmlStringAsync(xml, _owner.IsDataForEdit);
+				} catch (Exception e) {
+					error = e;
+				}
 			}
 			// The decrement happens even when cancellation skipped the load, so the counter still
 			// reaches zero.
@@ -123,7 +127,10 @@ namespace Belbeno.Oik.Modules.Map.Documents.Common {
 			if (error != null) {
 				CancelAsync(error);
 			}
-			_synchronizationEvent.Set();
+			try {
+				_synchronizationEvent.Set();
+			} catch (ObjectDisposedException) {
+			}
 		}
 
 		private void SynchronizationThread() {
