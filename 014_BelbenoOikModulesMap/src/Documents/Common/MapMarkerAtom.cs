@@ -58,8 +58,8 @@ public class MapMarkerAtom : MapPointAtom
       {
          if (char.IsSurrogate(Char))
             writer.WriteAttributeString(nameof(Char), "X");
-
-         writer.WriteAttributeCharEntity(nameof(Char), Char);
+         else
+            writer.WriteAttributeCharEntity(nameof(Char), Char);
       }
    }
 }
