@@ -47,7 +47,7 @@ public class MapTextAtom : MapPointAtom
             return true;
 
          case nameof(FontFamily):
-            FontFamily = RadGlyph.GetTypeface("TelerikWebUI")?.FontFamily ?? new FontFamily(attr.Value);
+            FontFamily = new FontFamily(attr.Value);
             return true;
 
          default:
@@ -61,5 +61,6 @@ public class MapTextAtom : MapPointAtom
       base.SerializeToXmlRootAttributes(writer);
 
       writer.WriteAttributeStringIf(nameof(Text), Text);
+      writer.WriteAttributeStringIf(nameof(FontFamily), FontFamily?.Source);
    }
 }
