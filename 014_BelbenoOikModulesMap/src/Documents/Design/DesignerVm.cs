@@ -893,7 +893,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
             var task = ProceedTmTagsAsync(tags);
             // Blocks for up to 8000 ms waiting for tag data; on timeout the entities are still
             // loaded, with tag data possibly incomplete.
-            var isTimeout = Task.WaitAll(new[] { task }, 8000);
+            var isTimeout = Task.WhenAny(task).Wait(8000);
             if (!isTimeout)
             {
                 JoLog.Write(LogEventLevel.Error, "timeout");
@@ -1581,10 +1581,22 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
         var context = CreateSaveContext();
         if (context == null) return;
 
-        // Saving on close blocks the caller for at most one second; if the save is still running,
-        // the flags below are reset anyway and errors are not shown.
-        Task.Run(async () => await SaveCore(context)).Wait(1000);
-        InitialModule.Instance.DataContext.ResetMapItems();
+        // Saving on close blocks the caller for at most one second; the map items are reset once
+        // the save has committed, the modified flag only when it has finished in time, and errors
+        // are only logged.
+        try
+        {
+            if (!Task.Run(async () =>
+                {
+                    await SaveCore(context);
+                    InitialModule.Instance.DataContext.ResetMapItems();
+                }).Wait(1000)) return;
+        }
+        catch (AggregateException exc)
+        {
+            JoLog.Write(LogEventLevel.Error, exc.Message);
+            return;
+        }
         IsModified = false;
     }
 
