@@ -284,7 +284,14 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
             Interlocked.Decrement(ref _pendingMetaItemsCounter);
             if (e != null) CancelAsync(e);
 
-            _synchronizationEvent.Set();
+            try
+            {
+                _synchronizationEvent.Set();
+            }
+            catch (ObjectDisposedException)
+            {
+                // Synchronization already completed and released the event.
+            }
         }
 
         private void GeometryReader_PreviewReadShapeDataCompleted(object sender, PreviewReadShapeDataCompletedEventArgs e)
