@@ -76,11 +76,11 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
                     Text = attr.Value;
                     return true;
                 case nameof(FontFamily):
-                    // Whenever RadGlyph returns a typeface for "TelerikWebUI", that font is used
-                    // and the attribute value is ignored. The value is used only when that lookup
-                    // returns null.
+                    // The attribute value is used whenever it is set. The typeface RadGlyph returns
+                    // for "TelerikWebUI" is used only when the value is empty and that lookup
+                    // succeeds.
                     var tf = RadGlyph.GetTypeface("TelerikWebUI");
-                    FontFamily = tf != null ? tf.FontFamily : new FontFamily(attr.Value);
+                    FontFamily = tf != null && string.IsNullOrWhiteSpace(attr.Value) ? tf.FontFamily : new FontFamily(attr.Value);
                     return true;
             }
 
