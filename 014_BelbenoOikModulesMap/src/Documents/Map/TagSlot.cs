@@ -31,7 +31,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
         /// Заметка или имя тэга, если <see cref="Caption"/> равно нулю.
         /// </summary>
         [NotNull]
-        public string CaptionOrName => string.IsNullOrEmpty(Caption) ? TmTag.Name : Caption;
+        public string CaptionOrName => string.IsNullOrEmpty(Caption) ? (TmTag?.Name ?? string.Empty) : Caption;
 
         /// <summary>
         /// Тэг.
