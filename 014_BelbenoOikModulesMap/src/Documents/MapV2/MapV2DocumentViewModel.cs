@@ -1701,7 +1701,7 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
 
     private async Task OpenDocumentInOverview(Guid documentId)
     {
-        var result = await TryOpenDocumentInLocation(DocumentOpenLocation.ActiveTab, documentId);
+        var result = await TryOpenDocumentInLocation(DocumentOpenLocation.Overview, documentId);
 
         if (!result)
         {
