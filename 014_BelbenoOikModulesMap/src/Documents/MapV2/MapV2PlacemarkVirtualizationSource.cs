@@ -30,11 +30,12 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2
 				if (!placemark.Layer.IsVisible || placemark.Layer.MinZoomLevel > minZoom)
 					continue;
 
-				// Only the centre and two corners are tested, so a large shape that covers the
-				// region with all three points outside it is not returned.
+				// The centre and two corners are tested, and also whether the shape's bounds overlap
+				// the region, so a large shape that covers the region is returned too.
 				if (bounds.Contains(placemark.VisualPlacemark.GeoBounds.Center) ||
 				    bounds.Contains(placemark.VisualPlacemark.GeoBounds.Northeast) ||
-				    bounds.Contains(placemark.VisualPlacemark.GeoBounds.Southwest))
+				    bounds.Contains(placemark.VisualPlacemark.GeoBounds.Southwest) ||
+				    Overlaps(bounds, placemark.VisualPlacemark.GeoBounds))
 				{
 					allShapesInBounds.Add(placemark.VisualPlacemark);
 				}
@@ -45,6 +46,12 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2
 			}
 
 			eventArgs.CompleteItemsRequest(allShapesInBounds);
+		}
+
+		private static bool Overlaps(LocationRect a, LocationRect b)
+		{
+			return a.Southwest.Latitude <= b.Northeast.Latitude && b.Southwest.Latitude <= a.Northeast.Latitude &&
+			       a.Southwest.Longitude <= b.Northeast.Longitude && b.Southwest.Longitude <= a.Northeast.Longitude;
 		}
 	}
 }
