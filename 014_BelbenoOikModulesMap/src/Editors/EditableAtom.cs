@@ -57,13 +57,13 @@ namespace Belbeno.Oik.Modules.Map.Editors
 		{
 			[Description("Середина")]
 			[Display(Order = 1)]
-			Center = HorizontalAlignment.Center,
+			Center = (int)HorizontalAlignment.Center,
 			[Description("Левая сторона")]
 			[Display(Order = 2)]
-			Left = HorizontalAlignment.Left,
+			Left = (int)HorizontalAlignment.Left,
 			[Description("Правая сторона")]
 			[Display(Order = 3)]
-			Right = HorizontalAlignment.Right,
+			Right = (int)HorizontalAlignment.Right,
 		}
 
 		/// <summary>
@@ -74,13 +74,13 @@ namespace Belbeno.Oik.Modules.Map.Editors
 		{
 			[Description("Середина")]
 			[Display(Order = 1)]
-			Center = VerticalAlignment.Center,
+			Center = (int)VerticalAlignment.Center,
 			[Description("Верхняя сторона")]
 			[Display(Order = 2)]
-			Left = VerticalAlignment.Top,
+			Left = (int)VerticalAlignment.Top,
 			[Description("Нижняя сторона")]
 			[Display(Order = 3)]
-			Right = VerticalAlignment.Bottom,
+			Right = (int)VerticalAlignment.Bottom,
 		}
 
 
@@ -193,6 +193,8 @@ namespace Belbeno.Oik.Modules.Map.Editors
 
 				_data.ScaleMethod = value;
 				IsScaleDataVisible = CalculateScaleDataVisible();
+				NotifyOfPropertyChange("ScaleMethod");
+				NotifyOfPropertyChange(() => IsScaleDataVisible);
 			}
 		}
 
