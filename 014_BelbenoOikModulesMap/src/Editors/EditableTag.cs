@@ -121,6 +121,7 @@ namespace Belbeno.Oik.Modules.Map.Editors
             var s = new TagSlot()
             {
                 TagPurpose = tagPurpose,
+                Caption = Caption,
                 TmAddr = tmAddr
             };
             if (s.ValidateTmTag())
