@@ -58,7 +58,7 @@ namespace Belbeno.Oik.Modules.Map.Services
 
         public async Task<List<MapGeocodeResult>> GetGeocodeResults(string queryText)
         {
-            var url = new Uri(this._geocodeUrlFormat.SetScheme().Replace("{query}", queryText));
+            var url = new Uri(this._geocodeUrlFormat.SetScheme().Replace("{query}", Uri.EscapeDataString(queryText)));
 
             Log.Debug("Геокодинг {Url}", url);
 
