@@ -518,4 +518,67 @@ public class WebadminTests(TmServerFixture server)
             Belbeno.Oik.Tm.Helpers.Tms.Disconnect(writer);
         }
     }
+
+    [Fact]
+    public async Task DateTimePicker_OkReportsThePickedDayWithTheEnteredTime()
+    {
+        await using var circuit = Circuit();
+        await using var browser = Browser(circuit);
+        DateTime? reported = null;
+        var picker = browser.Render<PropertyGridDateTimePicker>(p => p
+            .Add(c => c.Value, new DateTime(2024, 5, 1, 10, 30, 0))
+            .Add(c => c.ValueChanged, v => reported = v));
+
+        var time = picker.FindComponent<DatepickerTimeInput>();
+        await picker.InvokeAsync(() => time.Instance.TimeChanged.InvokeAsync(new TimeSpan(11, 0, 0)));
+        picker.FindAll("button").First(b => b.TextContent.Contains(L.Button__Ok)).Click();
+
+        Assert.Equal(new DateTime(2024, 5, 1, 11, 0, 0), reported);
+    }
+
+    [Fact]
+    public async Task SetPasswordDialog_ClosedByItsCrossAnswersNotConfirmed()
+    {
+        await using var circuit = Circuit();
+        await using var browser = Browser(circuit);
+        var dialog = browser.Render<DialogSetPassword>();
+        var popups = circuit.ServiceProvider.GetRequiredService<IPopupService>();
+
+        Task<(bool Confirmed, string Password)> answer = null!;
+        await dialog.InvokeAsync(() => { answer = popups.SetPasswordAsync(new SetPasswordDialogModel("user", "viewer")); });
+        dialog.WaitForAssertion(() => dialog.Find($"button[title='{L.Button__Close}']").Click());
+
+        var (confirmed, _) = await answer.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.False(confirmed);
+    }
+
+    [Fact]
+    public async Task CalcConfig_DeletingTheFirstScriptClosesItsEditor()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        var auth = (OikAuthenticationService)circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>();
+        await auth.GetAuthenticationStateAsync();
+        var name = $"script{Guid.NewGuid():N}"[..16];
+        // the user's answers: the new script's name, then yes to deleting it
+        var bus = circuit.ServiceProvider.GetRequiredService<IEventBus>();
+        bus.Subscribe<PromptDialogModel>(m => { m.Value = name; m.IsConfirmed = true; });
+        bus.Subscribe<ConfirmDialogModel>(m => m.IsConfirmed = true);
+        await using var browser = Browser(circuit);
+        var page = browser.Render<CalcConfig>(p => p.Add(c => c.PipeName, "TMS").AddCascadingValue("AuthService", auth));
+        void Menu(string row, string item)
+        {
+            page.WaitForAssertion(() => page.FindAll(".if-tree tbody tr").First(r => r.TextContent.Contains(row)).QuerySelector("button")!.Click(), TimeSpan.FromSeconds(10));
+            page.WaitForAssertion(() => page.FindAll(".k-context-menu .k-link").Single(li => li.TextContent == item).Click());
+        }
+
+        Menu("", L.CalcConfig__ContextMenu_AddScript);
+        page.WaitForAssertion(() => page.FindAll(".if-tree tbody tr").First(r => r.TextContent.Contains(name)).Click());
+        page.WaitForAssertion(() => page.Find("textarea"));
+        Menu(name, L.CalcConfig__ContextMenu_DeleteScript);
+
+        page.WaitForAssertion(() => Assert.DoesNotContain(name, page.Find(".if-tree").TextContent));
+        Assert.Empty(page.FindAll("textarea"));
+    }
 }
