@@ -147,6 +147,32 @@ public class WebadminRulesTests
         Assert.Equal("/", Assert.IsType<LocalRedirectResult>(controller.Set("ru-RU", "https://elsewhere.example/")).Url);
     }
 
+    [Fact]
+    public async Task EventBus_PublishAndWaitWaitsForAnAsyncHandlerOnTheUiContext()
+    {
+        IEventBus bus = new EventBus();
+        var model = new ConfirmDialogModel("title", "ok");
+        bus.SubscribeOnUiContext<ConfirmDialogModel>(async m =>
+        {
+            await Task.Delay(50);
+            m.IsConfirmed = true;
+        });
+        await bus.PublishAndWait(model);
+        Assert.True(model.IsConfirmed);
+    }
+
+    [Fact]
+    public async Task UpdateService_GoesOnAfterAFailedUpdate()
+    {
+        var runs = 0;
+        await using var updates = new UpdateService(TimeSpan.FromMilliseconds(20), () =>
+            Interlocked.Increment(ref runs) == 1 ? throw new InvalidOperationException("the first update fails") : Task.CompletedTask);
+        updates.Start();
+        for (var i = 0; i < 100 && Volatile.Read(ref runs) < 3; i++) await Task.Delay(20);
+        await updates.StopAsync();
+        Assert.True(runs >= 3);
+    }
+
     private sealed class LocalUrlHelper : IUrlHelper
     {
         public ActionContext ActionContext => null!;

@@ -581,4 +581,23 @@ public class WebadminTests(TmServerFixture server)
         page.WaitForAssertion(() => Assert.DoesNotContain(name, page.Find(".if-tree").TextContent));
         Assert.Empty(page.FindAll("textarea"));
     }
+
+    [Fact]
+    public async Task Monitors_ACounterIsNotSetByAUserWithoutTheSetRight()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "viewer", "v");
+        await connection.AddTmsConnection("TMS");
+        var bus = circuit.ServiceProvider.GetRequiredService<IEventBus>();
+        var prompts = new List<string>();
+        bus.Subscribe<PromptDialogModel>(m => { lock (prompts) prompts.Add(m.Title); m.Value = "1300"; m.IsConfirmed = true; });
+        var toasts = new List<string>();
+        bus.Subscribe<ToastEvent>(t => { lock (toasts) toasts.Add(t.Text); });
+
+        await circuit.ServiceProvider.GetRequiredService<ITmService>().SetAccum(new TmAccum(1, 2, 5), "TMS");
+        // the viewer is told it lacks the right and is not asked for a value
+        Assert.Empty(prompts);
+        Assert.Equal(L.TmService__SetAnalog_Error_NotEnoughRights, Assert.Single(toasts));
+    }
 }
