@@ -600,4 +600,37 @@ public class WebadminTests(TmServerFixture server)
         Assert.Empty(prompts);
         Assert.Equal(L.TmService__SetAnalog_Error_NotEnoughRights, Assert.Single(toasts));
     }
+
+    [Fact]
+    public async Task Security_RightsEditedAfterAPasswordChangeAreSaved()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        var objectName = connection.GetSecurityAccessDescriptors("portcore").NamePrefix;
+        var old = await connection.CfsApi.SecGetAccessMask("*viewer", objectName);
+        var bus = circuit.ServiceProvider.GetRequiredService<IEventBus>();
+        bus.Subscribe<SetPasswordDialogModel>(m => { m.Value = "v-new"; m.IsConfirmed = true; });
+        var toasts = new List<string>();
+        bus.Subscribe<ToastEvent>(t => { lock (toasts) toasts.Add(t.Text); });
+        await using var browser = Browser(circuit);
+        var users = await OpenUsers(circuit, browser);
+        try
+        {
+            Click(users, ".if-tree tbody tr", "viewer");
+            Click(users, "button", L.Button__ChangePassword);
+            users.WaitForAssertion(() => { lock (toasts) Assert.Single(toasts); });
+            // the master service's rights ticked as a whole, then saved
+            users.WaitForAssertion(() => users.Find(".if-rights-tree input[type=checkbox]").Click());
+            var save = () => users.FindAll("div.group").First(d => d.TextContent.Trim() == L.Button__Save).QuerySelector("button")!;
+            save().Click();
+            users.WaitForAssertion(() => Assert.True(save().HasAttribute("disabled")));
+            Assert.NotEqual(old, await connection.CfsApi.SecGetAccessMask("*viewer", objectName));
+        }
+        finally
+        {
+            await connection.CfsApi.SecSetAccessMask("*viewer", objectName, old);
+            await connection.CfsApi.SecChangeUserPassword("*viewer", "v");
+        }
+    }
 }
