@@ -633,4 +633,45 @@ public class WebadminTests(TmServerFixture server)
             await connection.CfsApi.SecChangeUserPassword("*viewer", "v");
         }
     }
+
+    [Fact]
+    public async Task CalcConfig_EditsSavedOnAPipeSwitchGoToThePipeTheyWereMadeFor()
+    {
+        await using var circuit = Circuit();
+        var connection = circuit.ServiceProvider.GetRequiredService<IOikConnection>();
+        await connection.DoLoginAsync("127.0.0.1", "admin", "adm");
+        var auth = (OikAuthenticationService)circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>();
+        await auth.GetAuthenticationStateAsync();
+        var name = $"script{Guid.NewGuid():N}"[..16];
+        // the user names the new script, then agrees to save it when switching to another pipe
+        var bus = circuit.ServiceProvider.GetRequiredService<IEventBus>();
+        bus.Subscribe<PromptDialogModel>(m => { m.Value = name; m.IsConfirmed = true; });
+        bus.Subscribe<ConfirmDialogModel>(m => m.IsConfirmed = true);
+        var calcCfg = Path.Combine(Path.GetTempPath(), $"webadmin-{Guid.NewGuid():N}-calc.cfg");
+        var hadCfg = (await connection.CfsApi.GetFile(calcCfg, "TM_SERVER/TMS/calc.cfg")).Item1;
+        var read = Path.Combine(Path.GetTempPath(), $"webadmin-{Guid.NewGuid():N}-read.cfg");
+        await using var browser = Browser(circuit);
+        try
+        {
+            var page = browser.Render<CalcConfig>(p => p.Add(c => c.PipeName, "TMS").AddCascadingValue("AuthService", auth));
+            page.WaitForAssertion(() => page.Find(".if-tree tbody tr button").Click(), TimeSpan.FromSeconds(10));
+            page.WaitForAssertion(() => page.FindAll(".k-context-menu .k-link").Single(li => li.TextContent == L.CalcConfig__ContextMenu_AddScript).Click());
+            page.WaitForAssertion(() => Assert.Contains(name, page.Find(".if-tree").TextContent));
+
+            page.Render(p => p.Add(c => c.PipeName, "TMS2"));
+            var saved = false;
+            for (var i = 0; i < 50 && !saved; i++, await Task.Delay(100))
+                saved = (await connection.CfsApi.GetFile(read, "TM_SERVER/TMS/calc.cfg")).Item1 && File.ReadAllText(read).Contains(name);
+            Assert.True(saved);
+            Assert.False((await connection.CfsApi.GetFile(read, "TM_SERVER/TMS2/calc.cfg")).Item1);
+        }
+        finally
+        {
+            if (hadCfg) await connection.CfsApi.PutFile(calcCfg, "TM_SERVER/TMS/calc.cfg");
+            else await connection.CfsApi.DeleteFile("TM_SERVER/TMS/calc.cfg");
+            await connection.CfsApi.DeleteFile("TM_SERVER/TMS2/calc.cfg");
+            File.Delete(calcCfg);
+            File.Delete(read);
+        }
+    }
 }
