@@ -230,6 +230,73 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Theory]
+    [InlineData(6, "oik_doc_pdf", "pdf")]
+    [InlineData(4, "oik_doc_excel_dashboard", "excel")]
+    public async Task Documents_OpenedOneAfterAnotherOfTheSameKind_ShowTheirOwnContent(int docType, string table, string route)
+    {
+        var ids = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        var contents = new[] { 1, 2 }.Select(n => System.Text.Encoding.UTF8.GetBytes(docType == 4 ? $"PK книга {n}" : $"%PDF-1.4 {n}")).ToArray();
+        for (var i = 0; i < 2; i++)
+        {
+            await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, @type, @name, 1)", ("id", ids[i]), ("type", docType), ("name", $"Документ {i}"));
+            await WebApiHost.Sql($"INSERT INTO {table} (id, content) VALUES (@id, @content)", ("id", ids[i]), ("content", contents[i]));
+        }
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open($"/{route}/{ids[0]}");
+            for (var i = 0; i < 2; i++)
+            {
+                if (i > 0)
+                    await app.InvokeAsync(() => client.Services.GetRequiredService<NavigationManager>().NavigateTo($"/{route}/{ids[1]}"));
+                app.WaitForAssertion(() =>
+                {
+                    switch (docType)
+                    {
+                        case 6:
+                            Assert.EndsWith(Convert.ToBase64String(contents[i]), app.Find(".k-pdf-viewer a[download]").GetAttribute("href"));
+                            break;
+                        case 4:
+                            Assert.Equal(i + 1, client.JSInterop.Invocations["InitSpreadsheet"].Count);
+                            Assert.Equal(contents[i], (byte[])client.JSInterop.Invocations["InitSpreadsheet"][i].Arguments[1]);
+                            break;
+                    }
+                }, Wait);
+            }
+        }
+        finally
+        {
+            foreach (var id in ids)
+            {
+                await WebApiHost.Sql($"DELETE FROM {table} WHERE id = @id", ("id", id));
+                await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", id));
+            }
+        }
+    }
+
+    [Fact]
+    public async Task Maps_OpenedOneAfterAnother_ShowTheSecond()
+    {
+        var maps = new[] { 720000 + Random.Shared.Next(1000), 721000 + Random.Shared.Next(1000) };
+        for (var i = 0; i < 2; i++)
+            await WebApiHost.Sql("INSERT INTO oik_map (mapid, centerlatitude, centerlongitude, zoom) VALUES (@id, 55.75, 37.62, @zoom)", ("id", maps[i]), ("zoom", 10 + i));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open($"/maps/{maps[0]}");
+            app.WaitForAssertion(() => Assert.Contains("openstreetmap.org/10/", app.Find("main").InnerHtml), Wait);
+
+            await app.InvokeAsync(() => client.Services.GetRequiredService<NavigationManager>().NavigateTo($"/maps/{maps[1]}"));
+
+            app.WaitForAssertion(() => Assert.Contains("openstreetmap.org/11/", app.Find("main").InnerHtml), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_map WHERE mapid = @a OR mapid = @b", ("a", maps[0]), ("b", maps[1]));
+        }
+    }
+
+    [Theory]
     [InlineData("/tm-status-lookup", nameof(L.TmTag_Flag_TmCtrlPresent), nameof(L.Button_ApplyStatusesFilter), "Выключатель В-1")]
     [InlineData("/tm-analog-lookup", nameof(L.TmLookup_NoTmClass), nameof(L.Button_ApplyAnalogsFilter), "Ia")]
     [InlineData("/tm-tag-list/{list}", null, null, "Выключатель В-1")]
