@@ -391,6 +391,34 @@ public class WebClientTests : IClassFixture<WebClientHost>
         }
     }
 
+    [Fact]
+    public async Task Scheme_WithALabelWithoutText_IsDrawn()
+    {
+        var doc = Guid.NewGuid();
+        var schemeId = 630000 + Random.Shared.Next(1000);
+        // A board (Modus element 45) lit while its status is on, and a label (12) with no text over it.
+        const string scheme = "{\"Version\":\"1\",\"Pages\":[{\"Title\":\"Схема с меткой\",\"BgCol\":\"FFFFFF\",\"SizeX\":200,\"SizeY\":100,\"Types\":[" +
+                              "{\"Id\":45,\"I\":[{\"Id\":7,\"X1\":0,\"Y1\":0,\"X2\":200,\"Y2\":100,\"OnBgCol\":\"00FF00\",\"OffBgCol\":\"FF00FF\"}]}," +
+                              "{\"Id\":12,\"I\":[{\"Id\":8,\"X\":10,\"Y\":10}]}]}]}";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", doc), ("name", "Схема с меткой"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", doc), ("sch", schemeId), ("json", scheme));
+        await WebApiHost.Sql("INSERT INTO oik_sch_bindings (binding_type, tob_scheme, tob_type, tob_object, tma, tma_type) VALUES (4, @sch, 0, 7, @tma, 1)",
+            ("sch", schemeId), ("tma", new Web.ClientX.Models.Tm.TmAddr(Web.ClientX.Models.Tm.TmType.Status, 1, 2, 3).ToTma()));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var canvas = await PaintCanvas(client.Open($"/scheme/{doc}"));
+
+            canvas.WaitForAssertion(() => Assert.Equal(BoardColor(), Pixel(canvas.Find("img"), 100, 50)), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_sch_bindings WHERE tob_scheme = @sch", ("sch", schemeId));
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", doc));
+        }
+    }
+
     private SkiaSharp.SKColor BoardColor() => StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta;
 
     /// <summary>The page's canvas once the browser has reported its size (400 x 300), which paints it.</summary>
