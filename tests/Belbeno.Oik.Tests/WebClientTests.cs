@@ -112,6 +112,19 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Fact]
+    public async Task Telecontrol_RefusedByTheServer_FailsForTheCaller()
+    {
+        await using var client = await _host.Client("viewer", "v");
+        var api = client.Services.GetRequiredService<IOikHttpApi>();
+        var (_, _, statuses) = await api.GetTmStatuses(1, 2);
+        var before = StatusValue();
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => api.Telecontrol(statuses.Single(s => s.Name == "Выключатель В-1"),
+            before == 1 ? Web.Shared.Models.TmControlCommand.Off : Web.Shared.Models.TmControlCommand.On, false));
+        Assert.Equal(before, StatusValue());
+    }
+
+    [Fact]
     public async Task AlertsMonitor_ListsTheAlerts_AndItsImportanceFilterHidesOnes()
     {
         var high = Guid.NewGuid().ToByteArray();
