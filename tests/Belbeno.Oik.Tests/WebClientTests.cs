@@ -432,6 +432,32 @@ public class WebClientTests : IClassFixture<WebClientHost>
         }
     }
 
+    [Fact]
+    public async Task SchemeScript_CopiesOneColourPropertyToAnother()
+    {
+        var doc = Guid.NewGuid();
+        const string scheme = "{\"Version\":\"1\",\"Pages\":[{\"Title\":\"Схема со скриптом\",\"BgCol\":\"FFFFFF\",\"SizeX\":200,\"SizeY\":100," +
+                              "\"Types\":[{\"Id\":45,\"I\":[{\"Id\":7,\"X1\":0,\"Y1\":0,\"X2\":200,\"Y2\":100}]}]}]}";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", doc), ("name", "Схема со скриптом"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", doc), ("sch", 640000 + Random.Shared.Next(1000)), ("json", scheme));
+        await WebApiHost.Sql("INSERT INTO oik_doc_calc_scripts (id, script, is_enabled) VALUES (@id, @script, true)", ("id", doc),
+            ("script", "setElementProperty(7, 'BorderColor', '#112233');\nsetElementProperty(7, 'BgColor', getElementProperty(7, 'BorderColor'));\n" +
+                       "showToast('Цвет фона ' + getElementProperty(7, 'BgColor'));"));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open($"/scheme/{doc}");
+
+            app.WaitForAssertion(() => Assert.Contains("Цвет фона #ff112233", app.Markup), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_doc_calc_scripts WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", doc));
+        }
+    }
+
     private SkiaSharp.SKColor BoardColor() => StatusValue() == 1 ? SkiaSharp.SKColors.Lime : SkiaSharp.SKColors.Magenta;
 
     /// <summary>The page's canvas once the browser has reported its size (400 x 300), which paints it.</summary>
