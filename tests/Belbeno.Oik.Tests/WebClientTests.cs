@@ -309,6 +309,18 @@ public class WebClientTests : IClassFixture<WebClientHost>
         }
     }
 
+    [Fact]
+    public async Task TmTree_TheAccumsPageIsWhereTheHomePageReturnsTo()
+    {
+        await using var client = await _host.Client("operator", "op");
+        var app = client.Open("/tm-tree/1/2/c");
+        app.WaitForAssertion(() => Assert.Contains(L.TmTree_Breadcrumb_Accums, app.Find("main").TextContent), Wait);
+
+        await app.InvokeAsync(() => client.Services.GetRequiredService<NavigationManager>().NavigateTo("/"));
+
+        app.WaitForAssertion(() => Assert.Contains(app.FindAll("main a"), a => a.GetAttribute("href") == "/tm-tree/1/2/c"), Wait);
+    }
+
     [Theory]
     [InlineData("/tm-status-lookup", nameof(L.TmTag_Flag_TmCtrlPresent), nameof(L.Button_ApplyStatusesFilter), "Выключатель В-1")]
     [InlineData("/tm-analog-lookup", nameof(L.TmLookup_NoTmClass), nameof(L.Button_ApplyAnalogsFilter), "Ia")]
