@@ -59,6 +59,21 @@ public static class UiUtil
         UiDispatcher.BeginInvoke(action);
     }
 
+    /// <summary>
+    /// Waits for the task; on the UI thread the dispatcher keeps running meanwhile, so work the
+    /// task needs from the UI thread (a modal input, say) can still run.
+    /// </summary>
+    public static void WaitKeepingUiAlive(Task task)
+    {
+        if (UiDispatcher.CheckAccess() && !task.IsCompleted)
+        {
+            var frame = new DispatcherFrame();
+            task.ContinueWith(_ => frame.Continue = false, TaskScheduler.Default);
+            Dispatcher.PushFrame(frame);
+        }
+        task.Wait();
+    }
+
     public static Task OnUIThreadAsync(Delegate method, params object[] args)
     {
         var dispatcher = UiDispatcher;

@@ -816,13 +816,7 @@ namespace AppBaseNs.ShellServices
                 && !HasDocId())
             {
                 var setTask = InputAndAcceptDocIdAsync(modalService);
-                if (UiUtil.UiDispatcher.CheckAccess() && !setTask.IsCompleted)
-                {
-                    var frame = new System.Windows.Threading.DispatcherFrame();
-                    setTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
-                    System.Windows.Threading.Dispatcher.PushFrame(frame);
-                }
-                setTask.Wait();
+                UiUtil.WaitKeepingUiAlive(setTask);
                 if (!setTask.Result)
                     return false;
             }

@@ -1947,13 +1947,7 @@ namespace AppBaseNs.ShellServices
 				if (DocIdInputMethod != KeyInputMethod.None && !HasDocId())
 				{
 					var inputDocIdTask = InputAndAcceptDocIdAsync(modalService);
-					if (UiUtil.UiDispatcher.CheckAccess() && !inputDocIdTask.IsCompleted)
-					{
-						var frame = new System.Windows.Threading.DispatcherFrame();
-						inputDocIdTask.ContinueWith(t => frame.Continue = false, TaskScheduler.Default);
-						System.Windows.Threading.Dispatcher.PushFrame(frame);
-					}
-					inputDocIdTask.Wait();
+					UiUtil.WaitKeepingUiAlive(inputDocIdTask);
 					if (!inputDocIdTask.Result)
 						return false;
 				}

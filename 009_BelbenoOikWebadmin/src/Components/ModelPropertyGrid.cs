@@ -105,32 +105,20 @@ public class ModelPropertyGrid : ComponentBase
   }
 
 
-  private bool ModelIsAuthorized(Type modelType)
+  private bool ModelIsAuthorized(Type modelType) => MemberIsAuthorized(modelType);
+
+  private bool PropertyIsAuthorized(PropertyInfo property) => MemberIsAuthorized(property);
+
+  private bool MemberIsAuthorized(MemberInfo member)
   {
     if (AuthService.AuthenticationState == null)
       return false;
 
-    var authorizeAttributes = modelType.GetCustomAttributes<AuthorizeAttribute>().ToList();
+    var authorizeAttributes = member.GetCustomAttributes<AuthorizeAttribute>().ToList();
     if (authorizeAttributes.Any())
     {
       // Only attributes with Roles are checked; each comma-separated role in Roles is tried and one
-      // match satisfies that attribute. An attribute with
-      // no Roles allows access.
-      return authorizeAttributes.Where(x => !string.IsNullOrEmpty(x.Roles)).All(_ =>
-        _.Roles!.Split(',').Any(r => AuthService.AuthenticationState.User.IsInRole(r.Trim())));
-    }
-
-    return true;
-  }
-
-  private bool PropertyIsAuthorized(PropertyInfo property)
-  {
-    if (AuthService.AuthenticationState == null)
-      return false;
-
-    var authorizeAttributes = property.GetCustomAttributes<AuthorizeAttribute>().ToList();
-    if (authorizeAttributes.Any())
-    {
+      // match satisfies that attribute. An attribute with no Roles allows access.
       return authorizeAttributes.Where(x => !string.IsNullOrEmpty(x.Roles)).All(_ =>
         _.Roles!.Split(',').Any(r => AuthService.AuthenticationState.User.IsInRole(r.Trim())));
     }

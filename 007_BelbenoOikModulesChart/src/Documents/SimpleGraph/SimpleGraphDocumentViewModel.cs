@@ -1772,32 +1772,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             ShowToastError("Достигнуто максимальное количество серий");
         }
 
-        while (_exeRequest)
-        {
-            await Task.Delay(100);
-        }
-
-        _exeRequest = true;
-        try
-        {
-            foreach (var tmAddr in tmAddrList)
-            {
-                await AddSeries(tmAddr, isInBatch: true);
-                // The short pause between additions lets the UI process each insertion.
-                await Task.Delay(100);
-            }
-        }
-        finally
-        {
-            _exeRequest = false;
-        }
-
-        // The rebuild runs once after the whole batch: clear, rebuild, then borders and zoom
-        // limit.
-        ClearSeries();
-        ResetChart();
-        UpdateBorders();
-        MaxZoom = new Size(LimitZoom, 1);
+        await AddSeriesBatch(tmAddrList);
     }
 
     /// <summary>
@@ -1875,6 +1850,15 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             ShowToastError("Достигнуто максимальное количество серий");
         }
 
+        await AddSeriesBatch(tmAddrList);
+    }
+
+    /// <summary>
+    /// Adds the series one by one once no batch or build is running, holding off builds meanwhile,
+    /// then rebuilds the chart once.
+    /// </summary>
+    private async Task AddSeriesBatch(List<TmAddr> tmAddrList)
+    {
         while (_exeRequest)
         {
             await Task.Delay(100);
@@ -1886,6 +1870,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             foreach (var tmAddr in tmAddrList)
             {
                 await AddSeries(tmAddr, isInBatch: true);
+                // The short pause between additions lets the UI process each insertion.
                 await Task.Delay(100);
             }
         }
@@ -1894,6 +1879,8 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             _exeRequest = false;
         }
 
+        // The rebuild runs once after the whole batch: clear, rebuild, then borders and zoom
+        // limit.
         ClearSeries();
         ResetChart();
         UpdateBorders();
