@@ -33,7 +33,7 @@ namespace Belbeno.Oik.Modules.Map.Util;
                 else
                 {
                     id = Guid.NewGuid();
-                    f.Properties.Add("_OikId", id);
+                    f.Properties["_OikId"] = id;
                 }
 
                 return new MapPlacemarkDto() { Id = id, Feature = SerializeFeature(f) };
