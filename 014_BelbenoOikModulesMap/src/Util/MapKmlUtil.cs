@@ -204,10 +204,10 @@ namespace Belbeno.Oik.Modules.Map.Util;
             }
 
             // Bindings built from loose keys are added only if no "_OikB" key was set. If "_OikB"
-            // is already present, Add throws.
+            // is already present, it is kept and the loose-key bindings are not added.
             if (oikBindings.Count > 0)
             {
-                properties.Add("_OikB", oikBindings);
+                properties.TryAdd("_OikB", oikBindings);
             }
 
             return properties;
