@@ -12,9 +12,9 @@ namespace Belbeno.Oik.Modules.Map.V2Model
         /// <summary>
         /// Used when no map settings are stored.
         /// </summary>
-        public Double CenterLatitude { get; init; } = 60.55231;
+        public Double CenterLatitude { get; init; } = 56.82331;
 
-        public Double CenterLongitude { get; init; } = 56.82331;
+        public Double CenterLongitude { get; init; } = 60.55231;
 
         public Int32 ZoomLevel { get; init; } = 12;
     }
