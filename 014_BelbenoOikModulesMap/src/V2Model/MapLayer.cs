@@ -172,18 +172,19 @@ namespace Belbeno.Oik.Modules.Map.V2Model
         #endregion
 
         /// <summary>
-        /// The orderIx argument is never stored, so OrderIx stays 0 after construction.
+        /// The orderIx argument is stored in OrderIx.
         /// </summary>
         public MapLayer(Guid? id, String name, Int32 orderIx = 0)
         {
             // A null id gives a fresh Guid, so every layer ends up with a non-empty id.
             Id = id ?? Guid.NewGuid();
             Name = name;
+            OrderIx = orderIx;
         }
 
         /// <summary>
-        /// A null or empty name gives the default layer "По умолчанию"; the -1 order it passes is
-        /// not kept by the constructor.
+        /// A null or empty name gives the default layer "По умолчанию"; the -1 order it passes
+        /// sorts it after the other layers in the default OrderIx-descending order.
         /// </summary>
         public static MapLayer Create(String name)
         {
