@@ -27,6 +27,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Documents.Map
         private readonly IOikDataApi _api;
         private IOldMapDocumentView _view;
         private readonly Timer _updateTimer;
+        private volatile bool _isPolling;
 
         public override PollingStartApproach PollingStartApproach => PollingStartApproach.OnActivate;
 
@@ -188,13 +189,15 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Documents.Map
 
             // Due time zero runs the first readings update immediately instead of waiting a full
             // period.
+            _isPolling = true;
             _updateTimer.StartTimer(0);
         }
 
         protected override void OnPollingDeactivated(bool isLast)
         {
-            // Stopping before disposing keeps a late tick from restarting the timer, although an
-            // update already awaiting can still re-arm it.
+            // Stopping before disposing keeps a late tick from restarting the timer, and clearing
+            // the flag keeps an update already awaiting from re-arming it.
+            _isPolling = false;
             _updateTimer.StopTimer();
 
             // Markers are disposed only on the last deactivation, because a marker cannot
@@ -211,7 +214,8 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Documents.Map
         private async void UpdateTelemetryTick(object state)
         {
             await UpdateTelemetry();
-            _updateTimer.StartTimer(1000);
+            if (_isPolling)
+                _updateTimer.StartTimer(1000);
         }
 
         private async void UpdateTelemetryInfo()
