@@ -373,8 +373,9 @@ internal class XsdeParser
                 writer.Write(nodes, NpgsqlDbType.Array | NpgsqlDbType.Integer);
             }
 
-            // Close completes the import; if it is not reached, disposal cancels the COPY and no
+            // Complete finishes the import; if it is not reached, disposal cancels the COPY and no
             // rows are kept.
+            writer.Complete();
             writer.Close();
         }
     }
