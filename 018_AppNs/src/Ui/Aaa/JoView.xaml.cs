@@ -106,9 +106,17 @@ namespace AppNs.Ui.Aaa
 				return;
 			}
 			var fileName = Infrastructure.BuildWorkspaceCollectionFileName(collectionName);
-			// ReadAllLines throws if the file is missing, and the exception escapes this async
-			// void handler.
-			var lines = File.ReadAllLines(Path.Combine(infr.CommonDirPath, fileName));
+			// A file that cannot be read is logged to the console and nothing is loaded.
+			string[] lines;
+			try
+			{
+				lines = File.ReadAllLines(Path.Combine(infr.CommonDirPath, fileName));
+			}
+			catch (Exception ex)
+			{
+				Console.WriteLine(ex);
+				return;
+			}
 			if (lines.Length == 0)
 			{
 				return;
@@ -120,19 +128,21 @@ namespace AppNs.Ui.Aaa
 				// after the GUID is ignored.
 				if (line.Length >= 36 && line[0] != '-')
 				{
-					// Guid.Parse throws on a 36-character prefix that is not a GUID, ending the
-					// loop at that line.
-					var workspaceId = Guid.Parse(line[0..36]);
+					// A 36-character prefix that is not a GUID is skipped.
+					if (!Guid.TryParse(line[0..36], out var workspaceId))
+					{
+						continue;
+					}
 					try
 					{
 						// Workspaces are built one after another in file order; the first failure
-						// is logged to the console and rethrown, so later lines are not loaded.
+						// is logged to the console and loading stops, so later lines are not loaded.
 						await infr.BuildAndActivateWorkspaceAsyncOld(null, workspaceId, true);
 					}
 					catch (Exception ex)
 					{
 						Console.WriteLine(ex);
-						throw;
+						return;
 					}
 				}
 			}
