@@ -61,8 +61,8 @@ public class CimWorker : BackgroundService
     {
         while (!stoppingToken.IsCancellationRequested)
         {
-            // The first load runs before any reload on the same pass. A flag is cleared only after
-            // success, so a failed load is retried on the next one-second tick.
+            // The first load runs before any reload on the same pass. A failed load leaves its flag
+            // set, so it is retried on the next one-second tick.
             if (_isFirstLoadRequested)
             {
                 try
@@ -87,11 +87,12 @@ public class CimWorker : BackgroundService
 
                 try
                 {
-                    await ReloadModel(stoppingToken);
                     _isReloadRequested = false;
+                    await ReloadModel(stoppingToken);
                 }
                 catch (Exception)
                 {
+                    _isReloadRequested = true;
                     if (!stoppingToken.IsCancellationRequested)
                     {
                         Tms.PrintMessage("Ошибка загрузки модели из базы, запланировано повторение попытки");
@@ -261,8 +262,8 @@ public class CimWorker : BackgroundService
                     var status = new TmStatus(tmAddr);
                     equipment.TmStatus = status;
                     // TryAdd keeps the first status registered for an equipment id. A later
-                    // binding still replaces equipment.TmStatus, so the two can end up referring
-                    // to different objects.
+                    // binding replaces both this entry and equipment.TmStatus, so the two stay
+                    // the same object.
                     TmStatuses.TryAdd(equipment.Id, status);
                 }
             }
@@ -296,7 +297,7 @@ public class CimWorker : BackgroundService
             {
                 var status = new TmStatus(tsBind.TmAddr);
                 equipment.TmStatus = status;
-                TmStatuses.TryAdd(equipment.Id, status);
+                TmStatuses[equipment.Id] = status;
             }
         }
 
