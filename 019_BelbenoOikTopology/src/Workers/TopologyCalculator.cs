@@ -104,9 +104,9 @@ public class TopologyCalculator : BackgroundService
             if (_isPlacardAddedOrRemoved)
             {
                 Tms.PrintDebug("Обнаружены изменения плакатов");
+                _isPlacardAddedOrRemoved = false;
                 await UpdatePlacards();
                 await UpdatePermittedPortableGroundStatuses();
-                _isPlacardAddedOrRemoved = false;
                 shouldRecalculate = true;
             }
 
@@ -114,8 +114,8 @@ public class TopologyCalculator : BackgroundService
             if (_isPortableGroundPermittedOrForbidden)
             {
                 Tms.PrintDebug("Обнаружены изменения мест установки ПЗ");
-                await UpdatePermittedPortableGroundStatuses();
                 _isPortableGroundPermittedOrForbidden = false;
+                await UpdatePermittedPortableGroundStatuses();
             }
 
             if (shouldRecalculate)
@@ -399,8 +399,15 @@ public class TopologyCalculator : BackgroundService
         PrepareTopologyChangedElements();
         if (_changedElements.Count > 0)
         {
-            await _mqService.PublishChangedTopologyElements(_changedElements);
-            Tms.PrintDebug($"Запись изменения топологии: {sw.ElapsedMilliseconds} мс, изменено: {_changedElements.Count}");
+            try
+            {
+                await _mqService.PublishChangedTopologyElements(_changedElements);
+                Tms.PrintDebug($"Запись изменения топологии: {sw.ElapsedMilliseconds} мс, изменено: {_changedElements.Count}");
+            }
+            catch (Exception e)
+            {
+                Tms.PrintError($"Ошибка записи изменения топологии: {e.Message}");
+            }
         }
         else
         {
