@@ -93,7 +93,14 @@ public sealed class DocumentHistoryViewModel : Document, IDocumentHistory
     private async void Update()
     {
         LogItems.Clear();
-        var newItems = await _dbService.GetDocumentLog(Document1?.Id ?? Document2?.Id ?? Guid.Empty);
-        LogItems.AddRange(newItems);
+        try
+        {
+            var newItems = await _dbService.GetDocumentLog(Document1?.Id ?? Document2?.Id ?? Guid.Empty);
+            LogItems.AddRange(newItems);
+        }
+        catch (Exception ex)
+        {
+            LogManager.GetLog(typeof(DocumentHistoryViewModel)).Error(ex);
+        }
     }
 }

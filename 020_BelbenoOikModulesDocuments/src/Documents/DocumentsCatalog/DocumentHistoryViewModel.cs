@@ -52,6 +52,13 @@ public sealed class DocumentHistoryViewModel : Document, IDocumentHistory
         LogItems.Clear();
         // A document with no input is looked up by an empty Guid. Async void, so a failing log
         // load is not reported to SetInput.
-        LogItems.AddRange(await _dbService.GetDocumentLog(Document1?.Id ?? Guid.Empty));
+        try
+        {
+            LogItems.AddRange(await _dbService.GetDocumentLog(Document1?.Id ?? Guid.Empty));
+        }
+        catch (Exception ex)
+        {
+            LogManager.GetLog(typeof(DocumentHistoryViewModel)).Error(ex);
+        }
     }
 }
