@@ -153,31 +153,34 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
     }
 
     /// <summary>
-    /// This is async void, so exceptions are not caught here. Auto tags are assigned before the
+    /// This is async void, so exceptions are caught and shown here. Auto tags are assigned before the
     /// documents are added so that AutoTags is filled before it is sorted.
     /// </summary>
     private async void PopulateCatalogAndTags()
     {
         SetIsBusy();
-        
-        var documents = (await _dbService.GetDocumentsCatalog()).Select(d => d.MapToEntity()).ToList();
-
-        // assign auto tags before Modus stuff - probably irrelevant, but that's how it went - doctype & ownership area (if modus)
-        foreach (var document in documents)
+        try
         {
-            SetAutoTagsToDocument(document);
-        }
-        Catalog.Clear();
-        Catalog.AddRange(documents);
-        // Sorting is done once after the bulk add. Auto tags added later are simply appended
-        // unsorted.
-        SortAutoTags();
+            var documents = (await _dbService.GetDocumentsCatalog()).Select(d => d.MapToEntity()).ToList();
 
-        CustomTags.Clear();
-        CustomTags.AddRange((await _dbService.GetAllDocumentTags(_infr.DataContext.GetUserSettings().DocumentsTagsOrder)).
-            Select(DocumentTag.CreateCustom));
-        
-        ToggleTagsVisibility();
+            // assign auto tags before Modus stuff - probably irrelevant, but that's how it went - doctype & ownership area (if modus)
+            foreach (var document in documents)
+            {
+                SetAutoTagsToDocument(document);
+            }
+            Catalog.Clear();
+            Catalog.AddRange(documents);
+            // Sorting is done once after the bulk add. Auto tags added later are simply appended
+            // unsorted.
+            SortAutoTags();
+
+            CustomTags.Clear();
+            CustomTags.AddRange((await _dbService.GetAllDocumentTags(_infr.DataContext.GetUserSettings().DocumentsTagsOrder)).
+                Select(DocumentTag.CreateCustom));
+            
+            ToggleTagsVisibility();
+        }
+        catch (Exception e) { ShowToastError(e.Message); }
         
         IsBusy = false;
     }

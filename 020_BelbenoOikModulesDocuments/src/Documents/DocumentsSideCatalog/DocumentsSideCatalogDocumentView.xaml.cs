@@ -81,18 +81,22 @@ public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocuments
     /// </summary>
     private async void PopulateCatalogAndTags()
     {
-        var catalog = (await _dbService.GetDocumentsCatalog()).Select(d => d.MapToEntity()).ToList();
-        foreach (var d in catalog)
-            SetAutoTagsToDocument(d);
+        try
+        {
+            var catalog = (await _dbService.GetDocumentsCatalog()).Select(d => d.MapToEntity()).ToList();
+            foreach (var d in catalog)
+                SetAutoTagsToDocument(d);
 
-        Catalog.Clear();
-        Catalog.AddRange(catalog);
-        SortAutoTags();
+            Catalog.Clear();
+            Catalog.AddRange(catalog);
+            SortAutoTags();
 
-        CustomTags.Clear();
-        // Custom tags are loaded after the catalog, so for a moment the list can show documents
-        // while their custom tags are still missing.
-        CustomTags.AddRange((await _dbService.GetAllDocumentTags(_infr.DataContext.GetUserSettings().DocumentsTagsOrder)).Select(DocumentTag.CreateCustom));
+            CustomTags.Clear();
+            // Custom tags are loaded after the catalog, so for a moment the list can show documents
+            // while their custom tags are still missing.
+            CustomTags.AddRange((await _dbService.GetAllDocumentTags(_infr.DataContext.GetUserSettings().DocumentsTagsOrder)).Select(DocumentTag.CreateCustom));
+        }
+        catch (Exception e) { ShowToastError(e.Message); }
     }
 
     protected override void OnPollingActivated(bool isFirst)

@@ -81,31 +81,35 @@ namespace Belbeno.Oik.Modules.Documents.Documents.DocumentsSideCatalog
 
 		/// <summary>
 		/// async void: called from the constructor, so loading finishes after construction and any
-		/// exception escapes to the dispatcher instead of the caller.
+		/// exception is shown as a toast instead of reaching the caller.
 		/// </summary>
 		private async void PopulateCatalogAndTags()
 		{
-			var autoMapper = _infr.Mapper;
-			
-			var dtos = await _dbService.GetDocumentsCatalog();
-			var mapped = autoMapper.Map<List<XxxDocumentItem>>(dtos);
-
-			foreach (var item in mapped)
+			try
 			{
-				// Auto tags must be attached before SortAutoTags, which orders AutoTags by the
-				// popularity counted here.
-				SetAutoTagsToDocument(item);
-			}
-
-			Catalog.Clear();
-			Catalog.AddRange(mapped);
-			SortAutoTags();
+				var autoMapper = _infr.Mapper;
 			
-			CustomTags.Clear();
-			// Custom tags are fetched in the user's tag order and shown as returned; only auto
-			// tags are re-sorted locally.
-			CustomTags.AddRange((await _dbService.GetAllDocumentTags(_infr.DataContext.GetUserSettings().DocumentsTagsOrder))
-				.Select(XxxDocumentTag.CreateCustom));
+				var dtos = await _dbService.GetDocumentsCatalog();
+				var mapped = autoMapper.Map<List<XxxDocumentItem>>(dtos);
+
+				foreach (var item in mapped)
+				{
+					// Auto tags must be attached before SortAutoTags, which orders AutoTags by the
+					// popularity counted here.
+					SetAutoTagsToDocument(item);
+				}
+
+				Catalog.Clear();
+				Catalog.AddRange(mapped);
+				SortAutoTags();
+			
+				CustomTags.Clear();
+				// Custom tags are fetched in the user's tag order and shown as returned; only auto
+				// tags are re-sorted locally.
+				CustomTags.AddRange((await _dbService.GetAllDocumentTags(_infr.DataContext.GetUserSettings().DocumentsTagsOrder))
+					.Select(XxxDocumentTag.CreateCustom));
+			}
+			catch (Exception e) { ShowToastError(e.Message); }
 		}
 
 		protected override void OnPollingActivated(bool isFirst)
