@@ -58,7 +58,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.DocumentsManager
             ToggleAddDialogCommand = new RelayCommand(_ => { ToggleAddDialog(); });
             AddItemCommand = new RelayCommand(async _ =>
             {
-                await Owner.AddTag(_newName, false);
+                await Owner.AddTag(_newName, _newIsTop);
                 // This is cleared only after the awaited add finishes.
                 NewName = "";
             });
