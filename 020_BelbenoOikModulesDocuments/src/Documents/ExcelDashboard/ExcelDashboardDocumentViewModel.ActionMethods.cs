@@ -249,6 +249,7 @@ public partial class ExcelDashboardDocumentViewModel
 
 		// Protection is lifted for the export and restored afterwards, even if the export fails,
 		// because the catch does not rethrow.
+		bool wereSheetsProtected = AreSheetsProtected;
 		UnprotectSheets();
 		try
 		{
@@ -261,7 +262,8 @@ public partial class ExcelDashboardDocumentViewModel
 		{
 			ShowToastError($"Ошибка экспорта: {ex.Message}");
 		}
-		ProtectSheets();
+		if (wereSheetsProtected)
+			ProtectSheets();
 	}
 
 	public void ExportToPdf()
