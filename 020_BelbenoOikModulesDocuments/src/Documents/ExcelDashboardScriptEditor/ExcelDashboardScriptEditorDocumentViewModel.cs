@@ -75,6 +75,8 @@ public sealed class ExcelDashboardScriptEditorDocumentViewModel : Document, IExc
         // script is not sent, so the editor keeps its initial empty document.
         if (!String.IsNullOrEmpty(CalcScript?.Script))
             _view.SetScript(CalcScript.Script);
+        else
+            _hasScriptChangedOnce = true; // no text is loaded, so no initial change event arrives
     }
 
     /// <summary>

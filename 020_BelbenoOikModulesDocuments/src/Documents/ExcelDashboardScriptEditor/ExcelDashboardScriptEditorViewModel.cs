@@ -79,6 +79,11 @@ public sealed class ExcelDashboardScriptEditorViewModel : Document, IExcelDashbo
 		{
 			_view.SetScript(CalcScript.Script);
 		}
+		else
+		{
+			// No text is loaded, so no initial change event will arrive.
+			_hasScriptChangedOnce = true;
+		}
 	}
 
 	protected override void OnActivate()

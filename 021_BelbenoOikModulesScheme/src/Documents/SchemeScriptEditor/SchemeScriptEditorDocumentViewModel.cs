@@ -79,6 +79,8 @@ private bool _isScriptChanged;
 		// An empty script is not pushed, so the editor keeps its default empty document.
 		if (!string.IsNullOrEmpty(CalcScript?.Script))
 			_view.SetScript(CalcScript.Script);
+		else
+			_hasScriptChangedOnce = true; // no text is loaded, so no initial change event arrives
 	}
 
 
