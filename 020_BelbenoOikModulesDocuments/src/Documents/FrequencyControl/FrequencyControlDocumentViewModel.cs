@@ -19,6 +19,7 @@ using System.Windows.Input;
 using AppBaseNs.ShellServices;
 using ContextMenuNs = AppBaseNs.UiBlocks.ContextMenuNs;
 using Newtonsoft.Json;
+using Tin.Core.Commands;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
 {
@@ -272,6 +273,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
       _interval = ChartTimeSpan.Today;
 
       ControlResult = new FrequencyControlResult();
+      ExportToCSVCommand = new RelayCommand(_ => ExportToCSV());
     }
     protected override void OnViewLoaded(object view)
     {
@@ -617,9 +619,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
               float criteria1;
               // Проверка корректности введёных данных
               if (SeriesList.IndexOf(item) == 0)
-                isParseOK = float.TryParse(Params[2].Value, out criteria1) && isParseOK;
+                isParseOK = Params.Count > 2 && float.TryParse(Params[2].Value, out criteria1) && isParseOK;
               else
-                isParseOK = float.TryParse(Params[8].Value, out criteria1) && isParseOK;
+                isParseOK = Params.Count > 8 && float.TryParse(Params[8].Value, out criteria1) && isParseOK;
 
               if (!isParseOK)
               {
@@ -1051,12 +1053,15 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
             // The event is dropped when less than a minute of frequency data follows it.
             if (timleEnd > SeriesPower.Points.Last().Time.AddSeconds(-1))
               break;
+            if (i + criteria6 >= minCount)
+              break;
             /// Рассчёт мощности и дефицита
             float firstPower = copySeries.Points[i].Value;
             double deficit = 0;
             double[] criteria3Deficit = new double[31];
             for (int deficitStep = 0; deficitStep <= 30; deficitStep++)
             {
+              deficit = 0;
               for (int calcStep = 0; calcStep <= criteria6; calcStep++)
               {
                 // The required power change is |Δf|·Pnom/(50·droop). With Δf = 0.2, Pnom = 200 and
