@@ -62,6 +62,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
         }
 
         private CancellationTokenSource? _filterUpdateCts;
+        private int _updateVersion;
         private const int FilterUpdateDelayMs = 500; // 500 мс задержки
 
         /// <summary>
@@ -283,6 +284,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
 
         public async void Update()
         {
+            var version = ++_updateVersion;
             try
             {
                 IsBusy = true;
@@ -292,6 +294,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
 
                 // 1. Получаем records
                 var recordsDto = await _dbService.GetOperjRecords(FilterStartTime, FilterEndTime);
+                if (version != _updateVersion) return;
 
                 // With no records the comment query is skipped, and the list is still cleared so
                 // entries from the old period do not remain on screen.
@@ -322,6 +325,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                 // One query for all records instead of one per record; comments are then grouped
                 // by RecordId.
                 var commentsDto = await _dbService.GetOperjSelectedRecordsComments(recordIds);
+                if (version != _updateVersion) return;
 
                 // 4. Создаём словарь для быстрого доступа
                 var commentsByRecordId = commentsDto.ToLookup(c => c.RecordId);
@@ -352,8 +356,11 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
             {
                 // Runs on success, on early return for an empty result and on error, so the busy
                 // indicator is always cleared.
-                IsBusy = false;
-                NotifyOfPropertyChange(() => IsBusy);
+                if (version == _updateVersion)
+                {
+                    IsBusy = false;
+                    NotifyOfPropertyChange(() => IsBusy);
+                }
             }
         }
 
