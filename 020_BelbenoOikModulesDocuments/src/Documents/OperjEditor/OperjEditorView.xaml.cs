@@ -63,7 +63,7 @@ public partial class OperjEditorView : UserControl, IOperjEditorView
 
         SyntaxEditor.TextFormatDefinitions.AddFirst(
             OperjEditorTagger.OptionalBlock,
-            new TextFormatDefinition(new SolidColorBrush(optionalBlockBackground)));
+            new TextFormatDefinition(null, new SolidColorBrush(optionalBlockBackground)));
     }
 
     public void SetKnownParameters(List<Models.OperjParameter> knownParameters)
