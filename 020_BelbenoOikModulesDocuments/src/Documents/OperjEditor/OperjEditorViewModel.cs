@@ -425,6 +425,7 @@ public sealed class OperjEditorViewModel : Document, IOperjEditor
             return;
 
         var updated = editor.Result;
+        var auditBefore = ReferenceEquals(template, SelectedTemplate) ? _auditTemplateBefore : template.MapToDto();
         // Only name, active flag and binding kind are copied back; the template text is left as it
         // is.
         template.Name = updated.Name;
@@ -443,7 +444,7 @@ public sealed class OperjEditorViewModel : Document, IOperjEditor
                 OperjAuditEntity.Template,
                 template.Id,
                 "template_update",
-                _auditTemplateBefore,
+                auditBefore,
                 dto,
                 $"Шаблон «{template.Name}» изменён",
                 null,
@@ -488,10 +489,16 @@ public sealed class OperjEditorViewModel : Document, IOperjEditor
             // the payload of the delete notification.
             var auditTemplateBefore = template.MapToDto();
 
-            // False means the row was already gone, for example removed by another client; nothing
-            // is audited or published then.
+            // False means the row was already gone, for example removed by another client or never
+            // saved; nothing is audited or published then, and the template is only removed locally.
             if (!await _dbService.DeleteOperjTemplate(template.Id).ConfigureAwait(true))
             {
+                Templates.Remove(template);
+                if (ReferenceEquals(SelectedTemplate, template))
+                {
+                    SelectedTemplate = null;
+                    IsDirty = false;
+                }
                 ShowToastError($"Шаблон «{template.Name}» уже удалён");
                 return;
             }
