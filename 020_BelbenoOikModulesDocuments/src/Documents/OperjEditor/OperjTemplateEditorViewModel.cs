@@ -24,6 +24,11 @@ namespace Belbeno.Oik.Modules.Documents.Documents.OperjEditor
         private OperjTemplate? _result;
         private OperjBindingKind _bindingKind;
 
+        public OperjTemplateEditorViewModel()
+            : this(null, false)
+        {
+        }
+
         /// <summary>
         /// With no source the dialog creates a new template; with a source it edits properties only
         /// when editProperties is set, otherwise it makes a copy.
