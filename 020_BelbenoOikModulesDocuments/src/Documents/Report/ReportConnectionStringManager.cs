@@ -11,6 +11,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
     {
         private readonly string _connectionString;
 
+        private readonly Dictionary<string, Telerik.Reporting.Report> _reportsInProgress = new Dictionary<string, Telerik.Reporting.Report>();
+
         public ReportConnectionStringManager(string connectionString)
         {
             _connectionString = connectionString;
@@ -23,10 +25,22 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
         public ReportSource UpdateReportSource(ReportSource sourceReportSource)
         {
             UriReportSource uriReportSource = (UriReportSource)sourceReportSource;
+            if (_reportsInProgress.TryGetValue(uriReportSource.Uri, out Telerik.Reporting.Report inProgressReport))
+            {
+                return CreateInstanceReportSource(inProgressReport, uriReportSource);
+            }
             // A fresh report is loaded from the URI so its data sources can be rewritten before
             // display.
             Telerik.Reporting.Report currentReport = DeserializeReport(uriReportSource);
-            SetConnectionString(currentReport);
+            _reportsInProgress.Add(uriReportSource.Uri, currentReport);
+            try
+            {
+                SetConnectionString(currentReport);
+            }
+            finally
+            {
+                _reportsInProgress.Remove(uriReportSource.Uri);
+            }
             // Parameters of the incoming source are carried over to the returned instance source.
             return CreateInstanceReportSource(currentReport, uriReportSource);
         }
@@ -101,8 +115,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
                 // Check for report source for cascading report
                 if (currentReportItem.Action is NavigateToReportAction reportAction)
                 {
-                    // Each drill-through target is loaded and rewritten again here, so two reports
-                    // that point at each other recurse without end.
+                    // Each drill-through target is loaded and rewritten here; a target that is
+                    // already being rewritten is reused, so reports that point at each other end.
                     var newReportSource = UpdateReportSource(reportAction.ReportSource);
 
                     reportAction.ReportSource = newReportSource;
