@@ -264,7 +264,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
         /// </summary>
         protected override void ReleaseManagedResources()
         {
-            _view.ReleaseManagedResources();
+            _view?.ReleaseManagedResources();
             GC.Collect();
             base.ReleaseManagedResources();
         }
