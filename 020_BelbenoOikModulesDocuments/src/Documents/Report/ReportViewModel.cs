@@ -279,11 +279,11 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
         protected override ActionExecuteType ThreadForDispose => ActionExecuteType.BeginInvoke;
 
         /// <summary>
-        /// _view is set only in OnViewLoaded, so this assumes the view was loaded before disposal.
+        /// _view is set only in OnViewLoaded, so it is null when the view was never loaded.
         /// </summary>
         protected override void ReleaseManagedResources()
         {
-            _view.ReleaseManagedResources();
+            _view?.ReleaseManagedResources();
 
             System.GC.Collect();
 
