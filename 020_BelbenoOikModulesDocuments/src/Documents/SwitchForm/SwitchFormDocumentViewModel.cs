@@ -752,7 +752,14 @@ public sealed class SwitchFormDocumentViewModel : Document, ISwitchFormDocument
             // without waiting for the full interval.
             while (!stoppingToken.IsCancellationRequested)
             {
-                await _owner.Update();
+                try
+                {
+                    await _owner.Update();
+                }
+                catch (Exception)
+                {
+                    // A failed tick is skipped; polling continues on the next one.
+                }
                 await Task.Delay(UpdateInterval, stoppingToken);
             }
         }
