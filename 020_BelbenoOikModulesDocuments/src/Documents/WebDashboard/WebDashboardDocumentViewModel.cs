@@ -157,13 +157,19 @@ namespace Belbeno.Oik.Modules.Documents.Documents.WebDashboard {
             WebSource = new MemoryStream(dto.Content);
 
             // The view can arrive after the id changes, and _view is null until OnViewLoaded runs.
-            await WaitViewLoadedAsync();
-            await _view.InitWebPage(WebSource, _javascriptBridge);
+            try {
+                await WaitViewLoadedAsync();
+                await _view.InitWebPage(WebSource, _javascriptBridge);
 
-            // Properties and class data are fetched once per load, before the first value read;
-            // the polling loop refreshes values only.
-            await UpdateTelemetryInfo();
-            await UpdateTelemetry();
+                // Properties and class data are fetched once per load, before the first value read;
+                // the polling loop refreshes values only.
+                await UpdateTelemetryInfo();
+                await UpdateTelemetry();
+            } catch (Exception ex) {
+                IsBusy = false;
+                LoadErrorMessage = ex.Message;
+                return false;
+            }
 
             IsBusy = false;
             IsContainerVisible = true;

@@ -149,13 +149,22 @@ public sealed class WebDashboardViewModel : Document, IWebDashboard
         WebSource = new MemoryStream(documentData.Content!);
         // The view may not be loaded yet when the id changes; _view is only set in OnViewLoaded,
         // so it must be awaited before use.
-        await this.WaitViewLoadedAsync();
+        try
+        {
+            await this.WaitViewLoadedAsync();
 
-        await _view!.InitWebPage(WebSource, _javascriptBridge);
-        // Properties and class data are fetched once before the first value update, so the page
-        // gets its first values without waiting for polling to start.
-        await UpdateTelemetryInfo();
-        await UpdateTelemetry();
+            await _view!.InitWebPage(WebSource, _javascriptBridge);
+            // Properties and class data are fetched once before the first value update, so the page
+            // gets its first values without waiting for polling to start.
+            await UpdateTelemetryInfo();
+            await UpdateTelemetry();
+        }
+        catch (Exception ex)
+        {
+            IsBusy = false;
+            LoadErrorMessage = ex.Message;
+            return false;
+        }
 
         IsBusy = false;
         IsContainerVisible = true;
