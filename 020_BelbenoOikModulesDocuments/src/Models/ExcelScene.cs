@@ -26,11 +26,10 @@ public class ExcelScene
     }
     public async Task CreateWorkBook(byte[] content)
     {
-        // Import is retried once per second with no upper limit, so content that can never be
-        // imported keeps this task pending indefinitely.
-        while (!TryImportWorkBook(content))
+        // Content that cannot be imported faults this task, so the awaiting caller sees the error.
+        if (!TryImportWorkBook(content))
         {
-            await Task.Delay(1000);
+            throw new InvalidOperationException("Import workbook error");
         }
 
         WorkCells = WorkBook.Worksheets.ElementAt(0).Cells;
