@@ -218,7 +218,7 @@ namespace Belbeno.Oik.Modules.Documents.Models
             {
                 // The comparison runs before null is replaced, so assigning null when the field
                 // already holds "{}" still clears the cache and raises notifications.
-                if (_parametersValuesJson == value)
+                if (_parametersValues == null && _parametersValuesJson == value)
                     return;
                 _parametersValuesJson = value ?? "{}";
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(ParametersValues)));
