@@ -113,11 +113,11 @@ namespace Belbeno.Oik.Modules.Documents.Models
         }
 
         /// <summary>
-        /// The hash uses Name as stored while Equals ignores case, so "Tag" and "tag" are equal but
-        /// may hash differently; Name and Type are get-only, so the hash is stable.
+        /// The hash uses Name without regard to case, as Equals does, so "Tag" and "tag" hash alike;
+        /// Name and Type are get-only, so the hash is stable.
         /// </summary>
         public override int GetHashCode() 
-            => (Type, Name).GetHashCode();
+            => (Type, Name?.ToUpperInvariant()).GetHashCode();
 
         #endregion
 
