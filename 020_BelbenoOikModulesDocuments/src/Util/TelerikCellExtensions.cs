@@ -153,9 +153,9 @@ public static class TelerikCellExtensions
 
         if (fill is PatternFill pattern)
         {
-            // The colour is read from BackgroundColor, while SetCellBgColor passes the fill colour
-            // as the first colour. Non-pattern fills return null.
-            return pattern.BackgroundColor.ToString();
+            // The colour is read from PatternColor, the first colour, where SetCellBgColor puts
+            // the fill colour. Non-pattern fills return null.
+            return pattern.PatternColor.ToString();
         }
 
         return null;
