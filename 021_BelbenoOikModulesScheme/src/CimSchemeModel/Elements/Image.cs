@@ -25,8 +25,12 @@ public class Image : Element
             return;
         }
         // The image is decoded on every paint and stretched to the element bounds.
-        using (var bitmap = SKBitmap.Decode(Content))
+        using (var bitmap = SKBitmap.Decode(new System.IO.MemoryStream(Content)))
         {
+            if (bitmap == null)
+            {
+                return;
+            }
             canvas.DrawBitmap(bitmap, new SKRect(0, 0, X2 - X1, Y2 - Y1));
         }
     }

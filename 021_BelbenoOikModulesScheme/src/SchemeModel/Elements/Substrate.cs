@@ -36,8 +36,9 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
             if (!Scene.Images.TryGetValue(Hash, out ImageCache imageCache)) return;
             if (imageCache.Content == null) return;
             // The image is decoded on every paint and the bitmap is disposed right after drawing.
-            using (var bitmap = SKBitmap.Decode(imageCache.Content))
+            using (var bitmap = SKBitmap.Decode(new System.IO.MemoryStream(imageCache.Content)))
             {
+                if (bitmap == null) return;
                 canvas.DrawBitmap(bitmap, SKRect.Create(0, 0, (X2 - X1), (Y2 - Y1)));
             }
         }

@@ -31,7 +31,9 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
 
             // The bytes are decoded again on every paint. Bounds come from X1, X2, Y1 and Y2,
             // since Width and Height are 0.
-            using var image = SKBitmap.Decode(Content);
+            using var image = SKBitmap.Decode(new MemoryStream(Content));
+            if (image == null)
+                return;
             canvas.DrawBitmap(image, new SKRect(0, 0, X2 - X1, Y2 - Y1), null);
         }
 

@@ -19,7 +19,8 @@ public class Image : Element
             return;
 
         // The bitmap is decoded on every paint and scaled to the element's X2 - X1 by Y2 - Y1 box.
-        using (var bitmap = SKBitmap.Decode(image.Content))
-            canvas.DrawBitmap(bitmap, SKRect.Create(X2 - X1, Y2 - Y1));
+        using (var bitmap = SKBitmap.Decode(new MemoryStream(image.Content)))
+            if (bitmap != null)
+                canvas.DrawBitmap(bitmap, SKRect.Create(X2 - X1, Y2 - Y1));
     }
 }

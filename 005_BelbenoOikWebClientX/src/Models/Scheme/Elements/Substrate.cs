@@ -24,7 +24,9 @@ public class Substrate : Element
             && containedImage.Content is not null)
         {
             // The image is decoded again on every paint and freed afterwards.
-            using var bitmap = SKBitmap.Decode(containedImage.Content);
+            using var bitmap = SKBitmap.Decode(new MemoryStream(containedImage.Content));
+            if (bitmap is null)
+                return;
 
             // The image is stretched to the element box, X2 - X1 by Y2 - Y1.
             var dest = new SKRect(0, 0, X2 - X1, Y2 - Y1);
