@@ -89,7 +89,14 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
         private async void Update()
         {
             LogItems.Clear();
-            LogItems.AddRange(await _dbService.GetPlacardsLogForElement(Tob!));
+            try
+            {
+                LogItems.AddRange(await _dbService.GetPlacardsLogForElement(Tob!));
+            }
+            catch (Exception)
+            {
+                // The log stays empty when the query cannot be completed.
+            }
         }
     }
 }

@@ -72,6 +72,13 @@ public sealed class SchemePlacardsHistoryDocumentViewModel : Document, ISchemePl
     private async void Update()
     {
         LogItems.Clear();
-        LogItems.AddRange(await _dbService.GetPlacardsLogForElement(Tob));
+        try
+        {
+            LogItems.AddRange(await _dbService.GetPlacardsLogForElement(Tob));
+        }
+        catch (Exception)
+        {
+            // The log stays empty when the query cannot be completed.
+        }
     }
 }
