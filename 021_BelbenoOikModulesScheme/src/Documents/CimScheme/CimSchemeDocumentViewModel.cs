@@ -1393,14 +1393,13 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
                 return;
             }
             // Clicking the checked mode unchecks it, and any other checked mode is cleared. The
-            // mode is then applied, so a mode can be toggled off visually while remaining
-            // SelectedBindingMode.
+            // mode is applied when it was just checked; unchecking it clears the selection.
             mode.IsChecked = !mode.IsChecked;
             if (SelectedBindingMode is object && !SelectedBindingMode.Equals(mode))
             {
                 SelectedBindingMode.IsChecked = false;
             }
-            SetBindingMode(mode);
+            SetBindingMode(mode.IsChecked ? mode : null);
         }
 
         private void SetBindingMode(CimSchemeBindingMode mode)

@@ -730,8 +730,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 SelectedBindingMode.IsChecked = false;
             }
 
-            // The clicked mode becomes selected whether it was just checked or unchecked.
-            SetBindingMode(mode);
+            // The clicked mode becomes selected when it was just checked; unchecking it clears
+            // the selection.
+            SetBindingMode(mode.IsChecked ? mode : null);
         }
 
         public void OnClickPage(SchemePage page)
