@@ -13,12 +13,12 @@ using Belbeno.Oik.Tm.Interfaces;
 namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme61850LnEditor;
 
 /// <summary>
-/// Shared creation policy means MEF hands out a single instance, so SetOwner and SetElement replace
-/// the state of every earlier caller.
+/// Non-shared creation policy means MEF hands out a new instance per request, so SetOwner and SetElement
+/// affect only this document.
 /// </summary>
 [RegularDocument(FactoryId = 114, DocumentType = typeof(IScheme61850LnEditorDocument), FactoryName = "Привязка МЭК-61850 к данным ОИК")]
 [Export(typeof(IScheme61850LnEditorDocument))]
-[PartCreationPolicy(CreationPolicy.Shared)]
+[PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class Scheme61850LnEditorDocumentViewModel : Document, IScheme61850LnEditorDocument
 {
     private readonly IInfrastructure _infr;
