@@ -76,15 +76,25 @@ public sealed class Scheme61850TreeEditorDocumentViewModel : Document, IScheme61
     }
 
     /// <summary>
-    /// Cleared before the load, so the tree is empty while IsBusy is true; an exception leaves
-    /// IsBusy set.
+    /// Cleared before the load, so the tree is empty while IsBusy is true; an exception is
+    /// reported and clears IsBusy.
     /// </summary>
     public async void UpdateTree()
     {
         IsBusy = true;
-        Tree.Clear();
-        Tree.AddRange(await _infr.DbService.GetIec61850Tree(SchemeId));
-        IsBusy = false;
+        try
+        {
+            Tree.Clear();
+            Tree.AddRange(await _infr.DbService.GetIec61850Tree(SchemeId));
+        }
+        catch (System.Exception ex)
+        {
+            _owner?.ShowToastError("Не удалось загрузить дерево: " + ex.Message);
+        }
+        finally
+        {
+            IsBusy = false;
+        }
     }
 
     public async void AddSubstation()
