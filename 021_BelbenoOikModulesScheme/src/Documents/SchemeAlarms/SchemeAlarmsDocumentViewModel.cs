@@ -54,8 +54,8 @@ public sealed class SchemeAlarmsDocumentViewModel : Document, ISchemeAlarmsDocum
     public bool CanUserUpdateAlarms { get; }
 
     /// <summary>
-    /// Computed from the collection with no notification of its own, so bindings to it do not
-    /// refresh after Update refills Alarms.
+    /// Computed from the collection with no notification of its own; Update raises the change
+    /// after it refills Alarms.
     /// </summary>
     public bool HasAlarms
     {
@@ -107,6 +107,7 @@ public sealed class SchemeAlarmsDocumentViewModel : Document, ISchemeAlarmsDocum
             return;
         Alarms.Clear();
         Alarms.AddRange(alarms);
+        this.OnPropertyChanged(new PropertyChangedEventArgs(nameof(HasAlarms)));
     }
 
     /// <summary>
