@@ -60,10 +60,20 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeCatalog
         private async void PopulateSchemeCatalogItems()
         {
             IsBusy = true;
-            // Clearing first keeps a repeated load from duplicating entries.
-            SchemesCatalog.Clear();
-            SchemesCatalog.AddRange(await _infr.DbService.GetCatalog());
-            IsBusy = false;
+            try
+            {
+                // Clearing first keeps a repeated load from duplicating entries.
+                SchemesCatalog.Clear();
+                SchemesCatalog.AddRange(await _infr.DbService.GetCatalog());
+            }
+            catch (Exception)
+            {
+                // The catalog stays empty when the query fails.
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
         public void OnSelected(SchemeCatalogItemDto dto)
         {
