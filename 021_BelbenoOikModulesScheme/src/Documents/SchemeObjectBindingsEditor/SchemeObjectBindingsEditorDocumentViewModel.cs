@@ -154,11 +154,16 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeObjectBindingsEditor
                 tmAddrs.Add(tmAddr);
             }
             ResetAddDialog();
-            // Addresses are saved one at a time. Any failure result from AddTmTechObjectBinding is
-            // not checked here.
+            // Addresses are saved one at a time. Stops at the first failure result from
+            // AddTmTechObjectBinding.
             foreach (var tmAddr in tmAddrs)
             {
-                await _infr.DbService.AddTmTechObjectBinding(TmTechObject, tmAddr);
+                var isSuccess = await _infr.DbService.AddTmTechObjectBinding(TmTechObject, tmAddr);
+                if (!isSuccess)
+                {
+                    _schemeDocument.ShowToastError("Системная ошибка при добавлении привязки: " + tmAddr);
+                    return;
+                }
             }
             // Reloading reopens the editor, which refills Bindings from the updated data.
             await _schemeDocument.UpdateBindingsAndReOpenEditor(TmTechObject);
