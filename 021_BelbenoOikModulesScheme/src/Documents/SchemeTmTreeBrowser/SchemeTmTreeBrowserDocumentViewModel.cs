@@ -125,8 +125,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTmTreeBrowser
             Channels.AddRange(await _api.GetTmTreeChannels());
         }
 
+        private int _rtusRequest;
+
         public async void DisplayRtus(TmChannel channel)
         {
+            var request = ++_rtusRequest;
             Console.WriteLine(channel);
             Console.WriteLine(channel?.ChannelId);
 
@@ -138,7 +141,10 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTmTreeBrowser
                 return;
 
             // A null result from the API is treated as a channel with no devices.
-            Rtus.AddRange(await _api.GetTmTreeRtus(channel.ChannelId) ?? Array.Empty<TmRtu>());
+            var rtus = await _api.GetTmTreeRtus(channel.ChannelId);
+            if (request != _rtusRequest)
+                return;
+            Rtus.AddRange(rtus ?? Array.Empty<TmRtu>());
         }
 
         public void CopyToClipboard(TmTag tmTag)
