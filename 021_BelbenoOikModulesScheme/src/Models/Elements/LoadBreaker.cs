@@ -33,12 +33,13 @@ namespace Belbeno.Oik.Modules.Scheme.Models.Elements
         /// </summary>
         public override void Paint(SKCanvas canvas)
         {
-            // Bindings are not copied to the Breaker, so its status comes from TmReference and
-            // DefaultState alone.
+            // Bindings are copied to the Breaker, so its status comes from TmReference, Bindings and
+            // DefaultState.
             var br = new Breaker
             {
                 Color = Color,
                 TmReference = TmReference,
+                Bindings = Bindings,
                 DefaultState = DefaultState,
                 RotateAngle = RotateAngle
             };
