@@ -224,6 +224,9 @@ namespace Belbeno.Oik.Modules.Scheme.Models.Elements
                             break;
                     }
 
+                    var lineX = Alignment == Modus.TextAlignment.Center ? (_width - line.Bound.Width) / 2f
+                        : Alignment == Modus.TextAlignment.Right ? _width - line.Bound.Width : 0f;
+
                     if (Style.HasFlag(Modus.TextStyles.Underline))
                     {
                         // Decoration lines are drawn without antialiasing so thin rules stay
@@ -231,15 +234,15 @@ namespace Belbeno.Oik.Modules.Scheme.Models.Elements
                         paint.IsAntialias = false;
                         // Underline sits 2 units below the baseline and spans only this line's
                         // width, not the whole label.
-                        canvas.DrawLine(0f, baseline - line.Bound.Top + 2f, line.Bound.Width, baseline - line.Bound.Top + 2f, paint);
+                        canvas.DrawLine(lineX, baseline - line.Bound.Top + 2f, lineX + line.Bound.Width, baseline - line.Bound.Top + 2f, paint);
                     }
 
                     if (Style.HasFlag(Modus.TextStyles.StrikeOut))
                     {
                         paint.IsAntialias = false;
-                        // Strike-out height uses the line's own height, not the running baseline,
-                        // so it is placed relative to the top of the box.
-                        canvas.DrawLine(0f, line.Bound.Height / 2, line.Bound.Width, line.Bound.Height / 2, paint);
+                        // Strike-out sits halfway down the line's own height, measured from the
+                        // running baseline, so each line is struck through.
+                        canvas.DrawLine(lineX, baseline + line.Bound.Height / 2, lineX + line.Bound.Width, baseline + line.Bound.Height / 2, paint);
                     }
 
                     baseline += line.Bound.Height;
