@@ -45,9 +45,9 @@ public class DrawoutBreaker : Element, IXyElement, IDeviceElement, IDependableOn
             Draw.DrawDrawoutContactDown(canvas, 0, 24f, DrawoutContactParts.FirstHalf, paint);
 
             var drawoutStyle = Scene.SchemeSettings.SchemeDrawoutStyle;
-            if (drawoutStyle == SettingsSchemeDrawoutStyle.FirstHalf)
+            if (drawoutStyle == SettingsSchemeDrawoutStyle.Default)
             {
-                // In the first-half style the breaker stays in place, and only the moving halves
+                // In the default style the breaker stays in place, and only the moving halves
                 // of the contacts are added, with the special parts.
                 PaintBreaker(canvas, Color);
                 canvas.DrawLine(0, -8f, 0, -16f, paint);
@@ -57,7 +57,7 @@ public class DrawoutBreaker : Element, IXyElement, IDeviceElement, IDependableOn
                 if (status.IsDrawoutUnderCheckup)
                     Draw.DrawDrawoutUnderCheckupSpecial(canvas, 8, -6, paint);
             }
-            else if (drawoutStyle == SettingsSchemeDrawoutStyle.LastHalf || drawoutStyle == SettingsSchemeDrawoutStyle.ReversedLastHalf)
+            else if (drawoutStyle == SettingsSchemeDrawoutStyle.Alternative || drawoutStyle == SettingsSchemeDrawoutStyle.AlternativeExtended)
             {
                 if (status.IsDrawoutUnderMaintenance)
                 {

@@ -43,7 +43,7 @@ public class DrawoutDisconnector : Element, IXyElement, IDeviceElement, IDependa
             Draw.DrawDrawoutContactDown(canvas, 0, 24f, DrawoutContactParts.FirstHalf, paint);
 
             var drawoutStyle = Scene.SchemeSettings.SchemeDrawoutStyle;
-            if (drawoutStyle == SettingsSchemeDrawoutStyle.FirstHalf)
+            if (drawoutStyle == SettingsSchemeDrawoutStyle.Default)
             {
                 PaintDisconnector(canvas, Color);
                 canvas.DrawLine(0, -8f, 0, -16f, paint);
@@ -53,7 +53,7 @@ public class DrawoutDisconnector : Element, IXyElement, IDeviceElement, IDependa
                 if (status.IsDrawoutUnderCheckup)
                     Draw.DrawDrawoutUnderCheckupSpecial(canvas, 8, -8, paint);
             }
-            else if (drawoutStyle == SettingsSchemeDrawoutStyle.LastHalf || drawoutStyle == SettingsSchemeDrawoutStyle.ReversedLastHalf)
+            else if (drawoutStyle == SettingsSchemeDrawoutStyle.Alternative || drawoutStyle == SettingsSchemeDrawoutStyle.AlternativeExtended)
             {
                 if (status.IsDrawoutUnderMaintenance)
                 {
