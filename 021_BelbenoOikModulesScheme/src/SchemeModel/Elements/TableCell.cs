@@ -89,6 +89,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
                     break;
                 default:
                     _textX1 = _cellX1 + 2f;
+                    _textBlock.Alignment = TextAlignment.Auto;
                     break;
             }
             switch (VerticalAlignment)

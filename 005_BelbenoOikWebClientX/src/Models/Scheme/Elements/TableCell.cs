@@ -86,6 +86,7 @@ public class TableCell
 
             default:
                 _textX1 = _cellX1 + 2;
+                _textBlock.Alignment = TextAlignment.Auto;
                 break;
         }
 
