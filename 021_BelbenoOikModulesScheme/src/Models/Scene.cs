@@ -570,9 +570,21 @@ namespace Belbeno.Oik.Modules.Scheme.Models
 
         public bool IsVersionAtLeast(string fullVersion)
         {
-            // An ordinal string comparison, so "10" sorts before "9"; the numeric parts must share
-            // the same width for the result to hold.
-            return string.CompareOrdinal(FullVersion, fullVersion) >= 0;
+            // Dot-separated parts are compared numerically, so "9" sorts before "10".
+            var ownParts = (FullVersion ?? "").Split('.');
+            var otherParts = (fullVersion ?? "").Split('.');
+            for (var i = 0; i < Math.Max(ownParts.Length, otherParts.Length); i++)
+            {
+                var own = i < ownParts.Length ? ownParts[i] : "0";
+                var other = i < otherParts.Length ? otherParts[i] : "0";
+                var cmp = int.TryParse(own, out var ownNum) && int.TryParse(other, out var otherNum)
+                    ? ownNum.CompareTo(otherNum)
+                    : string.CompareOrdinal(own, other);
+                if (cmp != 0)
+                    return cmp > 0;
+            }
+
+            return true;
         }
     }
 }

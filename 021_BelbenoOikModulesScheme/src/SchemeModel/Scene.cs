@@ -412,9 +412,22 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 
         public bool IsModusVersionAtLeast(string fullVersion)
         {
-            // Ordinal string comparison, not numeric: "5.9" ranks above "5.20", and an empty
+            // Dot-separated parts are compared numerically: "5.9" ranks below "5.20", and an empty
             // FullVersion ranks below any version.
-            return string.CompareOrdinal(FullVersion, fullVersion) >= 0;
+            var ownParts = (FullVersion ?? "").Split('.');
+            var otherParts = (fullVersion ?? "").Split('.');
+            for (var i = 0; i < Math.Max(ownParts.Length, otherParts.Length); i++)
+            {
+                var own = i < ownParts.Length ? ownParts[i] : "0";
+                var other = i < otherParts.Length ? otherParts[i] : "0";
+                var cmp = int.TryParse(own, out var ownNum) && int.TryParse(other, out var otherNum)
+                    ? ownNum.CompareTo(otherNum)
+                    : string.CompareOrdinal(own, other);
+                if (cmp != 0)
+                    return cmp > 0;
+            }
+
+            return true;
         }
 
         public void NotifyOfSchemeScaleChanged(float scale)
