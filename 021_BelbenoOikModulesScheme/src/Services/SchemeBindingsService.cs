@@ -1312,13 +1312,7 @@ public class SchemeBindingsService
     /// </summary>
     private static readonly TobBindingType[] AllowedTmAnalogTypes =
     {
-        TobBindingType.UndefinedTmAnalog,
-        TobBindingType.ExtraTmState,
-        TobBindingType.UndefinedTmStatus,
-        TobBindingType.ExtraTmCmdGroup,
-        TobBindingType.ExtraTmCmdNav,
-        TobBindingType.ExtraTmCmdEarthSwitch,
-        TobBindingType.ExtraTmState3
+        TobBindingType.UndefinedTmAnalog
     };
 
     /// <summary>
