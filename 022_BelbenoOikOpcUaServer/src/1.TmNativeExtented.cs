@@ -304,7 +304,6 @@ public class TmNativeExtended
         {
             var unmanagedPointer = Marshal.AllocHGlobal(sz);
             Marshal.Copy(data, 0, unmanagedPointer, sz);
-            // The buffer is sized from sz, but PtrToStructure reads a whole StatusDataEx.
             std = (TmNativeDefs.StatusDataEx)Marshal.PtrToStructure(unmanagedPointer, std.GetType());
             Marshal.FreeHGlobal(unmanagedPointer);
             return true;
@@ -313,7 +312,9 @@ public class TmNativeExtended
         sz = Marshal.SizeOf<TmNativeDefs.StatusData>();
         if (data.Length >= sz)
         {
-            var unmanagedPointer = Marshal.AllocHGlobal(sz);
+            var szEx = Marshal.SizeOf<TmNativeDefs.StatusDataEx>();
+            var unmanagedPointer = Marshal.AllocHGlobal(szEx);
+            Marshal.Copy(new byte[szEx], 0, unmanagedPointer, szEx);
             Marshal.Copy(data, 0, unmanagedPointer, sz);
             std = (TmNativeDefs.StatusDataEx)Marshal.PtrToStructure(unmanagedPointer, std.GetType());
             Marshal.FreeHGlobal(unmanagedPointer);
