@@ -445,6 +445,34 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Fact]
+    public async Task Scheme_WithAPictureItCannotDecode_IsDrawn()
+    {
+        var doc = Guid.NewGuid();
+        var schemeId = 650000 + Random.Shared.Next(1000);
+        // A board (Modus element 45) lit while its status is on, and a picture (9) whose bytes are no image format.
+        const string scheme = "{\"Version\":\"1\",\"Images\":[{\"Hash\":\"p1\",\"B64\":\"AAAAAAAA\"}],\"Pages\":[{\"Title\":\"Схема с рисунком\",\"BgCol\":\"FFFFFF\"," +
+                              "\"SizeX\":200,\"SizeY\":100,\"Types\":[{\"Id\":45,\"I\":[{\"Id\":7,\"X1\":0,\"Y1\":0,\"X2\":200,\"Y2\":100,\"OnBgCol\":\"00FF00\",\"OffBgCol\":\"FF00FF\"}]}," +
+                              "{\"Id\":9,\"I\":[{\"Id\":8,\"X1\":10,\"Y1\":10,\"X2\":50,\"Y2\":50,\"Hash\":\"p1\"}]}]}]}";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", doc), ("name", "Схема с рисунком"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", doc), ("sch", schemeId), ("json", scheme));
+        await WebApiHost.Sql("INSERT INTO oik_sch_bindings (binding_type, tob_scheme, tob_type, tob_object, tma, tma_type) VALUES (4, @sch, 0, 7, @tma, 1)",
+            ("sch", schemeId), ("tma", new Web.ClientX.Models.Tm.TmAddr(Web.ClientX.Models.Tm.TmType.Status, 1, 2, 3).ToTma()));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var canvas = await PaintCanvas(client.Open($"/scheme/{doc}"));
+
+            canvas.WaitForAssertion(() => Assert.Equal(BoardColor(), Pixel(canvas.Find("img"), 100, 75)), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_sch_bindings WHERE tob_scheme = @sch", ("sch", schemeId));
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", doc));
+        }
+    }
+
+    [Fact]
     public async Task SchemeScript_CopiesOneColourPropertyToAnother()
     {
         var doc = Guid.NewGuid();
