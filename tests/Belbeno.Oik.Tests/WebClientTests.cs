@@ -473,6 +473,30 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Fact]
+    public async Task Scheme_SavedByAnOlderEditor_MovesItsTextByTheOldPadding()
+    {
+        var doc = Guid.NewGuid();
+        // A text (Modus element 5) with a green background at (50, 50), saved by editor 5.9, older than 5.20.1.26:
+        // at scale power 0 it moves 7 left and 5 up.
+        const string scheme = "{\"Version\":\"1\",\"FullVersion\":\"5.9\",\"Pages\":[{\"Title\":\"Старая схема\",\"BgCol\":\"FFFFFF\",\"SizeX\":200,\"SizeY\":100," +
+                              "\"Types\":[{\"Id\":5,\"I\":[{\"Id\":7,\"X\":50,\"Y\":50,\"T\":\"ЖЖЖЖ\",\"BgCol\":\"00FF00\"}]}]}]}";
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id) VALUES (@id, 1, @name, 1)", ("id", doc), ("name", "Старая схема"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id, content_json) VALUES (@id, @sch, @json::json)", ("id", doc), ("sch", 660000 + Random.Shared.Next(1000)), ("json", scheme));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var canvas = await PaintCanvas(client.Open($"/scheme/{doc}"));
+
+            canvas.WaitForAssertion(() => Assert.Equal(SkiaSharp.SKColors.Lime, Pixel(canvas.Find("img"), 44, 46)), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", doc));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", doc));
+        }
+    }
+
+    [Fact]
     public async Task SchemeScript_CopiesOneColourPropertyToAnother()
     {
         var doc = Guid.NewGuid();
