@@ -50,6 +50,29 @@ public class TopologyServiceTests(TmServerFixture server)
         // the open breaker keeps the voltage of its source side
         Assert.False(changed.ContainsKey(breaker));
     }
+
+    [Fact]
+    public void EquipmentWithTwoStatuses_FollowsTheOneItKeeps()
+    {
+        using var model = new TopologyModel(server.Server);
+        // a breaker bound twice, and a source with a tmlink and a binding; every status is on
+        var source = model.Add(110, itemType: 16);
+        var breaker = model.Add(101);
+        var line = model.Add(108);
+        model.Node(source, breaker);
+        model.Node(breaker, line);
+        model.Bind(breaker, model.Status(1));
+        model.Bind(breaker, model.Status(1));
+        var boundSource = model.Add(110, itemType: 16, tmLink: model.Status(1));
+        var fedLine = model.Add(108);
+        model.Node(boundSource, fedLine);
+        model.Bind(boundSource, model.Status(1));
+        model.Save();
+
+        using var service = new TopologyService(server.Server);
+        Assert.Equal([CimTopologyStatus.VoltageOn, CimTopologyStatus.VoltageOn],
+            service.EquipmentStatus(line, fedLine));
+    }
 }
 
 /// <summary>
