@@ -27,7 +27,6 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Documents.Map
         private readonly IOikDataApi _api;
         private IOldMapDocumentView _view;
         private readonly Timer _updateTimer;
-        private volatile bool _isPolling;
 
         public override PollingStartApproach PollingStartApproach => PollingStartApproach.OnActivate;
 
@@ -189,15 +188,13 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Documents.Map
 
             // Due time zero runs the first readings update immediately instead of waiting a full
             // period.
-            _isPolling = true;
             _updateTimer.StartTimer(0);
         }
 
         protected override void OnPollingDeactivated(bool isLast)
         {
-            // Stopping before disposing keeps a late tick from restarting the timer, and clearing
-            // the flag keeps an update already awaiting from re-arming it.
-            _isPolling = false;
+            // Stopping before disposing keeps a late tick from restarting the timer; an update
+            // already awaiting sees the polling state, set before this runs, and does not re-arm it.
             _updateTimer.StopTimer();
 
             // Markers are disposed only on the last deactivation, because a marker cannot
@@ -214,7 +211,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Documents.Map
         private async void UpdateTelemetryTick(object state)
         {
             await UpdateTelemetry();
-            if (_isPolling)
+            if (PollingState == PollingState.Started || PollingState == PollingState.Resumed)
                 _updateTimer.StartTimer(1000);
         }
 
