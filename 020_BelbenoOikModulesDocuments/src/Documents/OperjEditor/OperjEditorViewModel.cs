@@ -493,12 +493,7 @@ public sealed class OperjEditorViewModel : Document, IOperjEditor
             // saved; nothing is audited or published then, and the template is only removed locally.
             if (!await _dbService.DeleteOperjTemplate(template.Id).ConfigureAwait(true))
             {
-                Templates.Remove(template);
-                if (ReferenceEquals(SelectedTemplate, template))
-                {
-                    SelectedTemplate = null;
-                    IsDirty = false;
-                }
+                RemoveTemplateLocally(template);
                 ShowToastError($"Шаблон «{template.Name}» уже удалён");
                 return;
             }
@@ -516,21 +511,27 @@ public sealed class OperjEditorViewModel : Document, IOperjEditor
 
             await _infr.MqService.PublishOperjTemplateDeleted(auditTemplateBefore).ConfigureAwait(true);
 
-            Templates.Remove(template);
-
-            // Clearing the selection with a null value returns early in OnSelectedTemplateChanged,
-            // so no confirmation appears and IsDirty is reset here.
-            if (ReferenceEquals(SelectedTemplate, template))
-            {
-                SelectedTemplate = null;
-                IsDirty = false;
-            }
+            RemoveTemplateLocally(template);
 
             ShowToast($"Шаблон \"{template.Name}\" удалён");
         }
         catch (Exception ex)
         {
             ShowToastError($"Не удалось удалить шаблон: {ex.Message}");
+        }
+    }
+
+    /// <summary>
+    /// Clearing the selection with a null value returns early in OnSelectedTemplateChanged, so no
+    /// confirmation appears and IsDirty is reset here.
+    /// </summary>
+    private void RemoveTemplateLocally(OperjTemplate template)
+    {
+        Templates.Remove(template);
+        if (ReferenceEquals(SelectedTemplate, template))
+        {
+            SelectedTemplate = null;
+            IsDirty = false;
         }
     }
 
