@@ -618,8 +618,9 @@ public class WebadminTests(TmServerFixture server)
         try
         {
             Click(users, ".if-tree tbody tr", "viewer");
-            Click(users, "button", L.Button__ChangePassword);
-            users.WaitForAssertion(() => { lock (toasts) Assert.Single(toasts); });
+            // the click ends once the password is set and the user's data and rights are read again
+            await users.FindAll("button").First(b => b.TextContent.Contains(L.Button__ChangePassword)).ClickAsync(new());
+            lock (toasts) Assert.Single(toasts);
             // the master service's rights ticked as a whole, then saved
             users.WaitForAssertion(() => users.Find(".if-rights-tree input[type=checkbox]").Click());
             var save = () => users.FindAll("div.group").First(d => d.TextContent.Trim() == L.Button__Save).QuerySelector("button")!;
