@@ -73,7 +73,7 @@ namespace Belbeno.Oik.Webadmin.Components
                 // Toggling goes through the captured reference, which is assigned during the first
                 // render before any click can occur.
                 contentBuilder.AddAttribute(14, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _ref.ToggleAsync()));
-                contentBuilder.AddAttribute(15, "Icon", (object)MenuIcon);
+                contentBuilder.AddAttribute(15, "Icon", MenuIcon);
                 contentBuilder.AddAttribute(16, "Class", "mr-20");
                 contentBuilder.CloseComponent();
                 contentBuilder.AddMarkupContent(17, "\n                \n                ");

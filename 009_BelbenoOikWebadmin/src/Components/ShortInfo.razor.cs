@@ -51,7 +51,7 @@ public class ShortInfo : OikPage {
         info = (MarkupString)"";
 
         // A zero CfId is treated as not connected even when a connection object exists.
-        if(OikConn == null || OikConn.CfsApi.CfId == (IntPtr)0) {
+        if(OikConn == null || OikConn.CfsApi.CfId == IntPtr.Zero) {
             isConnected = false;
         } else {
             isConnected = OikConn.IsConnected;

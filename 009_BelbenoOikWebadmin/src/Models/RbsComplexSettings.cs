@@ -601,10 +601,9 @@ public class RbsComplexSettings : IPropertyGridModel
         // at another provider, this value should be reconsidered alongside it.
         MapCopyright             = SettingsMapCopyright.OpenStreetMap;
 
-        // MapId is typed int while the default lives in a private nested const holder; the cast
-        // keeps the assignment valid if that constant's type is widened later, and the value stays
-        // 1 as long as the const is unchanged.
-        MapId = (int)ComplexDefaults.DefaultMapId;
+        // The default lives in a private nested const holder; the value stays 1 as long as the
+        // const is unchanged.
+        MapId = ComplexDefaults.DefaultMapId;
         ShowDeprecatedMap = false;
     }
 

@@ -42,7 +42,7 @@ public class TmsMonitorRetroAnalogTable : ComponentBase
 				// Builds a format string from the precision, for example Precision 2 gives "0.00"
 				// and 3.14159 prints as "3.14" plus the unit. Precision 0 gives "0." and prints as
 				// a whole number.
-				cell.AddContent(13, value.ToString("0." + new string('0', (int)TmAnalog!.Precision)) + " " + TmAnalog.Unit);
+				cell.AddContent(13, value.ToString("0." + new string('0', TmAnalog!.Precision)) + " " + TmAnalog.Unit);
 				cell.CloseElement();
 			}));
 			columns.CloseComponent();

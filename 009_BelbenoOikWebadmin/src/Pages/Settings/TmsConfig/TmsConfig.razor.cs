@@ -2086,7 +2086,7 @@ public partial class TmsConfig : OikPage
         };
 
         var prop = tagData.PropertyData.PropType == (int)PropTypes.ChoiceCustom
-            ? (PropertyGridPropertyWithSelector<string>)new PropertyGridPropertyInputSelector()
+            ? new PropertyGridPropertyInputSelector()
             : new PropertyGridPropertyWithSelector<string>();
 
         var options = new PropertyGridPropertyOptions
