@@ -337,7 +337,7 @@ public class TmNativeExtended
         loc_ut = (uint)(elix.M >> 32);
         loc_ms = (ushort)(elix.M >> 16);
         // Only the low 21 bits of R form the event log index (mask 0x1FFFFF, so at most 2097151).
-        el_idx = (uint)(elix.R & (uint)0x1FFFFF);
+        el_idx = (uint)(elix.R & 0x1FFFFF);
         return true;
     }
     #endregion
