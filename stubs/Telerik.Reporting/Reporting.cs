@@ -172,7 +172,7 @@ namespace Telerik.Reporting.XmlSerialization
                 {
                     Name = (string)p.Attribute("Name"),
                     DbType = Enum.TryParse<DbType>((string)p.Attribute("DbType"), out var t) ? t : DbType.String,
-                    Value = (string)p.Elements().FirstOrDefault(x => x.Name.LocalName == "Value")?.Elements().FirstOrDefault()?.Value ?? (string)p.Attribute("Value"),
+                    Value = p.Elements().FirstOrDefault(x => x.Name.LocalName == "Value")?.Elements().FirstOrDefault()?.Value ?? (string)p.Attribute("Value"),
                 });
             return s;
         }
@@ -199,7 +199,7 @@ namespace Telerik.Reporting.XmlSerialization
             if (uri == null) return null;
             var source = new UriReportSource { Uri = (string)uri.Attribute("Uri") };
             foreach (var p in uri.Descendants().Where(x => x.Name.LocalName == "Parameter"))
-                source.Parameters.Add(new Parameter((string)p.Attribute("Name"), (string)p.Elements().FirstOrDefault()?.Value ?? (string)p.Attribute("Value")));
+                source.Parameters.Add(new Parameter((string)p.Attribute("Name"), p.Elements().FirstOrDefault()?.Value ?? (string)p.Attribute("Value")));
             return source;
         }
     }
