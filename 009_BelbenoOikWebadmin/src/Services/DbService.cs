@@ -86,8 +86,7 @@ public class DbService : IDbService
         // fromClause is pasted into the SQL text as is; values must go through param, and the
         // clause must begin with FROM.
         string sql = "SELECT exists(select 1 " + fromClause + ")";
-        bool res = await conn.DbConnection.QuerySingleOrDefaultAsync<bool>(sql, param);
-        return res;
+        return await conn.DbConnection.QuerySingleOrDefaultAsync<bool>(sql, param);
     }
 
     private enum ItemIds

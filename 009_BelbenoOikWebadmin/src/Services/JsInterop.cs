@@ -21,14 +21,12 @@ public class JsInterop : IJsInterop
     /// </summary>
     public async Task<decimal> GetElementHeight(string id)
     {
-        var _height = await _js.InvokeAsync<decimal>("GetElementHeight", id);
-        return _height;
+        return await _js.InvokeAsync<decimal>("GetElementHeight", id);
     }
 
     public async Task<decimal> GetElementWidth(string id)
     {
-        var _width = await _js.InvokeAsync<decimal>("GetElementWidth", id);
-        return _width;
+        return await _js.InvokeAsync<decimal>("GetElementWidth", id);
     }
 
     public async Task SetElementWidth(string id, int width)
@@ -38,26 +36,22 @@ public class JsInterop : IJsInterop
 
     public async Task<decimal> GetGridRowAvgHeight(string gridId)
     {
-        var _result = await _js.InvokeAsync<decimal>("GetGridRowAvgHeight", gridId);
-        return _result;
+        return await _js.InvokeAsync<decimal>("GetGridRowAvgHeight", gridId);
     }
 
     public async Task<decimal> GetGridContainerHeight(string gridId)
     {
-        var _result = await _js.InvokeAsync<decimal>("GetGridContainerHeight", gridId);
-        return _result;
+        return await _js.InvokeAsync<decimal>("GetGridContainerHeight", gridId);
     }
 
     public async Task<decimal> GetGridPagerHeight(string gridId)
     {
-        var _result = await _js.InvokeAsync<decimal>("GetGridPagerHeight", gridId);
-        return _result;
+        return await _js.InvokeAsync<decimal>("GetGridPagerHeight", gridId);
     }
 
     public async Task<int> CalculateGridPageSize(string gridId)
     {
-        var _rows_visible = await _js.InvokeAsync<int>("CalculateGridPageSize", gridId);
-        return _rows_visible;
+        return await _js.InvokeAsync<int>("CalculateGridPageSize", gridId);
     }
 
     public async Task ScrollIntoView(string elementId)
@@ -82,8 +76,7 @@ public class JsInterop : IJsInterop
 
     public async Task<bool> IsOutOfBounds(string id)
     { 
-        var _result = await _js.InvokeAsync<bool>("IsOutOfBounds", id);
-        return _result;
+        return await _js.InvokeAsync<bool>("IsOutOfBounds", id);
     }
 
     public async Task Blur()
@@ -104,7 +97,6 @@ public class JsInterop : IJsInterop
     
     public async Task<Models.BrowserDimensions> GetBrowserDimensions()
     {
-        var dimensions = await _js.InvokeAsync<Models.BrowserDimensions>("GetBrowserDimensions");
-        return dimensions;
+        return await _js.InvokeAsync<Models.BrowserDimensions>("GetBrowserDimensions");
     }
 }
