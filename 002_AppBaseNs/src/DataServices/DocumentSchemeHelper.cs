@@ -44,8 +44,8 @@ namespace AppBaseNs.DataServices
             {
                 // Conversion, content update and the change notification are grouped so any
                 // BelbenoException from them is reported as a conversion error.
-                var (jsonContent, binaryContent) = await ModusEditor.ConvertXsdeToJson(randomFilename);
-                await DbService.UpdateSchemeContent(document.Id, jsonContent, binaryContent, originalFilename ?? System.IO.Path.GetFileName(filename));
+                var (xsdeContent, jsonContent) = await ModusEditor.ConvertXsdeToJson(randomFilename);
+                await DbService.UpdateSchemeContent(document.Id, xsdeContent, jsonContent, originalFilename ?? System.IO.Path.GetFileName(filename));
                 await MqService.PublishDocumentContentUpdated(document);
             }
             catch (BelbenoException e)

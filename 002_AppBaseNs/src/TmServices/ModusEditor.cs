@@ -48,7 +48,7 @@ namespace AppBaseNs.TmServices
 
 		/// <summary>
 		/// The converter must write its JSON beside the input, so a/b.xsde gives a/b.json; returns
-		/// both texts, and a failed run throws with the converter output.
+		/// both texts (the XSDE, then the JSON), and a failed run throws with the converter output.
 		/// </summary>
 		public static async Task<(string, string)> ConvertXsdeToJson(string xsdeFilename)
 		{

@@ -734,9 +734,8 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         var xsdeContent = await _dbService.GetRbaseSchemeXsde(schemeId);
         var filename = DocumentHelper.GenerateRandomFilenameForType(DocumentType.ModusScheme);
         File.WriteAllText(filename, xsdeContent, ModusEditor.ModusEncoding);
-        // The conversion error is not checked. If conversion fails, jsonContent is stored exactly
-        // as it was returned.
-        var (error, jsonContent) = await ModusEditor.ConvertXsdeToJson(filename);
+        // The XSDE text the converter reads back is not needed; a failed conversion throws.
+        var (_, jsonContent) = await ModusEditor.ConvertXsdeToJson(filename);
         
         // get author catalog (for ownership) and tags
         
@@ -830,7 +829,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
         var xsdeContent = await _dbService.GetSchemeXsde(documentId);
         var filename = DocumentHelper.GenerateRandomFilenameForType(DocumentType.ModusScheme);
         File.WriteAllText(filename, xsdeContent, ModusEditor.ModusEncoding);
-        var (error, jsonContent) = await ModusEditor.ConvertXsdeToJson(filename);
+        var (_, jsonContent) = await ModusEditor.ConvertXsdeToJson(filename);
 
         await _dbService.UpdateSchemeJson(documentId, jsonContent);
 
