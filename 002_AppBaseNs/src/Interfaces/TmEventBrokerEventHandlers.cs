@@ -4,7 +4,7 @@ using Belbeno.Oik.Utils;
 
 namespace AppBaseNs.Interfaces
 {
-    // The event broker's and the event monitors' change notifications (TmEventBroker2.cs).
+    // The event broker's and the event monitors' change notifications (ITmEventBroker.cs).
     public delegate void TmEventsDigestEventHandler(object sender, EventArgs<EventsDigest> e);
 
     public delegate void TmAlertsDigestEventHandler(object sender, EventArgs<AlertsDigest> e);
