@@ -247,30 +247,30 @@ namespace AppBaseNs.DataServices
         public void DbReadEventBrokerConfiguration(out TmEventBrokerDto dto)
         {
             dto = null;
-            DbReadUserJsonData("json1", out var tmp);
-            if (string.IsNullOrEmpty(tmp))
+            DbReadUserJsonData("json1", out var json);
+            if (string.IsNullOrEmpty(json))
                 return;
 
             JsonSerializerSettings serSettings = null;
             // This looks for "Sets" between characters 1 and 8 of the JSON, so it only matches
             // near the start of the text. When found, TemporaryContractResolver is used for
             // deserialising. The search range is limited to the length of the string.
-            if (tmp.IndexOf(@"Sets", 1, Math.Min(8, tmp.Length - 1)) != -1)
+            if (json.IndexOf(@"Sets", 1, Math.Min(8, json.Length - 1)) != -1)
             {
                 serSettings = new JsonSerializerSettings { ContractResolver = new TemporaryContractResolver() };
             }
-            dto = JsonConvert.DeserializeObject<TmEventBrokerDto>(tmp, serSettings);
+            dto = JsonConvert.DeserializeObject<TmEventBrokerDto>(json, serSettings);
         }
 
         public void DbReadUserSettings(out UserSettingsDto dto)
         {
             dto = null;
-            DbReadUserJsonData("json2", out var tmp);
-            if (string.IsNullOrEmpty(tmp))
+            DbReadUserJsonData("json2", out var json);
+            if (string.IsNullOrEmpty(json))
                 return;
             try
             {
-                dto = JsonConvert.DeserializeObject<UserSettingsDto>(tmp);
+                dto = JsonConvert.DeserializeObject<UserSettingsDto>(json);
             }
             catch (Exception e)
             {
@@ -311,7 +311,7 @@ namespace AppBaseNs.DataServices
         public void DbReadAppSettings(out AppSettingsDto dto)
         {
             dto = null;
-            string tmp;
+            string json;
             using (var connection = _infr.CreateOikSqlConnection())
             {
                 connection.Open();
@@ -319,10 +319,10 @@ namespace AppBaseNs.DataServices
                 {
                     command.CommandText = @"SELECT json1 FROM oik_itembynumid WHERE id=@id";
                     command.Parameters.AddWithValue("id", NpgsqlDbType.Integer, ItemIdForAppSettings);
-                    tmp = command.ExecuteScalar() as string;
-                    if (string.IsNullOrEmpty(tmp))
+                    json = command.ExecuteScalar() as string;
+                    if (string.IsNullOrEmpty(json))
                         return;
-                    dto = JsonConvert.DeserializeObject<AppSettingsDto>(tmp);
+                    dto = JsonConvert.DeserializeObject<AppSettingsDto>(json);
                     return;
                 }
             }
@@ -330,14 +330,14 @@ namespace AppBaseNs.DataServices
 
         public void DbUpdateEventBrokerConfiguration(TmEventBrokerDto dto)
         {
-            var tmp = JsonConvert.SerializeObject(dto);
-            DbUpdateUserJsonData("json1", tmp);
+            var json = JsonConvert.SerializeObject(dto);
+            DbUpdateUserJsonData("json1", json);
         }
 
         public void DbUpdateUserSettings(UserSettingsDto dto)
         {
-            var tmp = JsonConvert.SerializeObject(dto);
-            DbUpdateUserJsonData("json2", tmp);
+            var json = JsonConvert.SerializeObject(dto);
+            DbUpdateUserJsonData("json2", json);
         }
 
         public void DbUpdateUserJsonData(string jsonColumn, string jsonContent)
@@ -381,7 +381,7 @@ namespace AppBaseNs.DataServices
                 return;
 
             ValidateAndThrow(DbValidationAction.InsertOrUpdate);
-            var tmp = JsonConvert.SerializeObject(dto);
+            var json = JsonConvert.SerializeObject(dto);
             using (var connection = _infr.CreateOikSqlConnection())
             {
                 connection.Open();
@@ -396,7 +396,7 @@ namespace AppBaseNs.DataServices
 
                     command.Parameters.AddWithValue("id", NpgsqlDbType.Integer, ItemIdForAppSettings);
                     command.Parameters.AddWithValue("contenttype", NpgsqlDbType.Integer, ItemContentIsOther);
-                    command.Parameters.AddWithValue("json", NpgsqlDbType.Text, tmp);
+                    command.Parameters.AddWithValue("json", NpgsqlDbType.Text, json);
                     command.ExecuteNonQuery();
                 }
             }
