@@ -142,7 +142,7 @@ namespace AppBaseNs.DataServices
                     command.Parameters.AddWithValue("id", NpgsqlDbType.Integer, fileId);
                     // Only records with contenttype 1 are treated as sounds; a matching id with
                     // any other content type gives null, the same as a missing id.
-                    command.Parameters.AddWithValue("contenttype", NpgsqlDbType.Integer, (short)1);
+                    command.Parameters.AddWithValue("contenttype", NpgsqlDbType.Integer, ItemContentIsSound);
                     using (NpgsqlDataReader rdr = command.ExecuteReader())
                     {
                         if (rdr.Read())
@@ -686,7 +686,7 @@ namespace AppBaseNs.DataServices
                     CanReadAll = _userService.CanReadAllDocuments(),
                     CanReadCollective = _userService.CanReadCollectiveDocuments(),
                     CanReadGroup = _userService.CanReadGroupDocuments(),
-                    CimSchemeDeprecated = 8
+                    CimSchemeDeprecated = DocumentType.CimSchemeDeprecated
                 };
 
                 return (await sql.DbConnection.QueryAsync<DocumentDto>(text, parameters)).ToList();

@@ -23,7 +23,7 @@ public partial class DbService
             @"SELECT bin1
                                    FROM oik_itembynumid
                                    WHERE id = @FileId AND contenttype = @ContentType",
-            new { FileId = fileId, ContentType = (short)1 });
+            new { FileId = fileId, ContentType = ItemContentIsSound });
         
         return bytes;
     }
@@ -41,7 +41,7 @@ public partial class DbService
             @"SELECT id, coalesce(octet_length(bin1), 0)::bigint
                                    FROM oik_itembynumid
                                    WHERE contenttype = @ContentType",
-            new { ContentType = (short)1 });
+            new { ContentType = ItemContentIsSound });
 
         return rows.ToDictionary(row => row.Id, row => row.Length);
     }
@@ -71,7 +71,7 @@ public partial class DbService
                                         SET bin1 = EXCLUDED.bin1",
             new {
                 FileId = fileId,
-                ContentType = (short)1,
+                ContentType = ItemContentIsSound,
                 Name = name,
                 Bytes = bytes
             });
@@ -84,7 +84,7 @@ public partial class DbService
                                               (@VarId, @Timestamp)
                                             ON CONFLICT (id) DO UPDATE
                                             SET timestamp1 = EXCLUDED.timestamp1",
-            new { VarId = 100, Timestamp = DateTime.Now });
+            new { VarId = SoundsTimestamp, Timestamp = DateTime.Now });
     }
     
     public async Task<List<TmTagListDto>> GetOwnAndForeignTmTagLists()
