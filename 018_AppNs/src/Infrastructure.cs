@@ -50,9 +50,9 @@ namespace AppNs {
         }
 
         protected override void ModifyRegularDocFactories(IDocFactoryService<IDocument> fs) {
-            fs.RegisterFactory<ID1InputDocument>(new VarKey("D1Input"), "Demo Input");
-            fs.RegisterFactory<ID1PagesDocument>(new VarKey("D1Pages"), "Demo Input Data Of Multiple Pages");
-            fs.RegisterFactory<IInputStringDocument>(new VarKey("InputString"),
+            fs.RegisterFactory<ID1InputDocument>(new VarKey(FactoryIds.D1Input), "Demo Input");
+            fs.RegisterFactory<ID1PagesDocument>(new VarKey(FactoryIds.D1Pages), "Demo Input Data Of Multiple Pages");
+            fs.RegisterFactory<IInputStringDocument>(new VarKey(FactoryIds.InputString),
                                                      "Input String");
         }
 
@@ -109,9 +109,9 @@ namespace AppNs {
             string defaultSoundEventMonitorId = TmEventBrokerProtected.SoundMonitor?.Id;
             if (defaultSoundEventMonitorId != null) {
                 var defaultDocId = new VarKey(defaultSoundEventMonitorId);
-                new uint[] { 304u }
+                new uint[] { FactoryIds.EventsMonitor }
                 .ForEach(factoryId => { RegularDocFactoryService.FindFactory(new VarKey(factoryId))?.GetConfUnsafe().SetDocId(defaultDocId); });
-                new uint[] { 350u, 352u, 351u, 354u, 353u }
+                new uint[] { FactoryIds.EventsBarsWidget, FactoryIds.EventsLatest6X1Widget, FactoryIds.EventsLatest6X2Widget, FactoryIds.EventsLatest8X1Widget, FactoryIds.EventsLatest8X2Widget }
                 .ForEach(factoryId => { WidgetFactoryService.FindFactory(new VarKey(factoryId))?.GetConfUnsafe().SetDocId(defaultDocId); });
             }
         }

@@ -52,7 +52,7 @@ namespace AppNs.Ui.D1Input
         private IInfrastructure _infr;
 
         public void TestNestedShowModal_v1() {
-            var doc = _infr.MakeDocument<ID1InputDocument>(new VarKey("D1Input"));
+            var doc = _infr.MakeDocument<ID1InputDocument>(new VarKey(FactoryIds.D1Input));
 
             // Each nested dialog is one level deeper; for example, opening from level 2 shows
             // "Уровень = 3" with the value "3".
@@ -91,7 +91,7 @@ namespace AppNs.Ui.D1Input
         /// </summary>
         private async void TestNestedShowModalCore(IGlobalModalService modalService)
         {
-            var doc = _infr.MakeDocument<ID1InputDocument>(new VarKey("D1Input"));
+            var doc = _infr.MakeDocument<ID1InputDocument>(new VarKey(FactoryIds.D1Input));
 
             doc.NestedLevel = NestedLevel + 1;
             doc.Caption = "Уровень = " + doc.NestedLevel;
@@ -111,7 +111,7 @@ namespace AppNs.Ui.D1Input
         }
 
         public async void TestPages() {
-            var doc = _infr.MakeDocument<ID1PagesDocument>(new VarKey("D1Pages"));
+            var doc = _infr.MakeDocument<ID1PagesDocument>(new VarKey(FactoryIds.D1Pages));
             //show 
             bool result = await GetGlobalModalService().ShowAsync(doc);
         }
