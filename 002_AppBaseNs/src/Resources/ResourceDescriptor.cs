@@ -21,7 +21,7 @@ public class ResourceDescriptor
         string resourceId = expression.GetPropertyName();
 
         TProperty resourceKey = expression.Compile().Invoke();
-        var descriptor = new ResourceDescriptor(1, resourceId) { ResourceKey = resourceKey };
+        var descriptor = new ResourceDescriptor(ResourceDescriptorTypes.AppResource, resourceId) { ResourceKey = resourceKey };
         return descriptor;
     }
 
@@ -33,7 +33,7 @@ public class ResourceDescriptor
         where TProperty : Brush
     {
         string resourceId = expression.GetPropertyName();
-        var descriptor = new ResourceDescriptor(2, resourceId);
+        var descriptor = new ResourceDescriptor(ResourceDescriptorTypes.KnownColorBrush, resourceId);
         return descriptor;
     }
 
@@ -55,7 +55,7 @@ public class ResourceDescriptor
         if (String.IsNullOrEmpty(resourceId))
             return default;
         resourceId = resourceId.Trim();
-        int type = 1;
+        int type = ResourceDescriptorTypes.AppResource;
         // A non-numeric kind prefix makes Int32.Parse throw instead of returning null.
         if (parts.Length > 1)
             type = Int32.Parse(parts[0]);
@@ -68,7 +68,7 @@ public class ResourceDescriptor
     /// </summary>
     public string SerializeToString()
     {
-        if (DescriptorType == 1)
+        if (DescriptorType == ResourceDescriptorTypes.AppResource)
             return ResourceId;
         return $"{DescriptorType}|{ResourceId}";
     }
@@ -88,7 +88,7 @@ public class ResourceDescriptor
     public ResourceDescriptor(string resourceId)
     {
         ArgumentException.ThrowIfNullOrEmpty(resourceId);
-        DescriptorType = 1;
+        DescriptorType = ResourceDescriptorTypes.AppResource;
         ResourceId = resourceId;
     }
 
