@@ -133,8 +133,7 @@ public partial class DbService
         };
 
         // EXISTS always returns exactly one row, so QuerySingleAsync does not throw here.
-        var rez = await sql.DbConnection.QuerySingleAsync<bool>(sqlExpr, param);
-        return rez;
+        return await sql.DbConnection.QuerySingleAsync<bool>(sqlExpr, param);
     }
 
     /// <summary>
@@ -227,8 +226,7 @@ public partial class DbService
 
         // EXISTS always yields one row, so the default of QueryFirstOrDefaultAsync never applies.
         const string sqlExpr = "SELECT EXISTS(SELECT 1 FROM oik_cim_substation WHERE scheme_id = @SchemeId)";
-        var res = await sql.DbConnection.QueryFirstOrDefaultAsync<bool>(sqlExpr, new { SchemeId = schemeId});
-        return res;
+        return await sql.DbConnection.QueryFirstOrDefaultAsync<bool>(sqlExpr, new { SchemeId = schemeId});
     }
 
     internal async Task<int> GetReportId(DocumentDto report)

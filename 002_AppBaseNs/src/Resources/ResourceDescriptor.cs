@@ -21,8 +21,7 @@ public class ResourceDescriptor
         string resourceId = expression.GetPropertyName();
 
         TProperty resourceKey = expression.Compile().Invoke();
-        var descriptor = new ResourceDescriptor(ResourceDescriptorTypes.AppResource, resourceId) { ResourceKey = resourceKey };
-        return descriptor;
+        return new ResourceDescriptor(ResourceDescriptorTypes.AppResource, resourceId) { ResourceKey = resourceKey };
     }
 
     /// <summary>
@@ -33,8 +32,7 @@ public class ResourceDescriptor
         where TProperty : Brush
     {
         string resourceId = expression.GetPropertyName();
-        var descriptor = new ResourceDescriptor(ResourceDescriptorTypes.KnownColorBrush, resourceId);
-        return descriptor;
+        return new ResourceDescriptor(ResourceDescriptorTypes.KnownColorBrush, resourceId);
     }
 
 

@@ -571,9 +571,7 @@ namespace AppBaseNs.ShellServices
 
         protected virtual ILogger MakeLogger()
         {
-            var ret = Log.Logger.ForContext(new DocumentLogEnricher(GetType(), RuntimeId, DisplayName));
-
-            return ret;
+            return Log.Logger.ForContext(new DocumentLogEnricher(GetType(), RuntimeId, DisplayName));
         }
 
         #endregion Logger

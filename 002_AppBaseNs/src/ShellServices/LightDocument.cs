@@ -616,9 +616,7 @@ namespace AppBaseNs.ShellServices
 
 		protected ConfigurationProvider<T> AddConfigurationProvider<T>(DataObjectEditMethod editMethod = DataObjectEditMethod.PropertyGrid) where T : class, new()
 		{
-			ConfigurationProvider<T> result = AddConfigurationProvider<T>(null, editMethod).SetDisplayName("Настройки виджета");
-
-			return result;
+			return AddConfigurationProvider<T>(null, editMethod).SetDisplayName("Настройки виджета");
 		}
 
 		/// <summary>

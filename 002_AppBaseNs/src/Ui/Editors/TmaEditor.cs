@@ -88,8 +88,7 @@ public class TmaEditor : EditorBase<EditableTma>, ITmaEditorDocument, IOrderPare
     // Wraps the caller's check so it sees the edited object; without onOk no OK check is passed
     // on.
     var onOkModal = onOk != null ? () => { return onOk(data); } : (Func<bool>?)null;
-    var result = ShowModal(EditorMode.Edit, data, true, caption, onOkModal);
-    return result;
+    return ShowModal(EditorMode.Edit, data, true, caption, onOkModal);
   }
 
   public Task<bool> EditAsync(EditableTma data, string? caption = null,
@@ -102,8 +101,7 @@ public class TmaEditor : EditorBase<EditableTma>, ITmaEditorDocument, IOrderPare
     string? caption = null, Func<EditableTma, bool>? onOk = null)
   {
     var onOkModal = onOk != null ? () => { return onOk(data); } : (Func<bool>?)null;
-    var result = ShowAsync(dialogService, EditorMode.Edit, data, true, caption, onOkModal);
-    return result;
+    return ShowAsync(dialogService, EditorMode.Edit, data, true, caption, onOkModal);
   }
 
   public async Task<(bool isOk, TmaStruct tmaStru)> EditAsync(IDialogService? dialogService,
