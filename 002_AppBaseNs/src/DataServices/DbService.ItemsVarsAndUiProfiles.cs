@@ -301,9 +301,9 @@ namespace AppBaseNs.DataServices
 
                 // Scheme and object are cast to int to match the integer columns. The time comes
                 // from the server function oik_systemtime, not from the client clock.
-                var x = new { TobScheme = (int)tob.Scheme, TobType = tob.Type, TobObject = (int)tob.Object, SwitchingCurrentPercent = switchingCurrentPercent };
+                var parameters = new { TobScheme = (int)tob.Scheme, TobType = tob.Type, TobObject = (int)tob.Object, SwitchingCurrentPercent = switchingCurrentPercent };
 
-                await sql.DbConnection.ExecuteAsync(text, x);
+                await sql.DbConnection.ExecuteAsync(text, parameters);
             }
         }
 

@@ -73,8 +73,8 @@ namespace AppBaseNs.DataServices
         {
             // The new scheme number is the last one plus one, e.g. 41 gives 42; two clients
             // creating at once could read the same value.
-            var s = await DbService.GetLastSchemeId();
-            var id = await DbService.CreateSchemeWithoutContent(name, s + 1, userId, groupId);
+            var lastSchemeId = await DbService.GetLastSchemeId();
+            var id = await DbService.CreateSchemeWithoutContent(name, lastSchemeId + 1, userId, groupId);
             return id;
         }
 
