@@ -13,7 +13,7 @@ namespace AppBaseNs.Interfaces
 
 
             var infrastructure = IoC.Get<IInfrastructure>();
-            var doc = infrastructure.MakeDocument<IInputStringDocument>(new VarKey("InputString"));
+            var doc = infrastructure.MakeDocument<IInputStringDocument>(new VarKey(FactoryIds.InputString));
             doc.Caption = caption;
             doc.ValueLabel = valueLabel;
             doc.Value = initialValue;

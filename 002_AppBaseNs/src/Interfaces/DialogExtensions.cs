@@ -18,7 +18,7 @@ namespace AppBaseNs.Interfaces
   {
     public async static Task<string> InputStringAsync(this IDialogService dialogService, string caption, string valueLabel, string initialValue)
     {
-      var doc = IoC.Get<IInfrastructure>().MakeDocument<IInputStringDocument>(new VarKey("InputString"), null, null, null);
+      var doc = IoC.Get<IInfrastructure>().MakeDocument<IInputStringDocument>(new VarKey(FactoryIds.InputString), null, null, null);
 
       doc.Caption = caption;
       doc.ValueLabel = valueLabel;

@@ -1820,7 +1820,7 @@ internal class Shell : SyncScreen, IShell, IShellInternal, IPartImportsSatisfied
         if (workspace is ICanvasWorkspace cw) {
             // Only canvas beds from factory 100 with a real DocId are checked against the
             // database; anything else is not the scheme.
-            if (cw.Bed is Document doc && doc.FactoryId.UInt32Value == 100u && doc.DocId.GuidValue != Guid.Empty) {
+            if (cw.Bed is Document doc && doc.FactoryId.UInt32Value == FactoryIds.Scheme && doc.DocId.GuidValue != Guid.Empty) {
                 return schemeId == await Infr.DbService.GetSchemeId(doc.DocId.GuidValue);
             }
         }

@@ -693,13 +693,13 @@ namespace AppBaseNs.UiBlocks.Shell
 
 		private void AppMonitorButton_OnClick(object sender, RoutedEventArgs e)
 		{
-			_viewModel.ShowDocument(new VarKey("AppMonitor"));
+			_viewModel.ShowDocument(new VarKey(FactoryIds.AppMonitor));
 		}
 
 
 		private void LogMonitorButton_OnClick(object sender, RoutedEventArgs e)
 		{
-			_viewModel.ShowDocument(new VarKey("LogMonitor"));
+			_viewModel.ShowDocument(new VarKey(FactoryIds.LogMonitor));
 		}
 
 
