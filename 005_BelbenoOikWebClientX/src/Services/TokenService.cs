@@ -9,31 +9,31 @@ public class TokenService : ITokenService
     /// This writes browser local storage, so the token survives closed tabs until ClearToken
     /// removes it.
     /// </summary>
-    private readonly ILocalStorageService _sessionStorage;
+    private readonly ILocalStorageService _localStorage;
     /// <summary>
     /// Changing this key makes tokens saved under the old key unreadable, so returning users would
     /// appear signed out.
     /// </summary>
     private const string Key = "belbeno-oik-web-token";
     
-    public TokenService(ILocalStorageService sessionStorage)
+    public TokenService(ILocalStorageService localStorage)
     {
-        _sessionStorage = sessionStorage;
+        _localStorage = localStorage;
     }
     
     public async Task<string?> GetToken()
     {
         // Yields null when nothing is stored under Key.
-        return await _sessionStorage.GetItemAsStringAsync(Key);
+        return await _localStorage.GetItemAsStringAsync(Key);
     }
 
     public async Task SetToken(string token)
     {
-        await _sessionStorage.SetItemAsStringAsync(Key, token);
+        await _localStorage.SetItemAsStringAsync(Key, token);
     }
 
     public async Task ClearToken()
     {
-        await _sessionStorage.RemoveItemAsync(Key);
+        await _localStorage.RemoveItemAsync(Key);
     }
 }
