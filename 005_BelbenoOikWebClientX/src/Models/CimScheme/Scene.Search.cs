@@ -238,7 +238,7 @@ public partial class Scene
 
         // Relevance is the share of the found text taken by the query. Example: "T1" in "T1 110"
         // gives 2/6, about 0.33; an exact match gives 1.
-        float GetRelevance(string foundText) => (float)searchText.Length / (float)foundText.Length;
+        float GetRelevance(string foundText) => (float)searchText.Length / foundText.Length;
 
         foreach (Element element in SortedElements)
         {

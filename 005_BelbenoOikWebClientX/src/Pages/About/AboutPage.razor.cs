@@ -54,9 +54,7 @@ public class AboutPage : OikPage
                 card.CloseElement();
                 card.AddMarkupContent(16, "\r\n        ");
                 card.OpenElement(17, "div");
-                // The cast to object selects the general AddContent overload, so the version is
-                // rendered with its own ToString.
-                card.AddContent(18, (object)AppInfo.Version);
+                card.AddContent(18, AppInfo.Version);
                 card.OpenElement(19, "span");
                 card.AddAttribute(20, "class", "ml-2 text-alert-brush");
                 // The release stage sits inside the version's div so it stays on the same line,

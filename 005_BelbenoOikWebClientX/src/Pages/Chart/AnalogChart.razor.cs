@@ -177,8 +177,8 @@ public class AnalogChart : ComponentBase, IDisposable
         [
             new YAxis
             {
-                // Precision is truncated to int to become the number of decimals on the Y axis.
-                DecimalsInFloat = (int)SeriesInfo.Precision,
+                // Precision becomes the number of decimals on the Y axis.
+                DecimalsInFloat = SeriesInfo.Precision,
                 Tooltip = new YAxisTooltip { Enabled = false }
             }
         ];

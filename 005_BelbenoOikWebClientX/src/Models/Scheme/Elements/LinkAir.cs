@@ -33,8 +33,8 @@ public class LinkAir : XyComplexElement, IDependableOnTopologyElement
             // The closing segment stops 10 short of the endpoint so the line does not poke through
             // the arrow tip drawn with size 11.
             canvas.DrawLine(x1, y1,
-                x2 - 10 * (float)Math.Cos((double)phi),
-                y2 - 10 * (float)Math.Sin((double)phi),
+                x2 - 10 * (float)Math.Cos(phi),
+                y2 - 10 * (float)Math.Sin(phi),
                 paint);
         }
     }

@@ -32,14 +32,14 @@ public class LinkCable : XyComplexElement, IDependableOnTopologyElement
             PrepareRelativePath(path, true);
             canvas.DrawPath(path, paint);
             canvas.DrawLine(x1, y1, 
-                x2 - 6 * (float)Math.Cos((double)phi), 
-                y2 - 6 * (float)Math.Sin((double)phi),
+                x2 - 6 * (float)Math.Cos(phi), 
+                y2 - 6 * (float)Math.Sin(phi),
                 paint);
             // A 9-pixel tail past the endpoint along the same direction sets the cable symbol
             // apart from the overhead link.
             canvas.DrawLine(x2, y2,
-                x2 + 9 * (float)Math.Cos((double)phi), 
-                y2 + 9 * (float)Math.Sin((double)phi),
+                x2 + 9 * (float)Math.Cos(phi), 
+                y2 + 9 * (float)Math.Sin(phi),
                 paint);
         }
     }
