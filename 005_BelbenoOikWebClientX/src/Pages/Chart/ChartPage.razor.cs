@@ -232,12 +232,12 @@ public partial class ChartPage : OikPage, IDisposable
 
             await Api.UpdateTelemetryInfo(new List<TmStatus>(), _analogs.ToList(), new List<TmAccum>());
 
-            var series1 = new List<AnalogSeriesInfo>();
+            var newSeries = new List<AnalogSeriesInfo>();
 
             var slice = 1;
 
-            const int minuteInterval = 1440;
-            const int hourInterval = 60;
+            const int minutesPerDay = 1440;
+            const int minutesPerHour = 60;
 
             // Minutes are truncated to an int, so a range of 60 min 59 s still counts as 60 and
             // uses the finest slice.
@@ -246,35 +246,35 @@ public partial class ChartPage : OikPage, IDisposable
             // The slice length grows with the range so the point count stays bounded. For example,
             // a 5-hour range falls under 6 hours and uses 15, and a 10-day range falls under 14
             // days and uses 60 * 15.
-            if (timeDifference <= 60)
+            if (timeDifference <= minutesPerHour)
             {
                 slice = 1;
             }
-            else if (timeDifference <= hourInterval * 3)
+            else if (timeDifference <= minutesPerHour * 3)
             {
                 slice = 5;
             }
-            else if (timeDifference <= hourInterval * 6)
+            else if (timeDifference <= minutesPerHour * 6)
             {
                 slice = 15;
             }
-            else if (timeDifference <= hourInterval * 12)
+            else if (timeDifference <= minutesPerHour * 12)
             {
                 slice = 30;
             }
-            else if (timeDifference <= minuteInterval)
+            else if (timeDifference <= minutesPerDay)
             {
                 slice = 60;
             }
-            else if (timeDifference <= minuteInterval * 7)
+            else if (timeDifference <= minutesPerDay * 7)
             {
                 slice = 60*5;
             }
-            else if (timeDifference <= minuteInterval * 14)
+            else if (timeDifference <= minutesPerDay * 14)
             {
                 slice = 60 * 15;
             }
-            else if (timeDifference <= minuteInterval * 31)
+            else if (timeDifference <= minutesPerDay * 31)
             {
                 slice = 60*30;
             }
@@ -299,11 +299,11 @@ public partial class ChartPage : OikPage, IDisposable
                 analogSeries.Points = analogImpulseArchives;
                 if (_chartPageOptions.SelectedSliceType == SliceType.Tracking)
                     analogSeries.AnalogName += " " + analogSeries.Points.Last().Value + " " + analogSeries.AnalogUnit;
-                series1.Add(analogSeries);
+                newSeries.Add(analogSeries);
             }
             _isBusy = false;
             _request = false;
-            Series = series1;
+            Series = newSeries;
 
             string extraText = string.Join(", ", _analogs.Select(x => x.Name));
             SetTitle(L.Chart_Title + (_analogs.Count > 1 ? L.Chart_Title_postfix : " ") + " " + extraText);
