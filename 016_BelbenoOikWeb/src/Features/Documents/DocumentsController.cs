@@ -22,8 +22,7 @@ namespace Belbeno.Oik.Web.Features.Documents
         [ProducesResponseType(200)]
         public async Task<ActionResult<QueryCatalog.Response>> GetDocumentCatalog()
         {
-            QueryCatalog.Response response = await _mediator.Send(new QueryCatalog.Request());
-            return response;
+            return await _mediator.Send(new QueryCatalog.Request());
         }
 
         [HttpGet("{id:guid}/calc-script")]
@@ -41,8 +40,7 @@ namespace Belbeno.Oik.Web.Features.Documents
         [ProducesResponseType(404)]
         public async Task<ActionResult<QueryDocument.Response>> GetDocument([FromRoute] QueryDocument.Request request)
         {
-            QueryDocument.Response response = await _mediator.Send(request);
-            return response;
+            return await _mediator.Send(request);
         }
     }
 }

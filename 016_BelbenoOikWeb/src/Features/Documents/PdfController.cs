@@ -27,8 +27,7 @@ namespace Belbeno.Oik.Web.Features.Documents
         {
             byte[] bytes = await _mediator.Send(request);
             // The handler's bytes are returned whole, typed as application/pdf.
-            var file = new FileContentResult(bytes, "application/pdf");
-            return file;
+            return new FileContentResult(bytes, "application/pdf");
         }
     }
 }

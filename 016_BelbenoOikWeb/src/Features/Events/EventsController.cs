@@ -24,8 +24,7 @@ namespace Belbeno.Oik.Web.Features.Events
         [ProducesResponseType(200)]
         public async Task<ActionResult<QueryElix.Response>> GetElix()
         {
-            QueryElix.Response response = await _mediator.Send(new QueryElix.Request());
-            return response;
+            return await _mediator.Send(new QueryElix.Request());
         }
 
         [HttpGet("tags")]
@@ -53,8 +52,7 @@ namespace Belbeno.Oik.Web.Features.Events
         {
             // A request with no query parameters still binds to a request object with default
             // values.
-            QueryLatest.Response response = await _mediator.Send(request);
-            return response;
+            return await _mediator.Send(request);
         }
 
         /// <summary>
@@ -66,8 +64,7 @@ namespace Belbeno.Oik.Web.Features.Events
         [ProducesResponseType(400)]
         public async Task<ActionResult<QueryArchive.Response>> GetArchive([FromQuery] QueryArchive.Request request)
         {
-            QueryArchive.Response response = await _mediator.Send(request);
-            return response;
+            return await _mediator.Send(request);
         }
     }
 }

@@ -26,8 +26,7 @@ namespace Belbeno.Oik.Web.Features.ImpulseArchive
         {
             // The handler does all the reading. The controller only maps its response to 200
             // through the implicit ActionResult conversion.
-            QueryInstant.Response response = await _mediator.Send(request);
-            return response;
+            return await _mediator.Send(request);
         }
 
         [HttpGet("average")]
@@ -35,8 +34,7 @@ namespace Belbeno.Oik.Web.Features.ImpulseArchive
         [ProducesResponseType(400)]
         public async Task<ActionResult<QueryAverage.Response>> GetAverage([FromQuery] QueryAverage.Request request)
         {
-            QueryAverage.Response response = await _mediator.Send(request);
-            return response;
+            return await _mediator.Send(request);
         }
 
         [HttpGet("slices")]
@@ -53,8 +51,7 @@ namespace Belbeno.Oik.Web.Features.ImpulseArchive
         [ProducesResponseType(400)]
         public async Task<ActionResult<QueryTodayAverage.Response>> GetTodayAverage([FromQuery] QueryTodayAverage.Request request)
         {
-            QueryTodayAverage.Response response = await _mediator.Send(request);
-            return response;
+            return await _mediator.Send(request);
         }
     }
 }
