@@ -260,9 +260,9 @@ public abstract class Element : Scheme.IPlacardHost
         canvas.DrawRect(bound, paint);
         if (Label != null)
         {
-            var bound1 = Util.CopyRect(Label.Bound);
-            bound1.Inflate(BoundMargin, BoundMargin);
-            canvas.DrawRect(bound1, paint);
+            var labelBound = Util.CopyRect(Label.Bound);
+            labelBound.Inflate(BoundMargin, BoundMargin);
+            canvas.DrawRect(labelBound, paint);
         }
     }
 

@@ -461,14 +461,14 @@ namespace Belbeno.Oik.Web.ClientX.Models.Svg
         /// </summary>
         private int FindVariable(string id)
         {
-            int ret = 0;
+            int index = 0;
             foreach (var variable in Variables)
             {
                 if (variable.Id == id)
                 {
-                    return ret;
+                    return index;
                 }
-                ret++;
+                index++;
             }
 
             return -1;
