@@ -188,7 +188,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
             var globalSettings = await _api.GetGlobalSettings();
             var userSettings = await _api.GetUserSettings();
             var gridSettings = await _api.GetGridSettings();
-            var cust = await _api.GetSchemeCustomizations();
+            var schemeCustomizations = await _api.GetSchemeCustomizations();
             var appConfig = await _api.GetAppConfig();
             var placardTypes = await _api.GetPlacardTypes();
             var statusesClasses = await _api.GetTmStatusClasses();
@@ -200,7 +200,7 @@ namespace Belbeno.Oik.Web.ClientX.Services
             UserSettings = userSettings;
             // Scheme settings are derived from the global settings merged with the scheme
             // customizations, not taken directly from the server.
-            SchemeSettings = SchemeSettings.Create(globalSettings, cust);
+            SchemeSettings = SchemeSettings.Create(globalSettings, schemeCustomizations);
             AppConfig = appConfig;
             GridSettings = gridSettings;
 

@@ -550,8 +550,8 @@ public class TmService : ITmService
         // to allow.
         if (tob.Type == 54 || tob.Type == 398)
         {
-            var opn = singleTerminalStatuses.ElementAt(0);
-            if (opn.HasFlag(CimTopologyStatus.IsVoltaged))
+            var terminalStatus = singleTerminalStatuses.ElementAt(0);
+            if (terminalStatus.HasFlag(CimTopologyStatus.IsVoltaged))
             {
                 return await _infr.ConfirmAsync(new ConfirmDialogModel(
                     LocalizedStrings.TmService__Topology_GroundingOnVoltagedLine,
@@ -560,13 +560,13 @@ public class TmService : ITmService
         }
         else if (singleTerminalStatuses.Count == 2)
         {
-            var ots0 = singleTerminalStatuses.ElementAt(0);
-            var ots1 = singleTerminalStatuses.ElementAt(1);
+            var firstTerminalStatus = singleTerminalStatuses.ElementAt(0);
+            var secondTerminalStatus = singleTerminalStatuses.ElementAt(1);
 
             // Warns only when exactly one side is grounded, so closing between two grounded sides
             // or two ungrounded sides is not flagged here.
-            if (ots0.HasFlag(CimTopologyStatus.IsGrounded) && !ots1.HasFlag(CimTopologyStatus.IsGrounded)
-                || ots1.HasFlag(CimTopologyStatus.IsGrounded) && !ots0.HasFlag(CimTopologyStatus.IsGrounded))
+            if (firstTerminalStatus.HasFlag(CimTopologyStatus.IsGrounded) && !secondTerminalStatus.HasFlag(CimTopologyStatus.IsGrounded)
+                || secondTerminalStatus.HasFlag(CimTopologyStatus.IsGrounded) && !firstTerminalStatus.HasFlag(CimTopologyStatus.IsGrounded))
             {
                 return await _infr.ConfirmAsync(new ConfirmDialogModel(
                     LocalizedStrings.TmService__Topology_SwitchOnGroundedLine,
@@ -575,7 +575,7 @@ public class TmService : ITmService
 
             // The grounding check runs first and returns, so at most one hazard dialog is shown
             // per switch even when both conditions hold.
-            if (ots0.HasFlag(CimTopologyStatus.IsVoltaged) && ots1.HasFlag(CimTopologyStatus.IsVoltaged))
+            if (firstTerminalStatus.HasFlag(CimTopologyStatus.IsVoltaged) && secondTerminalStatus.HasFlag(CimTopologyStatus.IsVoltaged))
             {
                 return await _infr.ConfirmAsync(new ConfirmDialogModel(
                     LocalizedStrings.TmService__Topology_AlreadyVoltagedFromBothSides,
