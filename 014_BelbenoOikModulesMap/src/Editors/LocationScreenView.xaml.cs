@@ -1,6 +1,0 @@
-namespace Belbeno.Oik.Modules.Map.Editors
-{
-    internal partial class LocationScreenView
-    {
-    }
-}
