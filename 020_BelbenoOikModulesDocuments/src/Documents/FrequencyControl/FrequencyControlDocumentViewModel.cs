@@ -64,7 +64,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (progress == value)
           return;
         progress = value;
-        OnPropertyChanged(R.Progress);
+        OnPropertyChanged(VmProps.Progress);
       }
     }
 
@@ -77,7 +77,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (calcExist == value)
           return;
         calcExist = value;
-        OnPropertyChanged(R.CalcExist);
+        OnPropertyChanged(VmProps.CalcExist);
       }
     }
 
@@ -94,7 +94,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (value == _actualDateStart)
           return;
         _actualDateStart = value;
-        OnPropertyChanged(R.ActualDateStart);
+        OnPropertyChanged(VmProps.ActualDateStart);
         ///Если конец и начало среза отличаются больше, чем на 2 дня
         if ((_actualDateEnd - value).TotalDays > 2)
           ActualDateEnd = _actualDateStart.AddDays(2);
@@ -109,7 +109,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (value == _actualDateEnd)
           return;
         _actualDateEnd = value;
-        OnPropertyChanged(R.ActualDateEnd);
+        OnPropertyChanged(VmProps.ActualDateEnd);
         ///Если конец и начало среза отличаются больше, чем на 2 дня
         if ((value - _actualDateStart).TotalDays > 2)
           ActualDateStart = _actualDateEnd.AddDays(-2);
@@ -124,7 +124,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
       {
         if (enableChangeChart == value) return;
         enableChangeChart = value;
-        OnPropertyChanged(R.EnableChangeChart);
+        OnPropertyChanged(VmProps.EnableChangeChart);
       }
     }
 
@@ -137,7 +137,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (Equals(controlResult, value))
           return;
         controlResult = value;
-        OnPropertyChanged(R.ControlResult);
+        OnPropertyChanged(VmProps.ControlResult);
       }
     }
 
@@ -150,7 +150,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (Equals(_resultAnalysis, value))
           return;
         _resultAnalysis = value;
-        OnPropertyChanged(R.resultAnalysis);
+        OnPropertyChanged(VmProps.resultAnalysis);
       }
     }
 
@@ -163,7 +163,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (multiChartVisible == value)
           return;
         multiChartVisible = value;
-        OnPropertyChanged(R.MultiChartVisible);
+        OnPropertyChanged(VmProps.MultiChartVisible);
       }
     }
     private Visibility singleChartVisible;
@@ -175,7 +175,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (singleChartVisible == value)
           return;
         singleChartVisible = value;
-        OnPropertyChanged(R.SingleChartVisible);
+        OnPropertyChanged(VmProps.SingleChartVisible);
       }
     }
     
@@ -188,7 +188,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (isBusy == value)
           return;
         isBusy = value;
-        OnPropertyChanged(R.IsBusy);
+        OnPropertyChanged(VmProps.IsBusy);
       }
     }
     private ICommand ExportToCSVCommand { get; }
@@ -202,7 +202,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (isButtonStopVisible == value)
           return;
         isButtonStopVisible = value;
-        OnPropertyChanged(R.IsButtonStopVisible);
+        OnPropertyChanged(VmProps.IsButtonStopVisible);
       }
     }
 
@@ -221,7 +221,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (Equals(selectedSeries, value))
           return;
         selectedSeries = value;
-        OnPropertyChanged(R.SelectedSeries);
+        OnPropertyChanged(VmProps.SelectedSeries);
       }
     }
 
@@ -236,8 +236,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         seriesList = value;
         // IsSingleSeries is derived from SeriesList, so its change is raised together with the
         // collection's.
-        OnPropertyChanged(R.IsSingleSeries);
-        OnPropertyChanged(R.SeriesList);
+        OnPropertyChanged(VmProps.IsSingleSeries);
+        OnPropertyChanged(VmProps.SeriesList);
       }
     }
 
@@ -250,7 +250,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         if (Equals(@params, value))
           return;
         @params = value;
-        OnPropertyChanged(R.Params);
+        OnPropertyChanged(VmProps.Params);
       }
     }
     

@@ -6,7 +6,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
     /// Cached property changed event args of the frequency control document (as the chart module's
     /// VmProps), one per property it notifies.
     /// </summary>
-    internal static class R
+    internal static class VmProps
     {
         internal static readonly PropertyChangedEventArgs ActualDateEnd = new PropertyChangedEventArgs("ActualDateEnd");
         internal static readonly PropertyChangedEventArgs ActualDateStart = new PropertyChangedEventArgs("ActualDateStart");
