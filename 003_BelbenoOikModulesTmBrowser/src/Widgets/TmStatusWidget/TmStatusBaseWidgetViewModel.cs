@@ -163,7 +163,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
             // including null, is refused and TargetDocId stays as it was.
             if (newId is not null && newId.TryAsTma(out var type) && type.Type == TmaType.Tm)
             {
-                TmStatus = new TmStatus((int)type.Ch, (int)type.Rtu, (int)type.Point);
+                TmStatus = new TmStatus(type.Ch, type.Rtu, type.Point);
                 // Tag properties and class data are loaded before TargetDocId is set. The signal
                 // then already has its name and command captions when the new binding takes
                 // effect.
