@@ -1716,7 +1716,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
         }
 
         //подгружаем данные для технических параметров
-        var tempAnalog = new TmAnalog((int)tmTag.TmAddr.Ch, (int)tmTag.TmAddr.Rtu, (int)tmTag.TmAddr.Point);
+        var tempAnalog = new TmAnalog(tmTag.TmAddr.Ch, tmTag.TmAddr.Rtu, tmTag.TmAddr.Point);
         await _api.UpdateTagPropertiesAndClassData(tempAnalog);
 
         SeriesList.Add(new Series(tmTag, color, IsMultiSeriesMode, specialName)
@@ -2938,7 +2938,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
                                     if (_requestDateEnd > now)
                                     {
                                         var itemAddr = series.TmTag.TmAddr;
-                                        int status = await _api.GetStatus((int)itemAddr.Ch, (int)itemAddr.Rtu, (int)itemAddr.Point) == 0 ? 0 : 1;
+                                        int status = await _api.GetStatus(itemAddr.Ch, itemAddr.Rtu, itemAddr.Point) == 0 ? 0 : 1;
                                         //линия состояния продлевается до текущего момента;
                                         //если событий нет, линия строится по текущему состоянию на всем интервале
                                         if (series.Points.IsNullOrEmpty())

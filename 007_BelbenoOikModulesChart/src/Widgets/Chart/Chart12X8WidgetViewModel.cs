@@ -252,7 +252,7 @@ public class Chart12X8WidgetViewModel : LightDocument, IChart12X8Widget
 
         for (int i = 0; i < cntSeries; i++)
         {
-            var tmAnalog = new TmAnalog((int)addresses[i].Ch, (int)addresses[i].Rtu, (int)addresses[i].Point);
+            var tmAnalog = new TmAnalog(addresses[i].Ch, addresses[i].Rtu, addresses[i].Point);
             // Fills in the name and tech parameters that the series name and Parameters below
             // read, so it has to complete before the series is built.
             await _api.UpdateTagPropertiesAndClassData(tmAnalog);

@@ -242,11 +242,11 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart
 					break;
 			}
 
-			((Caliburn.Micro.INotifyPropertyChangedEx)Points).IsNotifying = false;
+			Points.IsNotifying = false;
 			Points.Clear();
 			Points.AddRange(AppBaseNs.DataPresentation.ChartPointUtil.CreateFromITmAnalogRetro(points));
-			((Caliburn.Micro.INotifyPropertyChangedEx)Points).IsNotifying = true;
-			((Caliburn.Micro.INotifyPropertyChangedEx)Points).Refresh();
+			Points.IsNotifying = true;
+			Points.Refresh();
 			// An empty result shows only the name and unit. When the server lacks the selected
 			// mode, the tooltip says so instead of showing a time range.
 			if (points.Count == 0)

@@ -90,7 +90,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Sparkline
                     // Parameters are reloaded before the tooltip is copied, so the tooltip matches
                     // the new point.
                     await SparklineScreen.UpdateParameters(tma);
-                    ToolTip = ((SparklineScreen)SparklineScreen).ToolTip;
+                    ToolTip = SparklineScreen.ToolTip;
                 }
                 return true;
             }
@@ -102,7 +102,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Sparkline
         {
             if (!AreMicroSeriesEnabled) return;
             await SparklineScreen.UpdatePoints();
-            ToolTip = ((SparklineScreen)SparklineScreen).ToolTip;
+            ToolTip = SparklineScreen.ToolTip;
         }
 
         private class UpdateService : BackgroundService
