@@ -183,7 +183,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
         {
             // Once the view has loaded, the same view instance is returned, so grid settings and
             // filter descriptors attached to it are reused.
-            return _view ?? (object)base.GetView(context);
+            return _view ?? base.GetView(context);
         }
 
         /// <summary>
