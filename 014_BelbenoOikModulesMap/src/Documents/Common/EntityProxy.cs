@@ -349,7 +349,7 @@ internal class ShapeEntityProxy(IMapDesignerInternal hostServices, MapShapeEntit
 	{
 		return
 		[
-			new AnchorPoint(this, 0) { Location = ((ExtendedDataProvider)Entity.ShapeData).Location },
+			new AnchorPoint(this, 0) { Location = Entity.ShapeData.Location },
 		];
 	}
 }

@@ -242,7 +242,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
     {
         if (WidgetList != null) return;
         WidgetList = IoC.Get<IWidgetList4CanvasDocument>();
-        ((IActivate)WidgetList).Activate();
+        WidgetList.Activate();
         NotifyOfPropertyChange(() => WidgetList);
     }
 

@@ -89,7 +89,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 		{
 			_shell = shell;
 			_api = api;
-			((IHaveDisplayName)this).DisplayName = "Карта (устаревш.)";
+			this.DisplayName = "Карта (устаревш.)";
 			_pollHelper = new PollHelper(this);
 			this.EntityCustomization = new MapEntity.CustomizationImpl(isDesignMode: false);
 		}
@@ -197,7 +197,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 
 			if (context != null)
 			{
-				zoom = (int)context.Zoom;
+				zoom = context.Zoom;
 				if (!double.IsNaN(context.CenterLatitude) && !double.IsInfinity(context.CenterLatitude))
 					lat = context.CenterLatitude;
 				if (!double.IsNaN(context.CenterLongitude) && !double.IsInfinity(context.CenterLongitude))

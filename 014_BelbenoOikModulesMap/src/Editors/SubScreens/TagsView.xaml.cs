@@ -43,7 +43,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
             var row = menu.GetClickedElement<GridViewRow>();
             if (row == null)
                 return;
-            if (((FrameworkElement)row).DataContext is not EditableTag editableTag)
+            if (row.DataContext is not EditableTag editableTag)
                 return;
 
            // One command is created lazily and shared by all menu items; each item carries its own
@@ -60,7 +60,7 @@ namespace Belbeno.Oik.Modules.Map.Editors.SubScreens
                 return; // Не найдено в истории
             // Each option pairs the clicked row's tag with one history tag, in history order.
             CommandPresenter[] options = historyColl.Select(tag => new CommandPresenter(editableTag, tag) { Command = _applyTmTagCommand }).ToArray();
-            ((ItemsControl)menu).ItemsSource = options;
+            menu.ItemsSource = options;
 
             // Clearing Handled lets the menu open with the new items.
             e.Handled = false;
