@@ -305,7 +305,7 @@ internal class XsdeParser
             command.Parameters["voltage_level"].Value = ConvertUtils.ToDbNull(sdeObject.VoltageLevel);
             command.Parameters["bay_name"].Value = ConvertUtils.ToDbNull(sdeObject.BayName);
             command.Parameters["bus_name"].Value = ConvertUtils.ToDbNull(sdeObject.BusName);
-            command.Parameters["nodes"].Value = ConvertUtils.ToDbNull((object?)nodes);
+            command.Parameters["nodes"].Value = ConvertUtils.ToDbNull(nodes);
 
             command.ExecuteNonQuery();
         }
