@@ -291,7 +291,7 @@ public partial class ExcelDashboardDocumentViewModel
 
 		try
 		{
-			_view!.Print(((Screen)this).DisplayName);
+			_view!.Print(DisplayName);
 		}
 		catch (Exception ex)
 		{

@@ -599,8 +599,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         IReadOnlyCollection<ITmAnalogRetro> data = null;
         _requestDateStart = _actualDateStart;
         _requestDateEnd = _actualDateEnd;
-        DateTime tempDateStart = (DateTime)_requestDateStart;
-        DateTime tempDateEnd = (DateTime)_requestDateEnd;
+        DateTime tempDateStart = _requestDateStart;
+        DateTime tempDateEnd = _requestDateEnd;
         // Marks where the archive stops. ExportToCSV exports no seconds after this moment.
         buildChartTime = DateTime.Now.StripMilliSeconds();
         foreach (var item in SeriesList)
@@ -893,7 +893,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                 if (maxValue2 < item)
                 {
                   maxValue2 = item;
-                  locMacFNXI = (int)j;
+                  locMacFNXI = j;
                 }
               }
 
