@@ -120,8 +120,7 @@ namespace Belbeno.Oik.Modules.Map.Util
 			{
 				return null;
 			}
-			MapPlacemarkLabel label = MapPlacemarkLabel.Create(placemark, visualPlacemark);
-			return label;
+			return MapPlacemarkLabel.Create(placemark, visualPlacemark);
 		}
 
 		/// <summary>

@@ -15,8 +15,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
       // The opened map always comes from application settings, so every instance resolves to the
       // same map.
       var settings = InitialModule.Instance.Infr.DataContext.GetAppSettings();
-      var key = new VarKey(settings.MapId);
-      return key;
+      return new VarKey(settings.MapId);
     }
   }
 }
