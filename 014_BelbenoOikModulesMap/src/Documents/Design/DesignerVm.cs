@@ -1305,19 +1305,19 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
         foreach (var entity in _uiEntities)
         {
             var e = entity.Entity;
-            var v1 = e.IntersectsWith(rect);
-            var v2 = v1;
-            if (v2)
+            var inVisibleRect = e.IntersectsWith(rect);
+            var isVisibleOnMap = inVisibleRect;
+            if (isVisibleOnMap)
             {
                 var rx = e.ZoomRange;
                 if(!rx.IsEmpty)
                 {
-                    if (zoom < rx.Min) v2 = false; ;
-                    if (zoom > rx.Max) v2 = false;
+                    if (zoom < rx.Min) isVisibleOnMap = false; ;
+                    if (zoom > rx.Max) isVisibleOnMap = false;
                 }
             }
-            entity.InVisibleRect = v1;
-            entity.IsVisibleOnMap = v2;
+            entity.InVisibleRect = inVisibleRect;
+            entity.IsVisibleOnMap = isVisibleOnMap;
         }
         _dataDocument?.RefreshList();
     }
