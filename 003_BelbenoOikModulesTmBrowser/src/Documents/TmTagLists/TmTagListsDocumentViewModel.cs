@@ -334,13 +334,9 @@ public sealed class TmTagListsDocumentViewModel :
         Analogs.Clear();
         Accums.Clear();
 
-        var (statusAddrsRaw, analogAddrsRaw, accumAddrsRaw) = await _infr.DbService.GetTmTagListTags(listId);
+        var (statusAddrs, analogAddrs, accumAddrs) = await _infr.DbService.GetTmTagListTags(listId);
         if (version != _listTagsVersion)
             return;
-
-        var statusAddrs = statusAddrsRaw;
-        var analogAddrs = analogAddrsRaw;
-        var accumAddrs = accumAddrsRaw;
 
         var statuses = statusAddrs.Select(addr => new TmStatus(addr)).ToList();
         var analogs = analogAddrs.Select(addr => new TmAnalog(addr)).ToList();
