@@ -75,10 +75,9 @@ namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph
         /// <param name="numberOfMinutes">Количество минут на таймлайне</param>
         public static string GetLabelFormat(int numberOfMinutes)
         {
-            var totalMinutes = numberOfMinutes;
             const int oneDay = 24 * 60;
 
-            switch (totalMinutes)
+            switch (numberOfMinutes)
             {
                 // Lower bounds overlap the previous case's upper bounds, so every int value
                 // matches exactly one case and the default is unreachable.
@@ -103,10 +102,9 @@ namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph
         /// <param name="numberOfMinutes">Количество минут на таймлайне</param>
         public static int GetLabelInterval(int numberOfMinutes)
         {
-            var totalMinutes = numberOfMinutes;
             const int oneDay = 24 * 60;
 
-            switch (totalMinutes)
+            switch (numberOfMinutes)
             {
                 // Intervals are not monotonic: 3 for spans up to 6 days, then back to 1 up to 24
                 // days.
