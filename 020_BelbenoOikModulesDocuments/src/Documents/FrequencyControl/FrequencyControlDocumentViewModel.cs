@@ -867,8 +867,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                 double valueSum = 0;
                 for (int FNXX = FNXY; FNXX < arrayWindow - FNXI + FNXY; FNXX++)
                   valueSum += firstCriteria[FNXX] * firstCriteria[FNXX + FNXI];
-                var valueDiv = valueSum;
-                acfCalculated[FNXI] = (float)(valueDiv / div);
+                acfCalculated[FNXI] = (float)(valueSum / div);
               }
 
               // Поиск минимули в диапазоне
