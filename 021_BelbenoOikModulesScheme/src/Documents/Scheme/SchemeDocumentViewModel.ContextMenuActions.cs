@@ -766,14 +766,14 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
 		public int SchemeId
 		{
-			get => bof;
+			get => _schemeId;
 			private set
 			{
 				// Setting the same id again raises no notifications.
-				if (bof == value)
+				if (_schemeId == value)
 					return;
 
-				bof = value;
+				_schemeId = value;
 				// The friendly name is notified as well because it depends on the scheme id.
 				NotifyOfPropertyChange("DocumentFriendlyName");
 				NotifyOfPropertyChange(() => SchemeId);
@@ -782,54 +782,54 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
 		public Guid DocumentId
 		{
-			get => bog;
+			get => _documentId;
 			private set
 			{
-				if (bog == value)
+				if (_documentId == value)
 					return;
 
-				bog = value;
+				_documentId = value;
 				NotifyOfPropertyChange(() => DocumentId);
 			}
 		}
 
 		public string DocumentName
 		{
-			get => boh;
+			get => _documentName;
 			private set
 			{
 				// Names are compared ordinally, so a change in letter case alone counts as a
 				// change and raises a notification.
-				if (String.Equals(boh, value, StringComparison.Ordinal))
+				if (String.Equals(_documentName, value, StringComparison.Ordinal))
 					return;
 
-				boh = value;
+				_documentName = value;
 				NotifyOfPropertyChange(() => DocumentName);
 			}
 		}
 
 		public int? DocGroupId
 		{
-			get => boi;
+			get => _docGroupId;
 			private set
 			{
-				if (boi == value)
+				if (_docGroupId == value)
 					return;
 
-				boi = value;
+				_docGroupId = value;
 				NotifyOfPropertyChange(() => DocGroupId);
 			}
 		}
 
 		public int PageId
 		{
-			get => boj;
+			get => _pageId;
 			private set
 			{
-				if (boj == value)
+				if (_pageId == value)
 					return;
 
-				boj = value;
+				_pageId = value;
 				NotifyOfPropertyChange(() => PageId);
 			}
         }

@@ -199,13 +199,13 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 #region Быстрая привязка
     public TmAddr QuickBindingTmAddr
     {
-      get { return bpc; }
+      get { return _quickBindingTmAddr; }
       private set
       {
-        if (bpc == value)
+        if (_quickBindingTmAddr == value)
           return;
 
-        bpc = value;
+        _quickBindingTmAddr = value;
         OnPropertyChanged(nameof(IsQuickBindingWithExtraActive));
         OnPropertyChanged(nameof(IsQuickBindingWithoutExtraActive));
         OnPropertyChanged(nameof(QuickBindingTmAddr));
@@ -213,25 +213,25 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
     }
     public Tob QuickBindingParentTob
     {
-      get { return bpd; }
+      get { return _quickBindingParentTob; }
       private set
       {
-        if (Equals(bpd, value))
+        if (Equals(_quickBindingParentTob, value))
           return;
 
-        bpd = value;
+        _quickBindingParentTob = value;
         OnPropertyChanged(nameof(QuickBindingParentTob));
       }
     }
     public string QuickBindingName
     {
-      get { return bpe; }
+      get { return _quickBindingName; }
       private set
       {
-        if (string.Equals(bpe, value, StringComparison.Ordinal))
+        if (string.Equals(_quickBindingName, value, StringComparison.Ordinal))
           return;
 
-        bpe = value;
+        _quickBindingName = value;
         OnPropertyChanged(nameof(QuickBindingName));
       }
     }
@@ -239,13 +239,13 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
     /// <summary>Активен ли режим применения быстрой привязки</summary>
     public bool IsQuickBindingActive
     {
-      get { return bpf; }
+      get { return _isQuickBindingActive; }
       private set
       {
-        if (bpf == value)
+        if (_isQuickBindingActive == value)
           return;
 
-        bpf = value;
+        _isQuickBindingActive = value;
         OnPropertyChanged(nameof(IsQuickBindingWithExtraActive));
         OnPropertyChanged(nameof(IsQuickBindingWithoutExtraActive));
         OnPropertyChanged(nameof(IsQuickBindingActive));
@@ -274,13 +274,13 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
     public bool IsUseParentForQuickBindingActive
     {
-      get { return bpg; }
+      get { return _isUseParentForQuickBindingActive; }
       private set
       {
-        if (bpg == value)
+        if (_isUseParentForQuickBindingActive == value)
           return;
 
-        bpg = value;
+        _isUseParentForQuickBindingActive = value;
         OnPropertyChanged(nameof(IsUseParentForQuickBindingActive));
       }
     }

@@ -40,121 +40,121 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         private System.Windows.Input.ICommand OpenSearchContainerCommand
         {
-            get { return bph; }
+            get { return _openSearchContainerCommand; }
             set
             {
-                if (object.Equals(bph, value)) return;
-                bph = value;
+                if (object.Equals(_openSearchContainerCommand, value)) return;
+                _openSearchContainerCommand = value;
                 OnPropertyChanged(nameof(OpenSearchContainerCommand));
             }
         }
 
         private System.Windows.Input.ICommand SearchNextCommand
         {
-            get { return bpi; }
+            get { return _searchNextCommand; }
             set
             {
-                if (object.Equals(bpi, value)) return;
-                bpi = value;
+                if (object.Equals(_searchNextCommand, value)) return;
+                _searchNextCommand = value;
                 OnPropertyChanged(nameof(SearchNextCommand));
             }
         }
 
         private System.Windows.Input.ICommand ToggleIsSearchCaseSensitiveCommand
         {
-            get { return bpj; }
+            get { return _toggleIsSearchCaseSensitiveCommand; }
             set
             {
-                if (object.Equals(bpj, value)) return;
-                bpj = value;
+                if (object.Equals(_toggleIsSearchCaseSensitiveCommand, value)) return;
+                _toggleIsSearchCaseSensitiveCommand = value;
                 OnPropertyChanged(nameof(ToggleIsSearchCaseSensitiveCommand));
             }
         }
 
         private System.Windows.Input.ICommand ToggleIsSearchWholeWordCommand
         {
-            get { return bpk; }
+            get { return _toggleIsSearchWholeWordCommand; }
             set
             {
-                if (object.Equals(bpk, value)) return;
-                bpk = value;
+                if (object.Equals(_toggleIsSearchWholeWordCommand, value)) return;
+                _toggleIsSearchWholeWordCommand = value;
                 OnPropertyChanged(nameof(ToggleIsSearchWholeWordCommand));
             }
         }
 
         private System.Windows.Input.ICommand ZoomInCommand
         {
-            get { return bpl; }
+            get { return _zoomInCommand; }
             set
             {
-                if (object.Equals(bpl, value)) return;
-                bpl = value;
+                if (object.Equals(_zoomInCommand, value)) return;
+                _zoomInCommand = value;
                 OnPropertyChanged(nameof(ZoomInCommand));
             }
         }
 
         private System.Windows.Input.ICommand ZoomOutCommand
         {
-            get { return bpm; }
+            get { return _zoomOutCommand; }
             set
             {
-                if (object.Equals(bpm, value)) return;
-                bpm = value;
+                if (object.Equals(_zoomOutCommand, value)) return;
+                _zoomOutCommand = value;
                 OnPropertyChanged(nameof(ZoomOutCommand));
             }
         }
 
         private System.Windows.Input.ICommand Zoom1Command
         {
-            get { return bpn; }
+            get { return _zoom1Command; }
             set
             {
-                if (object.Equals(bpn, value)) return;
-                bpn = value;
+                if (object.Equals(_zoom1Command, value)) return;
+                _zoom1Command = value;
                 OnPropertyChanged(nameof(Zoom1Command));
             }
         }
 
         private System.Windows.Input.ICommand MoveLeftCommand
         {
-            get { return bpo; }
+            get { return _moveLeftCommand; }
             set
             {
-                if (object.Equals(bpo, value)) return;
-                bpo = value;
+                if (object.Equals(_moveLeftCommand, value)) return;
+                _moveLeftCommand = value;
                 OnPropertyChanged(nameof(MoveLeftCommand));
             }
         }
 
         private System.Windows.Input.ICommand MoveUpCommand
         {
-            get { return bpp; }
+            get { return _moveUpCommand; }
             set
             {
-                if (object.Equals(bpp, value)) return;
-                bpp = value;
+                if (object.Equals(_moveUpCommand, value)) return;
+                _moveUpCommand = value;
                 OnPropertyChanged(nameof(MoveUpCommand));
             }
         }
 
         private System.Windows.Input.ICommand MoveRightCommand
         {
-            get { return bpq; }
+            get { return _moveRightCommand; }
             set
             {
-                if (object.Equals(bpq, value)) return;
-                bpq = value;
+                if (object.Equals(_moveRightCommand, value)) return;
+                _moveRightCommand = value;
                 OnPropertyChanged(nameof(MoveRightCommand));
             }
         }
 
         private System.Windows.Input.ICommand MoveDownCommand
         {
-            get { return bpr; }
+            get { return _moveDownCommand; }
             set
             {
-                if (object.Equals(bpr, value)) return;
-                bpr = value;
+                if (object.Equals(_moveDownCommand, value)) return;
+                _moveDownCommand = value;
                 OnPropertyChanged(nameof(MoveDownCommand));
             }
         }
@@ -214,66 +214,66 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public bool IsNavigatorVisible
         {
-            get { return bps; }
+            get { return _isNavigatorVisible; }
             set
             {
-                if (bps == value) return;
-                bps = value;
+                if (_isNavigatorVisible == value) return;
+                _isNavigatorVisible = value;
                 OnPropertyChanged(nameof(IsNavigatorVisible));
             }
         }
 
         public float NavigatorWidth
         {
-            get { return bpt; }
+            get { return _navigatorWidth; }
             private set
             {
-                if (bpt == value) return;
-                bpt = value;
+                if (_navigatorWidth == value) return;
+                _navigatorWidth = value;
                 OnPropertyChanged(nameof(NavigatorWidth));
             }
         }
 
         public float NavigatorHeight
         {
-            get { return bpu; }
+            get { return _navigatorHeight; }
             private set
             {
-                if (bpu == value) return;
-                bpu = value;
+                if (_navigatorHeight == value) return;
+                _navigatorHeight = value;
                 OnPropertyChanged(nameof(NavigatorHeight));
             }
         }
 
         public System.Windows.HorizontalAlignment NavigatorHorizontalAlignment
         {
-            get { return bpv; }
+            get { return _navigatorHorizontalAlignment; }
             private set
             {
-                if (bpv == value) return;
-                bpv = value;
+                if (_navigatorHorizontalAlignment == value) return;
+                _navigatorHorizontalAlignment = value;
                 OnPropertyChanged(nameof(NavigatorHorizontalAlignment));
             }
         }
 
         public System.Windows.VerticalAlignment NavigatorVerticalAlignment
         {
-            get { return bpw; }
+            get { return _navigatorVerticalAlignment; }
             private set
             {
-                if (bpw == value) return;
-                bpw = value;
+                if (_navigatorVerticalAlignment == value) return;
+                _navigatorVerticalAlignment = value;
                 OnPropertyChanged(nameof(NavigatorVerticalAlignment));
             }
         }
 
         public float NavigatorScale
         {
-            get { return bpx; }
+            get { return _navigatorScale; }
             private set
             {
-                if (bpx == value) return;
-                bpx = value;
+                if (_navigatorScale == value) return;
+                _navigatorScale = value;
                 OnPropertyChanged(nameof(NavigatorScale));
             }
         }
@@ -438,11 +438,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public bool IsPlacardPanMode
         {
-            get { return bpy; }
+            get { return _isPlacardPanMode; }
             private set
             {
-                if (bpy == value) return;
-                bpy = value;
+                if (_isPlacardPanMode == value) return;
+                _isPlacardPanMode = value;
                 OnPropertyChanged(nameof(IsPlacardPanMode));
             }
         }
@@ -532,11 +532,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public bool IsRetroMode
         {
-            get { return bpz; }
+            get { return _isRetroMode; }
             set
             {
-                if (bpz == value) return;
-                bpz = value;
+                if (_isRetroMode == value) return;
+                _isRetroMode = value;
 
                 // AreMouseActionsDisabled depends on retro mode, so it is raised together with the
                 // mode change.
@@ -549,11 +549,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public DateTime RetroModeTime
         {
-            get { return bqa; }
+            get { return _retroModeTime; }
             set
             {
-                if (DateTime.Equals(bqa, value)) return;
-                bqa = value;
+                if (DateTime.Equals(_retroModeTime, value)) return;
+                _retroModeTime = value;
 
                 OnRetroModeTimeChanged();
 
@@ -563,11 +563,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public Model.SchemeRetroTimeStepOption SelectedRetroTimeStep
         {
-            get { return bqb; }
+            get { return _selectedRetroTimeStep; }
             set
             {
-                if (object.Equals(bqb, value)) return;
-                bqb = value;
+                if (object.Equals(_selectedRetroTimeStep, value)) return;
+                _selectedRetroTimeStep = value;
                 OnPropertyChanged(nameof(SelectedRetroTimeStep));
             }
         }
@@ -646,36 +646,36 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public bool IsScriptEditorAvailable
         {
-            get => bqc;
+            get => _isScriptEditorAvailable;
             private set
             {
-                if (bqc == value) return;
+                if (_isScriptEditorAvailable == value) return;
 
-                bqc = value;
+                _isScriptEditorAvailable = value;
                 OnPropertyChanged(nameof(IsScriptEditorAvailable));
             }
         }
 
         public bool IsScriptLogViewerAvailable
         {
-            get => bqd;
+            get => _isScriptLogViewerAvailable;
             private set
             {
-                if (bqd == value) return;
+                if (_isScriptLogViewerAvailable == value) return;
 
-                bqd = value;
+                _isScriptLogViewerAvailable = value;
                 OnPropertyChanged(nameof(IsScriptLogViewerAvailable));
             }
         }
 
         public bool IsScriptLogActive
         {
-            get => bqe;
+            get => _isScriptLogActive;
             set
             {
-                if (bqe == value) return;
+                if (_isScriptLogActive == value) return;
 
-                bqe = value;
+                _isScriptLogActive = value;
                 OnPropertyChanged(nameof(IsScriptLogActive));
             }
         }

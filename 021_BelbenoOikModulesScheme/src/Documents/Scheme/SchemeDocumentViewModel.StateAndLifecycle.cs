@@ -29,30 +29,30 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         public bool IsPagesTabVisible => Pages.Count > 1;
         public bool IsEditMode
         {
-            get => bok;
+            get => _isEditMode;
             private set
             {
-                if (bok == value)
+                if (_isEditMode == value)
                 {
                     return;
                 }
 
-                bok = value;
+                _isEditMode = value;
                 NotifyOfPropertyChange(() => IsEditMode);
             }
         }
 
         private Element? LastSelectedElement
         {
-            get => bol;
+            get => _lastSelectedElement;
             set
             {
-                if (Equals(bol, value))
+                if (Equals(_lastSelectedElement, value))
                 {
                     return;
                 }
 
-                bol = value;
+                _lastSelectedElement = value;
                 OnLastSelectedElementChanged();
                 NotifyOfPropertyChange(() => LastSelectedElement);
             }
@@ -60,15 +60,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public float X
         {
-            get => bom;
+            get => _x;
             set
             {
-                if (bom == value)
+                if (_x == value)
                 {
                     return;
                 }
 
-                bom = value;
+                _x = value;
                 // ResizeAndX is notified before OnXChanged, so bindings that depend on it are
                 // refreshed before the canvas is invalidated.
                 NotifyOfPropertyChange("ResizeAndX");
@@ -79,15 +79,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public float Y
         {
-            get => bon;
+            get => _y;
             set
             {
-                if (bon == value)
+                if (_y == value)
                 {
                     return;
                 }
 
-                bon = value;
+                _y = value;
                 // Y also raises ResizeAndX. There is no separate Y-dependent combined property.
                 NotifyOfPropertyChange("ResizeAndX");
                 OnYChanged();
@@ -97,15 +97,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public float Scale
         {
-            get => boo;
+            get => _scale;
             set
             {
-                if (boo == value)
+                if (_scale == value)
                 {
                     return;
                 }
 
-                boo = value;
+                _scale = value;
                 // ResizeAndScale is refreshed before the scene is told the new scale and before
                 // the canvas repaints.
                 NotifyOfPropertyChange("ResizeAndScale");
@@ -117,15 +117,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         public List<SchemeToolTipItem> ElementToolTipItems { get; } = new List<SchemeToolTipItem>();
         private int MainUpdateInterval
         {
-            get => bop;
+            get => _mainUpdateInterval;
             set
             {
-                if (bop == value)
+                if (_mainUpdateInterval == value)
                 {
                     return;
                 }
 
-                bop = value;
+                _mainUpdateInterval = value;
                 NotifyOfPropertyChange(() => MainUpdateInterval);
             }
         }
@@ -148,113 +148,113 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         public bool HasTelemetry => _scene?.HasTelemetry ?? false;
         public SchemeSettings? SchemeSettings
         {
-            get => bor;
+            get => _schemeSettings;
             set
             {
-                if (Equals(bor, value))
+                if (Equals(_schemeSettings, value))
                 {
                     return;
                 }
 
-                bor = value;
+                _schemeSettings = value;
                 NotifyOfPropertyChange(() => SchemeSettings);
             }
         }
         public SchemeExtraInfo? SchemeExtraInfo
         {
-            get => bos;
+            get => _schemeExtraInfo;
             set
             {
-                if (Equals(bos, value))
+                if (Equals(_schemeExtraInfo, value))
                 {
                     return;
                 }
 
-                bos = value;
+                _schemeExtraInfo = value;
                 NotifyOfPropertyChange(() => SchemeExtraInfo);
             }
         }
         public bool IsZoomMenuVisible
         {
-            get => bot;
+            get => _isZoomMenuVisible;
             private set
             {
-                if (bot == value)
+                if (_isZoomMenuVisible == value)
                 {
                     return;
                 }
 
-                bot = value;
+                _isZoomMenuVisible = value;
                 NotifyOfPropertyChange(() => IsZoomMenuVisible);
             }
         }
         public bool IsBusy
         {
-            get => bou;
+            get => _isBusy;
             private set
             {
-                if (bou == value)
+                if (_isBusy == value)
                 {
                     return;
                 }
 
-                bou = value;
+                _isBusy = value;
                 NotifyOfPropertyChange(() => IsBusy);
             }
         }
         public string? BusyContent
         {
-            get => bov;
+            get => _busyContent;
             private set
             {
-                if (bov == value)
+                if (_busyContent == value)
                 {
                     return;
                 }
 
-                bov = value;
+                _busyContent = value;
                 NotifyOfPropertyChange(() => BusyContent);
             }
         }
         public string? LoadErrorMessage
         {
-            get => bow;
+            get => _loadErrorMessage;
             private set
             {
-                if (bow == value)
+                if (_loadErrorMessage == value)
                 {
                     return;
                 }
 
-                bow = value;
+                _loadErrorMessage = value;
                 NotifyOfPropertyChange(() => LoadErrorMessage);
             }
         }
         public bool IsContainerVisible
         {
-            get => box;
+            get => _isContainerVisible;
             private set
             {
-                if (box == value)
+                if (_isContainerVisible == value)
                 {
                     return;
                 }
 
-                box = value;
+                _isContainerVisible = value;
                 NotifyOfPropertyChange(() => IsContainerVisible);
             }
         }
         public bool IsTelemetryInfoLoading
         {
-            get => boy;
+            get => _isTelemetryInfoLoading;
             private set
             {
-                if (boy == value)
+                if (_isTelemetryInfoLoading == value)
                 {
                     return;
                 }
 
-                boy = value;
+                _isTelemetryInfoLoading = value;
                 NotifyOfPropertyChange(() => IsTelemetryInfoLoading);
             }
         }
@@ -268,15 +268,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         public bool IsAckEnabled => _userService.CanAck() && HasTelemetry;
         public bool CanUserEditScheme
         {
-            get => boz;
+            get => _canUserEditScheme;
             private set
             {
-                if (boz == value)
+                if (_canUserEditScheme == value)
                 {
                     return;
                 }
 
-                boz = value;
+                _canUserEditScheme = value;
                 NotifyOfPropertyChange(() => CanUserEditScheme);
             }
         }
@@ -297,15 +297,15 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         public IObservableCollection<SchemeBindingMode> BindingModes { get; }
         public SchemeBindingMode? SelectedBindingMode
         {
-            get => bpb;
+            get => _selectedBindingMode;
             private set
             {
-                if (Equals(bpb, value))
+                if (Equals(_selectedBindingMode, value))
                 {
                     return;
                 }
 
-                bpb = value;
+                _selectedBindingMode = value;
                 // SelectedBindingsMode is derived from this property, so it has to be notified
                 // here as well.
                 NotifyOfPropertyChange(() => SelectedBindingsMode);

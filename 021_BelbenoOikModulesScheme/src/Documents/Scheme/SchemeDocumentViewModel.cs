@@ -37,266 +37,266 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         /// </summary>
         private ICommand RemoveGapPlacardCommand
         {
-            get => bnm;
+            get => _removeGapPlacardCommand;
             set
             {
-                if (object.Equals(bnm, value))
+                if (object.Equals(_removeGapPlacardCommand, value))
                 {
                     return;
                 }
-                bnm = value;
+                _removeGapPlacardCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(RemoveGapPlacardCommand)));
             }
         }
 
         private ICommand AddGroundPlacardCommand
         {
-            get => bnn;
+            get => _addGroundPlacardCommand;
             set
             {
-                if (object.Equals(bnn, value))
+                if (object.Equals(_addGroundPlacardCommand, value))
                 {
                     return;
                 }
-                bnn = value;
+                _addGroundPlacardCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddGroundPlacardCommand)));
             }
         }
 
         private ICommand RemoveGroundPlacardCommand
         {
-            get => bno;
+            get => _removeGroundPlacardCommand;
             set
             {
-                if (object.Equals(bno, value))
+                if (object.Equals(_removeGroundPlacardCommand, value))
                 {
                     return;
                 }
-                bno = value;
+                _removeGroundPlacardCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(RemoveGroundPlacardCommand)));
             }
         }
 
         private ICommand AddParentBindingFromClipboardCommand
         {
-            get => bnp;
+            get => _addParentBindingFromClipboardCommand;
             set
             {
-                if (object.Equals(bnp, value))
+                if (object.Equals(_addParentBindingFromClipboardCommand, value))
                 {
                     return;
                 }
-                bnp = value;
+                _addParentBindingFromClipboardCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddParentBindingFromClipboardCommand)));
             }
         }
 
         private ICommand AddMainTmBindingFromClipboardCommand
         {
-            get => bnq;
+            get => _addMainTmBindingFromClipboardCommand;
             set
             {
-                if (object.Equals(bnq, value))
+                if (object.Equals(_addMainTmBindingFromClipboardCommand, value))
                 {
                     return;
                 }
-                bnq = value;
+                _addMainTmBindingFromClipboardCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddMainTmBindingFromClipboardCommand)));
             }
         }
 
         private ICommand AddExtraTmBindingFromClipboardCommand
         {
-            get => bnr;
+            get => _addExtraTmBindingFromClipboardCommand;
             set
             {
-                if (object.Equals(bnr, value))
+                if (object.Equals(_addExtraTmBindingFromClipboardCommand, value))
                 {
                     return;
                 }
-                bnr = value;
+                _addExtraTmBindingFromClipboardCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(AddExtraTmBindingFromClipboardCommand)));
             }
         }
 
         private ICommand RequestTopologyVoltageTraceCommand
         {
-            get => bns;
+            get => _requestTopologyVoltageTraceCommand;
             set
             {
-                if (object.Equals(bns, value))
+                if (object.Equals(_requestTopologyVoltageTraceCommand, value))
                 {
                     return;
                 }
-                bns = value;
+                _requestTopologyVoltageTraceCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(RequestTopologyVoltageTraceCommand)));
             }
         }
 
         private ICommand RequestTopologyGroundTraceCommand
         {
-            get => bnt;
+            get => _requestTopologyGroundTraceCommand;
             set
             {
-                if (object.Equals(bnt, value))
+                if (object.Equals(_requestTopologyGroundTraceCommand, value))
                 {
                     return;
                 }
-                bnt = value;
+                _requestTopologyGroundTraceCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(RequestTopologyGroundTraceCommand)));
             }
         }
 
         private ICommand RequestTopologyAdjacentSectionCommand
         {
-            get => bnu;
+            get => _requestTopologyAdjacentSectionCommand;
             set
             {
-                if (object.Equals(bnu, value))
+                if (object.Equals(_requestTopologyAdjacentSectionCommand, value))
                 {
                     return;
                 }
-                bnu = value;
+                _requestTopologyAdjacentSectionCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(RequestTopologyAdjacentSectionCommand)));
             }
         }
 
         private ICommand OpenVideoCommand
         {
-            get => bnv;
+            get => _openVideoCommand;
             set
             {
-                if (object.Equals(bnv, value))
+                if (object.Equals(_openVideoCommand, value))
                 {
                     return;
                 }
-                bnv = value;
+                _openVideoCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(OpenVideoCommand)));
             }
         }
 
         private ICommand OpenMapPlacemarkCommand
         {
-            get => bnw;
+            get => _openMapPlacemarkCommand;
             set
             {
-                if (object.Equals(bnw, value))
+                if (object.Equals(_openMapPlacemarkCommand, value))
                 {
                     return;
                 }
-                bnw = value;
+                _openMapPlacemarkCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(OpenMapPlacemarkCommand)));
             }
         }
 
         private ICommand UpdateTelemetryInfoCommand
         {
-            get => bnx;
+            get => _updateTelemetryInfoCommand;
             set
             {
-                if (object.Equals(bnx, value))
+                if (object.Equals(_updateTelemetryInfoCommand, value))
                 {
                     return;
                 }
-                bnx = value;
+                _updateTelemetryInfoCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(UpdateTelemetryInfoCommand)));
             }
         }
 
         private ICommand OpenPngCustomCommand
         {
-            get => bny;
+            get => _openPngCustomCommand;
             set
             {
-                if (object.Equals(bny, value))
+                if (object.Equals(_openPngCustomCommand, value))
                 {
                     return;
                 }
-                bny = value;
+                _openPngCustomCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(OpenPngCustomCommand)));
             }
         }
 
         private ICommand SaveSceneToFileCommand
         {
-            get => bnz;
+            get => _saveSceneToFileCommand;
             set
             {
-                if (object.Equals(bnz, value))
+                if (object.Equals(_saveSceneToFileCommand, value))
                 {
                     return;
                 }
-                bnz = value;
+                _saveSceneToFileCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(SaveSceneToFileCommand)));
             }
         }
 
         private ICommand SaveSceneVisibleFragmentToFileCommand
         {
-            get => boa;
+            get => _saveSceneVisibleFragmentToFileCommand;
             set
             {
-                if (object.Equals(boa, value))
+                if (object.Equals(_saveSceneVisibleFragmentToFileCommand, value))
                 {
                     return;
                 }
-                boa = value;
+                _saveSceneVisibleFragmentToFileCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(SaveSceneVisibleFragmentToFileCommand)));
             }
         }
 
         private ICommand UpdateContentCommand
         {
-            get => bob;
+            get => _updateContentCommand;
             set
             {
-                if (object.Equals(bob, value))
+                if (object.Equals(_updateContentCommand, value))
                 {
                     return;
                 }
-                bob = value;
+                _updateContentCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(UpdateContentCommand)));
             }
         }
 
         private ICommand ConvertDeprecatedModusBindingsCommand
         {
-            get => boc;
+            get => _convertDeprecatedModusBindingsCommand;
             set
             {
-                if (object.Equals(boc, value))
+                if (object.Equals(_convertDeprecatedModusBindingsCommand, value))
                 {
                     return;
                 }
-                boc = value;
+                _convertDeprecatedModusBindingsCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(ConvertDeprecatedModusBindingsCommand)));
             }
         }
 
         private ICommand SaveSchemeDefaultCoordsCommand
         {
-            get => bod;
+            get => _saveSchemeDefaultCoordsCommand;
             set
             {
-                if (object.Equals(bod, value))
+                if (object.Equals(_saveSchemeDefaultCoordsCommand, value))
                 {
                     return;
                 }
-                bod = value;
+                _saveSchemeDefaultCoordsCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(SaveSchemeDefaultCoordsCommand)));
             }
         }
 
         private ICommand DeleteSchemeDefaultCoordsCommand
         {
-            get => boe;
+            get => _deleteSchemeDefaultCoordsCommand;
             set
             {
-                if (object.Equals(boe, value))
+                if (object.Equals(_deleteSchemeDefaultCoordsCommand, value))
                 {
                     return;
                 }
-                boe = value;
+                _deleteSchemeDefaultCoordsCommand = value;
                 OnPropertyChanged(new PropertyChangedEventArgs(nameof(DeleteSchemeDefaultCoordsCommand)));
             }
         }
