@@ -584,31 +584,31 @@ public partial class Scene
   /// </summary>
   public void SetBound()
   {
-    float num1 = float.MaxValue;
-    float num2 = float.MaxValue;
-    float num3 = 0.0f;
-    float num4 = 0.0f;
+    float minLeft = float.MaxValue;
+    float minTop = float.MaxValue;
+    float maxRight = 0.0f;
+    float maxBottom = 0.0f;
     foreach (Element sortedElement in SortedElements)
     {
-      if (sortedElement.Bound.Left < num1)
-        num1 = sortedElement.Bound.Left;
-      if (sortedElement.Bound.Top < num2)
-        num2 = sortedElement.Bound.Top;
-      if (sortedElement.Bound.Right > num3)
-        num3 = sortedElement.Bound.Right;
-      if (sortedElement.Bound.Bottom > num4)
-        num4 = sortedElement.Bound.Bottom;
+      if (sortedElement.Bound.Left < minLeft)
+        minLeft = sortedElement.Bound.Left;
+      if (sortedElement.Bound.Top < minTop)
+        minTop = sortedElement.Bound.Top;
+      if (sortedElement.Bound.Right > maxRight)
+        maxRight = sortedElement.Bound.Right;
+      if (sortedElement.Bound.Bottom > maxBottom)
+        maxBottom = sortedElement.Bound.Bottom;
     }
     // The bound is shrunk inward by BoundMargin on each side. For elements spanning 0..1000 by
     // 0..600 the bound is 50,50 to 950,550, so visibility checks need the screen to reach 50 units
     // inside the extent.
-    this.Bound = new SKRect(num1 + BoundMargin, num2 + BoundMargin, num3 - BoundMargin, num4 - BoundMargin);
+    this.Bound = new SKRect(minLeft + BoundMargin, minTop + BoundMargin, maxRight - BoundMargin, maxBottom - BoundMargin);
     // A sheet size parsed from the file takes precedence; the extent is used only when both sizes
     // are still 0.
     if (SizeX != 0 || SizeY != 0)
       return;
-    SizeX = (int) num3;
-    SizeY = (int) num4;
+    SizeX = (int) maxRight;
+    SizeY = (int) maxBottom;
   }
 
   public bool IsAnythingVisibleOnCanvasScreen(
@@ -741,15 +741,15 @@ public partial class Scene
     {
     }
 
-    XmlSerializer xmlSerializer1 = new XmlSerializer(typeof (XmlCimScheme));
+    XmlSerializer schemeSerializer = new XmlSerializer(typeof (XmlCimScheme));
     Logger = logger;
-    XmlCimScheme o1;
+    XmlCimScheme deserializedScheme;
     try
     {
       using (StringReader input = new StringReader(content))
       {
         using (XmlReader xmlReader = XmlReader.Create(input))
-          o1 = xmlSerializer1.Deserialize(xmlReader) as XmlCimScheme;
+          deserializedScheme = schemeSerializer.Deserialize(xmlReader) as XmlCimScheme;
       }
     }
     catch (Exception ex)
@@ -758,27 +758,27 @@ public partial class Scene
     }
     // Deserialize returning something other than XmlCimScheme is reported the same way as a
     // malformed file.
-    XmlCimScheme xmlCimScheme = o1 != null ? o1 : throw new CimSchemeParserException("Некорректный формат файла схемы");
+    XmlCimScheme xmlCimScheme = deserializedScheme != null ? deserializedScheme : throw new CimSchemeParserException("Некорректный формат файла схемы");
     // The built-in styles are added into the dictionary passed by the caller, so the caller's
     // dictionary is changed by this constructor.
     stylesDictionary.AddRange(GetBuiltinStyles());
     if (!stylesDictionary.TryGetValue(xmlCimScheme.StyleKey, out string s))
       throw new CimSchemeParserException("Неизвестный идентификатор стиля схемы");
-    XmlSerializer xmlSerializer2 = new XmlSerializer(typeof (XmlCimStyle));
-    XmlCimStyle o2;
+    XmlSerializer styleSerializer = new XmlSerializer(typeof (XmlCimStyle));
+    XmlCimStyle deserializedStyle;
     try
     {
       using (StringReader input = new StringReader(s))
       {
         using (XmlReader xmlReader = XmlReader.Create(input))
-          o2 = xmlSerializer2.Deserialize(xmlReader) as XmlCimStyle;
+          deserializedStyle = styleSerializer.Deserialize(xmlReader) as XmlCimStyle;
       }
     }
     catch (Exception ex)
     {
       throw new CimSchemeParserException("Некорректный формат стиля схемы: " + ex.Message);
     }
-    XmlCimStyle xmlCimStyle = o2 != null ? o2 : throw new CimSchemeParserException("Некорректный формат стиля схемы");
+    XmlCimStyle xmlCimStyle = deserializedStyle != null ? deserializedStyle : throw new CimSchemeParserException("Некорректный формат стиля схемы");
     Id = id;
     // Draw keeps the font family statically, so this choice affects every scheme drawn afterwards,
     // not only this one. A null settings object falls to the default family.
@@ -1204,13 +1204,13 @@ public partial class Scene
           // The bus bar's width is turned into two end points lying half the width either side of
           // its centre along its angle. The angle is then reset to 0 because the rotation is now
           // held in the points; resetting it first would lose it.
-          float num1 = xmlNode.Width / 2f * MathUtil.Cos(element.RotateAngle);
-          float num2 = xmlNode.Width / 2f * MathUtil.Sin(element.RotateAngle);
+          float halfWidthX = xmlNode.Width / 2f * MathUtil.Cos(element.RotateAngle);
+          float halfWidthY = xmlNode.Width / 2f * MathUtil.Sin(element.RotateAngle);
           element.RotateAngle = 0;
           busBar.Xy = new List<Util.Xy>()
           {
-            new Util.Xy(busBar.X - num1, busBar.Y - num2),
-            new Util.Xy(busBar.X + num1, busBar.Y + num2)
+            new Util.Xy(busBar.X - halfWidthX, busBar.Y - halfWidthY),
+            new Util.Xy(busBar.X + halfWidthX, busBar.Y + halfWidthY)
           };
           break;
         case Transformer transformer:
@@ -1349,9 +1349,9 @@ public partial class Scene
   private static bool TryParseBounds(string value, out SKRect bounds)
   {
     bounds = SKRect.Empty;
-    if (!CimUtil.TryParseComplexLocation(value, out float num1, out float num2, out float num3, out float num4))
+    if (!CimUtil.TryParseComplexLocation(value, out float x, out float y, out float width, out float height))
       return false;
-    bounds = SKRect.Create(num1, num2, num3, num4);
+    bounds = SKRect.Create(x, y, width, height);
     return true;
   }
 
@@ -1361,14 +1361,14 @@ public partial class Scene
   /// </summary>
   private SKColor GetColor(string s)
   {
-    SKColor sk1 = Util.GetSkColor(s);
-    if (sk1 == SKColor.Empty && s != null)
+    SKColor color = Util.GetSkColor(s);
+    if (color == SKColor.Empty && s != null)
     {
       VoltageLevel valOrDef = this.VoltageLevels.GetValOrDef<string, VoltageLevel>(s);
       if (valOrDef != null)
-        sk1 = valOrDef.Color;
+        color = valOrDef.Color;
     }
-    return sk1;
+    return color;
   }
 
   /// <summary>
