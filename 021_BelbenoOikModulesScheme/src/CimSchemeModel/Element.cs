@@ -896,8 +896,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimSchemeModel
 
 		public override string ToString()
 		{
-			var label = $"Element={GetType().Name}, ClassId={ClassId}, ID={Id}, Bound=[{Bound.Left}:{Bound.Top}]-[{Bound.Right},{Bound.Bottom}], Tm={MainTmTag}";
-			return label;
+			return $"Element={GetType().Name}, ClassId={ClassId}, ID={Id}, Bound=[{Bound.Left}:{Bound.Top}]-[{Bound.Right},{Bound.Bottom}], Tm={MainTmTag}";
 		}
 
 		public string Script { get; set; }
