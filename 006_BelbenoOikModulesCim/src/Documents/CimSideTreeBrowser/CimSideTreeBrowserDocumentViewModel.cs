@@ -17,7 +17,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimSideTreeBrowser
     /// and the owner decides which action button is shown.
     /// </summary>
     [RegularDocument(
-        FactoryId = 511,
+        FactoryId = FactoryIds.CimSideTreeBrowser,
         DocumentType = typeof(ICimSideTreeBrowserDocument),
         FactoryName = "База данных модели для боковой панели")]
     [Export(typeof(ICimSideTreeBrowserDocument))]

@@ -21,7 +21,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimTreeBrowser
 {
     [UsedImplicitly]
     [RegularDocument(
-        FactoryId = 510u,
+        FactoryId = FactoryIds.CimTreeBrowser,
         FactoryName = "База данных модели",
         DocumentType = typeof(ICimTreeBrowserDocument),
         IconKey = "|TabTmTree")]

@@ -34,7 +34,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
 {
     [Export(typeof(ICimSchemeDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    [RegularDocument(FactoryId = 119u, DocumentType = typeof(ICimSchemeDocument), FactoryName = "CIM-Схема", IconKey = "|TabScheme")]        
+    [RegularDocument(FactoryId = FactoryIds.CimScheme, DocumentType = typeof(ICimSchemeDocument), FactoryName = "CIM-Схема", IconKey = "|TabScheme")]        
     public sealed class CimSchemeDocumentViewModel : Document, ICimSchemeDocument, ISchemeSvgCimDocument, IHandle<EventAggregatorCimEquipment>, IHaveWidgetsScreen, IWidgetsScreenOwner
     {
         #region Constants

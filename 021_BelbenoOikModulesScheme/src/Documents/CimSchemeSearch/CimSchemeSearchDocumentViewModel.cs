@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimSchemeSearch
     /// </summary>
     [Export(typeof(ICimSchemeSearchDocument))]
     [RegularDocument(
-        FactoryId = 122,
+        FactoryId = FactoryIds.CimSchemeSearch,
         DocumentType = typeof(ICimSchemeSearchDocument),
         FactoryName = "Поиск по CIM-схеме")]
     [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -16,7 +16,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme61850LnEditor;
 /// Non-shared creation policy means MEF hands out a new instance per request, so SetOwner and SetElement
 /// affect only this document.
 /// </summary>
-[RegularDocument(FactoryId = 114, DocumentType = typeof(IScheme61850LnEditorDocument), FactoryName = "Привязка МЭК-61850 к данным ОИК")]
+[RegularDocument(FactoryId = FactoryIds.Scheme61850LnEditor, DocumentType = typeof(IScheme61850LnEditorDocument), FactoryName = "Привязка МЭК-61850 к данным ОИК")]
 [Export(typeof(IScheme61850LnEditorDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class Scheme61850LnEditorDocumentViewModel : Document, IScheme61850LnEditorDocument

@@ -16,7 +16,7 @@ using System.Linq;
 /// <summary>
 /// Registered with the document factory under id 113; NonShared gives each scheme its own editor.
 /// </summary>
-[RegularDocument(FactoryId = 113, FactoryName = "Редактор привязок МЭК-61850 схемы", DocumentType = typeof(IScheme61850TreeEditorDocument))]
+[RegularDocument(FactoryId = FactoryIds.Scheme61850TreeEditor, FactoryName = "Редактор привязок МЭК-61850 схемы", DocumentType = typeof(IScheme61850TreeEditorDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 [Export(typeof(IScheme61850TreeEditorDocument))]
 public sealed class Scheme61850TreeEditorDocumentViewModel : Document, IScheme61850TreeEditorDocument

@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptEditor;
 /// <summary>
 /// Окно редактора скрипта дорасчета схемы
 /// </summary>
-[RegularDocument(FactoryId = 120, DocumentType = typeof(ISchemeScriptEditorDocument),
+[RegularDocument(FactoryId = FactoryIds.SchemeScriptEditor, DocumentType = typeof(ISchemeScriptEditorDocument),
 	FactoryName = "Редактор скрипта дорасчета схемы")]
 [Export(typeof(ISchemeScriptEditorDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -7,7 +7,7 @@ using Belbeno.Oik.Modules.Scheme.SchemeModel;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeScriptLog;
 
-[RegularDocumentAttribute(FactoryId = 121, DocumentType = typeof(ISchemeScriptLogDocument), FactoryName = "Редактор скрипта дорасчета схемы")]
+[RegularDocumentAttribute(FactoryId = FactoryIds.SchemeScriptLog, DocumentType = typeof(ISchemeScriptLogDocument), FactoryName = "Редактор скрипта дорасчета схемы")]
 [Export(typeof(ISchemeScriptLogDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class SchemeScriptLogDocumentViewModel : Document, ISchemeScriptLogDocument

@@ -11,7 +11,7 @@ using FocusManager = System.Windows.Input.FocusManager;
 
 namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeSearch;
 
-[RegularDocumentAttribute(FactoryId = 125, DocumentType = typeof(ISchemeSearchDocument), FactoryName = "Поиск по схеме")]
+[RegularDocumentAttribute(FactoryId = FactoryIds.SchemeSearch, DocumentType = typeof(ISchemeSearchDocument), FactoryName = "Поиск по схеме")]
 [Export(typeof(ISchemeSearchDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class SchemeSearchDocumentViewModel : Document, ISchemeSearchDocument

@@ -14,7 +14,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTm;
 /// <summary>
 /// Created anew for each request, so every scheme gets its own telemetry panel and services.
 /// </summary>
-[RegularDocumentAttribute(FactoryId = 102, DocumentType = typeof(ISchemeTmDocument), FactoryName = "Телеметрия схемы")]
+[RegularDocumentAttribute(FactoryId = FactoryIds.SchemeTm, DocumentType = typeof(ISchemeTmDocument), FactoryName = "Телеметрия схемы")]
 [Export(typeof(ISchemeTmDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class SchemeTmDocumentViewModel : Document, ISchemeTmDocument

@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.SchemeTmTreeBrowser
     /// <summary>
     /// Модель вида документа "Показывает дерево параметров телеметрии для привязки"
     /// </summary>
-    [RegularDocument(FactoryId = 118,
+    [RegularDocument(FactoryId = FactoryIds.SchemeTmTreeBrowser,
         DocumentType = typeof(ISchemeTmTreeBrowserDocument),
         FactoryName = "База телеметрии для привязок схемы")]
     [Export(typeof(ISchemeTmTreeBrowserDocument))]
