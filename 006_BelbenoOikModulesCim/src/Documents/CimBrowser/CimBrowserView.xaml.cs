@@ -107,7 +107,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser
     /// Registers the three-tree browser as a singleton document under factory id 530.
     /// </summary>
     [SingletonDocument(
-        530u,
+        FactoryIds.CimBrowser,
         typeof(ICimBrowser),
         FactoryName = "CIM Browser",
         IconKey = "|TabTmTree")]
