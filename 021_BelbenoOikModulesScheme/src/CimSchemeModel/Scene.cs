@@ -395,18 +395,18 @@ public partial class Scene
     canvas.Clear(BgColor);
     canvas.Translate(x, y);
     canvas.Scale(scale);
-    List<Element> elementList1 = new List<Element>();
-    List<Element> elementList2 = new List<Element>();
-    List<Element> elementList3 = new List<Element>();
-    List<Element> elementList4 = new List<Element>();
-    int num = 0;
+    List<Element> elementsWithPlacards = new List<Element>();
+    List<Element> elementsWithPermittedGround = new List<Element>();
+    List<Element> elementsWithAbnormalStatus = new List<Element>();
+    List<Element> elementsWithNormalOffStatus = new List<Element>();
+    int visibleElementCount = 0;
     foreach (Element sortedElement in SortedElements)
     {
       // The visible screen rectangle is recomputed for each element; it depends only on the
       // arguments.
       if (!sortedElement.IsHidden && sortedElement.IsVisibleOnScreen(Scene.GetCanvasScreen(x, y, scale, canvasWidth, canvasHeight)) && sortedElement.IsDetailLevelVisibleNow(scale))
       {
-        ++num;
+        ++visibleElementCount;
         if (sortedElement.IsDummy)
         {
           sortedElement.PaintDummy(canvas);
@@ -422,27 +422,27 @@ public partial class Scene
           canvas.Restore();
           sortedElement.PaintLabel(canvas);
           if (sortedElement.HasPlacards)
-            elementList1.Add(sortedElement);
+            elementsWithPlacards.Add(sortedElement);
         }
         // Permitted grounds are collected only in PortableGround bindings mode and only where no
         // ground placard is already shown.
         if (ShowPermittedGrounds && sortedElement.IsGroundPermitted && !sortedElement.HasGroundPlacard)
-          elementList2.Add(sortedElement);
+          elementsWithPermittedGround.Add(sortedElement);
         if (IsHighlightAbnormalStatusesActive && sortedElement.HasMainTmStatus && sortedElement.MainTmStatus.IsAbnormal)
-          elementList3.Add(sortedElement);
+          elementsWithAbnormalStatus.Add(sortedElement);
         if (IsHighlightNormalOffForNonGroundingStatusesActive && !(sortedElement is IGroundingDeviceElement) && sortedElement.HasMainTmStatus && sortedElement.MainTmStatus.IsNormalStatusOff)
-          elementList4.Add(sortedElement);
+          elementsWithNormalOffStatus.Add(sortedElement);
       }
     }
-    foreach (Element element in elementList1)
+    foreach (Element element in elementsWithPlacards)
       element.PaintPlacards(canvas);
     // The highlighted element is drawn even if it was filtered out as hidden or off screen above.
     _elementToHighlight?.PaintIsSelected(canvas);
-    elementList2.ForEach(el => el.PermittedGround.Paint(canvas));
-    elementList3.ForEach(el => el.PaintHasAbnormalStatus(canvas));
-    elementList4.ForEach(el => el.PaintHasNormalOffStatus(canvas));
+    elementsWithPermittedGround.ForEach(el => el.PermittedGround.Paint(canvas));
+    elementsWithAbnormalStatus.ForEach(el => el.PaintHasAbnormalStatus(canvas));
+    elementsWithNormalOffStatus.ForEach(el => el.PaintHasNormalOffStatus(canvas));
     long elapsedMilliseconds = stopwatch.ElapsedMilliseconds;
-    Logger.Debug<int, long>("Canvas draw: elements {Elements}, elapsed {Elapsed} ms", num, elapsedMilliseconds);
+    Logger.Debug<int, long>("Canvas draw: elements {Elements}, elapsed {Elapsed} ms", visibleElementCount, elapsedMilliseconds);
     if (!IsOutputDebugInformationActive)
       return;
     // The overlay is drawn in screen pixels, so the pan and zoom matrix is reset first; the text
@@ -455,7 +455,7 @@ public partial class Scene
       paint.Color = SKColors.Red;
       canvas.DrawText($"{(int) x}:{(int) y}     {scale:0.00}", new SKPoint(20f, 30f), paint);
       canvas.DrawText($"{Level}", new SKPoint(20f, 55f), paint);
-      canvas.DrawText($"Элем.: {num}     ТС: {IndexedTmStatuses.Count}     ТИ: {IndexedTmAnalogs.Count}", new SKPoint(20f, 80f), paint);
+      canvas.DrawText($"Элем.: {visibleElementCount}     ТС: {IndexedTmStatuses.Count}     ТИ: {IndexedTmAnalogs.Count}", new SKPoint(20f, 80f), paint);
       canvas.DrawText($"Время:  {elapsedMilliseconds} мс", new SKPoint(20f, 105f), paint);
     }
   }
@@ -819,11 +819,11 @@ public partial class Scene
     {
       if (CustomElementsLibrary.TryGetValue(elementId, out elementItem))
         return true;
-      if (!contentDictionary.TryGetValue(elementId, out string str) || str == null)
+      if (!contentDictionary.TryGetValue(elementId, out string elementJson) || elementJson == null)
         return false;
       try
       {
-        JsonCimCustomElement elementFromJson = JsonConvert.DeserializeObject<JsonCimCustomElement>(str);
+        JsonCimCustomElement elementFromJson = JsonConvert.DeserializeObject<JsonCimCustomElement>(elementJson);
         elementItem = new CustomElementLibItem(elementId, elementFromJson.Width, elementFromJson.Height, CimUtil.ParseSvgPath(elementFromJson.GeometryOn), CimUtil.ParseSvgPath(elementFromJson.GeometryOff));
       }
       catch (Exception ex)
@@ -1364,9 +1364,9 @@ public partial class Scene
     SKColor color = Util.GetSkColor(s);
     if (color == SKColor.Empty && s != null)
     {
-      VoltageLevel valOrDef = this.VoltageLevels.GetValOrDef<string, VoltageLevel>(s);
-      if (valOrDef != null)
-        color = valOrDef.Color;
+      VoltageLevel voltageLevel = this.VoltageLevels.GetValOrDef<string, VoltageLevel>(s);
+      if (voltageLevel != null)
+        color = voltageLevel.Color;
     }
     return color;
   }
@@ -1719,12 +1719,12 @@ public partial class Scene
     Regex regex,
     List<SearchResult> result)
   {
-    bool flag;
+    bool isMatch;
     if (!isWholeWord)
-      flag = text.Contains(searchText, comparison);
+      isMatch = text.Contains(searchText, comparison);
     else
-      flag = regex != null && regex.IsMatch(text);
-    if (!flag)
+      isMatch = regex != null && regex.IsMatch(text);
+    if (!isMatch)
       return;
     result.Add(new SearchResult(element, text, Scene.GetRelevance(text, searchText)));
   }
