@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
         /// One status signal per role for each equipment; created on first use, so it stays null
         /// while no signal has been added.
         /// </summary>
-        Dictionary<ConductingEquipmentTmStatusRole, TmStatusNode> _dict1;
+        Dictionary<ConductingEquipmentTmStatusRole, TmStatusNode> _tmStatusNodesByRole;
 
         bool _isLinkCommandVisible;
         public bool IsLinkCommandVisible
@@ -75,14 +75,14 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
         /// </summary>
         public void AddTmStatusNode(TmStatusNode node, CimBrowserViewModel context)
         {
-            _dict1 ??= new Dictionary<ConductingEquipmentTmStatusRole, TmStatusNode>();
+            _tmStatusNodesByRole ??= new Dictionary<ConductingEquipmentTmStatusRole, TmStatusNode>();
 
-            if (_dict1.ContainsKey(node.Data.TmRole))
+            if (_tmStatusNodesByRole.ContainsKey(node.Data.TmRole))
             {
                 return;
             }
 
-            _dict1.Add(node.Data.TmRole, node);
+            _tmStatusNodesByRole.Add(node.Data.TmRole, node);
             this.Nodes.Add(node);
             this.ProceedLinkMode(context.EffectiveLinkRole);
         }
@@ -90,17 +90,17 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
 
         public void RemoveTmStatusNode(TmStatusNode node, CimBrowserViewModel context)
         {
-            if (_dict1 == null)
+            if (_tmStatusNodesByRole == null)
             {
                 return;
             }
 
-            if (!_dict1.TryGetValue(node.Data.TmRole, out var existingNode))
+            if (!_tmStatusNodesByRole.TryGetValue(node.Data.TmRole, out var existingNode))
             {
                 return;
             }
 
-            _dict1.Remove(node.Data.TmRole);
+            _tmStatusNodesByRole.Remove(node.Data.TmRole);
             this.Nodes.Remove(existingNode);
             this.ProceedLinkMode(context.EffectiveLinkRole);
         }
@@ -121,7 +121,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
             }
 
             this.IsLinkCommandVisible = true;
-            this.IsLinkCommandEnabled = _dict1 == null || !_dict1.ContainsKey(linkRole);
+            this.IsLinkCommandEnabled = _tmStatusNodesByRole == null || !_tmStatusNodesByRole.ContainsKey(linkRole);
             this.IsLinkImageVisible = !IsLinkCommandEnabled;
         }
     }

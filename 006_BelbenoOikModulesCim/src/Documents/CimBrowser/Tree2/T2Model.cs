@@ -176,9 +176,9 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
             {
                 await connection.OpenAsync();
 
-                string Sql1 = "select * from cim_equipment where container_id=@Id "
+                string conductingEquipmentSql = "select * from cim_equipment where container_id=@Id "
                                   + $"and category={(int)CimClassCategoryId.ConductingEquipment}";
-                IEnumerable<EquipmentBaseDto> items = await connection.DbConnection.QueryAsync<EquipmentBaseDto>(sql: Sql1, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
+                IEnumerable<EquipmentBaseDto> items = await connection.DbConnection.QueryAsync<EquipmentBaseDto>(sql: conductingEquipmentSql, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
 
                 if (taskContext.IsCanceled)
                 {
@@ -205,14 +205,14 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                 // One row per pair of conducting equipment and auxiliary device reached through
                 // any of its terminals; distinct stops a device from being attached twice to the
                 // same equipment.
-                string Sql2 = "select distinct t1.id as ConductingEquipmentId, "
+                string auxiliaryEquipmentSql = "select distinct t1.id as ConductingEquipmentId, "
                                   + "t2.sequence_number as TerminalSequenceNumber, t3.* "
                                   + "from cim_equipment t1 "
                                   + "join cim_terminal t2 on t2.id = ANY(t1.terminals) "
                                   + "join cim_equipment t3 on t3.id = ANY(t2.aux_equipments) "
                                   + "where t1.container_id = @Id "
                                   + $"and t1.category={(int)CimClassCategoryId.ConductingEquipment}";
-                IEnumerable<AuxiliaryEquipmentDto> auxiliaryEquipments = await connection.DbConnection.QueryAsync<AuxiliaryEquipmentDto>(sql: Sql2, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
+                IEnumerable<AuxiliaryEquipmentDto> auxiliaryEquipments = await connection.DbConnection.QueryAsync<AuxiliaryEquipmentDto>(sql: auxiliaryEquipmentSql, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
 
                 if (taskContext.IsCanceled)
                 {
@@ -238,9 +238,9 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                     }
                 }
 
-                string Sql3 = "select t2.* from cim_equipment t1 inner join cim_equipment_tm t2 on t2.equipment_id = t1.id where t1.container_id = @Id "
+                string tmStatusesSql = "select t2.* from cim_equipment t1 inner join cim_equipment_tm t2 on t2.equipment_id = t1.id where t1.container_id = @Id "
                                              + $"and t1.category={(int)CimClassCategoryId.ConductingEquipment}";
-                IEnumerable<EquipmentTmStatusDto> equipmentTmStatuses = await connection.DbConnection.QueryAsync<EquipmentTmStatusDto>(sql: Sql3, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
+                IEnumerable<EquipmentTmStatusDto> equipmentTmStatuses = await connection.DbConnection.QueryAsync<EquipmentTmStatusDto>(sql: tmStatusesSql, param: container.Resource).ConfigureAwait(InitialModule.DataConfigureAwait);
 
                 if (taskContext.IsCanceled)
                 {
