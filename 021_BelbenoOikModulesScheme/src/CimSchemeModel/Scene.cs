@@ -62,72 +62,72 @@ public partial class Scene
 
   private void HandleTmStatusBinding(Element element, CimBinding binding)
   {
-    if (!(binding.TmTag is Tm.Interfaces.TmStatus tmStatus1))
+    if (!(binding.TmTag is Tm.Interfaces.TmStatus boundTmStatus))
       return;
     // Statuses are keyed by their TMA integer, so every binding to the same address shares one
     // TmStatus object and one incoming record refreshes all elements bound to it.
-    int key = tmStatus1.TmAddr.ToTma();
-    if (!IndexedTmStatuses.TryGetValue(key, out Tm.Interfaces.TmStatus tmStatus2))
+    int key = boundTmStatus.TmAddr.ToTma();
+    if (!IndexedTmStatuses.TryGetValue(key, out Tm.Interfaces.TmStatus indexedTmStatus))
     {
-      tmStatus2 = tmStatus1;
-      IndexedTmStatuses.Add(key, tmStatus2);
+      indexedTmStatus = boundTmStatus;
+      IndexedTmStatuses.Add(key, indexedTmStatus);
     }
     else
-      binding.TmTag = tmStatus2;
+      binding.TmTag = indexedTmStatus;
     // Only Main and the Sd kinds register the element as a listener for changes. Other status
     // binding kinds are indexed for value updates but raise no scene events for this element.
     if (binding.BindingType == CimBindingType.Main)
     {
-      AddTmTagToUsedForScene(element, tmStatus2);
-      element.MainTmStatus = tmStatus2;
+      AddTmTagToUsedForScene(element, indexedTmStatus);
+      element.MainTmStatus = indexedTmStatus;
     }
     // A Main binding also reaches this point only if it is one of the Sd kinds, so a Main binding
     // is registered once, not twice.
     if (binding.BindingType != CimBindingType.Sd && binding.BindingType != CimBindingType.SdSnapshot && binding.BindingType != CimBindingType.SdscCollect)
       return;
-    AddTmTagToUsedForScene(element, tmStatus2);
+    AddTmTagToUsedForScene(element, indexedTmStatus);
   }
 
   private void HandleTmAnalogBinding(Element element, CimBinding binding)
   {
-    if (!(binding.TmTag is Tm.Interfaces.TmAnalog tmAnalog1))
+    if (!(binding.TmTag is Tm.Interfaces.TmAnalog boundTmAnalog))
       return;
     // Same sharing rule as statuses: one TmAnalog per address across the whole scene.
-    int key = tmAnalog1.TmAddr.ToTma();
-    if (!IndexedTmAnalogs.TryGetValue(key, out Tm.Interfaces.TmAnalog tmAnalog2))
+    int key = boundTmAnalog.TmAddr.ToTma();
+    if (!IndexedTmAnalogs.TryGetValue(key, out Tm.Interfaces.TmAnalog indexedTmAnalog))
     {
-      tmAnalog2 = tmAnalog1;
-      IndexedTmAnalogs.Add(key, tmAnalog2);
+      indexedTmAnalog = boundTmAnalog;
+      IndexedTmAnalogs.Add(key, indexedTmAnalog);
     }
     else
-      binding.TmTag = tmAnalog2;
+      binding.TmTag = indexedTmAnalog;
     // Only AnalogString bindings make the analog the element's main value and subscribe it to
     // change events.
     if (binding.BindingType != CimBindingType.AnalogString)
       return;
-    AddTmTagToUsedForScene(element, tmAnalog2);
-    element.MainTmAnalog = tmAnalog2;
+    AddTmTagToUsedForScene(element, indexedTmAnalog);
+    element.MainTmAnalog = indexedTmAnalog;
   }
 
   private void HandleTmAccumBinding(Element element, CimBinding binding)
   {
-    if (!(binding.TmTag is Tm.Interfaces.TmAccum tmAccum1))
+    if (!(binding.TmTag is Tm.Interfaces.TmAccum boundTmAccum))
       return;
     // Same sharing rule as statuses: one TmAccum per address across the whole scene.
-    int key = tmAccum1.TmAddr.ToTma();
-    if (!IndexedTmAccums.TryGetValue(key, out Tm.Interfaces.TmAccum tmAccum2))
+    int key = boundTmAccum.TmAddr.ToTma();
+    if (!IndexedTmAccums.TryGetValue(key, out Tm.Interfaces.TmAccum indexedTmAccum))
     {
-      tmAccum2 = tmAccum1;
-      IndexedTmAccums.Add(key, tmAccum2);
+      indexedTmAccum = boundTmAccum;
+      IndexedTmAccums.Add(key, indexedTmAccum);
     }
     else
-      binding.TmTag = tmAccum2;
+      binding.TmTag = indexedTmAccum;
     // Only Main2 bindings make the accumulator the element's main value and subscribe it to change
     // events.
     if (binding.BindingType != CimBindingType.Main2)
       return;
-    AddTmTagToUsedForScene(element, tmAccum2);
-    element.MainTmAccum = tmAccum2;
+    AddTmTagToUsedForScene(element, indexedTmAccum);
+    element.MainTmAccum = indexedTmAccum;
   }
 
   private void AddTmTagToUsedForScene(Element element, Tm.Interfaces.TmTag tmTag)

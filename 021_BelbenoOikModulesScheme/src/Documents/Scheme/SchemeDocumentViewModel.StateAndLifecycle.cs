@@ -823,9 +823,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                     // result.
                     if (Guid.TryParse(bindingDto.Value, out var key))
                     {
-                        var (item1, item2, item3) = tmTagLists[key];
+                        var (statuses, analogs, accums) = tmTagLists[key];
                         scene.AddTmTagListBinding(bindingDto.MapToEntity(), key, bindingDto.Name,
-                            item1, item2, item3);
+                            statuses, analogs, accums);
                     }
                 }
                 else
