@@ -153,26 +153,26 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree1
       for (int iSubstation = 0; iSubstation < substations.Count; iSubstation++)
       {
         var substation = substations[iSubstation];
-        substation.Color = GetColor1(iSubstation);
+        substation.Color = GetSubstationPaletteColor(iSubstation);
         for (int iVoltageLevel = 0; iVoltageLevel < substation.VoltageLevels.Count; iVoltageLevel++)
         {
           var voltageLevel = substation.VoltageLevels[iVoltageLevel];
-          // A voltage level is coloured only while its alpha is 0. GetColor1 always returns an
-          // opaque colour, so a colour already present is kept on every later Load.
+          // A voltage level is coloured only while its alpha is 0. GetSubstationPaletteColor always
+          // returns an opaque colour, so a colour already present is kept on every later Load.
           if (voltageLevel.Color.A == 0)
-            voltageLevel.Color = GetColor1(iVoltageLevel);
+            voltageLevel.Color = GetSubstationPaletteColor(iVoltageLevel);
           for (int iBay = 0; iBay < voltageLevel.Bays.Count; iBay++)
           {
-            voltageLevel.Bays[iBay].Color = GetColor1(iBay);
+            voltageLevel.Bays[iBay].Color = GetSubstationPaletteColor(iBay);
           }
         }
         for (int iBay = 0; iBay < substation.Bays.Count; iBay++)
-          substation.Bays[iBay].Color = GetColor1(substation.VoltageLevels.Count + iBay);
+          substation.Bays[iBay].Color = GetSubstationPaletteColor(substation.VoltageLevels.Count + iBay);
       }
 
       for (int i = 0; i < containers.Count; i++)
       {
-        containers[i].Color = GetColor2(i);
+        containers[i].Color = GetOtherContainerPaletteColor(i);
       }
     }
 
@@ -181,7 +181,7 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree1
     /// the third picks green. For example, 5 gives digits 1,1,0, which makes (80,200,160). Only 64
     /// combinations exist: index 64 yields the same colour as 0. The result is always opaque.
     /// </summary>
-    private static System.Windows.Media.Color GetColor1(int index)
+    private static System.Windows.Media.Color GetSubstationPaletteColor(int index)
     {
       byte r = 0, g = 0, b = 0;
 
@@ -245,11 +245,11 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree1
     }
 
     /// <summary>
-    /// Same base-4 scheme as GetColor1 but with the channels rotated. The lowest digit picks green,
+    /// Same base-4 scheme as GetSubstationPaletteColor but with the channels rotated. The lowest digit picks green,
     /// the next red, the third blue. This lets containers other than substations get a different
-    /// palette. For example, 0 gives (255,0,200), whereas GetColor1(0) gives (0,200,255).
+    /// palette. For example, 0 gives (255,0,200), whereas GetSubstationPaletteColor(0) gives (0,200,255).
     /// </summary>
-    private static System.Windows.Media.Color GetColor2(int index)
+    private static System.Windows.Media.Color GetOtherContainerPaletteColor(int index)
     {
       byte r = 0, g = 0, b = 0;
 
