@@ -483,7 +483,7 @@ public partial class Scene
       canvas.Clear(BgColor);
       canvas.Translate(x, y);
       canvas.Scale(scale);
-      List<Element> elementList = new List<Element>();
+      List<Element> elementsWithPlacards = new List<Element>();
       foreach (Element sortedElement in SortedElements)
       {
         if (!sortedElement.IsHidden && sortedElement.IsVisibleOnScreen(Scene.GetCanvasScreen(x, y, scale, canvasWidth, canvasHeight)) && sortedElement.IsDetailLevelVisibleNow(scale))
@@ -502,11 +502,11 @@ public partial class Scene
             // Unlike Paint, this tests for a non-null Placards list; permitted grounds, the
             // selection mark and status highlights are never drawn into the image.
             if (sortedElement.Placards != null)
-              elementList.Add(sortedElement);
+              elementsWithPlacards.Add(sortedElement);
           }
         }
       }
-      foreach (Element element in elementList)
+      foreach (Element element in elementsWithPlacards)
         element.PaintPlacards(canvas);
       if (SchemeSettings.SchemeAddTimestampToStream)
       {
@@ -1677,24 +1677,24 @@ public partial class Scene
     // Only "id:<guid>" or "type:<int>" with exactly one colon count as special; "type:12" lists
     // elements of class 12. Anything else, including text with more colons, is searched as plain
     // text.
-    string[] strArray = searchText.Split(':', StringSplitOptions.None);
-    if (strArray.Length == 2)
+    string[] mods = searchText.Split(':', StringSplitOptions.None);
+    if (mods.Length == 2)
     {
-      if (strArray[0].EqualsIgnoreCase("id") && Guid.TryParse(strArray[1], out Guid result1))
+      if (mods[0].EqualsIgnoreCase("id") && Guid.TryParse(mods[1], out Guid idValue))
       {
         query = new SearchSpecialQuery()
         {
           Type = SearchSpecialQueryType.Id,
-          GuidValue = result1
+          GuidValue = idValue
         };
         return true;
       }
-      if (strArray[0].EqualsIgnoreCase("type") && int.TryParse(strArray[1], out int result2))
+      if (mods[0].EqualsIgnoreCase("type") && int.TryParse(mods[1], out int typeValue))
       {
         query = new SearchSpecialQuery()
         {
           Type = SearchSpecialQueryType.Type,
-          IntValue = result2
+          IntValue = typeValue
         };
         return true;
       }
