@@ -216,7 +216,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                             extraToggleDefaultValue: analog.IsManuallyBlocked,
                             okButtonContent: "Установить значение",
                             defaultValue: defaultValue,
-                            precision: (int) analog.Precision,
+                            precision: analog.Precision,
                             unit: analog.Unit
                         )) return;
             }
@@ -224,7 +224,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                          content: "Введите новое значение " + analog.Name,
                          okButtonContent: "Установить значение",
                          defaultValue: defaultValue,
-                         precision: (int) analog.Precision,
+                         precision: analog.Precision,
                          unit: analog.Unit
                      )) return;
             await _api.SetAnalogManually(analog, value, alsoBlockManually);
@@ -247,7 +247,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                         content: "Введите значение " + analog.Name,
                         okButtonContent: "Установить значение",
                         defaultValue: defaultValue,
-                        precision: (int) analog.Precision,
+                        precision: analog.Precision,
                         unit: analog.Unit
                     )) return;
             
@@ -456,7 +456,7 @@ namespace Belbeno.Oik.Modules.Scheme.Services
                     content: "Введите новое значение регулирования " + analog.Name,
                     okButtonContent: "Подать команду регулирования",
                     defaultValue: defaultValue,
-                    precision: (int) analog.Precision,
+                    precision: analog.Precision,
                     unit: analog.Unit
                 )) return;
 
