@@ -64,7 +64,7 @@ public class ReportGeneratorTests(TmServerFixture server)
     public async Task Generator_RendersAReportTemplate_ToPdf()
     {
         ResetTemplates();
-        File.Copy(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "013_BelbenoOikReportGenerator", "samples", "Sample_1m.trdx"),
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "Belbeno.Oik.ReportGenerator", "samples", "Sample_1m.trdx"),
             Path.Combine(TemplatesPath, "Trdx_1d.trdx"));
 
         await RunGenerator("Trdx_1d__*.pdf");
