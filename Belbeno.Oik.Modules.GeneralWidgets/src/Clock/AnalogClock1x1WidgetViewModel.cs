@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// groups all clock tiles, and OrderIx 1 places it first in that group.
     /// </summary>
     [Widget(
-        FactoryId = 1014,
+        FactoryId = FactoryIds.AnalogClock1X1Widget,
         DocumentType = typeof(IAnalogClock1X1Widget), 
         FactoryName = "Циферблат 1x1",
         GroupId = 10,

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Same dial as the 1x1 tile at double scale, listed right after it (OrderIx 2).
     /// </summary>
     [Widget(
-        FactoryId = 1015,
+        FactoryId = FactoryIds.AnalogClock2X2Widget,
         DocumentType = typeof(IAnalogClock2X2Widget), 
         FactoryName = "Циферблат 2x2",
         GroupId = 10,

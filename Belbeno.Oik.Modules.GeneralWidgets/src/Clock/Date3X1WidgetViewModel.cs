@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// A date-only tile, in the date range of OrderIx (15–16), after the indicator tiles.
     /// </summary>
     [Widget(
-        FactoryId = 1002,
+        FactoryId = FactoryIds.Date3X1Widget,
         DocumentType = typeof(IDate3X1Widget), 
         FactoryName = "Дата 3x1",
         GroupId = 10,

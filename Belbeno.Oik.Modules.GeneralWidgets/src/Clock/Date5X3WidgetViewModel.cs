@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Large date tile; spans 5 columns by 3 rows.
     /// </summary>
     [Widget(
-        FactoryId = 1027,
+        FactoryId = FactoryIds.Date5X3Widget,
         DocumentType = typeof(IDate5X3Widget), 
         FactoryName = "Дата 5x3",
         GroupId = 10,

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// A combined date-and-time tile; FactoryId must stay unique across all widget kinds.
     /// </summary>
     [Widget(
-        FactoryId = 1001,
+        FactoryId = FactoryIds.DateAndTime2X1Widget,
         DocumentType = typeof(IDateAndTime2X1Widget), 
         FactoryName = "Дата и время 2x1",
         GroupId = 10,

@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Large combined tile, listed next to the 2x1 variant at OrderIx 10.
     /// </summary>
     [Widget(
-        FactoryId = 1026,
+        FactoryId = FactoryIds.DateAndTime5X3Widget,
         DocumentType = typeof(IDateAndTime5X3Widget), 
         FactoryName = "Дата и время 5x3",
         GroupId = 10,

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Indicator-style date tile, listed after the date-and-time tiles.
     /// </summary>
     [Widget(
-        FactoryId = 1019,
+        FactoryId = FactoryIds.IndicatorDate2X1Widget,
         DocumentType = typeof(IIndicatorDate2X1Widget), 
         FactoryName = "Инд. дата 2x1",
         GroupId = 10,

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Larger indicator date tile, listed right after the 2x1 one.
     /// </summary>
     [Widget(
-        FactoryId = 1031,
+        FactoryId = FactoryIds.IndicatorDate4X2Widget,
         DocumentType = typeof(IIndicatorDate4X2Widget), 
         FactoryName = "Инд. дата 4x2",
         GroupId = 10,

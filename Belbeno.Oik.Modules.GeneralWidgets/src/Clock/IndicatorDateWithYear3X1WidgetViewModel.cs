@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Indicator date that also shows the year. It needs one more column than the plain 2x1 date.
     /// </summary>
     [Widget(
-        FactoryId = 1018,
+        FactoryId = FactoryIds.IndicatorDateWithYear3X1Widget,
         DocumentType = typeof(IIndicatorDateWithYear3X1Widget), 
         FactoryName = "Инд. дата (+год) 3x1",
         GroupId = 10,

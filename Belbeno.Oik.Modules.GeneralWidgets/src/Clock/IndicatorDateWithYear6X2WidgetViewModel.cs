@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Wide variant of the year-including date; listed at OrderIx 14.
     /// </summary>
     [Widget(
-        FactoryId = 1030,
+        FactoryId = FactoryIds.IndicatorDateWithYear6X2Widget,
         DocumentType = typeof(IIndicatorDateWithYear6X2Widget), 
         FactoryName = "Инд. дата (+год) 6x2",
         GroupId = 10,

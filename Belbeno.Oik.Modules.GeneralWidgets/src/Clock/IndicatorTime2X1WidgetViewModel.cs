@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Digital time tile, listed directly after the two dials.
     /// </summary>
     [Widget(
-        FactoryId = 1017,
+        FactoryId = FactoryIds.IndicatorTime2X1Widget,
         DocumentType = typeof(IIndicatorTime2X1Widget), 
         FactoryName = "Инд. время 2x1",
         GroupId = 10,

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Larger digital time tile. It reports Double, though it spans 4 × 2 cells.
     /// </summary>
     [Widget(
-        FactoryId = 1029,
+        FactoryId = FactoryIds.IndicatorTime4X2Widget,
         DocumentType = typeof(IIndicatorTime4X2Widget), 
         FactoryName = "Инд. время 4x2",
         GroupId = 10,

@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// Digital time with seconds. It is one column wider than the 2x1 time tile.
     /// </summary>
     [Widget(
-        FactoryId = 1016,
+        FactoryId = FactoryIds.IndicatorTimeWithSeconds3X1Widget,
         DocumentType = typeof(IIndicatorTimeWithSeconds3X1Widget), 
         FactoryName = "Инд. время (+сек) 3x1",
         GroupId = 10,

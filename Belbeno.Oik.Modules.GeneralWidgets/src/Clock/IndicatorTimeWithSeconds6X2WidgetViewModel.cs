@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
     /// FactoryId 1028 identifies this widget type; changing it would detach saved dashboards.
     /// OrderIx 6 sorts it within group 10.
     /// </summary>
-    [Widget(FactoryId = 1028, DocumentType = typeof(IIndicatorTimeWithSeconds6X2Widget), FactoryName = "Инд. время (+сек) 6x2", GroupId = 10, OrderIx = 6, Glyph = '\xE107')]
+    [Widget(FactoryId = FactoryIds.IndicatorTimeWithSeconds6X2Widget, DocumentType = typeof(IIndicatorTimeWithSeconds6X2Widget), FactoryName = "Инд. время (+сек) 6x2", GroupId = 10, OrderIx = 6, Glyph = '\xE107')]
     [Export(typeof(IIndicatorTimeWithSeconds6X2Widget))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class IndicatorTimeWithSeconds6X2WidgetViewModel : ClockBaseWidgetViewModel, IIndicatorTimeWithSeconds6X2Widget

@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
 {
-    [Widget(FactoryId = 1003, DocumentType = typeof(ITime2X1Widget), FactoryName = "Время 2x1", GroupId = 10, OrderIx = 7, Glyph = '\xE107')]
+    [Widget(FactoryId = FactoryIds.Time2X1Widget, DocumentType = typeof(ITime2X1Widget), FactoryName = "Время 2x1", GroupId = 10, OrderIx = 7, Glyph = '\xE107')]
     [Export(typeof(ITime2X1Widget))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class Time2X1WidgetViewModel : ClockBaseWidgetViewModel, ITime2X1Widget

@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Clock
 {
-    [Widget(FactoryId = 1025, DocumentType = typeof(ITime5X3Widget), FactoryName = "Время 5x3", GroupId = 10, OrderIx = 8, Glyph = '\xE107')]
+    [Widget(FactoryId = FactoryIds.Time5X3Widget, DocumentType = typeof(ITime5X3Widget), FactoryName = "Время 5x3", GroupId = 10, OrderIx = 8, Glyph = '\xE107')]
     [Export(typeof(ITime5X3Widget))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class Time5X3WidgetViewModel : ClockBaseWidgetViewModel, ITime5X3Widget

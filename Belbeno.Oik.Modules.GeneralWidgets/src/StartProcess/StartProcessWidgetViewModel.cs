@@ -17,7 +17,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.StartProcess;
 /// Single tile that launches a configured external program.
 /// </summary>
 [Widget(
-	FactoryId = 1020,
+	FactoryId = FactoryIds.StartProcessWidget,
 	DocumentType = typeof(IStartProcessWidget),
 	FactoryName = "Запуск программ",
 	GroupId = 16,

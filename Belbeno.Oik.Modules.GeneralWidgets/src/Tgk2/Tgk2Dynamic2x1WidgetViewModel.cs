@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Tgk2;
 /// Demo tile that shows whether the server connection is up, with no host name.
 /// </summary>
 [Widget(
-	FactoryId = 1024,
+	FactoryId = FactoryIds.Tgk2Dynamic2X1Widget,
 	DocumentType = typeof(ITgk2Dynamic2X1Widget),
 	FactoryName = "ТГК2 2x1",
 	OrderIx = 17,

@@ -17,7 +17,7 @@ using Telerik.Windows.Controls;
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.UiProfiles;
 
 [Widget(
-    FactoryId = 1115,
+    FactoryId = FactoryIds.UiProfilesWidget,
     DocumentType = typeof(IUiProfilesWidget),
     FactoryName = "Профили",
     GroupId = 16,

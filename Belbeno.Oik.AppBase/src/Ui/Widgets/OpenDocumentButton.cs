@@ -16,7 +16,7 @@ namespace AppBaseNs.Ui.Widgets;
 /// Hidden from widget lists, so it is created from code or loaded layouts rather than picked by a
 /// user.
 /// </summary>
-[Widget(FactoryId = 5012, DocumentType = typeof(IOpenDocumentButton), FactoryName = "", IsShowInLists = false)]
+[Widget(FactoryId = FactoryIds.OpenDocumentButton, DocumentType = typeof(IOpenDocumentButton), FactoryName = "", IsShowInLists = false)]
 [Export(typeof(IOpenDocumentButton))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public class OpenDocumentButton : ButtonBase, IOpenDocumentButton

@@ -5,7 +5,7 @@ using Belbeno.Oik.Modules.Chart.Interfaces;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.GraphX
 {
-    [RegularDocument(FactoryId = 401, DocumentType = typeof(IGraphX), FactoryName = @"Графики (устаревшие)", IconKey = "|TabChart")]
+    [RegularDocument(FactoryId = FactoryIds.GraphX, DocumentType = typeof(IGraphX), FactoryName = @"Графики (устаревшие)", IconKey = "|TabChart")]
     [Export(typeof(IGraphX))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class GraphXViewModel : Document, IGraphX

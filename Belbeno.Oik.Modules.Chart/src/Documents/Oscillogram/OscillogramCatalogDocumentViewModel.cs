@@ -12,7 +12,7 @@ using Belbeno.Oik.Tm.Interfaces;
 
 namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram;
 
-[RegularDocument(FactoryId = 413, DocumentType = typeof(IOscillogramCatalogDocument), FactoryName = "Список осциллограмм")]
+[RegularDocument(FactoryId = FactoryIds.OscillogramCatalog, DocumentType = typeof(IOscillogramCatalogDocument), FactoryName = "Список осциллограмм")]
 [Export(typeof(IOscillogramCatalogDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class OscillogramCatalogDocumentViewModel: Document, IOscillogramCatalogDocument

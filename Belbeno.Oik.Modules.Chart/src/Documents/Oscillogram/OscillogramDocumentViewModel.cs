@@ -23,7 +23,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
     /// Document screen for COMTRADE recordings; NonShared gives every opened tab its own instance
     /// with its own catalog panel and channel list.
     /// </summary>
-    [RegularDocument(FactoryId = 412, DocumentType = typeof(IOscillogramDocument), FactoryName = "Осцилограммы COMTRADE", IconKey = "|TabOscillogram")]
+    [RegularDocument(FactoryId = FactoryIds.Oscillogram, DocumentType = typeof(IOscillogramDocument), FactoryName = "Осцилограммы COMTRADE", IconKey = "|TabOscillogram")]
     [Export(typeof(IOscillogramDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class OscillogramDocumentViewModel : Document, IOscillogramDocument

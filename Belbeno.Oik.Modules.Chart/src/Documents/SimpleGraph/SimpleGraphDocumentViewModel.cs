@@ -42,7 +42,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.SimpleGraph;
 /// <summary>
 /// Модель представления документа-графика
 /// </summary>
-[RegularDocument(FactoryId = 402, DocumentType = typeof(ISimpleGraphDocument), FactoryName = "График", IconKey = "|TabChart")]
+[RegularDocument(FactoryId = FactoryIds.SimpleGraph, DocumentType = typeof(ISimpleGraphDocument), FactoryName = "График", IconKey = "|TabChart")]
 [Export(typeof(ISimpleGraphDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHandle<EventAggregatorTmAddr>

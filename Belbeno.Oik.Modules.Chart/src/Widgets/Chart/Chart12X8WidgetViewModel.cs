@@ -22,7 +22,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Chart;
 /// Factory id 454 and the document type register this tile; the 12x8 in the name matches the
 /// ColSpan and RowSpan set in the constructor.
 /// </summary>
-[Widget(FactoryId = 454, DocumentType = typeof(IChart12X8Widget), FactoryName = "График 12x8", GroupId = 12, OrderIx = 2, Glyph = '\uE501')]
+[Widget(FactoryId = FactoryIds.Chart12X8Widget, DocumentType = typeof(IChart12X8Widget), FactoryName = "График 12x8", GroupId = 12, OrderIx = 2, Glyph = '\uE501')]
 [ViewType(typeof(Chart12X8WidgetView))]
 [Export(typeof(IChart12X8Widget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

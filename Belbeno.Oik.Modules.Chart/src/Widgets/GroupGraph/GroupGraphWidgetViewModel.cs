@@ -21,7 +21,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.GroupGraph
     /// Tile that opens the frequency-response view for a plant, built from its stored settings.
     /// </summary>
     [Widget(
-        FactoryId = 453,
+        FactoryId = FactoryIds.GroupGraph,
         DocumentType = typeof(IGroupGraphWidget),
         FactoryName = "ОПРЧ",
         GroupId = 12,

@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Modules.Chart.Widgets.Sparkline
     /// micro series, and otherwise shows a tooltip saying so.
     /// </summary>
     [Widget(
-        FactoryId = 451,
+        FactoryId = FactoryIds.SparklineWidget,
         DocumentType = typeof(ISparklineWidget),
         FactoryName = "Спарклайн",
         GroupId = 12,

@@ -24,7 +24,7 @@ using Tin.Core.Commands;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.DocumentsCatalog;
 
-[RegularDocument(FactoryId = 700, DocumentType = typeof(IDocumentsCatalogDocument), FactoryName = "Каталог документов", IconKey = "|TabDocumentCatalog")]
+[RegularDocument(FactoryId = FactoryIds.DocumentsCatalog, DocumentType = typeof(IDocumentsCatalogDocument), FactoryName = "Каталог документов", IconKey = "|TabDocumentCatalog")]
 [Export(typeof(IDocumentsCatalogDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCatalogDocument

@@ -6,7 +6,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.DocumentsManager
     /// <summary>
     /// Registers the catalog as a single unique document tab resolved through IDocumentsManager.
     /// </summary>
-    [SingletonDocument(699u, typeof(IDocumentsManager), FactoryName = "Каталог документов", IconKey = "|TabDocumentCatalog")]
+    [SingletonDocument(FactoryIds.DocumentsManager, typeof(IDocumentsManager), FactoryName = "Каталог документов", IconKey = "|TabDocumentCatalog")]
     public sealed class DocumentRegistration : TypeResolverBase
     {
     }

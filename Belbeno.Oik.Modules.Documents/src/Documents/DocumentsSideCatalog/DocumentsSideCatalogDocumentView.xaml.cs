@@ -42,7 +42,7 @@ public partial class DocumentsSideCatalogDocumentView
     }
 }
 
-[AppBaseNs.Interfaces.RegularDocument(FactoryId = 703, DocumentType = typeof(IDocumentsSideCatalogDocument), FactoryName = "Каталог документов")]
+[AppBaseNs.Interfaces.RegularDocument(FactoryId = AppBaseNs.Interfaces.FactoryIds.DocumentsSideCatalog, DocumentType = typeof(IDocumentsSideCatalogDocument), FactoryName = "Каталог документов")]
 [Export(typeof(IDocumentsSideCatalogDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocumentsSideCatalogDocument
 {

@@ -22,7 +22,7 @@ using Tin.Core.Commands;
 
 namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboard;
 
-[RegularDocument(FactoryId = 410u, FactoryName = "Сводные панели Excel", IconKey = "|TabExcelDashboard", DocumentType = typeof(IExcelDashboardDocument))]
+[RegularDocument(FactoryId = FactoryIds.ExcelDashboard, FactoryName = "Сводные панели Excel", IconKey = "|TabExcelDashboard", DocumentType = typeof(IExcelDashboardDocument))]
 [Export(typeof(IExcelDashboardDocument)), PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed partial class ExcelDashboardDocumentViewModel : Document, IExcelDashboardDocument
 {

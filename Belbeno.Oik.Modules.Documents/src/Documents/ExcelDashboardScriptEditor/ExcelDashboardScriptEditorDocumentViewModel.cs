@@ -18,7 +18,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboardScriptEditor;
 /// </summary>
 [Export(typeof(IExcelDashboardScriptEditorDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-[RegularDocument(DocumentType = typeof(IExcelDashboardScriptEditorDocument), FactoryId = 710, FactoryName = "Редактор скрипта дорасчета сводной панели Excel")]
+[RegularDocument(DocumentType = typeof(IExcelDashboardScriptEditorDocument), FactoryId = FactoryIds.ExcelDashboardScriptEditor, FactoryName = "Редактор скрипта дорасчета сводной панели Excel")]
 public sealed class ExcelDashboardScriptEditorDocumentViewModel : Document, IExcelDashboardScriptEditorDocument
 {
     private readonly IInfrastructure _infr;

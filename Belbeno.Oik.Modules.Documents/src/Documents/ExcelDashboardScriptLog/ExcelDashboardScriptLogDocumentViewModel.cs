@@ -11,7 +11,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.ExcelDashboardScriptLog;
 /// </summary>
 [Export(typeof(IExcelDashboardScriptLogDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-[RegularDocument(DocumentType = typeof(IExcelDashboardScriptLogDocument), FactoryId = 711, FactoryName = "Редактор скрипта дорасчета сводной панели Excel")]
+[RegularDocument(DocumentType = typeof(IExcelDashboardScriptLogDocument), FactoryId = FactoryIds.ExcelDashboardScriptLog, FactoryName = "Редактор скрипта дорасчета сводной панели Excel")]
 public sealed class ExcelDashboardScriptLogDocumentViewModel : Document, IExcelDashboardScriptLogDocument
 {
     public ExcelDashboardScriptLogDocumentViewModel()

@@ -24,7 +24,7 @@ using Tin.Core.Commands;
 namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
 {
   [RegularDocument(
-    FactoryId = 708,
+    FactoryId = FactoryIds.FrequencyControl,
     DocumentType = typeof(IFrequencyControlDocument),
     FactoryName = "ОПРЧ",
     IconKey = "|TabReport")]

@@ -21,7 +21,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
     /// <summary>
     /// Оперативные журналы — просмотр записей
     /// </summary>
-    [SingletonDocument(FactoryId = 713, DocumentType = typeof(IOperj), FactoryName = "Оперативные журналы",
+    [SingletonDocument(FactoryId = FactoryIds.Operj, DocumentType = typeof(IOperj), FactoryName = "Оперативные журналы",
         IconKey = "|TabTmTree")]
     [Export(typeof(IOperj))]
     [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -17,7 +17,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.OperjEditor;
 
 [Export(typeof(IOperjEditor))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-[SingletonDocument(FactoryId = 712, DocumentType = typeof(IOperjEditor), FactoryName = "Редактор оперативных журналов")]
+[SingletonDocument(FactoryId = FactoryIds.OperjEditor, DocumentType = typeof(IOperjEditor), FactoryName = "Редактор оперативных журналов")]
 public sealed class OperjEditorViewModel : Document, IOperjEditor
 {
     private readonly IInfrastructure _infr;

@@ -13,7 +13,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.PdfViewer
     /// of its own.
     /// </summary>
     [RegularDocument(
-        FactoryId = 701,
+        FactoryId = FactoryIds.PdfViewer,
         DocumentType = typeof(IPdfViewer),
         FactoryName = "PDF",
         IconKey = "|TabPdf")]

@@ -29,7 +29,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Report
     /// </summary>
     [Export(typeof(IReportDocument))]
     [RegularDocument(
-        FactoryId = 705,
+        FactoryId = FactoryIds.Report,
         DocumentType = typeof(IReportDocument),
         FactoryName = "Отчеты",
         IconKey = "|TabReport")]

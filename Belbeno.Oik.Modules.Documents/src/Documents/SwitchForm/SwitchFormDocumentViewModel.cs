@@ -21,7 +21,7 @@ using Tin.Core.Commands;
 namespace Belbeno.Oik.Modules.Documents.Documents.SwitchForm;
 
 [RegularDocument(
-    FactoryId = 707,
+    FactoryId = FactoryIds.SwitchForm,
     FactoryName = "Бланки переключений",
     IconKey = "|TabReport",
     DocumentType = typeof(ISwitchFormDocument)

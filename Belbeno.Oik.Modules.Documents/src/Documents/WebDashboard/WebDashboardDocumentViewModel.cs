@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.WebDashboard {
     ///     Документ «Web-страница».
     /// </summary>
     [RegularDocument(
-        FactoryId = 702,
+        FactoryId = FactoryIds.WebDashboard,
         IconKey = "|TabWebDashboard",
         FactoryName = "Web-страница",
         DocumentType = typeof(IWebDashboardDocument))]

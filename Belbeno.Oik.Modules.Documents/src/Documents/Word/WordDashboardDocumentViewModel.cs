@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Word
     /// Registered as factory 706 and exported non-shared, so every opened tab gets its own view
     /// model and its own loaded document.
     /// </summary>
-    [RegularDocument(FactoryId = 706,
+    [RegularDocument(FactoryId = FactoryIds.WordDashboard,
         DocumentType = typeof(IWordDashboardDocument),
         FactoryName = "Сводные панели Word",
         IconKey = "|TabWordDashboard")]

@@ -5,7 +5,7 @@ using Belbeno.Oik.Modules.Dummy.Interfaces;
 
 namespace Belbeno.Oik.Modules.Dummy.Documents.DummyDocument;
 
-[RegularDocument(FactoryId = 100001,
+[RegularDocument(FactoryId = FactoryIds.DummyDocument,
     DocumentType = typeof(IDummyDocument),
     FactoryName = "Dummy")]
 [Export(typeof(IDummyDocument)), PartCreationPolicy(CreationPolicy.NonShared)]

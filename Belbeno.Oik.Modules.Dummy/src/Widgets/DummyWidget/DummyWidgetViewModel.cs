@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.Dummy.Widgets.DummyWidget;
 /// instance.
 /// </summary>
 [Widget(
-    FactoryId = 100002,
+    FactoryId = FactoryIds.DummyWidget,
     DocumentType = typeof(Interfaces.IDummyWidget),
     FactoryName = "Dummy",
     GroupId = 16,

@@ -28,7 +28,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.Alerts;
 
 [Export(typeof(IAlertsDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
-[SingletonDocument(FactoryId = 306, FactoryName = "Монитор тревог", DocumentType = typeof(IAlertsDocument), IconKey = "|TabAlerts")]
+[SingletonDocument(FactoryId = FactoryIds.Alerts, FactoryName = "Монитор тревог", DocumentType = typeof(IAlertsDocument), IconKey = "|TabAlerts")]
 public sealed class AlertsDocumentViewModel: DocumentEh, IAlertsDocument
 {
     private static bool _optimizeRefresh = true;

@@ -22,7 +22,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.Configurator
     /// </summary>
     [Export(typeof(IEventsConfiguratorDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
-    [SingletonDocument(FactoryId = 303, DocumentType = typeof(IEventsConfiguratorDocument),
+    [SingletonDocument(FactoryId = FactoryIds.EventsConfigurator, DocumentType = typeof(IEventsConfiguratorDocument),
         FactoryName = "Настройка мониторинга событий")]
     public sealed class EventsConfiguratorDocumentViewModel : Document, IEventsConfiguratorDocument
     {

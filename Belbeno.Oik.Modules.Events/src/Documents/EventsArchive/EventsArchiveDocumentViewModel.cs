@@ -24,7 +24,7 @@ using Tin.Core.Commands;
 namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 {
 	[RegularDocument(
-		FactoryId = 301,
+		FactoryId = FactoryIds.EventsArchive,
 		FactoryName = "Архив событий",
 		DocumentType = typeof(IEventsArchiveDocument),
 		IconKey = "|TabEventsArchive"

@@ -24,7 +24,7 @@ using Telerik.Windows.Data;
 
 namespace Belbeno.Oik.Modules.Events.Documents.EventsMonitor
 {
-    [AppBaseNs.Interfaces.RegularDocument(FactoryId = 304, DocumentType = typeof(IEventsMonitorDocument), FactoryName = "Монитор событий [ID]", IconKey = "|TabEventsMonitor")]
+    [AppBaseNs.Interfaces.RegularDocument(FactoryId = FactoryIds.EventsMonitor, DocumentType = typeof(IEventsMonitorDocument), FactoryName = "Монитор событий [ID]", IconKey = "|TabEventsMonitor")]
     [Export(typeof(IEventsMonitorDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed partial class EventsMonitorDocumentViewModel : DocumentEh, IEventsMonitorDocument, IOrderParentContextResources

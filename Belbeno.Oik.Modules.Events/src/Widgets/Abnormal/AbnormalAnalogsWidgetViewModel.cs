@@ -16,7 +16,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.Abnormal
 	/// Tile that checks every five seconds for measurements flagged abnormal and opens a search
 	/// filtered on that flag.
 	/// </summary>
-	[AppBaseNs.Interfaces.Widget(FactoryId = 556u, DocumentType = typeof(IAbnormalAnalogsWidget),
+	[AppBaseNs.Interfaces.Widget(FactoryId = FactoryIds.AbnormalAnalogsWidget, DocumentType = typeof(IAbnormalAnalogsWidget),
 		FactoryName = "ТИ с откл. от нормы", GroupId = 13, OrderIx = 8, Glyph = '\uE403')]
     [ViewType(typeof(AbnormalAnalogsWidgetView))]
     [Export(typeof(IAbnormalAnalogsWidget))]

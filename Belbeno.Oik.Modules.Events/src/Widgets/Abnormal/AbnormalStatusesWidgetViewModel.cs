@@ -16,7 +16,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.Abnormal
 	/// Tile that checks every five seconds for signals flagged abnormal and opens a search filtered
 	/// on that flag.
 	/// </summary>
-	[AppBaseNs.Interfaces.Widget(FactoryId = 557u, DocumentType = typeof(IAbnormalStatusesWidget),
+	[AppBaseNs.Interfaces.Widget(FactoryId = FactoryIds.AbnormalStatusesWidget, DocumentType = typeof(IAbnormalStatusesWidget),
 		FactoryName = "ТС с откл. от нормы", GroupId = 13, OrderIx = 7, Glyph = '\uE403')]
     [ViewType(typeof(AbnormalStatusesWidgetView))]
     [Export(typeof(IAbnormalStatusesWidget))]

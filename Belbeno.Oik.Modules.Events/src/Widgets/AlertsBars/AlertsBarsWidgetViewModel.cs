@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.AlertsBars
     /// Tile with four bars, one per alarm importance, fed by the alerts digest and animated by the
     /// shared blink timer while any importance is actual.
     /// </summary>
-    [AppBaseNs.Interfaces.Widget(FactoryId = 340u, DocumentType = typeof(IAlertsBarsWidget),
+    [AppBaseNs.Interfaces.Widget(FactoryId = FactoryIds.AlertsBarsWidget, DocumentType = typeof(IAlertsBarsWidget),
         FactoryName = "4 полоски", GroupId = 13, OrderIx = 9, Glyph = '\uE02B')]
 	[ViewType(typeof(AlertsBarsWidgetView))]
     [Export(typeof(IAlertsBarsWidget))]

@@ -7,7 +7,7 @@ using Belbeno.Oik.Modules.Events.Interfaces;
 namespace Belbeno.Oik.Modules.Events.Widgets.AlertsLatest;
 
 [Widget(
-	FactoryId = 342,
+	FactoryId = FactoryIds.AlertsLatest6X1Widget,
 	DocumentType = typeof(IAlertsLatest6X1Widget),
 	FactoryName = "Последние 6х1",
 	GroupId = 13,
@@ -35,7 +35,7 @@ public class AlertsLatest6X1WidgetViewModel : AlertsLatestBaseWidgetViewModel, I
 }
 
 [Widget(
-	FactoryId = 341,
+	FactoryId = FactoryIds.AlertsLatest6X2Widget,
 	DocumentType = typeof(IAlertsLatest6X2Widget),
 	FactoryName = "Последние 6х2",
 	GroupId = 13,
@@ -59,7 +59,7 @@ public class AlertsLatest6X2WidgetViewModel : AlertsLatestBaseWidgetViewModel, I
 }
 
 [Widget(
-	FactoryId = 344,
+	FactoryId = FactoryIds.AlertsLatest8X1Widget,
 	DocumentType = typeof(IAlertsLatest8X1Widget),
 	FactoryName = "Последние 8х1",
 	GroupId = 13,
@@ -83,7 +83,7 @@ public class AlertsLatest8X1WidgetViewModel : AlertsLatestBaseWidgetViewModel, I
 }
 
 [Widget(
-	FactoryId = 343,
+	FactoryId = FactoryIds.AlertsLatest8X2Widget,
 	DocumentType = typeof(IAlertsLatest8X2Widget),
 	FactoryName = "Последние 8х2",
 	GroupId = 13,

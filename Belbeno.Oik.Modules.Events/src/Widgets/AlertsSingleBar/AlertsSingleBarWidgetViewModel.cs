@@ -15,7 +15,7 @@ using Belbeno.Oik.Modules.Events.Interfaces;
 namespace Belbeno.Oik.Modules.Events.Widgets.AlertsSingleBar;
 
 [Widget(
-	FactoryId = 345,
+	FactoryId = FactoryIds.AlertsSingleBarWidget,
 	DocumentType = typeof(IAlertsSingleBarWidget),
 	FactoryName = "Полоска",
 	GroupId = 13,

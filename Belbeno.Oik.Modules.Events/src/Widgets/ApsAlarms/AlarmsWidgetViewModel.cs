@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.ApsAlarms;
 /// Lamp for analog alarm setpoints with three states; clicking opens the alerts view filtered to
 /// analog setpoints.
 /// </summary>
-[Widget(FactoryId = 555,
+[Widget(FactoryId = FactoryIds.AlarmsWidget,
     DocumentType = typeof (IAlarmsWidget),
     FactoryName = "Активные уставки",
     GroupId = 13,

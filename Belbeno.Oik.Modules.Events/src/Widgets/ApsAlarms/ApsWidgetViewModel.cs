@@ -9,7 +9,7 @@ using Belbeno.Oik.Modules.Events.Interfaces;
 namespace Belbeno.Oik.Modules.Events.Widgets.ApsAlarms;
 
 [Widget(
-	FactoryId = 554,
+	FactoryId = FactoryIds.ApsWidget,
 	DocumentType = typeof(IApsWidget),
 	FactoryName = "Активные АПС",
 	GroupId = 13,

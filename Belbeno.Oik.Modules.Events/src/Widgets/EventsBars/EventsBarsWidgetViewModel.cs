@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.EventsBars;
 /// A 40-by-40 single tile with one bar per importance level, blinking while that level has
 /// unacknowledged events.
 /// </summary>
-[Widget(FactoryId = 350,
+[Widget(FactoryId = FactoryIds.EventsBarsWidget,
     DocumentType = typeof (IEventsBarsWidget),
     FactoryName = "4 полоски",
     GroupId = 14,

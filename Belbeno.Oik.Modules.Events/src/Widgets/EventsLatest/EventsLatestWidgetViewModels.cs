@@ -8,7 +8,7 @@ namespace Belbeno.Oik.Modules.Events.Widgets.EventsLatest;
 /// Four tile sizes share one base; each fixes its pixel size, grid span and how many unacknowledged
 /// events it lists.
 /// </summary>
-[Widget(FactoryId = 352,
+[Widget(FactoryId = FactoryIds.EventsLatest6X1Widget,
     DocumentType = typeof (IEventsLatest6X1Widget),
     FactoryName = "Последние 6х1",
     GroupId = 14,
@@ -36,7 +36,7 @@ public class EventsLatest6X1WidgetViewModel
     }
 }
 
-[Widget(FactoryId = 351,
+[Widget(FactoryId = FactoryIds.EventsLatest6X2Widget,
     DocumentType = typeof (IEventsLatest6X2Widget),
     FactoryName = "Последние 6х2",
     GroupId = 14,
@@ -64,7 +64,7 @@ public class EventsLatest6X2WidgetViewModel
     }
 }
 
-[Widget(FactoryId = 354,
+[Widget(FactoryId = FactoryIds.EventsLatest8X1Widget,
     DocumentType = typeof (IEventsLatest8X1Widget),
     FactoryName = "Последние 8х1",
     GroupId = 14,
@@ -88,7 +88,7 @@ public class EventsLatest8X1WidgetViewModel
     }
 }
 
-[Widget(FactoryId = 353,
+[Widget(FactoryId = FactoryIds.EventsLatest8X2Widget,
     DocumentType = typeof (IEventsLatest8X2Widget),
     FactoryName = "Последние 8х2",
     GroupId = 14,

@@ -13,7 +13,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskDynamicWidget
     /// Animated logo tile whose icon blinks with the shared app timer and whose tooltip shows
     /// server connectivity.
     /// </summary>
-    [Widget(FactoryId = 1013,
+    [Widget(FactoryId = FactoryIds.FskDynamic1X1Widget,
         DocumentType = typeof(IFskDynamic1X1Widget),
         FactoryName = "ФСК аним. 1x1",
         OrderIx = 3,
@@ -134,7 +134,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskDynamicWidget
     /// Animated 2x2 variant; it behaves the same as the 1x1 tile and differs only in size: 80x80
     /// across 2 columns and 2 rows.
     /// </summary>
-    [Widget(FactoryId = 1007,
+    [Widget(FactoryId = FactoryIds.FskDynamic2X2Widget,
         DocumentType = typeof(IFskDynamic2X2Widget),
         FactoryName = "ФСК аним. 2x2",
         OrderIx = 4,

@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskStaticWidget
     /// <summary>
     /// Static logo tile occupying one 40x40 cell.
     /// </summary>
-    [Widget(FactoryId = 1012,
+    [Widget(FactoryId = FactoryIds.FskStatic1X1Widget,
         DocumentType = typeof(IFskStatic1X1Widget),
         FactoryName = "ФСК 1x1",
         OrderIx = 1,
@@ -47,7 +47,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Fsk.FskStaticWidget
     /// <summary>
     /// Static logo tile spanning 2x2 cells: 80 = 2 × 40, matching the 1x1 tile's cell size.
     /// </summary>
-    [Widget(FactoryId = 1006,
+    [Widget(FactoryId = FactoryIds.FskStatic2X2Widget,
         DocumentType = typeof(IFskStatic2X2Widget),
         FactoryName = "ФСК 2x2",
         OrderIx = 2,

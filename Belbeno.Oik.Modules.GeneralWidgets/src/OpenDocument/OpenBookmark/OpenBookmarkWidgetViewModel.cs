@@ -20,7 +20,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenBookmark
     /// Tile that opens a saved bookmark view; with no bookmark set, every open action toggles the
     /// bookmark list panel instead.
     /// </summary>
-    [Widget(FactoryId = 1113,
+    [Widget(FactoryId = FactoryIds.OpenBookmarkWidget,
         DocumentType = typeof(IOpenBookmarkWidget),
         FactoryName = "Закладка",
         GroupId = 15,

@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenChart;
 /// Small tile in group 15; OrderIx 9 sets its place among siblings. Opens the chart the shell
 /// opens for tags (OpenChartInNewTab).
 /// </summary>
-[Widget(FactoryId = 1103u, DocumentType = typeof(IOpenChartWidget), FactoryName = "График", Glyph = '\uE9D2', GroupId = 15u, OrderIx = 9)]
+[Widget(FactoryId = FactoryIds.OpenChartWidget, DocumentType = typeof(IOpenChartWidget), FactoryName = "График", Glyph = '\uE9D2', GroupId = 15u, OrderIx = 9)]
 [ViewType(typeof(OpenChartWidgetView))]
 [Export(typeof(IOpenChartWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -18,7 +18,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument
     /// Each tile placed on the dashboard gets its own instance (NonShared), with its own menu and
     /// its own load.
     /// </summary>
-    [Widget(FactoryId = 1117, DocumentType = typeof(IOpenCimSchemeWidget),
+    [Widget(FactoryId = FactoryIds.OpenCimSchemeWidget, DocumentType = typeof(IOpenCimSchemeWidget),
         FactoryName = "CIM-схемы (тест)", Glyph = '\xE900', GroupId = 15)]
     [ViewType(typeof(OpenCimSchemeWidgetView))]
     [Export(typeof(IOpenCimSchemeWidget)), PartCreationPolicy(CreationPolicy.NonShared)]

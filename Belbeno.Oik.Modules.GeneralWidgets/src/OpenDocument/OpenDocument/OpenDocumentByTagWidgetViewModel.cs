@@ -24,7 +24,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 [Export(typeof(IOpenDocumentByTagWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 [Widget(
-    FactoryId = 1116u,
+    FactoryId = FactoryIds.OpenDocumentByTagWidget,
     DocumentType = typeof(IOpenDocumentByTagWidget),
     FactoryName = "Документ по тегу",
     GroupId = 15u,

@@ -19,7 +19,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 [Export(typeof(IOpenDocumentCatalogWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 [Widget(
-    FactoryId = 1109u,
+    FactoryId = FactoryIds.OpenDocumentCatalogWidget,
     DocumentType = typeof(IOpenDocumentCatalogWidget),
     FactoryName = "Каталог док-тов",
     GroupId = 15u,

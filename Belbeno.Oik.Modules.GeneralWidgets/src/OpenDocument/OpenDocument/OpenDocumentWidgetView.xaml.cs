@@ -21,7 +21,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenDocument;
 /// Widget tile that opens one stored document, or the document catalog when no document is linked;
 /// a fresh instance is created per tile.
 /// </summary>
-[Widget(FactoryId = 1108u, DocumentType = typeof(IOpenDocumentWidget), FactoryName = "Документ", GroupId = 15u, OrderIx = 3, Glyph = '\uE906')]
+[Widget(FactoryId = FactoryIds.OpenDocumentWidget, DocumentType = typeof(IOpenDocumentWidget), FactoryName = "Документ", GroupId = 15u, OrderIx = 3, Glyph = '\uE906')]
 [ViewType(typeof(OpenDocumentWidgetView))]
 [Export(typeof(IOpenDocumentWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenEventsArch
 /// <summary>
 /// Small tile in group 15; OrderIx 4 sets its place among siblings.
 /// </summary>
-[Widget(FactoryId = 1101u, DocumentType = typeof(IOpenEventsArchiveWidget), FactoryName = "Архив событий", Glyph = '\uE665', GroupId = 15u, OrderIx = 4)]
+[Widget(FactoryId = FactoryIds.OpenEventsArchiveWidget, DocumentType = typeof(IOpenEventsArchiveWidget), FactoryName = "Архив событий", Glyph = '\uE665', GroupId = 15u, OrderIx = 4)]
 [ViewType(typeof(OpenEventsArchiveWidgetView))]
 [Export(typeof(IOpenEventsArchiveWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

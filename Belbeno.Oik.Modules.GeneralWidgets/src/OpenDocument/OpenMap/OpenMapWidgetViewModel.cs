@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenMap;
 /// <summary>
 /// Map tile; it keeps zoom, centre and caption in MapWidgetSettings.
 /// </summary>
-[Widget(FactoryId = 1112u, DocumentType = typeof(IOpenMapWidget), FactoryName = "Карта", Glyph = '\uE700', GroupId = 15u, OrderIx = 11)]
+[Widget(FactoryId = FactoryIds.OpenMapWidget, DocumentType = typeof(IOpenMapWidget), FactoryName = "Карта", Glyph = '\uE700', GroupId = 15u, OrderIx = 11)]
 [ViewType(typeof(OpenMapWidgetView))]
 [Export(typeof(IOpenMapWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenOscillogra
 /// <summary>
 /// Small tile in group 15; OrderIx 8 sets its place among siblings.
 /// </summary>
-[Widget(FactoryId = 1111u, DocumentType = typeof(IOpenOscillogramWidget), FactoryName = "Осцил- лограммы", Glyph = '\uE504', GroupId = 15u, OrderIx = 8)]
+[Widget(FactoryId = FactoryIds.OpenOscillogramWidget, DocumentType = typeof(IOpenOscillogramWidget), FactoryName = "Осцил- лограммы", Glyph = '\uE504', GroupId = 15u, OrderIx = 8)]
 [ViewType(typeof(OpenOscillogramWidgetView))]
 [Export(typeof(IOpenOscillogramWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

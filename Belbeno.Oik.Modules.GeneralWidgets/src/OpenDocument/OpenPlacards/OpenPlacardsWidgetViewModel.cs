@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenPlacards;
 /// <summary>
 /// Small tile in group 15; OrderIx 10 sets its place among siblings.
 /// </summary>
-[Widget(FactoryId = 1110u, DocumentType = typeof(IOpenPlacardsWidget), FactoryName = "Плакаты и значки", Glyph = '\uE655', GroupId = 15u, OrderIx = 10)]
+[Widget(FactoryId = FactoryIds.OpenPlacardsWidget, DocumentType = typeof(IOpenPlacardsWidget), FactoryName = "Плакаты и значки", Glyph = '\uE655', GroupId = 15u, OrderIx = 10)]
 [ViewType(typeof(OpenPlacardsWidgetView))]
 [Export(typeof(IOpenPlacardsWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

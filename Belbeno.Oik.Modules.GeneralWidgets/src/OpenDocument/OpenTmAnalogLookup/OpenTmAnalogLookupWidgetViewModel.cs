@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmAnalogLo
 /// Кнопка открытия контроля измерений
 /// </summary>
 [Widget(
-    FactoryId = 1106,
+    FactoryId = FactoryIds.OpenTmAnalogLookupWidget,
     DocumentType = typeof(IOpenTmAnalogLookupWidget),
     FactoryName = "Контроль измерений",
     OrderIx = 6,

@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmStatusLo
 /// Кнопка открытия контроля сигналов
 /// </summary>
 [Widget(
-    FactoryId = 1105,
+    FactoryId = FactoryIds.OpenTmStatusLookupWidget,
     DocumentType = typeof(IOpenTmStatusLookupWidget),
     FactoryName = "Контроль сигналов",
     OrderIx = 5,

@@ -14,7 +14,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTagList;
 /// Кнопка открытия списков тегов
 /// </summary>
 [Widget(
-    FactoryId = 1114,
+    FactoryId = FactoryIds.OpenTmTagListWidget,
     DocumentType = typeof(IOpenTmTagListWidget),
     FactoryName = "Польз. список",
     OrderIx = 12,

@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.OpenDocument.OpenTmTreeBrow
 /// <summary>
 /// Small tile in group 15; OrderIx 7 sets its place among siblings.
 /// </summary>
-[Widget(FactoryId = 1102u, DocumentType = typeof(IOpenTmTreeBrowserWidget), FactoryName = "База данных ТМ", Glyph = '\uE8A5', GroupId = 15u, OrderIx = 7)]
+[Widget(FactoryId = FactoryIds.OpenTmTreeBrowserWidget, DocumentType = typeof(IOpenTmTreeBrowserWidget), FactoryName = "База данных ТМ", Glyph = '\uE8A5', GroupId = 15u, OrderIx = 7)]
 [ViewType(typeof(OpenTmTreeBrowserWidgetView))]
 [Export(typeof(IOpenTmTreeBrowserWidget))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Server.ConnectivityWidget;
 /// The link to the TM server as text, refreshed on every connection change while visible.
 /// </summary>
 [Widget(
-	FactoryId = 1004,
+	FactoryId = FactoryIds.ConnectivityWidget,
 	DocumentType = typeof(IConnectivityWidget),
 	FactoryName = "Связь с сервером",
 	GroupId = 16,

@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Server.LogoutWidget;
 /// Logs out to the login window, as the main menu's "Выход из системы" does.
 /// </summary>
 [Widget(
-	FactoryId = 1005,
+	FactoryId = FactoryIds.LogoutWidget,
 	DocumentType = typeof(ILogoutWidget),
 	FactoryName = "Выход из системы",
 	GroupId = 16,

@@ -11,7 +11,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Server.ServerNameWidget;
 /// Two-column variant of the server name tile; all behaviour lives in the base class.
 /// </summary>
 [Widget(
-	FactoryId = 1021,
+	FactoryId = FactoryIds.ServerName2X1Widget,
 	DocumentType = typeof(IServerName2X1Widget),
 	FactoryName = "Сервер 2x1",
 	GroupId = 16,

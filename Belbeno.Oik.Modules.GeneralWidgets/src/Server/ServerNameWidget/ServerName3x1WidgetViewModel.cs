@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.Server.ServerNameWidget;
 /// Three-column variant of the server name tile; its TileType is inherited unchanged.
 /// </summary>
 [Widget(
-	FactoryId = 1022, 
+	FactoryId = FactoryIds.ServerName3X1Widget, 
 	DocumentType = typeof(IServerName3X1Widget),
 	FactoryName = "Сервер 3x1",
 	GroupId = 16, 

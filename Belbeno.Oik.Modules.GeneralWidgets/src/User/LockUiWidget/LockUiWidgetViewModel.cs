@@ -7,7 +7,7 @@ using Telerik.Windows.Controls;
 namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.User.LockUiWidget;
 
 [Widget(
-    FactoryId = 1023,
+    FactoryId = FactoryIds.LockUiWidget,
     DocumentType = typeof(ILockUiWidget),
     FactoryName = "Заблокир. раб. место",
     GroupId = 16,

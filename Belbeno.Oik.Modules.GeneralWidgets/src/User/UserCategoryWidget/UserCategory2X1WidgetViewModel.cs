@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.User.UserCategoryWidget;
 /// group 16.
 /// </summary>
 [Widget(
-    FactoryId = 1009,
+    FactoryId = FactoryIds.UserCategory2X1Widget,
     DocumentType = typeof(IUserCategory2X1Widget),
     FactoryName = "Категория 2x1",
     GroupId = 16,

@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.User.UserCategoryWidget;
 /// one, and only its size differs.
 /// </summary>
 [Widget(
-    FactoryId = 1011,
+    FactoryId = FactoryIds.UserCategory3X1Widget,
     DocumentType = typeof(IUserCategory3X1Widget),
     FactoryName = "Категория 3x1",
     GroupId = 16,

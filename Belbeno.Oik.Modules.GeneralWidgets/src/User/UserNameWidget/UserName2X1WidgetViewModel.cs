@@ -10,7 +10,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.User.UserNameWidget;
 /// OrderIx 5 places it just before the 3x1 variant (6) in group 16.
 /// </summary>
 [Widget(
-    FactoryId = 1000,
+    FactoryId = FactoryIds.UserName2X1Widget,
     DocumentType = typeof(IUserName2X1Widget),
     FactoryName = "Польз-ель 2x1",
     GroupId = 16,

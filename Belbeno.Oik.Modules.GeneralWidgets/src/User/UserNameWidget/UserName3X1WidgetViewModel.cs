@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.GeneralWidgets.Widgets.User.UserNameWidget;
 /// instance and its own subscription.
 /// </summary>
 [Widget(
-    FactoryId = 1010,
+    FactoryId = FactoryIds.UserName3X1Widget,
     DocumentType = typeof(IUserName3X1Widget),
     FactoryName = "Польз-ель 3x1",
     GroupId = 16,

@@ -7,7 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
   /// Registers this designer as document type 1212; the Russian factory name is the label shown to
   /// users.
   /// </summary>
-  [RegularDocument(1212u, typeof(IMapDesigner), FactoryName = "Редактор карты (устаревш.)", IconKey = "|TabMap")]
+  [RegularDocument(FactoryIds.MapDesigner, typeof(IMapDesigner), FactoryName = "Редактор карты (устаревш.)", IconKey = "|TabMap")]
   public sealed class DocumentRegistration : DocParamsResolverBase
   {
     public override VarKey ResolveDocId()

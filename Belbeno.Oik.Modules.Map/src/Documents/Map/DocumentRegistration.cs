@@ -7,7 +7,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
     /// <summary>
     /// Registers the map document type with its factory id and tab icon.
     /// </summary>
-    [RegularDocument(FactoryId = 1210, DocumentType = typeof(IMapDocument),
+    [RegularDocument(FactoryId = FactoryIds.MapDocument, DocumentType = typeof(IMapDocument),
         FactoryName = "Карта (устаревш.)", IconKey = "|TabMap")]
     public sealed class DocumentRegistration : DocParamsResolverBase
     {

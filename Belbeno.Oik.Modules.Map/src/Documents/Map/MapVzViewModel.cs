@@ -16,7 +16,7 @@ using Caliburn.Micro;
 namespace Belbeno.Oik.Modules.Map.Documents.Map
 {
     [RegularDocument(
-        FactoryId = 1211,
+        FactoryId = FactoryIds.MapVzDocument,
         DocumentType = typeof(IMapVzDocument),
         DocId = 1,
         FactoryName = "Карта (Virtualization)",

@@ -36,7 +36,7 @@ using TmAddr = Belbeno.Oik.Tm.Interfaces.TmAddr;
 
 namespace Belbeno.Oik.Modules.Map.Documents.MapV2;
 
-[RegularDocument(FactoryId = 1214, DocumentType = typeof(IMapV2Document), FactoryName = "Карта", IconKey = "|TabMap")]
+[RegularDocument(FactoryId = FactoryIds.MapV2Document, DocumentType = typeof(IMapV2Document), FactoryName = "Карта", IconKey = "|TabMap")]
 [Export(typeof(IMapV2Document))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public class MapV2DocumentViewModel : Document, IMapV2Document

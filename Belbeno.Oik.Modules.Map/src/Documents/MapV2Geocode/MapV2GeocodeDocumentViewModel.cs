@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.MapV2Geocode
     /// FactoryId identifies this document type to the document factory and must stay unique among
     /// registrations.
     /// </summary>
-    [RegularDocument(FactoryId = 1218, DocumentType = typeof(IMapV2GeocodeDocument),
+    [RegularDocument(FactoryId = FactoryIds.MapV2GeocodeDocument, DocumentType = typeof(IMapV2GeocodeDocument),
         FactoryName = "Геододинг карты")]
     [Export(typeof(IMapV2GeocodeDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]

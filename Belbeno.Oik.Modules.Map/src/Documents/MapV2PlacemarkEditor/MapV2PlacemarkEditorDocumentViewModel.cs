@@ -18,7 +18,7 @@ using System.Windows;
 namespace Belbeno.Oik.Modules.Map.Documents.MapV2PlacemarkEditor
 {
     // для автопоиска в плагинах
-    [RegularDocument(FactoryId = 1216u,
+    [RegularDocument(FactoryId = FactoryIds.MapV2PlacemarkEditorDocument,
        DocumentType = typeof(IMapV2PlacemarkEditorDocument),
        FactoryName = "Метка карты")]
 

@@ -12,7 +12,7 @@ using Clipboard = System.Windows.Clipboard;
 
 namespace Belbeno.Oik.Modules.Map.Documents.MapV2Tm
 {
-    [RegularDocument(FactoryId = 1217, DocumentType = typeof(IMapV2TmDocument), FactoryName = "Телеметрия карты")]
+    [RegularDocument(FactoryId = FactoryIds.MapV2TmDocument, DocumentType = typeof(IMapV2TmDocument), FactoryName = "Телеметрия карты")]
     [Export(typeof(IMapV2TmDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class MapV2TmDocumentViewModel : Document, IMapV2TmDocument

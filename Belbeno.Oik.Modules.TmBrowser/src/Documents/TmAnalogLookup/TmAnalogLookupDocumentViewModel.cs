@@ -29,7 +29,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmAnalogLookup
     [Export(typeof(ITmAnalogLookupDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [RegularDocument(
-        FactoryId = 505,
+        FactoryId = FactoryIds.TmAnalogLookup,
         DocumentType = typeof(ITmAnalogLookupDocument),
         FactoryName = "Контроль измерений",
         IconKey = "|TabTmAnalogLookup")]

@@ -18,7 +18,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmSideTreeBrowser {
     /// Side-panel document that steps channel, then unit, then signals of one kind; NonShared gives
     /// each owner its own instance.
     /// </summary>
-    [RegularDocument(FactoryId = 508u,
+    [RegularDocument(FactoryId = FactoryIds.TmSideTreeBrowser,
         FactoryName = "База телеметрии для боковой панели",
         DocumentType = typeof(ITmSideTreeBrowserDocument))]
     [Export(typeof(ITmSideTreeBrowserDocument))]

@@ -18,7 +18,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmStatusLookup;
 // ----------------------------------
 
 [RegularDocument(
-    FactoryId = 504,
+    FactoryId = FactoryIds.TmStatusLookup,
     FactoryName = "Контроль сигналов",
     IconKey = "|TabTmStatusLookup",
     DocumentType = typeof(ITmStatusLookupDocument))]

@@ -24,7 +24,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagLists;
 /// Exported as a non-shared part, so every opened tab gets its own view model, its own update timer
 /// and its own event subscription.
 /// </summary>
-[RegularDocument(FactoryId = 507, DocumentType = typeof(ITmTagListsDocument), FactoryName = "Пользовательские списки", IconKey = "|TabTmTagLists")]
+[RegularDocument(FactoryId = FactoryIds.TmTagLists, DocumentType = typeof(ITmTagListsDocument), FactoryName = "Пользовательские списки", IconKey = "|TabTmTagLists")]
 [Export(typeof(ITmTagListsDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public sealed class TmTagListsDocumentViewModel :

@@ -18,7 +18,7 @@ using Tin.Core;
 namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsEditor
 {
     [RegularDocument(
-        FactoryId = 509,
+        FactoryId = FactoryIds.TmTagListsEditor,
         DocumentType = typeof(ITmTagListsEditorDocument),
         FactoryName = "Редактор пользовательских списков")]
     [Export(typeof(ITmTagListsEditorDocument))]

@@ -20,7 +20,7 @@ using Tin.Core.Commands;
 namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagListsManager
 {
   [Export(typeof(ITmTagListsManager)), PartCreationPolicy(CreationPolicy.NonShared)]
-  [SideDocument(FactoryId = 506, DocumentType = typeof(ITmTagListsManager), FactoryName = "Настройка пользовательских списков", Sides = Sides.Right, StaysOpen = true)]
+  [SideDocument(FactoryId = FactoryIds.TmTagListsManager, DocumentType = typeof(ITmTagListsManager), FactoryName = "Настройка пользовательских списков", Sides = Sides.Right, StaysOpen = true)]
   [ViewType(typeof(TmTagListsManagerView))]
   public class TmTagListsManagerVm : Document, IPartImportsSatisfiedNotification, ITmTagListsManager
   {

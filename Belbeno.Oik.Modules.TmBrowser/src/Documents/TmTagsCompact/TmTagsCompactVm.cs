@@ -9,7 +9,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTagsCompact;
 /// <summary>
 /// Split-document variant docked on the left that hosts a TmTagsScreen instead of its own lists.
 /// </summary>
-[SplitDocument(502u, typeof(ITmTagsCompact), FactoryName = "База данных телеметрии", IconKey = "|TabTmTree",
+[SplitDocument(FactoryIds.TmTagsCompactSplit, typeof(ITmTagsCompact), FactoryName = "База данных телеметрии", IconKey = "|TabTmTree",
   Side = Sides.Left, BandWidth = 400)]
 [Export(typeof(ITmTagsCompact))]
 [PartCreationPolicy(CreationPolicy.NonShared)]

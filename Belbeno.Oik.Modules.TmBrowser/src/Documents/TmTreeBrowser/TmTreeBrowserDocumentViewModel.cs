@@ -24,7 +24,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Documents.TmTreeBrowser;
 [Export(typeof(ITmTreeBrowserDocument))]
 [RegularDocument(
     DocumentType = typeof(ITmTreeBrowserDocument),
-    FactoryId = 500,
+    FactoryId = FactoryIds.TmTreeBrowser,
     FactoryName = "База данных телеметрии",
     IconKey = "|TabTmTree")]
 [PartCreationPolicy(CreationPolicy.NonShared)]

@@ -13,7 +13,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Circular gauge tile, registered in the analog widget group for the widget factory.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 567,
+		FactoryId = FactoryIds.TmAnalogGaugeCircleWidget,
 		OrderIx = 38,
 		FactoryName = "ТИ круг",
 		DocumentType = typeof(ITmAnalogGaugeCircleWidget))]

@@ -13,7 +13,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// without min/max.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 569,
+		FactoryId = FactoryIds.TmAnalogGaugeCompassWidget,
 		OrderIx = 40,
 		FactoryName = "ТИ компас",
 		DocumentType = typeof(ITmAnalogGaugeCompassWidget))]

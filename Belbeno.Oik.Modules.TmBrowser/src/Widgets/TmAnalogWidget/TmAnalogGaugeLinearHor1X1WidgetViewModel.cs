@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Horizontal linear gauge in a single tile, registered in the analog widget group.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 559,
+		FactoryId = FactoryIds.TmAnalogGaugeLinearHor1X1Widget,
 		OrderIx = 34,
 		FactoryName = "ТИ шкала гор. 1x1",
 		DocumentType = typeof(ITmAnalogGaugeLinearHor1X1Widget))]

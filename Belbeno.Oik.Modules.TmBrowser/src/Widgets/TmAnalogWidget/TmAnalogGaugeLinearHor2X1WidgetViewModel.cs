@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Horizontal linear gauge across two columns, registered in the analog widget group.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 561,
+		FactoryId = FactoryIds.TmAnalogGaugeLinearHor2X1Widget,
 		OrderIx = 35,
 		FactoryName = "ТИ шкала гор. 2x1",
 		DocumentType = typeof(ITmAnalogGaugeLinearHor2X1Widget))]

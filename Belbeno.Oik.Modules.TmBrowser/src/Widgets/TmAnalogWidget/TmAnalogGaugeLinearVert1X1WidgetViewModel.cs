@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Vertical linear gauge in a single tile, registered in the analog widget group.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 560,
+		FactoryId = FactoryIds.TmAnalogGaugeLinearVert1X1Widget,
 		OrderIx = 36,
 		FactoryName = "ТИ шкала верт. 1x1",
 		DocumentType = typeof(ITmAnalogGaugeLinearVert1X1Widget))]

@@ -11,7 +11,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Vertical linear gauge spanning two rows; it keeps the inherited tile type.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 562,
+		FactoryId = FactoryIds.TmAnalogGaugeLinearVert1X2Widget,
 		OrderIx = 37,
 		FactoryName = "ТИ шкала верт. 1x2",
 		DocumentType = typeof(ITmAnalogGaugeLinearVert1X2Widget))]

@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Quadrant gauge in a single tile, registered in the analog widget group.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 558,
+		FactoryId = FactoryIds.TmAnalogGaugeQuadrantWidget,
 		OrderIx = 41,
 		FactoryName = "ТИ квадрант",
 		DocumentType = typeof(ITmAnalogGaugeQuadrantWidget))]

@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Semicircular gauge across two columns, registered in the analog widget group.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 568,
+		FactoryId = FactoryIds.TmAnalogGaugeSemicircleWidget,
 		OrderIx = 39,
 		FactoryName = "ТИ полукруг",
 		DocumentType = typeof(ITmAnalogGaugeSemicircleWidget))]

@@ -11,7 +11,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget
 	/// Text tile showing the analog value across two columns.
 	/// </summary>
 	[Widget(GroupId = 11,
-		FactoryId = 552,
+		FactoryId = FactoryIds.TmAnalogText2X1Widget,
 		OrderIx = 30,
 		FactoryName = "ТИ 2x1",
 		DocumentType = typeof(ITmAnalogText2X1Widget))]

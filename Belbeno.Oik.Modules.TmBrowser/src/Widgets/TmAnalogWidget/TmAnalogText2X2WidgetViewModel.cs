@@ -14,7 +14,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 /// model and settings.
 /// </summary>
 [Widget(
-    FactoryId = 553,
+    FactoryId = FactoryIds.TmAnalogText2X2Widget,
     DocumentType = typeof(ITmAnalogText2X2Widget),
     FactoryName = "ТИ 2x2",
     GroupId = 11,

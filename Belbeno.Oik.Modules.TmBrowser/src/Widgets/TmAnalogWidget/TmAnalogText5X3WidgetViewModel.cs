@@ -10,7 +10,7 @@ using Telerik.Windows.Controls;
 namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 [Widget(
-    FactoryId = 570,
+    FactoryId = FactoryIds.TmAnalogText5X3Widget,
     DocumentType = typeof(ITmAnalogText5X3Widget),
     FactoryName = "ТИ 5x3",
     GroupId = 11,

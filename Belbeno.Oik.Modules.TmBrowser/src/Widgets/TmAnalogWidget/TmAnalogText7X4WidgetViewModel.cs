@@ -10,7 +10,7 @@ using Telerik.Windows.Controls;
 namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmAnalogWidget;
 
 [Widget(
-    FactoryId = 571,
+    FactoryId = FactoryIds.TmAnalogText7X4Widget,
     DocumentType = typeof(ITmAnalogText7X4Widget),
     FactoryName = "ТИ 7x4",
     GroupId = 11,

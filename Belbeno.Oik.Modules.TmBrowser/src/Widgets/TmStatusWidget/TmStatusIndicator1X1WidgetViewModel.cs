@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
     /// widget catalog.
     /// </summary>
     [Widget(
-        FactoryId = 564,
+        FactoryId = FactoryIds.TmStatusIndicator1X1Widget,
         DocumentType = typeof(ITmStatusIndicator1X1Widget),
         FactoryName = "Индикатор ТС 1x1",
         GroupId = 11,

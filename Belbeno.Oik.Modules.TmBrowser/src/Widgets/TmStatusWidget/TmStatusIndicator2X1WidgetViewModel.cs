@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
     /// widget catalog.
     /// </summary>
     [Widget(
-        FactoryId = 563,
+        FactoryId = FactoryIds.TmStatusIndicator2X1Widget,
         DocumentType = typeof(ITmStatusIndicator2X1Widget),
         FactoryName = "Индикатор ТС 2x1",
         GroupId = 11,

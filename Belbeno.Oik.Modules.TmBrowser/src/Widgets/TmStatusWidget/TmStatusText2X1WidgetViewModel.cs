@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
     /// widget catalog.
     /// </summary>
     [Widget(
-        FactoryId = 550,
+        FactoryId = FactoryIds.TmStatusText2X1Widget,
         DocumentType = typeof(ITmStatusText2X1Widget),
         FactoryName = "ТС 2x1",
         GroupId = 11,

@@ -12,7 +12,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmStatusWidget
     /// widget catalog.
     /// </summary>
     [Widget(
-        FactoryId = 551,
+        FactoryId = FactoryIds.TmStatusText2X2Widget,
         DocumentType = typeof(ITmStatusText2X2Widget),
         FactoryName = "ТС 2x2",
         GroupId = 11,

@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmTelecontrolWidget
     /// Exported as a non-shared part, so each placed tile gets its own instance and its own bound
     /// signal. Factory id 565 and order 1 place it first in widget group 11.
     /// </summary>
-    [Widget(FactoryId = 565, FactoryName = "ТУ 1x1",  DocumentType = typeof(ITmTelecontrol1X1Widget), GroupId = 11, OrderIx = 1)]
+    [Widget(FactoryId = FactoryIds.TmTelecontrol1X1Widget, FactoryName = "ТУ 1x1",  DocumentType = typeof(ITmTelecontrol1X1Widget), GroupId = 11, OrderIx = 1)]
     [ViewType(typeof(TmTelecontrol1X1WidgetView))]
     [Export(typeof(ITmTelecontrol1X1Widget)), PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class TmTelecontrol1X1WidgetViewModel : TmTelecontrolBaseWidgetViewModel, ITmTelecontrol1X1Widget

@@ -15,7 +15,7 @@ namespace Belbeno.Oik.Modules.TmBrowser.Widgets.TmTelecontrolWidget
     /// Factory id 566 with order 2 places this variant after the single tile in the same widget
     /// group 11.
     /// </summary>
-    [Widget(FactoryId = 566, FactoryName = "ТУ 2x1",  DocumentType = typeof(ITmTelecontrol2X1Widget), GroupId = 11, OrderIx = 2)]
+    [Widget(FactoryId = FactoryIds.TmTelecontrol2X1Widget, FactoryName = "ТУ 2x1",  DocumentType = typeof(ITmTelecontrol2X1Widget), GroupId = 11, OrderIx = 2)]
     [ViewType(typeof(TmTelecontrol2X1WidgetView))]
     [Export(typeof(ITmTelecontrol2X1Widget)), PartCreationPolicy(CreationPolicy.NonShared)]
     public sealed class TmTelecontrol2X1WidgetViewModel : TmTelecontrolBaseWidgetViewModel, ITmTelecontrol2X1Widget

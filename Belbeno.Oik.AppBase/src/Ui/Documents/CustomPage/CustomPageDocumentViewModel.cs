@@ -11,7 +11,7 @@ namespace AppBaseNs.Ui.Documents.CustomPage;
 /// Singleton user page whose lock severity is BedInstance, unlike the other documents which leave
 /// the default.
 /// </summary>
-[SingletonDocument(FactoryId = 4, DocumentType = typeof(ICustomPageDocument), FactoryName = "Страница пользователя", LockSeverity = WorkspaceHolderLockSeverity.BedInstance)]
+[SingletonDocument(FactoryId = FactoryIds.CustomPage, DocumentType = typeof(ICustomPageDocument), FactoryName = "Страница пользователя", LockSeverity = WorkspaceHolderLockSeverity.BedInstance)]
 [Export(typeof(ICustomPageDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public class CustomPageDocumentViewModel : Document, ICustomPageDocument

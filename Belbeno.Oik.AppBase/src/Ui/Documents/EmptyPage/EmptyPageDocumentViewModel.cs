@@ -11,7 +11,7 @@ namespace AppBaseNs.Ui.Documents.EmptyPage
     /// <summary>
     /// Regular (non-singleton) document, so several empty tabs can be open at once.
     /// </summary>
-    [RegularDocument(FactoryId = 3, DocumentType = typeof(IEmptyPageDocument), IsEmptyClass = true, FactoryName = "Пустая вкладка")]
+    [RegularDocument(FactoryId = FactoryIds.EmptyPage, DocumentType = typeof(IEmptyPageDocument), IsEmptyClass = true, FactoryName = "Пустая вкладка")]
     [Export(typeof(IEmptyPageDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class EmptyPageDocumentViewModel : Document, IEmptyPageDocument

@@ -79,7 +79,7 @@ public class MapItemModel : Model
 /// Singleton document, so the tab keeps its query and results for as long as it lives; the factory
 /// id must differ from the other documents' ids (3 and 4 here).
 /// </summary>
-[SingletonDocument(FactoryId = 2, DocumentType = typeof(ISearchDocument), FactoryName = "Поиск", IconKey = "|TabSearch")]
+[SingletonDocument(FactoryId = FactoryIds.Search, DocumentType = typeof(ISearchDocument), FactoryName = "Поиск", IconKey = "|TabSearch")]
 [Export(typeof(ISearchDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public class SearchDocumentViewModel : Document, ISearchDocument

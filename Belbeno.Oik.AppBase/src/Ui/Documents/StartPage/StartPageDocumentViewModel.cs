@@ -14,7 +14,7 @@ using AppBaseNs.DataPresentation;
 using AppBaseNs.DataServices;
 
 namespace AppBaseNs.Ui.Documents.StartPage;
-[RegularDocument(FactoryId = 1, DocumentType = typeof(IStartPageDocument), FactoryName = "Новая вкладка")]
+[RegularDocument(FactoryId = FactoryIds.StartPage, DocumentType = typeof(IStartPageDocument), FactoryName = "Новая вкладка")]
 [Export(typeof(IStartPageDocument))]
 [PartCreationPolicy(CreationPolicy.NonShared)]
 public class StartPageDocumentViewModel : Document, IStartPageDocument
