@@ -171,7 +171,7 @@ namespace Belbeno.Oik.Web.ClientX.Components
       // Only alarm rows that are currently on are tinted, with the importance class lightened to
       // 30 percent background opacity.
       if (args.Item is TmStatus tm && tm.IsAps && tm.IsOn)
-        args.Class = TmUtil.GetTmImportanceClass((int)tm.Importance) + " !bg-opacity-30";
+        args.Class = TmUtil.GetTmImportanceClass(tm.Importance) + " !bg-opacity-30";
     }
   }
 }

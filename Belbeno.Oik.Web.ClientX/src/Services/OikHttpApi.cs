@@ -339,9 +339,9 @@ namespace Belbeno.Oik.Web.ClientX.Services
 					TypeId = type,
 					Index = index,
 					Comment = comment,
-					TobScheme = (int)tob.Scheme,
-					TobType = (int)tob.Type,
-					TobObject = (int)tob.Object,
+					TobScheme = tob.Scheme,
+					TobType = tob.Type,
+					TobObject = tob.Object,
 					Scale = scale,
 					Position = (int)position,
 					EquipmentName = equipmentName

@@ -458,7 +458,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         #region Tob binding
 
         public Tob CreatePseudoTob() =>
-            new Tob((ushort)Scheme, Type, Id, DisplayName);
+            new Tob(Scheme, Type, Id, DisplayName);
 
         #endregion
 

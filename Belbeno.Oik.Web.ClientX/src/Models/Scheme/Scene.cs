@@ -1413,10 +1413,9 @@ namespace Belbeno.Oik.Web.ClientX.Models.Scheme
         public Element FindElementByName(string name) => SortedElements.FirstOrDefault(element => element.Name == name);
 
         /// <summary>
-        /// Only the tob object number is used; the scheme number in the tob is not checked, and the
-        /// value is cast to int.
+        /// Only the tob object number is used; the scheme number in the tob is not checked.
         /// </summary>
-        public Element FindElementByTob(Tob tob) => tob == null ? null : FindElementById((int)tob.Object);
+        public Element FindElementByTob(Tob tob) => tob == null ? null : FindElementById(tob.Object);
 
         public Element FindElementByHyperlink(string link) => FindElementByName(link);
 

@@ -127,7 +127,7 @@ public partial class EventsArchivePage : OikPage, IDisposable
 		// Subtracts 48 pixels of grid chrome, then divides by the row height. For example, a 528
 		// px area with 24 px rows gives (528 - 48) / 24 = 20 rows. StateHasChanged only fires when
 		// the size actually changes, which stops a render loop.
-		int newPageSize = Convert.ToInt32((decimal)(Infrastructure.GridVisibleHeight - 48) / rowAvgHeight);
+		int newPageSize = Convert.ToInt32((Infrastructure.GridVisibleHeight - 48) / rowAvgHeight);
 		if (_pageSize != newPageSize)
 		{
 			_pageSize = newPageSize;

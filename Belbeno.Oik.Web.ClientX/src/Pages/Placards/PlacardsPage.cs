@@ -243,8 +243,8 @@ namespace Belbeno.Oik.Web.ClientX.Pages.Placards
 
         private void OpenScheme(PlacardEntity entity)
         {
-            // The object id is cast to int to pick the element to highlight on the scheme.
-            NavService.OpenSchemeAndHighlightElement(entity.LocationSchemeId, (int)entity.Tob.Object);
+            // The object id picks the element to highlight on the scheme.
+            NavService.OpenSchemeAndHighlightElement(entity.LocationSchemeId, entity.Tob.Object);
         }
 
         private void OpenReportAll()

@@ -37,7 +37,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
                 // Undoes the element rotation so the inner plates stay horizontal whatever the
                 // rotation angle. The circle is unaffected because it is drawn first.
                 canvas.RotateDegrees(
-                    (float)-RotateAngle
+                    -RotateAngle
                 );
                 // Plates 4 apart and 10 wide. They are drawn after the counter-rotation.
                 canvas.DrawLine(

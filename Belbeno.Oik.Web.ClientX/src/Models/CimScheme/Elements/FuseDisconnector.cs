@@ -80,7 +80,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
 
                 // Subtracting RotateAngle cancels the element rotation, so the intermediate blade
                 // sits at 45 degrees on screen whatever way the element is turned.
-                canvas.RotateDegrees((float) (-RotateAngle + 45));
+                canvas.RotateDegrees(-RotateAngle + 45);
                 Draw.DrawRectInCenter(canvas, 3, 5, paint);
                 canvas.DrawLine(0, -5, 0, 5, paint);
 
@@ -145,7 +145,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.CimScheme.Elements
             {
                 canvas.Save();
 
-                canvas.RotateDegrees((float) (-RotateAngle + 45));
+                canvas.RotateDegrees(-RotateAngle + 45);
                 Draw.DrawRectInCenter(canvas, 3, 5, paint);
                 canvas.DrawLine(0, -5, 0, 5, paint);
 

@@ -28,7 +28,7 @@ public class Compensator : Element, IXyElement, IDependableOnTopologyElement
 
         // The rotation is not restored afterwards, so anything drawn after this on the same canvas
         // is unrotated.
-        canvas.RotateDegrees((float)-RotateAngle);
+        canvas.RotateDegrees(-RotateAngle);
 
         canvas.DrawLine(-5, -2, 5, -2, paint);
         canvas.DrawLine(-5, 2, 5, 2, paint);

@@ -13,9 +13,9 @@ public class LoadBreaker : Element, IXyElement, IDeviceElement, IDependableOnTop
     public override bool IsMirrorEnabled => false;
     public byte DefaultState { get; set; }
 
-    private static readonly SKColor ColorGreen = new((byte)0, 255, (byte)0);
-    private static readonly SKColor ColorRed = new(255, (byte)0, (byte)0);
-    private static readonly SKColor ColorYellow = new(255, 255, (byte)0);
+    private static readonly SKColor ColorGreen = new(0, 255, 0);
+    private static readonly SKColor ColorRed = new(255, 0, 0);
+    private static readonly SKColor ColorYellow = new(255, 255, 0);
 
     /// <summary>
     /// Every frame re-reads the style from the scene settings, so a settings change shows on the

@@ -137,7 +137,7 @@ public class Text : AnalogElement
     /// </summary>
     public void UpdateOffsetForOldModus()
     {
-        if (!Modus.OldVersionTextPaddings.TryGetValue((int)ScalePower, out var padding))
+        if (!Modus.OldVersionTextPaddings.TryGetValue(ScalePower, out var padding))
         {
             return;
         }
