@@ -128,12 +128,10 @@ namespace Belbeno.Oik.Web.Features.Documents
 
                 // Own bindings always come first and parent-derived ones follow, each half in its
                 // SQL order. The same child object can appear in both halves.
-                var response = new Response
+                return new Response
                 {
                     Bindings = bindings.Concat(parentBindings).ToList()
                 };
-
-                return response;
             }
         }
     }

@@ -34,12 +34,10 @@ namespace Belbeno.Oik.Web.Features.Server
             {
                 var infrastructure = _userService.GetCurrentUserInfrastructure();
 
-                var response = new Response
+                return new Response
                 {
                     Time = await infrastructure.OikDataApi.GetSystemTime()
                 };
-
-                return response;
             }
         }
     }

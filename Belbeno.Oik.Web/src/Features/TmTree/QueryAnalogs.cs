@@ -89,7 +89,7 @@ public class QueryAnalogs
             var infr = _userService.GetCurrentUserInfrastructure(false);
             IReadOnlyCollection<TmAnalog> analogs = await infr.OikDataApi.GetTmTreeAnalogs(request.ChannelId.Value, request.RtuId.Value, PreferApi.No);
 
-            var result = new Response()
+            return new Response()
             {
                 ChannelId = request.ChannelId.Value,
                 ChannelName = await infr.OikDataApi.GetChannelName(request.ChannelId.Value, PreferApi.No),
@@ -97,7 +97,6 @@ public class QueryAnalogs
                 RtuName = await infr.OikDataApi.GetRtuName(request.ChannelId.Value, request.RtuId.Value, PreferApi.No),
                 Analogs = _mapper.Map<List<Response.Dto>>(analogs)
             };
-            return result;
         }
     }
 }

@@ -105,7 +105,7 @@ namespace Belbeno.Oik.Web.Features.TmTree
                         request.ChannelId!.Value,
                         request.RtuId!.Value);
 
-                var response = new Response
+                return new Response
                 {
                     ChannelId = request.ChannelId!.Value,
                     ChannelName = await infrastructure.OikDataApi.GetChannelName(request.ChannelId!.Value),
@@ -115,8 +115,6 @@ namespace Belbeno.Oik.Web.Features.TmTree
 
                     Statuses = _mapper.Map<List<Response.Dto>>(statuses)
                 };
-
-                return response;
             }
         }
     }

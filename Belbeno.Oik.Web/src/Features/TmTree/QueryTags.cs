@@ -67,7 +67,7 @@ namespace Belbeno.Oik.Web.Features.TmTree
             {
                 var infrastructure = _userService.GetCurrentUserInfrastructure();
 
-                var response = new Response
+                return new Response
                 {
                     ChannelId = request.ChannelId!.Value,
                     ChannelName = await infrastructure.OikDataApi.GetChannelName(request.ChannelId!.Value),
@@ -75,8 +75,6 @@ namespace Belbeno.Oik.Web.Features.TmTree
                     RtuId = request.RtuId!.Value,
                     RtuName = await infrastructure.OikDataApi.GetRtuName(request.ChannelId!.Value, request.RtuId!.Value)
                 };
-
-                return response;
             }
         }
     }
