@@ -34,9 +34,7 @@ namespace Belbeno.Oik.Web.ClientX.Components
                 .Select(f => (f as FilterDescriptor)?.Value)
                 .ToList();
 
-            var isCheckboxInCurrentFilter = vals.Contains(booleanVal);
-
-            return isCheckboxInCurrentFilter;
+            return vals.Contains(booleanVal);
         }
 
         /// <summary>

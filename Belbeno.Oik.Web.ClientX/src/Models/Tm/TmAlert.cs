@@ -39,7 +39,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Tm
 
 		public static TmAlert CreateFromDto(AlertsResponse.Dto dto)
 		{
-			var tmAlert = new TmAlert
+			return new TmAlert
 			{
 				Id = dto.Id,
 				Importance = dto.Importance,
@@ -55,8 +55,6 @@ namespace Belbeno.Oik.Web.ClientX.Models.Tm
 				AckTime = dto.AckTime,
 				AckUser = dto.AckUser
 			};
-
-			return tmAlert;
 		}
 	}
 }

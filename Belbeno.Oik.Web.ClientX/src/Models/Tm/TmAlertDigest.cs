@@ -21,9 +21,7 @@ namespace Belbeno.Oik.Web.ClientX.Models.Tm
 
 		public static TmAlertDigest CreateFromDto(AlertsDigestResponse.Dto dto)
 		{
-			var tmAlertDigest = new TmAlertDigest(dto.Importance, dto.IsActive, dto.IsActiveUnacked);
-
-			return tmAlertDigest;
+			return new TmAlertDigest(dto.Importance, dto.IsActive, dto.IsActiveUnacked);
 		}
 
 		/// <summary>
