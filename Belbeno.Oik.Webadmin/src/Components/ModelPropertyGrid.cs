@@ -149,8 +149,8 @@ public class ModelPropertyGrid : ComponentBase
   /// </summary>
   private bool IsPropertyIgnored(PropertyInfo property, Type modelType)
   {
-    var attr1 = property.GetCustomAttribute<IgnoreAttribute>();
-    if (attr1 != null)
+    var ignoreAttr = property.GetCustomAttribute<IgnoreAttribute>();
+    if (ignoreAttr != null)
       return true;
 
     var attr = property.GetCustomAttribute<IgnoreIfAttribute>();

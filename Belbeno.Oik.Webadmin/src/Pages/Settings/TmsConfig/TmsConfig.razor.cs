@@ -1259,10 +1259,10 @@ public partial class TmsConfig : OikPage
     /// </summary>
     private static CfTreeNode? CheckNodeChildrenForTypeAndPoint(CfTreeNode node, int tmType, int point)
     {
-        CfTreeNode? Temp = null;
+        CfTreeNode? resNode = null;
 
         if (node.Children is null)
-            return Temp;
+            return resNode;
 
         foreach (var childnode in node.Children)
         {
@@ -1271,9 +1271,9 @@ public partial class TmsConfig : OikPage
                 case Consts.TmTypeStatus: // = 1)
                     if (childnode.Name.Equals(Consts.Statuses))
                     {
-                        Temp = CheckNodeChildrenForTypeAndPoint(childnode, tmType, point);
-                        if (Temp is not null)
-                            return Temp;
+                        resNode = CheckNodeChildrenForTypeAndPoint(childnode, tmType, point);
+                        if (resNode is not null)
+                            return resNode;
                         continue;
                     }
 
@@ -1284,9 +1284,9 @@ public partial class TmsConfig : OikPage
                 case Consts.TmTypeAnalog: // = 2)
                     if (childnode.Name.Equals(Consts.Analogs))
                     {
-                        Temp = CheckNodeChildrenForTypeAndPoint(childnode, tmType, point);
-                        if (Temp is not null)
-                            return Temp;
+                        resNode = CheckNodeChildrenForTypeAndPoint(childnode, tmType, point);
+                        if (resNode is not null)
+                            return resNode;
                         continue;
                     }
 
@@ -1297,9 +1297,9 @@ public partial class TmsConfig : OikPage
                 case Consts.TmTypeAccum: // = 3)
                     if (childnode.Name.Equals(Consts.Accums))
                     {
-                        Temp = CheckNodeChildrenForTypeAndPoint(childnode, tmType, point);
-                        if (Temp is not null)
-                            return Temp;
+                        resNode = CheckNodeChildrenForTypeAndPoint(childnode, tmType, point);
+                        if (resNode is not null)
+                            return resNode;
                         continue;
                     }
 
@@ -1309,7 +1309,7 @@ public partial class TmsConfig : OikPage
             }
         }
 
-        return Temp;
+        return resNode;
     }
 
     /// <summary>
@@ -1396,10 +1396,10 @@ public partial class TmsConfig : OikPage
                 int.TryParse(value, out point);
                 break;
             case Consts.SearchTypeTmType:
-                var value1 = value.Split(' ');
-                if (value1.Length != 0)
+                var nums = value.Split(' ');
+                if (nums.Length != 0)
                 {
-                    int.TryParse(value1[0], out tmType);
+                    int.TryParse(nums[0], out tmType);
                 }
 
                 break;
@@ -2689,12 +2689,12 @@ public partial class TmsConfig : OikPage
 
         if (!newNodeData.NodeData.OneNodeOfTypeAllowed)
         {
-            var mn = new PromptDialogModel(L.TmsConfig__Dialog_AddedComponentsNumber,
+            var askAmount = new PromptDialogModel(L.TmsConfig__Dialog_AddedComponentsNumber,
                     L.Button__Ok,
                     "1",
                     PromptDialogModel.PromptType.Number)
                 ;
-            var res = await PopupService.PromptAsync(mn);
+            var res = await PopupService.PromptAsync(askAmount);
 
             if (res is not { Confirmed: true, Result: not null } ||
                 !int.TryParse(res.Result, out numNodes))
