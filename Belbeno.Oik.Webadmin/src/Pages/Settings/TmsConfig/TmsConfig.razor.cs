@@ -2158,9 +2158,7 @@ public partial class TmsConfig : OikPage
 
         valueString = valueString.TrimStart(Separator).Replace(Separator, '\n');
 
-        var prop = new PropertyGridPropertyMultiline(valueString, options);
-
-        return prop;
+        return new PropertyGridPropertyMultiline(valueString, options);
     }
 
     /// <summary>
