@@ -329,9 +329,9 @@ partial class Scene
                     continue;
                 }
 
-                if (TmAddr.TryParse(binding.TmAddrString, out var tmAddr2, TmType.Analog))
+                if (TmAddr.TryParse(binding.TmAddrString, out var analogTmAddr, TmType.Analog))
                 {
-                    AddBinding(element, binding.BindingType, tmAddr2);
+                    AddBinding(element, binding.BindingType, analogTmAddr);
                 }
             }
         }
