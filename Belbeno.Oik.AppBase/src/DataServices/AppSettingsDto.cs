@@ -232,16 +232,16 @@ namespace AppBaseNs.DataServices
          // highlight type other than None is chosen.
          UseExcelStatusColors = SettingsExcelColorHighlightType.None;
          // Each colour is given as red, green and blue bytes from 0 to 255 and is fully opaque.
-         ColorExcelStatusOn = System.Windows.Media.Color.FromRgb((byte)129, (byte)199, (byte)132);
-         ColorExcelStatusOff = System.Windows.Media.Color.FromRgb((byte)229, (byte)115, (byte)115);
+         ColorExcelStatusOn = System.Windows.Media.Color.FromRgb(129, 199, 132);
+         ColorExcelStatusOff = System.Windows.Media.Color.FromRgb(229, 115, 115);
          // The same grey marks unreliable values in both the status export and the analog export.
-         ColorExcelStatusUnreliable = System.Windows.Media.Color.FromRgb((byte)160, (byte)160, (byte)160);
+         ColorExcelStatusUnreliable = System.Windows.Media.Color.FromRgb(160, 160, 160);
          UseExcelAnalogColors = SettingsExcelColorHighlightType.None;
-         ColorExcelAnalogUnreliable = System.Windows.Media.Color.FromRgb((byte)160, (byte)160, (byte)160);
+         ColorExcelAnalogUnreliable = System.Windows.Media.Color.FromRgb(160, 160, 160);
          // The alert colour matches the status Off colour, so both use one red tone in exported
          // sheets.
-         ColorExcelAnalogAlarmAlert = System.Windows.Media.Color.FromRgb((byte)229, (byte)115, (byte)115);
-         ColorExcelAnalogAlarmWarning = System.Windows.Media.Color.FromRgb((byte)255, (byte)213, (byte)79);
+         ColorExcelAnalogAlarmAlert = System.Windows.Media.Color.FromRgb(229, 115, 115);
+         ColorExcelAnalogAlarmWarning = System.Windows.Media.Color.FromRgb(255, 213, 79);
 
          CanSkipDocumentDeleteConfirmation = false;
 
