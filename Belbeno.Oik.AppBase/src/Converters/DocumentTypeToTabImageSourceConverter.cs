@@ -23,7 +23,7 @@ public class DocumentTypeToTabImageSourceConverter : IValueConverter
         var image = GetImageByDocType(docType);
         // A null image from the lookup becomes UnsetValue rather than null, so the binding's
         // fallback still applies.
-        return image ?? (object)DependencyProperty.UnsetValue;
+        return image ?? DependencyProperty.UnsetValue;
     }
 
     public object ConvertBack(

@@ -22,7 +22,7 @@ public class DocumentTypeToWidgetImageSourceConverter : IValueConverter
 
         var image = GetImageByDocType(docType);
         // A null from the lookup is turned into UnsetValue rather than passed on as null.
-        return image ?? (object)DependencyProperty.UnsetValue;
+        return image ?? DependencyProperty.UnsetValue;
     }
 
     public object ConvertBack(

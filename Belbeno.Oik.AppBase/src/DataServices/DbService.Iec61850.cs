@@ -287,7 +287,7 @@ namespace AppBaseNs.DataServices
                 Title = "Выбор присоединения",
                 Values = bays.Select((bay, i) => (bay, i)).ToDictionary(p => p.i, p => $"{p.bay.SubstationId} / {p.bay.VoltageId} / {p.bay.Id}"),
             };
-            if (!await ((IDialogService)_infr.WindowModalService).TrySelectAsync(i => index = i, options))
+            if (!await _infr.WindowModalService.TrySelectAsync(i => index = i, options))
                 return null;
             return bays[index];
         }

@@ -129,7 +129,7 @@ namespace AppBaseNs.Interfaces
 
     public async static Task<bool> TryPromptAsync(this IDialogService dialogService, Action<string> resultCallback, PromptStringDialogOptions options, Func<IPromptStringDialog, bool> validationHandler = null)
     {
-      var doc = (IPromptStringDialog)Infrastructure.Instance.MakeDocumentByIoC<IPromptStringDialog>().SetOptions(options).SetValidationHandler(validationHandler);
+      var doc = Infrastructure.Instance.MakeDocumentByIoC<IPromptStringDialog>().SetOptions(options).SetValidationHandler(validationHandler);
 
       if (await dialogService.ShowAsync(doc, options.Title))
       {
@@ -161,7 +161,7 @@ namespace AppBaseNs.Interfaces
 
     public async static Task<bool> TryPromptWithExtraToggleAsync(this IDialogService dialogService, Action<string> resultCallback, Action<bool> extraToggleResultCallback, PromptStringDialogOptions options, Func<IPromptStringDialog, bool> validationHandler = null)
     {
-      var doc = (IPromptStringDialog)Infrastructure.Instance.MakeDocumentByIoC<IPromptStringDialog>().SetOptions(options).SetValidationHandler(validationHandler);
+      var doc = Infrastructure.Instance.MakeDocumentByIoC<IPromptStringDialog>().SetOptions(options).SetValidationHandler(validationHandler);
 
       if (await dialogService.ShowAsync(doc, options.Title))
       {
@@ -447,7 +447,7 @@ namespace AppBaseNs.Interfaces
       // cancel.
       if (options.Values.IsNullOrEmpty()) return false;
 
-      var doc = (ISelectDialog)Infrastructure.Instance.MakeDocumentByIoC<ISelectDialog>().SetOptions(options);
+      var doc = Infrastructure.Instance.MakeDocumentByIoC<ISelectDialog>().SetOptions(options);
 
       if (await dialogService.ShowAsync(doc, options.Title))
       {
@@ -549,7 +549,7 @@ namespace AppBaseNs.Interfaces
       // No choices means no dialog and a false result.
       if (options.Choices.IsNullOrEmpty()) return false;
 
-      var doc = (ISelectVarKeyDialog)Infrastructure.Instance.MakeDocumentByIoC<ISelectVarKeyDialog>().SetOptions(options);
+      var doc = Infrastructure.Instance.MakeDocumentByIoC<ISelectVarKeyDialog>().SetOptions(options);
 
       // Confirming with no current item, or with an item whose Key is null, counts as no selection
       // and returns false.

@@ -356,7 +356,7 @@ namespace AppBaseNs.ShellServices
         public bool UseCommand4Enabled
         {
             get { return (bool)base.GetValue(UseCommand4EnabledProperty); }
-            set { base.SetValue(UseCommand4EnabledProperty, (bool)value); }
+            set { base.SetValue(UseCommand4EnabledProperty, value); }
         }
 
         public ICommand Command

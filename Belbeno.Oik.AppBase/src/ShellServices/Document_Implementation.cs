@@ -134,11 +134,11 @@ namespace AppBaseNs.ShellServices
             switch (Parent)
             {
                 case ISidePanelManager panelManager:
-                    ((ISidePanelManager)panelManager).HidePanel();
+                    panelManager.HidePanel();
                     return;
 
                 case IPopupManager hostingPanel:
-                    ((IPopupManager) hostingPanel).HidePanel();
+                    hostingPanel.HidePanel();
                     return;
             }
         }

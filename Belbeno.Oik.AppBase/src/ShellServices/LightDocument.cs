@@ -1531,7 +1531,7 @@ namespace AppBaseNs.ShellServices
 		/// </summary>
 		protected virtual int GetCommandIndex()
 		{
-			return ((IInfrastructure)_infr).Shell.IsAlternativeModifierOn() ? 1 : 0;
+			return _infr.Shell.IsAlternativeModifierOn() ? 1 : 0;
 		}
 
 		protected virtual void ExecuteForDesighMode(object parameter)

@@ -15,7 +15,7 @@ public class SparklineScreenEx(IOikDataApi api) : SparklineScreen(AppearanceType
         if (tmaStruct.Type != TmaType.Analog)
             return false;
 
-        TmAnalog = new TmAnalog((int)tmaStruct.Ch, (int)tmaStruct.Rtu, (int)tmaStruct.Point);
+        TmAnalog = new TmAnalog(tmaStruct.Ch, tmaStruct.Rtu, tmaStruct.Point);
         await _api.UpdateTagPropertiesAndClassData(TmAnalog);
         UpdateParameters(TmAnalog.TechParameters, $"{TmAnalog.Name}, {TmAnalog.Unit}");
         return true;

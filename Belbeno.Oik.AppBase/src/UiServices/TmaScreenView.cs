@@ -43,7 +43,7 @@ public partial class TmaScreenView : IDialogSupport, IFocusSupport
     /// </summary>
     public void OnOkBegin()
     {
-        (TextBox.GetBindingExpression(TextBox.TextProperty) as BindingExpression)?.UpdateSource();
+        TextBox.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ namespace AppBaseNs.Windows {
                     .MakeDocumentByIoC<CheckPasswordViewModel>()
                     .Prepare(_infr);
                 // False means the dialog was cancelled; the screen stays locked.
-                if (!await ((IDialogService)_infr.WindowModalService).ShowAsync(checkPasswordCmd, "Снятие блокировки рабочего места")) {
+                if (!await _infr.WindowModalService.ShowAsync(checkPasswordCmd, "Снятие блокировки рабочего места")) {
                     return;
                 }
 

@@ -34,11 +34,11 @@ public partial class DataFormEditorView : UserControl, IDataFormEditorView
     {
         if (e.EditAction == EditAction.Commit)
         {
-            ((IDialogDocument)_viewModel).DoOk();
+            _viewModel.DoOk();
         }
         else
         {
-            ((IDialogDocument)_viewModel).DoCancel();
+            _viewModel.DoCancel();
         }
     }
 

@@ -158,7 +158,7 @@ public abstract class ButtonBase : LightDocument, IButton
     protected virtual IWorkspaceHolder FindTargetWorkspaceHolder()
     {
         // Owner takes precedence over Parent when searching up for the workspace holder.
-        return CoreUtils.FindWorkspaceHolder((object)Owner ?? Parent);
+        return CoreUtils.FindWorkspaceHolder(Owner ?? Parent);
     }
 
     protected IWorkspace FindTargetWorkspace()
@@ -168,7 +168,7 @@ public abstract class ButtonBase : LightDocument, IButton
 
     protected virtual ISidePanelManager FindTargetSidePanelManager()
     {
-        return CoreUtils.FindSidePanelManager((object)Owner ?? Parent);
+        return CoreUtils.FindSidePanelManager(Owner ?? Parent);
     }
 
     protected virtual IPopupManager FindTargetPopupManager()

@@ -79,7 +79,7 @@ namespace AppBaseNs.UiBlocks.GridBarNs {
                 if (item == null) {
                     return;
                 }
-                IActivate? activateItem = (IActivate)item.Document;
+                IActivate? activateItem = item.Document;
                 if (activateItem == null) {
                     return;
                 }

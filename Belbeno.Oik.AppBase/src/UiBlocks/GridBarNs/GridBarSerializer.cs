@@ -56,7 +56,7 @@ namespace AppBaseNs.UiBlocks.GridBarNs {
 
             _writer.WriteAttributeString("Dock", _grid.Dock.ToString());
             _writer.WriteAttributeString("WidthInCells", $"{_grid.WidthInCells}");
-            _writer.WriteAttributeString("ContextResourcesIndex", $"{((IHaveContextResources)_grid).ContextResourcesIndex}");
+            _writer.WriteAttributeString("ContextResourcesIndex", $"{_grid.ContextResourcesIndex}");
             // An empty bar writes no items element; the loader then stops after reading the bar's
             // attributes.
             if (_grid.Items.Count > 0) {

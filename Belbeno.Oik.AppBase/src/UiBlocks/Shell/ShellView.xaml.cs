@@ -57,7 +57,7 @@ namespace AppBaseNs.UiBlocks.Shell
 		public ShellView()
 		{
 			this.InitializeComponent();
-			_infr = Caliburn.Micro.IoC.Get<IInfrastructureInternal>(null) as IInfrastructureInternal;
+			_infr = Caliburn.Micro.IoC.Get<IInfrastructureInternal>(null);
 
 			this.Loaded += ShellView_Loaded;
 			this.Unloaded += ShellView_Unloaded;
@@ -806,7 +806,7 @@ namespace AppBaseNs.UiBlocks.Shell
 		{
 			// A split manager that is not in use counts as side None, so the layout is cleared and
 			// nothing is drawn.
-			var newSplitSide = (Sides)(_viewModel!.SplitManager.InUse ? _viewModel.SplitManager.Side : Sides.None);
+			var newSplitSide = _viewModel!.SplitManager.InUse ? _viewModel.SplitManager.Side : Sides.None;
 			try
 			{
 				// The layout is always cleared first, because the code below appends row or column

@@ -269,7 +269,7 @@ public class DocumentOverview : Document, IDocumentOverview
         Action<IDocumentInternal> documentConstructor = null;
         // Marks the document as hosted inside the overview container before it is returned.
         if (isOverview)
-            documentConstructor = d => ((IDocumentBaseInternal)d).OwnerType = DocumentOwnerType.OverviewContainer;
+            documentConstructor = d => d.OwnerType = DocumentOwnerType.OverviewContainer;
 
         return Infrastructure.MakeDocument<IDocumentInternal>(TargetDocFactoryId, null, TargetDocId, TargetDocumentContext, documentConstructor);
     }

@@ -144,7 +144,7 @@ sealed class AppMonitorDocumentViewModel : Document
 	public override object GetView(object context = null!)
 	{
 		// Returns the cached view so the document does not build a new view on reactivation.
-		return _view ?? (object)base.GetView(context);
+		return _view ?? base.GetView(context);
 	}
 
 	protected override void OnPollingActivated(bool isFirst) => RefreshData();

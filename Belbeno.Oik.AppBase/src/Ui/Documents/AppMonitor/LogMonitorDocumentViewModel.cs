@@ -103,7 +103,7 @@ sealed class LogMonitorDocumentViewModel : Document
 
 	public override object GetView(object context = null!)
 	{
-		return _view ?? (object)base.GetView(context);
+		return _view ?? base.GetView(context);
 	}
 
 	protected override void OnPollingActivated(bool isFirst) => RefreshData();

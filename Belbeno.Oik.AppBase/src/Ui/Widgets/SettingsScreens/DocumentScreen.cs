@@ -130,6 +130,6 @@ public class DocumentScreen : ScreenBase
             return;
 
         await ((IDocumentBase)TargetWidget).TryChangeDocIdAsync(docId);
-        ((IDocumentBase)Owner).RefreshView();
+        Owner.RefreshView();
     }
 }

@@ -80,7 +80,7 @@ public class TmaScreen : ScreenBase
             // stored value again.
             if (!TmaStruct.TryParse(_tmaType, value, out var tma))
             {
-                ((IDocumentBase)Owner).RefreshView();
+                Owner.RefreshView();
                 return;
             }
 
@@ -98,6 +98,6 @@ public class TmaScreen : ScreenBase
             return;
 
         await ((IDocumentBase) TargetWidget).TryChangeDocIdAsync(docId);
-        ((IDocumentBase)Owner).RefreshView();
+        Owner.RefreshView();
     }
 }
