@@ -19,7 +19,7 @@ public class ThreadLauncher : IThreadLauncher
 	private readonly IThreadPayload _payload;
 
 	private Thread? _thread;
-	private bool _flag1;
+	private bool _isStarted;
 
 	#endregion
 
@@ -54,8 +54,8 @@ public class ThreadLauncher : IThreadLauncher
 	public void Start(string threadName)
 	{
 		// One thread per launcher. Start is allowed again only after StopCore has reset the flag.
-		if (_flag1) throw new Exception("Wrong usage");
-		_flag1 = true;
+		if (_isStarted) throw new Exception("Wrong usage");
+		_isStarted = true;
 
 		_thread = new Thread(ThreadStartHandler) {Name = threadName};
 		_thread.Start();
@@ -109,10 +109,10 @@ public class ThreadLauncher : IThreadLauncher
 
 				if (millisecondsTimeout > 100)
 				{
-					var q1 = millisecondsTimeout / 100;
+					var stepCount = millisecondsTimeout / 100;
 					// Polls every 100 ms so an early exit cuts the wait short; 500 ms gives five
 					// steps.
-					SplittedSleep(100, q1, () => !_thread.IsAlive);
+					SplittedSleep(100, stepCount, () => !_thread.IsAlive);
 				}
 				else 
 					Thread.Sleep(millisecondsTimeout);
@@ -123,7 +123,7 @@ public class ThreadLauncher : IThreadLauncher
 			}
 
 			_thread = null;
-			_flag1 = false;
+			_isStarted = false;
 		}
 		// Subscribers are dropped on every Stop, even if the thread was never started.
 		ProcessDone = null;
@@ -137,7 +137,7 @@ public class ThreadLauncher : IThreadLauncher
 	~ThreadLauncher()
 	{
 		// Runs on the finalizer thread, where Join can block finalization indefinitely.
-		if (_flag1)
+		if (_isStarted)
 			StopCore(10);
 	}
 

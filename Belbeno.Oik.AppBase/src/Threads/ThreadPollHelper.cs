@@ -159,10 +159,10 @@ public abstract class ThreadPollHelper<TOwner> : IPollHelper, IThreadPayload
 
 					if (_sleepAfterJobInMilliseconds > 100)
 					{
-						var q1 = _sleepAfterJobInMilliseconds / 100;
+						var stepCount = _sleepAfterJobInMilliseconds / 100;
 						// The sleep is broken by the stop flag only; a replaced executor or a
 						// disposing owner is noticed after the full sleep.
-						CoreUtils.SplittedSleep(100, q1, () => _stopRequested);
+						CoreUtils.SplittedSleep(100, stepCount, () => _stopRequested);
 					}
 					else
 					{
