@@ -439,10 +439,10 @@ public partial class CanvasWsView : UserControl, ICanvasWorkspaceView
         _dropWidget = null;
         if (!_dropWidgetIsIndependent)
         {
-            var doc2 = _infr.Clone(document) as IOverlayDocument;
-            if (doc2 == null)
+            var clone = _infr.Clone(document) as IOverlayDocument;
+            if (clone == null)
                 return;
-            document = doc2;
+            document = clone;
         }
 
         // Adding half the pointer width back recovers the cursor point; the two unused sides stay

@@ -441,11 +441,11 @@ namespace AppBaseNs.UiBlocks.Shell
 
 		private double GetAvailableTabsSpace()
 		{
-			var d1 = _tabsPanelElement.ActualWidth;
-			var d2 = _addTabButtonElement!.ActualWidth;
+			var tabsPanelWidth = _tabsPanelElement.ActualWidth;
+			var addTabButtonWidth = _addTabButtonElement!.ActualWidth;
 			// The width of the add button and a 2 px margin are taken off the panel width. The
 			// result can be negative on a very narrow panel.
-			return d1 - d2 - 2d;
+			return tabsPanelWidth - addTabButtonWidth - 2d;
 		}
 
 		private double GetActualTabsSpace()
