@@ -53,7 +53,7 @@ internal partial class AppMonitorDocumentView : UserControl {
 
     private bool _isDevServerDirect;
 
-    private int _xxx;
+    private int _testFaultPoint;
 
     private int _execImplementation = 2;
 
@@ -373,7 +373,7 @@ internal partial class AppMonitorDocumentView : UserControl {
             using (var reader = cmd.ExecuteReader()) {
                 Console.WriteLine("cmd.ExecuteReader() END -----");
 
-                if (_xxx == 1)
+                if (_testFaultPoint == 1)
                     _infr.ReOpenSqlRedirector(false);
 
                 var columns = reader.GetColumnSchema();
@@ -388,7 +388,7 @@ internal partial class AppMonitorDocumentView : UserControl {
                 var rows = 0;
                 while (reader.Read()) {
 
-                    if (_xxx == 2)
+                    if (_testFaultPoint == 2)
                         _infr.ReOpenSqlRedirector(false);
 
 
@@ -438,27 +438,27 @@ internal partial class AppMonitorDocumentView : UserControl {
             JoLog.Write(LogEventLevel.Information, 51, 1, "cmd.ExecuteReaderAsync() BEG -----", null, false);
 
 
-            var t1 = cmd.ExecuteReaderAsync(_stopCts.Token);
+            var readerTask = cmd.ExecuteReaderAsync(_stopCts.Token);
 
-            if (_xxx == 11) CancelAsyncOperation();
+            if (_testFaultPoint == 11) CancelAsyncOperation();
 
-            var t2 = t1.ConfigureAwait(true);
+            var configuredReaderTask = readerTask.ConfigureAwait(true);
 
-            var t2Status = t1.Status;
+            var readerTaskStatus = readerTask.Status;
 
             if (_viewModel.MagicNumber == 1) CancelAsyncOperation();
 
             // The await resumes on the UI thread, so table and reader work below may touch
             // UI-bound state; a cancel requested before this point surfaces as an exception caught
             // below, with tableGot still false and the grid left as it was.
-            NpgsqlDataReader? reader0 = await t2;
+            NpgsqlDataReader? reader0 = await configuredReaderTask;
 
-            if (_xxx == 13) CancelAsyncOperation();
+            if (_testFaultPoint == 13) CancelAsyncOperation();
 
             try {
                 JoLog.Write(LogEventLevel.Information, 51, 1, "cmd.ExecuteReaderAsync() END -----", null, false);
 
-                if (_xxx == 1)
+                if (_testFaultPoint == 1)
                     _infr.ReOpenSqlRedirector(false);
 
                 // A null reader returns early, but the finally still calls Dispose on it.
@@ -486,7 +486,7 @@ internal partial class AppMonitorDocumentView : UserControl {
                         }
                     }
 
-                    if (_xxx == 2)
+                    if (_testFaultPoint == 2)
                         _infr.ReOpenSqlRedirector(false);
 
 
