@@ -119,18 +119,18 @@ namespace AppBaseNs.InfrastructureNs {
 						StringComparison.InvariantCultureIgnoreCase)) {
 						// "/logl_3" gives 3. A value outside 0..5 or text that does not parse is
 						// ignored, and the earlier level is kept.
-						var s1 = s.Substring(6);
-						var n = ConvertUtils.ParseInt(s1, -1);
+						var optionValue = s.Substring(6);
+						var n = ConvertUtils.ParseInt(optionValue, -1);
 						if (n >= 0 && n <= 5) {
 							logEventLevelMin = n;
 						}
 					} else if (s.StartsWith("/logp_",
 						StringComparison.InvariantCultureIgnoreCase)) {
-						var s1 = s.Substring(6);
+						var optionValue = s.Substring(6);
 						// "/logp_2_4" sets the general level to 2 and the SQL level to 4.
 						// "/logp_2" sets only the general level. A part that does not parse is
 						// stored as -1.
-						var split = s1?.Split('_');
+						var split = optionValue?.Split('_');
 						if (split != null) {
 							if (split.Length >= 1) {
 								LogVerbosityLevel = ConvertUtils.ParseInt(split[0], -1);
@@ -141,8 +141,8 @@ namespace AppBaseNs.InfrastructureNs {
 						}
 					} else if (s.StartsWith("/logt_",
 						StringComparison.InvariantCultureIgnoreCase)) {
-						var s1 = s.Substring(6);
-						var split = s1?.Split('_');
+						var optionValue = s.Substring(6);
+						var split = optionValue?.Split('_');
 						// Needs exactly two parts, for example "/logt_7_1". Topics with a number
 						// of 0 or less are dropped. The on value is stored as parsed, so it is -1
 						// if it is not a number.
@@ -165,26 +165,26 @@ namespace AppBaseNs.InfrastructureNs {
 						if (ii == args.Length) {
 							break;
 						}
-						var s1 = args[ii].Trim();
-						if (!s1.StartsWith("/")) {
+						var nextArg = args[ii].Trim();
+						if (!nextArg.StartsWith("/")) {
 							i++;
-							var sUser = s1;
+							var sUser = nextArg;
 							ii++;
 							if (ii == args.Length) {
 								break;
 							}
-							s1 = args[ii].Trim();
-							if (!s1.StartsWith("/")) {
+							nextArg = args[ii].Trim();
+							if (!nextArg.StartsWith("/")) {
 								i++;
-								var sPassword = s1;
+								var sPassword = nextArg;
 								ii++;
 								if (ii == args.Length) {
 									break;
 								}
-								s1 = args[ii].Trim();
-								if (!s1.StartsWith("/")) {
+								nextArg = args[ii].Trim();
+								if (!nextArg.StartsWith("/")) {
 									i++;
-									var sMainServer = s1;
+									var sMainServer = nextArg;
 									IsAutoLogon = true;
 									P1 = sPassword;
 									AutoUser = sUser;
@@ -193,10 +193,10 @@ namespace AppBaseNs.InfrastructureNs {
 									if (ii == args.Length) {
 										break;
 									}
-									s1 = args[ii].Trim();
-									if (!s1.StartsWith("/")) {
+									nextArg = args[ii].Trim();
+									if (!nextArg.StartsWith("/")) {
 										i++;
-										var sBackupServer = s1;
+										var sBackupServer = nextArg;
 										AutoBackupServer = sBackupServer;
 									}
 								}
