@@ -117,13 +117,13 @@ namespace AppNs.Ui.D1Input
         }
 
         public async void Test2() {
-            string sss = await GetGlobalModalService().InputStringAsync("Ввод пароля", "Пароль", "Выходи");
+            string password = await GetGlobalModalService().InputStringAsync("Ввод пароля", "Пароль", "Выходи");
             // A null result means cancel, and the current value is left unchanged.
-            if (sss == null) {
+            if (password == null) {
                 return;
             }
 
-            Value = sss;
+            Value = password;
         }
 
         public async void Test3() {
