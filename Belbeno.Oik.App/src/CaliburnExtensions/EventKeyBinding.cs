@@ -39,8 +39,7 @@ namespace AppNs.CaliburnExtensions
                         // work.
                         var key = (Key)Enum.Parse(typeof(Key), splits[1], true);
 
-                        var trigger = new KeyTrigger { Key = key };
-                        return trigger;
+                        return new KeyTrigger { Key = key };
 
                     case "Gesture": // http://wpftutorial.net/InputBindingsAndCommands.html
                         var converter = new MultiKeyGestureConverter();

@@ -300,8 +300,7 @@ namespace AppBaseNs.DataServices
         ORDER BY created_at DESC
         LIMIT 2000";
 
-            var result = (await sql.DbConnection.QueryAsync<OperjAuditDto>(commandText, p)).ToList();
-            return result;
+            return (await sql.DbConnection.QueryAsync<OperjAuditDto>(commandText, p)).ToList();
         }
 
         // OPERJ templates

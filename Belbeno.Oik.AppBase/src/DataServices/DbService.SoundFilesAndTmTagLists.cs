@@ -147,9 +147,7 @@ public partial class DbService
                           FROM oik_tmtag_list
                           WHERE id = @Id";
 
-        var name = await sql.DbConnection.QueryFirstOrDefaultAsync<string>(query, new { Id = id });
-        
-        return name;
+        return await sql.DbConnection.QueryFirstOrDefaultAsync<string>(query, new { Id = id });
     }
     
     public async Task<(List<TmAddr> statuses, List<TmAddr> analogs, List<TmAddr> accums)>

@@ -74,8 +74,7 @@ namespace AppBaseNs.DataServices
             // The new scheme number is the last one plus one, e.g. 41 gives 42; two clients
             // creating at once could read the same value.
             var lastSchemeId = await DbService.GetLastSchemeId();
-            var id = await DbService.CreateSchemeWithoutContent(name, lastSchemeId + 1, userId, groupId);
-            return id;
+            return await DbService.CreateSchemeWithoutContent(name, lastSchemeId + 1, userId, groupId);
         }
 
         /// <summary>

@@ -128,8 +128,7 @@ public class TmaEditor : EditorBase<EditableTma>, ITmaEditorDocument, IOrderPare
       throw new Exception("А смысл?");
     var data = new EditableTma(restrictToTmaType, false);
     data.UnsafeSetData(tmaStru);
-    var result = ShowAsync(dialogService, EditorMode.Edit, data, false, caption, () => { return onOk(data.GetData()); });
-    return result;
+    return ShowAsync(dialogService, EditorMode.Edit, data, false, caption, () => { return onOk(data.GetData()); });
   }
 
   public bool EditModal(TmaType restrictToTmaType,
