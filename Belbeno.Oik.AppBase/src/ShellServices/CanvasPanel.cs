@@ -37,12 +37,12 @@ namespace AppBaseNs.ShellServices {
         /// Set once a draggable item has been pressed and its starting offsets recorded; move
         /// events are ignored until then.
         /// </summary>
-        private bool _isDragInProgress1;
+        private bool _isPressTracked;
         /// <summary>
         /// Becomes true once the cursor passes the GridCell threshold, and stays true until
         /// release; on release it decides between drag completion and click.
         /// </summary>
-        private bool _isDragInProgress2;
+        private bool _isDragStarted;
 
         public static bool GetCanBeDragged(UIElement uiElement) {
             if (uiElement == null) {
@@ -114,8 +114,8 @@ namespace AppBaseNs.ShellServices {
             // State is cleared before the design-mode check, so leaving design mode drops any
             // stale drag.
             _elementBeingDragged = null;
-            _isDragInProgress1 = false;
-            _isDragInProgress2 = false;
+            _isPressTracked = false;
+            _isDragStarted = false;
 
             base.OnPreviewMouseLeftButtonDown(e);
             if (!IsDesignMode) {
@@ -208,7 +208,7 @@ namespace AppBaseNs.ShellServices {
                 _origVertOffset = new OffsetPair { UseOffset1 = useTop, Offset1 = top, Offset2 = bottom };
             }
 
-            _isDragInProgress1 = true;
+            _isPressTracked = true;
 
             if (IsConservativeDesignMode) {
                 e.Handled = true;
@@ -222,7 +222,7 @@ namespace AppBaseNs.ShellServices {
         }
 
         private void OnPreviewMouseMoveImpl(MouseEventArgs e) {
-            if (_elementBeingDragged == null || !_isDragInProgress1) {
+            if (_elementBeingDragged == null || !_isPressTracked) {
                 return;
             }
 
@@ -238,9 +238,9 @@ namespace AppBaseNs.ShellServices {
             double x = cursorLocation.X - _origCursorLocation.X;
             double y = cursorLocation.Y - _origCursorLocation.Y;
 
-            if (!_isDragInProgress2) {
+            if (!_isDragStarted) {
                 // With GridCell 4, a move of (3, 4) is still a click; (5, 0) starts a drag.
-                _isDragInProgress2 = Math.Abs(x) > GridCell || Math.Abs(y) > GridCell;
+                _isDragStarted = Math.Abs(x) > GridCell || Math.Abs(y) > GridCell;
             }
 
             // Determine the horizontal offset.
@@ -347,15 +347,15 @@ namespace AppBaseNs.ShellServices {
 
             // Only a real drag pushes the final layout to a proxy; a short press with the left
             // button is treated as selection.
-            if (_isDragInProgress2) {
+            if (_isDragStarted) {
                 ParseElement(element, out _, out _, out IWidgetProxy widgetProxy);
                 widgetProxy?.UpdateAfterDesign(ActualWidth, ActualHeight);
             } else if (e.ChangedButton == MouseButton.Left) {
                 OnDesignClick(element);
             }
 
-            _isDragInProgress1 = false;
-            _isDragInProgress2 = false;
+            _isPressTracked = false;
+            _isDragStarted = false;
         }
 
         protected virtual void OnDesignClick(UIElement element) {

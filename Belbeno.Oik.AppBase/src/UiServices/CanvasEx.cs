@@ -22,8 +22,8 @@ namespace AppBaseNs.UiServices
 		/// Set on mouse down once a drag target is captured; the second flag becomes true only
 		/// after the cursor moves more than GridCell in either axis.
 		/// </summary>
-		private bool _isDragInProgress1;
-		private bool _isDragInProgress2;
+		private bool _isPressTracked;
+		private bool _isDragStarted;
 
 		public static readonly DependencyProperty CanBeDraggedProperty;
 		public static readonly DependencyProperty IsDesignModeProperty;
@@ -125,8 +125,8 @@ namespace AppBaseNs.UiServices
 			// Reset on every press so a capture left over from an earlier press never continues
 			// into a new drag.
 			_elementBeingDragged = null;
-			_isDragInProgress1 = false;
-			_isDragInProgress2 = false;
+			_isPressTracked = false;
+			_isDragStarted = false;
 
 			base.OnPreviewMouseLeftButtonDown(e);
 
@@ -201,7 +201,7 @@ namespace AppBaseNs.UiServices
 				Offset2 = origVertBottom
 			};
 
-			_isDragInProgress1 = true;
+			_isPressTracked = true;
 			// Handled so the child does not also process the press as a normal click while in
 			// design mode.
 			e.Handled = true;
@@ -215,7 +215,7 @@ namespace AppBaseNs.UiServices
 
 		private void OnPreviewMouseMoveImpl(MouseEventArgs e)
 		{
-			if (_elementBeingDragged == null || !_isDragInProgress1)
+			if (_elementBeingDragged == null || !_isPressTracked)
 				return;
 
 			// Moves that arrive after the button was released outside the capture are ignored.
@@ -226,8 +226,8 @@ namespace AppBaseNs.UiServices
 			var deltaX = cursorLocation.X - _origCursorLocation.X;
 			var deltaY = cursorLocation.Y - _origCursorLocation.Y;
 
-			if (!_isDragInProgress2)
-				_isDragInProgress2 = Math.Abs(deltaX) > GridCell || Math.Abs(deltaY) > GridCell;
+			if (!_isDragStarted)
+				_isDragStarted = Math.Abs(deltaX) > GridCell || Math.Abs(deltaY) > GridCell;
 
 			double newOffsX;
 			if (_origHorizOffset.UseOffset1)
@@ -344,8 +344,8 @@ namespace AppBaseNs.UiServices
 			var element = _elementBeingDragged;
 			_elementBeingDragged = null;
 			element.ReleaseMouseCapture();
-			_isDragInProgress1 = false;
-			_isDragInProgress2 = false;
+			_isPressTracked = false;
+			_isDragStarted = false;
 		}
 
 		/// <summary>

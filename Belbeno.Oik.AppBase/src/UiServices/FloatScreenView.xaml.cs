@@ -20,8 +20,8 @@ namespace AppBaseNs.UiServices
 		private bool _allowDragOutOfView;
 		private bool _isAutoSide;
 		private Point _origCursorLocation;
-		private bool _isDragInProgress1;
-		private bool _isDragInProgress2;
+		private bool _isPressTracked;
+		private bool _isDragStarted;
 		private OffsetPair _origHorizOffset;
 		private OffsetPair _origVertOffset;
 
@@ -45,15 +45,15 @@ namespace AppBaseNs.UiServices
 		/// </summary>
 		private void DialogElement_OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			if (JoFeature.DragMovePatch.IsEnabled && _isDragInProgress1)
+			if (JoFeature.DragMovePatch.IsEnabled && _isPressTracked)
 			{
-				_isDragInProgress1 = false;
-				_isDragInProgress2 = false;
+				_isPressTracked = false;
+				_isDragStarted = false;
 				return;
 			}
 
-			_isDragInProgress1 = false;
-			_isDragInProgress2 = false;
+			_isPressTracked = false;
+			_isDragStarted = false;
 
 			// игнорировать клики по вложенным контролам (кроме UserControl и ContentControl),
 			// чтобы не мешать их собственной обработке кликов
@@ -135,13 +135,13 @@ namespace AppBaseNs.UiServices
 
 			// Only the first flag is set here. Actual movement waits until the cursor passes the
 			// threshold, so a plain click still reaches the content.
-			_isDragInProgress1 = true;
+			_isPressTracked = true;
 			e.Handled = true;
 		}
 
 		private void DialogElement_OnPreviewMouseMove(object sender, MouseEventArgs e)
 		{
-			if (!_isDragInProgress1) return;
+			if (!_isPressTracked) return;
 			// Skips moves after the button was released outside the window without an up event.
 			if (e.LeftButton != MouseButtonState.Pressed) return;
 
@@ -151,13 +151,13 @@ namespace AppBaseNs.UiServices
 			var offsetX = location.X - _origCursorLocation.X; // положительное - переместили правее, изменилось положение Left и Right
 			var offsetY = location.Y - _origCursorLocation.Y; // положительное - переместили ниже, изменилось положение Top и Bottom
 
-			if (!_isDragInProgress2)
+			if (!_isDragStarted)
 			{
 				// Movement of more than 8 units on either axis starts the visual drag. Smaller
 				// jitter is ignored, and the release then stays unhandled so it still works as a
 				// click.
-				_isDragInProgress2 = Math.Abs(offsetX) > 8 || Math.Abs(offsetY) > 8;
-				if (!_isDragInProgress2) return;
+				_isDragStarted = Math.Abs(offsetX) > 8 || Math.Abs(offsetY) > 8;
+				if (!_isDragStarted) return;
 			}
 
 			double newHorizOffset, newVertOffset;
@@ -286,13 +286,13 @@ namespace AppBaseNs.UiServices
 
 		private void DialogElement_OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			if (!_isDragInProgress1) return;
+			if (!_isPressTracked) return;
 			// Swallows the release only after a real drag, so a click below the threshold still
 			// reaches the content.
-			e.Handled = _isDragInProgress2;
+			e.Handled = _isDragStarted;
 			DialogElement.ReleaseMouseCapture();
-			_isDragInProgress1 = false;
-			_isDragInProgress2 = false;
+			_isPressTracked = false;
+			_isDragStarted = false;
 		}
 
 		/// <summary>

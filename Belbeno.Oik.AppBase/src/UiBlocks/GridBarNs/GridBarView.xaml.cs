@@ -32,8 +32,8 @@ DragDropEffects _dropEffect;
 int _memDropRow, _memDropCol;
 DragDropEffects _memDropEffect;
 Point _origCursorLocation;
-bool _isDragInProgress1;
-bool _isDragInProgress2;
+bool _isPressTracked;
+bool _isDragStarted;
 bool _dragEscapePressed;
 
 public GridBarControlPanel Grid
@@ -330,9 +330,9 @@ void PART_DesignComplement_OnPreviewMouseLeftButtonDown(object sender, MouseButt
 	{
 	// With the patch on, a button-down that arrives while a press is still tracked is treated as
 	// stray. It clears the drag state and is not handled as a new press.
-	if (JoFeature.DragMovePatch.IsEnabled && _isDragInProgress1)
+	if (JoFeature.DragMovePatch.IsEnabled && _isPressTracked)
 		{//	Stray event
-		_isDragInProgress1 = _isDragInProgress2 = false;
+		_isPressTracked = _isDragStarted = false;
 		return;
 		}
 
@@ -340,16 +340,16 @@ void PART_DesignComplement_OnPreviewMouseLeftButtonDown(object sender, MouseButt
 		return;
 
 	_origCursorLocation = e.GetPosition(this);
-	_isDragInProgress1 = true;
-	_isDragInProgress2 = false;
+	_isPressTracked = true;
+	_isDragStarted = false;
 	}
 
 void PART_DesignComplement_OnPreviewMouseMove(object sender, MouseEventArgs e)
 	{
-	if (!_isDragInProgress1)
+	if (!_isPressTracked)
 		return;
 
-	if (_isDragInProgress2)
+	if (_isDragStarted)
 		return;
 
 	if (!GridBarControl.IsDesignMode)
@@ -363,13 +363,13 @@ void PART_DesignComplement_OnPreviewMouseMove(object sender, MouseEventArgs e)
 	if (fe.DataContext is not IGridBarItem item)
 		return;
 
-	var mpc = e.GetPosition(this);
-	var dx = mpc.X - _origCursorLocation.X;
-	var dy = mpc.Y - _origCursorLocation.Y;
+	var cursorLocation = e.GetPosition(this);
+	var dx = cursorLocation.X - _origCursorLocation.X;
+	var dy = cursorLocation.Y - _origCursorLocation.Y;
 	// Dragging starts only after the cursor moves more than 4 units on either axis, so a plain
 	// click doesn't start a drag.
-	_isDragInProgress2 = Math.Abs(dx) > 4 || Math.Abs(dy) > 4;
-	if (!_isDragInProgress2)
+	_isDragStarted = Math.Abs(dx) > 4 || Math.Abs(dy) > 4;
+	if (!_isDragStarted)
 		return;
 
 	e.Handled = true;	//	*** Required to prevent dead dragging
@@ -383,7 +383,7 @@ void PART_DesignComplement_OnPreviewMouseMove(object sender, MouseEventArgs e)
 	if (effects == DragDropEffects.None && !_dragEscapePressed)
 		_viewModel.RemoveItemWithConfirm(item);
 	// Both flags are cleared only after the blocking drag returns.
-	_isDragInProgress1 = _isDragInProgress2 = false;
+	_isPressTracked = _isDragStarted = false;
 	}
 
 protected override void OnQueryContinueDrag(QueryContinueDragEventArgs e)
