@@ -117,7 +117,7 @@ namespace AppBaseNs.TmServices
 		// П Р О М Е Ж У Т О Ч Н Ы Е   Д А Н Н Ы Е --------------------------
 		// Это данные которые существуют только на время циклов и этапов. Они вычисляются внутри итераций.
 
-		uint _countdown1;
+		uint _fullJobCountdown;
 
 
 		// Ф У Н К Ц И И ---------------------------------------------------------
@@ -152,7 +152,7 @@ namespace AppBaseNs.TmServices
 		{
 			// Any state other than FullConnection forces the full check on this iteration.
 			if (_serverService.ConnectionState != OikConnectionState.FullConnection)
-				_countdown1 = 0;
+				_fullJobCountdown = 0;
 
 
 			// Server time is refreshed on every iteration, skipped ones included; a null result
@@ -165,9 +165,9 @@ namespace AppBaseNs.TmServices
 
 			// After a full check the countdown is 4, so the next four iterations only refresh the
 			// time and the fifth checks again; ForceValidation overrides the countdown.
-			if (!_orderValidation && _countdown1 > 0)
+			if (!_orderValidation && _fullJobCountdown > 0)
 			{
-				_countdown1--;
+				_fullJobCountdown--;
 				return;
 			}
 
@@ -250,7 +250,7 @@ namespace AppBaseNs.TmServices
 			_orderValidation = false;
 
 			_serverService.UpdateConnectionState(OikConnectionState.FullConnection, _reconnectCount, _isInRecovery);
-			_countdown1 = SkipFullJobCount;
+			_fullJobCountdown = SkipFullJobCount;
 		}
 
 		private const int SkipFullJobCount = 4;

@@ -155,8 +155,8 @@ namespace AppBaseNs.TmServices
             _alertsDigest2 = default;
 
             _soundDigest = default;
-            _soundDigest1 = default;
-            _soundDigest2 = default;
+            _eventsSoundDigest = default;
+            _alertsSoundDigest = default;
 
 
             Api.TmEventsAcked += OnServerAcked;
@@ -713,8 +713,8 @@ namespace AppBaseNs.TmServices
         #region  SoundDigest -------------------------------------------------------
 
         private TmEventImportances _soundDigest;
-        private TmEventImportances _soundDigest1;
-        private TmEventImportances _soundDigest2;
+        private TmEventImportances _eventsSoundDigest;
+        private TmEventImportances _alertsSoundDigest;
 
 
         public event SoundDigestEventHandler SoundDigestChanged;
@@ -729,13 +729,13 @@ namespace AppBaseNs.TmServices
 
         internal void UpdateSoundDigestFromEvents(TmEventImportances digest)
         {
-            _soundDigest1 = digest;
+            _eventsSoundDigest = digest;
             UpdateSoundDigest();
         }
 
         internal void UpdateSoundDigestFromAlerts(TmEventImportances digest)
         {
-            _soundDigest2 = digest;
+            _alertsSoundDigest = digest;
             UpdateSoundDigest();
         }
 
@@ -744,7 +744,7 @@ namespace AppBaseNs.TmServices
             // Sound importances are the union of the event and alert sources; the event is raised
             // only when the union changes. These writes happen without taking the digest lock that
             // GetSoundDigest uses.
-            var result = _soundDigest1 | _soundDigest2;
+            var result = _eventsSoundDigest | _alertsSoundDigest;
 
             if (result == _soundDigest)
                 return;

@@ -42,8 +42,8 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
         /// Flag 1 tracks order changes in the user's own list and flag 2 in the shared list. Each
         /// flag is saved and cleared only in EnsureSaveChanges.
         /// </summary>
-        private bool _hasChangesOfOrder1;
-        private bool _hasChangesOfOrder2;
+        private bool _hasChangesOfOrderOwn;
+        private bool _hasChangesOfOrderForeign;
 
         private IBookmarkManagerDocumentView _view;
 
@@ -119,7 +119,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
                 {
                     case NotifyCollectionChangedAction.Add:
                     case NotifyCollectionChangedAction.Move:
-                        _hasChangesOfOrder1 = true;
+                        _hasChangesOfOrderOwn = true;
                         break;
                 }
             };
@@ -130,7 +130,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
                 {
                     case NotifyCollectionChangedAction.Add:
                     case NotifyCollectionChangedAction.Move:
-                        _hasChangesOfOrder2 = true;
+                        _hasChangesOfOrderForeign = true;
                         break;
                 }
             };
@@ -146,7 +146,7 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
                 // when the order is saved on deactivate.
                 var item = new Item(this, Infr.DataContext.PageUpdateApi.Add(_currentWorkspace, _newName));
                 _ownItems.Insert(0, item);
-                _hasChangesOfOrder1 = true;
+                _hasChangesOfOrderOwn = true;
             }, p => _currentWorkspace != null);
 
             ItemUpdateCommand = new RelayCommand(p =>
@@ -225,9 +225,9 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
                 coll.Move(ix, ix - 1);
 
                 if (item.IsMy)
-                    _hasChangesOfOrder1 = true;
+                    _hasChangesOfOrderOwn = true;
                 else
-                    _hasChangesOfOrder2 = true;
+                    _hasChangesOfOrderForeign = true;
 
             }, p => p != null && ((Item)p).CanMoveUp());
 
@@ -240,9 +240,9 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
                 coll.Move(ix, ix + 1);
 
                 if (item.IsMy)
-                    _hasChangesOfOrder1 = true;
+                    _hasChangesOfOrderOwn = true;
                 else
-                    _hasChangesOfOrder2 = true;
+                    _hasChangesOfOrderForeign = true;
 
             }, p => p != null && ((Item)p).CanMoveDown());
         }
@@ -397,14 +397,14 @@ namespace AppBaseNs.Ui.SideDocumentsSo.BookmarkManager
 
         private void EnsureSaveChanges()
         {
-            if (_hasChangesOfOrder1)
+            if (_hasChangesOfOrderOwn)
                 SaveChangesOfOrderOwn();
 
-            if (_hasChangesOfOrder2)
+            if (_hasChangesOfOrderForeign)
                 SaveChangesOfOrderForeign();
 
-            _hasChangesOfOrder1 = false;
-            _hasChangesOfOrder2 = false;
+            _hasChangesOfOrderOwn = false;
+            _hasChangesOfOrderForeign = false;
         }
 
         private void SaveChangesOfOrderOwn()
