@@ -1371,8 +1371,8 @@ namespace AppBaseNs.ShellServices
             var classId = Bed?.FactoryId;
             if (VarKey.IsNull(classId)) return false;
 
-            var x = Infr.RegularDocFactoryService.FindFactory(classId);
-            return x?.OverlaysDef != null;
+            var factory = Infr.RegularDocFactoryService.FindFactory(classId);
+            return factory?.OverlaysDef != null;
         }
 
         void ApplyCustomOverlays()

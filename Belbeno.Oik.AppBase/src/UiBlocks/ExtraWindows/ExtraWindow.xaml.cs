@@ -59,10 +59,10 @@ void IExtraWindow.BringToFront()
 	{
 	// Switching Topmost off and then on raises the window above the others. The original value is
 	// put back afterwards.
-	var z = Topmost;
+	var wasTopmost = Topmost;
 	Topmost = false;
 	Topmost = true;
-	Topmost = z;
+	Topmost = wasTopmost;
 	}
 
 void IExtraWindow.SetShowInTaskbar(bool value)
