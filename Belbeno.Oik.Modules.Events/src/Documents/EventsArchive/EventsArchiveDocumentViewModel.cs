@@ -271,36 +271,36 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 
 		/// <summary>
 		/// The two archives are queried in sequence, so a failed event query skips the user-action
-		/// query and leaves success2 false. The finally block still refreshes the list and clears
+		/// query and leaves userActionsLoaded false. The finally block still refreshes the list and clears
 		/// IsBusy, and the exception then propagates to the caller.
 		/// </summary>
 		private async Task UpdateAsyncCore(TmEventFilter filter, bool inBlockingUI)
 		{
 			Filter = filter;
 
-			IReadOnlyCollection<TmEvent> events1 = null;
-			IReadOnlyCollection<TmUserAction> events2 = null;
-			var success1 = false;
-			var success2 = false;
-			int cnt1 = 0;
-			int cnt2 = 0;
+			IReadOnlyCollection<TmEvent> events = null;
+			IReadOnlyCollection<TmUserAction> userActions = null;
+			var eventsLoaded = false;
+			var userActionsLoaded = false;
+			int eventCount = 0;
+			int userActionCount = 0;
 			try
 			{
 				IsBusy = true;
-				events1 = await _api.GetEventsArchive(filter);
-				success1 = true;
+				events = await _api.GetEventsArchive(filter);
+				eventsLoaded = true;
 
-				if (events1 != null)
+				if (events != null)
 				{
-					cnt1 = events1.Count;
+					eventCount = events.Count;
 				}
 
-				events2 = await _api.GetUserActionsArchive(filter);
-				success2 = true;
+				userActions = await _api.GetUserActionsArchive(filter);
+				userActionsLoaded = true;
 
-				if (events2 != null)
+				if (userActions != null)
 				{
-					cnt2 = events2.Count;
+					userActionCount = userActions.Count;
 				}
 			}
 			finally
@@ -322,7 +322,7 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 					{
 						// The old list is kept only when both queries failed; if the first
 						// succeeded and the second threw, the list shows events alone.
-						if (success1 | success2)
+						if (eventsLoaded | userActionsLoaded)
 						{
 							// Notifications are suspended so that Clear and both AddRange calls
 							// raise a single Refresh instead of one change per item.
@@ -330,16 +330,16 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 							try
 							{
 								Events.Clear();
-								if (cnt1 != 0)
+								if (eventCount != 0)
 								{
-									// cnt1 and cnt2 are non-zero only when their collections were
+									// eventCount and userActionCount are non-zero only when their collections were
 									// non-null, so checking the count also guards against null.
-									Events.AddRange(events1.Select(ev => new TmUnionEventProxy(ev,
+									Events.AddRange(events.Select(ev => new TmUnionEventProxy(ev,
 										FindTagName(ev.NoteTagId))));
 								}
-								if (cnt2 != 0)
+								if (userActionCount != 0)
 								{
-									Events.AddRange(events2.Select(ev => new TmUnionEventProxy(ev,
+									Events.AddRange(userActions.Select(ev => new TmUnionEventProxy(ev,
 										FindTagName(ev.NoteTagId))));
 								}
 							}
@@ -361,11 +361,11 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 
 						// At most one error toast is shown; a failed event query hides whether
 						// user actions would also have failed.
-						if (!success1)
+						if (!eventsLoaded)
 						{
 							_infr.ToastService.Show(this, "Ошибка запроса");
 						}
-						else if (!success2)
+						else if (!userActionsLoaded)
 						{
 							_infr.ToastService.Show(this, "Ошибка запроса пользовательских событий");
 						}
@@ -373,17 +373,17 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 						// Counts come from whatever query succeeded, so after a partial failure
 						// both an error toast and a count toast can appear. For example, 3 events
 						// and 2 actions give "Загружено 5 событий".
-						if (cnt1 > 0 || cnt2 > 0)
+						if (eventCount > 0 || userActionCount > 0)
 						{
 							var sDeclension = 
-								PluralUtil.GetDeclension(cnt1 + cnt2, "событие", "события", "событий");
+								PluralUtil.GetDeclension(eventCount + userActionCount, "событие", "события", "событий");
 							_infr.ToastService.Show(
-								this, $"Загружено {cnt1 + cnt2} {sDeclension} по заданному фильтру");
+								this, $"Загружено {eventCount + userActionCount} {sDeclension} по заданному фильтру");
 						}
 
 						// The empty-result message needs both queries to succeed; if either
 						// failed, zero rows proves nothing.
-						if (success1 & success2 && cnt1 == 0 && cnt2 == 0)
+						if (eventsLoaded & userActionsLoaded && eventCount == 0 && userActionCount == 0)
 						{
 							_infr.ToastService.Show(this, "События по заданному фильтру отсутствуют");
 						}
@@ -591,16 +591,16 @@ namespace Belbeno.Oik.Modules.Events.Documents.EventsArchive
 
 		public async void OpenSchemeByEquipmentInLocation(DocumentOpenLocation location, TmUnionEventProxy item)
 		{
-			var o = item.UserAction?.ExtraId;
-			if (item.HasActionEquipment && o != null)
-				await OpenSchemeInLocation(location, o.Value);
+			var extraId = item.UserAction?.ExtraId;
+			if (item.HasActionEquipment && extraId != null)
+				await OpenSchemeInLocation(location, extraId.Value);
 		}
 
 		public async void OpenDocumentInLocation(DocumentOpenLocation location, TmUnionEventProxy item)
 		{
-			var o = item.UserAction?.ExtraId;
-			if (item.HasActionDocument && o != null)
-				await TryOpenDocumentInLocation(location, o.Value);
+			var extraId = item.UserAction?.ExtraId;
+			if (item.HasActionDocument && extraId != null)
+				await TryOpenDocumentInLocation(location, extraId.Value);
 		}
 
 		public void OpenChart(TmUnionEventProxy item)
