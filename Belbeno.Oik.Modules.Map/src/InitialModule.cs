@@ -65,7 +65,7 @@ namespace Belbeno.Oik.Modules.Map
             // Cached map data is dropped at the start of logout so the next user never sees the
             // previous session's placemarks.
             Infr.LogoutPhaseOfBeginEvent.AddHandler(
-                (x1, x2) => { DataContext.ClearAll(); });
+                (_, _) => { DataContext.ClearAll(); });
         }
 
         #endregion

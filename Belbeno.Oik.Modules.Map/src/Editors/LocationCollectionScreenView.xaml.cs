@@ -21,8 +21,8 @@ namespace Belbeno.Oik.Modules.Map.Editors
             if (bexp == null)
                 return;
             bexp.UpdateSource();
-            var b1 = bexp.HasError;
-            var b2 = bexp.HasValidationError;
+            var hasError = bexp.HasError;
+            var hasValidationError = bexp.HasValidationError;
         }
 
         public bool HasErrors()

@@ -288,8 +288,8 @@ namespace Belbeno.Oik.Modules.Map.Misc {
                 _boxSpots = new WeakReference(bs);
                 return bs;
             }
-            if (_boxSpots.TryGetTarget(out var bs2)) {
-                return bs2;
+            if (_boxSpots.TryGetTarget(out var cachedBoxSpots)) {
+                return cachedBoxSpots;
             }
             else {
                 var bs = CreateBoxSpots();

@@ -512,13 +512,13 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
             // directly. Bar item is checked first.
             if (e.Data.GetDataPresent(AppDataFormats.BarItem))
             {
-                IGridBarItem item0 = (IGridBarItem)e.Data.GetData(AppDataFormats.BarItem);
-                if (item0 == null)
+                IGridBarItem barItem = (IGridBarItem)e.Data.GetData(AppDataFormats.BarItem);
+                if (barItem == null)
                 {
                     return;
                 }
 
-                _dropWidget = item0.Document as IOverlayDocument;
+                _dropWidget = barItem.Document as IOverlayDocument;
             }
             else if (e.Data.GetDataPresent(AppDataFormats.Widget))
             {

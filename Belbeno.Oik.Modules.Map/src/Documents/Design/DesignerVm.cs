@@ -841,8 +841,8 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
     {
         // NaN and infinity fall back to the default, which is also clamped.
         if (double.IsNaN(value) || double.IsInfinity(value)) return CoerceItemZoom(defaultValue);
-        var value2 = ConvertUtils.ToInt(value, defaultValue);
-        return CoerceItemZoom(value2);
+        var zoom = ConvertUtils.ToInt(value, defaultValue);
+        return CoerceItemZoom(zoom);
     }
 
     public int ToItemZoomMin(int value) => ToItemZoom(value, MinZoomLevel);
@@ -878,9 +878,9 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
                 {
                     foreach (var tagInfo in entity.TagSlots)
                     {
-                        if(tagDict.TryGetValue(tagInfo.TmAddr, out var tag2))
+                        if(tagDict.TryGetValue(tagInfo.TmAddr, out var sharedTag))
                         {
-                            tagInfo.TmTag = tag2;
+                            tagInfo.TmTag = sharedTag;
                             continue;
                         }
                         var tag = tagInfo.TryEnsureTmTag();
@@ -1253,12 +1253,12 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
 
     IEnumerable<ResourceDescriptorEx> IMapDesignerInternal.GetResourceDescriptorCollection(Type resourceType, MapResourcePurpose purpose)
     {
-        var rx = Infrastructure.GetResourceDescriptorCollectionForType(resourceType);
-        foreach (var x in rx)
+        var descriptors = Infrastructure.GetResourceDescriptorCollectionForType(resourceType);
+        foreach (var x in descriptors)
         {
             Infrastructure.TryResolveResource(x, true);
         }
-        return rx;
+        return descriptors;
     }
     public IEnumerable<char> GetGlyphCollection()
     {
@@ -1309,11 +1309,11 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
             var isVisibleOnMap = inVisibleRect;
             if (isVisibleOnMap)
             {
-                var rx = e.ZoomRange;
-                if(!rx.IsEmpty)
+                var zoomRange = e.ZoomRange;
+                if(!zoomRange.IsEmpty)
                 {
-                    if (zoom < rx.Min) isVisibleOnMap = false; ;
-                    if (zoom > rx.Max) isVisibleOnMap = false;
+                    if (zoom < zoomRange.Min) isVisibleOnMap = false; ;
+                    if (zoom > zoomRange.Max) isVisibleOnMap = false;
                 }
             }
             entity.InVisibleRect = inVisibleRect;
