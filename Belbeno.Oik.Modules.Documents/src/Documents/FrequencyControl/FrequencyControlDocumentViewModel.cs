@@ -837,22 +837,22 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
           int lengthLessPeriodDoubled = (int)periodFrom[i];
           int lengthMorePeriodDoubled = (int)periodTo[i];
           int iterationWindow = firstCriteria.Length - arrayWindow;
-          for (int FNXY = 0; FNXY < iterationWindow;)
+          for (int blockStart = 0; blockStart < iterationWindow;)
           {
             double AverageMinuteValue = 0;
-            for (int j = FNXY; j < arrayWindow + FNXY; j++)
+            for (int j = blockStart; j < arrayWindow + blockStart; j++)
               AverageMinuteValue += timeSeriesWithoutBias[j];
             AverageMinuteValue = AverageMinuteValue / arrayWindow;
 
             double dispersion = 0;
-            for (int j = FNXY; j < arrayWindow + FNXY; j++)
+            for (int j = blockStart; j < arrayWindow + blockStart; j++)
               dispersion += Math.Pow(timeSeriesWithoutBias[j] - AverageMinuteValue, 2);
 
             // The standard deviation of the block times √2. For a sine wave this gives its
             // amplitude.
             double dispersionValue = Math.Sqrt(2 * (dispersion / arrayWindow));
             double sum = 0;
-            for (int j = FNXY; j < arrayWindow + FNXY; j++)
+            for (int j = blockStart; j < arrayWindow + blockStart; j++)
               sum += Math.Pow(firstCriteria[j], 2);
             double div = sum;
 
@@ -862,19 +862,19 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
               // The autocorrelation of the detrended block for lags 0..periodTo, normalised by the
               // lag-0 sum, so acf[0] = 1.
               float[] acfCalculated = new float[lengthMorePeriodDoubled + 1];
-              for (int FNXI = 0; FNXI <= lengthMorePeriodDoubled; FNXI++)
+              for (int lag = 0; lag <= lengthMorePeriodDoubled; lag++)
               {
                 double valueSum = 0;
-                for (int FNXX = FNXY; FNXX < arrayWindow - FNXI + FNXY; FNXX++)
-                  valueSum += firstCriteria[FNXX] * firstCriteria[FNXX + FNXI];
-                acfCalculated[FNXI] = (float)(valueSum / div);
+                for (int pointIndex = blockStart; pointIndex < arrayWindow - lag + blockStart; pointIndex++)
+                  valueSum += firstCriteria[pointIndex] * firstCriteria[pointIndex + lag];
+                acfCalculated[lag] = (float)(valueSum / div);
               }
 
               // Поиск минимули в диапазоне
-              int jtem = (int)(0.5 * periodFrom[i]);
+              int lagFrom = (int)(0.5 * periodFrom[i]);
               lengthMorePeriodDoubled = (int)(0.5 * periodTo[i]);
               double minValue = double.MaxValue;
-              for (int j = jtem; j < lengthMorePeriodDoubled; j++)
+              for (int j = lagFrom; j < lengthMorePeriodDoubled; j++)
               {
                 var item = acfCalculated[j];
                 if (minValue > item)
@@ -882,38 +882,38 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
               }
 
               // Поиск максимуля в диапазоне
-              jtem = (int)periodFrom[i];
+              lagFrom = (int)periodFrom[i];
               lengthMorePeriodDoubled = (int)periodTo[i];
-              int locMacFNXI = 0;
-              double maxValue2 = double.MinValue;
-              for (int j = jtem; j < lengthMorePeriodDoubled; j++)
+              int peakLag = 0;
+              double maxAcfValue = double.MinValue;
+              for (int j = lagFrom; j < lengthMorePeriodDoubled; j++)
               {
                 var item = acfCalculated[j];
-                if (maxValue2 < item)
+                if (maxAcfValue < item)
                 {
-                  maxValue2 = item;
-                  locMacFNXI = j;
+                  maxAcfValue = item;
+                  peakLag = j;
                 }
               }
 
               // A weighted mix of trough depth and peak height. With min −0.5 and max 0.6: 0.5543
               // + 1.0484 ≈ 1.60.
-              double value = ((-1.1086) * minValue) + (1.7473 * maxValue2);
+              double value = ((-1.1086) * minValue) + (1.7473 * maxAcfValue);
               // The time stamp is taken near the middle of the block, moved back by one step.
-              int indexCopySeries = (FNXY + arrayWindow / 2) - lengthLessPeriodDoubled;
+              int indexCopySeries = (blockStart + arrayWindow / 2) - lengthLessPeriodDoubled;
               if (indexCopySeries >= 0 && indexCopySeries < copySeries.Points.Count)
               {
                 DateTime time = copySeries.Points[indexCopySeries].Time;
                 // An oscillation needs all of the following: a measure above Params[13], a
                 // negative trough, a positive peak, an amplitude above Params[12]% of the peak
                 // smoothed value, and a peak lag strictly inside the band.
-                bool isFluctuation = value > criteria2 && minValue < 0 && maxValue2 > 0 && dispersionValue > criteria3 * maxValue && locMacFNXI > periodFrom[i] && locMacFNXI < periodTo[i];
+                bool isFluctuation = value > criteria2 && minValue < 0 && maxAcfValue > 0 && dispersionValue > criteria3 * maxValue && peakLag > periodFrom[i] && peakLag < periodTo[i];
                 if (isFluctuation)
                 {
                   if (!isAdd)
                   {
                     start = time;
-                    periodValue = locMacFNXI;
+                    periodValue = peakLag;
                     sumMera = value;
                   }
                   if (sumAmpl < dispersionValue)
@@ -923,7 +923,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                 // Consecutive oscillating blocks merge into one event. The event is closed on the
                 // first block without oscillation or near the end of the scan, and it reports the
                 // largest amplitude and the first block's period and measure.
-                if (!isFluctuation || FNXY + lengthLessPeriodDoubled >= iterationWindow)
+                if (!isFluctuation || blockStart + lengthLessPeriodDoubled >= iterationWindow)
                 {
                   if (isAdd)
                   {
@@ -939,7 +939,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
                 }
               }
             }
-            FNXY += lengthLessPeriodDoubled;
+            blockStart += lengthLessPeriodDoubled;
           }
           /// Если колебания найдены, прерываем прогон по периодам
           if (countFluctuations > 0)
@@ -1035,8 +1035,8 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         criteria6 = 31;
 
       bool isCopySeriesHaveEnoughValues = minCount >= criteria6 * 5;
-      bool result = false;
-      string result3 = string.Empty;
+      bool breachFound = false;
+      string breachDetails = string.Empty;
       if (isCopySeriesHaveEnoughValues)
       {
         /// Поиск критерия
@@ -1109,9 +1109,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
             /// Если средний дефицит выше установленого значения, сообщаем о найденом нарушении
             if (minAverge > criteria7 * criteria2 * 0.01)
             {
-              result3 = "Минимальный средний дефицит мощности " + minAverge.ToString("0.0###") + " МВт" + Environment.NewLine +
+              breachDetails = "Минимальный средний дефицит мощности " + minAverge.ToString("0.0###") + " МВт" + Environment.NewLine +
               "на интервале " + timeStart.ToString() + " - " + timleEnd.ToString();
-              result = true;
+              breachFound = true;
               break;
             }
           }
@@ -1120,26 +1120,26 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
 
       series.Criteria3 = string.Empty;
 
-      string result1 = "Критерий «Отсутствие адекватной реакции»" + Environment.NewLine;
+      string result = "Критерий «Отсутствие адекватной реакции»" + Environment.NewLine;
       if (!isCopySeriesHaveEnoughValues)
       {
-        result1 += "Недостаточно данных";
+        result += "Недостаточно данных";
         series.Criteria3 = "• Недостаточно данных";
       }
-      else if (result)
+      else if (breachFound)
       {
         series.Criteria3 = "• Обнаружено";
         if (series.AnalysisResult == "Нарушений нет")
           series.AnalysisResult = "Есть нарушение";
         series.IsBreach = true;
-        result1 += "Обнаружено" + Environment.NewLine + result3;
+        result += "Обнаружено" + Environment.NewLine + breachDetails;
       }
       else
-        result1 += "Не обнаружено";
-      result1 += Environment.NewLine;
-      result1 = Environment.NewLine + result1;
+        result += "Не обнаружено";
+      result += Environment.NewLine;
+      result = Environment.NewLine + result;
 
-      resultAnalysis[resultAnalysis.Count - 1] += result1;
+      resultAnalysis[resultAnalysis.Count - 1] += result;
     }
 
     /// <summary>
