@@ -348,8 +348,8 @@ public class ExcelScriptEngine
         var addr = TmAddr.EncodeTma(ch, rtu, point);
         if (!_scene.IndexedTmAnalogs.ContainsKey(addr))
         {
-            var anag = new TmAnalog(ch, rtu, point);
-            _scene.IndexedTmAnalogs.Add(addr, anag);
+            var analog = new TmAnalog(ch, rtu, point);
+            _scene.IndexedTmAnalogs.Add(addr, analog);
         }
         return addr;
     }

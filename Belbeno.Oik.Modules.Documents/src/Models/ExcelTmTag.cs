@@ -207,7 +207,7 @@ namespace Belbeno.Oik.Modules.Documents.Models
                     {
                         // Rounds to the signal's precision, e.g. 12.3456 with precision 2 becomes
                         // 12.35.
-                        Cell.SetValue(Math.Round(TmAnalog.Value, (int) TmAnalog.Precision));
+                        Cell.SetValue(Math.Round(TmAnalog.Value, TmAnalog.Precision));
                     }
                     break;
 
