@@ -2826,8 +2826,8 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
                                     var prevStatus = -1;
                                     var firstPoint = true;
 
-                                    bool inv = false;
-                                    bool invisible;
+                                    bool inInvalidRun = false;
+                                    bool isInvalid;
                                     for (int k = 0; k <= minPerInterval; k++)
                                     {
                                         if (!IsLiveMode)
@@ -2902,18 +2902,18 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
                                                     }
 
 
-                                                    invisible = point.ChangedStatus.IsInvalid;
+                                                    isInvalid = point.ChangedStatus.IsInvalid;
                                                     //недостоверный участок обрывается на первой достоверной смене состояния
-                                                    if (inv && !invisible)
+                                                    if (inInvalidRun && !isInvalid)
                                                     {
                                                         series.PointsInvalid.Last().Value = double.NaN;
                                                     }
 
-                                                    inv = invisible;
+                                                    inInvalidRun = isInvalid;
                                                     // Each unreliable change adds a vertical step to the
                                                     // invalid overlay. The NaN above breaks the overlay
                                                     // line at the next reliable change.
-                                                    if (inv)
+                                                    if (inInvalidRun)
                                                     {
                                                         if (prevStatus != -1)
                                                         {
@@ -3056,7 +3056,7 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     private static AnalogPointsBuild BuildAnalogPoints(IReadOnlyCollection<ITmAnalogRetro> points, bool isLiveMode, bool isAverageMode, DateTime lastPoint, int actualStep)
     {
         var build = new AnalogPointsBuild();
-        bool inv = false;
+        bool inInvalidRun = false;
         foreach (var point in points)
         {
             // Values with a magnitude of 1e12 or more are dropped before they reach the chart.
@@ -3071,14 +3071,14 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
             {
                 if (isAverageMode)
                 {
-                    var point2 = (TmAnalogImpulseArchiveAverage)point;
+                    var averagePoint = (TmAnalogImpulseArchiveAverage)point;
                     // Averages are moved back by whole minutes of the step, using integer
                     // division. For example, a 900-second step moves them 15 minutes and a
                     // 30-second step does not move them.
-                    var newDate = point2.Time.AddMinutes(-actualStep / 60);
+                    var newDate = averagePoint.Time.AddMinutes(-actualStep / 60);
                     build.Points.Add(new ChartPointW(newDate, point.Value, point.IsUnreliable));
-                    build.Max.Add(new ChartPointW(newDate, point2.MaxValue));
-                    build.Min.Add(new ChartPointW(newDate, point2.MinValue));
+                    build.Max.Add(new ChartPointW(newDate, averagePoint.MaxValue));
+                    build.Min.Add(new ChartPointW(newDate, averagePoint.MinValue));
                 }
                 else
                 {
@@ -3094,8 +3094,8 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
                 build.CurrentValueTime = point.Time.ToString("dd.MM.yyyy HH:mm:ss");
             }
 
-            bool invisible = point.IsUnreliable;
-            if (inv && !invisible)
+            bool isUnreliable = point.IsUnreliable;
+            if (inInvalidRun && !isUnreliable)
             {
                 //недостоверный участок обрывается перед первой достоверной точкой
                 if (build.Invalid.Count > 0)
@@ -3110,8 +3110,8 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
                 }
             }
 
-            inv = invisible;
-            if (inv)
+            inInvalidRun = isUnreliable;
+            if (inInvalidRun)
             {
                 build.Invalid.Add(new ChartPointW(point.Time, point.Value));
             }
