@@ -23,7 +23,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         /// Set only when the left press lands on an anchor; cleared by release, double click, a
         /// failed drag start or a second press.
         /// </summary>
-        private bool _isDragInProgress1;
+        private bool _isDragInProgress;
         private DateTime _dragStartTime;
         private Point _origCursorLocation;
         private AnchorPoint _anchorBeingDragged;
@@ -37,7 +37,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         private bool _dropVictimGot;
         private IOverlayDocument _dropWidget;
         private IMapDesignerInternal _viewModel;
-        private RadMenuItem _menuitemEdit2;
+        private RadMenuItem _editSubElementMenuItem;
 
         public DesignerView()
         {
@@ -77,7 +77,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
                 // Kept in a field so the Opening handler can hide it when the click resolves to no
                 // single atom.
                 entityContextMenu.Items.Add(
-                     _menuitemEdit2 = new RadMenuItem()
+                     _editSubElementMenuItem = new RadMenuItem()
                                          {Header = "Редактировать подэлемент", Tag = "edit2"});
 
                 entityContextMenu.Items.Add(new RadMenuItem()
@@ -205,7 +205,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         private void VisualizationLayerElement_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // A double click ends any anchor drag so the second press is not read as a drag.
-            this._isDragInProgress1 = false;
+            this._isDragInProgress = false;
             if (!(e.OriginalSource is FrameworkElement fe))
             {
                 return;
@@ -224,15 +224,15 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         {
             // With the patch enabled, a press while a drag is still flagged only clears the flag
             // and is not handled here.
-            if (DragMovePatch.IsEnabled && this._isDragInProgress1)
+            if (DragMovePatch.IsEnabled && this._isDragInProgress)
             {
-                this._isDragInProgress1 = false;
+                this._isDragInProgress = false;
                 return;
             }
 
             this._anchorBeingDragged = null;
             this._anchorDragContext = null;
-            this._isDragInProgress1 = false;
+            this._isDragInProgress = false;
             Point pt = e.GetPosition(this.MapElement);
             AnchorPoint anchorPoint = null;
             {
@@ -253,7 +253,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
             this._dragModifierKeys = Keyboard.Modifiers;
             this._origCursorLocation = pt;
 
-            this._isDragInProgress1 = true;
+            this._isDragInProgress = true;
             this._dragStartTime = DateTime.Now;
 
             // Handling the press stops the map from starting its own pan over an anchor.
@@ -262,7 +262,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
 
         private void MapElement_OnPreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (this._anchorBeingDragged == null || !this._isDragInProgress1)
+            if (this._anchorBeingDragged == null || !this._isDragInProgress)
             {
                 return;
             }
@@ -295,7 +295,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
                     if (_anchorDragContext == null)
                     {
                         _anchorBeingDragged = null;
-                        _isDragInProgress1 = false;
+                        _isDragInProgress = false;
                         return;
                     }
 
@@ -304,7 +304,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
                     _anchorBeingDragged = _anchorDragContext.Anchor;
                     if (_anchorBeingDragged == null)
                     {
-                        _isDragInProgress1 = false;
+                        _isDragInProgress = false;
                         _anchorDragContext = null;
                         return;
                     }
@@ -338,7 +338,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
             bool wasDragging = _anchorDragContext != null;
             AnchorPoint anchorPoint = _anchorBeingDragged;
             this._anchorBeingDragged = null;
-            _isDragInProgress1 = false;
+            _isDragInProgress = false;
             _anchorDragContext = null;
             if (wasDragging)
             {
@@ -454,7 +454,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
                 }
             }
 
-            this._menuitemEdit2.Visibility = atom != null ? Visibility.Visible : Visibility.Collapsed;
+            this._editSubElementMenuItem.Visibility = atom != null ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void EntityContextMenu_OnItemClick(object sender, RadRoutedEventArgs e)

@@ -62,18 +62,18 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
         // created at the service point.
         AddEntityCommand = RelayCommand.Create<string>(async entityType =>
         {
-            var entityType2 = MapEntityType.Unknown;
+            var mapEntityType = MapEntityType.Unknown;
             switch (entityType)
             {
-                case "point": entityType2 = MapEntityType.Point; break;
-                case "line": entityType2 = MapEntityType.Line; break;
-                case "polyline": entityType2 = MapEntityType.Polyline; break;
-                case "polygon": entityType2 = MapEntityType.Polygon; break;
-                case "rectangle": entityType2 = MapEntityType.Rectangle; break;
-                case "ellipse": entityType2 = MapEntityType.Ellipse; break;
-                case "t_rectangle": entityType2 = MapEntityType.TemplatedRectangle; break;
+                case "point": mapEntityType = MapEntityType.Point; break;
+                case "line": mapEntityType = MapEntityType.Line; break;
+                case "polyline": mapEntityType = MapEntityType.Polyline; break;
+                case "polygon": mapEntityType = MapEntityType.Polygon; break;
+                case "rectangle": mapEntityType = MapEntityType.Rectangle; break;
+                case "ellipse": mapEntityType = MapEntityType.Ellipse; break;
+                case "t_rectangle": mapEntityType = MapEntityType.TemplatedRectangle; break;
             }
-            await AddEntityAsync(entityType2, ServicePoint.Location);
+            await AddEntityAsync(mapEntityType, ServicePoint.Location);
         });
 
         AddEntity2Command = RelayCommand.Create<EntityCreationContext>(async context =>
@@ -650,7 +650,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
     }
 
     MapSourceDto _mapSourceDto;
-    MapSourceDto _mapSourceDto2;
+    MapSourceDto _activatedMapSourceDto;
     /// <summary>
     /// Rejects empty ids and the current id, then loads the map settings before the content is
     /// shown; ZoomLevel is set after Min and Max so the coercion uses the new limits.
@@ -659,9 +659,9 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
     {
         if (VarKey.IsNull(newId)) return false;
         if (VarKey.Equals(newId, DocId)) return false;
-        var mapId2 = (int)newId.UInt32Value;
+        var mapId = (int)newId.UInt32Value;
  
-        var mapDto = await InitialModule.Instance.DataContext.GetOrInitializeMapAsync(mapId2);
+        var mapDto = await InitialModule.Instance.DataContext.GetOrInitializeMapAsync(mapId);
         _mapSourceDto = InitialModule.Instance.DataContext.TryGetMapSource(mapDto.SourceId);
 
         // A NaN latitude or longitude gives an empty center; SetServicePoint ignores empty
@@ -690,7 +690,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
 
         if (isFirst)
         {
-            _mapSourceDto2 = _mapSourceDto;
+            _activatedMapSourceDto = _mapSourceDto;
             // Tiles are requested up to zoom 18, whatever the map's stored ZoomMax.
             var source = new MapSource(_mapSourceDto.SourceId, urlTemplate: _mapSourceDto.TileUrlFormat, maxZoomLevel: 18);
             var provider = new MapProvider();
@@ -702,7 +702,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
         else
         {
             // Switching to a different tile source after the first activation is not handled.
-            if (_mapSourceDto2.SourceId != _mapSourceDto.SourceId) throw new NotImplementedException();
+            if (_activatedMapSourceDto.SourceId != _mapSourceDto.SourceId) throw new NotImplementedException();
         }
 
         EnsureIsActiveProceeded(true, false);
@@ -749,10 +749,10 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
             return Task.CompletedTask;
         });
 
-        // Compares with 500 ms despite the name; _primaryState.Time is reset on every change, so
+        // Compares with 500 ms; _primaryState.Time is reset on every change, so
         // this holds only after 500 ms with no movement.
-        var t_250 = DateTime.Now.Subtract(_primaryState.Time).TotalMilliseconds > 500;
-        if (t_250)
+        var isSettled = DateTime.Now.Subtract(_primaryState.Time).TotalMilliseconds > 500;
+        if (isSettled)
         {
             // Fires once per settled rectangle; a change of zoom alone with an identical rectangle
             // does not trigger a recalculation.
@@ -771,7 +771,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
         EnsureIsActiveProceeded(false, isLast);
     }
 
-    private bool _isActive2 = false;
+    private bool _widgetsActive = false;
     /// <summary>
     /// Activates or deactivates every widget atom only when the state really changes, so repeated
     /// calls with the same flag do nothing.
@@ -780,7 +780,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
     {
         if (!_entitiesLoaded) return;
         if (_entities == null) return;
-        if (_isActive2 == isActive) return;
+        if (_widgetsActive == isActive) return;
 
         if (isActive)
         {
@@ -808,7 +808,7 @@ internal sealed class DesignerVm : DocumentEh, IMapDesigner, IMapDesignerInterna
                 }
             }
         }
-        _isActive2 = isActive;
+        _widgetsActive = isActive;
     }
 
     #endregion

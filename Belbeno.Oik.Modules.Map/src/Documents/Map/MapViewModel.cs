@@ -34,7 +34,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 		private readonly IShell _shell;
 		private readonly IOikDataApi _api;
 		private MapSourceDto _mapSourceDto;
-		private MapSourceDto _mapSourceDto2;
+		private MapSourceDto _activatedMapSourceDto;
 		private List<MapEntity> _entities;
 		private bool _entitiesLoaded;
 
@@ -236,7 +236,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 				throw new BelbenoException("ERROR");
 			if (isFirst)
 			{
-				_mapSourceDto2 = _mapSourceDto;
+				_activatedMapSourceDto = _mapSourceDto;
 				// The tile source's own zoom limit is fixed at 18, independent of the map's
 				// MaxZoomLevel.
 				MapSource ms = new MapSource(_mapSourceDto.SourceId, _mapSourceDto.TileUrlFormat, maxZoomLevel: 18);
@@ -245,7 +245,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 				_view.SetMapProvider(provider);
 				LoadEntitiesAsync();
 			}
-			else if (_mapSourceDto2.SourceId != _mapSourceDto.SourceId)
+			else if (_activatedMapSourceDto.SourceId != _mapSourceDto.SourceId)
 				throw new NotImplementedException();
 			_pollHelper.Activate(waitStart: false);
 		}
@@ -422,7 +422,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 
 			private readonly HashSet<MapPointEntity> _movableEntityList = new HashSet<MapPointEntity>();
 			private DateTime _dt;
-			private bool _done1;
+			private bool _setupDone;
 			private bool _done2;
 
 			/// <summary>
@@ -435,9 +435,9 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 					return;
 				if (Owner.GetLayer() == null)
 					return;
-				if (!_done1)
+				if (!_setupDone)
 				{
-					_done1 = true;
+					_setupDone = true;
 					TmTag[] tagArr = Owner._tmTags;
 					if (tagArr != null && tagArr.Length > 0)
 					{

@@ -421,7 +421,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
             private TmTag[] _tmTags;
             private List<TmStatus> _tmStatuses;
             private List<TmAnalog> _tmAnalogs;
-            private bool _done1;
+            private bool _setupDone;
             private bool _done2;
 
             /// <summary>
@@ -441,9 +441,9 @@ namespace Belbeno.Oik.Modules.Map.Documents.Map
 
                 // Tag lists and tag properties are built once per helper lifetime. Entities loaded
                 // later than the first pass that sees _entitiesLoaded are not picked up.
-                if (!_done1)
+                if (!_setupDone)
                 {
-                    _done1 = true;
+                    _setupDone = true;
                     if (Owner._tmTags is { Length: > 0 } tmTags)
                     {
                         _tmStatuses = new List<TmStatus>();

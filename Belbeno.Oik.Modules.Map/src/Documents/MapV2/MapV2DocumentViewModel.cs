@@ -2565,8 +2565,8 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
         {
             if (!layers.ContainsKey(placemark.LayerName))
             {
-                layers[placemark.LayerName] = _predefinedLayers.TryGetValue(placemark.LayerName, out var layer2)
-                    ? layer2
+                layers[placemark.LayerName] = _predefinedLayers.TryGetValue(placemark.LayerName, out var predefinedLayer)
+                    ? predefinedLayer
                     : MapLayer.Create(placemark.LayerName)
                     ;
             }
@@ -2631,7 +2631,7 @@ public class MapV2DocumentViewModel : Document, IMapV2Document
             return;
         }
 
-        var newLayer = _predefinedLayers.TryGetValue(placemark.LayerName, out var layer2) ? layer2 : MapLayer.Create(placemark.LayerName);
+        var newLayer = _predefinedLayers.TryGetValue(placemark.LayerName, out var predefinedLayer) ? predefinedLayer : MapLayer.Create(placemark.LayerName);
         newLayer.Placemarks.Add(placemark);
         placemark.Layer = newLayer;
         Layers.Add(newLayer);
