@@ -552,7 +552,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
     {
         var menu = new List<ItemBase>();
         
-        var convertItems1 = new ItemBase [] 
+        var convertItems = new ItemBase [] 
         {
             new CommandItem
             {
@@ -573,7 +573,7 @@ public sealed class DocumentsCatalogDocumentViewModel : Document, IDocumentsCata
                 BelbenoGlyph = 'B'
             }
         };
-        menu.AddRange(convertItems1);
+        menu.AddRange(convertItems);
         menu.Add(new SeparatorItem());
         menu.Add(new CheckableItem(false)
         {

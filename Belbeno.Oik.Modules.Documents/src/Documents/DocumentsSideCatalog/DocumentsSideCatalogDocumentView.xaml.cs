@@ -52,11 +52,11 @@ public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocuments
 
     public override AppBaseNs.Interfaces.PollingStartApproach PollingStartApproach => AppBaseNs.Interfaces.PollingStartApproach.InstantStart;
 
-    private ICollectionView catalogView1;
+    private ICollectionView _catalogView;
     public ICollectionView CatalogView
     {
-        get => catalogView1;
-        private set => Set(ref catalogView1, value, nameof(CatalogView));
+        get => _catalogView;
+        private set => Set(ref _catalogView, value, nameof(CatalogView));
     }
 
     public IObservableCollection<DocumentEntity> Catalog { get; } = new BindableCollection<DocumentEntity>();
@@ -204,16 +204,16 @@ public sealed class DocumentsSideCatalogDocumentViewModel : Document, IDocuments
         }
     }
 
-    private string filterName1;
+    private string _filterName;
     public string FilterName
     {
-        get => filterName1;
+        get => _filterName;
         set
         {
-            if (Equals(filterName1, value))
+            if (Equals(_filterName, value))
                 return;
 
-            filterName1 = value;
+            _filterName = value;
             // HasAnyFilter is raised before the refresh runs and raised again at its end by
             // ToggleTagsVisibility.
             NotifyOfPropertyChange(() => HasAnyFilter);
