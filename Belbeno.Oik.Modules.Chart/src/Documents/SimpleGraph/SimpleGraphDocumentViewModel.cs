@@ -2190,10 +2190,10 @@ public class SimpleGraphDocumentViewModel: Document, ISimpleGraphDocument, IHand
     private void SetNewRange(DateTime start, DateTime end)
     {
         // Milliseconds are stripped so request bounds and step boundaries fall on whole seconds.
-        DateTime stripMilliSeconds = start.StripMilliSeconds();
-        DateTime stripMilliSeconds2 = end.StripMilliSeconds();
-        _actualDateStart = stripMilliSeconds;
-        _actualDateEnd = stripMilliSeconds2;
+        DateTime wholeSecondStart = start.StripMilliSeconds();
+        DateTime wholeSecondEnd = end.StripMilliSeconds();
+        _actualDateStart = wholeSecondStart;
+        _actualDateEnd = wholeSecondEnd;
         // In live mode existing points are kept. BuildChart then appends only points newer than
         // the last one shown.
         if (!_isLiveMode)
