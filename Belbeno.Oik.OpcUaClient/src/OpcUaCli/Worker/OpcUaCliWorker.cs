@@ -603,21 +603,21 @@ namespace Belbeno.Oik.OpcUaCli.Worker
             {
                 List<OpcUaCfgIndexEl> index = bPoll ? OpcConfig.PolledIdIndex : OpcConfig.ReportedIdIndex;
                 List<OpcUaCfgItem> lst = bPoll ? OpcConfig.Polled : OpcConfig.Reported;
-                OpcUaCfgIndexEl el0 = new OpcUaCfgIndexEl { Index = 0, Str = nodeId.ToString() };
+                OpcUaCfgIndexEl searchKey = new OpcUaCfgIndexEl { Index = 0, Str = nodeId.ToString() };
 
-                int i = index.BinarySearch(el0);
-                while (i > 0 && index[i - 1].Str == el0.Str) i--;
+                int i = index.BinarySearch(searchKey);
+                while (i > 0 && index[i - 1].Str == searchKey.Str) i--;
                 for (; i >= 0 && i < index.Count; i++)
                 {
-                    if (index[i].Str != el0.Str)
+                    if (index[i].Str != searchKey.Str)
                         break;
                     int idx = (int)index[i].Index;
                     if (idx < 0 || idx >= lst.Count)
                         continue;
-                    if (lst[idx].nodeId != null && lst[idx].nodeId.ToString() == el0.Str)
+                    if (lst[idx].nodeId != null && lst[idx].nodeId.ToString() == searchKey.Str)
                         cfgItems.Add(lst[idx]);
                     else
-                        Tms.PrintDebug($"FindCfgItemsByNodeId() error: index {idx}, Str {el0.Str}, Node Id {lst[idx].nodeId}");
+                        Tms.PrintDebug($"FindCfgItemsByNodeId() error: index {idx}, Str {searchKey.Str}, Node Id {lst[idx].nodeId}");
                 }
             }
             catch (Exception ee)
@@ -657,7 +657,7 @@ namespace Belbeno.Oik.OpcUaCli.Worker
             uint sec = 0;
             ushort ms = 0;
             bool bGood = false;
-            string trText1 = "", logPoll = "";
+            string logHeader = "", logPoll = "";
             try
             {
                 logPoll = Infra.LocStr("reported", "спонтанное");
@@ -679,13 +679,13 @@ namespace Belbeno.Oik.OpcUaCli.Worker
                         bGood = true;
                 }
 
-                trText1 = Infra.LocStr("Read", "Чтение");
+                logHeader = Infra.LocStr("Read", "Чтение");
                 if (bSpontaneous)
-                    trText1 = Infra.LocStr("Report", "Отчет");
+                    logHeader = Infra.LocStr("Report", "Отчет");
                 if (sec != 0)
                 {
                     DateTime dt = DateUtil.GetDateTimeFromTimestamp(sec, 0);
-                    trText1 += $" {dt}:{ms:000}";
+                    logHeader += $" {dt}:{ms:000}";
                 }
             }
             catch (Exception e)
@@ -766,9 +766,9 @@ namespace Belbeno.Oik.OpcUaCli.Worker
                         stage = 10;
                     }
                     stage = 11;
-                    string dbgPollStatus2 = $"{trText1} ({logPoll}): Name = {sName}, NodeId = ({sNodeId}), Value = {sRest}, StatusCode = {sStatus}, Type = {sType}, tma = {tmType & 0xff}-{ch}:{rtu}:{point}";
+                    string dbgPollStatus = $"{logHeader} ({logPoll}): Name = {sName}, NodeId = ({sNodeId}), Value = {sRest}, StatusCode = {sStatus}, Type = {sType}, tma = {tmType & 0xff}-{ch}:{rtu}:{point}";
                     stage = 12;
-                    Tms.PrintDebug(dbgPollStatus2);
+                    Tms.PrintDebug(dbgPollStatus);
                 }
                 catch (Exception e)
                 {
@@ -995,12 +995,12 @@ namespace Belbeno.Oik.OpcUaCli.Worker
                     {
                         stage = 5;
                         nodeIdStr = "?";
-                        var cfgItems2 = new List<OpcUaCfgItem>();
+                        var valueCfgItems = new List<OpcUaCfgItem>();
                         stage = 51;
-                        cfgItems2.Add(cfgItems[j]);
+                        valueCfgItems.Add(cfgItems[j]);
                         nodeIdStr = cfgItems[j].nodeId == null ? "null" : cfgItems[j].nodeId.ToString();
                         stage = 52;
-                        TreatValue(false, bPoll, dataValue, cfgItems2);
+                        TreatValue(false, bPoll, dataValue, valueCfgItems);
                         j++;
                         stage = 6;
                     }
