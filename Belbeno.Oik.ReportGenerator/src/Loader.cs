@@ -112,9 +112,9 @@ public static class Loader
             }
             else
             {
-                var parts1 = parts[1].Split('-');
-                if (parts1.Length == 2 && int.TryParse(parts1[0], out var hour)
-                                       && int.TryParse(parts1[1], out var minute)
+                var timeParts = parts[1].Split('-');
+                if (timeParts.Length == 2 && int.TryParse(timeParts[0], out var hour)
+                                       && int.TryParse(timeParts[1], out var minute)
                                        && 0 <= hour && hour <= 23
                                        && 0 <= minute && minute <= 59)
                 {
