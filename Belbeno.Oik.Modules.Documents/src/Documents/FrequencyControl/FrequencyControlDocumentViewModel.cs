@@ -1163,7 +1163,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         var builders = new StringBuilder[SeriesList.Count - 1];
         var indexes = Enumerable.Repeat(0, SeriesList.Count).ToArray();
         var tick = _actualDateStart;
-        var tmpDate = tick;
+        var currentTime = tick;
         double timeInSecToExport = (_actualDateEnd - tick).TotalSeconds;
         if (_actualDateEnd > buildChartTime)
         {
@@ -1171,7 +1171,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
         }
         for (int x = 0; x < timeInSecToExport; x++)
         {
-          tmpDate = tick.AddSeconds(x);
+          currentTime = tick.AddSeconds(x);
           var valR = 0.0;
           // Each series is stepped forward one second at a time. A second with no point repeats
           // the previous value, and the last value is repeated once the points run out. Before the
@@ -1183,7 +1183,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
           }
           else
           {
-            if (DateTime.Compare(SeriesList[0].Points[indexes[0]].Time, tmpDate) == 0)
+            if (DateTime.Compare(SeriesList[0].Points[indexes[0]].Time, currentTime) == 0)
             {
               valR = SeriesList[0].Points[indexes[0]].Value;
               indexes[0]++;
@@ -1203,7 +1203,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
             }
             else
             {
-              if (DateTime.Compare(SeriesList[i].Points[indexes[i]].Time, tmpDate) == 0)
+              if (DateTime.Compare(SeriesList[i].Points[indexes[i]].Time, currentTime) == 0)
               {
                 valY = SeriesList[i].Points[indexes[i]].Value;
                 indexes[i]++;
@@ -1213,7 +1213,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.FrequencyControl
             }
             // The time is written in UTC, and en-US formatting makes the decimal separator a dot
             // whatever the system culture.
-            var str = string.Format("{0};{1};{2}", tmpDate.ToUniversalTime().ToString("dd.MM.yyyy HH:mm:ss"),
+            var str = string.Format("{0};{1};{2}", currentTime.ToUniversalTime().ToString("dd.MM.yyyy HH:mm:ss"),
               valR.ToString("0.000", System.Globalization.CultureInfo.GetCultureInfo("en-US")),
               valY.ToString("0.00", System.Globalization.CultureInfo.GetCultureInfo("en-US"))
             );
