@@ -23,7 +23,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         /// Set only when the left press lands on an anchor; cleared by release, double click, a
         /// failed drag start or a second press.
         /// </summary>
-        private bool _isDragInProgress;
+        private bool _isPressTracked;
         private DateTime _dragStartTime;
         private Point _origCursorLocation;
         private AnchorPoint _anchorBeingDragged;
@@ -205,7 +205,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         private void VisualizationLayerElement_OnMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // A double click ends any anchor drag so the second press is not read as a drag.
-            this._isDragInProgress = false;
+            this._isPressTracked = false;
             if (!(e.OriginalSource is FrameworkElement fe))
             {
                 return;
@@ -224,15 +224,15 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
         {
             // With the patch enabled, a press while a drag is still flagged only clears the flag
             // and is not handled here.
-            if (DragMovePatch.IsEnabled && this._isDragInProgress)
+            if (DragMovePatch.IsEnabled && this._isPressTracked)
             {
-                this._isDragInProgress = false;
+                this._isPressTracked = false;
                 return;
             }
 
             this._anchorBeingDragged = null;
             this._anchorDragContext = null;
-            this._isDragInProgress = false;
+            this._isPressTracked = false;
             Point pt = e.GetPosition(this.MapElement);
             AnchorPoint anchorPoint = null;
             {
@@ -253,7 +253,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
             this._dragModifierKeys = Keyboard.Modifiers;
             this._origCursorLocation = pt;
 
-            this._isDragInProgress = true;
+            this._isPressTracked = true;
             this._dragStartTime = DateTime.Now;
 
             // Handling the press stops the map from starting its own pan over an anchor.
@@ -262,7 +262,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
 
         private void MapElement_OnPreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (this._anchorBeingDragged == null || !this._isDragInProgress)
+            if (this._anchorBeingDragged == null || !this._isPressTracked)
             {
                 return;
             }
@@ -295,7 +295,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
                     if (_anchorDragContext == null)
                     {
                         _anchorBeingDragged = null;
-                        _isDragInProgress = false;
+                        _isPressTracked = false;
                         return;
                     }
 
@@ -304,7 +304,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
                     _anchorBeingDragged = _anchorDragContext.Anchor;
                     if (_anchorBeingDragged == null)
                     {
-                        _isDragInProgress = false;
+                        _isPressTracked = false;
                         _anchorDragContext = null;
                         return;
                     }
@@ -338,7 +338,7 @@ namespace Belbeno.Oik.Modules.Map.Documents.Design
             bool wasDragging = _anchorDragContext != null;
             AnchorPoint anchorPoint = _anchorBeingDragged;
             this._anchorBeingDragged = null;
-            _isDragInProgress = false;
+            _isPressTracked = false;
             _anchorDragContext = null;
             if (wasDragging)
             {
