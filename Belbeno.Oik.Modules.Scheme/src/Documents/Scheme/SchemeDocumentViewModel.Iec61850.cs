@@ -40,8 +40,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         private void AddIec61850ContextMenuItems()
         {
-            AddContextMenuItem("Привязка МЭК-61850 к данным ОИК", new RelayCommand((Action<object>)ShowIec61850LnEditor));
-            AddContextMenuItem("Редактор привязок МЭК-61850 схемы", new RelayCommand((Action<object>)ShowIec61850TreeEditor));
+            AddContextMenuItem("Привязка МЭК-61850 к данным ОИК", new RelayCommand(ShowIec61850LnEditor));
+            AddContextMenuItem("Редактор привязок МЭК-61850 схемы", new RelayCommand(ShowIec61850TreeEditor));
         }
 
         private void ShowIec61850TreeEditor(object a)
