@@ -809,7 +809,7 @@ public partial class Scene
     BgColor = GetColor(xmlCimStyle.BgColor);
     InvertedBgColor = Util.GetInvertedSkColor(BgColor);
     // Alpha 80 of 255 gives roughly one third opacity.
-    InvertedBgColorTransparent = InvertedBgColor.WithAlpha((byte) 80);
+    InvertedBgColorTransparent = InvertedBgColor.WithAlpha(80);
     // Custom element shapes are parsed from JSON once per id and cached in CustomElementsLibrary.
     // A missing or null entry means the node is skipped; malformed JSON aborts the load.
     bool TryGetCustomElementsLibItem(
@@ -1375,7 +1375,7 @@ public partial class Scene
   /// The int fills the first GUID field and the rest is zero: id 5 gives
   /// 00000005-0000-0000-0000-000000000000.
   /// </summary>
-  private static Guid GenerateGuidFromInt(int id) => new Guid(id, (short) 0, (short) 0, new byte[8]);
+  private static Guid GenerateGuidFromInt(int id) => new Guid(id, 0, 0, new byte[8]);
 
   private Dictionary<string, string> GetBuiltinStyles()
   {
@@ -1707,7 +1707,7 @@ public partial class Scene
   {
     // The fraction of the found text the query covers: "QF" found in an 8 character label gives
     // 0.25, an exact match gives 1.
-    return (float) searchText.Length / (float) foundText.Length;
+    return (float) searchText.Length / foundText.Length;
   }
 
   private static void CheckTextMatchesAndAddToResult(

@@ -756,7 +756,7 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
                 {
                     _owner.ReOpenModalWindow(this);
                 }
-                : (Action)null);
+                : null);
         }
 
         public async void OpenOperLockDocument()

@@ -68,7 +68,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
 			IsManuallyBlocked = tmStatus.IsManuallyBlocked;
 			IsAbnormal = tmStatus.IsAbnormal;
 			IsNormalStatusOff = tmStatus.IsNormalStatusOff;
-			HasTmProvider = ((TmTag)tmStatus).HasTmProvider;
+			HasTmProvider = tmStatus.HasTmProvider;
 			// Drawout flags stay false unless the caller marks the device as drawout, whatever the
 			// telemetry reports.
 			IsDrawoutUnderMaintenance = isDrawout && tmStatus.IsDrawoutUnderMaintenance;

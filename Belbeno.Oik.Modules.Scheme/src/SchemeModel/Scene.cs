@@ -1598,7 +1598,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
         /// Only the tob object number is used; the scheme number in the tob is not checked, and the
         /// value is cast to int.
         /// </summary>
-        public Element FindElementByTob(Tob tob) => tob == null ? null : FindElementById((int)tob.Object);
+        public Element FindElementByTob(Tob tob) => tob == null ? null : FindElementById(tob.Object);
 
         public Element FindElementByHyperlink(string link) => FindElementByName(link);
 

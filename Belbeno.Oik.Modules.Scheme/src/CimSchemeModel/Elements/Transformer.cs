@@ -312,7 +312,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
 		canvas.Translate(x, y);
 		// The rotation is undone so that connection glyphs stay upright however the element is
 		// rotated.
-		canvas.RotateDegrees((float)-this.RotateAngle);
+		canvas.RotateDegrees(-this.RotateAngle);
 		using (var path = new SKPath())
 		{
 
@@ -387,7 +387,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
 		canvas.Translate(x, y);
 		// Tap arrows also stay unrotated and are drawn diagonally across the circle, from
 		// lower-left to upper-right.
-		canvas.RotateDegrees((float)-this.RotateAngle);
+		canvas.RotateDegrees(-this.RotateAngle);
 		using (var paint = new SKPaint())
 		{
 			paint.IsStroke = true;

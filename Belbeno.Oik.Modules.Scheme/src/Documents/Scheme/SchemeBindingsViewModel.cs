@@ -264,9 +264,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public async void OpenAlarms(TmAnalog tmAnalog)
         {
-            // The callback refreshes the scheme's telemetry after the alarm settings change; the
-            // owner must be an ISchemeSvgCimDocument.
-            await _tmAnalogService.OpenAlarms(tmAnalog, () => ((ISchemeSvgCimDocument)_owner).UpdateTelemetryInfo());
+            // The callback refreshes the scheme's telemetry after the alarm settings change.
+            await _tmAnalogService.OpenAlarms(tmAnalog, () => _owner.UpdateTelemetryInfo());
         }
 
         public async void SetAnalogManually(TmAnalog tmAnalog) => await _schemeTmService.SetAnalogManually(tmAnalog);
@@ -275,7 +274,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         public async void UpdateAnalogTechParameters(TmAnalog tmAnalog)
         {
-            await _tmAnalogService.UpdateAnalogTechParameters(tmAnalog, () => ((ISchemeSvgCimDocument)_owner).UpdateTelemetryInfo());
+            await _tmAnalogService.UpdateAnalogTechParameters(tmAnalog, () => _owner.UpdateTelemetryInfo());
         }
 
         /// <summary>
@@ -284,7 +283,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         /// </summary>
         public void OpenScheme(TmTag tmTag)
         {
-            var isFocused = ((ISchemeSvgCimDocument)_owner).TryFocusOnTmAddr(tmTag.TmAddr);
+            var isFocused = _owner.TryFocusOnTmAddr(tmTag.TmAddr);
 
             if (isFocused)
                 TryClose(true);
@@ -314,7 +313,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
             var success = await TryOpenDocumentInLocation(
                     location, documentId, DocumentType.None,
                     _owner.TryGetWorkspaceHolder(),
-                    ((ISchemeSvgCimDocument)_owner).PrepareModalService()
+                    _owner.PrepareModalService()
             );
 
             if (!success)

@@ -40,8 +40,8 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
     public void OpenEventsArchive()
     {
-      var tmAddrs = _scene.IndexedTmStatuses.Values.Select(a => (TmAddr)a.TmAddr)
-        .Concat(_scene.IndexedTmAnalogs.Values.Select(a => (TmAddr)a.TmAddr))
+      var tmAddrs = _scene.IndexedTmStatuses.Values.Select(a => a.TmAddr)
+        .Concat(_scene.IndexedTmAnalogs.Values.Select(a => a.TmAddr))
         .ToList();
 
       // An events archive tab is opened only when the scheme carries at least one signal or

@@ -650,7 +650,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         var flags = (SchemeFlags)page.Flags.GetValueOrDefault();
         foreach (var type in page.Types)
         {
-          var typeId = (ushort)type.Id;
+          var typeId = type.Id;
           foreach (var jsonElement in type.I)
           {
             if (jsonElement.Id is int objId)

@@ -26,7 +26,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 				canvas.DrawLine(0, -13, 0, -19, paint);
 				// The bars drawn after this call are turned by minus RotateAngle degrees relative
 				// to the circle and the lead. They must stay after this call.
-				canvas.RotateDegrees((float)-this.RotateAngle);
+				canvas.RotateDegrees(-this.RotateAngle);
 				canvas.DrawLine(-5, -2, 5, -2, paint);
 				canvas.DrawLine(-5, 2, 5, 2, paint);
 			}

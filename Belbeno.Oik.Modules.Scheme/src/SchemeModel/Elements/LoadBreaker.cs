@@ -254,7 +254,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 				// Rotation is undone here, so the intermediate slash keeps the same screen angle
 				// whichever way the symbol is turned.
 				canvas.Save();
-				canvas.RotateDegrees((float)-RotateAngle);
+				canvas.RotateDegrees(-RotateAngle);
 				canvas.DrawLine(-6, 4, 6, -4, paint);
 				canvas.Restore();
 
@@ -306,7 +306,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
 			{
 				canvas.Save();
 				// Rotation is cancelled here, the same as for the Raldeza intermediate slash.
-				canvas.RotateDegrees((float)-RotateAngle);
+				canvas.RotateDegrees(-RotateAngle);
 				canvas.DrawLine(-3, 3, 3, -3, paint);
 				canvas.Restore();
 			}

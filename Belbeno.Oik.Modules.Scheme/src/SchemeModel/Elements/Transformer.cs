@@ -492,7 +492,7 @@ public class Transformer : Element, IXyElement, IResizableElement, IDependableOn
             canvas.Save();
 
             canvas.Translate(x, y);
-            canvas.RotateDegrees((float)-RotateAngle);
+            canvas.RotateDegrees(-RotateAngle);
 
             // This local paint hides the shared one, so tap arrows are always drawn in grey and
             // never take the winding's colour.
