@@ -149,28 +149,28 @@ public partial class Scene
   /// </summary>
   public void UpdateChangedTmStatuses(IReadOnlyCollection<TmStatusRecord> tmStatuses)
   {
-    foreach (TmStatusRecord tmStatus in tmStatuses)
+    foreach (TmStatusRecord tmStatusRecord in tmStatuses)
     {
-      if (IndexedTmStatuses.TryGetValue(tmStatus.Tma, out Tm.Interfaces.TmStatus tmStatus1))
-        tmStatus1.UpdateValueFromRecord(tmStatus);
+      if (IndexedTmStatuses.TryGetValue(tmStatusRecord.Tma, out Tm.Interfaces.TmStatus tmStatus))
+        tmStatus.UpdateValueFromRecord(tmStatusRecord);
     }
   }
 
   public void UpdateChangedTmAnalogs(IReadOnlyCollection<TmAnalogRecord> tmAnalogs)
   {
-    foreach (TmAnalogRecord tmAnalog in tmAnalogs)
+    foreach (TmAnalogRecord tmAnalogRecord in tmAnalogs)
     {
-      if (IndexedTmAnalogs.TryGetValue(tmAnalog.Tma, out Tm.Interfaces.TmAnalog tmAnalog1))
-        tmAnalog1.UpdateValueFromRecord(tmAnalog);
+      if (IndexedTmAnalogs.TryGetValue(tmAnalogRecord.Tma, out Tm.Interfaces.TmAnalog tmAnalog))
+        tmAnalog.UpdateValueFromRecord(tmAnalogRecord);
     }
   }
 
   public void UpdateChangedTmAccums(IReadOnlyCollection<TmAccumRecord> tmAccums)
   {
-    foreach (TmAccumRecord tmAccum in tmAccums)
+    foreach (TmAccumRecord tmAccumRecord in tmAccums)
     {
-      if (IndexedTmAccums.TryGetValue(tmAccum.Tma, out Tm.Interfaces.TmAccum tmAccum1))
-        tmAccum1.UpdateValueFromRecord(tmAccum);
+      if (IndexedTmAccums.TryGetValue(tmAccumRecord.Tma, out Tm.Interfaces.TmAccum tmAccum))
+        tmAccum.UpdateValueFromRecord(tmAccumRecord);
     }
   }
 
