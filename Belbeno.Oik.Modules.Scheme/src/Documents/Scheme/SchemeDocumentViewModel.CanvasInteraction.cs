@@ -432,31 +432,31 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
         switch (binding.BindingType)
         {
           case TobBindingType.NeboDocument:
-            var (prefix1, idx, docName) = BindingUtil.ParseDocumentBinding(binding.Name);
+            var (_, pageId, elementName) = BindingUtil.ParseDocumentBinding(binding.Name);
             // The alternative modifier swaps where the document opens: this tab becomes a new tab,
             // and for the new-tab binding below, the reverse.
             if (_shell.IsAlternativeModifierOn())
-              await OpenDocumentInNewTab(binding.Value, idx, docName);
+              await OpenDocumentInNewTab(binding.Value, pageId, elementName);
             else
-              await OpenDocumentInThisTab(binding.Value, idx, docName);
+              await OpenDocumentInThisTab(binding.Value, pageId, elementName);
             LastSelectedElement = null;
             return;
           case TobBindingType.NeboDocumentInNewTab:
-            var (prefix2, idx2, docName2) = BindingUtil.ParseDocumentBinding(binding.Name);
+            var (_, newTabPageId, newTabElementName) = BindingUtil.ParseDocumentBinding(binding.Name);
             if (_shell.IsAlternativeModifierOn())
-              await OpenDocumentInThisTab(binding.Value, idx2, docName2);
+              await OpenDocumentInThisTab(binding.Value, newTabPageId, newTabElementName);
             else
-              await OpenDocumentInNewTab(binding.Value, idx2, docName2);
+              await OpenDocumentInNewTab(binding.Value, newTabPageId, newTabElementName);
             LastSelectedElement = null;
             return;
           case TobBindingType.NeboDocumentWithGlobalDocId:
-            var (prefix3, idx3, docName3) = BindingUtil.ParseDocumentBinding(binding.Name);
-            await OpenDocumentWithGlobalDocId(binding.Value, idx3, docName3);
+            var (_, globalPageId, globalElementName) = BindingUtil.ParseDocumentBinding(binding.Name);
+            await OpenDocumentWithGlobalDocId(binding.Value, globalPageId, globalElementName);
             LastSelectedElement = null;
             return;
           case TobBindingType.OpenDocumentInOverviewBrowser:
-            var (prefix4, idx4, docName4) = BindingUtil.ParseDocumentBinding(binding.Name);
-            await OpenDocumentInOverview(binding.Value, idx4, docName4);
+            var (_, overviewPageId, overviewElementName) = BindingUtil.ParseDocumentBinding(binding.Name);
+            await OpenDocumentInOverview(binding.Value, overviewPageId, overviewElementName);
             LastSelectedElement = null;
             return;
           case TobBindingType.OpenProcess:

@@ -490,11 +490,11 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
             if (documentBinding is BindingNameValue binding)
 			{
-                // The group and page come from the binding name, and the document itself is found
+                // The page and the element come from the binding name, and the document itself is found
                 // by the binding value.
-                var (documentName, groupId, pageId) = BindingUtil.ParseDocumentBinding(binding.Name);
+                var (documentName, pageId, elementName) = BindingUtil.ParseDocumentBinding(binding.Name);
 
-				await OpenDocumentInThisTab(binding.Value, groupId, pageId);
+				await OpenDocumentInThisTab(binding.Value, pageId, elementName);
 			}
             LastSelectedElement = null;
         }
@@ -505,9 +505,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
 			if (documentBinding is BindingNameValue binding)
 			{
-                var (documentName, groupId, pageId) = BindingUtil.ParseDocumentBinding(binding.Name);
+                var (documentName, pageId, elementName) = BindingUtil.ParseDocumentBinding(binding.Name);
 
-				await OpenDocumentInNewTab(binding.Value, groupId, pageId);
+				await OpenDocumentInNewTab(binding.Value, pageId, elementName);
 			}
             LastSelectedElement = null;
         }
@@ -518,9 +518,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
 			if (documentBinding is BindingNameValue binding)
 			{
-                var (documentName, groupId, pageId) = BindingUtil.ParseDocumentBinding(binding.Name);
+                var (documentName, pageId, elementName) = BindingUtil.ParseDocumentBinding(binding.Name);
 
-				await OpenDocumentInOverview(binding.Value, groupId, pageId);
+				await OpenDocumentInOverview(binding.Value, pageId, elementName);
 			}
             LastSelectedElement = null;
         }
@@ -531,9 +531,9 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
             if (documentBinding is BindingNameValue binding)
 			{
-                var (documentName, groupId, pageId) = BindingUtil.ParseDocumentBinding(binding.Name);
+                var (documentName, pageId, elementName) = BindingUtil.ParseDocumentBinding(binding.Name);
 
-				await OpenDocumentWithGlobalDocId(binding.Value, groupId, pageId);
+				await OpenDocumentWithGlobalDocId(binding.Value, pageId, elementName);
 			}
             LastSelectedElement = null;
         }
