@@ -673,10 +673,10 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
                 await AddDeprecatedModusMainTmBinding(tob, tiiAddr, TobBindingType.SchemeModusAccumulatorMeasurement);
                 foundBindings = true;
               }
-              else if (flags.HasFlag(SchemeFlags.IsNewStyleSchemeMdi) && Tob.TryParse(jsonElement.Tob, out var tob))
+              else if (flags.HasFlag(SchemeFlags.IsNewStyleSchemeMdi) && Tob.TryParse(jsonElement.Tob, out var parentTob))
               {
-                var t = new Tob(SchemeId, typeId, objId);
-                await AddDeprecatedModusParentBinding(t, tob);
+                var tob = new Tob(SchemeId, typeId, objId);
+                await AddDeprecatedModusParentBinding(tob, parentTob);
                 foundBindings = true;
               }
 
