@@ -198,10 +198,10 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
         {
             _owner = owner;
 
-            var s = _infr.DataContext.GetUserSettings();
-            IsTmAddrVisible = s.IsSchemeTmAddrVisible;
-            IsTmChangeTimeVisible = s.IsSchemeTmChangeTimeVisible;
-            IsTmValueFlagsCompactForm = s.IsSchemeTmValueFlagsCompactForm;
+            var userSettings = _infr.DataContext.GetUserSettings();
+            IsTmAddrVisible = userSettings.IsSchemeTmAddrVisible;
+            IsTmChangeTimeVisible = userSettings.IsSchemeTmChangeTimeVisible;
+            IsTmValueFlagsCompactForm = userSettings.IsSchemeTmValueFlagsCompactForm;
 
             return this;
         }

@@ -108,10 +108,10 @@ public sealed class SchemeTmAccumDocumentViewModel : Document, ISchemeTmAccumDoc
     public ISchemeTmAccumDocument SetOwner(ISchemeSvgDocument owner)
     {
         _owner = owner;
-        var state = _infr.DataContext.GetUserSettings();
-        IsTmAddrVisible = state.IsSchemeTmAddrVisible;
-        IsTmChangeTimeVisible = state.IsSchemeTmChangeTimeVisible;
-        IsTmValueFlagsCompactForm = state.IsSchemeTmValueFlagsCompactForm;
+        var userSettings = _infr.DataContext.GetUserSettings();
+        IsTmAddrVisible = userSettings.IsSchemeTmAddrVisible;
+        IsTmChangeTimeVisible = userSettings.IsSchemeTmChangeTimeVisible;
+        IsTmValueFlagsCompactForm = userSettings.IsSchemeTmValueFlagsCompactForm;
 
         return this;
     }

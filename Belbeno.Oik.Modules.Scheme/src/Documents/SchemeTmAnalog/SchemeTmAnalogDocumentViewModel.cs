@@ -210,10 +210,10 @@ public sealed class SchemeTmAnalogDocumentViewModel : Document, ISchemeTmAnalogD
 
         // User and app settings are read once per SetOwner, so later changes show only in the next
         // popup.
-        var state = _infr.DataContext.GetUserSettings();
-        IsTmAddrVisible = state.IsSchemeTmAddrVisible;
-        IsTmChangeTimeVisible = state.IsSchemeTmChangeTimeVisible;
-        IsTmValueFlagsCompactForm = state.IsSchemeTmValueFlagsCompactForm;
+        var userSettings = _infr.DataContext.GetUserSettings();
+        IsTmAddrVisible = userSettings.IsSchemeTmAddrVisible;
+        IsTmChangeTimeVisible = userSettings.IsSchemeTmChangeTimeVisible;
+        IsTmValueFlagsCompactForm = userSettings.IsSchemeTmValueFlagsCompactForm;
 
         var appSettings = _infr.DataContext.GetAppSettings();
         IsSetTmTagBackdateVisible = appSettings.IsSetTmTagBackdateVisible;
