@@ -187,13 +187,13 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
 
                 // Rows whose class is unknown to the data context are skipped, and so are their
                 // auxiliary devices and signals later, because those look up parents by id.
-                foreach (var loopItem in items)
+                foreach (var equipmentDto in items)
                 {
-                    if (_owner.CimDataContext.FindCimClass(loopItem.ClassId) is {} classInfo)
+                    if (_owner.CimDataContext.FindCimClass(equipmentDto.ClassId) is {} classInfo)
                     {
-                        var it = new ConductingEquipmentData(dto: loopItem) { ClassInfo = classInfo };
-                        var nc = new ConductingEquipmentNode(tree: this, data: it);
-                        topNodes.Add(nc);
+                        var data = new ConductingEquipmentData(dto: equipmentDto) { ClassInfo = classInfo };
+                        var node = new ConductingEquipmentNode(tree: this, data: data);
+                        topNodes.Add(node);
                     }
                 }
 
@@ -229,10 +229,10 @@ namespace Belbeno.Oik.Modules.Cim.Documents.CimBrowser.Tree2
                         {
                             if (parent is ConductingEquipmentNode conductingEquipmentNode)
                             {
-                                var it = new AuxiliaryEquipmentData(dto: auxiliaryEquipment) { ClassInfo = classInfo, ConductingEquipment = conductingEquipmentNode.Data };
-                                var nc = new AuxiliaryEquipmentNode(tree: this, parentNode: conductingEquipmentNode, data: it);
-                                conductingEquipmentNode.AddAuxiliaryEquipmentNode(nc);
-                                this.RegisterNode(nc);
+                                var data = new AuxiliaryEquipmentData(dto: auxiliaryEquipment) { ClassInfo = classInfo, ConductingEquipment = conductingEquipmentNode.Data };
+                                var node = new AuxiliaryEquipmentNode(tree: this, parentNode: conductingEquipmentNode, data: data);
+                                conductingEquipmentNode.AddAuxiliaryEquipmentNode(node);
+                                this.RegisterNode(node);
                             }
                         }
                     }
