@@ -529,7 +529,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
         var selectedType = (TobBindingType)selectedTypeIdx;
         if (!SchemeBindingsService.AllowedTmStatusTypes.Contains(selectedType))
-          selectedType = (TobBindingType)(-1);
+          selectedType = TobBindingType.Undefined;
 
         int addedCount = 0;
         foreach (var tmAddr in QuickBindingTmAddrList)
@@ -557,7 +557,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
     private async Task<bool> AddExtraTmBinding(Tob tob, TmAddr tmAddr)
     {
-      var success = await _schemeBindingsService.AddExtraTmBinding(tob, tmAddr, 0, (TobBindingType)(-1));
+      var success = await _schemeBindingsService.AddExtraTmBinding(tob, tmAddr, 0, TobBindingType.Undefined);
       if (!success)
         return false;
 
