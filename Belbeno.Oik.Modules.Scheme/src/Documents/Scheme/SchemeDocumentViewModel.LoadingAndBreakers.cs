@@ -106,12 +106,12 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
             // Deferral applies only in view mode. In edit mode, telemetry info is always loaded
             // before the scene is shown.
-            var doObsolete =
+            var deferTelemetryInfoUpdate =
                 _deferTelemetryInfoUpdate &&
                 !IsEditMode;
 
             await LoadBindings(scene);
-            if (!doObsolete)
+            if (!deferTelemetryInfoUpdate)
                 await UpdateTelemetryInfo(scene);
 
             UpdateModelInfo(scene);
@@ -204,7 +204,7 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
             // Runs last, after the busy indicator is cleared, so the user sees the scheme while
             // telemetry info is still loading.
-            if (doObsolete)
+            if (deferTelemetryInfoUpdate)
                 StartDeferredTelemetryInfoUpdate(scene);
         }
 
@@ -217,10 +217,10 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.Scheme
 
             // The nominal breaking current is read from the telemetry parameter binding named "Iо
             // ном, кА".
-            var ustr = LastSelectedElement?.Bindings.FirstOrDefault(b =>
+            var nominalCurrentText = LastSelectedElement?.Bindings.FirstOrDefault(b =>
                 b.BindingType == TobBindingType.TelemetryParam && b.Name == "Iо ном, кА")?.Value;
             var nominalCurrent = 0f;
-            if (!StringUtil.TryParseFloat(ustr, ref nominalCurrent))
+            if (!StringUtil.TryParseFloat(nominalCurrentText, ref nominalCurrent))
             {
                 await PrepareModalService().AlertAsync(
                     "Операция невозможна, не задан номинальный ток отключения выключателя");
