@@ -558,7 +558,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             canvas.Scale(scale);
 
             var placards = new List<Element>();
-            var placardsHighlighted = new List<Element>();
+            var permittedGroundElements = new List<Element>();
             var extraBindingElements = new List<Element>();
             var mainStatusBindingElements = new List<Element>();
             var mainAnalogBindingElements = new List<Element>();
@@ -597,7 +597,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
                 // Permitted ground highlights are collected in both edit and view mode, but only
                 // for elements with no ground placard already.
                 if (ShowPermittedGrounds && element.IsGroundPermitted && !element.HasGroundPlacard)
-                    placardsHighlighted.Add(element);
+                    permittedGroundElements.Add(element);
 
                 // Binding highlights apply only in edit mode and status highlights only outside
                 // it, so the two groups never show together.
@@ -647,7 +647,7 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
             _elementToHighlight?.PaintIsSelected(canvas);
             _multiSelectedElements.ForEach(el => el.PaintIsSelected(canvas));
 
-            placardsHighlighted.ForEach(el => el.PermittedGround.Paint(canvas));
+            permittedGroundElements.ForEach(el => el.PermittedGround.Paint(canvas));
             quickBindingElements.ForEach(el => el.PaintHasQuickBinding(canvas));
             extraBindingElements.ForEach(el => el.PaintHasExtraBinding(canvas));
             mainStatusBindingElements.ForEach(el => el.PaintHasMainStatusBinding(canvas));

@@ -49,12 +49,12 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel.Elements
             {
                 // This draws only a background-coloured hole slightly narrower than the busbar.
                 // With a weight of 5 the radius is 2.
-                var radiusFree1 = (Scene.SchemeSettings.SchemeBusBarWeight - 1) / 2f;
+                var radiusFree = (Scene.SchemeSettings.SchemeBusBarWeight - 1) / 2f;
                 using (var paint = new SKPaint())
                 {
                     paint.Color = Scene.BgColor;
                     paint.IsStroke = false;
-                    canvas.DrawCircle(0, 0, radiusFree1, paint);
+                    canvas.DrawCircle(0, 0, radiusFree, paint);
                 }
             }
         }
