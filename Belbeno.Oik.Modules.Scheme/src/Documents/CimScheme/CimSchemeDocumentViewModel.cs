@@ -3741,10 +3741,10 @@ namespace Belbeno.Oik.Modules.Scheme.Documents.CimScheme
         {
             var uiElement = (UIElement)sender;
             var factor = e.Factor;
-            var tp1 = e.GetTouchPoint1(uiElement).Position;
-            var tp2 = e.GetTouchPoint2(uiElement).Position;
+            var firstTouchPoint = e.GetTouchPoint1(uiElement).Position;
+            var secondTouchPoint = e.GetTouchPoint2(uiElement).Position;
             // The pinch zooms around the midpoint of the two touch points.
-            ZoomView((float)factor, (float)(tp1.X + tp2.X) / 2, (float)(tp1.Y + tp2.Y) / 2);
+            ZoomView((float)factor, (float)(firstTouchPoint.X + secondTouchPoint.X) / 2, (float)(firstTouchPoint.Y + secondTouchPoint.Y) / 2);
             // This delay keeps _isViewPinched set long enough to suppress the mouse events
             // synthesised from the pinch touches.
             await Task.Delay(100);
