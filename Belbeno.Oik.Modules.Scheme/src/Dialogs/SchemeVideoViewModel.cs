@@ -159,11 +159,11 @@ namespace Belbeno.Oik.Modules.Scheme.Dialogs
         public void NotifyOfVideoLoaded(int videoWidth, int videoHeight)
         {
             // A zero height would make the ratio infinite and the container height zero.
-            double ar = (double) videoWidth / videoHeight; // aspect ratio
+            double aspectRatio = (double) videoWidth / videoHeight;
             // The width is capped and the height follows the ratio, e.g. 1920x1080 capped to 800
             // gives 800x450.
             VideoContainerWidth = Min(videoWidth, CoreVars.OverviewDefaultWidth);
-            VideoContainerHeight = VideoContainerWidth / ar;
+            VideoContainerHeight = VideoContainerWidth / aspectRatio;
             IsVideoLoading = false;
             Logger.Debug($"Video loaded, display as {VideoContainerWidth}:{VideoContainerHeight}");
         }
