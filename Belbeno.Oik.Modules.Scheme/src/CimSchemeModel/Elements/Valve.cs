@@ -53,8 +53,8 @@ public class Valve : Element, IXyElement, IDeviceElement
 	private void PaintValve(SKCanvas canvas, DeviceStatus deviceStatus, SKColor bgColorOff, SKColor bgColorOn)
 	{
 		// The failure and mark offsets swap axes when the element is not perpendicular.
-		var f1 = IsNotPerpendicular ? 5F : 8F;
-		var f2 = IsNotPerpendicular ? 8F : 5F;
+		var offsetX = IsNotPerpendicular ? 5F : 8F;
+		var offsetY = IsNotPerpendicular ? 8F : 5F;
 
 		using (var paint = new SKPaint())
 		{
@@ -89,7 +89,7 @@ public class Valve : Element, IXyElement, IDeviceElement
 			}
 			else if (deviceStatus.IsMalfunction)
 			{
-				DrawFailureMark(canvas, -f1, f2, f1, -f2);
+				DrawFailureMark(canvas, -offsetX, offsetY, offsetX, -offsetY);
 			}
 			else if (deviceStatus.IsOn)
 			{
@@ -111,7 +111,7 @@ public class Valve : Element, IXyElement, IDeviceElement
 			UpdatePaintWeight(paint);
 			DrawOutline();
 
-			DrawDeviceMarks(canvas, deviceStatus, f1, f2, f1, -f2);
+			DrawDeviceMarks(canvas, deviceStatus, offsetX, offsetY, offsetX, -offsetY);
 
 			void DrawOutline()
 			{

@@ -67,8 +67,8 @@ public class Valve : Element, IXyElement, IDeviceElement
     {
         // The offsets swap with orientation so that marks sit past the 10x16 body on its long
         // side: 5/8 when not perpendicular, 8/5 otherwise.
-        float offset = IsNotPerpendicular ? 5f : 8f;
-        float offset2 = IsNotPerpendicular ? 8f : 5f;
+        float offsetX = IsNotPerpendicular ? 5f : 8f;
+        float offsetY = IsNotPerpendicular ? 8f : 5f;
 
         using var paint = new SKPaint();
 
@@ -107,7 +107,7 @@ public class Valve : Element, IXyElement, IDeviceElement
         else if (deviceStatus.IsMalfunction)
         {
             // Draws failure mark.
-            DrawFailureMark(canvas, -offset, offset2, offset, -offset2);
+            DrawFailureMark(canvas, -offsetX, offsetY, offsetX, -offsetY);
         }
         else if (deviceStatus.IsOn)
         {
@@ -132,7 +132,7 @@ public class Valve : Element, IXyElement, IDeviceElement
         DrawOutline();
 
         // Device marks are drawn last so they stay above both fill and outline.
-        DrawDeviceMarks(canvas, deviceStatus, offset, offset2, offset, -offset2);
+        DrawDeviceMarks(canvas, deviceStatus, offsetX, offsetY, offsetX, -offsetY);
         return;
 
         // Two triangles meeting at the origin (a bow-tie) inside the 10x16 bounds, centred on the
