@@ -41,6 +41,10 @@ public abstract class ThreadLoopRunner
 
 		OnStartBegin();
 
+		// Cleared before the thread starts, so a runner that was stopped can be started again and a
+		// stop ordered before the thread runs is kept.
+		StopRequested = false;
+
 		_threadLauncher = new InnerThreadLauncher(this);
 		_threadLauncher.Start(_threadName);
 
@@ -77,9 +81,6 @@ public abstract class ThreadLoopRunner
 
 	private void RunLoop()
 	{
-		// Cleared when the thread starts, so a runner that was stopped can be started again.
-		StopRequested = false;
-
 		// Exceptions restart the inner loop straight away with no delay, so a job that always
 		// throws makes the loop spin.
 		while (!StopRequested)
