@@ -169,6 +169,28 @@ public class WebApiRulesTests : IClassFixture<WebApiHost>
     }
 
     [Fact]
+    public async Task SchemePlacards_OfAnotherUsersScheme_Are403()
+    {
+        var id = Guid.NewGuid();
+        await WebApiHost.Sql("INSERT INTO oik_doc (id, doc_type, name, user_id, group_id) VALUES (@id, 1, @name, 1, 99)",
+            ("id", id), ("name", "Схема оператора"));
+        await WebApiHost.Sql("INSERT INTO oik_doc_scheme (id, scheme_id) VALUES (@id, 700123)", ("id", id));
+        try
+        {
+            var viewer = await _host.SignIn("viewer", "v");
+            var owner = await _host.SignIn("operator", "op");
+
+            Assert.Equal(HttpStatusCode.Forbidden, (await viewer.GetAsync($"/api/scheme/{id}/placards/1")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await owner.GetAsync($"/api/scheme/{id}/placards/1")).StatusCode);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_doc_scheme WHERE id = @id", ("id", id));
+            await WebApiHost.Sql("DELETE FROM oik_doc WHERE id = @id", ("id", id));
+        }
+    }
+
+    [Fact]
     public async Task MissingRows_Are404()
     {
         var client = await _host.SignIn("operator", "op");

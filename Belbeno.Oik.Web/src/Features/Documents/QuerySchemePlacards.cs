@@ -7,6 +7,7 @@ using AutoMapper;
 using Dapper;
 using FluentValidation;
 using Belbeno.Oik.Tm.Interfaces;
+using Belbeno.Oik.Web.Infrastructure.Models;
 using Belbeno.Oik.Web.Infrastructure.Services;
 using MediatR;
 using Newtonsoft.Json;
@@ -15,7 +16,7 @@ namespace Belbeno.Oik.Web.Features.Documents
 {
 	/// <summary>
 	/// Returns the placards active on the diagram object behind a document id, optionally with
-	/// those inherited through parent bindings.
+	/// those inherited through parent bindings, for a document the current user may read.
 	/// </summary>
 	public class QuerySchemePlacards
 	{
@@ -81,15 +82,22 @@ namespace Belbeno.Oik.Web.Features.Documents
 				
 				await sql.OpenAsync(cancellationToken);
 				
-				var schemeQuery = @"SELECT scheme_id FROM oik_doc_scheme WHERE id = @Id";
-				var schemeId = await sql.DbConnection.QueryFirstOrDefaultAsync<int>(schemeQuery, new {Id = request.Id});
+				var schemeQuery = @"SELECT sch.scheme_id, doc.user_id, doc.group_id
+                            FROM oik_doc_scheme AS sch
+                              LEFT JOIN oik_doc AS doc ON doc.id = sch.id
+                            WHERE sch.id = @Id";
+				var scheme = await sql.DbConnection.QueryFirstOrDefaultAsync<(int SchemeId, int? UserId, int? GroupId)>(schemeQuery, new {Id = request.Id});
+				var schemeId = scheme.SchemeId;
 				
-				// QueryFirstOrDefaultAsync<int> yields 0 both when no row matches and when
-				// scheme_id is null, so either case returns an empty list rather than failing.
+				// SchemeId is 0 both when no row matches and when scheme_id is null, so either
+				// case returns an empty list rather than failing, before the permission check.
 				if (schemeId == 0)
 				{
 					return new Response {Placards = new List<Response.Dto>()};
 				}
+				
+				if (!_userService.CanReadDocument(scheme.UserId, scheme.GroupId))
+					throw new ForbiddenException();
 				
 				// Dapper maps columns to Dto properties by name, so type_name must stay aliased to
 				// match TypeName; tob_scheme has no matching property and is dropped.

@@ -6,7 +6,8 @@ using Microsoft.AspNetCore.Mvc;
 namespace Belbeno.Oik.Web.Features.PlannedCharts;
 
 /// <summary>
-/// Any authenticated user may list charts; per-chart access is decided inside the handler.
+/// Any authenticated user may list charts and read each one: a chart has no owner or group to
+/// decide access by.
 /// </summary>
 [ApiController, Route("api/plan-charts"), Authorize]
 public class PlannedChartsController : ControllerBase
@@ -24,8 +25,7 @@ public class PlannedChartsController : ControllerBase
         => await _mediator.Send(new QueryPlannedChartsList.Request());
 
     /// <summary>
-    /// The guid route constraint makes a malformed id a 404 before binding; 403 comes from the
-    /// handler refusing a chart.
+    /// The guid route constraint makes a malformed id a 404 before binding.
     /// </summary>
     [HttpGet("{id:guid}")]
     [ProducesResponseType(200)]
