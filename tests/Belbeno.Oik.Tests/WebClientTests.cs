@@ -375,6 +375,32 @@ public class WebClientTests : IClassFixture<WebClientHost>
     }
 
     [Fact]
+    public async Task TmTagList_ChosenAgainAfterGoingBackToTheListsPage_ShowsItsTags()
+    {
+        var list = Guid.NewGuid();
+        var tags = "{\"Statuses\":[" + new Tm.Interfaces.TmAddr(Tm.Interfaces.TmType.Status, 1, 2, 3).ToInteger() + "]}";
+        await WebApiHost.Sql("INSERT INTO oik_tmtag_list (id, name, ownerid, ispublic, tags) VALUES (@id, @name, 1, false, @tags::json)",
+            ("id", list), ("name", "Список снова"), ("tags", tags));
+        try
+        {
+            await using var client = await _host.Client("operator", "op");
+            var app = client.Open($"/tm-tag-list/{list}");
+            app.WaitForAssertion(() => Assert.Contains("Выключатель В-1", app.Find("main").InnerHtml), Wait);
+
+            // back to the lists page without a list (the browser's Back), then the same list from the side bar
+            await app.InvokeAsync(() => client.Services.GetRequiredService<NavigationManager>().NavigateTo("/tm-tag-list"));
+            app.WaitForAssertion(() => Assert.Contains(L.TmTagLists_SelectList, app.Find("main").TextContent), Wait);
+            await client.Follow(app.FindAll("main a").Single(a => a.TextContent == "Список снова"));
+
+            app.WaitForAssertion(() => Assert.Contains("Выключатель В-1", app.Find("main").InnerHtml), Wait);
+        }
+        finally
+        {
+            await WebApiHost.Sql("DELETE FROM oik_tmtag_list WHERE id = @id", ("id", list));
+        }
+    }
+
+    [Fact]
     public async Task SchemeAndCimScheme_AreDrawnWithTheLiveValueOfTheirBoards()
     {
         var schemeDoc = Guid.NewGuid();

@@ -30,18 +30,23 @@ public partial class TmTagListSelected : OikComponent
 
     protected override async Task OnParametersSetAsync( )
     {
-        _statuses = null;
-        _analogs = null;
-        _accums = null;
-
-        if( SelectedListId == null || _previousSelectedListId == SelectedListId )
+        if( _previousSelectedListId == SelectedListId )
         {
             return;
         }
 
+        _statuses = null;
+        _analogs = null;
+        _accums = null;
+
         // The id is recorded before the fetch, so a failed load for this id is not retried until a
         // different id is selected.
         _previousSelectedListId = SelectedListId;
+
+        if( SelectedListId == null )
+        {
+            return;
+        }
 
         try
         {
