@@ -137,7 +137,7 @@ public class PasswordChange: OikPage
 			await Dialogs.AlertAsync(_pwdChangeErrorString, i_L10n["pwd_change_error"]);
 			return;
 		}
-		(uint res, string resMessage) = await OikConn.CfsApi.SecChangeUserPassword("", _newPasswordInfo.p1).ConfigureAwait(false);
+		(uint res, string resMessage) = await OikConn.CfsApi.SecChangeUserPassword("", _newPasswordInfo.p1);
 		if (res != 0)
 			_pwdChangeErrorString = i_L10n[resMessage];
 		else
