@@ -101,7 +101,7 @@ public class Separator : Element, IXyElement, IDeviceElement, IDependableOnTopol
         }
         else if (deviceStatus.IsOn)
         {
-            // On and off differ only by the position of the small rectangle.
+            // The on mark stands 6 units high, as in the CIM scheme's default style; the off mark is 4.
             Draw.DrawRectWithCoords(canvas, 0, -2, -4, 4, paint);
         }
         else
