@@ -686,7 +686,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                     // A value already stored in the record wins over the parameter default, so
                     // editing an existing record or switching templates back keeps the entered
                     // values.
-                    if (Record.ParametersValues.TryGetValue(code, out var existingValue))
+                    if (Record.ParametersValues.TryGetValue(param.Code, out var existingValue))
                     {
                         newParam.Value = existingValue?.ToString() ?? string.Empty;
                     }
