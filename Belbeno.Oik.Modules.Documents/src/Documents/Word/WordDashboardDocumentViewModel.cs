@@ -345,7 +345,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Word
             {
                 // Check editability before navigating — re-open in EditMode
                 await DocumentHelper
-                    .Create(DocumentType.EmailMessage)
+                    .Create(DocType)
                     .ValidateAndThrow(DocumentId, DocumentValidationAction.WordInspector);
 
                 // Editing is a fresh navigation in the same tab with IsEditMode set, not an
