@@ -147,7 +147,7 @@ public static partial class OperjTemplateParser
         return OptionalBlockRegex().Replace(templateText, match =>
         {
             var blockCodes = ExtractAllParametersCodes(match.Value);
-            return blockCodes.Any(code => unfilledCodes.Contains(code))
+            return blockCodes.Any(code => unfilledCodes.Contains(code, StringComparer.OrdinalIgnoreCase))
                 ? string.Empty
                 : match.Value;
         });

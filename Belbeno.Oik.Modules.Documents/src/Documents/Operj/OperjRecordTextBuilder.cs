@@ -39,7 +39,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                 // Unfilled placeholders are left untouched here; required ones stay visible in the
                 // text and are turned back into descriptions at the end.
                 if (!string.IsNullOrEmpty(parameter.Value))
-                    text = text.Replace("{" + parameter.Code + "}", GetDisplayValue(parameter));
+                    text = text.Replace("{" + parameter.Code + "}", GetDisplayValue(parameter), StringComparison.OrdinalIgnoreCase);
             }
             // Brackets of surviving optional blocks are removed only after substitution, so each
             // block's content stays in the text without its markers.
@@ -86,8 +86,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
                     // Strips the surrounding braces, e.g. "{ DT }" gives code "DT"; a placeholder
                     // part is assumed to be at least two characters long.
                     var code = part.Text.Substring(1, part.Text.Length - 2).Trim();
-                    // Code matching here ignores case, while the Replace calls in the final text
-                    // match case exactly.
+                    // Code matching here ignores case, as the Replace calls in the final text do.
                     var parameter = parameters.FirstOrDefault(p => string.Equals(p.Code, code, StringComparison.OrdinalIgnoreCase));
                     // A placeholder with no matching parameter stays as literal text with its
                     // braces.
@@ -174,7 +173,7 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
             foreach (var parameter in parameters)
             {
                 if (!string.IsNullOrEmpty(parameter.Value))
-                    text = text.Replace("{" + parameter.Code + "}", GetDisplayValue(parameter));
+                    text = text.Replace("{" + parameter.Code + "}", GetDisplayValue(parameter), StringComparison.OrdinalIgnoreCase);
             }
             return OperjTemplateParser.ReplaceCodesWithDescriptions(text, allParameters.ToList());
         }
