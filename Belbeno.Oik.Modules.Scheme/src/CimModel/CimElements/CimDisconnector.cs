@@ -21,8 +21,8 @@ namespace Belbeno.Oik.Modules.Scheme.CimModel.CimElements
 
         public override void Paint(SKCanvas canvas)
         {
-            // No telemetry status is passed, so the state comes only from IsNormalOpen.
-            var status = new CimDeviceStatus(null, IsNormalOpen, false);
+            // Status is built from the main telemetry status and the normal-open flag.
+            var status = new CimDeviceStatus(MainTmStatus, IsNormalOpen, false);
 
             using (var paint = new SKPaint())
             {

@@ -28,7 +28,7 @@ public class CimGroundDisconnector : CimElement, ICimXyElement, ICimDeviceElemen
 
     public override void Paint(SKCanvas canvas)
     {
-        var deviceStatus = new CimDeviceStatus(null, IsNormalOpen, false);
+        var deviceStatus = new CimDeviceStatus(MainTmStatus, IsNormalOpen, false);
             
         using var paint = new SKPaint();
         paint.Color = Color;

@@ -5,7 +5,7 @@ namespace Belbeno.Oik.Modules.Scheme.CimModel.CimElements;
 
 /// <summary>
 /// Circle symbol for a load breaker, with radius 8 giving 16 by 16; its appearance is chosen by the
-/// normal-open state.
+/// main telemetry status and the normal-open state.
 /// </summary>
 public class CimLoadBreakerSymbolLevel : CimElement, ICimXyElement, ICimDeviceElement, ICimDependableOnTopologyElement
 {
@@ -22,7 +22,7 @@ public class CimLoadBreakerSymbolLevel : CimElement, ICimXyElement, ICimDeviceEl
 
     public override void Paint(SKCanvas canvas)
     {
-        var deviceStatus = new CimDeviceStatus(null, IsNormalOpen, false);
+        var deviceStatus = new CimDeviceStatus(MainTmStatus, IsNormalOpen, false);
 
         using var paint = new SKPaint();
         paint.Color = Color;
