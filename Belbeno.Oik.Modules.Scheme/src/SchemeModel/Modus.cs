@@ -58,19 +58,18 @@ namespace Belbeno.Oik.Modules.Scheme.SchemeModel
         public const float DefaultFontSize = 8f;
         public const string Eol = "#x9";
 
-        /// <summary>
-        /// This initializer runs before the one for PossibleDefaultFontFamilies, which is declared
-        /// later. In static field initialization order that array is still null here, so
-        /// GetDefaultFontFamily would throw when iterating over it.
-        /// </summary>
-        public static string DefaultFontFamily { get; private set; } = GetDefaultFontFamily();
-
         static readonly string[] PossibleDefaultFontFamilies =
             {
                 "Arial Unicode MS",
                 "Lucida Sans Unicode",
                 "Arial",
             };
+
+        /// <summary>
+        /// Declared after PossibleDefaultFontFamilies, so in static field initialization order that
+        /// array is already set when GetDefaultFontFamily iterates over it.
+        /// </summary>
+        public static string DefaultFontFamily { get; private set; } = GetDefaultFontFamily();
 
         /// <summary>
         /// Keyed by scale power from -5 to 7, with two integer values per power. Looking up a power
