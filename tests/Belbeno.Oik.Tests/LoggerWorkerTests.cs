@@ -145,4 +145,37 @@ public class LoggerWorkerTests(TmServerFixture server)
             cmd.ExecuteNonQuery();
         }
     }
+
+    [Fact]
+    public void Insert_RefusedByTheDatabase_IsPrintedAsAnError()
+    {
+        server.Server.Store.SqlPassword = "not-the-password";
+        TmNativeCallback callback = OnCallback;
+        Tms.SetUserCredentials("operator", "op");
+        var user = Tms.Connect(".", "TMS", "Tests", callback);
+        Tms.MqttSubscribe(user, MqttKnownTopic.LogItem);
+        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet",
+            ["Belbeno.Oik.Logger.dll", "--host", ".", "--server", "TMS"])
+        { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardError = true };
+        using var logger = Process.Start(start)!;
+        var output = new StringBuilder();
+        logger.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        logger.BeginErrorReadLine();
+        try
+        {
+            // published until the logger has subscribed; the entry is republished before the insert
+            for (var i = 0; i < 60 && !_logItems.TryTake(out _, 500) && !logger.HasExited; i++)
+                Tms.MqttPublish(user, MqttKnownTopic.AuthenticateSuccess, "dispatcher8");
+            for (var i = 0; i < 50 && !output.ToString().Contains("[ERR]"); i++)
+                Thread.Sleep(100);
+            lock (output) Assert.Contains("[ERR] Ошибка при записи пользовательского действия", output.ToString());
+        }
+        finally
+        {
+            if (!logger.HasExited)
+                logger.Kill();
+            Tms.Disconnect(user);
+            server.Server.Store.SqlPassword = Environment.GetEnvironmentVariable("OIK_DB_PASSWORD") ?? "oik";
+        }
+    }
 }

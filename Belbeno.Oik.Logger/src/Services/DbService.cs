@@ -29,8 +29,8 @@ public class DbService
         new NpgsqlConnection($"Host={_config.SqlHost};Port={_config.SqlPort};Database=oikdb;Timeout=10;Username={_config.SqlUsername};Password={_config.SqlPassword};SslMode=Disable;GssEncryptionMode=Disable");
     
     /// <summary>
-    /// Errors are only printed at debug level, so a failed insert never reaches the caller and the
-    /// entry is lost.
+    /// Errors are printed as errors and not rethrown: the caller (the worker's async void flush) has no
+    /// handler, so a rethrown failure would end the process.
     /// </summary>
     public async Task AddLogItem(TmUserActionDto item)
     {
@@ -46,7 +46,7 @@ public class DbService
         }
         catch (Exception e)
         {
-            Tms.PrintDebug("Ошибка при записи пользовательского действия: " + e.Message);
+            Tms.PrintError("Ошибка при записи пользовательского действия: " + e.Message);
         }
     }
 
@@ -66,7 +66,7 @@ public class DbService
         }
         catch (Exception e)
         {
-            Tms.PrintDebug("Ошибка при квитировании пользовательского действия: " + e.Message);
+            Tms.PrintError("Ошибка при квитировании пользовательского действия: " + e.Message);
         }
     }
 }
