@@ -87,14 +87,18 @@ namespace AppBaseNs.UiBlocks.ShellSplit
 			{
 				if (close)
 				{
-					// With close the holder is deactivated only after it agrees, but it is
-					// detached from the split either way.
+					// With close the holder is deactivated and detached only after it agrees; a
+					// refusal keeps it in the split.
 					var closingHolder = WorkspaceHolder;
+					var agreed = false;
 					closingHolder.CanClose(canClose => {
 						if (!canClose)
 							return;
+						agreed = true;
 						closingHolder.Deactivate(true);
 					});
+					if (!agreed)
+						return;
 				}
 				else
 				{
@@ -140,7 +144,7 @@ namespace AppBaseNs.UiBlocks.ShellSplit
 			try
 			{
 				// Showing the current holder again does nothing; another holder replaces it only
-				// when AllowReplaceSplit is set, after closing the current one.
+				// when AllowReplaceSplit is set and the current one agrees to close.
 				if (WorkspaceHolder != null)
 				{
 					if (ReferenceEquals(holder, WorkspaceHolder))
@@ -148,6 +152,8 @@ namespace AppBaseNs.UiBlocks.ShellSplit
 					if (!preferences.AllowReplaceSplit)
 						return;
 					CloseCore(true);
+					if (WorkspaceHolder != null)
+						return;
 				}
 
 				if (preferences.Side != Sides.None)
