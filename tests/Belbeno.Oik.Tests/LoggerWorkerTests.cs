@@ -57,6 +57,26 @@ public class LoggerWorkerTests(TmServerFixture server)
         return null;
     }
 
+    // the logger's own program, in a process of its own (its stop event is the process's), with
+    // the TM arguments of its start line; TMSERVER_PORT points it at the stand-in
+    private static Process StartLogger(StringBuilder output)
+    {
+        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+        {
+            WorkingDirectory = AppContext.BaseDirectory,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        foreach (var arg in new[] { "Belbeno.Oik.Logger.dll", "--host", ".", "--server", "TMS" })
+            start.ArgumentList.Add(arg);
+        var logger = Process.Start(start)!;
+        logger.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        logger.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        logger.BeginOutputReadLine();
+        logger.BeginErrorReadLine();
+        return logger;
+    }
+
     [Fact]
     public void PlacardAndLogin_PublishedByAUser_LeaveRowsAndLogItems()
     {
@@ -69,22 +89,8 @@ public class LoggerWorkerTests(TmServerFixture server)
         var user = Tms.Connect(".", "TMS", "Tests", callback);
         Tms.MqttSubscribe(user, MqttKnownTopic.LogItem);
 
-        // the logger's own program, in a process of its own (its stop event is the process's), with
-        // the TM arguments of its start line; TMSERVER_PORT points it at the stand-in
         var output = new StringBuilder();
-        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
-        {
-            WorkingDirectory = AppContext.BaseDirectory,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-        };
-        foreach (var arg in new[] { "Belbeno.Oik.Logger.dll", "--host", ".", "--server", "TMS" })
-            start.ArgumentList.Add(arg);
-        using var logger = Process.Start(start)!;
-        logger.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-        logger.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-        logger.BeginOutputReadLine();
-        logger.BeginErrorReadLine();
+        using var logger = StartLogger(output);
         var equipmentIds = new List<Guid>();
         try
         {
@@ -154,20 +160,18 @@ public class LoggerWorkerTests(TmServerFixture server)
         Tms.SetUserCredentials("operator", "op");
         var user = Tms.Connect(".", "TMS", "Tests", callback);
         Tms.MqttSubscribe(user, MqttKnownTopic.LogItem);
-        var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet",
-            ["Belbeno.Oik.Logger.dll", "--host", ".", "--server", "TMS"])
-        { WorkingDirectory = AppContext.BaseDirectory, RedirectStandardError = true };
-        using var logger = Process.Start(start)!;
         var output = new StringBuilder();
-        logger.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
-        logger.BeginErrorReadLine();
+        using var logger = StartLogger(output);
         try
         {
             // published until the logger has subscribed; the entry is republished before the insert
             for (var i = 0; i < 60 && !_logItems.TryTake(out _, 500) && !logger.HasExited; i++)
                 Tms.MqttPublish(user, MqttKnownTopic.AuthenticateSuccess, "dispatcher8");
-            for (var i = 0; i < 50 && !output.ToString().Contains("[ERR]"); i++)
+            for (var i = 0; i < 50; i++)
+            {
+                lock (output) if (output.ToString().Contains("[ERR]")) break;
                 Thread.Sleep(100);
+            }
             lock (output) Assert.Contains("[ERR] Ошибка при записи пользовательского действия", output.ToString());
         }
         finally
