@@ -24,7 +24,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
         {
             public int SampleNumber { get; set; }
             public int Timestamp { get; set; }
-            public short[] AnalogValues { get; set; }
+            public int[] AnalogValues { get; set; }
             public ushort[] DigitalValues { get; set; }
         }
 
@@ -485,7 +485,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
                         SampleNumber = reader.ReadInt32(),
                         Timestamp = reader.ReadInt32(),
                         // Чтение аналоговых значений
-                        AnalogValues = Enumerable.Range(0, analogChannelCount).Select(_ => reader.ReadInt16())
+                        AnalogValues = Enumerable.Range(0, analogChannelCount).Select(_ => (int)reader.ReadInt16())
                             .ToArray(),
                         // Чтение дискретных значений
                         DigitalValues = Enumerable.Range(0, digitalWords).Select(_ => reader.ReadUInt16()).ToArray()
@@ -513,7 +513,7 @@ namespace Belbeno.Oik.Modules.Chart.Documents.Oscillogram
                 {
                     SampleNumber = int.Parse(parts[0].Trim()),
                     Timestamp = int.Parse(parts[1].Trim()),
-                    AnalogValues = Schema.AnalogChannels.Select((_, i) => short.Parse(parts[2 + i].Trim()))
+                    AnalogValues = Schema.AnalogChannels.Select((_, i) => int.Parse(parts[2 + i].Trim()))
                         .ToArray(),
                     DigitalValues = Enumerable.Range(0, (Schema.DigitalChannels.Length + 15) / 16)
                         .Select(i => ushort.Parse(parts[2 + Schema.AnalogChannels.Length + i].Trim()))
