@@ -205,11 +205,13 @@ public abstract class MapPointAtom : MapAtom, INotifyLocationChanged
    {
       base.SerializeToXmlRootAttributes(writer);
 
-      // Scale parameters are saved only together with a scale method. With None they are dropped
-      // even if set, and they load back as NaN.
+      // The scale method is always written, None too: markers, text and widgets default to another
+      // method, and a missing attribute loads as that default. Scale parameters are saved only
+      // together with a scale method other than None. With None they are dropped even if set, and
+      // they load back as NaN.
+      writer.WriteAttributeString(nameof(ScaleMethod), ((int)ScaleMethod).ToString());
       if (ScaleMethod != ScaleMethod.None)
       {
-         writer.WriteAttributeString(nameof(ScaleMethod), ((int)ScaleMethod).ToString());
          writer.WriteAttributeIfNotNaN(nameof(BaseZoomLevel), BaseZoomLevel);
          writer.WriteAttributeIfNotNaN(nameof(MinScale), MinScale);
          writer.WriteAttributeIfNotNaN(nameof(MaxScale), MaxScale);
