@@ -433,10 +433,11 @@ public sealed partial class ExcelDashboardDocumentViewModel : Document, IExcelDa
 		// cleared only when the upload reports success.
 		string tempFilename = DocumentHelper.GenerateRandomFilenameForType(DocumentType.ExcelDashboard);
 		DocumentHelper helper = DocumentHelper.Create(DocumentType.ExcelDashboard);
-		string originalFilename = await helper.GetOriginalFilename(dto);
 
 		try
 		{
+			string originalFilename = await helper.GetOriginalFilename(dto);
+
 			using (Stream outputStream = new FileStream(tempFilename, FileMode.Create))
 				new XlsxFormatProvider().Export(ActiveBook, outputStream);
 

@@ -449,12 +449,11 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Word
 
             var tempFilename = DocumentHelper.GenerateRandomFilenameForType(DocType);
             var helper = DocumentHelper.Create(DocType);
-            // Runs outside the try, so a failure here is not turned into a toast like the later
-            // steps.
-            var originalFilename = await helper.GetOriginalFilename(dto);
 
             try
             {
+                var originalFilename = await helper.GetOriginalFilename(dto);
+
                 File.WriteAllBytes(tempFilename, _view.ExportDocxContent());
 
                 if (await helper.UploadContentFromFile(dto, tempFilename, originalFilename, true))
