@@ -536,48 +536,55 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
             NotifyOfPropertyChange(() => SelectedSubstation);
             NotifyObjectChanged();
 
-            var templates = (await _dbService.GetOperjTemplates())
-                .Select(t => t.MapToEntity())
-                .ToList();
-
-            var activeTemplates = templates.Where(t => t.IsActive).ToList();
-
-            if (Record.TemplateId.HasValue)
+            try
             {
-                var selected = templates.FirstOrDefault(t => t.Id == Record.TemplateId.Value);
+                var templates = (await _dbService.GetOperjTemplates())
+                    .Select(t => t.MapToEntity())
+                    .ToList();
 
-                // An inactive template stays selectable when the record already refers to it, so
-                // older records can still be opened and edited.
-                if (selected != null && !activeTemplates.Contains(selected))
+                var activeTemplates = templates.Where(t => t.IsActive).ToList();
+
+                if (Record.TemplateId.HasValue)
                 {
-                    activeTemplates.Add(selected);
+                    var selected = templates.FirstOrDefault(t => t.Id == Record.TemplateId.Value);
+
+                    // An inactive template stays selectable when the record already refers to it, so
+                    // older records can still be opened and edited.
+                    if (selected != null && !activeTemplates.Contains(selected))
+                    {
+                        activeTemplates.Add(selected);
+                    }
+                }
+
+                Templates = activeTemplates;
+
+                var parameters = await _dbService.GetOperjParameters();
+                AllParameters = parameters
+                    .Select(p => p.MapToEntity())
+                    .Where(p => p.IsActive)
+                    .ToList();
+
+                if (Record.TemplateId.HasValue)
+                {
+                    // Setting SelectedTemplate already rebuilds the parameters. The text is set again
+                    // below because RebuildTemplateParameters may skip the rebuild, and the view may
+                    // not have been updated yet.
+                    SelectedTemplate = Templates.FirstOrDefault(t => t.Id == Record.TemplateId.Value);
+
+                    if (SelectedTemplate != null)
+                    {
+                        _templateText = SelectedTemplate.TemplateText;
+                        _view?.SetTemplateText(_templateText);
+                    }
+                }
+                else if (Templates.Count > 0)
+                {
+                    SelectedTemplate = Templates[0];
                 }
             }
-
-            Templates = activeTemplates;
-
-            var parameters = await _dbService.GetOperjParameters();
-            AllParameters = parameters
-                .Select(p => p.MapToEntity())
-                .Where(p => p.IsActive)
-                .ToList();
-
-            if (Record.TemplateId.HasValue)
+            catch (Exception ex)
             {
-                // Setting SelectedTemplate already rebuilds the parameters. The text is set again
-                // below because RebuildTemplateParameters may skip the rebuild, and the view may
-                // not have been updated yet.
-                SelectedTemplate = Templates.FirstOrDefault(t => t.Id == Record.TemplateId.Value);
-
-                if (SelectedTemplate != null)
-                {
-                    _templateText = SelectedTemplate.TemplateText;
-                    _view?.SetTemplateText(_templateText);
-                }
-            }
-            else if (Templates.Count > 0)
-            {
-                SelectedTemplate = Templates[0];
+                ShowToastError($"Ошибка загрузки шаблонов и параметров: {ex.Message}");
             }
         }
 
