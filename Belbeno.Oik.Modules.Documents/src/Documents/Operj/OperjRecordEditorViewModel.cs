@@ -665,9 +665,9 @@ namespace Belbeno.Oik.Modules.Documents.Documents.Operj
 
                 if (param != null)
                 {
-                    // Optionality is checked against the original text using the resolved code,
-                    // not the code read from the converted text.
-                    var isOptional = OperjTemplateParser.IsParameterInOptionalBlock(_templateText, param.Code);
+                    // Optionality is checked against the converted text using the resolved code,
+                    // so a placeholder written by description is found in its optional block.
+                    var isOptional = OperjTemplateParser.IsParameterInOptionalBlock(textWithCodes, param.Code);
 
                     var newParam = new OperjParameter
                     {
