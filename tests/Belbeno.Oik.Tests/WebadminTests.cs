@@ -490,6 +490,17 @@ public class WebadminTests(TmServerFixture server)
     }
 
     [Fact]
+    public async Task ServersTreeTracer_OpensWithTheRootServersExpanded()
+    {
+        await using var circuit = Circuit();
+        await circuit.ServiceProvider.GetRequiredService<IOikConnection>().DoLoginAsync("127.0.0.1", "admin", "adm");
+        await using var browser = Browser(circuit);
+        var tree = browser.Render<ServersTreeTracer>();
+        // the TM server's users are listed under it without a click
+        tree.WaitForAssertion(() => Assert.Contains(tree.FindAll(".if-tree tbody tr"), r => r.TextContent.Contains("admin")), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task Delta_MonitorTracesTheChangesOfAComponent()
     {
         await using var circuit = Circuit();

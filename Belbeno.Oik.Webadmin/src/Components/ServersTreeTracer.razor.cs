@@ -57,10 +57,9 @@ public partial class ServersTreeTracer : OikPage
         SplitterOrientation = _context.SplitterOrientation;
         
         EventBus.Subscribe<TmServersChanged>(HandleTmServesChange);
-        // The tree is loaded before the roots are expanded, since ExpandRoots expands whatever
-        // _traceItems holds.
+        // The tree is loaded here; its roots are expanded after the first render, when
+        // _serversTreeRef is set.
         await ReloadServersTree();
-        await ExpandRoots();
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)
@@ -73,6 +72,9 @@ public partial class ServersTreeTracer : OikPage
             {
                 _splitter?.SetState(_context.SplitterState);
             }
+
+            // ExpandRoots expands whatever _traceItems holds, which OnInitializedAsync has loaded.
+            await ExpandRoots();
         }
 
         // Only while tracing, the view scrolls to the "trace-end" marker, which is rendered only
