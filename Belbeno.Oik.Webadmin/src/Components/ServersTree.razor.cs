@@ -141,6 +141,10 @@ namespace Belbeno.Oik.Webadmin.Components
 
             if (servers != null)
             {
+                // Items whose server or user is gone are dropped; the others are updated in place.
+                var current = new List<ServersTreeItem>();
+                RecurseFillServersTree( current, servers );
+                tree.RemoveAll(i => !current.Exists(c => c.Id == i.Id));
                 RecurseFillServersTree( tree, servers );
             }
 
@@ -196,42 +200,53 @@ namespace Belbeno.Oik.Webadmin.Components
                     serverItem.Comment = i_L10n[$"res-{server.ResState}"];
                 }
                 
-                // Ids already in the list are skipped, so a reload adds only new items and leaves
-                // existing ones, and their titles and icons, unchanged. Children of an existing
-                // server are not visited again on a reload.
+                // An id already in the list keeps its item, so the tree list's expanded and selected
+                // items still match it; the item takes the server's current values, and the server's
+                // children and users are visited again on a reload.
                 var itemIsNew = tree.Find(i => i.Id == serverItem.Id);
                 
                 if ( itemIsNew == null )
                 {
                     tree.Add(serverItem);
-                    
-                    if (server.Children.Count > 0)
-                    {
-                        serverItem.HasChildren = true;
-                        RecurseFillServersTree(tree, server.Children, serverItem.Id);
-                    }
+                }
+                else
+                {
+                    itemIsNew.ParentId = serverItem.ParentId;
+                    itemIsNew.TraceObject = serverItem.TraceObject;
+                    itemIsNew.Title = serverItem.Title;
+                    itemIsNew.Comment = serverItem.Comment;
+                    itemIsNew.CreationTime = serverItem.CreationTime;
+                    itemIsNew.Icon = serverItem.Icon;
+                    itemIsNew.HasChildren = false;
+                    serverItem = itemIsNew;
+                }
 
-                    if (server.Users.Count > 0)
+                if (server.Children.Count > 0)
+                {
+                    serverItem.HasChildren = true;
+                    RecurseFillServersTree(tree, server.Children, serverItem.Id);
+                }
+
+                if (server.Users.Count > 0)
+                {
+                    serverItem.HasChildren = true;
+                    foreach (var user in server.Users)
                     {
-                        serverItem.HasChildren = true;
-                        foreach (var user in server.Users)
+                        var userItem = new ServersTreeItem()
                         {
-                            var userItem = new ServersTreeItem()
-                            {
-                                Id = user.ProcessId + user.ThreadId,
-                                ParentId = serverItem.Id,
-                                TraceObject = user,
-                                Icon = FontIcon.User,
-                                Title = user.Name,
-                                Comment = user.Comment,
-                                CreationTime = user.CreationTime,
-                                HasChildren = false
-                            };
-                            var userItemIsNew = tree.Find(i => i.Id == userItem.Id);
-                            if( userItemIsNew == null )
-                            {
-                                tree.Add(userItem);
-                            }
+                            Id = user.ProcessId + user.ThreadId,
+                            ParentId = serverItem.Id,
+                            TraceObject = user,
+                            Icon = FontIcon.User,
+                            Title = user.Name,
+                            Comment = user.Comment,
+                            CreationTime = user.CreationTime,
+                            HasChildren = false
+                        };
+                        var userItemIsNew = tree.Find(i => i.Id == userItem.Id);
+                        if( userItemIsNew == null )
+                        {
+                            tree.Add(userItem);
                         }
                     }
                 }
