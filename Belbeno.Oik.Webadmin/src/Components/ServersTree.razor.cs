@@ -113,10 +113,10 @@ namespace Belbeno.Oik.Webadmin.Components
                 {
                     foreach (var record in traceRecords)
                     {
-                        // Records whose message starts with '#' are never shown in the trace log.
-                        // Indexing [0] assumes every message is non-empty; an empty message would
-                        // throw here.
-                        if( record.Message[0] != '#')
+                        // Records whose message starts with '#' are never shown in the trace log;
+                        // empty messages are kept, and the emptiness check comes first so [0]
+                        // cannot throw.
+                        if( string.IsNullOrEmpty(record.Message) || record.Message[0] != '#')
                             _traceLog.Add( record );
                     }
 
