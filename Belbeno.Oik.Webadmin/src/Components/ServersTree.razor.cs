@@ -141,11 +141,32 @@ namespace Belbeno.Oik.Webadmin.Components
 
             if (servers != null)
             {
-                // Items whose server or user is gone are dropped; the others are updated in place.
+                // The servers are read into a fresh list, so every server's children and users are
+                // visited. Items whose server or user is gone are dropped; a known id keeps its
+                // item, so the tree list's expanded and selected items still match it, and the item
+                // takes the current values.
                 var current = new List<ServersTreeItem>();
                 RecurseFillServersTree( current, servers );
                 tree.RemoveAll(i => !current.Exists(c => c.Id == i.Id));
-                RecurseFillServersTree( tree, servers );
+
+                foreach (var item in current)
+                {
+                    var known = tree.Find(i => i.Id == item.Id);
+
+                    if (known == null)
+                    {
+                        tree.Add(item);
+                        continue;
+                    }
+
+                    known.ParentId = item.ParentId;
+                    known.TraceObject = item.TraceObject;
+                    known.Title = item.Title;
+                    known.Comment = item.Comment;
+                    known.CreationTime = item.CreationTime;
+                    known.Icon = item.Icon;
+                    known.HasChildren = item.HasChildren;
+                }
             }
 
             return true;
@@ -200,53 +221,40 @@ namespace Belbeno.Oik.Webadmin.Components
                     serverItem.Comment = i_L10n[$"res-{server.ResState}"];
                 }
                 
-                // An id already in the list keeps its item, so the tree list's expanded and selected
-                // items still match it; the item takes the server's current values, and the server's
-                // children and users are visited again on a reload.
+                // Ids already in the list are skipped, with their children and users.
                 var itemIsNew = tree.Find(i => i.Id == serverItem.Id);
                 
                 if ( itemIsNew == null )
                 {
                     tree.Add(serverItem);
-                }
-                else
-                {
-                    itemIsNew.ParentId = serverItem.ParentId;
-                    itemIsNew.TraceObject = serverItem.TraceObject;
-                    itemIsNew.Title = serverItem.Title;
-                    itemIsNew.Comment = serverItem.Comment;
-                    itemIsNew.CreationTime = serverItem.CreationTime;
-                    itemIsNew.Icon = serverItem.Icon;
-                    itemIsNew.HasChildren = false;
-                    serverItem = itemIsNew;
-                }
-
-                if (server.Children.Count > 0)
-                {
-                    serverItem.HasChildren = true;
-                    RecurseFillServersTree(tree, server.Children, serverItem.Id);
-                }
-
-                if (server.Users.Count > 0)
-                {
-                    serverItem.HasChildren = true;
-                    foreach (var user in server.Users)
+                    
+                    if (server.Children.Count > 0)
                     {
-                        var userItem = new ServersTreeItem()
+                        serverItem.HasChildren = true;
+                        RecurseFillServersTree(tree, server.Children, serverItem.Id);
+                    }
+
+                    if (server.Users.Count > 0)
+                    {
+                        serverItem.HasChildren = true;
+                        foreach (var user in server.Users)
                         {
-                            Id = user.ProcessId + user.ThreadId,
-                            ParentId = serverItem.Id,
-                            TraceObject = user,
-                            Icon = FontIcon.User,
-                            Title = user.Name,
-                            Comment = user.Comment,
-                            CreationTime = user.CreationTime,
-                            HasChildren = false
-                        };
-                        var userItemIsNew = tree.Find(i => i.Id == userItem.Id);
-                        if( userItemIsNew == null )
-                        {
-                            tree.Add(userItem);
+                            var userItem = new ServersTreeItem()
+                            {
+                                Id = user.ProcessId + user.ThreadId,
+                                ParentId = serverItem.Id,
+                                TraceObject = user,
+                                Icon = FontIcon.User,
+                                Title = user.Name,
+                                Comment = user.Comment,
+                                CreationTime = user.CreationTime,
+                                HasChildren = false
+                            };
+                            var userItemIsNew = tree.Find(i => i.Id == userItem.Id);
+                            if( userItemIsNew == null )
+                            {
+                                tree.Add(userItem);
+                            }
                         }
                     }
                 }
