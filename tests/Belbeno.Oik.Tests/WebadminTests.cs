@@ -227,6 +227,15 @@ public class WebadminTests(TmServerFixture server)
         ((MsTreeNodePropertyPresentation)tms.Properties).NoStart = false;
         tree.Children!.RemoveAt(tree.Children.Count - 1);
         await connection.CfsApi.SaveFullMSTree(tree.ToModel());
+
+        // a node's properties with a text the server sends as null: its rows are shown, that text empty
+        var auth = (OikAuthenticationService)circuit.ServiceProvider.GetRequiredService<AuthenticationStateProvider>();
+        await auth.GetAuthenticationStateAsync();
+        await using var browser = Browser(circuit);
+        var task = Belbeno.Oik.Tm.Api.MsTreeSerializer.ToNode(System.Text.Json.Nodes.JsonNode.Parse(
+            "{\"prog\":\"_ext_pc\",\"properties\":{\"taskPath\":\"/opt/task\",\"taskArguments\":null}}")!.AsObject(), null!);
+        var grid = browser.Render<ModelPropertyGrid>(p => p.AddCascadingValue("AuthService", auth).Add(g => g.Model, task.ToPresentation().Properties));
+        grid.WaitForAssertion(() => Assert.Contains("/opt/task", grid.Markup));
     }
 
     [Fact]

@@ -73,8 +73,9 @@ public class ModelPropertyGrid : ComponentBase
       var options = GetPropertyOptions(property, modelType, modelAuthorized);
 
       // Each property is read twice, here and in GetPropertyOptions; both switches must accept the
-      // same value types or this one throws. A null value matches no case and throws.
-      IPropertyGridProperty? newProp = property.GetValue(Model) switch
+      // same value types or this one throws. A null string is shown as empty; another null value
+      // matches no case and throws.
+      IPropertyGridProperty? newProp = (property.GetValue(Model) ?? (property.PropertyType == typeof(string) ? string.Empty : null)) switch
       {
         ISelectorProperty oVal => CreateSelectorProperty(oVal, options),
         Enum value => CreateEnumProperty(value, options),
@@ -245,7 +246,7 @@ public class ModelPropertyGrid : ComponentBase
     var isPassword = property.GetCustomAttribute<PasswordAttribute>() is not null;
     var hasMenu = property.GetCustomAttribute<HasMenuAttribute>() is not null;
     var range = property.GetCustomAttribute<RangeAttribute>();
-    return property.GetValue(Model) switch
+    return (property.GetValue(Model) ?? (property.PropertyType == typeof(string) ? string.Empty : null)) switch
     {
       string => new PropertyGridStringPropertyOptions()
       {
