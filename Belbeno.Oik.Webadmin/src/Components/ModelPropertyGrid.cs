@@ -73,9 +73,9 @@ public class ModelPropertyGrid : ComponentBase
       var options = GetPropertyOptions(property, modelType, modelAuthorized);
 
       // Each property is read twice, here and in GetPropertyOptions; both switches must accept the
-      // same value types or this one throws. A null string is shown as empty; another null value
-      // matches no case and throws.
-      IPropertyGridProperty? newProp = (property.GetValue(Model) ?? (property.PropertyType == typeof(string) ? string.Empty : null)) switch
+      // same value types or this one throws. A null value other than a string matches no case and
+      // throws.
+      IPropertyGridProperty? newProp = GetShownValue(property) switch
       {
         ISelectorProperty oVal => CreateSelectorProperty(oVal, options),
         Enum value => CreateEnumProperty(value, options),
@@ -237,6 +237,12 @@ public class ModelPropertyGrid : ComponentBase
   }
 
 
+  /// <summary>
+  /// The value a row shows, as both switches read it: a null string is shown as empty.
+  /// </summary>
+  private object? GetShownValue(PropertyInfo property) =>
+    property.GetValue(Model) ?? (property.PropertyType == typeof(string) ? string.Empty : null);
+
   private PropertyGridPropertyOptions GetPropertyOptions(PropertyInfo property, Type modelType, bool modelAuthorized)
   {
     // A field is editable only if both it and the model pass role checks and no DisableIf applies.
@@ -246,7 +252,7 @@ public class ModelPropertyGrid : ComponentBase
     var isPassword = property.GetCustomAttribute<PasswordAttribute>() is not null;
     var hasMenu = property.GetCustomAttribute<HasMenuAttribute>() is not null;
     var range = property.GetCustomAttribute<RangeAttribute>();
-    return (property.GetValue(Model) ?? (property.PropertyType == typeof(string) ? string.Empty : null)) switch
+    return GetShownValue(property) switch
     {
       string => new PropertyGridStringPropertyOptions()
       {
